@@ -1,0 +1,16 @@
+using System;
+using Alvatec.Framework;
+using Alvatec.Wms;
+
+namespace Alvatec.Framework
+{
+    /// <summary>
+    /// Atmosphere effect that can supply terrain shading; disposable, so its owner releases it.
+    /// </summary>
+    public interface IAtmosphere : IDisposable
+    {
+        CommonEffect TerrainEffect { get; }
+
+        bool ApplyOnTerrain();
+    }
+}

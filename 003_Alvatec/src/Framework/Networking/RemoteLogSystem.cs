@@ -1,0 +1,60 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Alvatec.Framework.Networking
+{
+	public class RemoteLogSystem
+	{
+		IPEndPoint iPEndPoint;
+
+		public RemoteLogSystem (IPEndPoint endpoint)
+		{
+			iPEndPoint = endpoint;
+
+			TcpListener listener = null;
+
+			Task.Run (() => {
+				while (true) {
+					try {
+						if (listener == null) {
+							// Start listening
+							listener = new TcpListener (iPEndPoint);
+							listener.Start ();
+						}
+
+						// Accept incoming client
+						try {
+							var client = listener.AcceptTcpClient ();
+							if (client.Connected) {
+								var networkStream = client.GetStream ();
+								var magic_int = ReadInt (networkStream);
+								if (magic_int == 4278) {
+									// Handle Incoming Log Connection
+									Task.Run (() => new LogConnection (networkStream));
+								}
+							}
+						} catch (Exception e) {
+							// Handle exception accepting client
+							listener = null;
+						}
+					} catch {
+						// Stop listening
+						listener = null;
+
+						Thread.Sleep (1000);
+					}
+				}
+			});
+		}
+
+		private int ReadInt(NetworkStream networkStream)
+		{
+			byte[] bytei = new byte[4];
+			networkStream.Read (bytei, 0, 4);
+			return BitConverter.ToInt32 (bytei, 0);
+		}
+	}
+}

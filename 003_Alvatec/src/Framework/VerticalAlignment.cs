@@ -1,0 +1,7 @@
+namespace Alvatec.Framework
+{
+    /// <summary>
+    /// Implicit values run from 0 to 3 in this order, so reordering changes them.
+    /// </summary>
+    public enum VerticalAlignment { Top, Bottom, Center, Stretch }
+}

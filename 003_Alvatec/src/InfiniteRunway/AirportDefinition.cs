@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+using Alvatec.Framework;
+using ProtoBuf;
+
+namespace Alvatec.InfiniteRunway
+{
+    /// <summary>
+    /// Member tags identify fields in stored data, so renumbering or reusing one breaks reading
+    /// existing airports.
+    /// </summary>
+    [ProtoContract]
+    public class AirportDefinition : IWaypoint
+    {
+        [ProtoMember(1)]
+        public string ICAO { get; set; }
+        [ProtoMember(2)]
+        public Coordinate Location { get; set; }
+        [ProtoMember(3)]
+        public int Elevation { get; set; }
+        [ProtoMember(4)]
+        public string Name { get; set; }
+        [ProtoMember(5)]
+        public List<RunwayDefinition> Runways { get; set; }
+        [ProtoMember(6)]
+        public List<LightingObject> LightingObjects { get; set; }
+        [ProtoMember(7)]
+        public Viewpoint Viewpoint { get; set; }
+        [ProtoMember(8)]
+        public List<StartLocation> StartLocations { get; set; }
+        [ProtoMember(9)]
+        public ShapeData AirportBoundary { get; set; }
+        [ProtoMember(10)]
+        public List<ShapeData> Pavements { get; set; }
+        [ProtoMember(11)]
+        public List<ShapeData> Lines { get; set; }
+        [ProtoMember(12)]
+        public List<WindSock> Windsocks { get; set; }
+        [ProtoMember(13)]
+        public List<Frequency> Frequencies { get; set; }
+        [ProtoMember(14)]
+        public Beacon Beacon { get; set; }
+        [ProtoMember(15)]
+        public String CapitalizedName { get; set; }
+        [ProtoMember(16)]
+        public bool IsTowered { get; set; }
+        [ProtoMember(17)]
+        public List<Building> Buildings { get; set; }
+
+        /// <summary>
+        /// AirportClass has no ProtoMember, so it is never stored and has its default after
+        /// loading.
+        /// </summary>
+        public AirportClassification AirportClass { get; set; }
+
+        /// <summary>
+        /// protobuf-net runs this constructor by default, so list members read with no entries stay
+        /// empty rather than null. AirportBoundary starts non-null, but Viewpoint and Beacon may
+        /// stay null.
+        /// </summary>
+        public AirportDefinition()
+        {
+            Runways = new List<RunwayDefinition>();
+            LightingObjects = new List<LightingObject>();
+            StartLocations = new List<StartLocation>();
+            AirportBoundary = new ShapeData();
+            Pavements = new List<ShapeData>();
+            Lines = new List<ShapeData>();
+            Windsocks = new List<WindSock>();
+            Frequencies = new List<Frequency>();
+            Buildings = new List<Building>();
+        }
+        
+        public override string ToString()
+        {
+            return String.Format("{0} - {1}",ICAO,Name);
+        }
+    }
+
+}

@@ -1,0 +1,17 @@
+namespace Alvatec.InfiniteRunway
+{
+    /// <summary>
+    /// Defines the 4 different statuses for Airport packages + the Unknown status
+    /// </summary>
+    public enum AirportPackageStatus
+    {
+        /// <summary>
+        /// Unknown is zero, so a default value reads as Unknown.
+        /// </summary>
+        Unknown,
+        FullCoverage,
+        ThreeDimensionalCoverage,
+        TwoDimensionalCoverage,
+        LegacyWed
+    }
+}

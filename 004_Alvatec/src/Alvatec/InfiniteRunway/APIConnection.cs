@@ -1,0 +1,11 @@
+using System;
+
+namespace Alvatec.InfiniteRunway
+{
+    public class APIConnection : IDisposable
+    {
+        public virtual void Dispose()
+        {
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using System;
+using ProtoBuf;
+using Microsoft.Xna.Framework;
+
+namespace Alvatec.InfiniteRunway
+{
+	[ProtoContract]
+	public struct Coordinate : IEquatable<Coordinate>
+	{
+		/// <summary>
+		/// All fields are NaN. double.Equals treats NaN as equal to NaN, so Unknown == Unknown is
+		/// true.
+		/// </summary>
+		public static readonly Coordinate Unknown = new Coordinate( double.NaN, double.NaN, double.NaN );
+
+		[ProtoMember (1)]
+		public double Latitude;
+		[ProtoMember (2)]
+		public double Longitude;
+		[ProtoMember (3)]
+		public double Altitude;
+
+		/// <summary>
+		/// Longitude comes before latitude, unlike the field order.
+		/// </summary>
+		public Coordinate (double longitude, double latitude, double altitude)
+		{
+			Latitude = latitude;
+			Longitude = longitude;
+			Altitude = altitude;
+		}
+
+		public Coordinate(double longitude, double latitude)
+			: this(longitude, latitude, 0.0f) {}
+
+		/// <summary>
+		/// X is longitude, Y altitude and Z latitude, the inverse of ToVector3.
+		/// </summary>
+		public Coordinate (Vector3 v)
+			: this (v.X, v.Z, v.Y)
+		{
+		}
+
+		public override string ToString ()
+		{
+			return string.Format ("{0} {1}, {2} {3}",
+				Math.Abs (Latitude), (Latitude >= 0.0f) ? "N" : "S", Math.Abs (Longitude), (Longitude >= 0.0f) ? "E" : "W");
+		}
+
+		public string ToShortString()
+		{
+			return string.Format ("{0:#0.0000} {1}, {2:#0.0000} {3}",
+				Latitude, (Latitude >= 0.0f) ? "N" : "S", Longitude, (Longitude >= 0.0f) ? "E" : "W");
+		}
+
+		public override int GetHashCode () 
+		{
+			return Longitude.GetHashCode () ^ Latitude.GetHashCode() ^ Altitude.GetHashCode();
+		}
+
+		public override bool Equals(object obj)
+		{
+			return obj is Coordinate && Equals((Alvatec.InfiniteRunway.Coordinate)obj);
+		}
+
+		/// <summary>
+		/// Altitude is ignored, so positions differing only in height compare equal.
+		/// </summary>
+		public bool Equals (Coordinate other)
+		{
+			return Latitude.Equals (other.Latitude) && Longitude.Equals (other.Longitude);
+		}
+
+		public Vector3 ToVector3()
+		{
+			// The float cast drops precision, so a Vector3 round trip may not compare equal.
+			return new Vector3 ((float)Longitude, (float)Altitude, (float)Latitude);
+		}
+
+		public static bool operator ==(Coordinate lhs, Coordinate rhs)
+		{
+			return lhs.Equals(rhs);
+		}
+
+		public static bool operator !=(Coordinate lhs, Coordinate rhs)
+		{
+			return !lhs.Equals(rhs);
+		}
+	}
+}

@@ -1,0 +1,33 @@
+using RenleLix.Cloud.Multiplayer.Shared;
+
+namespace Alvatec.InfiniteRunway.Core
+{
+    public interface IAircraftSystems
+    {
+        IAircraftEngine[] Engines { get; }
+        GenericFuelTank[] FuelTanks { get; }
+        GenericFuelTank[] SelectedFuelTanks { get; set; }
+
+
+
+        Autopilot Autopilot { get; }
+        IGPS GPS { get; }
+
+        IUserAircraft Aircraft { get; }
+
+        bool HasReverseThrust { get; set; }
+        ReverseThrustRestrictions ReverseRestrictions { get; set; }
+
+        void UpdateVariable(float dt);
+
+        void Update(float dt);
+
+        void AutoStart(bool skipStartupSequence);
+
+        /// <summary>
+        /// Dispose is declared without IDisposable, so this interface type cannot be used in a
+        /// using statement.
+        /// </summary>
+        void Dispose();
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace Alvatec.InfiniteRunway.Core
+{
+    public interface IUserAircraft : IAircraft
+    {
+        /// <summary>
+        /// The aircraft keeps a reference to every subscriber, so unsubscribe before discarding the
+        /// handler's owner.
+        /// </summary>
+        event EventHandler AircraftPositionReset;
+
+        IAircraftSystems Systems { get; }
+        AircraftConfiguration Configuration { get; }
+        ControlSurfaceManager ControlSurfaceManager { get; }
+        bool UserControlled { get; }
+    }
+}

@@ -1,0 +1,31 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+using BEPUphysics;
+using BEPUphysics.Collidables;
+using BEPUphysics.CollisionTests;
+using BEPUphysics.Entities.Prefabs;
+
+using Alvatec.Framework;
+using Alvatec.Framework.Terrain;
+using Alvatec.GamePlay.AircraftModel;
+using Alvatec.Graphics.Models;
+using Alvatec.Graphics.Camera;
+using Alvatec.Config;
+using Alvatec.Framework.Util.Generic;
+using Alvatec.Util;
+using Alvatec.UI;
+using Alvatec.UI.Screens;
+using Alvatec.Infrastructure;
+
+namespace Alvatec.InfiniteRunway
+{
+    /// <summary>
+    /// Pages the cockpit multi-function display can switch between. With no explicit values,
+    /// FlightPlan is 0 and WayPointInfo is 1, so default(MFDPage) is FlightPlan.
+    /// </summary>
+    public enum MFDPage {
+        FlightPlan, // Display Flight Plan
+        WayPointInfo // Display Current Waypoint Info
+    }
+}

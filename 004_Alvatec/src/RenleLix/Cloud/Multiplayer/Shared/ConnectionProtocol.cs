@@ -1,0 +1,11 @@
+namespace RenleLix.Cloud.Multiplayer.Shared
+{
+    /// <summary>
+    /// Transport used for the connection.
+    /// </summary>
+    public enum ConnectionProtocol
+    {
+        TCP,
+        UDP,
+    }
+}

@@ -1,0 +1,295 @@
+using System;
+using Alvatec.InfiniteRunway;
+
+namespace Alvatec.InfiniteRunway.ATC
+{
+
+    #region Application Level Message Handlers
+
+    /// <summary>
+    /// Packet that is sent to the client by the server when the client successfully connects to the server
+    /// </summary>
+    public class WelcomePacketReceivedEventArgs : EventArgs
+    {
+        /// <summary>
+        /// Welcome packet from the server
+        /// </summary>
+        public WelcomePacket Packet { set; private get; }
+
+        /// <summary>
+        /// Each payload class has a public setter and a private getter, so code outside the class
+        /// can fill in the properties but cannot read them back through these members.
+        /// </summary>
+        public WelcomePacketReceivedEventArgs() : base() { }
+    }
+
+    /// <summary>
+    /// Packet that is sent to the client when its been disconnected from the server
+    /// </summary>
+    public class DisconnectionPacketReceivedEventArgs : EventArgs
+    {
+        /// <summary>
+        /// Reason for disconnection from the server
+        /// </summary>
+        public DisconnectionReason Reason { set; private get; }
+        /// <summary>
+        /// Disconnection message from the server that can be shown
+        /// </summary>
+        public string Message { set; private get; }
+
+        /// <summary>
+        /// Both Reason and Message stay at their defaults until a caller assigns them, so a message
+        /// that is never set is null.
+        /// </summary>
+        public DisconnectionPacketReceivedEventArgs() : base() { }
+    }
+
+    /// <summary>
+    /// Event that is fired off when a text message comes over the network
+    /// </summary>
+    public class TextMessageReceivedEventArgs : EventArgs
+    {
+        /// <summary>
+        /// Text Message packet
+        /// </summary>
+        public TextMessage Packet { set; private get; }
+
+        public TextMessageReceivedEventArgs() : base() { }
+    }
+
+    /// <summary>
+    /// Event that is fired off when flight strip list is received from the server
+    /// </summary>
+    public class FlightStripsUpdateReceivedEventArgs : EventArgs
+    {
+        /// <summary>
+        /// New flight strips from the server
+        /// </summary>
+        public ATCFlightStrip[] FlightStrips { set; private get; }
+
+        /// <summary>
+        /// The array is assigned by reference and is never copied or checked here, so it may be
+        /// null or empty when nothing is set.
+        /// </summary>
+        public FlightStripsUpdateReceivedEventArgs() : base() { }
+    }
+
+    /// <summary>
+    /// Event that is fired off when weather report update list is received from the server
+    /// </summary>
+    public class WeatherUpdateReceivedEventArgs : EventArgs
+    {
+        /// <summary>
+        /// List of weather reports
+        /// </summary>
+        public WeatherReport[] WeatherReports { set; private get; }
+
+        public WeatherUpdateReceivedEventArgs() : base() { }
+    }
+
+    /// <summary>
+    /// Event that is fired off when server statistics are received
+    /// </summary>
+    public class ServerStatisticsReceivedEventArgs : EventArgs
+    {
+        /// <summary>
+        /// List of entity statistic updates
+        /// </summary>
+        public EntityStats[] EntityStats { set; private get; }
+        /// <summary>
+        /// Contains world server statistics
+        /// </summary>
+        public ServerStats ServerStats { set; private get; }
+
+        /// <summary>
+        /// EntityStats and ServerStats are set independently, so either one may be left null when
+        /// only the other is assigned.
+        /// </summary>
+        public ServerStatisticsReceivedEventArgs() : base() { }
+    }
+
+    /// <summary>
+    /// Event that is fired off when server responds to client's PING
+    /// </summary>
+    public class PongReceivedEventArgs : EventArgs
+    {
+        /// <summary>
+        /// Pong!
+        /// </summary>
+        public Pong Packet { set; private get; }
+
+        public PongReceivedEventArgs() : base() { }
+    }
+
+    /// <summary>
+    /// Event that is fired off when a ATC message comes over the network
+    /// </summary>
+    public class ATCMessageReceivedEventArgs : EventArgs
+    {
+        /// <summary>
+        /// Message that comes over the network
+        /// </summary>
+        public MessageBase Message { set; private get; }
+        /// <summary>
+        /// The entity that sent the message
+        /// </summary>
+        public WorldEntity Emitter { set; private get; }
+        /// <summary>
+        /// The entity that will receive the message
+        /// <remarks>
+        /// For now, when you send an ATC message the receiver is always your ATC
+        /// </remarks>
+        /// </summary>
+        public WorldEntity Receiver { set; private get; }
+
+        /// <summary>
+        /// Message, Emitter and Receiver are separate properties with no check that they are
+        /// consistent with each other; any of them can be left null.
+        /// </summary>
+        public ATCMessageReceivedEventArgs() : base() { }
+    }
+
+    /// <summary>
+    /// Event that is fired off when one of the computers has just sent their position information
+    /// </summary>
+    public class PositionReportEventArgs : EventArgs
+    {
+        /// <summary>
+        /// Position Update Report from a computer
+        /// </summary>
+        public PositionReport Report { set; private get; }
+
+        public PositionReportEventArgs() : base() { }
+    }
+
+    /// <summary>
+    /// Event thet is fired off when we receive a new call sign from the server
+    /// </summary>
+    public class CallSignUpdateEventArgs : EventArgs
+    {
+        /// <summary>
+        /// New call sign from the server
+        /// </summary>
+        public CallSignUpdate CallSignUpdate { set; private get; }
+
+        public CallSignUpdateEventArgs() : base() { }
+    }
+
+    /// <summary>
+    /// Event that is fired off when a list of position reports comes over the network
+    /// </summary>
+    public class PositionReportListEventArgs : EventArgs
+    {
+        /// <summary>
+        /// Position Reports List from Server
+        /// </summary>
+        public PositionReport[] Reports { set; private get; }
+
+        /// <summary>
+        /// The reports array holds PositionReport values of the same type that
+        /// PositionReportEventArgs carries one at a time.
+        /// </summary>
+        public PositionReportListEventArgs() : base() { }
+    }
+
+    /// <summary>
+    /// Event that is fired off when a list of aircraft update signs comes from the network
+    /// </summary>
+    public class AircraftStateUpdateListEventArgs : EventArgs
+    {
+        /// <summary>
+        /// State Update List from Server
+        /// </summary>
+        public AircraftStateInfo[] StateUpdates { set; private get; }
+
+        public AircraftStateUpdateListEventArgs() : base() { }
+    }
+
+    /// <summary>
+    /// Event that is fired off when we are getting disciplinary action from the ATC
+    /// </summary>
+    public class DisciplinaryActionNotificationEventArgs : EventArgs
+    {
+        /// <summary>
+        /// New Notification from the Server
+        /// </summary>
+        public DisciplinaryActionNotification Notification { set; private get; }
+
+        public DisciplinaryActionNotificationEventArgs() : base() { }
+    }
+
+    /// <summary>
+    /// Event that is fired off when a list of currently connected ATC comes from the server
+    /// </summary>
+    public class ActiveATCListEventArgs : EventArgs
+    {
+        /// <summary>
+        /// Active ATC List
+        /// </summary>
+        public ActiveATCList2 List { set; private get; }
+        /// <summary>
+        /// ATCs that have just disconnected from the server and are no longer available
+        /// </summary>
+        public System.Collections.Generic.Dictionary<Guid, ATCFrequencyInfo> DisconnectedFacilities { set; private get; }
+        /// <summary>
+        /// ATCs that have just connected to the server and are available for contact
+        /// </summary>
+        public System.Collections.Generic.Dictionary<Guid, ATCFrequencyInfo> NewFacilities { set; private get; }
+
+        /// <summary>
+        /// Both dictionaries are keyed by Guid, so each facility appears at most once in each
+        /// dictionary, although one Guid may appear in both.
+        /// </summary>
+        public ActiveATCListEventArgs() : base() { }
+    }
+
+    /// <summary>
+    /// Event that is fired off when a list of frequencies is received from the server based off our request
+    /// to tune these frequencies
+    /// </summary>
+    public class ATCFrequencyTuningConfirmationEventArgs : EventArgs
+    {
+        /// <summary>
+        /// The frequencies array is stored as assigned, with no copy and no null check.
+        /// </summary>
+        public FrequencyInfo[] Frequencies { set; private get; }
+
+        /// <summary>
+        /// The parameterless constructor leaves Frequencies null until a caller sets it.
+        /// </summary>
+        public ATCFrequencyTuningConfirmationEventArgs() : base() { }
+    }
+
+    /// <summary>
+    /// Event that is fired off when a list of disconnected entity IDs is received from the server
+    /// </summary>
+    public class DisconnectedEntitiesListEventArgs : EventArgs
+    {
+        /// <summary>
+        /// The IDs are Guids, matching the Guid keys used for facilities in ActiveATCListEventArgs;
+        /// duplicates are not filtered here.
+        /// </summary>
+        public Guid[] IDs { set; private get; }
+
+        public DisconnectedEntitiesListEventArgs() : base() { }
+    }
+
+    /// <summary>
+    /// Event that is fired off when a list of entity info is received from the server
+    /// </summary>
+    public class EntityInfoUpdateListEventArgs : EventArgs
+    {
+        /// <summary>
+        /// Entities carries WorldEntity values, the same type used for Emitter and Receiver in
+        /// ATCMessageReceivedEventArgs.
+        /// </summary>
+        public WorldEntity[] Entities { set; private get; }
+
+        /// <summary>
+        /// The parameterless constructor leaves Entities null until a caller assigns it.
+        /// </summary>
+        public EntityInfoUpdateListEventArgs() : base() { }
+    }
+    #endregion
+
+}

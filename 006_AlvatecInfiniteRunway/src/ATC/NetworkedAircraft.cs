@@ -1,0 +1,283 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Text;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input.Touch;
+using Alvatec.Framework;
+using Alvatec.InfiniteRunway.Contracts;
+using Alvatec.InfiniteRunway.ATC;
+using Alvatec.InfiniteRunway.Core;
+using Alvatec.InfiniteRunway.Cloud;
+using System.Net.Http;
+using Alvatec.InfiniteRunway.ModVersions;
+namespace Alvatec.InfiniteRunway.ATC
+{
+	/// <summary>
+	/// State for one other pilot's aircraft: position reports, smoothing, model loading, label
+	/// text, trail points and role flags.
+	/// </summary>
+	public class NetworkedAircraft
+	{
+		/// <summary>
+		/// Most properties below are write-only from outside, because their getters are private, so
+		/// callers push values in but only this class reads them.
+		/// </summary>
+		public NetworkedAircraftFlightState FlightState { private get; set; }
+		public AirplaneModelState ModelState { private get; set; }
+		public NetworkedAircraft.AircraftTextInfo AircraftText { get; set; }
+		public string Name { get; private set; }
+		public string UserName { get; private set; }
+		public string AircraftName { get; private set; }
+		public string SituationString { get; private set; }
+		public string SituationStringATC { get; private set; }
+		public string SituationStringShort { get; private set; }
+		public Alvatec.Framework.Vector3D CurrentVelocity { private get; set; }
+		public float Distance { private get; set; }
+		public float Bearing { private get; set; }
+		public Alvatec.InfiniteRunway.AircraftDataModel AircraftDataModel { private get; set; }
+		public bool TimedOut { private get; set; }
+		public double LastUpdate { private get; set; }
+		public Guid ID { private get; set; }
+		public bool Disposed { private get; set; }
+		public AirplaneEntity Entity { private get; set; }
+		public PositionReport CurrentPosition { private get; set; }
+		public PositionReport[] AirplanePositions { private get; set; }
+		/// <summary>
+		/// Queue of recent coordinates, so the oldest entry is the first one dequeued when the
+		/// trail is trimmed.
+		/// </summary>
+		public Queue<Coordinate> LastPositions { private get; set; }
+		public AircraftBase Aircraft { private get; set; }
+		public int RenderIndex { private get; set; }
+		public int LoadIndex { private get; set; }
+		public TCASState TrafficState { private get; set; }
+		public float DistanceFromUser { private get; set; }
+		public bool IsAdmin { private get; set; }
+		public bool IsModerator { private get; set; }
+		private NetworkedAircraftFlightState state;
+		private AirplaneModelState modelState;
+		private Alvatec.InfiniteRunway.AircraftDataModel model;
+		private NetworkedAircraft.AircraftTextInfo aircraftText;
+		private double frameTotalTime;
+		/// <summary>
+		/// Outside code can read this but only this class can change it.
+		/// </summary>
+		public double currentDeadReckoningTime { get; private set; }
+		/// <summary>
+		/// Get-only with no setter, so it can only be set by a constructor or initializer, never
+		/// after construction.
+		/// </summary>
+		public bool IsDataComplete { get; }
+		public System.DateTime EntityInfoUpdateTime { get; internal set; }
+		protected int airplaneNameFont;
+		private float distance;
+		private float bearing;
+		private bool timedOut;
+		private double lastUpdate;
+		private bool disposed;
+		private AirplaneEntity entity;
+		private PositionReport currentPosition;
+		private PositionReport[] airplanePositions;
+		private AircraftBase aircraft;
+		private Alvatec.InfiniteRunway.Cloud.UserStats userDetails;
+		private FlightProgressStrip flightProgressStrip;
+		/// <summary>
+		/// Shared by every instance, because it is static and is set once in the static
+		/// constructor.
+		/// </summary>
+		private static float snapDistance;
+		private int imageGlyphFont;
+		/// <summary>
+		/// Shared lock object; one instance guards all aircraft, not each aircraft separately.
+		/// </summary>
+		private static object lockingObject;
+		private Stopwatch loadedTimer;
+		/// <summary>
+		/// Keyed by int, so a second state with the same key replaces the first rather than adding
+		/// a duplicate.
+		/// </summary>
+		private Dictionary<int, AircraftStateInfo> lastAppliedStates;
+		private Dictionary<StateHandle, string> StatesByHandle;
+		private Dictionary<StateHandle, string> StateNamesByStateHandle;
+		private long currentTimeStamp;
+		private Stopwatch frameStopwatch;
+		private long endTimeStamp;
+		private long startTimeStamp;
+		private List<AircraftStateInfo> pendingStateInfo;
+		private PositionReport lastState;
+		private PositionReport newState;
+		private PositionReport lastReceivedReport;
+		private double lastReceivedAltitude;
+		private double reportInterval;
+		private double lastReceivedTimeStamp;
+		private double distanceFromUser;
+		private double currentVelocityKts;
+		private static Color adminColor;
+		private static Color laurasColor;
+		private static Color moderatorColor;
+		private Color currentTextColor;
+		private string aircraftInfoString;
+		private Stopwatch aircraftInfoTimer;
+		private int aircraftInfoIndex;
+		private StringBuilder aircraftInfo;
+		/// <summary>
+		/// Trail point lists are public fields, so other code can change them directly without
+		/// going through any setter.
+		/// </summary>
+		public List<NetworkedAircraft.PointItem> intermediatePoints;
+		public List<NetworkedAircraft.PointItem> startPoints;
+		public List<NetworkedAircraft.PointItem> endPoints;
+		private float[] wheelSpinAngles;
+		private bool positionReset;
+		private float positionTrailUpdateTime;
+		private int renderIndex;
+		private int loadIndex;
+		private TCASState trafficState;
+		private float distanceFromUserValue;
+		private bool isAdmin;
+		private bool isModerator;
+		private double deadReckoningTime;
+		private DownloadTask downloadTask;
+		/// <summary>
+		/// The setter is internal, so only code in this assembly can attach a download task.
+		/// </summary>
+		public DownloadTask DownloadTask { get; internal set; }
+		private bool keepAircraftLoaded;
+		public bool KeepAircraftLoaded { get; internal set; }
+		private PilotState pilotState;
+		public System.DateTime LastPilotStateChange { get; private set; }
+		public PilotState PilotState { get; private set; }
+		public Alvatec.InfiniteRunway.Cloud.UserStats UserDetails { get; }
+		public FlightProgressStrip FlightProgressStrip { get; set; }
+		/// <summary>
+		/// Runs once before the first use of the type and sets the shared snap distance, lock and
+		/// role label colours.
+		/// </summary>
+		static NetworkedAircraft()
+		{
+			// Set to 1E+10, so this threshold is effectively exceeded by no realistic distance
+			// between positions.
+			Alvatec.InfiniteRunway.ATC.NetworkedAircraft.snapDistance = 1E+10f;
+			Alvatec.InfiniteRunway.ATC.NetworkedAircraft.lockingObject = new object();
+			// Colour components are 0 to 1 floats; this one works out to RGB of about 217, 67, 77.
+			Alvatec.InfiniteRunway.ATC.NetworkedAircraft.adminColor = new Microsoft.Xna.Framework.Color(0.85098040f, 0.2627451f, 0.3019608f, 1f);
+			Alvatec.InfiniteRunway.ATC.NetworkedAircraft.laurasColor = new Microsoft.Xna.Framework.Color(0.9372549f, 0.2980392f, 0.8156863f, 1f);
+			// Blue is 155/255, about 0.608, so this is a mid-intensity pure blue with full alpha.
+			Alvatec.InfiniteRunway.ATC.NetworkedAircraft.moderatorColor = new Microsoft.Xna.Framework.Color(0f, 0f, 155f / 255f, 1f);
+		}
+		public async void LoadAirplane()
+		{
+		}
+		public void LoadAirplaneData()
+		{
+		}
+		/// <summary>
+		/// The force parameter defaults to false when a caller leaves it out.
+		/// </summary>
+		internal void ApplyStateChange(AircraftStateInfo[] aircraftStateInfo, bool force = false)
+		{
+		}
+		private void ApplyStateChange(AircraftStateInfo item, bool force, bool addToLastAppliedState = true)
+		{
+		}
+		internal void UpdatePosition(PositionReport airplanePosition)
+		{
+		}
+		/// <summary>
+		/// The out parameter must be assigned on every return path, so it starts as the zero
+		/// vector.
+		/// </summary>
+		private void GetPosition(ref Coordinate location, out Vector3D position)
+		{
+			position = default(Vector3D);
+		}
+		public void ForceLastReceivedDataTime()
+		{
+		}
+		public void Update(float dt)
+		{
+		}
+		private void ProcessPositionUpdate(float dt)
+		{
+		}
+		internal void Dispose()
+		{
+		}
+		public void DestroyAirplaneModel()
+		{
+		}
+		internal void PositionReset(DateTime resetTime)
+		{
+		}
+		private void UpdateAircraftInfo()
+		{
+		}
+		private void UpdatePositionTrail()
+		{
+		}
+		/// <summary>
+		/// One trail point: a world position and the colour to draw it with.
+		/// </summary>
+		public class PointItem
+		{
+			private Color color;
+			public Alvatec.Framework.Vector3D Position { get; internal set; }
+			public Color Color { get; internal set; }
+		}
+		/// <summary>
+		/// On-screen label for one aircraft: text lines, fade targets and current opacities, colour
+		/// and flags.
+		/// </summary>
+		public class AircraftTextInfo
+		{
+			private StringBuilder line1;
+			private StringBuilder[] subInfo;
+			private bool showSquare;
+			private bool showText;
+			private int subInfoIndex;
+			private float targetSquareOpacity;
+			private float squareOpacity;
+			private float targetTextOpacity;
+			private float textOpacity;
+			private bool flash;
+			private Color color;
+			private bool networkIssue;
+			private bool textColliding;
+			private float targetUpperTextOpacity;
+			private float upperTextOpacity;
+			private string groupGlyph;
+			/// <summary>
+			/// Write-only from outside: callers set the square position and only this class reads
+			/// it.
+			/// </summary>
+			public Vector2 SquarePosition { set; private get; }
+			public StringBuilder Line1 { private get; set; }
+			public StringBuilder[] SubInfo { private get; set; }
+			public bool ShowSquare { private get; set; }
+			public bool ShowText { private get; set; }
+			public int SubInfoIndex { private get; set; }
+			public float TargetSquareOpacity { private get; set; }
+			/// <summary>
+			/// Each Target value is paired with a current value, so opacity can move toward the
+			/// target over time instead of jumping.
+			/// </summary>
+			public float SquareOpacity { private get; set; }
+			public float TargetTextOpacity { private get; set; }
+			public float TextOpacity { private get; set; }
+			public bool Flash { get; internal set; }
+			public Color Color { get; internal set; }
+			public bool NetworkIssue { get; internal set; }
+			public Microsoft.Xna.Framework.Vector3 TextPosition { get; internal set; }
+			public bool TextColliding { get; internal set; }
+			public float TargetUpperTextOpacity { get; internal set; }
+			public float UpperTextOpacity { get; internal set; }
+			public string GroupGlyph { get; internal set; }
+			internal void Reset()
+			{
+			}
+		}
+	}
+}

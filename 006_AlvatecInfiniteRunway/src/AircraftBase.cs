@@ -1,0 +1,127 @@
+using System.Runtime.Serialization;
+using Alvatec.RenleLix.Atc;
+using Alvatec.InfiniteRunway.Core;
+using Alvatec.Framework;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Input.Touch;
+using AudioPlayer = Alvatec.Framework.AudioPlayer;
+
+namespace Alvatec.InfiniteRunway
+{
+    /// <summary>
+    /// Serializable description of one animated special action. Only data contract members are
+    /// serialized, so a property added without DataMember is dropped on save.
+    /// </summary>
+    [DataContract]
+    public class SpecialActionItem
+    {
+        [DataMember]
+        public string Name { get; set; }
+        [DataMember]
+        public float Position {get;set;}
+        [DataMember]
+        public int AnimationIndex { get; set; }
+        [DataMember]
+        public string[] AnimationGroups { get; set; }
+        [DataMember]
+        public string[] Requirements { get; set; }
+        [DataMember]
+        public int ActionID { get; set; }
+        [DataMember]
+        public bool Repeat { get; set; }
+        [DataMember]
+        public string[] ObjectGroups { get; set; }
+    }
+    /// <summary>
+    /// Serializable animation binding for a special action. It lists the nodes it drives and a
+    /// multiplier applied to playback time.
+    /// </summary>
+    [DataContract]
+    public class SpecialActionAnimation
+    {
+        [DataMember]
+        public string[] NodeNames { get; set; }
+        [DataMember]
+        public float TimeMultiplier { get; set; }
+    }
+    /// <summary>
+    /// Flap and slat detent, serializable by both data contract and protobuf-net.
+    /// </summary>
+    [DataContract, ProtoBuf.ProtoContract]
+    public class FlapsConfiguration
+    {
+        /// <summary>
+        /// The protobuf field numbers 1 to 4 form the wire format. Renumbering or reusing one
+        /// breaks data that is already stored.
+        /// </summary>
+        [DataMember, ProtoBuf.ProtoMember(1)]
+        public float SlatsAngle { get; set; }
+        [DataMember, ProtoBuf.ProtoMember(2)]
+        public float FlapsAngle { get; set; }
+        [DataMember, ProtoBuf.ProtoMember(3)]
+        public string Name { get; set; }
+        [DataMember, ProtoBuf.ProtoMember(4)]
+        public string ShortName { get; set; }
+    }
+    /// <summary>
+    /// Determines if the player has caused damage to the aircraft.
+    /// </summary>
+    public class FlightAnalyzer
+    {
+        private float runwayCheckerTime;
+        private int overspeedingMessageID;
+
+        /// <summary>
+        /// The aircraft in play currently.
+        /// </summary>
+        public AircraftBase Aircraft { get; set; }
+
+        /// <summary>
+        /// Binds the analyzer to one aircraft. The aircraft can also be replaced later through the
+        /// property.
+        /// </summary>
+        public FlightAnalyzer(AircraftBase aircraft)
+        {
+            Aircraft = aircraft;
+        }
+
+        /// <summary>
+        /// Generic update for the instance, begins checking if the player has damaged the aircraft.
+        /// </summary>
+        /// <param name="dt">Time change since last invocation.</param>
+        public virtual void Update(float dt)
+        {
+            // The runway check runs before the speed check on every update.
+            UpdateCurrentRunway(dt);
+            UpdateFlightSpeed(dt);
+        }
+
+        /// <summary>
+        /// Does nothing at present, so the per-update work happens in UpdateFlightSpeed and its
+        /// overrides.
+        /// </summary>
+        private void UpdateCurrentRunway(float dt)
+        {
+        }
+
+        /// <summary>
+        /// Determines all tracked damage cases.
+        /// </summary>
+        /// <param name="dt">Time change since last invocation.</param>
+        protected virtual void UpdateFlightSpeed(float dt)
+        {
+
+        }
+
+        /// <summary>
+        /// Renders damage info onto instruments.
+        /// </summary>
+        public virtual void Render()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,582 @@
+using System;
+using System.Net;
+using System.Text;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using System.Collections.Concurrent;
+using Alvatec.InfiniteRunway.ATC;
+using Alvatec.InfiniteRunway.ATC.Utils;
+using Alvatec.InfiniteRunway.Cloud;
+using RenleLix.DataTypes;
+using Newtonsoft.Json;
+using System.Diagnostics;
+
+
+namespace Alvatec.InfiniteRunway
+{
+	public partial class ApiCall
+	{
+		public static string GlobalConfigServer = "http://globalconfig.example/v2/";
+
+		public static string ApiServer = "http://refactor-app-api.example/";
+
+		public static string WeatherServer = "http://172.28.171.101:4739/";
+
+		public static string WorldwideWeatherServer = "http://injest-weather.example/";
+
+		public static string TokenServer = "http://172.28.170.102:4737/";
+
+		public static string PurchaseServer = "http://purchaseapi.example/";
+
+		public static ConcurrentDictionary<string, APICallStats> APIStatistics = new ConcurrentDictionary<string, APICallStats>();
+		private static Dictionary<string, HttpClient> httpClients = new Dictionary<string, HttpClient>();
+
+		const string TimeZoneInfoRequestString = "GetTimeZone.aspx?latitude={0}&longitude={1}&currentTime={2}";
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static void SendData<T>(WebRequest request, T req)
+		{
+			if (req != null)
+			{
+				using (var writer = request.GetRequestStream())
+				using (StreamWriter sw = new StreamWriter(writer))
+				using (JsonTextWriter jw = new JsonTextWriter(sw))
+				{
+					JsonSerializer ser = JsonSerializer.Create();
+					ser.Serialize(jw, req);
+					jw.Flush();
+				}
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		static void AddWindSamplePoints(double latitude, double longitude, float altitude, List<AtmosphereDataRequest> requests)
+		{
+			var flOffset = 25000;
+			// Account for altitudes < 3000 AGL
+			if (altitude < 3000) flOffset = 0; else altitude -= 3000;
+
+			// Altitudes below this take 4 points
+			const float LowerAltitudeLimit = 25000;
+			const float FL180Limit = 18000;
+			const float FL100Limit = 10000;
+
+			const double DegreesPerMileLatitude = 1.0 / 60;
+			const double DegreesPerMileLongitude = DegreesPerMileLatitude * 1.544;
+
+			double distanceMultiplier;
+
+			if (altitude < LowerAltitudeLimit)
+				distanceMultiplier = 1.25f;
+			else
+				distanceMultiplier = 1.5f;
+
+			var l2 = latitude;
+			var n2 = longitude;
+
+			const int steps = 3;
+
+			for (int i = 1; i <= steps; i++)
+			{
+				var l1 = l2;
+				var n1 = n2;
+
+				var v = WindDirection.UntendedHeading(l1, n1, l2, n2);
+				var distance = distanceMultiplier * WindDirection.LatLonDistance(l1, n1, l2, n2);
+
+				l2 = l1 + (Math.Sin(v * Math.PI / 180) * distance * DegreesPerMileLatitude);
+				n2 = n1 + (Math.Cos(v * Math.PI / 180) * distance * DegreesPerMileLongitude);
+
+				var point = new PointInfo { Latitude = l2, Longitude = n2 };
+
+				requests.Add(new AtmosphereDataRequest
+				{
+					Altitude = (uint)(10 + i * 1),
+					Point = point
+				});
+
+				requests.Add(new AtmosphereDataRequest
+				{
+					Altitude = (uint)(flOffset + i * altitude),
+					Point = point
+				});
+
+				if (altitude >= FL180Limit)
+				{
+					requests.Add(new AtmosphereDataRequest
+					{
+						Altitude = (uint)((flOffset + 18000) / 2),
+						Point = point
+					});
+				}
+
+				if (altitude >= FL100Limit)
+				{
+					requests.Add(new AtmosphereDataRequest
+					{
+						Altitude = (uint)((flOffset + 10000) / 2),
+						Point = point
+					});
+				}
+			}
+		}
+
+		/// <summary>
+		/// Round the coordinate to only 2 decimal points
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		static void RoundCoordinate(ref double latitude, ref double longitude)
+		{
+			latitude = Math.Round(latitude, 2);
+			longitude = Math.Round(longitude, 2);
+		}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static async void SendTimingStats(SystemTimingItem[] timings)
+        {
+            string postData = Newtonsoft.Json.JsonConvert.SerializeObject(new SystemTimings { Items = timings });
+
+            var res = await SendWebRequest(PurchaseServer, "PurchaseAPI/SendTimingStats", postData);
+            Debug.WriteLine(res);
+        }
+
+#region LAUNCH
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static async Task<LoginResponse> Login(Cloud.oAuthAccessTokenInfo tokenInfo, string login, string password, AuthProvider provider = AuthProvider.DBLogin, string firstname = null, string lastname = null, string email = null)
+        {
+            if (tokenInfo != null)
+            {
+                if (tokenInfo.provider == AuthProvider.GooglePlay)
+                {
+                    password = tokenInfo.accessToken;
+                    firstname = tokenInfo.firstName;
+                    lastname = tokenInfo.lastName;
+                    email = tokenInfo.email;
+                    provider = AuthProvider.GooglePlay;
+                }
+                else if ((tokenInfo.provider == AuthProvider.Facebook) ||
+                    (tokenInfo.provider == AuthProvider.GoogleSignIn))
+                {
+                    password = tokenInfo.accessToken;
+                    firstname = tokenInfo.firstName;
+                    lastname = tokenInfo.lastName;
+                    email = tokenInfo.email;
+                    provider = tokenInfo.provider;
+                    login = null;
+                }
+            }
+
+			var request = new Cloud.LoginRequest { login = login, password = password, type = provider, overwriteConfig = true };
+
+			var postData = Newtonsoft.Json.JsonConvert.SerializeObject(request);
+			string jsonResponse = await ApiCall.SendWebRequest(ApiCall.ApiServer, "API/Login", postData);
+
+			var loginResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<LoginResponse>(jsonResponse, NewtonsoftEnumConverter.ConverterOptions);
+			ApiCall.CurrentLoginResponse = loginResponse;
+			return loginResponse;
+		}
+        public static async Task<SessionInfo[]> GetSessions(SessionsRequest sessionsRequest)
+        {
+            var postData = Newtonsoft.Json.JsonConvert.SerializeObject(sessionsRequest);
+            string jsonResponse = await ApiCall.SendWebRequest(ApiCall.ApiServer, "API/Sessions", postData);
+
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<SessionInfo[]>(jsonResponse, NewtonsoftEnumConverter.ConverterOptions);
+        }
+#endregion
+#region GEO
+
+        public static async Task<byte[]> GetMap(string baseAddress, string postData, string endPoint)
+        {
+            HttpClient client;
+
+            if (httpClients.ContainsKey(baseAddress))
+            {
+                client = httpClients[baseAddress];
+            }
+            else
+            {
+                client = new HttpClient(new HttpClientHandler
+                {
+                    AllowAutoRedirect = true
+                });
+                client.BaseAddress = new Uri(baseAddress);
+
+                httpClients.Add(baseAddress, client);
+            }
+
+            var method = new HttpMethod("POST");
+            var request = new HttpRequestMessage(method, endPoint)
+            {
+                Content = new StringContent(postData, Encoding.UTF8, "application/json")
+            };
+
+            var response = await client.SendAsync(request);
+            var stream = await response.Content.ReadAsStreamAsync();
+
+            using (var writer = new MemoryStream())
+            {
+                stream.CopyTo(writer);
+                writer.Flush();
+
+                return writer.ToArray();
+            }
+        }
+
+#endregion
+#region SECONDARY
+        public static async Task<string> SendWebRequest(string baseAddress, string endPoint, string postData)
+        {
+			HttpClient client;
+
+			if (httpClients.ContainsKey(baseAddress))
+			{
+				client = httpClients[baseAddress];
+			}
+			else
+			{
+				client = new HttpClient(new HttpClientHandler
+				{
+					AllowAutoRedirect = true
+				});
+				client.BaseAddress = new Uri(baseAddress);
+
+				httpClients.Add(baseAddress, client);
+			}
+			var method = new HttpMethod("POST");
+			var request = new HttpRequestMessage(method, endPoint)
+			{
+				Content = new StringContent(postData ?? string.Empty, Encoding.UTF8, "application/json")
+			};
+
+			var response = await client.SendAsync(request);
+			var stream = await response.Content.ReadAsStreamAsync();
+
+			using (var source = new StreamReader(stream))
+			{
+				return source.ReadToEnd();
+			}
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static async Task<Cloud.GlobalConfiguration> GetGlobalConfig()
+        {
+            string rsponse = await ApiCall.SendWebRequest(ApiCall.GlobalConfigServer, "GlobalConfiguration.aspx", null);
+
+            var ret = Newtonsoft.Json.JsonConvert.DeserializeObject<GlobalConfiguration>(rsponse);
+
+            return ret;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static async Task<ReportReason[]> GetReportReasons()
+        {
+            string response = await ApiCall.SendWebRequest(ApiCall.ApiServer, "API/ReportReasons", null);
+
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<ReportReason[]>(response, NewtonsoftEnumConverter.ConverterOptions);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static async Task<LogbookEntries> GetLogbook(string userID, int page)
+        {
+            string response = await ApiCall.SendWebRequest(ApiCall.ApiServer, "API/GetLogbook", "{ \"userId\":\"" + userID + "\", \"page\":\"" + page + "\"}");
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<LogbookEntries>(response);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static async Task<bool> SubmitForRating(FlightRatingResults flightRatingResults)
+        {
+            var response = await SendWebRequest(ApiCall.ApiServer, "API/RateLogbookEntry", Newtonsoft.Json.JsonConvert.SerializeObject(flightRatingResults, NewtonsoftEnumConverter.ConverterOptions));
+            var ret = Newtonsoft.Json.JsonConvert.DeserializeObject<ResultResponse>(response);
+
+            if (ret != null)
+            {
+                return ret.result;
+            }
+            return false;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static async Task<RankingResult[]> GetRankings(RankingType type, RenleLix.DataTypes.TimeScope scope)
+        {
+            RankingResult[] info = null;
+
+            await Task.Run(() =>
+            {
+                if (type == RankingType.FlightScore)
+                {
+                    var postData = Newtonsoft.Json.JsonConvert.SerializeObject(new {
+                        type = 10,
+                        includeBeta = 0,
+                        timeScope = (int)scope
+                    }, Newtonsoft.Json.Formatting.None);
+
+                    var response = ApiCall.SendWebRequest(ApiCall.ApiServer, "API/GetRankings", postData).Result;
+                    info = Newtonsoft.Json.JsonConvert.DeserializeObject<RankingResult[]>(response, NewtonsoftEnumConverter.ConverterOptions);
+                }
+            });
+            return info;
+        }
+		#endregion
+		#region SAV
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static async Task<LiveStatusData> GetLiveStatus(string sessionID)
+		{
+			string response = await ApiCall.SendWebRequest(ApiCall.ApiServer, "API/GetLiveStatus", "{ \"sessionid\":\"" + sessionID + "\" }");
+			return Newtonsoft.Json.JsonConvert.DeserializeObject<LiveStatusData>(response, NewtonsoftEnumConverter.ConverterOptions);
+		}
+        #endregion
+        #region ATC
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static async Task<FlightPlanInfo[]> GetFlightPlans()
+        {
+            var r = await ApiCall.SendWebRequest(ApiCall.ApiServer, "API/GetFlightPlans", "{}");
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<FlightPlanInfo[]>(r, NewtonsoftEnumConverter.ConverterOptions);
+        }
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static async Task<WorldStatus> GetWorldStatus(bool atcFacilitiesOnly)
+		{
+			string response = await SendWebRequest(ApiCall.ApiServer, "API/GetServerStatus", "{ \"atcFacilitiesOnly\":\"" + $"{atcFacilitiesOnly}" + "\" }");
+			return Newtonsoft.Json.JsonConvert.DeserializeObject<WorldStatus>(response);
+		}
+
+        #endregion
+
+        #region ANNOUNCEMENTS/NOTIFICATIONS/NOTAMS
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static async Task<Notam[]> GetNotams()
+        {
+            string response = await ApiCall.SendWebRequest(ApiCall.ApiServer, "API/GetNotams", "{}");
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<Notam[]>(response, NewtonsoftEnumConverter.ConverterOptions);
+        }
+
+        #endregion
+        #region PURCHASE
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static async Task<PurchaseRegistrationResponseCode> SubmitPurchaseRegistration(Cloud.PurchaseInfo[] purchases)
+        {
+            PurchaseRegistrationResponseCode result = default(PurchaseRegistrationResponseCode);
+
+            await Task.Run(() =>
+            {
+                var postData = Newtonsoft.Json.JsonConvert.SerializeObject(new PurchaseInfo[] { purchases[0] });
+
+                var response = ApiCall.SendWebRequest(ApiCall.ApiServer, "API/SubmitPurchaseRegistration", postData).Result;
+                result = Newtonsoft.Json.JsonConvert.DeserializeObject<PurchaseRegistrationResponseCode>(response, NewtonsoftEnumConverter.ConverterOptions);
+            });
+            return result;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static async Task<ReceiptVerificationResponse> VerifyPurchaseReceipt(string productId, string purchaseToken)
+        {
+            ReceiptVerificationResponse result = null;
+
+            await Task.Run(() =>
+            {
+                var postData = Newtonsoft.Json.JsonConvert.SerializeObject(new GoogleVerifyIABPurchaseReceiptParams { signature = purchaseToken, productId = productId });
+
+                string rsponse = ApiCall.SendWebRequest(ApiCall.IAPServer, "VerifyIABReceiptGoogle.aspx", postData).Result;
+                result = Newtonsoft.Json.JsonConvert.DeserializeObject<ReceiptVerificationResponse>(rsponse, NewtonsoftEnumConverter.ConverterOptions);
+            });
+            return result;
+        }
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static async Task<CheckSubscriptionExLoginResponse> CheckSubscriptionExLogin(PurchaseInfo[] purchases)
+		{
+			var postData = Newtonsoft.Json.JsonConvert.SerializeObject(purchases);
+
+			var jsonResponse = await ApiCall.SendWebRequest(ApiCall.PurchaseServer, "PurchaseAPI/CheckSubscriptionExLogin", postData);
+			var response = Newtonsoft.Json.JsonConvert.DeserializeObject<CheckSubscriptionExLoginResponse>(jsonResponse, NewtonsoftEnumConverter.ConverterOptions);
+
+			CurrentLoginResponse.recurlyAccountCode = response.recurlyAccountCode;
+			CurrentLoginResponse.subscriptions = response.subscriptions;
+
+			return response;
+		}
+		#endregion
+		#region USER
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static async Task<string> GetLoginIDByEmail(string loginID)
+		{
+			return await ApiCall.SendWebRequest(ApiCall.ApiServer, "API/LoginIDByEmail", "{ \"loginid\":\"" + loginID + "\" }");
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static async Task<Cloud.User> CreateUser(Cloud.UserInfo user)
+		{
+			var response = await SendWebRequest(ApiCall.ApiServer, "API/CreateUser", JsonConvert.SerializeObject(user, NewtonsoftEnumConverter.ConverterOptions));
+			var created = JsonConvert.DeserializeObject<Cloud.User>(response);
+
+			return created;
+		}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static async Task<CreateUserResponse> UpdateUser(Cloud.UserInfo currentUser, Cloud.UserInfo newUser)
+        {
+            var postData = Newtonsoft.Json.JsonConvert.SerializeObject(newUser, NewtonsoftEnumConverter.ConverterOptions);
+
+            var response = await ApiCall.SendWebRequest(ApiCall.ApiServer, "API/UpdateUser", postData);
+            var responseError = Newtonsoft.Json.JsonConvert.DeserializeObject<Cloud.CreateUserResponse>(response, NewtonsoftEnumConverter.ConverterOptions);
+
+            // If our email has been successfully updated, but our password fails... we need to revert the email
+            if ( ((responseError == null) || (responseError.result == Cloud.CreateUserResult.Success)) &&
+                 (currentUser.email != newUser.email) &&
+                 (!String.IsNullOrEmpty(newUser.password)) )
+            {
+                var revertUser = new Cloud.UserInfo();
+
+                // "Copy" the existing login info
+                revertUser.email = newUser.email;
+                revertUser.password = newUser.password;
+
+                // Set the new email to the existing one
+                revertUser.newEmail = currentUser.email;
+
+                // NOW push the change (by zero'ing out the password.. meaning "don't reset the password!")
+                revertUser.password = null;
+
+                var revertData = Newtonsoft.Json.JsonConvert.SerializeObject(revertUser, NewtonsoftEnumConverter.ConverterOptions);
+                 
+                var revertResponse = await ApiCall.SendWebRequest(ApiCall.ApiServer, "API/UpdateUser", revertData);
+                var revertResponseError = Newtonsoft.Json.JsonConvert.DeserializeObject<Cloud.CreateUserResponse>(revertResponse, NewtonsoftEnumConverter.ConverterOptions);
+            }
+
+            // Return the original result
+            return responseError;
+        }
+		#endregion
+		#region TELEMETRY
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static async Task<bool> SubmitIncidentReport(RuleViolationInstance violation)
+		{
+			var postData = Newtonsoft.Json.JsonConvert.SerializeObject(violation);
+
+			string rsponse = await ApiCall.SendWebRequest(ApiCall.ApiServer, "API/IncidentReport", postData);
+			var ret = Newtonsoft.Json.JsonConvert.DeserializeObject<ResultResponse>(rsponse);
+
+			if (ret != null)
+			{
+				return ret.result;
+			}
+			return false;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static async Task<bool> GetSurfaceAtmosphere(double latitude, double longitude, float altitude, Action<WeatherDataInfo> action)
+		{
+			// Round the coordinate before pushing:
+			RoundCoordinate(ref latitude, ref longitude);
+			var postData = Newtonsoft.Json.JsonConvert.SerializeObject(new { latitude, longitude, altitude });
+
+			string response = await ApiCall.SendWebRequest(ApiCall.WeatherServer, "Weather/GetSurfaceAtmosphere", postData);
+			var ret = Newtonsoft.Json.JsonConvert.DeserializeObject<WeatherDataInfo>(response);
+
+			if (ret != null)
+			{
+				action(ret);
+				return true;
+			}
+
+			return false;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static async Task<Cloud.TimeZoneInfo> GetTimeZone(double latitude, double longitude)
+		{
+			var postData = Newtonsoft.Json.JsonConvert.SerializeObject(new { zone = "ETC/UTC", latitude, longitude });
+			string response = await ApiCall.SendWebRequest(ApiCall.WorldwideWeatherServer, "tz/City", postData);
+			return Newtonsoft.Json.JsonConvert.DeserializeObject<Cloud.TimeZoneInfo>(response);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static async Task SubmitWeatherReports(WeatherReport[] reports)
+		{
+			await Task.Run(() =>
+			{
+				try
+				{
+					var postData = JsonConvert.SerializeObject(reports);
+					SendWebRequest(WeatherServer, @"weather/SubmitWeather", postData).Wait();
+				}
+				catch (Exception ex)
+				{
+					Debug.WriteLine(ex.Message);
+				}
+			});
+		}
+
+		#endregion
+		#region DEVICES
+		#endregion
+		#region PROFILE
+
+		public static async Task<FlightPositionEntry[]> GetFlightPositions()
+		{
+			var r = await ApiCall.SendWebRequest(ApiCall.WeatherServer, "Weather/GetAtcReference", "{}");
+			return Newtonsoft.Json.JsonConvert.DeserializeObject<FlightPositionEntry[]>(r, NewtonsoftEnumConverter.ConverterOptions);
+		}
+
+		public static async Task<FlightPositionReportLight[]> GetFlightPositions(FlightPositionReportLight[] lights)
+		{
+			var postData = Newtonsoft.Json.JsonConvert.SerializeObject(lights);
+
+			string r = await ApiCall.SendWebRequest(ApiCall.WeatherServer, "Weather/GetAtcReferenceLight", postData);
+
+			return Newtonsoft.Json.JsonConvert.DeserializeObject<FlightPositionReportLight[]>(r);
+		}
+
+		public static async Task<FlightEntry[]> GetFlightPlan()
+		{
+			var r = await ApiCall.SendWebRequest(ApiCall.ApiServer, "API/GetFlightPlan", "{}");
+			return Newtonsoft.Json.JsonConvert.DeserializeObject<FlightEntry[]>(r, NewtonsoftEnumConverter.ConverterOptions);
+		}
+
+		#endregion
+		#region REGISTRATION
+		#endregion
+
+		#region LAZARUS
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static async Task<Cloud.AccessToken> GetAccessToken(string userID)
+		{
+			string response = await ApiCall.SendWebRequest(ApiCall.TokenServer, "Token/CachedAccessToken", "{ \"userid\":\"" + userID + "\" }");
+			var info = Newtonsoft.Json.JsonConvert.DeserializeObject<Cloud.AccessToken>(response, NewtonsoftEnumConverter.ConverterOptions);
+
+			return info;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static async Task<Cloud.GlobalAuthAccessTokenInfo> GetGlobalAuthAccessToken(string userID, string token)
+		{
+			string response = await ApiCall.SendWebRequest(TokenServer, "Token/GlobalAccessToken", "{ \"globalAccessToken\":" + token + ", \"userID\":\"" + userID + "\" }");
+			var info = Newtonsoft.Json.JsonConvert.DeserializeObject<Cloud.GlobalAuthAccessTokenInfo>(response, NewtonsoftEnumConverter.ConverterOptions);
+
+			return info;
+		}
+
+		#endregion
+		#region PREFERENCES
+
+        public static async Task UpdatePreferences(string userID, string key, string value)
+        {
+            await ApiCall.SendWebRequest(ApiCall.ApiServer, "API/Preferences", "{ \"userid\":\"" + userID + "\", \"key\":\"" + key + "\", \"value\":\"" + value + "\" }");
+        }
+
+		#endregion
+
+	}
+
+}

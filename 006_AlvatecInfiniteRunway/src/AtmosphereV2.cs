@@ -1,0 +1,541 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+#if !ANDROID
+#if TNT
+using Alvatec.Imaging;
+#else
+using imaging = Microsoft.Xna.Framework.Content;
+#endif
+#endif
+
+using Alvatec.Framework;
+using Alvatec.Framework.Time;
+using Alvatec.Framework.Input;
+using Alvatec.InfiniteRunway;
+
+namespace Alvatec.InfiniteRunway
+{
+    //----------------------------------------------------------------------------
+    //
+    //  class AtmosphereV2
+    //
+    //  Sun and sky rendering based on Bruneton Precomputed Atmospheric Scattering
+    //  and NVidia HDR Atmospheric Scattering
+    //
+    //----------------------------------------------------------------------------
+    public partial class AtmosphereV2 : IAtmosphere, IDisposable
+    {
+        #region Constants
+
+        // Refractive index for air.
+        private const double c_RefractiveIndexOfAir = 1.0003;
+
+        // Molecular density at sea level.
+        private const double c_MolecularDensityAtSeaLevel = 2.4E+25;
+
+        // Correct wavelengths to use in nm, eta-implicit 
+        // (Bruneton and Neyret, Eurographics 2008 - Section 3)
+        private const double c_BrunetonWaveLength_X = 680E-09;
+        private const double c_BrunetonWaveLength_Y = 550E-09;
+        private const double c_BrunetonWaveLength_Z = 440E-09;
+
+        // Correct aerosols scattering coefficients 
+        // (Bruneton and Neyret, Eurographics 2008 - Section 3)
+        private const double c_BrunetonRayleighScatteringCoefficient_X = 5.8E-6;
+        private const double c_BrunetonRayleighScatteringCoefficient_Y = 13.5E-6;
+        private const double c_BrunetonRayleighScatteringCoefficient_Z = 33.1E-6;
+
+
+        // Chalmers wavelengths
+        private const double c_ChalmersWaveLength_X = 650E-09;
+        private const double c_ChalmersWaveLength_Y = 510E-09;
+        private const double c_ChalmersWaveLength_Z = 475E-09;
+
+        // Chalmers aerosols scattering coefficients
+        private const double c_ChalmersRayleighScatteringCoefficient_X = 6.55E-06;
+        private const double c_ChalmersRayleighScatteringCoefficient_Y = 17.30E-06;
+        private const double c_ChalmersRayleighScatteringCoefficient_Z = 23.0E-06;
+
+        // Values from "CIE (1931) 2-deg color matching functions", see "http://web.archive.org/web/20081228084047/http://www.cvrl.org/database/data/cmfs/ciexyz31.txt"
+        private const double c_OzoneAbsorptionCrossSection_X = 2.48382556862202E-25d;
+        private const double c_OzoneAbsorptionCrossSection_Y = 1.54475957021763E-25d;
+        private const double c_OzoneAbsorptionCrossSection_Z = 4.60584575680881E-26d;
+
+        private const double c4Pi = 4.0 * Math.PI;
+        private const double c2PI = 2.0 * Math.PI;
+
+        private LutFormat cScatteringFormat = LutFormat.LUT_FLOAT3;
+        private LutFormat cTransmittanceFormat = LutFormat.LUT_FLOAT3;
+
+        private const double cMeshPlanetRadius = 6371000.0;
+
+        private const double cScatteringPlanetRadius = 6371000.0;
+        private const double cScatteringToShadingRatio = 0.001;
+        private const double cShadingToScatteringRatio = 1000.0;
+        private const double cScatteringToMeshRatio = 1.0;
+        private const double cMeshToScatteringRatio = 1.0;
+        private const double cScatteringAtmosphereHeight = 80000.0;
+        private const double cScatteringAtmosphereRadius = cScatteringPlanetRadius + cScatteringAtmosphereHeight;
+        private const double cScatteringAtmosphereSquareRadius = cScatteringAtmosphereRadius * cScatteringAtmosphereRadius;
+
+        private const double cMeshAtmosphereHeight = 80000.0;
+        private const double cMeshAtmosphereRadius = cMeshPlanetRadius + cMeshAtmosphereHeight;
+        private const double cMeshAtmosphereSquareRadius = cMeshAtmosphereRadius * cMeshAtmosphereRadius;
+
+        public const double cShadingPlanetRadius = 6371.0;
+        private const double cShadingAtmosphereHeight = 80.0;
+        private const double cShadingAtmosphereSquareRadius = (cShadingPlanetRadius + cShadingAtmosphereHeight) * (cShadingPlanetRadius + cShadingAtmosphereHeight);
+        private const double cShadingOneOverRootAtmosphereHeight = 0.11180339887498948;
+
+        private const double cVertexPlanetRadius = 6370362.9;
+        private const double cShadingToMeshRatio = cShadingToScatteringRatio * cScatteringToMeshRatio;
+        public const double cMeshToShadingRatio = cMeshToScatteringRatio * cScatteringToShadingRatio;
+        public const double cShadingAtmosphereRadius = cShadingPlanetRadius + cShadingAtmosphereHeight;
+
+        private const double cFadeOffset = 1.0;
+        private const double cFadeExponent = 16.0;
+
+        private const bool cMultiple = true;
+        private const bool cMie = true;
+
+        private const double cVertexWidth = 16;
+        private const double cVertexHeight = 16;
+        private const double cVertexRadiusScale = 0.999899983406067;
+        private const double cVertexDistributionExponent = 2.35999989509583;
+
+        private const double cRayleighScatteringCoefficient_X = 5.8023542097436E-06;
+        private const double cRayleighScatteringCoefficient_Y = 1.35577970951395E-05;
+        private const double cRayleighScatteringCoefficient_Z = 3.31000905643054E-05;
+
+        private const uint cTransmittanceWidth = 256;
+        private const uint cTransmittanceHeight = 256;
+
+        private const uint cScatteringWidth = 128;
+        private const uint cScatteringHeight = 64;
+        private const uint cScatteringDepth = 16;
+
+        private const double cScatteringPadding = 1.0 / (double)(cScatteringDepth * cScatteringDepth);
+        private const double cScatteringHalfPadding = 0.5 + cScatteringPadding;
+        private const double cScatteringScale = 0.5 - 2.0 * cScatteringPadding;
+
+        private const double cRayleighToMieScatteringCoefficient_X = 1.0;
+        private const double cRayleighToMieScatteringCoefficient_Y = 0.42797175448390185;
+        private const double cRayleighToMieScatteringCoefficient_Z = 0.1752972306366063;
+
+        #endregion
+
+        private bool disposed = false;
+
+        #region Private
+
+        private double mieForwardLobeWidth = 0.0;
+        private double sqMieForwardLobeWidth = 0.0;
+
+        #endregion
+
+        public bool Visible { [MethodImpl(MethodImplOptions.NoInlining)] set { } }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ComputeMieUniform(ref Vector4D mieUniform, double mieLobe, double intensity)
+        {}
+
+        AtmosphereConfiguration configuration;
+
+        Texture2D sunShape;
+
+        #region Fog parameters
+
+        double groundFogAltitudeD;
+
+        TableInterpolator linearFogVisibilityTableD;
+        TableInterpolator exponentialFogVisibilityTableD;
+        TableInterpolator groundFogVisibilityTableD;
+        TableInterpolator skyFogVisibilityTableD;
+
+        #endregion
+
+        #region Star map
+
+        int starVertexCount;
+        int starPrimitiveCount;
+
+        VertexBuffer starVertices;
+
+        double minStarMagnitude;
+        double maxStarMagnitude;
+
+        #endregion
+
+        #region Moon parameters
+
+        Texture2D moonTexture;
+
+        #endregion
+
+        #region Texture objects
+
+        Texture3D singleScatteringTexture;
+        Texture3D multipleScatteringTexture;
+
+        Texture2D[] transmittanceTextures;
+        Texture2D ditheringTexture;
+
+        #endregion
+
+        #region Luts
+        private const double transmittanceScale = 1000.0;
+        private const int transmittanceCount = 8;
+
+        private lutF[] transmittanceLuts = null;
+        private lutF scatteringLut = null;
+        private lutF finalSingleScatteringLut = null;
+        private lutF finalMultipleScatteringLut = null;
+
+        private string[] transmittanceFiles = null;
+        private string singleScatteringFile = null;
+        private string multipleScatteringFile = null;
+
+        #endregion
+
+        #region Master
+
+        private double masterUnit = 0.0;
+        private double masterRadiusScale = 0.0;
+
+        #endregion
+
+        #region Moon
+
+        private double moonPhase = 0.0;
+        private double moonUnit = 0.0;
+        private double moonRadiusScale = 0.0;
+        private double moonRadius = 0.0;
+        private double moonDistance = 0.0;
+
+        private ShadingProjection moonProjection;
+
+        #endregion
+
+        #region Sun
+
+        private double sunUnit = 0.00;
+        private double sunRadiusScale = 0.0;
+        private double sunRadius = 0.0;
+        private double sunDistance = 0.0;
+
+        private ShadingProjection sunProjection;
+
+        #endregion
+
+        #region States
+
+        bool insideAtmosphere = false;
+        bool insideFog = false;
+        #endregion
+
+        #region Indices
+
+        short[] sunIndices;
+
+        int moonVertexCount;
+        int moonPrimitiveCount;
+
+        VertexBuffer moonVertices;
+        IndexBuffer moonIndices;
+        #endregion
+
+        #region Intensity
+
+        class VArray<T>
+        {
+            public T[] values;
+            int count;
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public void Resize(int size)
+            {}
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public void Add(ref T t)
+            {}
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public void Add(T t)
+            {}
+        }
+        VArray<double> intensityArray;
+
+        double sunIntensityD;
+        double moonIntensityD;
+        double lightIntensityD;
+     
+        double oneMinusDotSunZenith;
+        double dotSunZenith;
+        double dotSunZenithTexcoord;
+        double dotMoonZenithTexcoord;
+        double dotLightZenithTexcoord;
+        double cameraHeightTexcoord;
+
+        bool dayLight = true;
+        #endregion
+
+        #region Sun parameters
+
+        double sunLength = 0.0;
+        #endregion
+
+        #region Moon parameters
+
+        bool moonLight = false;
+        #endregion
+
+        #region Reflection parameters
+
+        private double hdrGroundReflectance;
+        private double ldrGroundReflectance;
+        #endregion
+
+        #region Temporality
+
+        long previousTicks;
+        #endregion
+
+        [StructLayout(LayoutKind.Explicit)]
+        private struct uif
+		{
+            [FieldOffset(0)]
+            public float f;
+            [FieldOffset(0)]
+            public int i;
+            [FieldOffset(0)]
+            public uint u;
+        }
+        #region LUT check
+
+        private bool lutChanged = false;
+        string currentDirectory;
+        string nextLut;
+        string previousLut;
+
+        RenderingQuality previousRenderingQuality;
+        #endregion
+
+        double cameraOutsideAtm;
+
+        #region Fading stuff
+
+        bool moonInterpolation = false;
+
+        double fadeMoonIntensity = 0.0;
+        double targetFadeMoonIntensity = 0.0;
+        double fadeMoonIntensityTime = 1000.0;
+        double fadeMoonAmbient = 1.0;
+        #endregion
+
+        #region Atmosphere Directories
+
+        private static string AtmosphereContentDirectory = "atmos" + Path.DirectorySeparatorChar;
+        private static string AtmosphereTitleDirectory = "atmos" + Path.DirectorySeparatorChar;
+        private static string atmosphereAbsoluteDirectory = null;
+        private static string AtmosphereAbsoluteDirectory { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+        #endregion
+
+        #region Methods
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void InitMoonSphere(int xres, int yres, double radius)
+		{}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void InitStarMap()
+        {}
+        #endregion
+
+        public bool InsideAtmosphere { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+        public bool DayLight { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+        public Coordinate Origin { [MethodImpl(MethodImplOptions.NoInlining)] set {} }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public AtmosphereV2()
+        {}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Dispose()
+        {}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected virtual void Dispose(bool disposing)
+        {}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Initialize()
+        {}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void DumpConfiguration()
+        {}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void UpdateSunPosition()
+        {}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void LoadConfiguration()
+        {}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Update(double dt, DateTime time, Atmosphere model)
+        {}
+
+        #region IAtmosphere Methods
+
+        public EffectFeature.Fog FogFeature { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+        public EffectFeature.Atmosphere AtmosphereFeature { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+        public EffectFeature.Atmosphere NewAtmosphereFeature { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Draw()
+        {}
+
+        // Used to render the base map into a texture//////
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ApplyOnPavement(CommonEffect effect,
+                                    EffectFeature.Atmosphere atmosphereFeature,
+                                    EffectFeature.Fog fogFeature)
+        {}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Apply(
+            ShadingProjection shadingProj,
+            CommonEffect effect,
+            EffectFeature.Atmosphere atmosphereFeature,
+            EffectFeature.Fog fogFeature)
+        {}
+
+        public bool DrawTerrain { [MethodImpl(MethodImplOptions.NoInlining)] get; } = false;
+        #endregion
+
+        #region Methods
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void GetResolution(string filename, out uint resx, out uint resy, out uint resz, out uint bpp, out uint format)
+        {
+            resx = resy = resz = bpp = format = 0;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void NewTexture(ref Texture texture, int texresx, int texresy, int texresz, SurfaceFormat format, bool is3D, byte[] data)
+        {}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void ReLoadTexture(
+            ref Texture texture,
+            string directory,
+            string filename,
+            out Vector4 resolution,
+            lutF lut,
+            double scale,
+            bool is3D)
+        {
+            resolution = Vector4.Zero;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void saturate(ref Vector3D v)
+        {}
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void tex3D(lutF lut, double u, double v, double w, out Vector4D color)
+        {
+            color = default(Vector4D);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void tex2D(lutF lut, double u, double v, out Vector4D color)
+        {
+            color = default(Vector4D);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ToVector3(Vector3D[] input, int count, Vector3[] output)
+        {}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void ComputeBasis(ref Vector3D at,
+                                         out Vector3D up,
+                                         out Vector3D right)
+        {
+            up = default(Vector3D);
+            right = default(Vector3D);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void InitSunQuad(out Vector3D hdrColor)
+        {
+            hdrColor = default(Vector3D);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ComputeSunColor(Sample[] samples, int count, Vector3D[] colors)
+        {}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ComputeScattering(
+            Sample[] samples,
+            int count,
+            Vector3D[] colors,
+            Vector3D[] aerials)
+        {}
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ComputeAerial(ref Vector3D position, Vector3D[] aerial)
+        {}
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ComputeAerial(
+            Sample[] samples,
+            int count,
+            Vector3D[] aerials)
+        {}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void hdr(Vector3D[] input, double intensity, int count, Vector3D[] output)
+        {}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void hdr(Vector3D[] input, double[] intensities, int count, Vector3D[] output)
+        {}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void hdr(ref Vector3D input, double intensity, out Vector3D output)
+        {
+            output = default(Vector3D);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ComputeHorizonColor(int count, ref Vector3D lightDirection, double dotLightZenith,
+            out Vector3D scattering,
+            out Vector3D aerial)
+        {
+            scattering = default(Vector3D);
+            aerial = default(Vector3D);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ComputeSkyColorInsideAtmosphere(Sample[] samples, int count, Vector3D[] colors)
+        {}
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ComputeSkyColorOutsideAtmosphere(Sample[] samples, int count, Vector3D[] colors)
+        {}
+
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace Alvatec.InfiniteRunway
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class AviationDataLoader
+    {
+    }
+}

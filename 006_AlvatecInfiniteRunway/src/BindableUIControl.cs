@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Alvatec.Framework;
+
+namespace Alvatec.InfiniteRunway
+{
+	/// <summary>
+	/// Control whose state follows a property on a bound object, set directly or resolved from a
+	/// dotted expression on the DataContext.
+	/// </summary>
+	public class BindableUIControl : UIControl
+	{
+        protected StateHandle _stateBindingHandle;
+        protected PropertyInfo boundProperty;
+        protected object boundInstance;
+        protected string bindingExpression;
+        protected IAlvatecValueConverter converter;
+    
+        public StateHandle StateBindingHandle
+        {
+            set { this._stateBindingHandle = value; }
+        }
+    
+        protected virtual void UpdateControlStateFromBinding()
+        {
+        }
+
+        public override void Render(RenderingContext context)
+		{
+            // The state is pulled from the binding every frame, before drawing.
+            this.UpdateControlStateFromBinding();
+            base.Render(context);
+        }
+    
+        public bool IsBound
+        {
+            get { return this._stateBindingHandle != null; }
+        }
+    
+        public virtual void SetBinding(object parent, string propertyName)
+        {
+            this.boundInstance = parent;
+            // If the property is not found, boundProperty is left null and SetBoundValue does
+            // nothing.
+            this.boundProperty = parent.GetType().GetProperty(propertyName);
+            this.UpdateControlStateFromBinding();
+        }
+    
+        public string BindingStringFormat
+        {
+            set { this.bindingStringFormat = value; }
+        }
+    
+        internal void SetBoundValue(object newValue)
+		{
+			if (this.boundProperty != null) {
+                if (this.converter != null)
+                {
+                    var target = this.converter.ToTarget(this.boundProperty.GetValue(this.boundInstance, null));
+                    this.converter.UpdateSource(this.boundProperty, target);
+                }
+                else if (!this.boundProperty.PropertyType.IsInstanceOfType(newValue))
+                {
+                    // Null is passed to SetValue as it is. Convert.ChangeType throws if the value
+                    // cannot be converted.
+                    if (newValue != null)
+                        newValue = Convert.ChangeType(newValue, this.boundProperty.PropertyType);
+                }
+
+                this.boundProperty.SetValue(this.boundInstance, newValue, null);
+			}
+		}
+	
+		internal void SetBinding(string bindingExpression)
+		{
+			this.bindingExpression = bindingExpression;
+            this._stateBindingHandle = new StateHandle();
+		}
+
+		protected override void UpdateDataContext()
+        {
+            if (this.boundProperty != null && this.boundProperty.Name.Equals(this.bindingExpression))
+            {
+                return;
+            }
+
+            // A handle is made in the constructor, so IsBound is true there and the walk below
+            // runs only after the handle is set to null.
+            if (this.IsBound)
+                return;
+            object current = this.DataContext;
+            if (current == null)
+                return;
+
+            var members = new List<object>();
+            members.Add(current);
+            // Walks the expression character by character. At each '.', it reads the member after
+            // it from the current object and adds the result to members.
+            int index = 0, length = this.bindingExpression.Length;
+            while (index < length)
+            {
+                if (this.bindingExpression[index] == '.')
+                {
+                    var member = this.bindingExpression.Substring(index + 1);
+                    if (members.Count > 1)
+                    {
+                        member = this.bindingExpression.Substring(index + 1, members.Count - 1);
+                    }
+
+                    var type = current.GetType();
+                    // If no property or field matches, current stays the same and is added again.
+                    if (type.GetProperty(member) != null)
+                        current = type.GetProperty(member).GetValue(current, null);
+                    else if (type.GetField(member) != null)
+                        current = type.GetField(member).GetValue(current);
+                    members.Add(current);
+                }
+
+                int i = index;
+                index = i + 1;
+            }
+            // With no dot in the expression, there is nothing to bind to.
+            if (members.Count < 2)
+            {
+                return;
+            }
+            for (int i = members.Count - 1; i > 0; i--)
+            {
+                var type = members[i - 1].GetType();
+                var member = type.GetProperty(this.bindingExpression.Substring(type.Name.Length + 1));
+                if (member != null)
+                {
+                    var resolved = UIControlBindingResolver.Resolve(members[i - 1], member, this._stateBindingHandle);
+                    if (resolved)
+                    {
+                        this.boundProperty = member;
+                        this.boundInstance = members[i - 1];
+                    }
+                }
+            }
+        }
+
+        public void SetValueConverter(Type converterType)
+		{
+            var instance = Activator.CreateInstance(converterType);
+
+            // A type that does not implement the converter interface leaves converter null, so
+            // values are then assigned directly.
+            converter = instance as IAlvatecValueConverter;
+		}
+
+		public override void Dispose()
+		{
+            base.Dispose();
+        
+			// The handle made in the constructor is disposed with the control.
+			if (this._stateBindingHandle != null)
+				this._stateBindingHandle.Dispose();
+        }
+
+        private string bindingStringFormat;
+    
+        public BindableUIControl()
+		{
+            this._stateBindingHandle = new StateHandle();
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using Foundation;
+namespace Alvatec.InfiniteRunway
+{
+    using System.Runtime.CompilerServices;
+
+    using Alvatec.Framework;
+    using Alvatec.RenleLix;
+    using Alvatec.RenleLix.Aircraft;
+    using Alvatec.RenleLix.UI;
+    using Alvatec.InfiniteRunway.Core;
+    using Alvatec.InfiniteRunway.Core.States;
+    using Alvatec.InfiniteRunway.UI;
+    using Microsoft.Xna.Framework.Graphics;
+    using Microsoft.Xna.Framework;
+
+    /// <summary>
+    /// Grid for camera switching. It declares no members beyond its constructor.
+    /// </summary>
+    public class CameraSwitcher : Grid
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public CameraSwitcher()
+        {
+        }
+    }
+}

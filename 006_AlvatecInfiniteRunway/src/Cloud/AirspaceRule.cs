@@ -1,0 +1,36 @@
+using Alvatec.RenleLix.Atc;
+using Alvatec.InfiniteRunway.ATC;
+using System.Runtime.Serialization;
+using Alvatec.InfiniteRunway.LiveServer.SmartSFSServer;
+
+namespace Alvatec.InfiniteRunway.Cloud
+{
+    /// <summary>
+    /// Rule for one airport class: two float floors and a cap on aircraft class. Enabled travels
+    /// with the rule, so a rule can arrive switched off.
+    /// </summary>
+    [DataContract]
+    public class AirspaceRule
+    {
+        private AirportClassification airportClass;
+        private float minValue;
+        private float minStanding;
+        private AircraftClass maxAirplaneClass;
+        private bool enabled;
+
+        [DataMember]
+        public AirportClassification Class { set { airportClass = value; } }
+
+        [DataMember]
+        public float MinValue { set { minValue = value; } }
+
+        [DataMember]
+        public float MinStanding { set { minStanding = value; } }
+
+        [DataMember]
+        public AircraftClass MaxAirplaneClass { set { maxAirplaneClass = value; } }
+
+        [DataMember]
+        public bool Enabled { set { enabled = value; } }
+    }
+}

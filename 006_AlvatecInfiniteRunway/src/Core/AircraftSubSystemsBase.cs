@@ -1,0 +1,80 @@
+using Alvatec.Framework;
+
+namespace Alvatec.InfiniteRunway.Core
+{
+    /// <summary>
+    /// Common base for aircraft subsystems. It gives them property-change notification, an
+    /// Initialize hook, a per-frame Update and Dispose.
+    /// </summary>
+    public class AircraftSubSystemsBase : NotifyPropertyChangedObject, IAircraftSubSystem
+    {
+        //////////////////////////////////////////////////////////////////////////
+        ///                                                                    ///
+        ///     Backing Field                                                  ///
+        ///                                                                    ///
+        //////////////////////////////////////////////////////////////////////////
+
+        private IAircraftSystems _aircraftSystems;
+
+        //////////////////////////////////////////////////////////////////////////
+        ///                                                                    ///
+        ///     Constructors                                                   ///
+        ///                                                                    ///
+        //////////////////////////////////////////////////////////////////////////
+
+        public AircraftSubSystemsBase(IAircraftSystems aircraftSystems)
+        {
+        }
+
+        //////////////////////////////////////////////////////////////////////////
+        ///                                                                    ///
+        ///     Initialization                                                 ///
+        ///                                                                    ///
+        //////////////////////////////////////////////////////////////////////////
+
+        public virtual void Initialize()
+        {
+        }
+
+        //////////////////////////////////////////////////////////////////////////
+        ///                                                                    ///
+        ///     Properties                                                     ///
+        ///                                                                    ///
+        //////////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// Gets or sets the <see cref="IAircraftSystems"/> implementation.
+        /// </summary>
+        public IAircraftSystems AircraftSystems
+        {
+            // This is null until someone assigns it. The constructor takes an aircraftSystems
+            // argument but does not store it. Derived classes that use AircraftSystems must have
+            // it set first.
+            get { return _aircraftSystems; }
+            set { _aircraftSystems = value; }
+        }
+
+        //////////////////////////////////////////////////////////////////////////
+        ///                                                                    ///
+        ///     Update                                                         ///
+        ///                                                                    ///
+        //////////////////////////////////////////////////////////////////////////
+
+        /// <summary>
+        /// Runs every physics frame and is used to update the states of the subsystems.
+        /// </summary>
+        /// <param name="dt">
+        /// The physics update time it takes for each frame.
+        /// </param>
+        public virtual void Update(float dt)
+        {
+        }
+
+        /// <summary>
+        /// Empty by default. Subclasses that hold resources release them here.
+        /// </summary>
+        public virtual void Dispose()
+        {
+        }
+    }
+}

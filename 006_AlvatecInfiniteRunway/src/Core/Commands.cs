@@ -1,0 +1,271 @@
+using System;
+using System.Diagnostics;
+using Alvatec.Input;
+
+namespace Alvatec.InfiniteRunway.Core
+{
+    /// <summary>
+    /// A command parameter.
+    /// </summary>
+    public class CommandParameter
+    {
+        string _name;
+
+        /// <summary>
+        /// Gets or sets the name of the parameter.
+        /// </summary>
+        public string Name
+        {
+            set
+            {
+            }
+        }
+
+        string _value;
+
+        /// <summary>
+        /// Gets or sets the value of the parameter.
+        /// </summary>
+        public string Value
+        {
+            set
+            {
+            }
+        }
+    }
+
+    
+
+    public class SimulatorCommand
+    {
+        #region EventDispatching
+        /// <summary>
+        /// Starts as an empty lambda, so it can be invoked without a null check even when nothing
+        /// has subscribed.
+        /// </summary>
+        public Action<CommandParameter[]> Executing = a => { };
+        #endregion
+
+        #region Canvas Commands
+        /// <summary>
+        /// Pressed and Released also default to no-op lambdas, so canvas code can fire them on any
+        /// command.
+        /// </summary>
+        public Action Pressed = () => { };
+
+        public bool IsPressed
+        {
+            set
+            {
+            }
+        }
+        public Action Released = () => { };
+        #endregion
+
+        /// <summary>
+        /// Unlike the other delegates this one starts null, so it must be checked before it is
+        /// invoked.
+        /// </summary>
+        public Action<int, float> AxisValueChanged;
+
+        bool _isPressed;
+        IControllerButton _controllerButton;
+
+        /// <summary>
+        /// Gets or sets the controller button the command is bound to.
+        /// </summary>
+        public IControllerButton ControllerButton
+        {
+            set
+            {
+            }
+        }
+
+        IControllerAxis axis;
+        public IControllerAxis Axis
+        {
+            set
+            {
+            }
+        }
+
+        Key keyboardKey;
+        public Key KeyboardKey
+        {
+            set
+            {                
+            }
+        }
+
+        Key alternateKeyboardKey;
+        public Key AlternateKeyboardKey
+        {
+            set
+            {
+                
+            }
+        }
+        bool repeat;
+        int repeatFrequency;
+
+        /// <summary>
+        /// Repeat and RepeatFrequency are stored independently; setting a frequency does not turn
+        /// repeat on.
+        /// </summary>
+        public bool Repeat
+        {
+            set
+            {
+                repeat = value;
+            }
+        }
+        public int RepeatFrequency
+        {
+            set
+            {
+                repeatFrequency = value;
+            }
+        }
+
+        string _name;
+
+        /// <summary>
+        /// Gets or sets the user-friendly name of the command.
+        /// </summary>
+        public string Name
+        {
+            set
+            {
+            }
+        }
+
+        /// <summary>
+        /// Starts at zero, so the first repeat comparison measures from time zero and not from the
+        /// first press.
+        /// </summary>
+        double lastTime = 0.0;
+        Stopwatch repeatWatch;
+        int lastAxisValue;
+        string _description;
+
+   
+        public string Description
+        {
+            set
+            {
+            }
+        }
+
+        void ButtonPressed(object sender, System.EventArgs e)
+        {
+
+        }
+
+        void ButtonRepeated(object sender, System.EventArgs e)
+        {
+
+        }
+
+        void ButtonReleased(object sender, System.EventArgs e)
+        {
+
+        }
+        
+        /// <summary>
+        /// Parameters are optional and default to null, so code that handles them must accept a
+        /// null array as well as an empty one.
+        /// </summary>
+        public void Execute(CommandParameter[] parameters = null)
+        {          
+        }
+
+        CommandsManager _Manager;
+
+        /// <summary>
+        /// Parameterless constructor leaves the manager unset; the other constructor assigns it
+        /// through the Manager property.
+        /// </summary>
+        public SimulatorCommand()
+        {
+        }
+
+        public SimulatorCommand(CommandsManager manager)
+        {
+            // Assigned through the property rather than the field, so any logic in the Manager
+            // setter also runs during construction.
+            Manager = manager;                        
+        }
+
+        internal void Update(float p)
+        {
+        }
+        
+        void CheckKey(Key keyboardKey)
+        {
+            
+        }
+
+        public CommandsManager Manager
+        {
+            set
+            {
+            }
+        }
+
+        Key modifierKey;
+        public Key ModifierKey
+        {
+            set
+            {
+            }
+        }
+        string _friendlyName;
+        public string FriendlyName
+        {
+            set
+            {
+            }
+        }
+        string _group;
+
+        public string Group
+        {
+            set
+            {
+            }
+        }
+
+        Key defaultKeyboardKey;
+
+        /// <summary>
+        /// Gets or sets the default keyboard key this command is bound to.
+        /// </summary>
+        public Key DefaultKeyboardKey
+        {
+            set
+            {
+            }
+        }
+
+        SupportedBindings supportedBindings;
+
+        /// <summary>
+        /// Gets or sets which keyboard bindings to support for this command.
+        /// </summary>
+        public SupportedBindings SupportedBindings
+        {
+            set
+            {
+            }
+        }
+
+        int _joystickID;
+
+        public int AxisValue
+        {
+            set
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Alvatec.InfiniteRunway.Core
+{
+	public class GenericElectricalSwitch : ElectricalSwitchSubSystem
+	{
+		/// <summary>
+		/// Empty override: this switch does no per-frame work and skips the base Update.
+		/// </summary>
+		public override void Update(float dt)
+		{
+		}
+	}
+}

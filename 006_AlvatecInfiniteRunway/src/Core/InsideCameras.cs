@@ -1,0 +1,9 @@
+namespace Alvatec.InfiniteRunway.Core
+{
+	/// <summary>
+	/// Represents a collection of cameras located inside the aircraft cabin.
+	/// </summary>
+	public class InsideCameras : CameraContainer
+	{
+	}
+}

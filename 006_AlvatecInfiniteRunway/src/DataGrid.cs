@@ -1,0 +1,234 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Alvatec.Framework;
+using Alvatec.Content;
+
+#if __IOS__
+using UIKit;
+using Alvatec.iPhone;
+#elif __ANDROID__
+using Android.Widget;
+using Alvatec.Droid;
+#else
+using System.Windows;
+using System.Windows.Controls;
+#endif
+
+namespace Alvatec.InfiniteRunway
+{
+	public partial class DataGrid : ContainerControl
+	{
+		public event RenderingItemDelegate RenderingRow;
+		public event EventHandler SelectedIndexChanged = delegate { };
+		public event EventHandler<CellTappedEventArgs> CellTapped = delegate { };
+		List<DataGridColumnDefinition> columns = new List<DataGridColumnDefinition>();
+		protected Grid headerGrid;
+		protected ListBox listBox;
+		List<object> internalList = new List<object>();
+		int maxColumnLength = 0;
+		object _itemsSource;
+
+		bool showHeader = false;
+
+		public List<DataGridColumnDefinition> Columns
+		{
+			set { columns = value; }
+		}
+
+		public ListBox ListBox
+		{
+			set { listBox = value; }
+		}
+
+		public object SelectedItem
+		{
+			set
+			{
+				listBox.SelectedIndex = internalList.IndexOf(value);
+			}
+		}
+
+		public int HeaderHeight
+		{
+			set
+			{
+				if (headerGrid != null)
+					headerGrid.RowDefinitions = new List<RowDefinition>() { 
+						new RowDefinition() { Height = value }
+					};
+			}
+		}
+
+		public object ItemsSource
+		{
+			set
+			{
+				this._itemsSource = value;
+				IsLayoutDirty = true;
+			}
+		}
+
+		protected override void OnBoundsChanged()
+		{
+			base.OnBoundsChanged();
+
+			IsLayoutDirty = true;
+		}
+
+		private void RefreshHeaderState()
+		{
+			bool needsGrid = this.showHeader;
+
+			if (needsGrid)
+			{
+				if (headerGrid != null)
+					RemoveChild(headerGrid);
+
+				headerGrid = new Grid();
+				headerGrid.Background = Colors.MediumBlue;
+				headerGrid.RowDefinitions = new List<RowDefinition>() { 
+					new RowDefinition() { Height = 25 }
+				};
+				headerGrid.ColumnDefinitions = new List<ColumnDefinition>(columns);
+
+				skeletonGrid.AddChild(0, 0, headerGrid);
+				skeletonGrid.AddChild(0, 1, listBox);
+
+				skeletonGrid.RowDefinitions = new List<RowDefinition>() { 
+					new RowDefinition() { Height = 25 },
+					new RowDefinition() { Star = true }
+				};
+			}
+			else
+			{
+				if (headerGrid != null)
+					RemoveChild(headerGrid);
+
+				skeletonGrid.RowDefinitions = new List<RowDefinition>() { 
+					new RowDefinition() { Star = true }
+				};
+				skeletonGrid.AddChild(0, 0, listBox);
+			}
+
+			skeletonGrid.ColumnDefinitions = new List<ColumnDefinition>() { 
+				new ColumnDefinition() { HasStar = true }
+			};
+
+			if (this.listBox != null)
+				this.listBox.Grid.IsLayoutDirty = true;
+		}
+
+		#region Source Denormalization
+
+		protected virtual void UpdateSource()
+		{
+			this.internalList.Clear();
+			System.Collections.IEnumerable enumeration = (System.Collections.IEnumerable)_itemsSource;
+			if (enumeration != null)
+			{
+				System.Collections.IEnumerator e = enumeration.GetEnumerator();
+				while (e.MoveNext() == true)
+				{
+					this.internalList.Add(e.Current);
+				}
+			}
+		}
+		
+		#endregion
+
+		public DataGrid()
+		{
+			listBox = new ListBox();
+			listBox.RenderingItem += listBox_RenderingItem;
+			listBox.Tapped += listBox_Tapped;
+
+			listBox.SelectedIndexChanged += listBox_SelectedIndexChanged;
+
+			IsLayoutDirty = true;
+		}
+
+		private void listBox_Tapped(object sender, EventArgs e)
+		{
+			if (CellTapped != null)
+				CellTapped(this, new CellTappedEventArgs());
+		}
+
+		private void listBox_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			if (SelectedIndexChanged != null)
+				SelectedIndexChanged(this, e);
+		}
+
+		public event RenderingCellDelegate CellRendering;
+		private void listBox_RenderingItem(ListBox list, RenderingContext context, object item, Rectangle bounds, Color foreground, int rowIndex)
+		{
+			if (this.RenderingRow != null)
+				this.RenderingRow(this, context, item, bounds, foreground, rowIndex);
+
+		}
+
+		public void SetColumnText(int index, string str)
+		{
+			if (headerGrid != null)
+				((Label)headerGrid.Children[index]).Text = str;
+		}
+
+		public void SetColumnTextAlignment(int index, HorizontalAlignment alignment)
+		{
+			if (headerGrid != null)
+				((Label)headerGrid.Children[index]).HorizontalTextAlignment = alignment;
+		}
+
+		public void AddColumn(DataGridColumnDefinition columnDefinition)
+		{
+			this.columns.Add(columnDefinition);
+			this.RefreshHeaderState();
+
+			this.listBox.AddColumn(columnDefinition);
+
+			if (this.headerGrid != null)
+			{
+				Label lb = new Label();
+				headerGrid.AddChild(this.columns.Count - 1, 0, lb);
+			}
+		}
+
+		public override void Render(RenderingContext context)
+		{
+			if (this._itemsSource != null)
+				this.listBox.ItemsSource = this._itemsSource;
+
+			base.Render(context);
+		}
+
+
+		public int SelectedIndex
+		{
+			set
+			{
+				if (listBox != null)
+					listBox.SelectedIndex = value;
+			}
+		}
+
+		internal void BringSelectedItemIntoView()
+		{
+			this.listBox.BringSelectedItemIntoView();
+		}
+
+
+		public bool ShowHeader
+		{
+			set
+			{
+				if (showHeader != value)
+				{
+					showHeader = value;
+					this.RefreshHeaderState();
+				}
+			}
+		}
+	}
+}

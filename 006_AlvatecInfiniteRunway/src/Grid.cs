@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+
+#if __WINDOWS__
+using System.Windows;
+using System.Windows.Controls;
+#elif __IPHONE__
+using UIKit;
+using Alvatec.iPhone;
+#endif
+
+using Alvatec.Framework;
+
+namespace Alvatec.InfiniteRunway
+{
+    public class Grid : ContainerControl
+    {
+        List<ColumnDefinition> columns;
+        List<RowDefinition> rows;
+        List<GridItem> items;
+
+        public List<ColumnDefinition> ColumnDefinitions { set { columns = value; } }
+        public List<RowDefinition> RowDefinitions { set { rows = value; } }
+
+        bool showLines;
+        bool measured;
+        Size currentSize;
+        bool IsDirty = false;
+        bool controlChangeIsDirty = false;
+        public bool IsLayoutDirty
+        {
+            set
+            {
+                IsDirty = value;
+            }
+        }
+
+        /// <summary>
+        /// Constructs a new Grid Control.
+        /// </summary>
+        public Grid()
+        {
+            items = new List<GridItem>();
+        }
+
+        /// <summary>
+        /// Disposes the current Grid.
+        /// </summary>
+        public override void Dispose()
+        {
+            base.Dispose();
+
+            IsDirty = true;
+        }
+
+        /// <summary>
+        /// Updates the position of a child within the grid.
+        /// </summary>
+        public void UpdateChildPosition(int column, int row, int colSpan, int rowSpan, UIControl control)
+        {
+        }
+
+        /// <summary>
+        /// Adds a child to the grid with explicit span.
+        /// </summary>
+        public void AddChild(int column, int row, int colSpan, int rowSpan, UIControl control)
+        {
+            GridItem item = new GridItem()
+            {
+                Column = column,
+                Row = row,
+                Control = control,
+                ColumnSpan = colSpan,
+                RowSpan = rowSpan
+            };
+
+            items.Add(item);
+            children.Add(control);
+
+            IsDirty = true;
+        }
+
+        /// <summary>
+        /// Adds a child to the grid.
+        /// </summary>
+        public void AddChild(int column, int row, UIControl control)
+        {
+            GridItem item = new GridItem()
+            {
+                Column = column,
+                Row = row,
+                Control = control,
+                ColumnSpan = 1,
+                RowSpan = 1
+            };
+
+            items.Add(item);
+            children.Add(control);
+            
+            IsDirty = true;
+        }
+
+        internal void RemoveChild(UIControl control)
+        {
+            GridItem item = this.items.Where(i => i.Control == control).FirstOrDefault();
+            if (item != null)
+            {
+                this.items.Remove(item);
+                this.children.Remove(control);
+            }
+        }
+
+		public override void Render(RenderingContext context)
+		{
+		}
+
+        /// <summary>
+        /// Executes on bounds changed.
+        /// </summary>
+        protected override void OnBoundsChanged()
+        {
+            IsLayoutDirty = true;
+        }
+
+        public bool DisableSmartScaling
+        {
+            set { }
+        }
+
+        public bool ShowLines
+        {
+            set { showLines = value; }
+        }
+
+        private class GridItem
+        {
+            int column, row;
+            UIControl control;
+            int columnSpan, rowSpan;
+
+            public int Column
+            {
+                set { column = value; }
+            }
+
+            public int Row
+            {
+                set { row = value; }
+            }
+
+            public UIControl Control
+            {
+                get { return control; }
+                set { control = value; }
+            }
+
+            public int ColumnSpan
+            {
+                set { columnSpan = value; }
+            }
+
+            public int RowSpan
+            {
+                set { rowSpan = value; }
+            }
+        }
+    }
+}

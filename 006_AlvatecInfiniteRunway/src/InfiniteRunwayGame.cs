@@ -1,0 +1,724 @@
+using System;
+#if A || ANDROID
+using Android.Runtime;
+using Xamarin.Essentials;
+#endif
+using System.Diagnostics;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.IO.MemoryMappedFiles;
+using System.Runtime.ExceptionServices;
+using Alvatec.RenleLix.Atc;
+using Alvatec.StringCipher;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+#if ANDROID
+using Android.Graphics;
+#endif
+#if IPHONE
+using CoreGraphics;
+using Foundation;
+using UIKit;
+using XamarinEssentialsApp;
+#endif
+using Alvatec.Framework;
+using Alvatec.Framework.Networking;
+using Alvatec.InfiniteRunway.Cloud;
+using Alvatec.InfiniteRunway.Core;
+using Alvatec.InfiniteRunway.LocalAPI;
+using InfiniteRunwayOlympus;
+using Microsoft.Xna.Framework.Input;
+using Mono.Libproc;
+#if PLATFORM_GOOGLIANS
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Views.InputMethods;
+using Google.SignIn;
+using Xamarin.Facebook;
+using Xamarin.Facebook.Login;
+#endif
+#if !NOT_STEAMWORKS
+using Alvatec.SteamWrapper;
+#endif
+using Alvatec.Networking;
+using System.Net.NetworkInformation;
+using System.Net.Http;
+using Alvatec.InfiniteRunway.Core.store;
+using InfiniteRunwayOlympus.store;
+using Alvatec.InfiniteRunway.Utils;
+using Alvatec.Android;
+using Task = System.Threading.Tasks.Task;
+
+namespace Alvatec.InfiniteRunway
+{
+    public partial class InfiniteRunwayGame : Game
+    {
+        private APIConnectionManager apiConnectionManager;
+        private ApplicationSettings settings;
+
+        public ApplicationSettings Settings { set => settings = value; }
+
+        protected WindowContainer windowContainer;
+        protected InfiniteRunwayCore infiniteRunway;
+
+        private RenleLixCloudService cloudService;
+        private AuthManager authManager;
+        private PackageManager packageManager;
+
+        public RenleLixCloudService CloudService { get => cloudService; private set => cloudService = value; }
+        public AuthManager AuthManager { set => authManager = value; }
+        public PackageManager PackageManager { set => packageManager = value; }
+
+        private static InfiniteRunwayGame instance;
+
+        public static InfiniteRunwayGame Instance { get => instance; private set => instance = value; }
+
+        private GraphicsDeviceManager graphics;
+        public GraphicsDeviceManager Graphics { set => graphics = value; }
+
+        private CommandsManager _commandManager;
+        public CommandsManager CommandManager { set => _commandManager = value; }
+
+        private InputService _inputService;
+        public InputService InputService { set => _inputService = value; }
+
+
+        private float deltaTime = 0;
+        public float TotalGameTime { set => deltaTime = value; }
+
+        private int oldScreenWidth = 0;
+        private int oldScreenHeight = 0;
+
+        private DisplayOrientation lastOrientation;
+
+        private int mainRenderTargetWidth = 0;
+        public int MainRenderTargetHeight { get => mainRenderTargetHeight; set => mainRenderTargetHeight = value; }
+        private int mainRenderTargetHeight = 0;
+        public int MainRenderTargetWidth { get => mainRenderTargetWidth; set => mainRenderTargetWidth = value; }
+
+        private static bool installerChecked = false;
+        private static bool isOfficial = false;
+
+        public static bool IsOfficial
+        {
+            get => isOfficial;
+        }
+
+        RemoteLogSystem remoteLogSystem;
+
+        private Alvatec.Framework.Utils.NetworkConnectionTester connectionTester;
+
+        RenderTarget2D mainRenderTarget;
+        RenderTargetBinding[] mainRenderTargetBinding;
+
+        public RenleLixAPIClient APIClient;
+
+        private RenderingResolution currentRenderingResolution;
+        private MultisamplingQuality currentMultisamplingQuality;
+
+        public RenderTarget2D MainRenderTarget => mainRenderTarget;
+
+        private RenderingContext renderingContext;
+        public RenderingContext RenderingContext
+        {
+            set => renderingContext = value;
+        }
+
+        private StringBuilder profilerString;
+        private float lastCursorX;
+        private float lastCursorY;
+        private Stopwatch cursorStopWatch;
+        private VisualTouch touchFeedback;
+
+        public InfiniteRunwayGame()
+        {
+        }
+
+        private void LogException(string message, Exception e)
+        {
+#if IPHONE
+            nint code;
+
+            if(string.IsNullOrEmpty(message))
+                code = e == null ? -1 : e.HResult;
+            else
+                code = message.GetHashCode();
+
+            NSError error = new NSError(new NSString("InfiniteRunwayGame"), code, new NSDictionary());
+
+            MMP.LogNSError(error);
+#endif
+        }
+
+        private void SetFullscreenMode()
+        {
+            try
+            {
+#if A || ANDROID
+                if (settings.fullscreenMode && (int)Build.VERSION.SdkInt >= 19)
+                {
+                    graphics.IsFullScreen = true;
+                    return;
+                }
+#else
+                graphics.IsFullScreen = true;
+#endif
+                //Get Dessktop resolution
+                int desktopWidth = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Width;
+                int desktopHeight = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Height;
+
+                //Calculate new resolution depending on the device
+                settings.Resolution = new Resolution((int)(desktopWidth * 100 / Resolution.baseResolution[graphics.PreferredBackBufferWidth]),
+                                                               (int)(desktopHeight * 100 / Resolution.baseResolution[graphics.PreferredBackBufferHeight]));
+
+#if ANDROID
+                if (settings.fullscreenMode)
+                {
+                    (Services.GetService(typeof(INative)) as AndroidNative).HideNavigationBar();
+                    MainActivity.SetFullScreenModeFromImport(true);
+                }
+                else
+                {
+                    (Services.GetService(typeof(INative)) as AndroidNative).ShowNavigationBar();
+                    MainActivity.SetFullScreenModeFromImport(false);
+                }
+#endif
+                    
+                graphics.PreferredBackBufferWidth = settings.Resolution.Width;
+                graphics.PreferredBackBufferHeight = settings.Resolution.Height;
+
+                graphics.ApplyChanges();
+            }
+            catch (PlatformNotSupportedException)
+            {
+                System.Diagnostics.Debug.WriteLine("MultiSampleAntiAlias is not supported");
+            }
+            catch (NoSuitableGraphicsDeviceException)
+            {
+                System.Diagnostics.Debug.WriteLine("MultiSampleAntiAlias is not supported");
+            }
+            catch (System.Exception e)
+            {
+                SendLog(e, false, "CSharpSetMultisampling_Android");
+            }
+        }
+
+        public void setFullscreenModeFromSettings()
+        {
+            graphics.IsFullScreen = settings.fullscreenMode;
+        }
+
+        public static void SendLog(System.Exception e, bool previousLog, string diagnosticsID = null)
+        {
+            if (!previousLog)
+            {
+                Instance.remoteLogSystem.LastLog.detail = false;
+
+                if (diagnosticsID != null)
+                {
+                    Instance.remoteLogSystem.LastLog.diagnosticsID = diagnosticsID;
+                }
+                else if (e != null)
+                    Instance.remoteLogSystem.LastLog.diagnosticsID = e.ToString().ToSHA1() + "|" + glUtil.api_key + "|"; 
+
+                if (UIManager.Instance != null && UIManager.Instance.CurrentPanel != null && e != null)
+                    UIManager.Instance.ShowLoading(() => Instance.remoteLogSystem.SendClientLog(e));
+
+                Instance.remoteLogSystem.LastLog = null;
+            }
+            else
+                Instance.remoteLogSystem.LastLog.detail = true;
+
+        }
+
+        private void MotionHelper_Calibrated(object sender, EventArgs e)
+        {
+            if (_inputService != null && mainRenderTarget != null && RectangleUtil.IntersectPoint(0, 0, mainRenderTarget.Width, mainRenderTarget.Height, _inputService.MousePosition.X, _inputService.MousePosition.Y))
+                _inputService.MotionHelper.SetCursorOrigin(_inputService.MousePosition);
+        }
+
+#if IPHONE
+        /// <summary>
+        /// Called when [orientation is changed].
+        /// </summary>
+        /// <param name="newOrientation">The new orientation.</param>
+        public void Window_OrientationChanged(DisplayOrientation newOrientation)
+        {
+            authManager.OrientationChanged();
+        }
+#endif
+        /// <summary>
+        /// Called when [resize].
+        /// </summary>
+        /// <param name="sender">The sender.</param>
+        /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
+        public void OnResize(object sender, EventArgs e)
+        {
+            GameWindow window = (GameWindow)sender;
+
+            if (lastOrientation != window.CurrentOrientation)
+            {
+                if (_inputService != null)
+                    _inputService.TouchHelper.cancel();
+                lastOrientation = window.CurrentOrientation;
+            }
+
+            int newWidth = windowContainer.Bounds.Width;
+            int newHeight = windowContainer.Bounds.Height;
+
+            if (newWidth < 1 || newHeight < 1)
+                return;
+
+            if (oldScreenHeight != newHeight || oldScreenWidth != newWidth)
+            {
+                mainRenderTargetWidth = (int)((float)mainRenderTargetHeight * ((float)newWidth / (float)newHeight));
+                createMainRenderTarget();
+
+                oldScreenWidth = (int)newWidth;
+                oldScreenHeight = (int)newHeight;
+
+                if (UIManager.Instance != null)
+                    UIManager.Instance.onWindowSizeChanged(windowContainer.Bounds.Width, windowContainer.Bounds.Height);
+            }
+        }
+
+        /// <summary>
+        /// Initializes this instance.
+        /// </summary>
+        protected override void Initialize()
+        {
+            APIClient = new RenleLixAPIClient();
+            APIClient.ManifestReceived += APIClient_ManifestReceived;
+            APIClient.StateReceived += Client_StateReceived;
+
+            renderingContext = new RenderingContext
+            {
+                PostEffectEnabled = false,
+                SelectedPostEffect = PostEffectType.PointFilter
+            };
+
+            apiConnectionManager = new APIConnectionManager(settings.ServicePort);
+            apiConnectionManager.StartListening();
+
+            base.Initialize();
+            BeginTick();
+
+            redirectDebugFile();
+        }
+
+        #region event handlers
+
+        void APIClient_ManifestReceived(object sender, EventArgs e)
+        {
+            if (InfiniteRunwayOlympus.Startup.RunwayManager.UserRunways.Count == 0)
+            {
+                foreach (Alvatec.InfiniteRunway.LocalAPI.Runway addonRunway in ((RenleLixAPIClient)sender).Manifest.Runways)
+                    if (Global.AirportManager.Airports.ContainsKey(addonRunway.Airport) &&
+                        Global.AirportManager.Airports[addonRunway.Airport].Runways.Any(p => p.Name.ToLower() == addonRunway.Runway.ToLower()))
+                        new Runway(
+                            InfiniteRunwayOlympus.Startup.RunwayManager,
+                            Global.AirportManager.Airports[addonRunway.Airport].Runways.First(p => p.Name.ToLower() == addonRunway.Runway.ToLower()),
+                            addonRunway, true);
+            }
+            else
+            {
+                foreach (Alvatec.InfiniteRunway.LocalAPI.Runway addonRunway in ((RenleLixAPIClient)sender).Manifest.Runways)
+                    if (Global.AirportManager.Airports.ContainsKey(addonRunway.Airport) &&
+                        Global.AirportManager.Airports[addonRunway.Airport].Runways.Any(p => p.Name.ToLower() == addonRunway.Runway.ToLower()) &&
+                        InfiniteRunwayOlympus.Startup.RunwayManager.UserRunways.Find(p => p.Airport == addonRunway.Airport && p.Designator == addonRunway.Runway) == null)
+                        new Runway(
+                            InfiniteRunwayOlympus.Startup.RunwayManager,
+                            Global.AirportManager.Airports[addonRunway.Airport].Runways.First(p => p.Name.ToLower() == addonRunway.Runway.ToLower()),
+                            addonRunway, true);
+            }
+        }
+
+        void Client_StateReceived(object sender, EventArgs e)
+        {
+            ((RenleLixAPIClient)sender).ApplyState();
+
+            foreach (DataRecordDocument dataRecordDocument in APIClient.DataRecordDocument.DataRecordDocuments)
+                if (dataRecordDocument.Document.TotalDurationMilliseconds == 0)
+                    FileHandler.CreateMP4File(dataRecordDocument.Name);
+        }
+
+        #endregion
+
+        private void InitializeTargetElapsedTime()
+        {
+            graphics.SynchronizeWithVerticalRetrace = settings.VerticleSync && settings.MaxRefreshRate >= applicationToMaxRefreshRate();
+            if (graphics.SynchronizeWithVerticalRetrace)
+                InactiveSleepTime = TimeSpan.FromSeconds(1d / GraphicsDevice.DisplayMode.RefreshRate);
+
+            if (settings.MaxRefreshRate == 0)
+                IsFixedTimeStep = false;
+            else
+            {
+                IsFixedTimeStep = true;
+                TargetElapsedTime = TimeSpan.FromMilliseconds(1000f / settings.MaxRefreshRate);
+            }
+
+            graphics.ApplyChanges();
+        }
+
+        private void Graphics_DeviceResetting(object sender, EventArgs e)
+        {
+        }
+
+        private void Graphics_DeviceReset(object sender, EventArgs e)
+        {
+            Reload();
+        }
+
+        private void Graphics_PreparingDeviceSettings(object sender, PreparingDeviceSettingsEventArgs e)
+        {
+            if (Resolution.MaxMultisampling(1.0f) < settings.AntiAliasingSamplingN0)
+            {
+                e.GraphicsDeviceInformation.PresentationParameters.DepthStencilFormat = DepthFormat.Depth24Stencil8;
+                e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = Resolution.MaxMultisampling(1.0f);
+                e.GraphicsDeviceInformation.PresentationParameters.RenderTargetUsage = RenderTargetUsage.PreserveContents;
+            }
+
+            e.GraphicsDeviceInformation.PresentationParameters.HardwareModeSwitch = settings.fullscreenMode;
+
+            // Settings prior to creating buffers
+            e.GraphicsDeviceInformation.PresentationParameters.BackBufferWidth = settings.Resolution.Width;
+            e.GraphicsDeviceInformation.PresentationParameters.BackBufferHeight = settings.Resolution.Height;
+            e.GraphicsDeviceInformation.PresentationParameters.BackBufferFormat = SurfaceFormat.Color;
+            e.GraphicsDeviceInformation.PresentationParameters.IsFullScreen = true;
+            e.GraphicsDeviceInformation.PresentationParameters.PresentationInterval = settings.VerticleSync ? PresentInterval.One : PresentInterval.Immediate;
+
+#if A || ANDROID
+            e.GraphicsDeviceInformation.PresentationParameters.RenderTargetUsage = RenderTargetUsage.PreserveContents;
+#endif
+        }
+
+        private void InfiniteRunwayGame_Activated(object sender, EventArgs e)
+        {
+            Info("InfiniteRunwayGame_Activated");
+
+            if (apiConnectionManager == null)
+            {
+                try
+                {
+                    apiConnectionManager = new APIConnectionManager(Properties.Settings.Default.ServicePort);
+                    apiConnectionManager.StartListening();
+                }
+                catch (Exception eException)
+                {
+                    LogException("InfiniteRunwayGame_Activated", eException);
+                }
+            }
+        }
+
+        private void InfiniteRunwayGame_Deactivated(object sender, EventArgs e)
+        {
+            Info("InfiniteRunwayGame_Deactivated");
+        }
+
+        protected void UpdateInDraw(GameTime gameTime)
+        {
+            deltaTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
+
+            if (windowContainer != null)
+                windowContainer.Update(gameTime);
+        }
+
+        public override void BeginTick()
+        {
+            try
+            {
+                StateObject state = connectionTester != null ? connectionTester.State : null;
+                if (state != null && !state.IsOpen() && apiConnectionManager != null)
+                {
+                    // Initialize new network connection 
+                    apiConnectionManager.Reconnect();
+                    connectionTester.Reconnect(GetServerAddress());
+
+                    UIManager.Instance.CurrentPanel.OnNetworkDropped();
+                    UIManager.Instance.ResetBackAction();
+                }
+            }
+            catch (Exception e)
+            {
+                Info("Failed BeginTick -1");
+            }
+
+            try
+            {
+                if (infiniteRunway != null)
+                {
+                    infiniteRunway.BeginTick();
+                }
+            }
+            catch (Exception e)
+            {
+                Info("Failed BeginTick 1, " + e.Message);
+            }
+
+            try
+            {
+                Input.MapFeaturesToHide.Clear();
+
+                if (mainRenderTarget == null)
+                    return;
+            }
+            catch (Exception e)
+            {
+                Info("Failed BeginTick 2, " + e.Message);
+            }
+
+            try
+            {
+                if (_inputService != null)
+                    _inputService.Update(deltaTime);
+            }
+            catch (Exception e)
+            {
+                Info("Failed BeginTick 3, " + e.Message);
+            }
+
+            try
+            {
+                GraphicsDevice.SetRenderTarget(mainRenderTarget);
+                mainRenderTargetBinding = GraphicsDevice.GetRenderTargets();
+            }
+            catch (Exception e)
+            {
+                Info("Failed BeginTick 4, " + e.Message);
+            }
+        }
+
+        protected override void Update(GameTime gameTime)
+        {
+            Shaders.TotalTime = (float)UptimeInSeconds;
+
+            try
+            {
+                currentResolution = settings.Resolution;
+
+                if (APIClient != null)
+                    APIClient.Update(gameTime);
+
+                if (windowContainer != null)
+                    windowContainer.Update(gameTime);
+            }
+            catch (Exception e)
+            {
+                SendLog(e, false, "CSharpUpdateRunwayInGameUpdate_Android");
+            }
+
+            try
+            {
+                if (_inputService != null)
+                {
+                    _inputService.MouseHelper.DiabledCursor = true;
+                    _inputService.LateUpdate();
+                }
+            }
+            catch (Exception e)
+            {
+                SendLog(e, false, "CSharpUpdateRunwayInInputService_Android");
+            }
+
+            _inputService?.ClearFrameEvents();
+        }
+
+        public void UpdatePostEffectQuad()
+        {
+            renderingContext.UpdatePostEffectQuad();
+        }
+
+        public void RenderPostEffectQuad(VertexPositionNormalColorTexture[] vertices, ref Vector2D pixel)
+        {
+            renderingContext.RenderPostEffectQuad(vertices, ref pixel);
+        }
+
+        public override void EndTick()
+        {
+            if (infiniteRunway != null)
+                infiniteRunway.EndTick();
+
+            if (mainRenderTarget == null)
+                return;
+
+            GraphicsDevice.SetRenderTargets(mainRenderTargetBinding);
+        }
+
+        private void SaveRenderTarget(string path, string filename)
+        {
+            EndScreenshot();
+
+            var dir = new DirectoryInfo(path ?? ".");
+            dir.Create();
+
+            var pngFile = extractFreeFileName(Path.Combine(dir.FullName, filename), screenshotContext.Scale > 1 ? ".png" : ".jpg");
+            var jpegFile = Path.Combine(dir.FullName, Path.ChangeExtension(pngFile, ".jpg"));
+
+            WriteDebug($"Save PNG {pngFile}");
+
+#if ANDROID
+            if (screenshotContext.ScratchFile != null)
+            {
+                Task.Factory.StartNew(() =>
+                {
+                    Bitmap screenshot;
+                    using (screenshotContext.ScratchFile)
+                    using (screenshotContext.ScratchFileAccessor)
+                    {
+                        screenshot = Bitmap.CreateBitmap(screenshotContext.RenderTarget.Width, screenshotContext.RenderTarget.Height, Bitmap.Config.Argb4444!);
+                        screenshot.CopyPixelsFromBuffer(NioUtils.AsIntBuffer(new UnmanagedMemoryStream(screenshotContext.ScratchPtr, screenshotContext.ScratchFileAccessor.Capacity)));
+                    }
+
+                    File.Delete(screenshotContext.ScratchFilePath);
+
+                    var stream = File.OpenWrite(pngFile);
+                    if (!screenshot.Compress(Bitmap.CompressFormat.Png!, 100, stream))
+                        WriteDebug($"Could not compress PNG {pngFile}");
+                    stream.Dispose();
+
+                    var jpg = File.OpenWrite(jpegFile);
+                    screenshot.Compress(Bitmap.CompressFormat.Jpeg, 100, jpg);
+                    jpg.Dispose();
+
+                    screenshot.Dispose();
+
+                    Dispatcher.Dispatch(() =>
+                    {
+                        ModalAlert.Show("Xamarin Essentials Alert", "Screenshot saved", new[] { new ModalAlertButton { Text = "ok" } });
+                        WriteDebug("Saved screenshot");
+                    });
+                });
+            }
+            else
+#endif
+            {
+                using (FileStream png = File.Create(pngFile!))
+                {
+                    if (!FileNator.SaveAsPNG(screenshotContext.RenderTarget, png, screenshotContext.RenderTarget.Width, screenshotContext.RenderTarget.Height))
+                    {
+                        WriteDebug("Saving failed");
+                        throw new Exception("Unable to save screenshot");
+                    }
+                }
+
+                WriteDebug("Making 888 JPEG copy");
+                Texture2D newVersion = XNAUtil.CopyAndMutateSurfaceFormat(screenshotContext.RenderTarget, SurfaceFormat.Color);
+
+                WriteDebug("Saving JPEG copy");
+                using (FileStream jpeg = File.Create(jpegFile!))
+                {
+                    if (!FileNator.SaveAsJPEG(newVersion, jpeg, newVersion.Width, newVersion.Height))
+                    {
+                        WriteDebug("Saving failed");
+                        throw new Exception("Unable to save JPEG");
+                    }
+                }
+                newVersion.Dispose();
+
+                WriteDebug("Saved");
+            }
+        }
+
+        public void Screenshot(string filename, bool immediate = false) => Screenshot(null!, filename, immediate);
+
+        public void Screenshot(string path, string filename, bool immediate = false)
+        {
+            WriteDebug("Screenshot requested");
+
+            if (immediate)
+            {
+                if (screenshotContext.Capturing)
+                {
+                    WriteDebug("Too early");
+                    return;
+                }
+                SaveRenderTarget(path, filename);
+            }
+            else
+            {
+                Task.Factory.StartNew(() =>
+                {
+                    while (true)
+                    {
+                        if (screenshotContext.Capturing)
+                        {
+                            Thread.Yield();
+                            continue;
+                        }
+
+                        RunOnMainThread(() => SaveRenderTarget(path, filename));
+                        break;
+                    }
+                });
+            }
+
+            WriteDebug("Exited method");
+        }
+
+        public void Screenshot() => Screenshot(null!, "screenshot.png", false);
+
+        /// <summary>
+        /// Sets whether the cursor should be shown when pointing at the app.
+        /// </summary>
+        public bool ShowCursor
+        {
+            set => graphics.HardwareModeSwitch = !value;
+        }
+
+        /// <summary>
+        /// Called when a memory warning is received.
+        /// </summary>
+        internal void MemoryWarningReceived()
+        {
+            if (infiniteRunway != null)
+                infiniteRunway.MemoryWarningReceived();
+        }
+
+        public GlobalConfiguration GlobalConfiguration { set => globalConfiguration = value; }
+
+        public WeatherManagerService WeatherManagerService { set => weatherManagerService = value; }
+
+        private const string SettingsFilename = "Settings.json";
+        private bool loadPending;
+        private bool savePending;
+
+        private GlobalConfiguration globalConfiguration;
+        private bool terminating;
+        private bool loaded;
+
+        ScreenshotContext screenshotContext;
+
+        private static string fileImport;
+
+        public static string ImportedFile { get => fileImport; internal set => fileImport = value; }
+
+        public struct ScreenshotContext
+        {
+            internal int Scale;
+
+            /// <summary>
+            /// Whether a screenshot is currently being performed.
+            /// </summary>
+            internal bool Capturing;
+
+            internal int Width, Height;
+
+            internal int FrameCount;
+            internal int TotalFrameCount;
+            internal byte[] FrameBuffer;
+
+            internal RenderTarget2D RenderTarget;
+
+            internal string ScratchFilePath;
+            internal MemoryMappedFile ScratchFile;
+            internal MemoryMappedViewAccessor ScratchFileAccessor;
+            internal IntPtr ScratchPtr;
+        }
+    }
+}

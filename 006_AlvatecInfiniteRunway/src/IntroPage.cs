@@ -1,0 +1,161 @@
+using Alvatec.Social;
+using Alvatec.Framework.Input;
+using Alvatec.Flight;
+using System;
+using Alvatec.Framework;
+using Alvatec.InfiniteCore;
+using Alvatec.RenleLix.RealismHub;
+using Alvatec.InfiniteRunway;
+
+using Microsoft.Xna.Framework;
+
+
+namespace Alvatec.InfiniteRunway
+{
+    /// <summary>
+    /// Main menu page with flight-mode, option, replay and social buttons.
+    /// </summary>
+    public class IntroPage : PageBase
+    {
+        Button soloButton;
+        Button multiplayerButton;
+        Button atcButton;
+        Button logbookButton;
+        Button settingsButton;
+        Button helpButton;
+        Button socialOneButton;
+        Button socialTwoButton;
+        Button socialThreeButton;
+        Button socialFourButton;
+
+        Button replaysButton;
+
+        public IntroPage() : base()
+        {
+            // The replay button is created before the other setup methods run. Its click handler
+            // is attached only after they finish.
+            replaysButton = new Button();
+
+            InitializeOptionButtons();
+            PrepareFlightModeButtons();
+            InitializeSocialButtons();
+
+            replaysButton.ButtonClicked += replay_ButtonClicked;
+        }
+
+        public override void OnNavigatedTo()
+        {
+            base.OnNavigatedTo();
+        }
+
+        void PrepareFlightModeButtons()
+        {
+        }
+
+        void UpdateFlightModeButtons()
+        {
+        }
+
+        private void InitializeOptionButtons()
+        {
+        }
+
+        private void replay_ButtonClicked(object sender, EventArgs e)
+        {
+        }
+
+        public override void Udpate(float dt)
+        {
+        }
+
+        void InitializeSocialButtons()
+        {
+            // One button for each social network that SocialMediaManager reports.
+            foreach (SocialMediaManager.SocialNetwork socialNetwork in SocialMediaManager.Instance.SocialNetworks)
+            {
+                Button button = new Button();
+
+                // The foreach variable is new on each pass, so each button's handler calls
+                // Activity on its own network.
+                button.ButtonClicked += delegate (object a, EventArgs b)
+                {
+                    socialNetwork.Activity();
+                };
+
+                if (socialNetwork.Icon != null) button.ImageName = socialNetwork.Icon;
+
+                // The image paths come from the network name: "tw" gives
+                // UI/Buttons/menubtn_social_tw, and the pressed image adds "_pressed".
+                button.ImageName = @"UI/Buttons/menubtn_social_" + socialNetwork.Name;
+                button.PressedImageName = @"UI/Buttons/menubtn_social_" + socialNetwork.Name + "_pressed";
+
+                button.Opacity = Opacities.ButtonMainMenu;
+                // The text padding is changed directly, so Redraw is needed to apply it.
+                button.TextBlock.Padding.Top = 10f;
+                button.TextBlock.Redraw();
+
+                // Every social button, not only the "tw" one, uses this long-press handler.
+                button.LongPress += TwitterButton_LongPress;
+
+                if (socialNetwork.Name == "tw")
+                {
+
+                    socialOneButton = button;
+
+                    // Fixed menu position in screen units. The "yt" button sits 117 units lower,
+                    // at 369.
+                    button.Position = new Vector2(5f, 252f);
+                    button.Text = "Flight of the\nWeek";
+                }
+                else if (socialNetwork.Name == "yt")
+                {
+                    socialTwoButton = button;
+                    button.Position = new Vector2(5f, 369f);
+                    button.Text = "Developer\nYouTube";
+                }
+                else if (socialNetwork.Name == "yt")
+                {
+                    socialThreeButton = button;
+                    button.Position = new Vector2(177f, 487f);
+                    button.Text = "Track My IF\nFlights";
+                }
+                else if (socialNetwork.Name == "yt")
+                {
+                    socialFourButton = button;
+                }
+            }
+        }
+
+        private void TwitterButton_LongPress(object sender, TouchActionEventArgs e)
+        {
+        }
+
+        private void NavigateToPage(PageBase page)
+        {
+        }
+
+        private void atcTextBlock_ButtonClicked(object sender, EventArgs e)
+        {
+        }
+
+        private void multiplayerTextBlock_ButtonClicked(object sender, EventArgs e)
+        {
+        }
+
+        private void soloTextBlock_ButtonClicked(object sender, EventArgs e)
+        {
+        }
+
+        private void logbook_ButtonClicked(object sender, EventArgs e)
+        {
+        }
+
+        private void settings_ButtonClicked(object sender, EventArgs e)
+        {
+        }
+
+        private void help_ButtonClicked(object sender, EventArgs e)
+        {
+        }
+    }
+}

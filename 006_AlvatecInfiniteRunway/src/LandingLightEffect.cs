@@ -1,0 +1,34 @@
+using Alvatec.Framework;
+using Alvatec.Mathematics;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Alvatec.InfiniteRunway
+{
+    /// <summary>
+    /// A landing light script holding its mesh and a private copy of the effect.
+    /// </summary>
+    public class LandingLightEffect : ObjectScript
+    {
+        protected ModelMesh mesh;
+        protected BasicEffect effect;
+        protected TableInterpolator distanceInterpolator;
+        protected TableInterpolator atmosphereColorInterpolator;
+        protected TableInterpolator fovInterpolator;
+        protected RenderingParameters parameters;
+        protected float time;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public LandingLightEffect(BasicEffect effect, ModelMesh mesh)
+        {
+            this.mesh = mesh;
+            // Cloned so that changes here stay out of the shared effect.
+            this.effect = (BasicEffect)effect.Clone();
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public override void Update(float dt)
+        {
+        }
+    }
+}

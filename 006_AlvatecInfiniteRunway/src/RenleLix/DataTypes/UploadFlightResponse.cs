@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+
+namespace RenleLix.DataTypes
+{
+    /// <summary>
+    /// Declares no members, so the reply carries only what ResponseBase defines.
+    /// </summary>
+    [DataContract]
+    public class UploadFlightResponse : ResponseBase
+    {
+        
+    }
+}

@@ -1,0 +1,126 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Alvatec.Framework;
+using Alvatec.InfiniteRunway.Utils;
+
+namespace Alvatec.InfiniteRunway
+{
+    public class Runway
+    {
+        private float lightsIntensity;
+        private float targetLightsIntensity;
+        private bool lowEndLightsOn;
+        private bool highEndLightsOn;
+        private bool approachLightsOn;
+        private RunwayDefinition definition;
+        private Airport airport;
+        private bool lightsOn;
+        private bool reilOn;
+        /// <summary>
+        /// The REIL on and off durations, together with reilTimer, drive the timing of the REIL
+        /// lights.
+        /// </summary>
+        private float reilOnTime;
+        private float reilOffTime;
+        private float reilTimer;
+        private float lowEndApproachTimer;
+        private float highEndApproachTimer;
+        public float CurrentWind;
+        public float HighEndWindAngle;
+        public float LowEndWindAngle;
+        private float distanceToCamera;
+        /// <summary>
+        /// Visibility cut-offs use the same units as the camera distance. The glide slope limit is
+        /// one tenth of the general runway limit, so approach paths disappear well before the
+        /// runway does.
+        /// </summary>
+        private const float maxRunwayVisibilityDistance = 25000f;
+        /// <summary>
+        /// Instance field rather than a constant, so that it can be set through
+        /// MaxRunwayLightVisibilityDistance.
+        /// </summary>
+        private float maxRunwayLightVisibilityDistance;
+        private const float maxRunwayGlideSlopeVisibilityDistance = 2500f;
+        private CoordinateRegion bounds;
+        private static Model glidePathModel;
+        private bool highEndHasPapi;
+        private bool lowEndHasPapi;
+        /// <summary>
+        /// One glide path for each runway end; they pair with lowEndHasPapi and highEndHasPapi.
+        /// </summary>
+        private GlidePathInfo lowEndGlidePath;
+        private GlidePathInfo highEndGlidePath;
+        private bool isVisible;
+
+        public static readonly double ApproachDistanceNM;
+        public static readonly double ApproachDistanceMeters;
+        public static readonly double UIApproachDistanceMeters;
+        public static readonly string VALID_RUNWAY_ID_CHARS;
+
+        public float LengthBetweenThresholds { get; private set; }
+        public float CenterLineWidth { get; private set; }
+
+        public bool HasEdgeMarkings { get; private set; }
+        public bool HasThresholdMarkings { get; private set; }
+        public bool HasTouchdownZoneMarkings { get; private set; }
+
+        public RunwayDefinition Definition { set { } }
+        public Airport Airport { set { } }
+
+        public bool LightsOn { set { } }
+        public bool ReilOn { set { } }
+
+        /// <summary>
+        /// Length and Width exclude overruns and shoulders; the WithOverruns and WithShoulders
+        /// variants include them.
+        /// </summary>
+        public float Length { get; private set; }
+        public float LengthWithOverruns { get; private set; }
+
+        public float Width { get; private set; }
+        public float WidthWithShoulders { get; private set; }
+
+        public float RotationInRadians { get; private set; }
+
+        public float MaxRunwayLightVisibilityDistance { set { } }
+
+        public CoordinateRegion Bounds { set { } }
+
+        public Runway(RunwayDefinition definition, Airport airport)
+        {
+        }
+
+        private void GetRunwayBounds()
+        {
+        }
+
+        public GlidePathInfo LowEndGlidePath { set { } }
+        public GlidePathInfo HighEndGlidePath { set { } }
+
+        protected void ComputeGlidePaths()
+        {
+        }
+
+        internal void UpdateApproaches(float dt)
+        {
+        }
+
+        internal virtual void Update(float dt)
+        {
+        }
+
+        public void RenderApproachPath(ref MatrixD viewProjection, ref BoundingFrustumD frustum, CommonEffect effect)
+        {
+        } 
+
+        private void RenderPath(ref MatrixD viewProjection, ref BoundingFrustumD frustum, ref Vector3 landingPositionF, Vector3 glidePathDirF, CommonEffect effect)
+        {
+        }
+
+        public bool IsVisible { set { } }
+
+        internal void Render()
+        {
+        }
+    }
+}

@@ -1,0 +1,187 @@
+using Alvatec.Framework;
+using Alvatec.Framework.UI.Localization;
+using Alvatec.Input;
+using Alvatec.InfiniteRunway.Core;
+using Alvatec.InfiniteRunway.Core.States;
+using Alvatec.InfiniteRunway.Input;
+using Alvatec.InfiniteRunway.UI;
+using Alvatec.InfiniteRunway.Utils;
+using Microsoft.Xna.Framework;
+using System;
+using System.Collections.Generic;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+
+namespace Alvatec.InfiniteRunway
+{
+    public partial class SettingsPage : PageBase
+	{
+		private Slider airplaneSoundsSlider;
+        private Slider atcSoundsSlider;
+        private Button useNetworkJoystickButton;
+
+		private Button aboutButton;
+		private UserAccountControl userAccountControl;
+        private PropertyGrid generalOptionsPropertyGrid;
+        private bool previousLog;
+        private VoicePitchSteps currentPitchStep;
+
+        /// <summary>
+        /// Adds only an empty TabControl; the tabs are filled by LoadPage from the int constructor.
+        /// LoadPage expects that control at Controls[0].
+        /// </summary>
+        public SettingsPage() : base()
+        {
+            this.AllowsModalInteraction = true;
+            Controls.Add(new TabControl());
+        }
+
+        public SettingsPage(int tabIndex) : this()
+        {
+            LoadPage(tabIndex);
+        }
+		
+        /// <summary>
+        /// Tab order fixes the indices that tabIndex and TabPageIndex use: General 0, Live 1,
+        /// Network 2, Input 3, and Advanced 4 only when AdvancedOptions() returns true.
+        /// </summary>
+        private void LoadPage(int tabIndex)
+        {
+            var tabControl = (TabControl)this.Controls[0];
+
+            var tabItem = new TabItem();
+            tabItem.IconWidth = 64;
+            tabItem.IconHeight = 64;
+            tabItem.StringID = "Lbl.General";
+            tabControl.AddTab(GetLocalizedString("Lbl.General"), SetupGeneralPage());
+
+            var tabItem2 = new TabItem();
+            tabItem2.IconWidth = 64;
+            tabItem2.IconHeight = 64;
+            tabItem2.StringID = "Lbl.Live";
+            tabControl.AddTab(GetLocalizedString("Lbl.Live"), LiveOptions());
+
+            var tabItem5 = new TabItem();
+            tabItem5.IconWidth = 64;
+            tabItem5.IconHeight = 64;
+            tabItem5.StringID = "Lbl.Network";
+            tabControl.AddTab(GetLocalizedString("Lbl.Network"), NetworkControls.SetupNetworkControls());
+
+            var tabItem3 = new TabItem();
+            tabItem3.IconWidth = 64;
+            tabItem3.IconHeight = 64;
+            tabItem3.StringID = "Lbl.General";
+            tabControl.AddTab(GetLocalizedString("Lbl.Input"), SetupControlsPage());
+
+            if (AdvancedOptions())
+            {
+                var tabItem4 = new TabItem();
+                tabItem4.IconWidth = 64;
+                tabItem4.IconHeight = 64;
+                tabItem4.StringID = "Lbl.Advanced";
+                tabControl.AddTab(GetLocalizedString("Lbl.Advanced"), SetupAdvanced());
+            }
+
+            // Set after every tab is added, so RefreshTabs can hide all the other tab contents.
+            tabControl.SelectedTabIndex = tabIndex;
+
+            Application_ResumingGameHandler();
+        }
+
+        private void about_ButtonClicked(object sender, EventArgs e)
+        {
+            App.Instance.StateManager.RequestStateChange(StateManager.State.About);
+        }
+
+        private void propertyGrid_CanAddEnumItem(object sender, PropertyGridItemEventArgs e)
+        {
+            
+        }
+        
+        /// <summary>
+        /// Requests the restore-succeeded state only once no restore tasks remain. The state change
+        /// runs on the main thread because this callback may arrive on another thread.
+        /// </summary>
+        private void Callback(IAsyncResult ar)
+        {
+            List<Task> restoreTasks = ar.AsyncState as List<Task>;
+
+            if (restoreTasks.Count == 0)
+            {
+                InvokeOnMainThread(() =>
+                {
+                    var restored = AppData.CurrentAppData.GetRestoredProducts();
+                    // Passes the last restored product and the number restored.
+                    App.Instance.StateManager.RequestStateChange(StateManager.State.RestoreSucceeded, this, restored.LastOrDefault(), restored.Count);
+                    App.Instance.Products.OnProductRestored();
+                });
+            }
+        }
+
+        public override void OnNavigatedTo()
+        {
+            // Change the button on mac when switching
+            this.Application_ResumingGameHandler();
+        }
+
+        public override void OnNavigatedFrom(PageBase nextPage)
+        {
+        }
+
+        /// <summary>
+        /// Hides the API server entry from the live options, and the two velocity entries on Mac.
+        /// </summary>
+        private void LiveOptionsPropertyGrid_AddingItem(object sender, PropertyGridItemEventArgs e)
+        {
+            if (e.PropertyInfo.Name == "APIServer")
+            {
+                e.AllowAdd = false;
+            }
+
+            if (UIManager.IsMac && (e.PropertyName == "ForwardVelocity" || e.PropertyName == "VerticalVelocity"))
+            {
+                e.AllowAdd = false;
+            }
+        }
+
+        private void advancedOptionsPropertyGrid_AddingItem(object sender, PropertyGridItemEventArgs e)
+        {
+   
+        }
+
+        /// <summary>
+        /// Restores the product only if it appears in the restored list, then returns to Settings
+        /// on tab index 4, which is the Advanced tab when that tab exists.
+        /// </summary>
+        private void ProductsRestoreComplete(object sender, RestoreTransactionEventArgs e)
+        {
+            InvokeOnMainThread(() =>
+            {
+                var result = e.RestoredProducts.Where(i => i == e.ProductRestored);
+                if (result.Count() > 0)
+                {
+                    AppData.CurrentAppData.RestoreProduct(result.FirstOrDefault());
+                    var restored = AppData.CurrentAppData.GetRestoredProducts();
+                    App.Instance.StateManager.RequestStateChange(StateManager.State.Settings, this, new LogbookPageData() { AllowBack = true, TabPageIndex = 4 });
+                }
+            });
+        }
+
+        public override void Render(RenderingContext context)
+        {
+            base.Render(context);
+        }
+
+        public override void Resize(int width, int height)
+        {
+            base.Resize(width, height);
+        }
+
+        public override void Udpate(float dt)
+        {
+            base.Udpate(dt);
+        }
+    }
+}

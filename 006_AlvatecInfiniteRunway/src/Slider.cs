@@ -1,0 +1,273 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Alvatec.Framework;
+
+namespace Alvatec.InfiniteRunway
+{
+	/// <summary>
+	/// This is the slider for touch devices. It can either be a vertical or horizontal slider.
+	/// To get the value, either register an event handler for SliderPositionChanged or use DataContext.
+	/// </summary>
+	public class Slider : BindableUIControl
+	{
+		public event EventHandler<SliderPositionChangedEventArgs> SliderPositionChanged;
+
+		private float minimum;
+		private float maximum;
+		private float value;
+
+		private SliderOrientation sliderOrientation;
+		protected Color trackColor;
+		protected Color thumbColor;
+
+		private float sliderTicks = 0;
+
+		private bool snapToTicks;
+
+		protected bool EnableThumbSlider;
+
+		private string text;
+
+		protected bool mouseButtonPressed;
+		protected bool initialized;
+
+		protected int verticalOffset = 12;
+
+		#region Properties
+
+		public new float Value
+		{
+			get
+			{
+				return this.value;
+			}
+			set
+			{
+				this.value = value;
+
+				// Setting Value in code writes it to the bound data under Label as given. It is
+				// not clamped or snapped, and SliderPositionChanged is not raised.
+				if (DataContext != null && Label != null)
+				{
+					dynamic thisValue = value;
+					DataContext.SetValue(thisValue, Label);
+				}
+			}
+		}
+
+		public float Maximum
+		{
+			set
+			{
+				maximum = value;
+			}
+		}
+
+		public float Minimum
+		{
+			set
+			{
+				minimum = value;
+			}
+		}
+
+		public SliderOrientation Orientation
+		{
+			set
+			{
+				sliderOrientation = value;
+			}
+		}
+
+		public float Ticks
+		{
+			set
+			{
+				sliderTicks = value;
+			}
+		}
+
+		public bool SnapToTicks
+		{
+			set
+			{
+				snapToTicks = value;
+			}
+		}
+
+		public Color TrackColor
+		{
+			set
+			{
+				trackColor = value;
+			}
+		}
+
+		public Color ThumbColor
+		{
+			set
+			{
+				thumbColor = value;
+			}
+		}
+
+		public string Text
+		{
+			set
+			{
+				text = value;
+			}
+		}
+
+		#endregion Properties
+
+		#region Methods
+
+		public Slider()
+		{
+			Components.Add(UIComponent.Slider);
+		}
+
+		internal override void OnFingerMoved(TouchActionEventArgs e)
+		{
+			if (mouseButtonPressed)
+				UpdateValue(e.TouchPoint.Position);
+
+			base.OnFingerMoved(e);
+		}
+
+		internal override void OnFingerPressed(TouchActionEventArgs e)
+		{
+			mouseButtonPressed = true;
+			UpdateValue(e.TouchPoint.Position);
+
+			base.OnFingerPressed(e);
+		}
+
+		internal override void OnFingerReleased(TouchActionEventArgs e)
+		{
+			mouseButtonPressed = false;
+
+			base.OnFingerReleased(e);
+		}
+
+		public override void Update(float dt)
+		{
+			base.Update(dt);
+		}
+
+		private void UpdateValue(Vector2 position)
+		{
+			if (!Visibility)
+				return;
+
+			switch (sliderOrientation)
+			{
+				case SliderOrientation.Vertical:
+					// In vertical mode the bottom edge maps to the minimum and the top edge to the
+					// maximum. With Y=0, height 100, a range of 0 to 10 and a touch at Y=25, the
+					// value is 7.5.
+					UpdateValue(((float)position.Y - Bounds.Y - Bounds.Height) * (minimum - maximum) / Bounds.Height + minimum);
+					break;
+				case SliderOrientation.Horizontal:
+					// With X=0, width 200, a range of 0 to 10 and a touch at X=50, the value is
+					// 2.5.
+					UpdateValue(((float)position.X - Bounds.X) * (maximum - minimum) / Bounds.Width + minimum);
+					break;
+			}
+		}
+
+		private void UpdateValue(float newValue)
+		{
+			float oldValue = this.value;
+			this.value = newValue;
+
+			// The value is clamped first and snapped afterwards.
+			if (this.value < minimum)
+				this.value = minimum;
+			if (this.value > maximum)
+				this.value = maximum;
+
+			// Ticks must be nonzero when snapping is enabled. For example, 7.3 with ticks of 2
+			// rounds 3.65 to 4, giving 8.
+			if (snapToTicks)
+				this.value = (float)Math.Round(this.value / sliderTicks, 0) * sliderTicks;
+
+			if (DataContext != null && Label != null)
+			{
+				dynamic val = this.value;
+				DataContext.SetValue(val, Label);
+			}
+
+			// This event is raised with a null sender, and it fires even when the value did not
+			// change.
+			SliderPositionChanged?.Invoke(null, new SliderPositionChangedEventArgs(oldValue, this.value));
+		}
+
+		protected void OnSliderPositionChanged(object middleSnapSlider, SliderPositionChangedEventArgs sliderPositionChangedEventArgs)
+		{
+			SliderPositionChanged?.Invoke(middleSnapSlider, sliderPositionChangedEventArgs);
+		}
+
+		public override void Render(RenderingContext context)
+		{
+			Rectangle renderableRectangle = new Rectangle(Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
+
+			switch (sliderOrientation)
+			{
+				case SliderOrientation.Horizontal:
+					// Only the horizontal orientation draws a track and calls the thumb hooks. A
+					// vertical slider draws only its text.
+					ImageRenderer.Render(
+						TextureLibrary.RoundedRectangle,
+						new Rectangle(renderableRectangle.X, renderableRectangle.Center.Y - 6, renderableRectangle.Width - 2, 10),
+						null,
+						context,
+						trackColor
+					);
+
+					RenderControl(context, ref renderableRectangle);
+					break;
+			}
+
+			if (!string.IsNullOrEmpty(text))
+			{
+				// The text is drawn at 70% of the default font size, centred below the track's
+				// midline.
+				float fontScale = .7f;
+				dynamic renderText = text;
+				Vector2 textSize = FontLibrary.Default.BitmapFonts.MeasureText(renderText, FontLibrary.DefaultFontSize * fontScale);
+				FontLibrary.Default.BitmapFonts.RenderText(
+							context,
+							renderText,
+							PositionUtilities.CreateVectorCenteredHorizontallyInBounds(new Vector2(renderableRectangle.Center.X, renderableRectangle.Center.Y + verticalOffset + 6), textSize),
+							FontLibrary.DefaultFontSize * fontScale,
+							Color.White,
+							SpriteEffects.None,
+							FontPrintSettings.Center);
+			}
+		}
+
+		/// <summary>
+		/// Rendering the control itself. Either a vertical or horizonal slider.
+		/// </summary>
+		/// <param name="context">The rendering context, that can be used to render textures etc.</param>
+		/// <param name="bounds">The bounds of the track.</param>
+		private void RenderControl(RenderingContext context, ref Rectangle bounds)
+		{
+			RenderTrack(context);
+			RenderThumb(context);
+		}
+
+		protected virtual void RenderTrack(RenderingContext context)
+		{
+		}
+
+		protected virtual void RenderThumb(RenderingContext context)
+		{
+		}
+
+		#endregion Methods
+	}
+}

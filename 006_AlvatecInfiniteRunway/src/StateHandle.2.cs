@@ -1,0 +1,8 @@
+namespace Alvatec.InfiniteRunway {
+	/// <summary>
+	/// Only -1 is named, as Invalid; any other integer can be cast in.
+	/// </summary>
+	public enum StateHandle {
+        Invalid=-1
+    }
+}

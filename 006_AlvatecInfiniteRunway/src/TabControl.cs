@@ -1,0 +1,220 @@
+using Alvatec.Framework;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Alvatec.Framework.UI.Localization;
+using Alvatec.InfiniteRunway.UI;
+
+namespace Alvatec.InfiniteRunway
+{
+    /// <summary>
+    /// Grid with a strip of tab buttons and a container of tab contents. Both are indexed by
+    /// TabItem.Index, which is the order the tabs were added.
+    /// </summary>
+    public class TabControl : Grid
+    {
+        private Grid containerGrid;
+
+        private Grid buttonsGrid;
+
+        private List<TabItem> tabs = new List<TabItem>();
+
+        private double tabHeaderPercentage = 0.15;
+
+        private int tabHeaderSize = 100;
+
+        private Dock tabStripPlacement = Dock.Bottom;
+
+        private int selectedTabIndex;
+
+        public event EventHandler SelectedTabChanged = delegate { };
+
+        public List<TabItem> Tabs
+        {
+            set
+            {
+                if (value == tabs)
+                {
+                    return;
+                }
+
+                tabs = value;
+                RefreshTabs();
+            }
+        }
+
+        public double TabHeaderPercentage
+        {
+            set
+            {
+                if (tabHeaderPercentage == value)
+                {
+                    return;
+                }
+
+                tabHeaderPercentage = value;
+                UpdateTabStripPlacement();
+            }
+        }
+
+        public int TabHeaderSize
+        {
+            set
+            {
+                if (tabHeaderSize == value)
+                {
+                    return;
+                }
+
+                tabHeaderSize = value;
+                UpdateTabStripPlacement();
+            }
+        }
+
+        public Dock TabStripPlacement
+        {
+            set
+            {
+                if (tabStripPlacement == value)
+                {
+                    return;
+                }
+
+                tabStripPlacement = value;
+                UpdateTabStripPlacement();
+            }
+        }
+
+        private void UpdateTabStripPlacement()
+        {
+            if (tabStripPlacement == Dock.Bottom)
+            {
+                buttonsGrid.SetRelativeBoundsHeight((float)tabHeaderPercentage);
+                buttonsGrid.AlignBottom(0, null);
+
+                containerGrid.SetRelativeBoundsHeight(1f - (float)tabHeaderPercentage);
+                containerGrid.AlignTop(0, null);
+            }
+            else if (tabStripPlacement == Dock.Top)
+            {
+                buttonsGrid.SetRelativeBoundsHeight((float)tabHeaderPercentage);
+                buttonsGrid.AlignTop(0, null);
+
+                containerGrid.SetRelativeBoundsHeight(1f - (float)tabHeaderPercentage);
+                containerGrid.AlignBottom(0, null);
+            }
+            else if (tabStripPlacement == Dock.Left)
+            {
+                buttonsGrid.SetRelativeBoundsWidth(0f);
+                // With Dock.Left the strip is a fixed tabHeaderSize wide and ends 24 points above
+                // the container's bottom. The container is offset by that same width.
+                buttonsGrid.SetBounds(containerGrid.Bounds.Left, null, tabHeaderSize, null, containerGrid.Bounds.Bottom - UIUtilities.FromPoints(24));
+                buttonsGrid.Alignment = ContentAlignment.MiddleCenter;
+                containerGrid.SetBounds(tabHeaderSize, null, 0, null, 1f);
+                Alignment = ContentAlignment.BottomCenter;
+                
+            }
+            else if (tabStripPlacement == Dock.Right)
+            {
+                buttonsGrid.SetRelativeBoundsWidth((float)tabHeaderPercentage, null);
+                buttonsGrid.AlignRight(0, null);
+
+                containerGrid.SetRelativeBoundsWidth(1f - (float)tabHeaderPercentage, null);
+                containerGrid.AlignLeft(0, null);
+            }
+        }
+
+        public TabControl() : base()
+        {
+            buttonsGrid = new Grid();
+            buttonsGrid.SetRelativeBoundsHeight((float)tabHeaderPercentage);
+            buttonsGrid.AlignBottom(0, null);
+            AddChild(buttonsGrid);
+
+            // Six columns are made up front; AddTab takes the column at tabs.Count, so a seventh
+            // tab would index past them.
+            for (var i = 0; i < 6; i++)
+            {
+                buttonsGrid.AddColumnDefinition(100, UnitType.Percent, 0);
+            }
+
+            containerGrid = new Grid();
+            containerGrid.SetRelativeBoundsHeight(1f - (float)tabHeaderPercentage);
+            containerGrid.AlignTop(0, null);
+            AddChild(containerGrid);
+        }
+
+        internal void RemoveTab(TabItem tabItem)
+        {
+            // Assumes the tab is present; IndexOf returns -1 otherwise, and RemoveAt then throws.
+            // Later tabs keep their old Index values.
+            var index = tabs.IndexOf(tabItem);
+            tabs.RemoveAt(index);
+            containerGrid.Controls.RemoveRange(index, 1);
+            buttonsGrid.Controls.RemoveRange(index,1);
+        }
+
+        internal void AddTab(string header, UIControl control)
+        {
+            var tabItem = new TabItem();
+            tabItem.Text = header;
+            tabItem.Control = control;
+            tabItem.Index = tabs.Count;
+            tabItem.Pressed += (sender, e) =>
+            {
+                SetSelectedTab(tabItem.Index);
+            };
+            var column = buttonsGrid.ColumnDefinitions[tabs.Count];
+            tabs.Add(tabItem);
+            // Each new column's size is 200 divided by the new tab count, e.g. the third tab's
+            // column gets 66. Columns added earlier keep their sizes.
+            column.Size = 200/ tabs.Count;
+            buttonsGrid.AddChild(tabItem);
+            containerGrid.AddChild(control);
+        }
+
+        public void RefreshTabs()
+        {
+            IsDirty = true;
+            for (var i = 0; i < tabs.Count; i++) 
+            {
+                var tabItem = tabs[i];
+                // Only the content whose Index matches is visible; an out-of-range index hides
+                // every tab.
+                tabItem.Control.Visible = tabItem.Index == selectedTabIndex;
+            }
+        }
+
+        public void SetSelectedTab(int p)
+        {
+            selectedTabIndex = p;
+            RefreshTabs();
+            SelectedTabChanged(this, EventArgs.Empty);
+        }
+
+        protected override void OnBoundsChanged()
+        {
+            UpdateTabStripPlacement();
+
+            base.OnBoundsChanged();
+        }
+
+        public override void Render(RenderingContext context)
+        {
+            // Clears the whole back buffer before drawing the children, not just this control's
+            // bounds.
+            context.Graphics.GraphicsDevice.Clear(new Color(248, 248, 248, 255));
+            base.Render(context);
+        }
+
+        public int SelectedTabIndex
+        {
+            set
+            {
+                SetSelectedTab(value);
+            }
+        }
+    }
+}

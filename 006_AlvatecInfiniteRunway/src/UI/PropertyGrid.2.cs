@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Alvatec.Framework;
+
+namespace Alvatec.InfiniteRunway.UI
+{
+    /// <summary>
+    /// Scrolling list built by reflection from the properties of SelectedObject that carry a
+    /// PropertyNameAttribute in the current Category.
+    /// </summary>
+    public class PropertyGrid : ScrollViewer
+    {
+        List<PropertyItemControl> controls = new List<PropertyItemControl>();
+        Grid grid;
+        Canvas canvas;
+        public int ItemHeight = 85;
+        bool hideSeparatorLines;
+        object selectedObject;
+        string category;
+
+        public event EventHandler<PropertyGridItemEventArgs> AddingItem;
+        /// <summary>
+        /// Every setter rebuilds the whole grid, so setting several of these triggers a rebuild
+        /// each time.
+        /// </summary>
+        public bool HideSeparatorLines
+        {
+            set
+            {
+                hideSeparatorLines = value;
+                CreateProperties();
+            }
+        }
+
+        public object SelectedObject
+        {
+            set
+            {
+                selectedObject = value;
+                CreateProperties();
+            }
+        }
+
+        public override void Render(RenderingContext context)
+        {
+            base.Render(context);
+        }
+
+        public event EventHandler<PropertyGridItemEventArgs> CanAddEnumItem;
+
+        public override void Update(float p)
+        {
+            base.Update(p);
+        }
+
+        void CreateProperties()
+        {
+            if (selectedObject == null)
+                return;
+
+            var hideE = new PropertyGridItemEventArgs(selectedObject);
+            // Subscribers return, through Item, the property names to hide. Without a handler
+            // hideItem is whatever the event args default to, and the Contains call below depends
+            // on that.
+            if(AddingItem != null)
+                AddingItem(selectedObject, hideE);
+            var hideItem = hideE.Item;
+
+            var canAddE = new PropertyGridItemEventArgs(this);
+            if(CanAddEnumItem != null)
+                CanAddEnumItem(selectedObject, canAddE);
+
+
+            var list = new List<SortableItem>();
+            var propertyList = selectedObject.GetType().GetProperties()
+                .Where(x => !hideItem.Contains(x.Name))
+                .Where(x => x.GetCustomAttributes(typeof(PropertyNameAttribute), true).Length > 0 && ((PropertyNameAttribute)x.GetCustomAttributes(typeof(PropertyNameAttribute), true)[0]).Category == category)
+                .ToList();
+
+            propertyList = propertyList.Where(x => ((PropertyNameAttribute)x.GetCustomAttributes(typeof(PropertyNameAttribute), true)[0]).CanShow).ToList();
+
+            foreach (var x in propertyList)
+            {
+                var item = new SortableItem();
+                item.Property = x;
+                item.NameAttribute = (PropertyNameAttribute)x.GetCustomAttributes(typeof(PropertyNameAttribute), true)[0];
+                item.ConverterAttribute = ((ValueConverterAttribute[])x.GetCustomAttributes(typeof(ValueConverterAttribute), true)).FirstOrDefault();
+
+                list.Add(item);
+            }
+
+            var properties = list
+                .OrderBy(x => x.NameAttribute.Index)
+                .ToList();
+
+            // The body does not use property. It rebuilds every row once per property, and only
+            // the last pass remains, disposing the previous controls each time.
+            foreach (var property in properties)
+            {
+                if (canvas != null)
+                    canvas.Children.Clear();
+                foreach(var ctrl in controls)
+                    ctrl.Dispose();
+                controls.Clear();
+                grid = new Grid();
+                canvas = new Canvas();
+                grid.ColumnWidth = new String[] { "*" };
+                grid.RowHeight = new string[properties.Count()];
+
+                int i = 0;
+                foreach (var item in properties)
+                {
+                    AddProperty(item.NameAttribute.Name, 
+                                item.NameAttribute.Description, 
+                                item.ConverterAttribute == null 
+                                 ? null 
+                                 : item.ConverterAttribute.Type, 
+                                item.Property, 
+                                item.NameAttribute.EnableWarning, 
+                                item.NameAttribute.DisableWarning);
+                    // No separator after the last row.
+                    if (i < properties.Count - 1)
+                    {
+                        var separator = new Grid()
+                        {
+                            Height = hideSeparatorLines ? 0 : 1,
+                            ControlVAlignment = VAlignment.Bottom,
+                            Background = Colors.GHOSTWHITE
+                        }.Place(0, i);
+                        canvas.Children.Add(separator);
+                    }
+                    i++;
+                }
+
+                // The bottom margin of one row height leaves room so the last item can scroll
+                // clear.
+                grid.Margin = new Thickness(0, 0, 0, ItemHeight);
+                Control = new Grid() { ControlHAlignment = HAlignment.Stretch }.AddProperty(Grid.MarginProperty, new Thickness(0, 10, 0, 0)).Add(grid).Add(canvas);
+            }
+        }
+
+        public PropertyGrid()
+        {
+            ControlVAlignment = VAlignment.Stretch;
+            ControlHAlignment = HAlignment.Stretch;
+            Background = Colors.PINK_LIGHT;
+            ScrollMode = ScrollingMode.VerticalOnly;
+        }
+
+        /// <summary>
+        /// Adds one row control bound to selectedObject, and keeps it in controls so it can be
+        /// disposed.
+        /// </summary>
+        void AddProperty(string name, string desc, Type valueConverterType, PropertyInfo property, string enableWarning, string disableWarning)
+        {
+            var control = new PropertyItemControl(this, controls.Count)
+            {
+                DataModel = new PropertyItemDataModel()
+                {
+                    Name = name,
+                    Description = desc,
+                    ValueConverter = valueConverterType,
+                    Property = property,
+                    Instance = selectedObject,
+                    EnableWarning = enableWarning,
+                    DisableWarning = disableWarning
+                },
+                Height = ItemHeight
+            };
+            grid.Children.Add(control);
+            controls.Add(control);
+        }
+
+        public string Category { set{ category = value; CreateProperties(); } }
+
+        public override void Dispose()
+        {
+            if (canvas != null)
+                canvas.Dispose();
+            foreach (var control in controls)
+            {
+                control.Dispose();
+            }
+            controls.Clear();
+            base.Dispose();
+        }
+
+        class SortableItem
+        {
+            PropertyInfo property;
+            PropertyNameAttribute nameAttribute;
+            ValueConverterAttribute converterAttribute;
+
+            public PropertyInfo Property{ get{ return property; } set{ property = value; } }
+            public PropertyNameAttribute NameAttribute{ get{ return nameAttribute; } set{ nameAttribute = value; } }
+            public ValueConverterAttribute ConverterAttribute{ get{ return converterAttribute; } set{ converterAttribute = value; } }
+        }
+    }
+
+}

@@ -1,0 +1,202 @@
+using Alvatec.Content;
+using Alvatec.Framework;
+using Alvatec.Graphics;
+using Alvatec.InfiniteRunway.VirtualReality;
+using Microsoft.Xna.Framework;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace Alvatec.InfiniteRunway
+{
+    public enum ScalingType
+    {
+        LetterBox,
+        Fit
+    };
+
+    public static class UIUtils
+    {
+        /// <summary>
+        /// A value of -1 means no reference DPI is set, and tablet detection falls back to screen
+        /// size in pixels.
+        /// </summary>
+        public static float ReferenceDPI = -1;
+
+        private static float ratioX = 1;
+        private static float ratioY = 1;
+        private static float ratioXY = 1;
+        private static int lastWidth = -1;
+        private static int lastHeight = -1;
+        private static ScalingType scalingType;
+        public static bool IsTablet
+        {
+            get
+            {
+                if (ReferenceDPI == -1)
+                {
+                    // For example, a 1024x600 screen counts as a tablet and an 800x600 screen does
+                    // not.
+                    return UIConfiguration.ScreenWidth >= 900 && UIConfiguration.ScreenHeight >= 550;
+                }
+                else
+                {
+                    var workingDpi = Math.Max(GraphicsSettings.Shared.ScreenHorizontalDpi, GraphicsSettings.Shared.ScreenVerticalDpi);
+                    return workingDpi >= ReferenceDPI;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The smaller of the two axis ratios becomes ratioXY, so uniform scaling never overflows
+        /// either axis.
+        /// </summary>
+        private static void RefreshRatio()
+        {
+            // lastWidth and lastHeight are compared here but not assigned in this method.
+            if (lastWidth != UIConfiguration.ScreenWidth ||
+                lastHeight != UIConfiguration.ScreenHeight)
+            {
+                ratioX = UIConfiguration.ScreenWidth / (float)UIConfiguration.SuggestedUIWidth;
+                ratioY = UIConfiguration.ScreenHeight / (float)UIConfiguration.SuggestedUIHeight;
+
+                if (ratioX > ratioY)
+                {
+                    ratioXY = ratioY;
+                }
+                else
+                {
+                    ratioXY = ratioX;
+                }
+            }
+        }
+
+        /// <summary>
+        /// When str is longer than length, it is cut so that the added "..." makes it exactly
+        /// length characters. For example, 10 characters at length 8 become 5 characters plus
+        /// "...".
+        /// </summary>
+        internal static void TrimString(StringBuilder str, int length)
+        {
+            if (str.Length > length)
+            {
+                while (str.Length > length - 3)
+                    str.Remove(str.Length - 1, 1);
+
+                str.Append("...");
+            }
+        }
+
+        /// <summary>
+        /// Shrinks toFit to fit inside bounds while keeping its aspect ratio. It never enlarges it,
+        /// and it leaves the position alone.
+        /// </summary>
+        internal static void FitInBounds(ref Rectangle toFit, Rectangle bounds)
+        {
+            if (toFit.Width > bounds.Width)
+            {
+                // A toFit of 200x100 in 150-wide bounds becomes 150x75. The cast drops the
+                // fractional part.
+                toFit.Height = (int)(bounds.Width * (toFit.Height / (float)toFit.Width));
+                toFit.Width = bounds.Width;
+            }
+
+            if (toFit.Height > bounds.Height)
+            {
+                toFit.Width = (int)(bounds.Height * (toFit.Width / (float)toFit.Height));
+                toFit.Height = bounds.Height;
+            }
+        }
+
+        /// <summary>
+        /// Draws image centered in bounds. Tint priority: disabled beats finger-down, which beats
+        /// the foreground color.
+        /// </summary>
+        internal static void DrawImage(RenderingContext context, Rectangle bounds, Microsoft.Xna.Framework.Graphics.Texture2D image, bool preserveImageAspectRatio, float imageScale, bool enabled, bool isChecked, bool fingerDown, ref Color foregroundColor, ref Color disabledForegroundColor)
+        {
+            RefreshRatio();
+
+            if (image == null)
+                return;
+
+            // The context color is saved here so the tint does not leak into later draws. It is
+            // restored at the end.
+            var originalColor = context.Color;
+
+            if (isChecked)
+            {
+                context.Color = Color.Black;
+            }
+
+            if (image != null)
+            {
+
+                var imageRect = new Rectangle();
+
+                if (fingerDown)
+                    context.Color = Color.OrangeRed;
+                else
+                    context.Color = foregroundColor;
+
+                if (!enabled)
+                    context.Color = disabledForegroundColor;
+
+                var width = 0;
+                var height = 0;
+
+                // When preserveImageAspectRatio is false the ratio stays 0, so the computed size
+                // is 0x0.
+                var ratio = 0.0f;
+
+                if (preserveImageAspectRatio)
+                {
+                    // The longer image side is scaled to the matching side of bounds. For example,
+                    // a 64x32 image in 100-wide bounds gets ratio 1.5625 and is drawn 100x50.
+                    if (image.Width > image.Height)
+                        ratio = bounds.Width / (float)image.Width;
+                    else
+                        ratio = bounds.Height / (float)image.Height;
+                }
+
+                width = (int)(image.Width * ratio);
+                height = (int)(image.Height * ratio);
+
+                width = (int)(width * imageScale);
+                height = (int)(height * imageScale);
+
+                imageRect.X = bounds.X + bounds.Width / 2 - width / 2;
+                imageRect.Y = bounds.Y + bounds.Height / 2 - height / 2;
+                imageRect.Width = width;
+                imageRect.Height = height;
+
+                context.DrawTexture(image, imageRect);
+            }
+
+            context.Color = originalColor;
+            return;
+        }
+
+        public static ScalingType ScalingType
+        {
+            set
+            {
+                scalingType = value;
+                // Fit mode makes the screen size equal the suggested UI size, so both ratios come
+                // out as 1.
+                if (scalingType == ScalingType.Fit)
+                {
+                    UIConfiguration.ScreenWidth = UIConfiguration.SuggestedUIWidth;
+                    UIConfiguration.ScreenHeight = UIConfiguration.SuggestedUIHeight;
+                }
+            }
+        }
+
+        public static Color[] ProcedureColors;
+        internal static void SetButtonStyle(Button button)
+        {
+            button.BackgroundColor = Color.Transparent;
+            button.ForegroundColor = GameBrightnessProvider.Shared.HighlightColor;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Alvatec.InfiniteRunway
+{
+	/// <summary>
+	/// Declares no members.
+	/// </summary>
+	public class UserGroups
+	{
+	}
+}

@@ -1,0 +1,28 @@
+using System;
+
+namespace Alvatec.InfiniteRunway.Weather
+{
+    // Wind - Can NOT be derived to avoid duplicate code	
+    [Serializable]	// Need for xml serialization
+    public class Wind
+    {
+        /// <summary>
+        /// Each field starts with an empty instance so it is never null until a setter replaces it.
+        /// </summary>
+        private WindDir m_direction = new WindDir();	// direction
+        private WindDir m_varDirBeg = new WindDir();	// variable wind direction begin
+        private WindDir m_varDirEnd = new WindDir();	// variable wind direction end
+        private WindSpeed m_speed = new WindSpeed();	// wind speed
+        private WindSpeed m_gust = new WindSpeed();	// wind gust
+
+        public Wind()
+        {
+        }
+
+        public WindDir Direction { set { m_direction = value; } }
+        public WindDir VarDirBeg { set { m_varDirBeg = value; } }
+        public WindDir VarDirEnd { set { m_varDirEnd = value; } }
+        public WindSpeed Speed { set { m_speed = value; } }
+        public WindSpeed Gust { set { m_gust = value; } }
+    };
+}

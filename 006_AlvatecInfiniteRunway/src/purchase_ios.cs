@@ -1,0 +1,8 @@
+using ObjCRuntime;
+using StoreKit;
+using Foundation;
+using Microsoft.Xna.Framework;
+
+namespace Alvatec.InfiniteRunway
+{
+}

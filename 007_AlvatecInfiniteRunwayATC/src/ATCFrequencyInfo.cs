@@ -1,0 +1,82 @@
+using System;
+using System.Runtime.Serialization;
+using Alvatec.InfiniteRunway.Common;
+using Lidgren.Network;
+using ProtoBuf;
+
+namespace Alvatec.InfiniteRunway.ATC
+{
+    /// <summary>
+    /// Only the first six members carry contract attributes, so FacilityCode, Type, Longitude and
+    /// Latitude exist only on the local side and are never sent over the wire.
+    /// </summary>
+    [DataContract]
+    [ProtoContract()]
+    public class ATCFrequencyInfo
+    {
+        private Guid _frequencyId;
+        private Guid _userId;
+        private string _username;
+        private float _rating;
+        private WorldEntity _entity;
+        private string _facilityCode;
+        private ATCEntityType _type;
+        private double _longitude;
+        private double _latitude;
+
+        [DataMember]
+        [ProtoMember(1)]
+        public Guid FrequencyID
+        {
+            set { _frequencyId = value; }
+        }
+        [DataMember]
+        [ProtoMember(2)]
+        public Guid UserID
+        {
+            set { _userId = value; }
+        }
+        [DataMember]
+        [ProtoMember(3)]
+        public string Username
+        {
+            set { _username = value; }
+        }
+        [DataMember]
+        [ProtoMember(4)]
+        public DateTime StartTimeUTC { get; set; }
+        [DataMember]
+        [ProtoMember(5)]
+        public float Rating
+        {
+            set { _rating = value; }
+        }
+        [DataMember]
+        [ProtoMember(6)]
+        public WorldEntity Entity
+        {
+            set { _entity = value; }
+        }
+
+        /// <summary>
+        /// Has no DataMember or ProtoMember, so neither serializer writes this value; a received
+        /// instance always keeps the default.
+        /// </summary>
+        public string FacilityCode
+        {
+            set { _facilityCode = value; }
+        }
+        public ATCEntityType Type
+        {
+            set { _type = value; }
+        }
+        public double Longitude
+        {
+            set { _longitude = value; }
+        }
+        public double Latitude
+        {
+            set { _latitude = value; }
+        }
+    }
+}

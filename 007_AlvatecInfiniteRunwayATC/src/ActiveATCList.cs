@@ -1,0 +1,31 @@
+using ProtoBuf;
+using System.Xml.Serialization;
+using System.Runtime.Serialization;
+
+namespace Alvatec.InfiniteRunway.ATC
+{
+	/// <summary>
+	/// Lists controllers as world entities; ActiveATCList2 carries their frequencies instead.
+	/// </summary>
+	[DataContract]
+	[ProtoContract]
+	public class ActiveATCList : PacketBase
+	{
+		[DataMember]
+		[ProtoMember(1)]
+		public WorldEntity[] Entities { get; set; }
+	}
+
+	[DataContract]
+	[ProtoContract]
+	public class ActiveATCList2 : PacketBase
+	{
+		/// <summary>
+		/// A separate packet type rather than a new member, so peers reading ActiveATCList are not
+		/// affected.
+		/// </summary>
+		[DataMember]
+		[ProtoMember(1)]
+		public ATCFrequencyInfo[] Frequencies { get; set; }
+	}
+}

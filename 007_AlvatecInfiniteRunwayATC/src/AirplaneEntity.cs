@@ -1,0 +1,38 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Alvatec.InfiniteRunway.ATC
+{
+	/// <summary>
+	/// Members start at Order 100 so they sort after the WorldEntity members.
+	/// </summary>
+	[DataContract]
+	public class AirplaneEntity : WorldEntity
+	{
+		Guid aircraftID, liveryID, flightID;
+		int grade;
+		string virtualOrganization;
+
+		[DataMember (Order = 100)]
+		public Guid AircraftID { get { return aircraftID; } set { aircraftID = value; } }
+
+		[DataMember (Order = 101)]
+		public Guid LiveryID { get { return liveryID; } set { liveryID = value; } }
+
+		[DataMember (Order = 102)]
+		public Guid FlightID { get { return flightID; } set { flightID = value; } }
+
+		[DataMember (Order = 103)]
+		public int Grade { get { return grade; } set { grade = value; } }
+
+		[DataMember (Order = 104)]
+		public string VirtualOrganization { get { return virtualOrganization; } set { virtualOrganization = value; } }
+
+		/// <summary>
+		/// Currently a no-op; the report is ignored.
+		/// </summary>
+		public void SendPositionReport (PacketBase report)
+		{
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace Alvatec.InfiniteRunway.ATC
+{
+	public class PongReceivedEventArgs : EventArgs
+	{
+		/// <summary>
+		/// Carries the reply to a ping, raised once per Pong packet.
+		/// </summary>
+		public Pong Packet { set; private get; }
+
+		public PongReceivedEventArgs() { }
+	}
+
+	public class LiveStatisticsReceivedEventArgs : EventArgs
+	{
+		public LiveStatisticsResponse Packet { set; private get; }
+
+		public LiveStatisticsReceivedEventArgs() { }
+	}
+}

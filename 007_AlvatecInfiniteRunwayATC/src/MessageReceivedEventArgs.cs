@@ -1,0 +1,26 @@
+using System;
+
+namespace Alvatec.InfiniteRunway.ATC
+{
+	public class ATCMessageReceivedEventArgs: EventArgs
+	{
+		/// <summary>
+		/// Emitter and Receiver are world entities, so either side may be a controller or an
+		/// aircraft.
+		/// </summary>
+		public MessageBase Message { set; private get; }
+		public WorldEntity Emitter { set; private get; }
+		public WorldEntity Receiver { set; private get; }
+
+		public ATCMessageReceivedEventArgs() { }
+	}
+
+	public class ATCMessageSentEventArgs: EventArgs
+	{
+		public MessageBase Message { set; private get; }
+		public WorldEntity Emitter { set; private get; }
+		public WorldEntity Receiver { set; private get; }
+
+		public ATCMessageSentEventArgs() { }
+	}
+}

@@ -1,0 +1,19 @@
+using System.Runtime.Serialization;
+using ProtoBuf;
+
+namespace Alvatec.InfiniteRunway.ATC
+{
+	/// <summary>
+	/// Tag 1 is scoped to this subtype.
+	/// </summary>
+	[DataContract]
+	[ProtoContract]
+	public class TextMessage : PacketBase
+	{
+		string text;
+
+		[DataMember]
+		[ProtoMember (1)]
+		public string Text { get { return text; } set { text = value; } }
+	}
+}

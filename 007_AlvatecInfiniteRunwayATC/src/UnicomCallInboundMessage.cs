@@ -1,0 +1,42 @@
+using System.Runtime.Serialization;
+using ProtoBuf;
+
+namespace Alvatec.InfiniteRunway.ATC
+{
+    /// <summary>
+    /// Unicom inbound call; unlike most Unicom messages here, its Visibility is Private only.
+    /// </summary>
+    [ProtoContract]
+    [MessageMetadata(ATCEntityType.Unicom)]
+    [DataContract]
+    public class UnicomCallInboundMessage : ATCMessage
+    {
+        /// <summary>
+        /// Protobuf field 1 has no public getter, so other code can set the position but cannot
+        /// read it back.
+        /// </summary>
+        [ProtoMember(1)]
+        public string AirplanePosition { private get; set; }
+
+
+        public UnicomCallInboundMessage()
+        {
+        }
+
+        public override MessageVisibilitySelection Visibility
+        {
+            get { return MessageVisibilitySelection.Private; }
+        }
+
+        public override void UpdateMessageOptions() { }
+
+        public override void Sending()
+        {
+        }
+
+        private void UpdatePosition()
+        {
+        }
+
+    }
+}

@@ -1,0 +1,27 @@
+using System.Runtime.Serialization;
+using ProtoBuf;
+
+namespace Alvatec.InfiniteRunway.ATC
+{
+    /// <summary>
+    /// Unicom clear-of-runway call; Visibility is PublicAndPrivate, so it can be delivered both
+    /// publicly and privately.
+    /// </summary>
+    [ProtoContract]
+    [MessageMetadata(ATCEntityType.Unicom)]
+    [DataContract]
+    public class UnicomClearOfRunwayMessage : ATCMessage
+    {
+        public UnicomClearOfRunwayMessage()
+        {
+        }
+
+        public override MessageVisibilitySelection Visibility
+        {
+            get { return MessageVisibilitySelection.PublicAndPrivate; }
+        }
+
+        public override void UpdateMessageOptions() { }
+
+    }
+}

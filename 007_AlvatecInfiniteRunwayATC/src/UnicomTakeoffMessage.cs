@@ -1,0 +1,28 @@
+using System.Runtime.Serialization;
+using ProtoBuf;
+
+
+namespace Alvatec.InfiniteRunway.ATC
+{
+    /// <summary>
+    /// Unicom takeoff call; Visibility is PublicAndPrivate, so it can be delivered both publicly
+    /// and privately.
+    /// </summary>
+    [ProtoContract]
+    [MessageMetadata(ATCEntityType.Unicom)]
+    [DataContract]
+    public class UnicomTakeoffMessage : ATCMessage
+    {
+
+        public UnicomTakeoffMessage()
+        {
+        }
+
+        public override MessageVisibilitySelection Visibility
+        {
+            get { return MessageVisibilitySelection.PublicAndPrivate; }
+        }
+
+        public override void UpdateMessageOptions() { }
+    }
+}
