@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
+using LibNoise.Xna.Generator;
 
 namespace Alvatec.InfiniteRunway
 {
