@@ -44,9 +44,9 @@ namespace Alvatec.Framework
             {
                 var elements = new[]
                 {
-                    new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0, 0),
-                    new VertexElement(12, VertexElementFormat.Color, VertexElementUsage.Color, 0, 0),
-                    new VertexElement(16, VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0, 0),
+                    new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0),
+                    new VertexElement(12, VertexElementFormat.Color, VertexElementUsage.Color, 0),
+                    new VertexElement(16, VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0),
                 };
                 VertexDeclaration = new VertexDeclaration(elements);
             }

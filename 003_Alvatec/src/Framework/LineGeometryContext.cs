@@ -54,12 +54,12 @@ namespace Alvatec.Framework
             /// Vector4 texture coordinate at offset 36.
             /// </summary>
             public static readonly VertexDeclaration VertexDeclaration = new VertexDeclaration(
-                new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0, 0),
-                new VertexElement(12, VertexElementFormat.Vector3, VertexElementUsage.Position, 1, 0),
-                new VertexElement(24, VertexElementFormat.Vector3, VertexElementUsage.Position, 2, 0),
-                new VertexElement(36, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 0, 0),
-                new VertexElement(52, VertexElementFormat.Color, VertexElementUsage.Color, 0, 0),
-                new VertexElement(56, VertexElementFormat.Color, VertexElementUsage.Color, 1, 0));
+                new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0),
+                new VertexElement(12, VertexElementFormat.Vector3, VertexElementUsage.Position, 1),
+                new VertexElement(24, VertexElementFormat.Vector3, VertexElementUsage.Position, 2),
+                new VertexElement(36, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 0),
+                new VertexElement(52, VertexElementFormat.Color, VertexElementUsage.Color, 0),
+                new VertexElement(56, VertexElementFormat.Color, VertexElementUsage.Color, 1));
             VertexDeclaration IVertexType.VertexDeclaration
             {
                 get { return VertexDeclaration; }

@@ -14,6 +14,7 @@ namespace Alvatec.Framework
         public const double PiOver2 = Math.PI / 2.0d;
         public const double PiOver4 = Math.PI / 4.0d;
         public const double TwoPi = Math.PI * 2.0d;
+        public const double PI = Math.PI;
 
         /// <summary>
         /// value1 gets weight 1 - amount1 - amount2, value2 gets amount1 and value3 gets amount2.
@@ -162,6 +163,54 @@ namespace Alvatec.Framework
             else if (angle > Pi)
                 angle -= Math.PI * 2;
             return angle;
+        }
+
+        /// <summary>
+        /// World position to screen, as XNA's Viewport.Project: X and Y in viewport pixels (Y
+        /// down), Z the depth in MinDepth..MaxDepth; Z above MaxDepth means behind the camera.
+        /// </summary>
+        public static Vector3D Project(Microsoft.Xna.Framework.Graphics.Viewport viewport, Vector3D source, MatrixD projection, MatrixD view, MatrixD world)
+        {
+            MatrixD matrix = world * view * projection;
+            Vector3D vector = Vector3D.Transform(source, matrix);
+            double w = source.X * matrix.M14 + source.Y * matrix.M24 + source.Z * matrix.M34 + matrix.M44;
+            vector /= w;
+            vector.X = (vector.X + 1.0) * 0.5 * viewport.Width + viewport.X;
+            vector.Y = (-vector.Y + 1.0) * 0.5 * viewport.Height + viewport.Y;
+            vector.Z = vector.Z * (viewport.MaxDepth - viewport.MinDepth) + viewport.MinDepth;
+            return vector;
+        }
+
+        /// <summary>
+        /// Inverse of Project for a viewport given by its rectangle and depth range.
+        /// </summary>
+        public static Vector3D Unproject(Vector3D source, MatrixD projection, MatrixD view, MatrixD world, double x, double y, double width, double height, double minDepth, double maxDepth)
+        {
+            MatrixD matrix = MatrixD.Invert(world * view * projection);
+            source.X = (source.X - x) / width * 2.0 - 1.0;
+            source.Y = -((source.Y - y) / height * 2.0 - 1.0);
+            source.Z = (source.Z - minDepth) / (maxDepth - minDepth);
+            Vector3D vector = Vector3D.Transform(source, matrix);
+            double w = source.X * matrix.M14 + source.Y * matrix.M24 + source.Z * matrix.M34 + matrix.M44;
+            return vector / w;
+        }
+
+        /// <summary>
+        /// Even-odd test of the point (x, y) against a polygon stored as latitude, longitude pairs:
+        /// x is compared with the longitudes and y with the latitudes.
+        /// </summary>
+        public static bool PointInCoordinatesPolygon(double[] coordinates, double x, double y)
+        {
+            bool inside = false;
+            int count = coordinates.Length / 2;
+            for (int i = 0, j = count - 1; i < count; j = i++)
+            {
+                double yi = coordinates[i * 2], xi = coordinates[i * 2 + 1];
+                double yj = coordinates[j * 2], xj = coordinates[j * 2 + 1];
+                if ((yi > y) != (yj > y) && x < (xj - xi) * (y - yi) / (yj - yi) + xi)
+                    inside = !inside;
+            }
+            return inside;
         }
 
         #region Collide Methods

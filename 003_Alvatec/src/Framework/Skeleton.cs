@@ -107,7 +107,7 @@ namespace Alvatec.Framework
 				
 				nodeChanged[i] = false;
 				
-				int parentIndex = model.Bones[i].Parent;
+				int parentIndex = model.Bones[i].Parent?.Index ?? -1;
 				
 				if (pivotTransforms != null) {
 				
@@ -313,7 +313,7 @@ namespace Alvatec.Framework
 
 			for (int i = boneIndex + 1; i < boneCount; i++) {
 				
-				if (model.Bones[i].Parent == boneIndex) {
+				if (model.Bones[i].Parent?.Index == boneIndex) {
 					TouchHierarchy(i);
 				}
 			}

@@ -53,7 +53,7 @@ namespace Alvatec.InfiniteRunway
 				VertexElement[] tmp = new VertexElement[count + declaration.Elements.Length];
 				Array.Copy(elements, tmp, count);
 				Array.Copy(declaration.Elements, 0, tmp, count, declaration.Elements.Length);
-				callDeclaration = new VertexDeclaration(device, tmp);
+				callDeclaration = new VertexDeclaration(tmp);
 				declarations[n] = callDeclaration;
 			}
 

@@ -1,10 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using BEPUphysics;
-using BEPUphysics.Collidables;
-using BEPUphysics.CollisionTests;
-using BEPUphysics.Entities.Prefabs;
 
 using Alvatec.Framework;
 using Alvatec.Framework.Terrain;

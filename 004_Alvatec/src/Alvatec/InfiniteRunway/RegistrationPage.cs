@@ -1,8 +1,5 @@
 using System;
 using Microsoft.Xna.Framework.GamerServices;
-using BEPUphysics;
-using BEPUphysics.Entities.Prefabs;
-using BEPUphysics.MathExtensions;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;

@@ -1018,10 +1018,10 @@ namespace Alvatec.InfiniteRunway
 
             public static readonly VertexDeclaration VertexDeclaration = new VertexDeclaration(new VertexElement[]
             {
-                new VertexElement(0, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 1, 1),
-                new VertexElement(16, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 2, 1),
-                new VertexElement(32, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 3, 1),
-                new VertexElement(48, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 4, 1),
+                new VertexElement(0, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 1),
+                new VertexElement(16, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 2),
+                new VertexElement(32, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 3),
+                new VertexElement(48, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 4),
             });
         }
 
@@ -1041,13 +1041,13 @@ namespace Alvatec.InfiniteRunway
 
             public static readonly VertexDeclaration VertexDeclaration = new VertexDeclaration(new VertexElement[]
             {
-                new VertexElement(0, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 1, 1),
-                new VertexElement(16, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 2, 1),
-                new VertexElement(32, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 3, 1),
-                new VertexElement(48, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 4, 1),
-                new VertexElement(64, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 5, 1),
-                new VertexElement(76, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 6, 1),
-                new VertexElement(88, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 7, 1),
+                new VertexElement(0, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 1),
+                new VertexElement(16, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 2),
+                new VertexElement(32, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 3),
+                new VertexElement(48, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 4),
+                new VertexElement(64, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 5),
+                new VertexElement(76, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 6),
+                new VertexElement(88, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 7),
             });
         }
 
@@ -1067,13 +1067,13 @@ namespace Alvatec.InfiniteRunway
 
             public static readonly VertexDeclaration VertexDeclaration = new VertexDeclaration(new VertexElement[]
             {
-                new VertexElement(0, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 1, 1),
-                new VertexElement(16, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 2, 1),
-                new VertexElement(32, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 3, 1),
-                new VertexElement(48, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 4, 1),
-                new VertexElement(64, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 5, 1),
-                new VertexElement(80, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 6, 1),
-                new VertexElement(92, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 7, 1),
+                new VertexElement(0, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 1),
+                new VertexElement(16, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 2),
+                new VertexElement(32, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 3),
+                new VertexElement(48, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 4),
+                new VertexElement(64, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 5),
+                new VertexElement(80, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 6),
+                new VertexElement(92, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 7),
             });
         }
 
@@ -1096,16 +1096,16 @@ namespace Alvatec.InfiniteRunway
 
             public static readonly VertexDeclaration VertexDeclaration = new VertexDeclaration(new VertexElement[]
             {
-                new VertexElement(0, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 1, 1),
-                new VertexElement(16, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 2, 1),
-                new VertexElement(32, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 3, 1),
-                new VertexElement(48, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 4, 1),
-                new VertexElement(64, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 5, 1),
-                new VertexElement(80, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 6, 1),
-                new VertexElement(92, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 7, 1),
-                new VertexElement(104, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 8, 1),
-                new VertexElement(116, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 9, 1),
-                new VertexElement(128, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 10, 1),
+                new VertexElement(0, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 1),
+                new VertexElement(16, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 2),
+                new VertexElement(32, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 3),
+                new VertexElement(48, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 4),
+                new VertexElement(64, VertexElementFormat.Vector4, VertexElementUsage.TextureCoordinate, 5),
+                new VertexElement(80, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 6),
+                new VertexElement(92, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 7),
+                new VertexElement(104, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 8),
+                new VertexElement(116, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 9),
+                new VertexElement(128, VertexElementFormat.Vector3, VertexElementUsage.TextureCoordinate, 10),
             });
         }
 

@@ -85,7 +85,7 @@ namespace Alvatec.InfiniteRunway
                 // lists, so they are never drawn or counted.
                 if (!model.MeshNames[i].ToLower().Contains("placeholder"))
                 {
-                    ref ModelMesh mesh = ref model.Meshes[i];
+                    ModelMesh mesh = model.Meshes[i];
                     for (int partIndex = mesh.PartStart; partIndex < mesh.PartEnd; partIndex++)
                     {
                         // cleanPartCount is not reset here, so calling Load twice without Destroy
@@ -224,8 +224,8 @@ namespace Alvatec.InfiniteRunway
         public void SetMeshTransparency(int modelInstanceId, int boneIndex, float transparency)
         {
             // The bone must own a mesh; MeshIndex is used directly as an index into Meshes.
-            ref ModelBone bone = ref model.Bones[boneIndex];
-            ref ModelMesh mesh = ref model.Meshes[bone.MeshIndex];
+            ModelBone bone = model.Bones[boneIndex];
+            ModelMesh mesh = model.Meshes[bone.MeshIndex];
 
             for (int partIndex = mesh.PartStart; partIndex < mesh.PartEnd; partIndex++)
             {
@@ -245,9 +245,9 @@ namespace Alvatec.InfiniteRunway
             // Walks up to the root, multiplying child before parent, so the result maps bone space
             // to model space in XNA row-vector order.
             Matrix boneTransform = model.BoneTransforms[boneIndex];
-            while (model.Bones[boneIndex].Parent != -1)
+            while (model.Bones[boneIndex].Parent != null)
             {
-                boneIndex = model.Bones[boneIndex].Parent;
+                boneIndex = model.Bones[boneIndex].Parent.Index;
                 boneTransform = boneTransform * model.BoneTransforms[boneIndex];
             }
             return boneTransform;
@@ -255,8 +255,8 @@ namespace Alvatec.InfiniteRunway
         //============================================================================================
         public void SetInstrumentMaterial(int sceneryObjectID, int boneIndex, Texture2D texture, InstrumentHandle handle)
         {
-            ref ModelBone bone = ref this.model.Bones[boneIndex];
-            ref ModelMesh mesh = ref this.model.Meshes[bone.MeshIndex];
+            ModelBone bone = this.model.Bones[boneIndex];
+            ModelMesh mesh = this.model.Meshes[bone.MeshIndex];
             for (int partIndex = mesh.PartStart; partIndex < mesh.PartEnd; partIndex++)
             {
                 ref ModelMeshPart part = ref this.model.Parts[partIndex];

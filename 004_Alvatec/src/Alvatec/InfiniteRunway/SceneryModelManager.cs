@@ -342,8 +342,8 @@ namespace Alvatec.InfiniteRunway
             ref var modelInstanceData = ref modelInstances[modelInstanceId];
             ref var sceneryModel = ref models[modelInstanceData.ModelIndex];
 
-            ref var bone = ref sceneryModel.Model.Bones[boneId];
-            ref var mesh = ref sceneryModel.Model.Meshes[bone.MeshIndex];
+            var bone = sceneryModel.Model.Bones[boneId];
+            var mesh = sceneryModel.Model.Meshes[bone.MeshIndex];
             ref var part = ref sceneryModel.Model.Parts[mesh.PartStart];
 
             return ref GetMaterial(modelInstanceId, ref part);
@@ -353,8 +353,8 @@ namespace Alvatec.InfiniteRunway
             ref var modelInstanceData = ref modelInstances[modelInstanceId];
             ref var sceneryModel = ref models[modelInstanceData.ModelIndex];
 
-            ref var bone = ref sceneryModel.Model.Bones[boneId];
-            ref var mesh = ref sceneryModel.Model.Meshes[bone.MeshIndex];
+            var bone = sceneryModel.Model.Bones[boneId];
+            var mesh = sceneryModel.Model.Meshes[bone.MeshIndex];
             
             return (mesh.PartEnd - mesh.PartStart);
         }
@@ -364,8 +364,8 @@ namespace Alvatec.InfiniteRunway
             ref var modelInstanceData = ref modelInstances[modelInstanceId];
             ref var sceneryModel = ref models[modelInstanceData.ModelIndex];
 
-            ref var bone = ref sceneryModel.Model.Bones[boneId];
-            ref var mesh = ref sceneryModel.Model.Meshes[bone.MeshIndex];
+            var bone = sceneryModel.Model.Bones[boneId];
+            var mesh = sceneryModel.Model.Meshes[bone.MeshIndex];
             ref var part = ref sceneryModel.Model.Parts[mesh.PartStart + partIndexInMesh];
 
             return ref GetMaterial(modelInstanceId, ref part);
@@ -445,7 +445,7 @@ namespace Alvatec.InfiniteRunway
 
                 for (int i = 0; i < model.BoneCount; i++)
                 {
-                    ref var modelBone = ref model.Bones[i];
+                    var modelBone = model.Bones[i];
                     if (modelBone.MeshIndex != -1)
                     {
                         ref var transform = ref bonesMatrices[i];
@@ -473,7 +473,7 @@ namespace Alvatec.InfiniteRunway
                             transform.M44 >= 0 ? transform.M44 : -transform.M44);
 
 
-                        ref var mesh = ref model.Meshes[modelBone.MeshIndex];
+                        var mesh = model.Meshes[modelBone.MeshIndex];
                         for (int j = mesh.PartStart; j < mesh.PartEnd; j++)
                         {
                             ref var meshPart = ref model.Parts[j];

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using BEPUphysics.Entities;
 using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework.Graphics;
 using Alvatec.InfiniteRunway;

@@ -6,7 +6,7 @@ namespace Alvatec.Physics.BEPU
 
     public class BEPUPhysicsEngine
     {
-        private BEPUphysics.Space _space;
+        private BEPUphysics.Space _space = new BEPUphysics.Space();
         private Coordinate tmpOriginLocation;
 
         public Space Space
