@@ -45,7 +45,6 @@ using Xamarin.Facebook.Login;
 #if !NOT_STEAMWORKS
 using Alvatec.SteamWrapper;
 #endif
-using Alvatec.Networking;
 using System.Net.NetworkInformation;
 using System.Net.Http;
 using Alvatec.InfiniteRunway.Core.store;
@@ -302,8 +301,8 @@ namespace Alvatec.InfiniteRunway
                 SelectedPostEffect = PostEffectType.PointFilter
             };
 
-            apiConnectionManager = new APIConnectionManager(settings.ServicePort);
-            apiConnectionManager.StartListening();
+            apiConnectionManager = new APIConnectionManager();
+            apiConnectionManager.Start();
 
             base.Initialize();
             BeginTick();
@@ -406,8 +405,8 @@ namespace Alvatec.InfiniteRunway
             {
                 try
                 {
-                    apiConnectionManager = new APIConnectionManager(Properties.Settings.Default.ServicePort);
-                    apiConnectionManager.StartListening();
+                    apiConnectionManager = new APIConnectionManager();
+                    apiConnectionManager.Start();
                 }
                 catch (Exception eException)
                 {
@@ -437,7 +436,6 @@ namespace Alvatec.InfiniteRunway
                 if (state != null && !state.IsOpen() && apiConnectionManager != null)
                 {
                     // Initialize new network connection 
-                    apiConnectionManager.Reconnect();
                     connectionTester.Reconnect(GetServerAddress());
 
                     UIManager.Instance.CurrentPanel.OnNetworkDropped();

@@ -1,4 +1,3 @@
-using Android.Util;
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -49,8 +48,9 @@ namespace Alvatec.Framework
 			// Placeholders in Format must match objs, or this throws FormatException.
 			debugString.AppendFormat(Format, objs);
 			debugString.Append(Environment.NewLine );
-			// The tag is what a logcat filter has to match.
-			Android.Util.Log.Debug ("RenleLix", debugString.ToString ());
+			// The tag is the category the debug listeners print.
+			System.Diagnostics.Debug.WriteLine (debugString.ToString (), "RenleLix");
+			LogEntryAdded (null, new LogEntryEventArgs { Entry = debugString.ToString () });
 		}
 
 		[System.Diagnostics.Conditional("DEBUG_LOGGING"), System.Diagnostics.Conditional("DEBUG")]

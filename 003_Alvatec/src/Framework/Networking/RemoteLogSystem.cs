@@ -9,6 +9,15 @@ namespace Alvatec.Framework.Networking
 	public class RemoteLogSystem
 	{
 		IPEndPoint iPEndPoint;
+		ClientLog lastLog;
+
+		/// <summary>
+		/// Setting null drops the last log; the next read starts a new one.
+		/// </summary>
+		public ClientLog LastLog {
+			get { return lastLog ?? (lastLog = new ClientLog ()); }
+			set { lastLog = value; }
+		}
 
 		public RemoteLogSystem (IPEndPoint endpoint)
 		{
@@ -48,6 +57,11 @@ namespace Alvatec.Framework.Networking
 					}
 				}
 			});
+		}
+
+		public void SendClientLog (Exception e)
+		{
+			Log.Debug (Log.eLogLevel.Error, "{0}{1}", LastLog.diagnosticsID, e);
 		}
 
 		private int ReadInt(NetworkStream networkStream)

@@ -207,18 +207,16 @@ namespace Alvatec.InfiniteRunway
         {
             List<string> addresses = new List<string>();
 
-            var auxInterfaceAddress = global::Java.Net.NetworkInterface.NetworkInterfaces;
-
-            while (auxInterfaceAddress.HasMoreElements)
+            foreach (var networkInterface in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
             {
-                var networkInterface = (global::Java.Net.NetworkInterface)auxInterfaceAddress.NextElement();
-                foreach (global::Java.Net.InterfaceAddress localIPAddress in networkInterface.InterfaceAddresses)
+                foreach (var localIPAddress in networkInterface.GetIPProperties().UnicastAddresses)
                 {
-                    if (!localIPAddress.Address.IsAnyLocalAddress
-                    && !localIPAddress.Address.IsLinkLocalAddress
-                    && !localIPAddress.Address.IsLoopbackAddress)
+                    var address = localIPAddress.Address;
+                    if (!address.Equals(IPAddress.Any) && !address.Equals(IPAddress.IPv6Any)
+                    && !address.IsIPv6LinkLocal && !address.ToString().StartsWith("169.254.")
+                    && !IPAddress.IsLoopback(address))
                     {
-                        addresses.Add(localIPAddress.Address.HostAddress.ToString());
+                        addresses.Add(address.ToString());
                     }
 
                 }

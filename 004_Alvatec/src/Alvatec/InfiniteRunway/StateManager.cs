@@ -4,9 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading;
-using Alvatec.Framework.Data.CompactSet;
 using Alvatec.InfiniteRunway;
-using Alvatec.Markup;
 
 namespace Alvatec.InfiniteRunway
 {

@@ -2,20 +2,8 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Security.Cryptography;
-using Alvatec.RenleLix.Framework.Platform;
-using Alvatec.RenleLix.planner_api;
-using Alvatec.RenleLix.State_Engine;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.ATC;
-using Alvatec.InfiniteRunway.Flight_Plan;
-using Alvatec.InfiniteRunway.Framework.Logging;
-using Alvatec.InfiniteRunway.Instructor;
-using Alvatec.InfiniteRunway.Logbook;
-using Alvatec.InfiniteRunway.Multiplayer;
-using Alvatec.InfiniteRunway.Network;
-using Alvatec.InfiniteRunway.Services;
-using Alvatec.InfiniteRunway.Services.Apps;
-using Instructor;
 
 namespace Alvatec.PRIRETRO
 {
@@ -42,48 +30,39 @@ namespace Alvatec.PRIRETRO
 		/// </summary>
 		[DataMemberAttribute]
 		public String[] Addresses {
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			set {
-			}
+			get { return addresses; }
+			set { addresses = value; }
 		}
 
 		[DataMemberAttribute]
 		public int Port {
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			set {
-			}
+			get { return port; }
+			set { port = value; }
 		}
 
 		[DataMemberAttribute]
 		internal String DeviceID {
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			set {
-			}
+			get { return deviceId; }
+			set { deviceId = value; }
 		}
 
 		[DataMemberAttribute]
 		internal String Version {
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			set {
-			}
+			get { return version; }
+			set { version = value; }
 		}
 
 		[DataMemberAttribute]
 		internal String DeviceName {
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			set {
-			}
+			get { return deviceName; }
+			set { deviceName = value; }
 		}
 
 		/// <summary>
 		/// This has no DataMember, so it is never sent. It stays local bookkeeping on the side that
 		/// holds this object.
 		/// </summary>
-		internal DateTime LastUpdated {
-			[MethodImpl (MethodImplOptions.NoInlining)]
-			set {
-			}
-		}
+		internal DateTime LastUpdated { get; set; }
 
 		/// <summary>
 		/// State, Aircraft and Livery are plain strings on the wire. Clients compare the text, so
@@ -91,23 +70,20 @@ namespace Alvatec.PRIRETRO
 		/// </summary>
 		[DataMemberAttribute]
 		internal String State {
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			set {
-			}
+			get { return state; }
+			set { state = value; }
 		}
 
 		[DataMemberAttribute]
 		internal String Aircraft {
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			set {
-			}
+			get { return aircraft; }
+			set { aircraft = value; }
 		}
 
 		[DataMemberAttribute]
 		internal String Livery {
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			set {
-			}
+			get { return livery; }
+			set { livery = value; }
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using System.Net;
 using System.Net.Sockets;
-using Alvatec.InfiniteRunway.Framework.Logging;
 using Alvatec.InfiniteRunway.Utils;
 using ProtoBuf;
 
@@ -19,12 +18,16 @@ namespace Alvatec.PRIRETRO
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public BroadcastEmitter()
         {
+            CreateUdpClient();
         }
 
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void CreateUdpClient()
 		{
+			// Port 15000 is where BroadcastReceiver listens.
+			client = new UdpClient { EnableBroadcast = true };
+			ip = new IPEndPoint(IPAddress.Broadcast, 15000);
 		}
 
         /// <summary>
