@@ -11,6 +11,7 @@ namespace Alvatec.InfiniteRunway.ATC
     /// </summary>
     public class EntityState
     {
+        public static readonly int None = 0;
         public static readonly int PatternPosition = 1;
         public static readonly int PatternEntry = 2;
         public static readonly int DepartureDirection = 3;

@@ -21,7 +21,6 @@ namespace Alvatec.InfiniteRunway.ATC
     [ProtoInclude(1200, typeof(AircraftInboundRequest))]
     [ProtoInclude(1300, typeof(AircraftInboundResponse))]
     [ProtoInclude(1400, typeof(AircraftClearToLandResponse))]
-    [ProtoInclude(1500, typeof(AircraftClearToLandResponse))]
     [ProtoInclude(1610, typeof(AircraftContactOtherFrequencyResponse))]
     [ProtoInclude(1650, typeof(AircraftLineUpAndWaitResponse))]
     [ProtoInclude(1660, typeof(AircraftCircleForSpacingResponse))]

@@ -1,4 +1,3 @@
-using Alvatec.ATC;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -14,7 +13,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// Returns null rather than an empty list when the entity has no airport definition;
         /// callers passing this to AddRange need a definition.
         /// </summary>
-        internal static List<MessageOption> GetRunwayOptions(ATCEntity atcEntity, List<MessageOption> childOptions)
+        internal static List<MessageOption> GetRunwayOptions(ATCEntity atcEntity, List<MessageOption> childOptions = null)
         {
             List<MessageOption> options = null;
             if (atcEntity.AirportDefinition != null)
@@ -151,7 +150,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// Offers 1,000-9,500 ft in 500 ft steps, then 10,000 ft up to FL600 in 1,000 ft steps.
         /// Every altitude leads on to the same headings list.
         /// </summary>
-        public static List<MessageOption> GetAltitudeOptions(List<MessageOption> headings)
+        public static List<MessageOption> GetAltitudeOptions(List<MessageOption> headings = null)
         {
             var altitudeOptions = new List<MessageOption>();
 

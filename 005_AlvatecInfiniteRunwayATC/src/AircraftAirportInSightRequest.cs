@@ -1,4 +1,3 @@
-using AviationDataCommon.Models;
 using ProtoBuf;
 
 namespace Alvatec.InfiniteRunway.ATC

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using FsInfiniteRunway.ATC.Model;
 using ProtoBuf;
 
 namespace Alvatec.InfiniteRunway.ATC

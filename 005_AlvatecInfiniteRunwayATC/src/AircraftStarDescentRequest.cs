@@ -1,5 +1,4 @@
 using System;
-using AviationDataCommon.Models;
 using ProtoBuf;
 using System.Linq;
 

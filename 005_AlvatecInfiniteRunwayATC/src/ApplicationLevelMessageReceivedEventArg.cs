@@ -14,7 +14,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// <summary>
         /// Welcome packet from the server
         /// </summary>
-        public WelcomePacket Packet { set; private get; }
+        public WelcomePacket Packet { get; set; }
 
         /// <summary>
         /// Each payload class has a public setter and a private getter, so code outside the class
@@ -31,11 +31,11 @@ namespace Alvatec.InfiniteRunway.ATC
         /// <summary>
         /// Reason for disconnection from the server
         /// </summary>
-        public DisconnectionReason Reason { set; private get; }
+        public DisconnectionReason Reason { get; set; }
         /// <summary>
         /// Disconnection message from the server that can be shown
         /// </summary>
-        public string Message { set; private get; }
+        public string Message { get; set; }
 
         /// <summary>
         /// Both Reason and Message stay at their defaults until a caller assigns them, so a message
@@ -52,7 +52,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// <summary>
         /// Text Message packet
         /// </summary>
-        public TextMessage Packet { set; private get; }
+        public TextMessage Packet { get; set; }
 
         public TextMessageReceivedEventArgs() : base() { }
     }
@@ -65,7 +65,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// <summary>
         /// New flight strips from the server
         /// </summary>
-        public ATCFlightStrip[] FlightStrips { set; private get; }
+        public ATCFlightStrip[] FlightStrips { get; set; }
 
         /// <summary>
         /// The array is assigned by reference and is never copied or checked here, so it may be
@@ -82,7 +82,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// <summary>
         /// List of weather reports
         /// </summary>
-        public WeatherReport[] WeatherReports { set; private get; }
+        public WeatherReport[] WeatherReports { get; set; }
 
         public WeatherUpdateReceivedEventArgs() : base() { }
     }
@@ -95,11 +95,11 @@ namespace Alvatec.InfiniteRunway.ATC
         /// <summary>
         /// List of entity statistic updates
         /// </summary>
-        public EntityStats[] EntityStats { set; private get; }
+        public EntityStats[] EntityStats { get; set; }
         /// <summary>
         /// Contains world server statistics
         /// </summary>
-        public ServerStats ServerStats { set; private get; }
+        public ServerStats ServerStats { get; set; }
 
         /// <summary>
         /// EntityStats and ServerStats are set independently, so either one may be left null when
@@ -116,7 +116,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// <summary>
         /// Pong!
         /// </summary>
-        public Pong Packet { set; private get; }
+        public Pong Packet { get; set; }
 
         public PongReceivedEventArgs() : base() { }
     }
@@ -129,18 +129,18 @@ namespace Alvatec.InfiniteRunway.ATC
         /// <summary>
         /// Message that comes over the network
         /// </summary>
-        public MessageBase Message { set; private get; }
+        public MessageBase Message { get; set; }
         /// <summary>
         /// The entity that sent the message
         /// </summary>
-        public WorldEntity Emitter { set; private get; }
+        public WorldEntity Emitter { get; set; }
         /// <summary>
         /// The entity that will receive the message
         /// <remarks>
         /// For now, when you send an ATC message the receiver is always your ATC
         /// </remarks>
         /// </summary>
-        public WorldEntity Receiver { set; private get; }
+        public WorldEntity Receiver { get; set; }
 
         /// <summary>
         /// Message, Emitter and Receiver are separate properties with no check that they are
@@ -157,7 +157,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// <summary>
         /// Position Update Report from a computer
         /// </summary>
-        public PositionReport Report { set; private get; }
+        public PositionReport Report { get; set; }
 
         public PositionReportEventArgs() : base() { }
     }
@@ -170,7 +170,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// <summary>
         /// New call sign from the server
         /// </summary>
-        public CallSignUpdate CallSignUpdate { set; private get; }
+        public CallSignUpdate CallSignUpdate { get; set; }
 
         public CallSignUpdateEventArgs() : base() { }
     }
@@ -183,7 +183,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// <summary>
         /// Position Reports List from Server
         /// </summary>
-        public PositionReport[] Reports { set; private get; }
+        public PositionReport[] Reports { get; set; }
 
         /// <summary>
         /// The reports array holds PositionReport values of the same type that
@@ -200,7 +200,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// <summary>
         /// State Update List from Server
         /// </summary>
-        public AircraftStateInfo[] StateUpdates { set; private get; }
+        public AircraftStateInfo[] StateUpdates { get; set; }
 
         public AircraftStateUpdateListEventArgs() : base() { }
     }
@@ -213,7 +213,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// <summary>
         /// New Notification from the Server
         /// </summary>
-        public DisciplinaryActionNotification Notification { set; private get; }
+        public DisciplinaryActionNotification Notification { get; set; }
 
         public DisciplinaryActionNotificationEventArgs() : base() { }
     }
@@ -226,15 +226,15 @@ namespace Alvatec.InfiniteRunway.ATC
         /// <summary>
         /// Active ATC List
         /// </summary>
-        public ActiveATCList2 List { set; private get; }
+        public ActiveATCList2 List { get; set; }
         /// <summary>
         /// ATCs that have just disconnected from the server and are no longer available
         /// </summary>
-        public System.Collections.Generic.Dictionary<Guid, ATCFrequencyInfo> DisconnectedFacilities { set; private get; }
+        public System.Collections.Generic.Dictionary<Guid, ATCFrequencyInfo> DisconnectedFacilities { get; set; }
         /// <summary>
         /// ATCs that have just connected to the server and are available for contact
         /// </summary>
-        public System.Collections.Generic.Dictionary<Guid, ATCFrequencyInfo> NewFacilities { set; private get; }
+        public System.Collections.Generic.Dictionary<Guid, ATCFrequencyInfo> NewFacilities { get; set; }
 
         /// <summary>
         /// Both dictionaries are keyed by Guid, so each facility appears at most once in each
@@ -252,7 +252,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// <summary>
         /// The frequencies array is stored as assigned, with no copy and no null check.
         /// </summary>
-        public FrequencyInfo[] Frequencies { set; private get; }
+        public FrequencyInfo[] Frequencies { get; set; }
 
         /// <summary>
         /// The parameterless constructor leaves Frequencies null until a caller sets it.
@@ -269,7 +269,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// The IDs are Guids, matching the Guid keys used for facilities in ActiveATCListEventArgs;
         /// duplicates are not filtered here.
         /// </summary>
-        public Guid[] IDs { set; private get; }
+        public Guid[] IDs { get; set; }
 
         public DisconnectedEntitiesListEventArgs() : base() { }
     }
@@ -283,7 +283,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// Entities carries WorldEntity values, the same type used for Emitter and Receiver in
         /// ATCMessageReceivedEventArgs.
         /// </summary>
-        public WorldEntity[] Entities { set; private get; }
+        public WorldEntity[] Entities { get; set; }
 
         /// <summary>
         /// The parameterless constructor leaves Entities null until a caller assigns it.

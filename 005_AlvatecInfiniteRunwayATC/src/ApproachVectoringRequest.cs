@@ -1,4 +1,3 @@
-using Alvatec.InfiniteRunway.ATC.Helpers;
 using ProtoBuf;
 using System;
 using System.Collections.Generic;

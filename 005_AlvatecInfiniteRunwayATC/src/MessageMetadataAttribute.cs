@@ -10,7 +10,7 @@ namespace Alvatec.InfiniteRunway.ATC {
         /// <summary>
         /// The array is stored as given, not copied, so later changes by the caller show through.
         /// </summary>
-        public MessageMetadataAttribute(ATCEntityType[] types) {
+        public MessageMetadataAttribute(params ATCEntityType[] types) {
             this.ATCTypes = types;
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ProtoBuf;
-using AviationDataCommon.Models;
 
 namespace Alvatec.InfiniteRunway.ATC
 {

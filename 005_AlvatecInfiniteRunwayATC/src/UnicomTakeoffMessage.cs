@@ -1,4 +1,3 @@
-using Alvatec.ATC;
 using ProtoBuf;
 using System.Collections.Generic;
 using System.Runtime.Serialization;

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using Alvatec.InfiniteRunway.Common;
 using Lidgren.Network;
 using ProtoBuf;
 

@@ -4,18 +4,6 @@ using System.Runtime.Serialization;
 
 namespace Alvatec.InfiniteRunway.ATC
 {
-	/// <summary>
-	/// Lists controllers as world entities; ActiveATCList2 carries their frequencies instead.
-	/// </summary>
-	[DataContract]
-	[ProtoContract]
-	public class ActiveATCList : PacketBase
-	{
-		[DataMember]
-		[ProtoMember(1)]
-		public WorldEntity[] Entities { get; set; }
-	}
-
 	[DataContract]
 	[ProtoContract]
 	public class ActiveATCList2 : PacketBase

@@ -133,40 +133,50 @@ namespace Alvatec.InfiniteRunway.ATC
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public virtual void OnReceiveMessage(MessageBase message)
         {
-            MessageReceived?.Invoke(this, new ATCMessageReceivedEventArgs(message));
+            MessageReceived?.Invoke(this, new ATCMessageReceivedEventArgs { Message = message });
         }
 
         /// <summary>
-        /// Handlers run before SendingEntity is assigned, so during MessageSent they see the
-        /// message's previous SendingEntity.
+        /// Handlers run before Emitter is assigned, so during MessageSent they see the
+        /// message's previous Emitter.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public virtual void OnSendMessage(MessageBase message)
         {
-            MessageSent?.Invoke(this, new ATCMessageSentEventArgs(message));
-            message.SendingEntity = this;
+            MessageSent?.Invoke(this, new ATCMessageSentEventArgs { Message = message });
+            message.Emitter = this;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal void OnPositionReportListReceived(PositionReportList positionReports)
         {
-            PositionReportListReceived?.Invoke(this, new PositionReportListEventArgs(positionReports));
+            PositionReportListReceived?.Invoke(this, new PositionReportListEventArgs { Reports = positionReports.Reports });
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal void OnPositionReportReceived(PositionReport positionReport)
         {
-            PositionReportReceived?.Invoke(this, new PositionReportEventArgs(positionReport));
+            PositionReportReceived?.Invoke(this, new PositionReportEventArgs { Report = positionReport });
         }
 
-        /// <summary>
-        /// atcList is dereferenced, so a null list throws here before any handler runs.
-        /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] internal void OnActiveATCListReceived(ActiveATCList2 atcList)
         {
-            ActiveATCListReceived?.Invoke(this, new ActiveATCListEventArgs(atcList.ATCList));
+            ActiveATCListReceived?.Invoke(this, new ActiveATCListEventArgs { List = atcList });
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public void SendMessage(MessageBase message)
         {
 
+        }
+
+        /// <summary>
+        /// The messages this entity offers to the receiver; a plain entity offers none.
+        /// </summary>
+        public virtual MessageBase[] GetCurrentMessages(WorldEntity receiver)
+        {
+            return new MessageBase[0];
+        }
+
+        public string ToString(bool synthesizable)
+        {
+            return synthesizable && !string.IsNullOrEmpty(FullSynthetizableName) ? FullSynthetizableName : Name;
         }
     }
 
@@ -207,59 +217,10 @@ namespace Alvatec.InfiniteRunway.ATC
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public override void OnReceiveMessage(MessageBase message)
         {
-            if (message.Entity?.Name?.Contains("ATIS") == true)
-                Name = message.Entity.Name;
+            if (message.Emitter?.Name?.Contains("ATIS") == true)
+                Name = message.Emitter.Name;
 
             base.OnReceiveMessage(message);
-        }
-    }
-
-    public class UnicomEntity : ATCEntity
-    {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public UnicomEntity()
-        {
-        }
-    }
-
-    public class ATISEntity : ATCEntity
-    {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public ATISEntity()
-        {
-        }
-    }
-
-    public class TowerEntity : ATCEntity
-    {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public TowerEntity()
-        {
-        }
-    }
-
-    public class GroundEntity : ATCEntity
-    {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public GroundEntity()
-        {
-        }
-    }
-
-    public class ApproachEntity : ATCEntity
-    {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public ApproachEntity()
-        {
-        }
-    }
-
-    public class DepartureEntity : ATCEntity
-    {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public DepartureEntity()
-        {
-        }
-    }
-
-    public class CenterEntity : ATCEntity
-    {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] public CenterEntity()
-        {
         }
     }
 }

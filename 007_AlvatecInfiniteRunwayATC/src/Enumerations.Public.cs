@@ -77,7 +77,8 @@ namespace Alvatec.InfiniteRunway.ATC
     {
         Ground = 1 << 0,
         Airborne = 1 << 1,
-        Hidden = 1 << 2
+        Hidden = 1 << 2,
+        Private = 1 << 3
     }
 
     public enum ReminderType

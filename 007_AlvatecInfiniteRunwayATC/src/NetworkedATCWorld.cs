@@ -10,7 +10,6 @@ using ProtoBuf;
 using System.Linq;
 using System.Threading;
 using System.Net.Sockets;
-using Alvatec.RenleLix.Atc;
 
 namespace Alvatec.InfiniteRunway.ATC {
     public partial class NetworkedATCWorld : IDisposable {

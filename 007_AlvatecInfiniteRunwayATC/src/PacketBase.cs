@@ -4,17 +4,6 @@ using ProtoBuf;
 
 namespace Alvatec.InfiniteRunway.ATC
 {
-	/// <summary>
-	/// Nothing shown fills these maps, and DefaultVersion stays null unless set elsewhere.
-	/// </summary>
-	public static class PacketVersionManager
-	{
-		static Dictionary<System.Type, System.Version> minVersionByType;
-		static Dictionary<System.Type, System.Version> maxVersionByType;
-
-		static public System.Version DefaultVersion;
-	}
-
 	// Each ProtoInclude tag identifies a subtype on the wire. Tags must stay unique and must not
 	// change, or stored and peer data will deserialize as the wrong type. Tags 1 to 99 are left
 	// for PacketBase's own members.

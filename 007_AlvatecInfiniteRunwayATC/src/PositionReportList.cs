@@ -13,6 +13,6 @@ namespace Alvatec.InfiniteRunway.ATC
         /// Null and empty arrays both serialize as no entries under protobuf.
         /// </summary>
         [DataMember, ProtoMember(1)]
-        public PositionReport[] Reports { private get; set; }
+        public PositionReport[] Reports { get; set; }
     }
 }

@@ -20,7 +20,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// </summary>
         static Serializer()
         {
-            customSerializer = TypeModel.Create();
+            customSerializer = RuntimeTypeModel.Create();
             InitializeSerializer(customSerializer);
         }
 
