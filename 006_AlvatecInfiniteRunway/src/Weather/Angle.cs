@@ -38,7 +38,7 @@ namespace Alvatec.InfiniteRunway.Weather
         }
 
         public enum Units { Degrees };
-        public double Degrees { set { SetValue(value, (int)Units.Degrees); } }
+        public double Degrees { get { return m_value; } set { SetValue(value, (int)Units.Degrees); } }
         public override string Text
         {
             get

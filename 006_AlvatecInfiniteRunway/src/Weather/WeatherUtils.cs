@@ -114,14 +114,17 @@ namespace Alvatec.InfiniteRunway.Weather
             }
         }
         string m_descriptor;
+        string m_descriptorCode;
         /// <summary>
         /// Codes are matched without regard to case. An unknown code stores an empty string, so
         /// that part is left out of Text.
         /// </summary>
         public string Descriptor
         {
+            get { return m_descriptorCode; }
             set
             {
+                m_descriptorCode = value;
                 switch (value.ToLower())
                 {
                     case "dr":
@@ -158,13 +161,16 @@ namespace Alvatec.InfiniteRunway.Weather
             }
         }
         string m_preciptiation;
+        string m_precipitationCode;
         /// <summary>
         /// Both "rw" and "ra" map to "Rain". An unknown code leaves this part empty.
         /// </summary>
         public string Precipitation
         {
+            get { return m_precipitationCode; }
             set
             {
+                m_precipitationCode = value;
                 switch (value.ToLower())
                 {
                     case "rw":
@@ -343,23 +349,6 @@ namespace Alvatec.InfiniteRunway.Weather
                 return cloud;
             }
         }
-        
-    }
-
-    /// <summary>
-    /// Draws weather status for an airport. The glyph font fields are kept per instance.
-    /// </summary>
-    public class WeatherUtils
-    {
-        int imageGlyphFontSmall, imageGlyphFontLarge;
-
-        bool fontLoaded = false;
-
-        /// <summary>
-        /// useLarge picks between the small and large glyph font sizes.
-        /// </summary>
-        public void DrawAirportWeatherStatus(Alvatec.Framework.RenderingContext context, Alvatec.InfiniteRunway.ATC.WeatherReport weatherReport, Rectangle iconRect, bool useLarge)
-        {}
         
     }
 }

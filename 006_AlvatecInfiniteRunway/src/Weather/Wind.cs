@@ -19,10 +19,10 @@ namespace Alvatec.InfiniteRunway.Weather
         {
         }
 
-        public WindDir Direction { set { m_direction = value; } }
-        public WindDir VarDirBeg { set { m_varDirBeg = value; } }
-        public WindDir VarDirEnd { set { m_varDirEnd = value; } }
-        public WindSpeed Speed { set { m_speed = value; } }
-        public WindSpeed Gust { set { m_gust = value; } }
+        public WindDir Direction { get { return m_direction; } set { m_direction = value; } }
+        public WindDir VarDirBeg { get { return m_varDirBeg; } set { m_varDirBeg = value; } }
+        public WindDir VarDirEnd { get { return m_varDirEnd; } set { m_varDirEnd = value; } }
+        public WindSpeed Speed { get { return m_speed; } set { m_speed = value; } }
+        public WindSpeed Gust { get { return m_gust; } set { m_gust = value; } }
     };
 }

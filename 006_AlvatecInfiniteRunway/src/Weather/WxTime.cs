@@ -47,7 +47,7 @@ namespace Alvatec.InfiniteRunway.Weather
                 {
                     // Converts to seconds before building a TimeSpan; the second format is chosen
                     // once the span reaches a full day.
-                    double value = (m_cnvDelegates[m_unit] == null) ? m_value : m_cnvDelegates[m_unit](m_value);
+                    double value = (m_cnvDelegates[m_unit] == null) ? m_value : m_cnvDelegates[m_unit](m_value, m_unit);
                     TimeSpan tm = TimeSpan.FromSeconds(value);
                     string key = m_fmtArray[(tm.Days > 0) ? 1 : 0];
 
@@ -91,8 +91,8 @@ namespace Alvatec.InfiniteRunway.Weather
 
         public void SetValue(double val, int unit)
         {
-            // A null delegate means the value is stored as given for that unit.
-            m_value = (m_cnvDelegates[unit] == null) ? val : m_cnvDelegates[unit](val);
+            // The value is kept in the unit it was given in; the unit's delegate converts it on request.
+            m_value = val;
             m_unit = unit;
         }
 
