@@ -84,25 +84,30 @@ namespace Alvatec.InfiniteRunway.Core
         IControllerAxis axis;
         public IControllerAxis Axis
         {
+            get { return axis; }
             set
             {
+                axis = value;
             }
         }
 
         Key keyboardKey;
         public Key KeyboardKey
         {
+            get { return keyboardKey; }
             set
             {                
+                keyboardKey = value;
             }
         }
 
         Key alternateKeyboardKey;
         public Key AlternateKeyboardKey
         {
+            get { return alternateKeyboardKey; }
             set
             {
-                
+                alternateKeyboardKey = value;
             }
         }
         bool repeat;
@@ -134,10 +139,19 @@ namespace Alvatec.InfiniteRunway.Core
         /// </summary>
         public string Name
         {
+            get { return _name; }
             set
             {
+                _name = value;
             }
         }
+
+        /// <summary>
+        /// The command's fixed identifier, as given to the constructor.
+        /// </summary>
+        public string Command { get; }
+
+        Action<float, float> valueChanged;
 
         /// <summary>
         /// Starts at zero, so the first repeat comparison measures from time zero and not from the
@@ -158,7 +172,9 @@ namespace Alvatec.InfiniteRunway.Core
 
         void ButtonPressed(object sender, System.EventArgs e)
         {
-
+            _isPressed = true;
+            Pressed();
+            Execute();
         }
 
         void ButtonRepeated(object sender, System.EventArgs e)
@@ -168,7 +184,8 @@ namespace Alvatec.InfiniteRunway.Core
 
         void ButtonReleased(object sender, System.EventArgs e)
         {
-
+            _isPressed = false;
+            Released();
         }
         
         /// <summary>
@@ -177,6 +194,8 @@ namespace Alvatec.InfiniteRunway.Core
         /// </summary>
         public void Execute(CommandParameter[] parameters = null)
         {          
+            Executing(parameters);
+            _Manager?.NotifyCommandExecuted(this);
         }
 
         CommandsManager _Manager;
@@ -196,19 +215,54 @@ namespace Alvatec.InfiniteRunway.Core
             Manager = manager;                        
         }
 
+        public SimulatorCommand(string command, Action<CommandParameter[]> executing)
+        {
+            Command = _name = command;
+            Executing = executing;
+        }
+
+        /// <summary>
+        /// For continuous commands: the action gets the axis value and the time step.
+        /// </summary>
+        public SimulatorCommand(string command, Action<float, float> valueChanged)
+        {
+            Command = _name = command;
+            this.valueChanged = valueChanged;
+        }
+
+        /// <summary>
+        /// Reads the bound axis and keys: a new axis value goes to the value action, a key press runs the command.
+        /// </summary>
         internal void Update(float p)
         {
+            if (axis != null && axis.Value != lastAxisValue)
+            {
+                lastAxisValue = axis.Value;
+                AxisValueChanged?.Invoke(_joystickID, lastAxisValue);
+                valueChanged?.Invoke(lastAxisValue, p);
+                _Manager?.NotifyCommandExecuted(this);
+            }
+            CheckKey(keyboardKey);
+            CheckKey(alternateKeyboardKey);
         }
         
         void CheckKey(Key keyboardKey)
         {
-            
+            if (keyboardKey == Key.None)
+                return;
+            eButtonState state = InputService.Instance.Keyboard.GetKeyState(keyboardKey);
+            if (state == eButtonState.Pressed)
+                ButtonPressed(this, EventArgs.Empty);
+            else if (state == eButtonState.Released)
+                ButtonReleased(this, EventArgs.Empty);
         }
 
         public CommandsManager Manager
         {
+            get { return _Manager; }
             set
             {
+                _Manager = value;
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway.Core
@@ -862,12 +863,21 @@ namespace Alvatec.InfiniteRunway.Core
             // Pause is registered like any other command, so it goes through the same command path
             // as flight controls.
             TogglePause = new SimulatorCommand("TogglePause", paramList => { });
+
+            // Every command reports to this manager and is handed to the input service to be bound.
+            foreach (FieldInfo field in GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
+            {
+                if (field.GetValue(this) is SimulatorCommand command)
+                {
+                    command.Manager = this;
+                    InputService.Instance?.RegisterCommand(command);
+                }
+            }
         }
 
         /// <summary>
-        /// Listeners receive the command's Command and Parameters values as they stand at this
-        /// call, wrapped in new event args, rather than the SimulatorCommand object itself. The
-        /// method is internal, so only code in this assembly can raise the event.
+        /// Listeners receive the command that ran. The method is internal, so only code in this
+        /// assembly can raise the event.
         /// </summary>
         internal void NotifyCommandExecuted(SimulatorCommand simulatorCommand)
         {
@@ -877,7 +887,7 @@ namespace Alvatec.InfiniteRunway.Core
             // NullReferenceException when its members are read.
             if (CommandExecuted != null)
             {
-                var eventArgs = new CommandExecutedEventArgs(simulatorCommand.Command, simulatorCommand.Parameters);
+                var eventArgs = new CommandExecutedEventArgs { Command = simulatorCommand };
                 CommandExecuted(this, eventArgs);
             }
         }

@@ -7,8 +7,6 @@ using Alvatec.Framework;
 using Alvatec.Input;
 using Alvatec.Inputs;
 
-using Alvatec.IO;
-using Alvatec.Logging;
 
 namespace Alvatec.InfiniteRunway.Core
 {
@@ -33,19 +31,23 @@ namespace Alvatec.InfiniteRunway.Core
         public static event EventHandler ButtonPressed = delegate { };
         public static event EventHandler DeviceListUpdated = delegate { };
 
-        public List<SimulatorCommand> Commands { get; }
+        public List<SimulatorCommand> Commands { get { return _commands; } }
 
         public FlightCommands FlightCommands
         {
+            get { return iex; }
             set
             {
+                iex = value;
             }
         }
 
         public KeyboardDevice Keyboard
         {
+            get { return keyboard; }
             set
             {
+                keyboard = value;
             }
         }
 
@@ -58,17 +60,25 @@ namespace Alvatec.InfiniteRunway.Core
 
         public MouseDevice MouseDevice
         {
+            get { return iey; }
             set
             {
+                iey = value;
             }
         }
 
         public bool DisableCommands
         {
+            get { return iez; }
             set
             {
+                iez = value;
             }
         }
+
+        public MouseHelper MouseHelper { get; } = new MouseHelper();
+
+        public TouchHelper TouchHelper { get; } = new TouchHelper();
 
 
         public static InputService Instance { get; private set; }
@@ -83,6 +93,10 @@ namespace Alvatec.InfiniteRunway.Core
 
         public InputService(IntPtr handle)
         {
+            Instance = this;
+            keyboard = new KeyboardDevice();
+            keyboard.CreateDevice(handle);
+            iey = new MouseDevice();
         }
 
 		void RegisterStates()
@@ -97,6 +111,7 @@ namespace Alvatec.InfiniteRunway.Core
 
 		public void RegisterCommand(SimulatorCommand command)
         {
+            _commands.Add(command);
         }
 
         public void ConfigureJoystick(bool force = false, object commandFilter = null)
@@ -109,10 +124,16 @@ namespace Alvatec.InfiniteRunway.Core
 
         public void AssignAxis(SimulatorCommand command, IControllerAxis controllerAxis)
         {
+            RemovePreviousAxisAssignment(controllerAxis);
+            command.Axis = controllerAxis;
         }
 
         public void AssignKey(SimulatorCommand command, Key key, bool alternate)
         {
+            if (alternate)
+                command.AlternateKeyboardKey = key;
+            else
+                command.KeyboardKey = key;
         }
 
         void RemovePreviousButtonAssignment(IControllerButton controllerButton)
@@ -121,10 +142,30 @@ namespace Alvatec.InfiniteRunway.Core
 
         internal void RemovePreviousAxisAssignment(IControllerAxis axis)
         {
+            foreach (SimulatorCommand command in _commands)
+                if (command.Axis == axis)
+                    command.Axis = null;
         }
 
+        /// <summary>
+        /// Reads the devices, then lets each registered command act on its bindings unless commands are disabled.
+        /// </summary>
         public void Update(float p)
         {
+            keyboard.Update(p);
+            iey.Update(p);
+            if (iez)
+                return;
+            foreach (SimulatorCommand command in _commands.ToArray())
+                command.Update(p);
+        }
+
+        /// <summary>
+        /// Runs after the frame's update: the cursor flag holds for one frame, so the game sets it in each update that hides the cursor.
+        /// </summary>
+        public void LateUpdate()
+        {
+            MouseHelper.DiabledCursor = false;
         }
 
         public void UpdateCompleted()

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Input;
 using Alvatec.Framework;
@@ -16,6 +17,8 @@ namespace Alvatec.Inputs
         }
 
         public string Name { get; }
+
+        public Guid DeviceID { get; }
 
         public IEnumerable<IControllerAxis> Axes { get; }
 

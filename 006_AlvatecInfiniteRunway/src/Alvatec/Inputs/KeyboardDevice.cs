@@ -12,6 +12,7 @@ namespace Alvatec.Inputs
     public class KeyboardDevice : IControllerDevice
     {
         KeyboardController _controller;
+        KeyboardState _state, _previousState;
 
         public void CreateDevice(IntPtr handle)
         {
@@ -23,6 +24,27 @@ namespace Alvatec.Inputs
 
         public void Update(float dt)
         {
+            _previousState = _state;
+            _state = Keyboard.GetState();
+        }
+
+        /// <summary>
+        /// Pressed and Released hold for the one update in which the key changed.
+        /// </summary>
+        public eButtonState GetKeyState(Key key)
+        {
+            bool down = _state.IsKeyDown(key), wasDown = _previousState.IsKeyDown(key);
+            return down ? (wasDown ? eButtonState.Down : eButtonState.Pressed) : (wasDown ? eButtonState.Released : eButtonState.Up);
+        }
+
+        public IControllerAxis FindControllerAxis(Guid controllerDeviceID, string controllerObjectName)
+        {
+            return null;
+        }
+
+        public IControllerButton FindControllerButton(Guid controllerDeviceID, string controllerObjectName)
+        {
+            return null;
         }
 
         public event EventHandler ButtonPressed;

@@ -1,0 +1,2 @@
+// Keyboard keys are the XNA keys under the name the input code uses.
+global using Key = Microsoft.Xna.Framework.Input.Keys;
