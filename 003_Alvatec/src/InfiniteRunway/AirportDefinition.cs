@@ -55,6 +55,11 @@ namespace Alvatec.InfiniteRunway
         public AirportClassification AirportClass { get; set; }
 
         /// <summary>
+        /// Location.Altitude is in metres.
+        /// </summary>
+        public double ElevationInFeet { get { return Location.Altitude / 0.3048; } }
+
+        /// <summary>
         /// protobuf-net runs this constructor by default, so list members read with no entries stay
         /// empty rather than null. AirportBoundary starts non-null, but Viewpoint and Beacon may
         /// stay null.

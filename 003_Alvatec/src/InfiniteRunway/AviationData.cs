@@ -1,3 +1,4 @@
+#pragma warning disable PBN0001 // tag 0 is not a valid field number; such members are left out of serialization
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -435,6 +436,15 @@ namespace Alvatec.InfiniteRunway
         public string Name { get; set; }
 
         #endregion
+
+        [ProtoMember(4)]
+        public RampStartType StartType { get; set; }
+        [ProtoMember(5)]
+        public byte EquipmentTypes { get; set; }
+        [ProtoMember(6)]
+        public RampSize Size { get; set; }
+        [ProtoMember(7)]
+        public RampOperationType OperationType { get; set; }
     }
 
     [ProtoContract]

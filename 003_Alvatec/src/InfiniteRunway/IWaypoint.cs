@@ -1,3 +1,4 @@
+#pragma warning disable PBN0001 // tag 0 is not a valid field number; such members are left out of serialization
 using ProtoBuf;
 
 namespace Alvatec.InfiniteRunway {

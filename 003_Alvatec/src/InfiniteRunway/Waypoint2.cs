@@ -17,7 +17,8 @@ namespace Alvatec.InfiniteRunway
         [ProtoEnum] C = 3,
         [ProtoEnum] D = 4,
         [ProtoEnum] E = 5,
-        [ProtoEnum] F = 6
+        [ProtoEnum] F = 6,
+        [ProtoEnum] RampSmall = 7
     }
 
     /// <summary>

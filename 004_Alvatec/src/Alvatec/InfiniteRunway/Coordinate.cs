@@ -77,6 +77,17 @@ namespace Alvatec.InfiniteRunway
 			return new Vector3 ((float)Longitude, (float)Altitude, (float)Latitude);
 		}
 
+		/// <summary>
+		/// Cube-face position: X and Y are the face's U and V, Z the face number.
+		/// </summary>
+		public Alvatec.Framework.Vector3D ToUV()
+		{
+			int face;
+			double u, v;
+			Alvatec.Framework.Geodesy.LatlonToCubeface(Alvatec.Framework.MathHelperD.ToRadians(Latitude), Alvatec.Framework.MathHelperD.ToRadians(Longitude), out face, out u, out v);
+			return new Alvatec.Framework.Vector3D(u, v, face);
+		}
+
 		public static bool operator ==(Coordinate lhs, Coordinate rhs)
 		{
 			return lhs.Equals(rhs);

@@ -1,5 +1,4 @@
 using Alvatec.Framework;
-using Alvatec.InfiniteRunway.Client.Drawing;
 using Alvatec.InfiniteRunway.Core;
 using System;
 using System.Collections.Concurrent;
@@ -562,7 +561,7 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
                 case Constants .CodeDepartureFrequency: frequency.FrequencyType = FrequencyType.Departure; break;
                 case Constants .CodeApproachFrequency: frequency.FrequencyType = FrequencyType.Approach; break;
                 case Constants .CodeUnicomFrequency: frequency.FrequencyType = FrequencyType.Unicom; break;
-                case Constants .CodeMiscFrequency: frequency.FrequencyType = FrequencyType.MiscCTAF; break;
+                case Constants .CodeMiscFrequency: frequency.FrequencyType = FrequencyType.Recorded; break;
             }
 
             frequency.IntegerFrequency = int.Parse(items[1]);
@@ -643,7 +642,7 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
             shape.Points.Add(new PathNode<Coordinate>()
             {
                 Location = pts[3],
-                NodeType = NodeType.NodeCloseLoop
+                NodeType = NodeType.ImplicitLoopCloseNode
             });
 
             parserState.Airport.LatLonPavements.Add(shape);
