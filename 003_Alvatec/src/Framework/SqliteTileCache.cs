@@ -142,7 +142,7 @@ namespace Alvatec.Framework
         {
             if (result != raw.SQLITE_OK)
             {
-                string error = raw.sqlite3_errstr(result);
+                string error = raw.sqlite3_errstr(result).utf8_to_string();
                 if (result == raw.SQLITE_FULL)
                     throw new IOException(error);
                 throw new InvalidOperationException(error);
@@ -174,10 +174,10 @@ namespace Alvatec.Framework
                         {
                             // data must be at least count bytes long; the blob is copied starting
                             // at index 0.
-                            CheckResult(raw.sqlite3_column_blob(statement, 0, data, 0));
+                            raw.sqlite3_column_blob(statement, 0).CopyTo(data);
                         }
 
-                        etag = raw.sqlite3_column_text(statement, 1);
+                        etag = raw.sqlite3_column_text(statement, 1).utf8_to_string();
                         // expires is stored as UTC ticks, so it is rebuilt with a zero offset.
                         expires = new DateTimeOffset(raw.sqlite3_column_int64(statement, 2), TimeSpan.Zero);
                         return true;
@@ -234,12 +234,12 @@ namespace Alvatec.Framework
                             // GetBuffer has room for count bytes at Position; e.g. Position 10,
                             // count 50 gives length 61 then 60.
                             data.SetLength(data.Position + count + 1);
-                            CheckResult(raw.sqlite3_column_blob(c.ReadStatement, 0, data.GetBuffer(), (int)data.Position));
+                            raw.sqlite3_column_blob(c.ReadStatement, 0).CopyTo(data.GetBuffer().AsSpan((int)data.Position));
                             data.SetLength(data.Position + count);
                             data.Seek(count, SeekOrigin.Current);
                         }
 
-                        etag = raw.sqlite3_column_text(c.ReadStatement, 1);
+                        etag = raw.sqlite3_column_text(c.ReadStatement, 1).utf8_to_string();
                         expires = new DateTimeOffset(raw.sqlite3_column_int64(c.ReadStatement, 2), TimeSpan.Zero);
                         return true;
                     }
@@ -295,7 +295,7 @@ namespace Alvatec.Framework
                 CheckResult(raw.sqlite3_bind_int(writeStatement, 3, level));
                 CheckResult(raw.sqlite3_bind_int(writeStatement, 4, x));
                 CheckResult(raw.sqlite3_bind_int(writeStatement, 5, y));
-                CheckResult(raw.sqlite3_bind_blob(writeStatement, 6, data, count));
+                CheckResult(raw.sqlite3_bind_blob(writeStatement, 6, new ReadOnlySpan<byte>(data, 0, count)));
                 CheckResult(raw.sqlite3_bind_text(writeStatement, 7, etag));
                 CheckResult(raw.sqlite3_bind_int64(writeStatement, 8, expires.UtcTicks));
                 long accessed = DateTimeOffset.UtcNow.UtcTicks;
@@ -336,7 +336,7 @@ namespace Alvatec.Framework
                 CheckResult(raw.sqlite3_bind_int(writeStatement, 3, level));
                 CheckResult(raw.sqlite3_bind_int(writeStatement, 4, x));
                 CheckResult(raw.sqlite3_bind_int(writeStatement, 5, y));
-                CheckResult(raw.sqlite3_bind_blob(writeStatement, 6, tileData, count));
+                CheckResult(raw.sqlite3_bind_blob(writeStatement, 6, new ReadOnlySpan<byte>(tileData, 0, count)));
                 CheckResult(raw.sqlite3_bind_text(writeStatement, 7, etag));
                 CheckResult(raw.sqlite3_bind_int64(writeStatement, 8, expires.UtcTicks));
                 long accessed = DateTimeOffset.UtcNow.UtcTicks;
