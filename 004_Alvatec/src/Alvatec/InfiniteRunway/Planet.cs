@@ -333,7 +333,7 @@ namespace Alvatec.InfiniteRunway
 
                         try
                         {
-                            if (elevationSampler.Fetch(request.TileKey, request.ElevationBuffer, ref metadata))
+                            if (elevationSampler.Fetch(request.TileKey, request.ElevationBuffer, out metadata))
                             {
                                 const int    tileSize = 64;
                                 const int    tileArea = tileSize * tileSize;
@@ -358,8 +358,8 @@ namespace Alvatec.InfiniteRunway
                                 // The tile frame is centred on the middle of the tile at its mean
                                 // elevation, so the vertices stay small in the local frame and
                                 // keep float precision.
-                                Geodesy.CubefaceToNormal(request.TileKey.Face, u0 + invFaceMeshes * 0.5, v0 + invFaceMeshes * 0.5, ref normal);
-                                Geodesy.NormalToWorld(Ellipsoid.Default, ref normal, averageElevation, ref home);
+                                Geodesy.CubefaceToNormal(request.TileKey.Face, u0 + invFaceMeshes * 0.5, v0 + invFaceMeshes * 0.5, out normal);
+                                Geodesy.NormalToWorld(Ellipsoid.Default, ref normal, averageElevation, out home);
 
                                 Vector3D up     = Vector3D.UnitZ;
                                 Vector3D xaxis  = Vector3D.UnitY;
@@ -375,9 +375,9 @@ namespace Alvatec.InfiniteRunway
                                     }
 
                                     xaxis = Vector3D.Cross(up, normal);
-                                    Vector3D.Normalize(ref xaxis, ref xaxis);
+                                    Vector3D.Normalize(ref xaxis, out xaxis);
 
-                                    Vector3D.Cross(ref normal, ref xaxis, ref up);
+                                    Vector3D.Cross(ref normal, ref xaxis, out up);
                                 }
                                 
                                 // Compose final local to world transform.
@@ -414,7 +414,7 @@ namespace Alvatec.InfiniteRunway
                                 // then returns that entry with its preallocated Vertices array, so
                                 // the loop below fills it without allocating.
                                 bepuTileCache.Write(request.TileKey, null);
-                                bepuTileCache.Read(request.TileKey, ref outTile);
+                                bepuTileCache.Read(request.TileKey, outTile);
 
                                 // We transform all the triangles into a localized space computed for this tile, that way the physics mesh can be remotely far from
                                 // the launch point, without loss of precision.
@@ -426,17 +426,17 @@ namespace Alvatec.InfiniteRunway
                                 for (int i = 0; i < tileArea; i++)
                                 {
                                     // World position for this control point.
-                                    Geodesy.NormalToWorld(Ellipsoid.Default, ref request.NormalBuffer[i], request.ElevationBuffer[i], ref home);
+                                    Geodesy.NormalToWorld(Ellipsoid.Default, ref request.NormalBuffer[i], request.ElevationBuffer[i], out home);
 
                                     // Transform into mesh local space.
-                                    Vector3D.Transform(ref home, ref worldToLocal, ref home);
+                                    Vector3D.Transform(ref home, ref worldToLocal, out home);
                                     
                                     // Convert to format that BEPU can understand.
                                     home.ToVector3(ref outTile.Vertices[i]);
 
                                     // Track the local bounds of the tile.
-                                    Vector3D.Min(ref home, ref localBoundsMin, ref localBoundsMin);
-                                    Vector3D.Max(ref home, ref localBoundsMax, ref localBoundsMax);
+                                    Vector3D.Min(ref home, ref localBoundsMin, out localBoundsMin);
+                                    Vector3D.Max(ref home, ref localBoundsMax, out localBoundsMax);
                                 }
                                 
                                 // Setup final transform and bounds
@@ -692,7 +692,7 @@ namespace Alvatec.InfiniteRunway
                 double altitude     = 0;
                 Vector3D hitPoint   = cameraPosition + (ray3 * hitTest.Value);
 
-                Geodesy.WorldToLatLon(Ellipsoid, ref hitPoint, ref latitude, ref longitude, ref altitude);
+                Geodesy.WorldToLatLon(Ellipsoid, ref hitPoint, out latitude, out longitude, out altitude);
 
                 return true;
             }
@@ -755,7 +755,7 @@ namespace Alvatec.InfiniteRunway
 
                                 try
                                 {
-                                    if (elevationSampler.Fetch(workerData.TileKey, workerData.ElevationBuffer, ref metadata))
+                                    if (elevationSampler.Fetch(workerData.TileKey, workerData.ElevationBuffer, out metadata))
                                     {
                                         const int    tileSize = 64;
                                         const int    tileArea = tileSize * tileSize;
@@ -777,8 +777,8 @@ namespace Alvatec.InfiniteRunway
                                         Vector3D    home    = Vector3D.Zero;
                                         Vector3D    normal  = Vector3D.Zero;
 
-                                        Geodesy.CubefaceToNormal(tileKey.Face, u0 + invFaceMeshes * 0.5, v0 + invFaceMeshes * 0.5, ref normal);
-                                        Geodesy.NormalToWorld(Ellipsoid.Default, ref normal, averageElevation, ref home);
+                                        Geodesy.CubefaceToNormal(tileKey.Face, u0 + invFaceMeshes * 0.5, v0 + invFaceMeshes * 0.5, out normal);
+                                        Geodesy.NormalToWorld(Ellipsoid.Default, ref normal, averageElevation, out home);
 
                                         Vector3D up     = Vector3D.UnitZ;
                                         Vector3D xaxis  = Vector3D.UnitY;
@@ -791,9 +791,9 @@ namespace Alvatec.InfiniteRunway
                                             }
 
                                             xaxis = Vector3D.Cross(up, normal);
-                                            Vector3D.Normalize(ref xaxis, ref xaxis);
+                                            Vector3D.Normalize(ref xaxis, out xaxis);
 
-                                            Vector3D.Cross(ref normal, ref xaxis, ref up);
+                                            Vector3D.Cross(ref normal, ref xaxis, out up);
                                         }
                                         
                                         // Compose final local to world transform.
@@ -828,7 +828,7 @@ namespace Alvatec.InfiniteRunway
                                         // preallocated vertex array. See the matching lines in
                                         // StartGroundPhysicsWorker.
                                         bepuTileCache.Write(tileKey, null);
-                                        bepuTileCache.Read(tileKey, ref outTile);
+                                        bepuTileCache.Read(tileKey, outTile);
 
                                         // We transform all the triangles into a localized space computed for this tile, that way the physics mesh can be remotely far from
                                         // the launch point, without loss of precision.
@@ -838,17 +838,17 @@ namespace Alvatec.InfiniteRunway
                                         for (int i = 0; i < tileArea; i++)
                                         {
                                             // World position for this control point.
-                                            Geodesy.NormalToWorld(Ellipsoid.Default, ref workerData.NormalBuffer[i], workerData.ElevationBuffer[i], ref home);
+                                            Geodesy.NormalToWorld(Ellipsoid.Default, ref workerData.NormalBuffer[i], workerData.ElevationBuffer[i], out home);
 
                                             // Transform into mesh local space.
-                                            Vector3D.Transform(ref home, ref worldToLocal, ref home);
+                                            Vector3D.Transform(ref home, ref worldToLocal, out home);
                                             
                                             // Convert to format that BEPU can understand.
                                             home.ToVector3(ref outTile.Vertices[i]);
 
                                             // Track the local bounds of the tile.
-                                            Vector3D.Min(ref home, ref localBoundsMin, ref localBoundsMin);
-                                            Vector3D.Max(ref home, ref localBoundsMax, ref localBoundsMax);
+                                            Vector3D.Min(ref home, ref localBoundsMin, out localBoundsMin);
+                                            Vector3D.Max(ref home, ref localBoundsMax, out localBoundsMax);
                                         }
                                         
                                         // Setup final transform and bounds
@@ -962,7 +962,7 @@ namespace Alvatec.InfiniteRunway
                     MatrixD      worldToLocal   = new MatrixD();
                     BepuTile     node           = new BepuTile();
 
-                    if(bepuTileCache.Peek(currentTileKey, ref node))
+                    if(bepuTileCache.Peek(currentTileKey, out node))
                     {
                         bounds       = node.BoundingBox;
                         worldToLocal = node.WorldToLocal;
@@ -1036,7 +1036,7 @@ namespace Alvatec.InfiniteRunway
                         {
                             // Retrieve the BepuTile from the cache.
                             BepuTile tile = new BepuTile();
-                            if(bepuTileCache.Peek(currentTileKey, ref tile))
+                            if(bepuTileCache.Peek(currentTileKey, out tile))
                             {
                                 // If it had a mesh, remove it.
                                 if(tile.Mesh != null)
@@ -1065,7 +1065,7 @@ namespace Alvatec.InfiniteRunway
 
                         BepuTile tile = new BepuTile();
 
-                        if(bepuTileCache.Peek(currentTileKey, ref tile))
+                        if(bepuTileCache.Peek(currentTileKey, out tile))
                         {
                             if(tile.Mesh == null)
                             {
@@ -1126,7 +1126,7 @@ namespace Alvatec.InfiniteRunway
                     
                     BepuTile tile = new BepuTile();
 
-                    if(bepuTileCache.Peek(tileKey, ref tile))
+                    if(bepuTileCache.Peek(tileKey, out tile))
                     {
                         if(tile.Mesh != null && tile.Mesh.Space != null)
                         {

@@ -540,7 +540,7 @@ namespace Alvatec.InfiniteRunway
             Vector3D cpp = Vector3D.Zero;
             // Gives the height above the default ellipsoid. It can be negative below the surface,
             // which is why it is clamped next.
-            Geodesy.WorldToNormal(Ellipsoid.Default, ref cameraPosition, ref cpp, out cameraAltitude);
+            Geodesy.WorldToNormal(Ellipsoid.Default, ref cameraPosition, out cpp, out cameraAltitude);
 
             // Calculate the distance to the horizon line.
             double cameraAltitudeBounded = Math.Max(cameraAltitude, 0);

@@ -90,9 +90,9 @@ namespace Alvatec.InfiniteRunway
                 var tileServerMetadata = 0; // This gives the number of encoded elements in response.
                 var encodedStream = scratchEncodedStream.Value;
                 encodedStream.SetLength(0);
-                var response = tileSource.Load(tileSet, tileKey, encodedStream, ref tileServerMetadata, false);
+                var response = tileSource.Load(tileSet, tileKey, encodedStream, out tileServerMetadata, false);
 
-                if (response == TileSourceResponseCode.OK)
+                if (response == TileSourceResponseCode.Ok)
                 {
                     if (tileServerMetadata > 0) // No data in range and 0 encoded elements are returned from tile server.
                     {
@@ -129,7 +129,7 @@ namespace Alvatec.InfiniteRunway
                     SystemStatusService.Instance.SetSystemStatus(SystemStatusType.TileServer, SystemStatus.OK);
                 }
                 else if (response ==
-                         TileSourceResponseCode.FileSystemFull) // Tile server is around 200 seconds shutdown delay before it exits so this gives plenty warning
+                         TileSourceResponseCode.DiskException) // Tile server is around 200 seconds shutdown delay before it exits so this gives plenty warning
                 {
                     SystemStatusService.Instance.SetSystemStatus(SystemStatusType.TileServer, SystemStatus.Error,
                         ErrorManager.TileSystemDiskFull);
@@ -158,7 +158,7 @@ namespace Alvatec.InfiniteRunway
                 // The parent is fetched into this tile's own buffer. The results therefore go
                 // through tempData and are copied back only after all reads finish.
                 var lowerTileData = tileData;
-                if (Fetch(lowerTileKey, lowerTileData, ref tileMetadata))
+                if (Fetch(lowerTileKey, lowerTileData, out tileMetadata))
                 {
                     // this tiles frac of total
                     var tileSize = TileSize; // The square the tilekey points to not the data

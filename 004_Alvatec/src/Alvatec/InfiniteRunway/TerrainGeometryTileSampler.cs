@@ -104,7 +104,7 @@ namespace Alvatec.InfiniteRunway
             try
             {
                 TerrainElevationTileMetadata elevationTileMetadata = default(TerrainElevationTileMetadata);
-                if (!terrainElevationTileSampler.Fetch(tileKey, elevationData, ref elevationTileMetadata))
+                if (!terrainElevationTileSampler.Fetch(tileKey, elevationData, out elevationTileMetadata))
                     return false;
                 int nPts = TileSize * TileSize;
                 double tileSizeUV = 1.0 / (1 << tileKey.Level);

@@ -66,8 +66,8 @@ namespace Alvatec.InfiniteRunway
             MemoryStream encodedStream = scratchEncodedStream.Value;
             // The stream is reused per thread, so it is emptied before each load.
             encodedStream.SetLength(0);
-            Alvatec.Framework.TileSourceResponseCode responseCode = tileSource.Load(tileSet, tileKey, encodedStream, ref readLength, false);
-            if (responseCode == Framework.TileSourceResponseCode.OK)
+            Alvatec.Framework.TileSourceResponseCode responseCode = tileSource.Load(tileSet, tileKey, encodedStream, out readLength, false);
+            if (responseCode == Framework.TileSourceResponseCode.Ok)
             {
                 if (readLength > 0)
                 {
@@ -84,7 +84,7 @@ namespace Alvatec.InfiniteRunway
                     catch
                     {
                         encodedStream.SetLength(0);
-                        if (tileSource.Load(tileSet, tileKey, encodedStream, ref readLength, true) == Alvatec.Framework.TileSourceResponseCode.OK && readLength > 0)
+                        if (tileSource.Load(tileSet, tileKey, encodedStream, out readLength, true) == Alvatec.Framework.TileSourceResponseCode.Ok && readLength > 0)
                         {
                             decodedStream.SetLength(0);
                             int length = LZ4.LZ4Codec.Decode(encodedStream.GetBuffer(), 0, readLength, decodedStream.GetBuffer(), 0, decodedStream.Capacity, true);
@@ -98,7 +98,7 @@ namespace Alvatec.InfiniteRunway
                 SystemStatusService.Instance.SetSystemStatus(SystemStatusType.TileServer, SystemStatus.OK);
                 return loadedData;
             }
-            else if (responseCode == Framework.TileSourceResponseCode.DiskFull)
+            else if (responseCode == Framework.TileSourceResponseCode.DiskException)
             {
                 SystemStatusService.Instance.SetSystemStatus(SystemStatusType.TileServer, SystemStatus.Error, ErrorManager.TileSystemDiskFull);
                 return false;

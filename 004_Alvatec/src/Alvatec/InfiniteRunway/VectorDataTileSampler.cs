@@ -73,7 +73,7 @@ namespace Alvatec.InfiniteRunway
                 compressedBuffer.SetLength(0);
                 // Any successful source load reports the tile server as OK, even when decoding
                 // then fails twice and false is returned.
-                if (tileSource.Load(tileset, tileKey, compressedBuffer, ref nUncompressedByteSize, false))
+                if (tileSource.Load(tileset, tileKey, compressedBuffer, out nUncompressedByteSize, false))
                 {
                     // The first four bytes of the buffer give the uncompressed size. The LZ4
                     // payload follows at offset 4.
@@ -102,7 +102,7 @@ namespace Alvatec.InfiniteRunway
                             // retry. An exception in the retry itself is not caught here.
                             compressedBuffer.Seek(0, SeekOrigin.Begin);
                             compressedBuffer.SetLength(0);
-                            if (tileSource.Load(tileset, tileKey, compressedBuffer, ref nUncompressedByteSize, true))
+                            if (tileSource.Load(tileset, tileKey, compressedBuffer, out nUncompressedByteSize, true))
                             {
                                 if (nUncompressedByteSize > 0)
                                 {
