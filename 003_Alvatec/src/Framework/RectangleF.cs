@@ -1,13 +1,20 @@
+using ProtoBuf;
+
 namespace Alvatec.Framework
 {
     /// <summary>
     /// Single-precision counterpart of XNA's Rectangle: X/Y is the Left/Top corner.
     /// </summary>
+    [ProtoContract]
     public struct RectangleF
     {
+        [ProtoMember(1)]
         public float X;
+        [ProtoMember(2)]
         public float Y;
+        [ProtoMember(3)]
         public float Width;
+        [ProtoMember(4)]
         public float Height;
 
         public RectangleF(float x, float y, float width, float height)

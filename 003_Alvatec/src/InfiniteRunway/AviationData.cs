@@ -1,4 +1,3 @@
-#pragma warning disable PBN0001 // tag 0 is not a valid field number; such members are left out of serialization
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -736,10 +735,7 @@ namespace Alvatec.InfiniteRunway
     {
         #region Location
 
-        /// <summary>
-        /// Member numbers here start at 0, unlike the other types in this file.
-        /// </summary>
-        [ProtoMember(0)]
+        [ProtoMember(1)]
         public Coordinate Location { get; set; }
         #endregion
     }
@@ -749,7 +745,7 @@ namespace Alvatec.InfiniteRunway
     {
         #region WindingOrder
 
-        [ProtoMember(0)]
+        [ProtoMember(5)]
         public WindingOrder WindingOrder { get; set; }
 
         #endregion
@@ -788,7 +784,7 @@ namespace Alvatec.InfiniteRunway
     {
         #region WindingOrder
 
-        [ProtoMember(0)]
+        [ProtoMember(4)]
         public WindingOrder WindingOrder { get; set; }
 
         #endregion
@@ -820,16 +816,13 @@ namespace Alvatec.InfiniteRunway
     {
         #region Center
 
-        [ProtoMember(0)]
+        [ProtoMember(1)]
         public Coordinate Center { get; set; }
 
         #endregion
 
         #region Radius
 
-        /// <summary>
-        /// Radius uses tag 2, skipping 1.
-        /// </summary>
         [ProtoMember(2)]
         public float Radius { get; set; }
 
@@ -841,7 +834,7 @@ namespace Alvatec.InfiniteRunway
     {
         #region Class
 
-        [ProtoMember(0)]
+        [ProtoMember(7)]
         public AirspaceClass Class { get; set; }
 
         #endregion

@@ -1,10 +1,9 @@
-#pragma warning disable PBN0001 // tag 0 is not a valid field number; such members are left out of serialization
 using ProtoBuf;
 
 namespace Alvatec.InfiniteRunway {
     [ProtoContract]
     public interface IWaypoint {
-        [ProtoMember(0)]
+        [ProtoMember(3)]
         Coordinate Location { get; set; }
         [ProtoMember(1)]
         string ICAO { get; set; }

@@ -1,5 +1,4 @@
 using System;
-using Alvatec.Framework.IO;
 using Newtonsoft.Json;
 
 namespace Alvatec.InfiniteRunway

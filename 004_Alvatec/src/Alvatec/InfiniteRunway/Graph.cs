@@ -1,5 +1,4 @@
 using Alvatec.Framework;
-using Alvatec.Framework.IO;
 using System;
 using System.IO.Compression;
 

@@ -1,7 +1,5 @@
 using System;
 
-using Android.OS;
-using Android.Opengl;
 
 using Newtonsoft.Json;
 

@@ -1,6 +1,4 @@
 using System.Runtime.Serialization;
-using Alvatec.InfiniteRunway.Utilities;
-using Jet.Cryptography;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
