@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -39,7 +40,7 @@ namespace Alvatec.Framework
         private Stack<Matrix> transformStack = new Stack<Matrix>();
         private Stack<float> opacityStack = new Stack<float>();
         private Stack<PushType> pushStack = new Stack<PushType>();
-        private enum PushType { Clip, Opacity, Transform }
+        private enum PushType { Clip, Opacity, Transform, PathState }
         private RasterizerState beginRasterizerState;
         private SamplerState beginSamplerState;
         /// <summary>
@@ -84,6 +85,9 @@ namespace Alvatec.Framework
                 spriteBatch = null;
             }
             spriteBatch = new SpriteBatch(GraphicsDevice);
+
+            batchEffect?.Dispose();
+            batchEffect = new BasicEffect(GraphicsDevice) { VertexColorEnabled = true, TextureEnabled = true };
         }
 
         /// <summary>
@@ -105,6 +109,7 @@ namespace Alvatec.Framework
         /// </summary>
         public void End()
         {
+            FlushPaths();
             spriteBatch.End();
 
             GraphicsDevice.RasterizerState = beginRasterizerState;
@@ -136,6 +141,9 @@ namespace Alvatec.Framework
                     if (transformStack.Count > 0) cachedTransform = transformStack.Peek();
                     else cachedTransform = Matrix.Identity;
                     cachedPositionRotationScaleDirty = true;
+                    break;
+                case PushType.PathState:
+                    pathRenderer.Restore();
                     break;
             }
         }
@@ -467,7 +475,7 @@ namespace Alvatec.Framework
             {
                 GraphicsDevice.RasterizerState = pathStencilRasterizerState;
                 GraphicsDevice.BlendState = pathStencilBlendState;
-                GraphicsDevice.DepthStencilState = path.FillRule == PathFillRule.EvenOdd ? pathStencilEvenOddDepthStencilState : pathStencilNonZeroDepthStencilState;
+                GraphicsDevice.DepthStencilState = path.FillRule == FillRule.EvenOdd ? pathStencilEvenOddDepthStencilState : pathStencilNonZeroDepthStencilState;
 
                 // The tuples hold, in order, the minimum vertex index, vertex count, start index
                 // and primitive count. A zero primitive count skips that stage.
@@ -512,7 +520,7 @@ namespace Alvatec.Framework
             {
                 GraphicsDevice.RasterizerState = pathStencilRasterizerState;
                 GraphicsDevice.BlendState = pathStencilBlendState;
-                GraphicsDevice.DepthStencilState = path.FillRule == PathFillRule.EvenOdd ? pathStencilEvenOddDepthStencilState : pathStencilNonZeroDepthStencilState;
+                GraphicsDevice.DepthStencilState = path.FillRule == FillRule.EvenOdd ? pathStencilEvenOddDepthStencilState : pathStencilNonZeroDepthStencilState;
 
                 primitiveCount = path.lineStrokeStencilDrawParams.Item4;
                 if (primitiveCount > 0)
@@ -920,6 +928,12 @@ namespace Alvatec.Framework
 
         private void UpdateClip()
         {
+            // Paths queued before this sprite are drawn first.
+            if (pathPending)
+            {
+                FlushPaths();
+            }
+
             // An empty clip stands for the whole viewport and is replaced by its bounds here.
             if (cachedClip.IsEmpty)
             {
@@ -1024,6 +1038,430 @@ namespace Alvatec.Framework
             }
 
             mesh.Draw();
+        }
+    
+
+        // Paths, shapes and text in the instruments' style: geometry is built by a PathRenderer in
+        // the current transform, opacity and clip, and drawn when a sprite, End or Clear comes.
+        private readonly PathRenderer pathRenderer = new PathRenderer(SamplerState.LinearClamp);
+        private Action<PathRenderer.DrawCommand[], int, PathRenderer.Vertex[], int, int[], int> drawPathBatch;
+        private readonly Action<PathRenderer.DrawCommand[], int, PathRenderer.Vertex[], int, int[], int> dropPathBatch = (c, cc, v, vc, i, ic) => { };
+        private bool pathPending;
+        private float pathScale = 1;
+        private BasicEffect batchEffect;
+        private VertexPositionColorTexture[] batchVertices = new VertexPositionColorTexture[256];
+        private TextRenderer textRenderer;
+        private readonly Dictionary<string, int> typeFaces = new Dictionary<string, int>();
+        private readonly Dictionary<string, int> textFonts = new Dictionary<string, int>();
+        private readonly StringBuilder textBuilder = new StringBuilder();
+        /// <summary>
+        /// Fonts are looked up first among the game's fonts, then among Debian's DejaVu fonts,
+        /// and a missing one is replaced by DejaVu Sans.
+        /// </summary>
+        public static string[] FontDirectories = { "Content/UI/Fonts/", "/usr/share/fonts/truetype/dejavu/" };
+        public static string FallbackFont = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
+
+        /// <summary>
+        /// Draws the queued paths at viewportScale times smaller, then ends as End does.
+        /// </summary>
+        public void End(float viewportScale)
+        {
+            pathScale = viewportScale;
+            End();
+            pathScale = 1;
+        }
+
+        /// <summary>
+        /// Drops the queued paths unseen and ends the batch.
+        /// </summary>
+        public void Clear()
+        {
+            pathRenderer.Submit(dropPathBatch);
+            pathPending = false;
+            End();
+        }
+
+        private void FlushPaths()
+        {
+            pathPending = false;
+            spriteBatch.End();
+            pathRenderer.Submit(drawPathBatch ??= DrawPathBatch);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.LinearClamp, DepthStencilState.None, rasterizerStateClip);
+        }
+
+        private void DrawPathBatch(PathRenderer.DrawCommand[] commands, int commandCount, PathRenderer.Vertex[] vertices, int vertexCount, int[] indices, int indexCount)
+        {
+            if (vertexCount == 0)
+            {
+                return;
+            }
+            if (batchVertices.Length < vertexCount)
+            {
+                batchVertices = new VertexPositionColorTexture[vertexCount];
+            }
+            for (int i = 0; i < vertexCount; i++)
+            {
+                batchVertices[i].Position = new Vector3(vertices[i].X, vertices[i].Y, 0);
+                batchVertices[i].Color = vertices[i].Color;
+                batchVertices[i].TextureCoordinate = new Vector2(vertices[i].U, vertices[i].V);
+            }
+
+            // Pixel coordinates inside the viewport, origin top left and y down.
+            Viewport viewport = GraphicsDevice.Viewport;
+            batchEffect.World = Matrix.CreateScale(1 / pathScale);
+            batchEffect.Projection = Matrix.CreateOrthographicOffCenter(0, viewport.Width, viewport.Height, 0, 0, 1);
+            GraphicsDevice.BlendState = BlendState.AlphaBlend;
+            GraphicsDevice.DepthStencilState = DepthStencilState.None;
+            GraphicsDevice.RasterizerState = rasterizerStateClip;
+            for (int i = 0; i < commandCount; i++)
+            {
+                PathRenderer.DrawCommand command = commands[i];
+                if (command.IndexCount == 0)
+                {
+                    continue;
+                }
+                // Clips are in viewport coordinates and the scissor in render target ones.
+                Rectangle clip = command.ClipRectangle.IsEmpty ? viewport.Bounds : new Rectangle(command.ClipRectangle.X + viewport.X, command.ClipRectangle.Y + viewport.Y, command.ClipRectangle.Width, command.ClipRectangle.Height);
+                GraphicsDevice.ScissorRectangle = Rectangle.Intersect(clip, viewport.Bounds);
+                batchEffect.Texture = command.Texture ?? texel;
+                batchEffect.CurrentTechnique.Passes[0].Apply();
+                GraphicsDevice.SamplerStates[0] = command.SamplerState ?? SamplerState.LinearClamp;
+                GraphicsDevice.DrawUserIndexedPrimitives(PrimitiveType.TriangleList, batchVertices, 0, vertexCount, indices, command.StartIndex, command.IndexCount / 3);
+            }
+        }
+
+        /// <summary>
+        /// Hands the current transform, opacity and clip to the path renderer before it adds
+        /// geometry.
+        /// </summary>
+        private void SyncPath()
+        {
+            pathPending = true;
+            Matrix m = cachedTransform;
+            pathRenderer.SetTransform(new MatrixD(m.M11, m.M12, m.M13, m.M14, m.M21, m.M22, m.M23, m.M24, m.M31, m.M32, m.M33, m.M34, m.M41, m.M42, m.M43, m.M44));
+            pathRenderer.GlobalAlpha = cachedOpacity;
+            pathRenderer.ClipRectangle = cachedClip;
+        }
+
+        /// <summary>
+        /// Unlike PushTransform, the new transform acts on local coordinates before the current
+        /// one, as in a canvas: translate to a centre, rotate, then draw about the origin.
+        /// </summary>
+        private void PushLocalTransform(Matrix transform)
+        {
+            cachedTransform = transformStack.Count > 0 ? transform * transformStack.Peek() : transform;
+            transformStack.Push(cachedTransform);
+            cachedPositionRotationScaleDirty = true;
+            pushStack.Push(PushType.Transform);
+        }
+
+        public void PushTranslation(float x, float y)
+        {
+            PushLocalTransform(Matrix.CreateTranslation(x, y, 0));
+        }
+
+        /// <summary>
+        /// Radians, clockwise on screen.
+        /// </summary>
+        public void PushRotation(float angle)
+        {
+            PushLocalTransform(Matrix.CreateRotationZ(angle));
+        }
+
+        public void PushScale(float scale)
+        {
+            PushScale(scale, scale);
+        }
+
+        public void PushScale(float x, float y)
+        {
+            PushLocalTransform(Matrix.CreateScale(x, y, 1));
+        }
+
+        public void PushSnapImageToGrid(bool enabled = true)
+        {
+            pathRenderer.Save();
+            pathRenderer.SnapImageToGridEnabled = enabled;
+            pushStack.Push(PushType.PathState);
+        }
+
+        public void PushSamplerState(SamplerState samplerState)
+        {
+            pathRenderer.Save();
+            pathRenderer.SamplerState = samplerState;
+            pushStack.Push(PushType.PathState);
+        }
+
+        public void BeginPath()
+        {
+            SyncPath();
+            pathRenderer.BeginPath();
+        }
+
+        public void MoveTo(double x, double y)
+        {
+            SyncPath();
+            pathRenderer.MoveTo(x, y);
+        }
+
+        public void LineTo(double x, double y)
+        {
+            SyncPath();
+            pathRenderer.LineTo(x, y);
+        }
+
+        public void ClosePath(bool convex = false)
+        {
+            pathRenderer.ClosePath(convex);
+        }
+
+        public void AddLine(double x1, double y1, double x2, double y2)
+        {
+            MoveTo(x1, y1);
+            LineTo(x2, y2);
+        }
+
+        public void AddTriangle(double x1, double y1, double x2, double y2, double x3, double y3)
+        {
+            MoveTo(x1, y1);
+            LineTo(x2, y2);
+            LineTo(x3, y3);
+            ClosePath(true);
+        }
+
+        public void AddRectangle(double x, double y, double width, double height)
+        {
+            SyncPath();
+            pathRenderer.Rect(x, y, width, height);
+        }
+
+        public void AddCircle(double x, double y, double radius)
+        {
+            SyncPath();
+            pathRenderer.Circle(x, y, radius);
+        }
+
+        /// <summary>
+        /// Angles in radians from the +x axis, clockwise on screen.
+        /// </summary>
+        public void AddArc(double x, double y, double radius, double startAngle, double endAngle)
+        {
+            SyncPath();
+            pathRenderer.Arc(x, y, radius, startAngle, endAngle);
+        }
+
+        /// <summary>
+        /// Corner radii from the top left, clockwise.
+        /// </summary>
+        public void AddRoundedRectangle(double x, double y, double width, double height, double topLeft, double topRight, double bottomRight, double bottomLeft)
+        {
+            SyncPath();
+            pathRenderer.MoveTo(x + topLeft, y);
+            pathRenderer.Arc(x + width - topRight, y + topRight, topRight, -MathHelper.PiOver2, 0);
+            pathRenderer.Arc(x + width - bottomRight, y + height - bottomRight, bottomRight, 0, MathHelper.PiOver2);
+            pathRenderer.Arc(x + bottomLeft, y + height - bottomLeft, bottomLeft, MathHelper.PiOver2, MathHelper.Pi);
+            pathRenderer.Arc(x + topLeft, y + topLeft, topLeft, MathHelper.Pi, MathHelper.Pi * 1.5);
+            pathRenderer.ClosePath(true);
+        }
+
+        public void Stroke(Color color, float width = 1)
+        {
+            SyncPath();
+            pathRenderer.StrokeStyleColor = color;
+            pathRenderer.LineWidth = width;
+            pathRenderer.Stroke();
+        }
+
+        /// <summary>
+        /// Tessellated with the even-odd rule, so concave paths and holes fill correctly.
+        /// </summary>
+        public void Fill(Color color)
+        {
+            SyncPath();
+            pathRenderer.FillStyleColor = color;
+            pathRenderer.Fill(true);
+        }
+
+        public void FillRectangle(float x, float y, float width, float height, Color color, float cornerRadius = 0)
+        {
+            DrawRectangle(x, y, width, height, color, Color.Transparent, 0, cornerRadius);
+        }
+
+        public void FillCircle(float x, float y, float radius, Color color)
+        {
+            BeginPath();
+            AddCircle(x, y, radius);
+            Fill(color);
+        }
+
+        /// <summary>
+        /// Degrees clockwise from the top, as in the other DrawCircle; an end at or before the
+        /// start goes on through 360.
+        /// </summary>
+        public void DrawCircle(float x, float y, float radius, Color color, float width, float startAngle = 0, float endAngle = 360)
+        {
+            if (endAngle <= startAngle)
+            {
+                endAngle += 360;
+            }
+            BeginPath();
+            if (endAngle - startAngle >= 360)
+            {
+                AddCircle(x, y, radius);
+            }
+            else
+            {
+                AddArc(x, y, radius, MathHelper.ToRadians(startAngle - 90), MathHelper.ToRadians(endAngle - 90));
+            }
+            Stroke(color, width);
+        }
+
+        public void DrawRectangle(Rectangle rectangle, Color fillColor)
+        {
+            DrawRectangle(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height, fillColor, Color.Transparent, 0, 0);
+        }
+
+        public void DrawRectangle(Rectangle rectangle, Color fillColor, Color outlineColor, float thickness, float cornerRadius)
+        {
+            DrawRectangle(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height, fillColor, outlineColor, thickness, cornerRadius);
+        }
+
+        public void DrawRectangle(float x, float y, float width, float height, Color fillColor, Color outlineColor, float thickness = 1, float cornerRadius = 0)
+        {
+            DrawRectangle(x, y, width, height, fillColor, outlineColor, thickness, cornerRadius, cornerRadius, cornerRadius, cornerRadius);
+        }
+
+        /// <summary>
+        /// A colour with alpha 0 skips that part; the outline is centred on the edges.
+        /// </summary>
+        public void DrawRectangle(float x, float y, float width, float height, Color fillColor, Color outlineColor, float thickness, float topLeft, float topRight, float bottomRight, float bottomLeft)
+        {
+            BeginPath();
+            AddRoundedRectangle(x, y, width, height, topLeft, topRight, bottomRight, bottomLeft);
+            if (fillColor.A != 0)
+            {
+                Fill(fillColor);
+            }
+            if (outlineColor.A != 0)
+            {
+                Stroke(outlineColor, thickness);
+            }
+        }
+
+        public void DrawLine(Vector2 start, Vector2 end, Color color)
+        {
+            DrawLine(ref start, ref end, color, 1);
+        }
+
+        /// <summary>
+        /// A font is a TrueType file by name at a size in points (96 dpi).
+        /// </summary>
+        public int GetFont(string name, float size)
+        {
+            string key = name + "/" + size;
+            if (!textFonts.TryGetValue(key, out int font))
+            {
+                textRenderer ??= new TextRenderer(GraphicsDevice, 96, 32, 128, 512);
+                if (!typeFaces.TryGetValue(name, out int typeFace))
+                {
+                    string path = FontDirectories.Select(d => d + name + ".ttf").FirstOrDefault(System.IO.File.Exists) ?? FallbackFont;
+                    typeFace = textRenderer.CreateTypeFace(path);
+                    typeFaces.Add(name, typeFace);
+                }
+                font = textRenderer.CreateFont(typeFace, size);
+                textFonts.Add(key, font);
+            }
+            return font;
+        }
+
+        public Vector2 MeasureString(int font, string text)
+        {
+            return textRenderer.MeasureString(font, text);
+        }
+
+        public Vector2 MeasureString(int font, StringBuilder text)
+        {
+            return textRenderer.MeasureString(font, text);
+        }
+
+        public void DrawString(string text, float x, float y, int font, Color color)
+        {
+            DrawString(textBuilder.Clear().Append(text), x, y, 0, 0, font, color, TextFormatFlags.NoClipping);
+        }
+
+        public void DrawString(StringBuilder text, float x, float y, int font, Color color)
+        {
+            DrawString(text, x, y, 0, 0, font, color, TextFormatFlags.NoClipping);
+        }
+
+        public void DrawString(string text, float x, float y, float width, float height, int font, Color color)
+        {
+            DrawString(textBuilder.Clear().Append(text), x, y, width, height, font, color, TextFormatFlags.Default);
+        }
+
+        public void DrawString(StringBuilder text, float x, float y, float width, float height, int font, Color color)
+        {
+            DrawString(text, x, y, width, height, font, color, TextFormatFlags.Default);
+        }
+
+        public void DrawString(string text, float x, float y, float width, float height, int font, Color color, TextFormatFlags flags)
+        {
+            DrawString(textBuilder.Clear().Append(text), x, y, width, height, font, color, flags);
+        }
+
+        public void DrawString(string text, ref Rectangle bounds, int font, Color color, VerticalAlignment verticalAlignment, HorizontalAlignment horizontalAlignment)
+        {
+            DrawString(textBuilder.Clear().Append(text), bounds, font, color, verticalAlignment, horizontalAlignment);
+        }
+
+        public void DrawString(StringBuilder text, ref Rectangle bounds, int font, Color color, VerticalAlignment verticalAlignment, HorizontalAlignment horizontalAlignment)
+        {
+            DrawString(text, bounds, font, color, verticalAlignment, horizontalAlignment);
+        }
+
+        public void DrawString(StringBuilder text, Rectangle bounds, int font, Color color, VerticalAlignment verticalAlignment, HorizontalAlignment horizontalAlignment)
+        {
+            TextFormatFlags flags = verticalAlignment == VerticalAlignment.Center ? TextFormatFlags.VerticalCenter : verticalAlignment == VerticalAlignment.Bottom ? TextFormatFlags.Bottom : TextFormatFlags.Top;
+            flags |= horizontalAlignment == HorizontalAlignment.Center ? TextFormatFlags.HorizontalCenter : horizontalAlignment == HorizontalAlignment.Right ? TextFormatFlags.Right : TextFormatFlags.Left;
+            DrawString(text, bounds.X, bounds.Y, bounds.Width, bounds.Height, font, color, flags);
+        }
+
+        /// <summary>
+        /// Places the text in the box by the flags (top left by default) and clips it to the box
+        /// unless NoClipping is given. WordBreak and the ellipses are not applied.
+        /// </summary>
+        public void DrawString(StringBuilder text, float x, float y, float width, float height, int font, Color color, TextFormatFlags flags)
+        {
+            Vector2 size = textRenderer.MeasureString(font, text);
+            if ((flags & TextFormatFlags.HorizontalCenter) != 0)
+            {
+                x += (width - size.X) * 0.5f;
+            }
+            else if ((flags & TextFormatFlags.Right) != 0)
+            {
+                x += width - size.X;
+            }
+            if ((flags & TextFormatFlags.VerticalCenter) != 0)
+            {
+                y += (height - size.Y) * 0.5f;
+            }
+            else if ((flags & TextFormatFlags.Bottom) != 0)
+            {
+                y += height - size.Y;
+            }
+
+            bool clip = (flags & TextFormatFlags.NoClipping) == 0;
+            if (clip)
+            {
+                Vector2 topLeft = Vector2.Transform(new Vector2(x, y), cachedTransform);
+                PushClip(new Rectangle((int)topLeft.X, (int)topLeft.Y, (int)Math.Ceiling(Math.Max(width, size.X)), (int)Math.Ceiling(Math.Max(height, size.Y))));
+            }
+            SyncPath();
+            textRenderer.DrawText(pathRenderer, text, font, x, y, 0, Vector2.One, color);
+            if (clip)
+            {
+                Pop();
+            }
         }
     }
 }

@@ -3,7 +3,8 @@ using System;
 namespace Alvatec.Framework
 {
 	/// <summary>
-	/// Single-bit values that combine with |. Default is zero and sets no flag.
+	/// Single-bit values that combine with |, and other names for them. Default is zero and sets no
+	/// flag.
 	/// </summary>
 	[Flags]
 	public enum TextFormatFlags : int
@@ -18,5 +19,21 @@ namespace Alvatec.Framework
 		Bottom = 0x40,
 		HorizontalCenter = 0x80,
 		VerticalCenter = 0x100,
+		NoPadding = 0x200,
+		// Other names the callers use for the same flags.
+		Center = HorizontalCenter,
+		CenterHorizontal = HorizontalCenter,
+		HCenter = HorizontalCenter,
+		HorizontalAlign = HorizontalCenter,
+		Middle = VerticalCenter,
+		CenterVertical = VerticalCenter,
+		VCenter = VerticalCenter,
+		VerticalAlign = VerticalCenter,
+		LeftAlign = Left,
+		RightAlign = Right,
+		RightBottom = Right | Bottom,
+		WordWrap = WordBreak,
+		EndEllipsis = WordEllipsis,
+		NoClip = NoClipping,
 	}
 }
