@@ -286,11 +286,11 @@ namespace Alvatec.Framework
             base.Apply(device, Features.Key);
         }
 
-        protected override bool OnApply()
+        protected override void OnApply()
         {
-            bool changed = SetTechnique(Features.Key, UberEffectFeatureCollection.Declaration);
+            SetTechnique(Features.Key, UberEffectFeatureCollection.Declaration);
 
-            return base.OnApply() | changed;
+            base.OnApply();
         }
     }
 
@@ -308,11 +308,11 @@ namespace Alvatec.Framework
             base.Apply(device, Features.Key);
         }
 
-        protected override bool OnApply()
+        protected override void OnApply()
         {
-            bool changed = SetTechnique(Features.Key, SunEffectFeatureCollection.Declaration);
+            SetTechnique(Features.Key, SunEffectFeatureCollection.Declaration);
 
-            return base.OnApply() | changed;
+            base.OnApply();
         }
     }
 
@@ -330,11 +330,11 @@ namespace Alvatec.Framework
             base.Apply(device, Features.Key);
         }
 
-        protected override bool OnApply()
+        protected override void OnApply()
         {
-            bool changed = SetTechnique(Features.Key, PostEffectFeatureCollection.Declaration);
+            SetTechnique(Features.Key, PostEffectFeatureCollection.Declaration);
 
-            return base.OnApply() | changed;
+            base.OnApply();
         }
     }
 }

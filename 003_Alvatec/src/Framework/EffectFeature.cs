@@ -8,6 +8,12 @@ namespace Alvatec.Framework
     /// </summary>
     public struct EffectFeature
     {
+        public enum Aerial
+        {
+            Off,
+            On
+        }
+
         public enum Atmosphere
         {
             Off,
@@ -42,6 +48,12 @@ namespace Alvatec.Framework
             Logarithmic,
             LogarithmicPixel,
             LogarithmicPixelOffset,
+        }
+
+        public enum DepthOutput
+        {
+            Off,
+            On
         }
 
         public enum Fog

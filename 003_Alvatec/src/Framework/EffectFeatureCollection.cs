@@ -23,6 +23,8 @@ namespace Alvatec.Framework
         public static EffectFeature Atmosphere = EffectFeature.New<EffectFeature.Atmosphere>("x_Atmosphere", "ATM_OFF", "ATM_HIGH_IN", "ATM_HIGH_OUT");
         public static EffectFeature Output = EffectFeature.New<EffectFeature.Output>("x_Output", "OUT_DEPTH", "OUT_DEPTH_CLEAR", "OUT_ALPHA", "OUT_ALPHA_DEPTH_TEST");
         public static EffectFeature Quality = EffectFeature.New<EffectFeature.Quality>("x_Quality", "QUALITY_LOW", "QUALITY_MED", "QUALITY_HIGH");
+        public static EffectFeature Aerial = EffectFeature.New<EffectFeature.Aerial>("x_Aerial", "AERIAL_OFF", "AERIAL_ON");
+        public static EffectFeature DepthOutput = EffectFeature.New<EffectFeature.DepthOutput>("x_DepthOutput", "DEPTH_OUT_OFF", "DEPTH_OUT_ON");
         public static EffectFeature Debug = EffectFeature.New<EffectFeature.Debug>("x_Debug", "DEBUG_0", "DEBUG_1", "DEBUG_2");
 
         /// <summary>

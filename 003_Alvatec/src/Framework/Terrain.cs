@@ -24,13 +24,12 @@ namespace Alvatec.Framework
 			Apply(device, Features.Key);
 		}
 
-		protected override bool OnApply()
+		protected override void OnApply()
 		{
-			var affected = SetTechnique(Features.Key);
+			// The technique is switched before the base applies, so a change takes effect now.
+			SetTechnique(Features.Key, SkyEffectFeatureCollection.Declaration);
 
-			// Both calls are evaluated before combining, so the technique is always switched even
-			// when the base already reports a change.
-			return base.OnApply() || affected;
+			base.OnApply();
 		}
 	}
 
@@ -47,11 +46,11 @@ namespace Alvatec.Framework
 			Apply(device, Features.Key);
 		}
 
-		protected override bool OnApply()
+		protected override void OnApply()
 		{
-			var affected = SetTechnique(Features.Key);
+			SetTechnique(Features.Key, TerrainEffectFeatureCollection.Declaration);
 
-			return base.OnApply() || affected;
+			base.OnApply();
 		}
 	}
 
@@ -86,9 +85,9 @@ namespace Alvatec.Framework
 			aerial = Declaration.AddFeature(EffectFeatureCollection.Aerial);
 		}
 
-		public EffectFeature.Fog Fog { get { return (EffectFeature.Fog)key[fog]; } set { key[fog] = (long)value; } }
-		public EffectFeature.Atmosphere Atmosphere { get { return (EffectFeature.Atmosphere)key[atmosphere]; } set { key[atmosphere] = (long)value; } }
-		public EffectFeature.Aerial Aerial { get { return (EffectFeature.Aerial)key[aerial]; } set { key[aerial] = (long)value; } }
+		public EffectFeature.Fog Fog { get { return (EffectFeature.Fog)key[fog]; } set { key[fog] = (int)value; } }
+		public EffectFeature.Atmosphere Atmosphere { get { return (EffectFeature.Atmosphere)key[atmosphere]; } set { key[atmosphere] = (int)value; } }
+		public EffectFeature.Aerial Aerial { get { return (EffectFeature.Aerial)key[aerial]; } set { key[aerial] = (int)value; } }
 	}
 
 	public struct TerrainEffectFeatureCollection
@@ -128,21 +127,26 @@ namespace Alvatec.Framework
 
 		public static void Touch() { }
 
-        public EffectFeature.DepthOutput DepthOutput { get { return (EffectFeature.DepthOutput)key[depthOutput]; } set { key[depthOutput] = (long)value; } }
+        public EffectFeature.DepthOutput DepthOutput { get { return (EffectFeature.DepthOutput)key[depthOutput]; } set { key[depthOutput] = (int)value; } }
 		/// <summary>
 		/// Only the value 1 reads as true; any other value stored in the section reads as false.
 		/// </summary>
 		public bool InsideAtmosphere { get { return (int)key[insideAtm] == 1; } set { key[insideAtm] = value ? 1 : 0; } }
-		public EffectFeature.Fog Fog { get { return (EffectFeature.Fog)key[fog]; } set { key[fog] = (long)value; } }
-		public EffectFeature.Depth Depth { get { return (EffectFeature.Depth)key[depth]; } set { key[depth] = (long)value; } }
-		public EffectFeature.Aerial Aerial { get { return (EffectFeature.Aerial)key[aerial]; } set { key[aerial] = (long)value; } }
-		public EffectFeature.Atmosphere Atmosphere { get { return (EffectFeature.Atmosphere)key[atmosphere]; } set { key[atmosphere] = (long)value; } }
+		public EffectFeature.Fog Fog { get { return (EffectFeature.Fog)key[fog]; } set { key[fog] = (int)value; } }
+		public EffectFeature.Depth Depth { get { return (EffectFeature.Depth)key[depth]; } set { key[depth] = (int)value; } }
+		public EffectFeature.Aerial Aerial { get { return (EffectFeature.Aerial)key[aerial]; } set { key[aerial] = (int)value; } }
+		public EffectFeature.Atmosphere Atmosphere { get { return (EffectFeature.Atmosphere)key[atmosphere]; } set { key[atmosphere] = (int)value; } }
 		public bool Ocean { get { return (int)key[ocean] == 1; } set { key[ocean] = value ? 1 : 0; } }
 	}
 
 	public struct EffectBinding
 	{
 		public EffectParameter parameter;
+		/// <summary>
+		/// The floats handed to the parameter as its data, and their size in bytes.
+		/// </summary>
+		public float[] data;
+		public int size;
 
 		public static int GetIndex(Effect source, string name)
 		{
