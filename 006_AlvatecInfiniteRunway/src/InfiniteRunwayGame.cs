@@ -296,11 +296,7 @@ namespace Alvatec.InfiniteRunway
             APIClient.ManifestReceived += APIClient_ManifestReceived;
             APIClient.StateReceived += Client_StateReceived;
 
-            renderingContext = new RenderingContext
-            {
-                PostEffectEnabled = false,
-                SelectedPostEffect = PostEffectType.PointFilter
-            };
+            renderingContext = new RenderingContext(Content, GraphicsDevice, null);
 
             apiConnectionManager = new APIConnectionManager(settings.ServicePort);
             apiConnectionManager.StartListening();

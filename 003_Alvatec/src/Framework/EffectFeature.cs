@@ -61,7 +61,8 @@ namespace Alvatec.Framework
             Off,
             
             GroundIn,
-            GroundOut
+            GroundOut,
+            Exponential2
         }
 
         public enum Output
@@ -70,7 +71,15 @@ namespace Alvatec.Framework
 
             DepthClear,
             Alpha,
-            Alpha_DepthTest
+            Alpha_DepthTest,
+
+            // Outputs the renderer's callers select.
+            Albedo,
+            Emissive,
+            Decal,
+            AdditiveSmoke,
+            ColorPBR,
+            ColorEmissiveAlpha
         }
 
         /// <summary>

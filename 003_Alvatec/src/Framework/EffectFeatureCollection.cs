@@ -17,11 +17,11 @@ namespace Alvatec.Framework
 
         public static EffectFeatureData Boolean = EffectFeatureData.New<EffectFeature.Bool>("OFF", "ON");
         public static EffectFeature Precision = EffectFeature.New<EffectFeature.Precision>("x_Precision", "LOW_P", "MEDIUM_P", "HIGH_P");
-        public static EffectFeature Fog = EffectFeature.New<EffectFeature.Fog>("x_Fog", "FOG_OFF", "FOG_GRD_IN", "FOG_GRD_OUT");
+        public static EffectFeature Fog = EffectFeature.New<EffectFeature.Fog>("x_Fog", "FOG_OFF", "FOG_GRD_IN", "FOG_GRD_OUT", "FOG_EXP2");
         public static EffectFeature Clouds = EffectFeature.New<EffectFeature.Clouds>("x_Clouds", "CLOUDS_OFF", "CLOUDS_IN", "CLOUDS_OUT");
         public static EffectFeature Depth = EffectFeature.New<EffectFeature.Depth>("x_Depth", "DEPTH_LIN", "DEPTH_LOG", "DEPTH_LOG_PIXEL", "DEPTH_LOG_PIXEL_OFFSET");
         public static EffectFeature Atmosphere = EffectFeature.New<EffectFeature.Atmosphere>("x_Atmosphere", "ATM_OFF", "ATM_HIGH_IN", "ATM_HIGH_OUT");
-        public static EffectFeature Output = EffectFeature.New<EffectFeature.Output>("x_Output", "OUT_DEPTH", "OUT_DEPTH_CLEAR", "OUT_ALPHA", "OUT_ALPHA_DEPTH_TEST");
+        public static EffectFeature Output = EffectFeature.New<EffectFeature.Output>("x_Output", "OUT_DEPTH", "OUT_DEPTH_CLEAR", "OUT_ALPHA", "OUT_ALPHA_DEPTH_TEST", "OUT_ALBEDO", "OUT_EMISSIVE", "OUT_DECAL", "OUT_ADDITIVE_SMOKE", "OUT_COLOR_PBR", "OUT_COLOR_EMISSIVE_ALPHA");
         public static EffectFeature Quality = EffectFeature.New<EffectFeature.Quality>("x_Quality", "QUALITY_LOW", "QUALITY_MED", "QUALITY_HIGH");
         public static EffectFeature Aerial = EffectFeature.New<EffectFeature.Aerial>("x_Aerial", "AERIAL_OFF", "AERIAL_ON");
         public static EffectFeature DepthOutput = EffectFeature.New<EffectFeature.DepthOutput>("x_DepthOutput", "DEPTH_OUT_OFF", "DEPTH_OUT_ON");

@@ -4,17 +4,17 @@ using System.Collections.Generic;
 namespace Alvatec.Framework
 {
     /// <summary>
-    /// One animation of a model: its length and its keyframes in time order.
+    /// One animation of a model: its length and the keyframes of each animated bone.
     /// </summary>
     public class ModelAnimationClip
     {
         public TimeSpan Duration { get; private set; }
-        public List<ModelKeyframe> Keyframes { get; private set; }
+        public List<BoneAnimation> BoneAnimations { get; private set; }
 
-        public ModelAnimationClip(TimeSpan duration, List<ModelKeyframe> keyframes)
+        public ModelAnimationClip(TimeSpan duration, List<BoneAnimation> boneAnimations)
         {
             Duration = duration;
-            Keyframes = keyframes;
+            BoneAnimations = boneAnimations;
         }
     }
 }
