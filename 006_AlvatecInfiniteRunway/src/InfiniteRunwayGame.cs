@@ -295,11 +295,7 @@ namespace Alvatec.InfiniteRunway
             APIClient.ManifestReceived += APIClient_ManifestReceived;
             APIClient.StateReceived += Client_StateReceived;
 
-            renderingContext = new RenderingContext
-            {
-                PostEffectEnabled = false,
-                SelectedPostEffect = PostEffectType.PointFilter
-            };
+            renderingContext = new RenderingContext(Content, GraphicsDevice, null);
 
             apiConnectionManager = new APIConnectionManager();
             apiConnectionManager.Start();
