@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Alvatec.Framework;
 using Newtonsoft.Json.Linq;
-using Alvatec.InfiniteRunway.Geodesy;
 
 namespace Alvatec.InfiniteRunway
 {

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Alvatec.Framework;
 using System.Runtime.CompilerServices;
 using System.Text;
-using InputLabel = Alvatec.InfiniteRunway.InstrumentLabels.InputLabel;
 
 namespace Alvatec.InfiniteRunway
 {

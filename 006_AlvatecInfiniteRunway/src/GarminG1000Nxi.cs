@@ -1,7 +1,4 @@
 using Alvatec.Framework;
-using Alvatec.Networking;
-using Alvatec.Networking.Services.Sitaware;
-using Alvatec.Networking.Services.Tacmil;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using System;
@@ -9,8 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
-using Alvatec.Framework.Graphics.Primitives;
-using Alvatec.Module.Glassless3DView.InstrumentPanel;
 
 namespace Alvatec.InfiniteRunway
 {

@@ -1,6 +1,5 @@
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
-using Alvatec.InfiniteRunway.Inputs;
 using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway

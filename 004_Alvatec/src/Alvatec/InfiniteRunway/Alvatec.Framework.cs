@@ -310,14 +310,6 @@ namespace Alvatec.InfiniteRunway {
         Extra = 2,
     }
 	
-	/// <summary>
-	/// An enum with one member, used as a typed handle. Any integer other than -1 is a handle
-	/// value, and -1 means none.
-	/// </summary>
-	public enum InstrumentHandle {
-        Invalid = -1,
-    }
-
 	public enum JogAlignment {
         Top = 0,
         Left = 1,

@@ -193,7 +193,7 @@ namespace Alvatec.InfiniteRunway
             var background = new Color(20, 14, 18);
             var accent = new Color(255, 239, 200);
             var rect = new Rectangle(0, 0, width, height);
-            rc.DrawRectangle(rect, background, Color.Transparent, borderSize: 1f);
+            rc.DrawRectangle(rect, background, Color.Transparent, 1f);
 
             if (state.AutopilotSectionState == StateHandle.Invalid)
                 return;
@@ -217,7 +217,7 @@ namespace Alvatec.InfiniteRunway
                     // with two decimals.
                     if (mode == 0)
                     {
-                        var speed = (long)Math.Round(spd.ConvertMetersPerSecToKnots());
+                        var speed = (long)Math.Round(FlightSimUtils.ConvertMetersPerSecToKnots(spd));
                         if (speed >= 1000)
                         {
                             stringBuilder.AppendDecimal(0, 3, false);
@@ -253,7 +253,7 @@ namespace Alvatec.InfiniteRunway
                 if (autopilotVSTargetState != StateHandle.Invalid)
                 {
                     StateManager.GetValue(autopilotVSTargetState, out float vs);
-                    vs = vs.ConvertMetersToFeet();
+                    vs = FlightSimUtils.ConvertMetersToFeet(vs);
                     // Rounds to the nearest 100 ft. For example, 7.62 m gives 1500 ft, shown as
                     // 1500. The ConvertMetersToFeet helper is applied to this value as it is.
                     vs = (float)Math.Round(vs / 100) * 100;
@@ -269,7 +269,7 @@ namespace Alvatec.InfiniteRunway
                 {
                     StateManager.GetValue(autopilotAltitudeTargetState, out float alt);
 
-                    stringBuilder.AppendDecimal((long)Math.Round(alt.ConvertMetersToFeet()), 0, false);
+                    stringBuilder.AppendDecimal((long)Math.Round(FlightSimUtils.ConvertMetersToFeet(alt)), 0, false);
                 }
 
                 rc.DrawString(stringBuilder, (float)rect.X, (float)rect.Y + 2, (float)(rect.Width - 5), (float)(rect.Height), fontB61216, accent, TextFormatFlags.Right | TextFormatFlags.VerticalCenter);

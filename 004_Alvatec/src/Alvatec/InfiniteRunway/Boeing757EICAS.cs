@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using Alvatec.Framework;
-using Alvatec.InfiniteRunway.Simulation;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Alvatec.InfiniteRunway.Core;

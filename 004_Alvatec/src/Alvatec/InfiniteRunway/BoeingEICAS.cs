@@ -4,7 +4,6 @@ using System.Text;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
-using Alvatec.InfiniteRunway.Systems;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -1086,8 +1085,8 @@ namespace Alvatec.InfiniteRunway
                 var statusBounds = new Rectangle(420, 10, 348, 340);
 
                 stringBuilder.Clear();
-                // Any APU state other than Standby and Cooldown is reported as running.
-                if (apuState2 != GenericAPU.APUState.Standby)
+                // Any APU state other than Off and Cooldown is reported as running.
+                if (apuState2 != GenericAPU.APUState.Off)
                 {
                     if (apuState2 == GenericAPU.APUState.Cooldown)
                     {

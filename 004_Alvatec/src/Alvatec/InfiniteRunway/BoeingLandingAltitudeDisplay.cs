@@ -1,9 +1,6 @@
 using System;
 using System.Text;
 using Alvatec.Framework;
-using Alvatec.Framework.Win32;
-using Alvatec.Framework.Dx;
-using Alvatec.Framework.Fsx;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -501,7 +501,7 @@ namespace Alvatec.InfiniteRunway
 			StateManager.GetValue<int>(selectedNavSource, out navSource);
 			state.NavSource = (NavSource)navSource;
 
-			StateManager.GetValue<double>(magneticDeviationState, out state.MagneticDeviation);
+			StateManager.GetValue<float>(magneticDeviationState, out state.MagneticDeviation);
 
 			// GPS has no entry in the nav arrays, so NavIndex is set to -1.
 			if (state.NavSource == NavSource.GPS)
@@ -994,7 +994,7 @@ namespace Alvatec.InfiniteRunway
 					if (altitudeState != StateHandle.Invalid)
 						StateManager.GetValue(altitudeState, out trafficAltitude);
 
-					InstrumentUtils.DrawTraffic(rc, r, trafficAltitude, heading, latitude, longitude, ox, oy, rangeDistance, font14);
+					InstrumentUtils.DrawTraffic(rc, r, trafficAltitude, heading, latitude, longitude, (int)ox, (int)oy, rangeDistance, font14);
 				}
 			}
 

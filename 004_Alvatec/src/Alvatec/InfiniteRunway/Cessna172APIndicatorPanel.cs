@@ -140,7 +140,7 @@ namespace Alvatec.InfiniteRunway
             Rectangle rec = new Rectangle(0, 0, width, height);
             rec.Inflate(-2, -2);
 
-            rc.DrawRectangle(rec, c, Color.Transparent, borderWidth: 1, borderRadius: 0);
+            rc.DrawRectangle(rec, c, Color.Transparent, 1, 0);
 
             bool active = states[(int)handle].IsOn;
 

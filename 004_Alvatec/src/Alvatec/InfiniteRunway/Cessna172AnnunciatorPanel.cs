@@ -171,7 +171,7 @@ namespace Alvatec.InfiniteRunway
             Rectangle rec = new Rectangle(0, 0, width, height);
             rec.Inflate(-5, -5);
 
-            rc.DrawRectangle(rec, c, Color.Transparent, borderWidth: 1, borderRadius: 0);
+            rc.DrawRectangle(rec, c, Color.Transparent, 1, 0);
 
             // The panel is active as soon as it is on, without waiting for the 7 second boot. So
             // the lights respond immediately once voltage rises above 23.

@@ -37,34 +37,34 @@ namespace Alvatec.InfiniteRunway
 
         public static void Destroy(InstrumentHandle handle)
         {
-            StateManager.Unregister($"{states[handle].Name}/voltage");
+            StateManager.Unregister($"{states[(int)handle].Name}/voltage");
         }
 
         public static void Create(InstrumentHandle handle, string name, string[] inputs)
         {
             // The name must contain "systems"; the text before it becomes the aircraft path used
             // to find the fan sound. Without it, IndexOf returns -1 and Substring throws.
-            states[handle].AircraftPath = name.Substring(0, name.IndexOf("systems"));
-            states[handle].Name = name;
+            states[(int)handle].AircraftPath = name.Substring(0, name.IndexOf("systems"));
+            states[(int)handle].Name = name;
             // Starting values before the first update; CheckPowerStatus then overwrites Voltage
             // with the bus value.
-            states[handle].Voltage = 24;
-            states[handle].AmpHour = 20;
-            StateManager.Register($"{name}/voltage", () => states[handle].Voltage, value => states[handle].Voltage = value);
-            StateManager.Register($"{name}/amp_hour", () => states[handle].AmpHour, value => states[handle].AmpHour = value);
-            StateManager.Register($"{name}/amp_draw", () => states[handle].AmpDraw, value => states[handle].AmpDraw = value);
+            states[(int)handle].Voltage = 24;
+            states[(int)handle].AmpHour = 20;
+            StateManager.Register($"{name}/voltage", () => states[(int)handle].Voltage, value => states[(int)handle].Voltage = value);
+            StateManager.Register($"{name}/amp_hour", () => states[(int)handle].AmpHour, value => states[(int)handle].AmpHour = value);
+            StateManager.Register($"{name}/amp_draw", () => states[(int)handle].AmpDraw, value => states[(int)handle].AmpDraw = value);
 
             // Create persistent handles
-            states[handle].InputVoltageHandle = new StateHandle[inputs.Length];
-            states[handle].InputAmpDrawHandle = new StateHandle[inputs.Length];
+            states[(int)handle].InputVoltageHandle = new StateHandle[inputs.Length];
+            states[(int)handle].InputAmpDrawHandle = new StateHandle[inputs.Length];
             for (int i = 0; i < inputs.Length; i++)
             {
                 string item = inputs[i];
-                states[handle].InputVoltageHandle[i] = StateManager.GetHandle($"{item}/voltage");
-                states[handle].InputAmpDrawHandle[i] = StateManager.GetHandle($"{item}/amp_draw");
+                states[(int)handle].InputVoltageHandle[i] = StateManager.GetHandle($"{item}/voltage");
+                states[(int)handle].InputAmpDrawHandle[i] = StateManager.GetHandle($"{item}/amp_draw");
             }
 
-            states[handle].FansSoundHandle = StateHandle.Invalid;
+            states[(int)handle].FansSoundHandle = StateHandle.Invalid;
         }
 
         static void CheckPowerStatus(ref State state)
@@ -109,17 +109,17 @@ namespace Alvatec.InfiniteRunway
 
         public static void BeginUpdate(InstrumentHandle handle, GameTime gameTime)
         {
-            states[handle].AmpDraw = 0;
+            states[(int)handle].AmpDraw = 0;
         }
 
         public static void EndUpdate(InstrumentHandle handle, GameTime gameTime)
         {
-            ref State state = ref states[handle];
+            ref State state = ref states[(int)handle];
         }
 
         public static void Update(InstrumentHandle handle, GameTime gameTime, Alvatec.Framework.RenderingContext rc, int width, int height)
         {
-            ref State state = ref states[handle];
+            ref State state = ref states[(int)handle];
 
             CheckPowerStatus(ref state);
             StateManager.SetValue(state.IsOnState, state.IsOn);

@@ -147,7 +147,7 @@ namespace Alvatec.InfiniteRunway
             var maxVoltage = 0.0f;
             for (var i = 0; i < state.InputVoltageHandle.Length; i++)
             {
-                StateManager.GetValue(state.InputVoltageHandle[i], out var voltage);
+                StateManager.GetValue(state.InputVoltageHandle[i], out float voltage);
                 maxVoltage = Math.Max(voltage, maxVoltage);
             }
             state.Voltage = maxVoltage;

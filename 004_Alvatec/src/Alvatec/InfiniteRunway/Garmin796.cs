@@ -243,7 +243,7 @@ namespace Alvatec.InfiniteRunway
             rc.BeginPath();
             rc.AddRectangle(132, 0, barLength, 5);
             rc.AddTriangle(128, 0, 132, 0, 132, 5);
-            rc.Fill(skyColor, 1);
+            rc.Fill(skyColor);
             rc.ClosePath();
 
             rc.BeginPath();
@@ -357,7 +357,7 @@ namespace Alvatec.InfiniteRunway
             
             rc.DrawRectangle(bounds, Color.Black, Color.Transparent);
             rc.DrawString("Attitude", bounds.X + 3, bounds.Y, bounds.Width, bounds.Height, font12, Color.White, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
-            rc.DrawString(stringBuilder, ref bounds, font10, Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            rc.DrawString(stringBuilder, bounds.X, bounds.Y, bounds.Width, bounds.Height, font10, Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
         }
 
         #region altimeter

@@ -357,13 +357,13 @@ namespace Alvatec.InfiniteRunway
             if (verticalSpeedState != StateHandle.Invalid)
             {
                 StateManager.GetValue(verticalSpeedState, out verticalSpeed);
-                verticalSpeed = verticalSpeed.ConvertMetersPerSecToFeetPerMinutes();
+                verticalSpeed = FlightSimUtils.ConvertMetersPerSecToFeetPerMinutes(verticalSpeed);
             }
             float groundSpeed = 0.0f;
             if (groundspeedState != StateHandle.Invalid)
             {
                 StateManager.GetValue(groundspeedState, out groundSpeed);
-                groundSpeed = (float)groundSpeed.ConvertMetersPerSecToKnots();
+                groundSpeed = FlightSimUtils.ConvertMetersPerSecToKnots(groundSpeed);
             }
             float heading = 0.0f;
             if (headingState != StateHandle.Invalid)
@@ -428,7 +428,7 @@ namespace Alvatec.InfiniteRunway
                     rc.DrawString("ALT", 165, 1, 44, 13, fontDejaVuSansCondensedBold8, Color.LightGreen, TextFormatFlags.Middle | TextFormatFlags.CenterHorizontal);
 
                     var rect = new Rectangle(207, 1, 68, 13);
-                    rc.DrawString($"{Math.Round(targetAltitude.ConvertMetersToFeet())}", rect.X, rect.Y, rect.Width - 16, rect.Height, fontDejaVuSansCondensedBold8, Color.LightGreen, TextFormatFlags.CenterVertical | TextFormatFlags.Right);
+                    rc.DrawString($"{Math.Round(FlightSimUtils.ConvertMetersToFeet(targetAltitude))}", rect.X, rect.Y, rect.Width - 16, rect.Height, fontDejaVuSansCondensedBold8, Color.LightGreen, TextFormatFlags.CenterVertical | TextFormatFlags.Right);
                     rc.DrawString("ft", rect.Right - 15, rect.Y, 15.0f, 12.0f, fontDejaVuSansCondensedBold6, Color.LightGreen, TextFormatFlags.Middle | TextFormatFlags.CenterHorizontal);
                 }
 
@@ -455,7 +455,7 @@ namespace Alvatec.InfiniteRunway
                 var altitudeRec = new Rectangle(233, 13, 87, 21);
 
                 rc.DrawRectangle(altitudeRec, Color.Black, Color.White, 1f, 0.0f);
-                rc.DrawString($"{Math.Round(targetAltitude.ConvertMetersToFeet())}", altitudeRec.X, altitudeRec.Y, altitudeRec.Width - 16, altitudeRec.Height, fontDejaVuSansCondensedBold12, Color.LightBlue, TextFormatFlags.CenterVertical | TextFormatFlags.Right);
+                rc.DrawString($"{Math.Round(FlightSimUtils.ConvertMetersToFeet(targetAltitude))}", altitudeRec.X, altitudeRec.Y, altitudeRec.Width - 16, altitudeRec.Height, fontDejaVuSansCondensedBold12, Color.LightBlue, TextFormatFlags.CenterVertical | TextFormatFlags.Right);
                 rc.DrawString("f\nt", altitudeRec.Right - 15, altitudeRec.Y + 2, 15, 19, fontDejaVuSansCondensedBold6, Color.LightBlue, TextFormatFlags.Middle | TextFormatFlags.CenterHorizontal);
 
 
@@ -942,7 +942,7 @@ namespace Alvatec.InfiniteRunway
             if (gpsDesiredTrackState != StateHandle.Invalid)
             {
                 StateManager.GetValue(courseState, out desiredCourse);
-                desiredCourse = MathHelper.ToRadians(MathHelper.ToDegrees(desiredCourse).ConvertTrueToMagneticHeading());
+                desiredCourse = MathHelper.ToRadians(FlightSimUtils.ConvertTrueToMagneticHeading(MathHelper.ToDegrees(desiredCourse)));
             }
             if (state.NavSource == NavSource.GPS)
             {
@@ -955,7 +955,7 @@ namespace Alvatec.InfiniteRunway
                     StateManager.GetValue(gpsAltitudeState, out gpsAltitude);
                     StateManager.GetValue(gpsLongitudeState, out gpsLongitude);
                     StateManager.GetValue(gpsLatitudeState, out gpsLatitude);
-                    bearingToNext = MathHelper.ToRadians(((float)Geodesy.Bearing(g_latitude, g_longitude, gpsLatitude, gpsLongitude)).ConvertTrueToMagneticHeading());
+                    bearingToNext = MathHelper.ToRadians(FlightSimUtils.ConvertTrueToMagneticHeading((float)Geodesy.Bearing(g_latitude, g_longitude, gpsLatitude, gpsLongitude)));
                 }
             }
             else
@@ -969,8 +969,8 @@ namespace Alvatec.InfiniteRunway
                     StateManager.GetValue(nav1LatitudeState, out gpsLatitude);
                     StateManager.GetValue(nav1NameState, out name);
                     StateManager.GetValue(nav1LocalizerAngleState, out nav1LocalizerAngle);
-                    nav1Course = MathHelper.ToRadians(MathHelper.ToDegrees(nav1Course).ConvertTrueToMagneticHeading());
-                    bearingToNext = MathHelper.ToRadians(((float)Geodesy.Bearing(g_latitude, g_longitude, gpsLatitude, gpsLongitude)).ConvertTrueToMagneticHeading());
+                    nav1Course = MathHelper.ToRadians(FlightSimUtils.ConvertTrueToMagneticHeading(MathHelper.ToDegrees(nav1Course)));
+                    bearingToNext = MathHelper.ToRadians(FlightSimUtils.ConvertTrueToMagneticHeading((float)Geodesy.Bearing(g_latitude, g_longitude, gpsLatitude, gpsLongitude)));
                 }
             }
 
@@ -1247,7 +1247,7 @@ namespace Alvatec.InfiniteRunway
                 stringBuilder.Clear();
                 // Distance arrives in meters and is truncated to whole nautical miles, padded to
                 // three digits.
-                stringBuilder.AppendDecimal((int)((float)distanceToNext).ConvertMetersToNauticalMiles(), 3);
+                stringBuilder.AppendDecimal((int)FlightSimUtils.ConvertMetersToNauticalMiles((float)distanceToNext), 3);
                 rc.DrawString(stringBuilder, 235, 13, 84, 16, fontDejaVuSansCondensedBold12, Color.Magenta, TextFormatFlags.CenterVertical | TextFormatFlags.CenterHorizontal);
             }
 
@@ -1591,10 +1591,10 @@ namespace Alvatec.InfiniteRunway
                     rc.LineTo(temp1.X, temp1.Y);
                     if (drawTitle)
                     {
-                        var rec3 = new Rectangle((int)(recAltitude.X + len + 8), (int)(temp0.Y - 10), recAltitude.Width, 20);
+                        var rec4 = new Rectangle((int)(recAltitude.X + len + 8), (int)(temp0.Y - 10), recAltitude.Width, 20);
                         stringBuilder.Clear();
                         stringBuilder.AppendDecimal((int)t, 0);
-                        rc.DrawString(stringBuilder, ref rec3, fontDejaVuSansCondensedBold12, Color.White, VerticalAlignment.Middle, HorizontalAlignment.Left);
+                        rc.DrawString(stringBuilder, ref rec4, fontDejaVuSansCondensedBold12, Color.White, VerticalAlignment.Middle, HorizontalAlignment.Left);
                     }
                 }
             }
@@ -1611,7 +1611,7 @@ namespace Alvatec.InfiniteRunway
             }
             // The target is converted from meters to feet before it is placed on the tape. The bug
             // is drawn even when the target falls outside the window.
-            targetAltitude = targetAltitude.ConvertMetersToFeet();
+            targetAltitude = FlightSimUtils.ConvertMetersToFeet(targetAltitude);
             float target = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAltitude, targetAltitude);
             int bugX = recAltitude.X;
             float bugY = target;
@@ -1750,7 +1750,7 @@ namespace Alvatec.InfiniteRunway
         {
             if (speedUnits == SpeedUnits.MilesPerHour)
             {
-                speed = (float)speed.ConvertKnotsToMetersPerSecond().ConvertMetersPerSecondToMPH();
+                speed = FlightSimUtils.ConvertMetersPerSecondToMPH(FlightSimUtils.ConvertKnotsToMetersPerSecond(speed));
             }
         }
 
@@ -1768,7 +1768,7 @@ namespace Alvatec.InfiniteRunway
 
             // Airspeed arrives in m/s and is converted to knots. The tape centre never goes below
             // 20 kt, and the window is ±25 kt around it.
-            var centerH = Math.Max((float)limit, (float)airspeed.ConvertMetersPerSecToKnots());
+            var centerH = Math.Max((float)limit, FlightSimUtils.ConvertMetersPerSecToKnots(airspeed));
             var rangeMinH = centerH - searchWindowSize * 0.5f;
             var rangeMaxH = centerH + searchWindowSize * 0.5f;
             const int step = 5;

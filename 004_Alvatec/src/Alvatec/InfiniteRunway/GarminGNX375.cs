@@ -1,8 +1,6 @@
 using Alvatec.Framework;
-using Alvatec.Framework.Models.Geometry;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;
-using Alvatec.InfiniteRunway.Geometry;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -648,7 +646,7 @@ namespace Alvatec.InfiniteRunway
                     rc.DrawRectangle(rect.X, rect.Y, rect.Width, rect.Height, faceColor, Color.Transparent, 1.0f, 4, 0, 0, 4);
                 }
 
-                rc.DrawString(stringBuilder, ref rect, fontDejaVuSansCondensedBold14, InstrumentUtils.GarminBlue, VerticalAlignment.Top, HorizontalAlignment.Center, false, false, true);
+                rc.DrawString(stringBuilder, ref rect, fontDejaVuSansCondensedBold14, InstrumentUtils.GarminBlue, VerticalAlignment.Top, HorizontalAlignment.Center);
 
                 stringBuilder.Clear();
 
@@ -725,7 +723,7 @@ namespace Alvatec.InfiniteRunway
 
                 // Shifts the value up 4 px from the box bottom so it clears the rounded corner.
                 rect.Y -= 4;
-                rc.DrawString(stringBuilder, ref rect, fontDejaVuSansCondensedBold16, Color.White, VerticalAlignment.Bottom, HorizontalAlignment.Center, false, false, true);
+                rc.DrawString(stringBuilder, ref rect, fontDejaVuSansCondensedBold16, Color.White, VerticalAlignment.Bottom, HorizontalAlignment.Center);
 
             }
         }

@@ -63,38 +63,38 @@ namespace Alvatec.InfiniteRunway
 
         public static void Destroy(InstrumentHandle handle)
         {
-            StateManager.Unregister($"{states[handle].Name}/voltage");
+            StateManager.Unregister($"{states[(int)handle].Name}/voltage");
         }
 
         public static void Create(InstrumentHandle handle, string name, string[] inputs)
         {
             // The name must contain "systems"; the text before it becomes the aircraft path used
             // to find the APU sound.
-            states[handle].AircraftPath = name.Substring(0, name.IndexOf("systems"));
-            states[handle].Name = name;
-            states[handle].Voltage = 24;
-            states[handle].AmpHour = 20;
-            StateManager.Register($"{name}/voltage", () => states[handle].Voltage, value => states[handle].Voltage = value);
-            StateManager.Register($"{name}/amp_hour", () => states[handle].AmpHour, value => states[handle].AmpHour = value);
-            StateManager.Register($"{name}/amp_draw", () => states[handle].AmpDraw, value => states[handle].AmpDraw = value);
+            states[(int)handle].AircraftPath = name.Substring(0, name.IndexOf("systems"));
+            states[(int)handle].Name = name;
+            states[(int)handle].Voltage = 24;
+            states[(int)handle].AmpHour = 20;
+            StateManager.Register($"{name}/voltage", () => states[(int)handle].Voltage, value => states[(int)handle].Voltage = value);
+            StateManager.Register($"{name}/amp_hour", () => states[(int)handle].AmpHour, value => states[(int)handle].AmpHour = value);
+            StateManager.Register($"{name}/amp_draw", () => states[(int)handle].AmpDraw, value => states[(int)handle].AmpDraw = value);
 
             // Create persistent handles
-            states[handle].InputVoltageHandle = new StateHandle[inputs.Length];
-            states[handle].InputAmpDrawHandle = new StateHandle[inputs.Length];
+            states[(int)handle].InputVoltageHandle = new StateHandle[inputs.Length];
+            states[(int)handle].InputAmpDrawHandle = new StateHandle[inputs.Length];
             for (int i = 0; i < inputs.Length; i++)
             {
                 string item = inputs[i];
-                states[handle].InputVoltageHandle[i] = StateManager.GetHandle($"{item}/voltage");
-                states[handle].InputAmpDrawHandle[i] = StateManager.GetHandle($"{item}/amp_draw");
+                states[(int)handle].InputVoltageHandle[i] = StateManager.GetHandle($"{item}/voltage");
+                states[(int)handle].InputAmpDrawHandle[i] = StateManager.GetHandle($"{item}/amp_draw");
             }
 
             // The switch, state and rpm values are registered here so other systems can write
             // them; Update reads them back at the start of each frame.
-            states[handle].ApuSwitchHandle = StateManager.Register($"{name}/switch_state", 0);
-            states[handle].ApuStateHandle = StateManager.Register($"{name}/state", 0);
-            states[handle].ApuRPMHandle = StateManager.Register($"{name}/rpm", 0.0f);
+            states[(int)handle].ApuSwitchHandle = StateManager.Register($"{name}/switch_state", 0);
+            states[(int)handle].ApuStateHandle = StateManager.Register($"{name}/state", 0);
+            states[(int)handle].ApuRPMHandle = StateManager.Register($"{name}/rpm", 0.0f);
 
-            states[handle].APUSoundHandle = StateHandle.Invalid;
+            states[(int)handle].APUSoundHandle = StateHandle.Invalid;
         }
 
         static void CheckPowerStatus(ref State state)
@@ -135,17 +135,17 @@ namespace Alvatec.InfiniteRunway
 
         public static void BeginUpdate(InstrumentHandle handle, GameTime gameTime)
         {
-            states[handle].AmpDraw = 0;
+            states[(int)handle].AmpDraw = 0;
         }
 
         public static void EndUpdate(InstrumentHandle handle, GameTime gameTime)
         {
-            ref State state = ref states[handle];
+            ref State state = ref states[(int)handle];
         }
 
         public static void Update(InstrumentHandle handle, GameTime gameTime, Alvatec.Framework.RenderingContext rc, int width, int height)
         {
-            ref State state = ref states[handle];
+            ref State state = ref states[(int)handle];
 
             StateManager.GetValue(state.ApuStateHandle, out state.ApuState);
             StateManager.GetValue(state.ApuSwitchHandle, out state.ApuSwitchState);
@@ -156,7 +156,7 @@ namespace Alvatec.InfiniteRunway
             CheckPowerStatus(ref state);
             // Without bus power above 23 V the state machine does not run at all, and rpm, state
             // and sound stay as they were.
-            if (!states[handle].IsOn)
+            if (!states[(int)handle].IsOn)
             {
                 state.IsBooted = false;
                 state.BootTime = 0;
@@ -217,7 +217,7 @@ namespace Alvatec.InfiniteRunway
                     update_state = true;
                 }
                 // Gives no output voltage while spooling up.
-                states[handle].Voltage = 0;
+                states[(int)handle].Voltage = 0;
             }
             else if (apu_state == APUState.On)
             {
@@ -232,7 +232,7 @@ namespace Alvatec.InfiniteRunway
                 // Supplies 24.8 V only above 99 rpm; below that, Voltage keeps the bus value set
                 // by CheckPowerStatus.
                 if (state.ApuRPM > 99)
-                    states[handle].Voltage = 24.8f;
+                    states[(int)handle].Voltage = 24.8f;
             }
             else if (apu_state == APUState.Cooldown)
             {
@@ -251,7 +251,7 @@ namespace Alvatec.InfiniteRunway
                 state.ApuRPM += ((apu_rpm_tgt - state.ApuRPM) * (float)gameTime.ElapsedGameTime.TotalSeconds);
                 // The rpm keeps decaying toward 0 while Off, for example after a direct Off at low
                 // rpm.
-                states[handle].Voltage = 0;
+                states[(int)handle].Voltage = 0;
             }
 
             if (state.APUSoundHandle == StateHandle.Invalid)

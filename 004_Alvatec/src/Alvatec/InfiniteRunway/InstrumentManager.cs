@@ -15,7 +15,7 @@ namespace Alvatec.InfiniteRunway
     /// target. Instance slots are reused after Destroy, so a handle is simply an index into the
     /// instruments array.
     /// </summary>
-    public static class InstrumentManager
+    public static partial class InstrumentManager
     {
         public const int MaxInstrumentCount = 2048;
 
@@ -26,8 +26,8 @@ namespace Alvatec.InfiniteRunway
         public static RenderTarget2D canva = null;
 
         /// <summary>
-        /// Each entry binds the shared canvas to one mip range, so that SetRenderTargets can pick
-        /// the level for the current scale. Only indices 0..MaxScale are filled by Initialize.
+        /// One binding of the shared canvas per scale; stock MonoGame draws into mip level 0 at
+        /// every scale. Only indices 0..MaxScale are filled by Initialize.
         /// </summary>
         private static RenderTargetBinding[][] canvasBindings = new RenderTargetBinding[8][];
 
@@ -39,8 +39,7 @@ namespace Alvatec.InfiniteRunway
         private static int instrumentDescriptionCount;
 
         /// <summary>
-        /// Caps CurrentScale. With 1, the canvas is drawn into mip level 0 or 1, and ViewportScale
-        /// is 1 or 2.
+        /// Caps CurrentScale. With 1, ViewportScale is 1 or 2.
         /// </summary>
         private const int MaxScale = 1;
         private static int currentScale;
@@ -101,7 +100,6 @@ namespace Alvatec.InfiniteRunway
                 canva.Dispose();
             }
 
-            // The canvas has mipmaps so that a scaled pass can write into a smaller level.
             canva = new RenderTarget2D(
                 graphicsDevice,
                 width,
@@ -114,13 +112,9 @@ namespace Alvatec.InfiniteRunway
 
             rectanglePacker = new RectanglePacker(rtWidth, rtHeight);
 
-            // Builds one binding per scale. For scale 0 the range is levels 0..1, for scale 1 it
-            // is 1..2.
             for (int scale = 0; scale <= MaxScale; scale++)
             {
                 canvasBindings[scale] = new RenderTargetBinding[] { new RenderTargetBinding(canva) };
-                canvasBindings[scale][0].minLevel = scale;
-                canvasBindings[scale][0].maxLevel = scale + 1;
             }
         }
 
@@ -396,7 +390,7 @@ namespace Alvatec.InfiniteRunway
 
             stateLock.EnterReadLock();
 
-            // Binds the canvas at the mip level for the current scale before any instrument draws.
+            // Binds the canvas before any instrument draws.
             rc.GraphicsDevice.SetRenderTargets(canvasBindings[CurrentScale]);
 
             for (int i = 0; i < instrumentCount + 1; i++)
@@ -541,60 +535,6 @@ namespace Alvatec.InfiniteRunway
             height = 0;
 
             return InstrumentHandle.Invalid;
-        }
-
-        /// <summary>
-        /// An empty name applies the whole canvas with an invalid handle. An unknown name does
-        /// nothing.
-        /// </summary>
-        public static  void ApplyInstrument(string name, string node, AircraftModel model)
-        {
-            if (string.IsNullOrEmpty(name))
-            {
-                model.ApplyInstrumentTexture(InstrumentHandle.Invalid, CanvaTexture, node);
-                return;
-            }
-
-            int handle;
-
-            if (instrumentByName.TryGetValue(name, out handle))
-            {
-                ref Instrument instrument = ref instruments[handle];
-
-                model.ApplyInstrumentTexture((InstrumentHandle)handle, CanvaTexture, node);
-            }
-        }
-
-        /// <summary>
-        /// This does nothing when the node is not found in the scenery model (bone index -1).
-        /// </summary>
-        public static void ApplyInstrument(string name, string nodeName, int sceneryModelID)
-        {
-            if (string.IsNullOrEmpty(name))
-            {
-                int nodeId = SceneryModelManager.GetBoneIndex(sceneryModelID, nodeName);
-
-                if (nodeId != -1)
-                {
-                    SceneryModelManager.SetInstrumentMaterial(sceneryModelID, nodeId, CanvaTexture, InstrumentHandle.Invalid);
-                }
-
-                return;
-            }
-
-            int handle;
-
-            if (instrumentByName.TryGetValue(name, out handle))
-            {
-                ref Instrument instrument = ref instruments[handle];
-
-                int nodeId = SceneryModelManager.GetBoneIndex(sceneryModelID, nodeName);
-
-                if (nodeId != -1)
-                {
-                    SceneryModelManager.SetInstrumentMaterial(sceneryModelID, nodeId, CanvaTexture, (InstrumentHandle)handle);
-                }
-            }
         }
 
         public static  void DrawInstrument(string name, RenderingContext rc, Rectangle? dstRectangle = null)

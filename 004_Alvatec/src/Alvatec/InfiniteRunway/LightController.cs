@@ -92,7 +92,7 @@ namespace Alvatec.InfiniteRunway
                 for (int i = 0; i < state.InputVoltageHandle.Length; i++)
                 {
                     // Handles that were not found are skipped and count as zero volts.
-                    if (state.InputVoltageHandle[i] != StateHandle.Invalid && state.InputVoltageHandle[i] != StateHandle.NoState)
+                    if (state.InputVoltageHandle[i] != StateHandle.Invalid)
                     {
                         StateManager.GetValue(state.InputVoltageHandle[i], out float current);
                         voltage = Math.Max(current, voltage);

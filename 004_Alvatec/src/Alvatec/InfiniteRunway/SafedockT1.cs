@@ -2,7 +2,6 @@ using System;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
-using Alvatec.Properties;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -79,13 +78,13 @@ namespace Alvatec.InfiniteRunway
 				Geodesy.Destination(MathHelperD.ToRadians(latitude), MathHelperD.ToRadians(longitude), refEndS, MathHelperD.ToRadians(180.0 + orientation), out double endLatRad, out double endLonRad);
 
 				Vector3D noseWheelNormalPos = default(Vector3D);
-				Geodesy.LatLonToNormal(noseWheelLat, noseWheelLon, ref noseWheelNormalPos);
+				Geodesy.LatLonToNormal(noseWheelLat, noseWheelLon, out noseWheelNormalPos);
 
 				Vector3D refEndNormalPos = default(Vector3D);
-				Geodesy.LatLonToNormal(endLatRad, endLonRad, ref refEndNormalPos);
+				Geodesy.LatLonToNormal(endLatRad, endLonRad, out refEndNormalPos);
 
 				Vector3D refStartNormalPos = default(Vector3D);
-				Geodesy.LatLonToNormal(MathHelperD.ToRadians(latitude), MathHelperD.ToRadians(longitude), ref refStartNormalPos);
+				Geodesy.LatLonToNormal(MathHelperD.ToRadians(latitude), MathHelperD.ToRadians(longitude), out refStartNormalPos);
 
 				nosewheeldistance = Geodesy.Distance(Ellipsoid.Default, noseWheelNormalPos, refStartNormalPos);
 				double lengthM = Geodesy.Distance(Ellipsoid.Default, noseWheelNormalPos, refEndNormalPos);
@@ -172,14 +171,14 @@ namespace Alvatec.InfiniteRunway
 			if (nosewheeldistance > 3)
 			{
 				string formattedDistance = string.Empty;
-				formattedDistance = string.Format("{0}ft", Math.Round(FlightSimUtils.ConvertMetersToFeet(nosewheeldistance)));
+				formattedDistance = string.Format("{0}ft", Math.Round(FlightSimUtils.ConvertMetersToFeet((float)nosewheeldistance)));
 
 				rc.DrawString(formattedDistance, centerRect.X, centerRect.Y, centerRect.Width, centerRect.Height, fontDejaVuSansCondensedBold6, textDark, TextFormatFlags.HCenter | TextFormatFlags.VCenter);
 			}
 			else
 			{
 				string formattedDistance = string.Empty;
-				formattedDistance = string.Format("{0}ft", Math.Round(FlightSimUtils.ConvertMetersToFeet(nosewheeldistance)));
+				formattedDistance = string.Format("{0}ft", Math.Round(FlightSimUtils.ConvertMetersToFeet((float)nosewheeldistance)));
 
 				rc.DrawString(formattedDistance, centerRect.X, centerRect.Y, centerRect.Width, centerRect.Height, fontDejaVuSansCondensedBold6, textDark, TextFormatFlags.HCenter | TextFormatFlags.VCenter);
 			}

@@ -784,6 +784,33 @@ namespace Alvatec.InfiniteRunway
 			commandSetsCount++;
 		}
 
+		/// <summary>
+		/// The typed GetValue chosen by T, which is one of the six state types.
+		/// </summary>
+		public static void GetValue<T>(StateHandle stateHandle, out T value)
+		{
+			object v = null;
+			if (typeof(T) == typeof(bool)) { GetValue(stateHandle, out bool b); v = b; }
+			else if (typeof(T) == typeof(int)) { GetValue(stateHandle, out int i); v = i; }
+			else if (typeof(T) == typeof(float)) { GetValue(stateHandle, out float f); v = f; }
+			else if (typeof(T) == typeof(double)) { GetValue(stateHandle, out double d); v = d; }
+			else if (typeof(T) == typeof(string)) { GetValue(stateHandle, out string str); v = str; }
+			else if (typeof(T) == typeof(long)) { GetValue(stateHandle, out long l); v = l; }
+			value = (T)v;
+		}
+
+		public static void SetValue<T>(StateHandle stateHandle, T value)
+		{
+			switch (value)
+			{
+				case bool b: SetValue(stateHandle, b); break;
+				case int i: SetValue(stateHandle, i); break;
+				case float f: SetValue(stateHandle, f); break;
+				case double d: SetValue(stateHandle, d); break;
+				case string str: SetValue(stateHandle, str); break;
+				case long l: SetValue(stateHandle, l); break;
+			}
+		}
 
 		internal static void DumpStates()
 		{

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using Alvatec.Framework;
 using Microsoft.Xna.Framework;
-using Alvatec.Properties;
 
 namespace Alvatec.InfiniteRunway
 {

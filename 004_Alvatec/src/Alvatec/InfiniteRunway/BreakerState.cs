@@ -1,0 +1,8 @@
+namespace Alvatec.InfiniteRunway
+{
+    public enum BreakerState
+    {
+        Off,
+        On
+    }
+}
