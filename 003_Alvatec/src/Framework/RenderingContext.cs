@@ -1354,7 +1354,7 @@ namespace Alvatec.Framework
         }
 
         /// <summary>
-        /// A font is a TrueType file by name at a size in points (96 dpi).
+        /// A font is a TrueType file by name, with or without its .ttf, at a size in points (96 dpi).
         /// </summary>
         public int GetFont(string name, float size)
         {
@@ -1364,7 +1364,8 @@ namespace Alvatec.Framework
                 textRenderer ??= new TextRenderer(GraphicsDevice, 96, 32, 128, 512);
                 if (!typeFaces.TryGetValue(name, out int typeFace))
                 {
-                    string path = FontDirectories.Select(d => d + name + ".ttf").FirstOrDefault(System.IO.File.Exists) ?? FallbackFont;
+                    string file = name.EndsWith(".ttf", StringComparison.OrdinalIgnoreCase) ? name : name + ".ttf";
+                    string path = FontDirectories.Select(d => d + file).FirstOrDefault(System.IO.File.Exists) ?? FallbackFont;
                     typeFace = textRenderer.CreateTypeFace(path);
                     typeFaces.Add(name, typeFace);
                 }

@@ -799,7 +799,7 @@ namespace Alvatec.InfiniteRunway
             rc.Pop();
 
             var dotRadius = radius / (1f);
-            rc.DrawCircle(0, 0, (int)dotRadius, Color.White, 1, 0);
+            rc.DrawCircle(0, 0, dotRadius, Color.White, 1, 0);
             rc.Pop();
             var iconSz = rc.MeasureString(fontRenleLix34, "\uE82D");
             rc.PushTranslation(compassBounds.Center.X, compassBounds.Center.Y + iconSz.Y / 4);

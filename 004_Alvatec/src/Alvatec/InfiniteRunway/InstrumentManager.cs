@@ -85,11 +85,13 @@ namespace Alvatec.InfiniteRunway
             return instrumentDescriptions.Where(x => x.Model != null && x.Width != 0).Select(x => x.Model).ToArray();
         }
         /// <summary>
-        /// Recreates the shared canvas and packer. Regions packed earlier refer to the old packer,
-        /// so this must run before instruments are created.
+        /// Registers the models and recreates the shared canvas and packer. Regions packed earlier
+        /// refer to the old packer, so this must run before instruments are created.
         /// </summary>
         public static void Initialize(GraphicsDevice device, int rtWidth, int rtHeight)
         {
+            RegisterModels();
+
             graphicsDevice = device;
 
             int width = rtWidth;

@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Alvatec.Framework;
+using Alvatec.InfiniteRunway;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Xunit;
+
+namespace InfiniteRunway.Tests
+{
+    public class InstrumentTests
+    {
+        // Needs a display: the tests run under xvfb-run (Mesa's software OpenGL).
+        [Fact]
+        public void InstrumentCreatedByModelNameDrawsIntoItsSlot()
+        {
+            using var game = new Game();
+            var graphics = new GraphicsDeviceManager(game);
+            ((IGraphicsDeviceManager)graphics).CreateDevice();
+            GraphicsDevice device = game.GraphicsDevice;
+            var rc = (RenderingContext)Activator.CreateInstance(typeof(RenderingContext), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { null, device, null }, null);
+
+            InstrumentManager.Initialize(device, 512, 512);
+            // The battery (24 V) powers the transponder, which is on above 23 V.
+            InstrumentManager.Create("battery", "test/systems/battery/0", new string[0]);
+            string name = "test/systems/boeing_transponder_display/0";
+            Assert.NotEqual(InstrumentHandle.Invalid, InstrumentManager.Create("boeing_transponder_display", name, new[] { "test/systems/battery/0" }));
+            InstrumentManager.Update(new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1)), rc);
+
+            InstrumentManager.GetInstrumentSize(name, out int width, out int height);
+            var target = new RenderTarget2D(device, width, height);
+            device.SetRenderTarget(target);
+            device.Clear(Color.Black);
+            InstrumentManager.DrawInstrument(name, rc, new Rectangle(0, 0, width, height));
+            device.SetRenderTarget(null);
+            var pixels = new Color[width * height];
+            target.GetData(pixels);
+
+            // Its face is (41, 28, 37), kept at 5-6-5 bits: (41, 28, 33); the code 1200 is (255, 239, 200).
+            Color corner = pixels[(height - 2) * width + width - 2];
+            Assert.InRange(corner.R, 37, 45);
+            Assert.InRange(corner.G, 24, 32);
+            Assert.InRange(corner.B, 29, 41);
+            int text = 0;
+            foreach (Color c in pixels)
+            {
+                if (c.R > 200 && c.G > 180 && c.B > 140)
+                {
+                    text++;
+                }
+            }
+            Assert.True(text > 50, "text pixels: " + text);
+        }
+
+        [Fact]
+        public void PackedSlotsStayInsideTheTargetAndNeverOverlap()
+        {
+            // Slot sizes of the registered models, packed until the 1024 x 1024 target is full.
+            int[,] sizes = { { 320, 72 }, { 304, 52 }, { 512, 64 }, { 256, 256 }, { 280, 224 }, { 320, 232 }, { 480, 272 }, { 160, 72 }, { 64, 64 }, { 96, 40 } };
+            var packer = new RectanglePacker(1024, 1024);
+            var slots = new List<Rectangle>();
+            for (int i = 0; ; i++)
+            {
+                int w = sizes[i % 10, 0], h = sizes[i % 10, 1];
+                Rectangle slot = Rectangle.Empty;
+                if (!packer.TryPack(w, h, ref slot))
+                {
+                    Assert.Equal(Rectangle.Empty, slot);
+                    break;
+                }
+                Assert.Equal(new Point(w, h), slot.Size);
+                Assert.True(slot.X >= 0 && slot.Y >= 0 && slot.Right <= 1024 && slot.Bottom <= 1024);
+                foreach (Rectangle other in slots)
+                {
+                    Assert.False(slot.Intersects(other), slot + " overlaps " + other);
+                }
+                slots.Add(slot);
+            }
+            // The ten sizes cover 424,128 pixels, so at least one round fits in 1,048,576.
+            Assert.True(slots.Count >= 10);
+        }
+    }
+}
