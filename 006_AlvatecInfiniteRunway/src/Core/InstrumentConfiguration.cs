@@ -7,16 +7,15 @@ namespace Alvatec.InfiniteRunway.Core
     public class InstrumentConfiguration
     {
         /// <summary>
-        /// Set-only fields filled on deserialization; a member absent from the data keeps its
-        /// default.
+        /// Filled on deserialization; a member absent from the data keeps its default.
         /// </summary>
         private string[] _nodeNames;
         [DataMember]
-        public string[] NodeNames { set { _nodeNames = value; } }
+        public string[] NodeNames { get { return _nodeNames; } set { _nodeNames = value; } }
 
         private string _instrument;
         [DataMember]
-        public string Instrument { set { _instrument = value; } }
+        public string Instrument { get { return _instrument; } set { _instrument = value; } }
 
         private int _index;
         [DataMember]
@@ -32,7 +31,7 @@ namespace Alvatec.InfiniteRunway.Core
 
         private StateConfiguration[] _initialStates;
         [DataMember]
-        public StateConfiguration[] InitialStates { set { _initialStates = value; } }
+        public StateConfiguration[] InitialStates { get { return _initialStates; } set { _initialStates = value; } }
 
         private string _group;
         /// <summary>

@@ -10,10 +10,10 @@ namespace Alvatec.InfiniteRunway.Core
     {
         private string _name;
         [DataMember]
-        public string Name { set { _name = value; } }
+        public string Name { get { return _name; } set { _name = value; } }
 
         private string _value;
         [DataMember]
-        public string Value { set { _value = value; } }
+        public string Value { get { return _value; } set { _value = value; } }
     }
 }
