@@ -401,6 +401,8 @@ namespace Alvatec.InfiniteRunway
 
                 if (instrument.Name != null && instrument.Initialized)
                 {
+                    bool drawing = false;
+
                     try
                     {
                         int instrumentId = instrument.DescriptionIndex;
@@ -419,6 +421,7 @@ namespace Alvatec.InfiniteRunway
                                 {
                                     rc.GraphicsDevice.Viewport = new Viewport(instrument.Viewport);
                                     rc.Begin();
+                                    drawing = true;
                                 }
 
                                 instrumentDesc.Update((InstrumentHandle)i, gameTime, rc, instrument.Viewport.Width, instrument.Viewport.Height);
@@ -435,6 +438,7 @@ namespace Alvatec.InfiniteRunway
                                     {
                                         rc.End(ViewportScale);
                                     }
+                                    drawing = false;
                                 }
                             }
                             else
@@ -447,6 +451,7 @@ namespace Alvatec.InfiniteRunway
                         {
                             rc.GraphicsDevice.Viewport = new Viewport(instrument.Viewport);
                             rc.Begin();
+                            drawing = true;
                             instrumentDesc.Render((InstrumentHandle)i, gameTime, rc, instrument.Viewport.Width, instrument.Viewport.Height);
 
                             if (currentScale > 1)
@@ -461,6 +466,12 @@ namespace Alvatec.InfiniteRunway
                     }
                     catch
                     {
+                        // A failing instrument is skipped; the batch it left open is dropped so
+                        // that the next one can begin.
+                        if (drawing)
+                        {
+                            rc.Clear();
+                        }
                     }
                 }
             }
