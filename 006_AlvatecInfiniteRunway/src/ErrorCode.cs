@@ -4,6 +4,7 @@ namespace Alvatec.InfiniteRunway {
 	/// </summary>
 	public enum ErrorCode {
         Ok=0,
+        None=Ok,
         UserNotFound,
         MissingRequestParameters,
         InvalidToken,
@@ -18,6 +19,8 @@ namespace Alvatec.InfiniteRunway {
         InvalidInput,
         AccountSuspended,
         ServerNotFound,
-        DataNotLoaded
+        DataNotLoaded,
+        AirportNotFound,
+        ATCSessionNotFound
     }
 }

@@ -10,13 +10,13 @@ namespace Alvatec.InfiniteRunway
     public class LoginRequest
     {
         [DataMember]
-        public AuthProvider LoginMethod { private get; set; }
+        public AuthProvider LoginMethod { get; set; }
         [DataMember]
-        public string SocialAccessToken { private get; set; }
+        public string SocialAccessToken { get; set; }
         [DataMember]
-        public string Receipt { private get; set; }
+        public string Receipt { get; set; }
         [DataMember]
-        public Purchase Purchase { private get; set; }
+        public Purchase Purchase { get; set; }
         public LoginRequest()
         {
         }
@@ -26,14 +26,14 @@ namespace Alvatec.InfiniteRunway
     public class Purchase
     {
         [DataMember(Name = "transactionId")]
-        public string TransactionId { private get; set; }
+        public string TransactionId { get; set; }
         [DataMember(Name = "productId")]
-        public string ProductId { private get; set; }
+        public string ProductId { get; set; }
         /// <summary>
         /// Only used locally and never serialized, so the server never receives the purchase time.
         /// </summary>
         [IgnoreDataMember]
-        public DateTime PurchaseTime { private get; set; }
+        public DateTime PurchaseTime { get; set; }
         public Purchase()
         {
         }
@@ -43,17 +43,17 @@ namespace Alvatec.InfiniteRunway
     public class RefreshRequest
     {
         [DataMember]
-        public string RefreshToken { private get; set; }
+        public string RefreshToken { get; set; }
         /// <summary>
         /// The ignored members below stay local to the client and are never sent with the refresh
         /// token.
         /// </summary>
         [System.Runtime.Serialization.IgnoreDataMember]
-        public string UserId { private get; set; }
+        public string UserId { get; set; }
         [System.Runtime.Serialization.IgnoreDataMember]
-        public ErrorCode Status { private get; set; }
+        public ErrorCode Status { get; set; }
         [System.Runtime.Serialization.IgnoreDataMember]
-        public bool CreateNewRefreshToken { private get; set; }
+        public bool CreateNewRefreshToken { get; set; }
         public RefreshRequest()
         {
         }
@@ -66,8 +66,8 @@ namespace Alvatec.InfiniteRunway
     public class UserUpdateRequest
     {
         [DataMember(Name = "callsign")]
-        public string Callsign { private get; set; }
-        public bool? ShowUsernameInGame { private get; set; }
+        public string Callsign { get; set; }
+        public bool? ShowUsernameInGame { get; set; }
         public UserUpdateRequest()
         {
         }

@@ -9,11 +9,11 @@ namespace Alvatec.InfiniteRunway
         /// Access and refresh tokens map to the lowercase JSON keys "access" and "refresh".
         /// </summary>
         [DataMember(Name = "access")]
-        public string Access { private get; set; }
+        public string Access { get; set; }
         [DataMember(Name = "refresh")]
-        public string Refresh { private get; set; }
+        public string Refresh { get; set; }
         [DataMember(Name = "errorCode")]
-        public ErrorCode ErrorCode { private get; set; }
+        public ErrorCode ErrorCode { get; set; }
         public LoginResponse()
         {
         }
@@ -23,13 +23,13 @@ namespace Alvatec.InfiniteRunway
     public class LegacyContentResponse
     {
         [DataMember(Name = "errorCode")]
-        public ErrorCode ErrorCode { private get; set; }
+        public ErrorCode ErrorCode { get; set; }
         /// <summary>
         /// Legacy content reuses the Purchase shape, so items carry only a transaction ID and a
         /// product ID.
         /// </summary>
         [DataMember(Name = "contentItems")]
-        public Purchase[] ContentItems { private get; set; }
+        public Purchase[] ContentItems { get; set; }
         public LegacyContentResponse()
         {
         }

@@ -25,7 +25,7 @@ namespace Alvatec.Framework
 
 		static Serializer()
 		{
-			customSerializer = ProtoBuf.Meta.TypeModel.Create();
+			customSerializer = ProtoBuf.Meta.RuntimeTypeModel.Create();
             customSerializer.UseImplicitZeroDefaults = false;
 
 			InitializeSerializer(customSerializer);
@@ -229,6 +229,21 @@ namespace Alvatec.Framework
 					stream.Dispose();
 				}
 			}
+		}
+
+		public static string SerializeJsonDataContract<T>(T data)
+		{
+			return SerializeJson(data);
+		}
+
+		public static T DeserializeJsonDataContract<T>(string jsonData)
+		{
+			return DeserializeJson<T>(jsonData);
+		}
+
+		public static T DeserializeJsonFromStreamDataContract<T>(Stream stream)
+		{
+			return (T)new DataContractJsonSerializer(typeof(T)).ReadObject(stream);
 		}
 	}
 }

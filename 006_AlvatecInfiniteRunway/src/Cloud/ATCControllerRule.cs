@@ -1,6 +1,5 @@
 using Alvatec.InfiniteRunway.ATC;
 using System.Runtime.Serialization;
-using Alvatec.InfiniteRunway.LiveServer.SmartSFSServer;
 
 namespace Alvatec.InfiniteRunway.Cloud
 {

@@ -1,7 +1,5 @@
-using Alvatec.RenleLix.Atc;
 using Alvatec.InfiniteRunway.ATC;
 using System.Runtime.Serialization;
-using Alvatec.InfiniteRunway.LiveServer.SmartSFSServer;
 
 namespace Alvatec.InfiniteRunway.Cloud
 {

@@ -3,12 +3,9 @@ using System.Linq;
 using ProtoBuf;
 
 using Alvatec.Framework;
-using Alvatec.Framework.Info;
-using Alvatec.Framework.Extensions;
 using System.IO.Compression;
 using Alvatec.InfiniteRunway.Persistent_Data.Cloud;
 using Alvatec.InfiniteRunway.UI;
-using Alvatec.Framework.UI; using System.Runtime.Serialization;
 
 namespace Alvatec.InfiniteRunway.Cloud
 {

@@ -2,7 +2,6 @@ using System;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.ATC;
 using System.Runtime.Serialization;
-using Alvatec.InfiniteRunway.LiveServer.SmartSFSServer;
 
 namespace Alvatec.InfiniteRunway.Cloud
 {

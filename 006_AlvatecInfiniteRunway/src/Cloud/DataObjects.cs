@@ -2,8 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using ProtoBuf;
-using Alvatec.RenleLix.Atc;
-using Alvatec.RenleLix.DataTypes;
 
 namespace Alvatec.InfiniteRunway.Cloud
 {

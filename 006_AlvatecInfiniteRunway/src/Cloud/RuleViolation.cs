@@ -1,7 +1,6 @@
 using System;
 using Alvatec.InfiniteRunway.ATC;
 using System.Runtime.Serialization;
-using Alvatec.InfiniteRunway.LiveServer.SmartSFSServer;
 
 namespace Alvatec.InfiniteRunway.Cloud
 {

@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using Alvatec.InfiniteRunway.LiveServer.SmartSFSServer;
 
 namespace Alvatec.InfiniteRunway.Cloud
 {

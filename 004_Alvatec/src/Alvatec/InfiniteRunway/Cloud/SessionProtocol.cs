@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using Alvatec.InfiniteRunway.Utilities;
 
 namespace Alvatec.InfiniteRunway.Cloud
 {

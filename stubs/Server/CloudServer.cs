@@ -1,0 +1,272 @@
+// Stand-in for the game's cloud servers: answers on loopback the calls the client makes (ApiCall, AuthManager).
+using System;
+using System.Collections.Generic;
+using System.IdentityModel.Tokens.Jwt;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Security.Claims;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Microsoft.IdentityModel.Tokens;
+
+namespace InfiniteRunway.Server
+{
+    /// <summary>
+    /// Every server address of the client (authentication, configuration, API, weather, purchases) may point at
+    /// this one listener: the paths do not overlap. Nobody is subscribed: every token says so.
+    /// </summary>
+    public class CloudServer
+    {
+        // ErrorCode values of the client
+        const int Ok = 0, UserNotFound = 1, MissingRequestParameters = 2, InvalidToken = 3;
+        const int NoSubscription = -1;
+
+        class UserRecord
+        {
+            public Guid Id;
+            public string Provider;
+            public string Username;
+            public string Callsign;
+            public string Refresh;
+        }
+
+        readonly HttpListener listener = new HttpListener();
+        readonly SymmetricSecurityKey key = new SymmetricSecurityKey(RandomNumberGenerator.GetBytes(32));
+        readonly Dictionary<string, UserRecord> usersByLogin = new Dictionary<string, UserRecord>();
+        readonly Dictionary<string, UserRecord> usersByRefresh = new Dictionary<string, UserRecord>();
+        readonly Dictionary<Guid, UserRecord> usersById = new Dictionary<Guid, UserRecord>();
+
+        public string Address { get; }
+
+        public CloudServer(int port)
+        {
+            Address = "http://127.0.0.1:" + port + "/";
+            listener.Prefixes.Add(Address);
+        }
+
+        public void Start()
+        {
+            listener.Start();
+            Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try
+                    {
+                        context = await listener.GetContextAsync();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+                    _ = Task.Run(() => Answer(context));
+                }
+            });
+        }
+
+        public void Stop()
+        {
+            listener.Close();
+        }
+
+        void Answer(HttpListenerContext context)
+        {
+            string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+            string path = context.Request.Url.AbsolutePath.Trim('/');
+            int status = 200;
+            object reply;
+
+            lock (usersById)
+            {
+                switch (path.Split('/')[0])
+                {
+                    case "login":
+                    case "register":
+                        reply = Login(Parse(body), ref status);
+                        break;
+                    case "refresh":
+                        reply = Refresh(Parse(body), ref status);
+                        break;
+                    case "update":
+                    case "link":
+                    case "unlink":
+                        reply = Update(path, Parse(body), context.Request.Headers["Authorization"], ref status);
+                        break;
+                    case "GlobalConfiguration.aspx":
+                        reply = new { Configuration = new[] { new { Key = "AppReviewEnabled", Value = "false" } } };
+                        break;
+                    case "API" when path == "API/GetLogbook":
+                        reply = new { TotalCount = 0, PageIndex = 0, TotalPages = 0, Flights = new object[0] };
+                        break;
+                    case "API" when path == "API/GetNotams":
+                        reply = new object[0];
+                        break;
+                    case "API" when path == "API/GetPackageManifest":
+                        WritePackageManifest(context.Response);
+                        return;
+                    default:
+                        status = 404;
+                        reply = new { errorCode = MissingRequestParameters };
+                        break;
+                }
+            }
+
+            byte[] data = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply));
+            context.Response.StatusCode = status;
+            context.Response.ContentType = "application/json";
+            context.Response.OutputStream.Write(data, 0, data.Length);
+            context.Response.Close();
+        }
+
+        static JsonElement Parse(string body)
+        {
+            return string.IsNullOrEmpty(body) ? default : JsonDocument.Parse(body).RootElement;
+        }
+
+        static string Text(JsonElement request, string name)
+        {
+            if (request.ValueKind != JsonValueKind.Object)
+                return null;
+
+            foreach (var property in request.EnumerateObject())
+                if (string.Equals(property.Name, name, StringComparison.OrdinalIgnoreCase))
+                    return property.Value.ValueKind == JsonValueKind.String ? property.Value.GetString() : property.Value.ToString();
+
+            return null;
+        }
+
+        /// <summary>
+        /// LoginMethod 0 (None) is an anonymous session; a provider's access token finds or creates that user;
+        /// store receipts cannot be verified here, so they find nobody.
+        /// </summary>
+        object Login(JsonElement request, ref int status)
+        {
+            string method = Text(request, "LoginMethod") ?? "0";
+            string socialToken = Text(request, "SocialAccessToken");
+
+            if (method == "0")
+                return new { access = Token(null), refresh = (string)null, errorCode = Ok };
+
+            if (string.IsNullOrEmpty(socialToken))
+            {
+                status = 404;
+                return new { errorCode = UserNotFound };
+            }
+
+            string login = method + ":" + socialToken;
+            if (!usersByLogin.TryGetValue(login, out var user))
+            {
+                user = new UserRecord { Id = Guid.NewGuid(), Provider = method };
+                user.Username = "pilot" + user.Id.ToString("N").Substring(0, 6);
+                user.Callsign = user.Username.ToUpperInvariant();
+                usersByLogin[login] = user;
+                usersById[user.Id] = user;
+            }
+
+            return Tokens(user);
+        }
+
+        object Refresh(JsonElement request, ref int status)
+        {
+            string refresh = Text(request, "RefreshToken");
+
+            if (refresh == null || !usersByRefresh.TryGetValue(refresh, out var user))
+            {
+                status = 401;
+                return new { errorCode = InvalidToken };
+            }
+
+            return Tokens(user);
+        }
+
+        object Update(string path, JsonElement request, string authorization, ref int status)
+        {
+            UserRecord user = null;
+            string[] parts = path.Split('/');
+
+            if (authorization != null && authorization.StartsWith("Bearer ") && parts.Length == 2 && Guid.TryParse(parts[1], out var id))
+            {
+                var claims = new JwtSecurityToken(authorization.Substring(7)).Claims;
+                if (claims.Any(c => c.Type == "usi" && c.Value == id.ToString()))
+                    usersById.TryGetValue(id, out user);
+            }
+
+            if (user == null)
+            {
+                status = 401;
+                return new { errorCode = InvalidToken };
+            }
+
+            user.Callsign = Text(request, "callsign") ?? user.Callsign;
+            return Tokens(user);
+        }
+
+        object Tokens(UserRecord user)
+        {
+            if (user.Refresh == null)
+            {
+                user.Refresh = Convert.ToBase64String(RandomNumberGenerator.GetBytes(32));
+                usersByRefresh[user.Refresh] = user;
+            }
+
+            return new { access = Token(user), refresh = user.Refresh, errorCode = Ok };
+        }
+
+        /// <summary>
+        /// Claim names are the client's AuthClaims: usi user id, us username, cs call sign, li login id, r roles,
+        /// sst subscription status (negative: none).
+        /// </summary>
+        string Token(UserRecord user)
+        {
+            var claims = new List<Claim>();
+
+            if (user != null)
+            {
+                claims.Add(new Claim("usi", user.Id.ToString()));
+                claims.Add(new Claim("us", user.Username));
+                claims.Add(new Claim("cs", user.Callsign));
+                claims.Add(new Claim("li", user.Provider + ":" + user.Id.ToString("N")));
+                claims.Add(new Claim("r", ""));
+                claims.Add(new Claim("sst", NoSubscription.ToString()));
+            }
+
+            var token = new JwtSecurityToken("cloud-stand-in", "client", claims, DateTime.UtcNow, DateTime.UtcNow.AddHours(1),
+                new SigningCredentials(key, SecurityAlgorithms.HmacSha256));
+            return new JwtSecurityTokenHandler().WriteToken(token);
+        }
+
+        /// <summary>
+        /// The client reads the package manifest gzip-compressed; no packages are served.
+        /// </summary>
+        static void WritePackageManifest(HttpListenerResponse response)
+        {
+            var manifest = new
+            {
+                SoundPackages = new object[0],
+                ConfigurationPackages = new object[0],
+                ModelPackages = new object[0],
+                LiveryPackages = new object[0],
+                SharedPackages = new object[0],
+            };
+
+            using (var compressed = new MemoryStream())
+            {
+                using (var gzip = new GZipStream(compressed, CompressionMode.Compress))
+                {
+                    byte[] json = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(manifest));
+                    gzip.Write(json, 0, json.Length);
+                }
+
+                byte[] data = compressed.ToArray();
+                response.ContentType = "application/gzip";
+                response.OutputStream.Write(data, 0, data.Length);
+                response.Close();
+            }
+        }
+    }
+}
