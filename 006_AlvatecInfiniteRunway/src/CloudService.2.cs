@@ -174,7 +174,7 @@ namespace Alvatec.InfiniteRunway
 			{
 				try
 				{
-					Serializer.Serialize<ProductsData>(data, saveData);
+					ProtoBuf.Serializer.Serialize<ProductsData>(data, saveData);
 				}
 				catch (Exception)
 				{
@@ -196,7 +196,7 @@ namespace Alvatec.InfiniteRunway
 			// left null and the method returns with an empty list.
 			var d = new MemoryStream();
 
-			var productData = Serializer.Deserialize<ProductsData>(d);
+			var productData = ProtoBuf.Serializer.Deserialize<ProductsData>(d);
 
 			// A missing or empty save leaves purchasedItems as an empty list rather than null.
 			if (productData == null || productData.Products == null)
@@ -230,8 +230,6 @@ namespace Alvatec.InfiniteRunway
 		public CloudService()
 		{
 
-			// The store's current items are read into a local that is not used further.
-			var gameItems = Alvatec.InfiniteRunway.Cloud.CloudService.CurrentGameItems;
 			// Loading in the constructor guarantees purchasedItems is non-null before SaveProducts
 			// can run.
 			LoadProducts();

@@ -93,7 +93,7 @@ namespace Alvatec.InfiniteRunway.Cloud
 		/// </summary>
 		public string MinStandingString { get; private set; } = "";
 
-        SessionType type = SessionType.Public;
+        SessionType type = SessionType.GlobalPool;
         
         /// <summary>
         /// Gets the type.
@@ -101,7 +101,7 @@ namespace Alvatec.InfiniteRunway.Cloud
         [DataMember()]
         public SessionType Type { set { type = value; } get { return type; } }
 
-        SessionProtocol protocol = SessionProtocol.Tcp;
+        SessionProtocol protocol = SessionProtocol.TCP;
         
         /// <summary>
         /// Gets the protocol.
@@ -342,11 +342,11 @@ namespace Alvatec.InfiniteRunway.Cloud
 		{
 			set
 			{
-				// Accepted codes run from Success up to but not including Overloaded, so
-				// Overloaded itself and anything above it or below Success throw.
+				// Accepted codes run from UnknownError through ReceiptValidationError; any other
+				// value throws.
 				// DataContractSerializer assigns through this setter, so such a code in a received
 				// payload makes deserialization fail instead of being stored.
-				if ((value >= PurchaseRegistrationResponseCode.Overloaded) || (value < PurchaseRegistrationResponseCode.Success))
+				if ((value > PurchaseRegistrationResponseCode.ReceiptValidationError) || (value < PurchaseRegistrationResponseCode.UnknownError))
 				{
 					throw new ArgumentException("Invalid code");
 				}
@@ -500,6 +500,25 @@ namespace Alvatec.InfiniteRunway.Cloud
 			{
 				return this.isValid;
 			}
+		}
+
+		/// <summary>
+		/// Returns the value of the first entry with the given key, or null when there is none.
+		/// </summary>
+		public string GetValue(string key)
+		{
+			if (this.configuration != null)
+			{
+				foreach (var pair in this.configuration)
+				{
+					if (pair.Key == key)
+					{
+						return pair.Value;
+					}
+				}
+			}
+
+			return null;
 		}
 	}
 	

@@ -59,5 +59,9 @@ namespace Alvatec.InfiniteRunway.Cloud
         NoUserLoggedIn,
         [EnumMember]
         UserNotFound,
+        [EnumMember]
+        Unassigned,
+        [EnumMember]
+        Error,
     }
 }

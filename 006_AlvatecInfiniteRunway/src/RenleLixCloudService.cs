@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+
+namespace Alvatec.InfiniteRunway
+{
+	/// <summary>
+	/// The game's cloud service. All regions and all airplanes are open only to a subscriber: the
+	/// sign-in sets HasAllRegions and HasAllAirplanes from the access token's subscription claim
+	/// and clears them on sign-out.
+	/// </summary>
+	public class RenleLixCloudService : CloudService
+	{
+		public bool HasAllRegions { get; set; }
+
+		public bool HasAllAirplanes { get; set; }
+
+		/// <summary>
+		/// The regions known to the game; without a subscription only those marked Available can
+		/// be flown in.
+		/// </summary>
+		public List<RegionInfo> RegionsList { get; } = new List<RegionInfo>();
+
+		public bool IsLocationAvailable(double latitude, double longitude)
+		{
+			if (HasAllRegions)
+			{
+				return true;
+			}
+
+			foreach (var region in RegionsList)
+			{
+				if (region.Available && latitude >= region.MinLatitude && latitude <= region.MaxLatitude &&
+					longitude >= region.MinLongitude && longitude <= region.MaxLongitude)
+				{
+					return true;
+				}
+			}
+
+			return false;
+		}
+
+		/// <summary>
+		/// In live mode an airport is open only with all regions.
+		/// </summary>
+		public bool IsAirportAvailable(AirportClassification classification)
+		{
+			return HasAllRegions;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Alvatec.InfiniteRunway.Utils
+{
+    public class TransactionCompleteEventArgs : EventArgs
+    {
+    }
+}
