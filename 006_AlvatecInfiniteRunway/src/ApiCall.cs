@@ -20,20 +20,35 @@ namespace Alvatec.InfiniteRunway
 {
 	public partial class ApiCall
 	{
-		public static string GlobalConfigServer = "http://globalconfig.example/v2/";
+		/// <summary>
+		/// Every server is reached at the address the settings give (ApplicationSettings.CloudServer,
+		/// kept in Settings.json); the paths of the calls do not overlap.
+		/// </summary>
+		public static string GlobalConfigServer => ApplicationSettings.Instance.CloudServer;
 
-		public static string ApiServer = "http://refactor-app-api.example/";
+		public static string ApiServer => ApplicationSettings.Instance.CloudServer;
 
-		public static string WeatherServer = "http://172.28.171.101:4739/";
+		public static string WeatherServer => ApplicationSettings.Instance.CloudServer;
 
-		public static string WorldwideWeatherServer = "http://injest-weather.example/";
+		public static string WorldwideWeatherServer => ApplicationSettings.Instance.CloudServer;
 
-		public static string TokenServer = "http://172.28.170.102:4737/";
+		public static string TokenServer => ApplicationSettings.Instance.CloudServer;
 
-		public static string PurchaseServer = "http://purchaseapi.example/";
+		public static string PurchaseServer => ApplicationSettings.Instance.CloudServer;
+
+		public static string IAPServer => ApplicationSettings.Instance.CloudServer;
+
+		public static string AuthenticationServer => ApplicationSettings.Instance.CloudServer;
+
+		public static string LiveServer => ApplicationSettings.Instance.CloudServer;
+
+		public static string SessionConfigurationServer => ApplicationSettings.Instance.CloudServer;
+
+		public static LoginResponse CurrentLoginResponse;
 
 		public static ConcurrentDictionary<string, APICallStats> APIStatistics = new ConcurrentDictionary<string, APICallStats>();
 		private static Dictionary<string, HttpClient> httpClients = new Dictionary<string, HttpClient>();
+		private static readonly HttpClient callClient = new HttpClient();
 
 		const string TimeZoneInfoRequestString = "GetTimeZone.aspx?latitude={0}&longitude={1}&currentTime={2}";
 
@@ -259,6 +274,57 @@ namespace Alvatec.InfiniteRunway
 			{
 				return source.ReadToEnd();
 			}
+        }
+
+        /// <summary>
+        /// Posts the JSON body to server + method; with authenticate the current access token goes
+        /// along as a bearer token. Returns null when the server cannot be reached.
+        /// </summary>
+        public static async Task<HttpResponseMessage> CallMethod(string server, string method, string body, bool authenticate = true)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, server + method)
+            {
+                Content = new StringContent(body ?? string.Empty, Encoding.UTF8, "application/json")
+            };
+
+            if (authenticate)
+            {
+                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", await InfiniteRunwayGame.Instance.AuthManager.GetAccessToken());
+            }
+
+            try
+            {
+                return await callClient.SendAsync(request);
+            }
+            catch (HttpRequestException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The gzip-compressed JSON manifest of the airplane packages.
+        /// </summary>
+        public static async Task<byte[]> GetPackageManifest()
+        {
+            return await GetMap(ApiServer, "{}", "API/GetPackageManifest");
+        }
+
+        /// <summary>
+        /// The user's profile picture at the avatar template's path, 128 pixels wide; null when
+        /// there is none.
+        /// </summary>
+        public static async Task<Stream> DownloadUserProfileImage(string avatarTemplate)
+        {
+            try
+            {
+                var response = await callClient.GetAsync(ApiServer + avatarTemplate.Replace("{size}", "128"));
+                return response.IsSuccessStatusCode ? await response.Content.ReadAsStreamAsync() : null;
+            }
+            catch (HttpRequestException)
+            {
+                return null;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -136,6 +136,26 @@ namespace Alvatec.InfiniteRunway
 
         public InfiniteRunwayGame()
         {
+            LoadSettings();
+        }
+
+        /// <summary>
+        /// Reads Settings.json from the app data folder; a first start gets the defaults.
+        /// </summary>
+        private void LoadSettings()
+        {
+            var path = Path.Combine(FileSystem.AppDataRoot, SettingsFilename);
+            settings = File.Exists(path) ? Newtonsoft.Json.JsonConvert.DeserializeObject<ApplicationSettings>(File.ReadAllText(path)) : new ApplicationSettings();
+            ApplicationSettings.Instance = settings;
+        }
+
+        /// <summary>
+        /// Writes the settings to Settings.json in the app data folder.
+        /// </summary>
+        public void SaveSettings()
+        {
+            Directory.CreateDirectory(FileSystem.AppDataRoot);
+            File.WriteAllText(Path.Combine(FileSystem.AppDataRoot, SettingsFilename), Newtonsoft.Json.JsonConvert.SerializeObject(settings));
         }
 
         private void LogException(string message, Exception e)

@@ -245,5 +245,15 @@ namespace Alvatec.Framework
 		{
 			return (T)new DataContractJsonSerializer(typeof(T)).ReadObject(stream);
 		}
+
+		public static void SerializeJsonToFile<T>(string filename, T data)
+		{
+			File.WriteAllText(filename, SerializeJson(data));
+		}
+
+		public static T DeserializeJsonFromFile<T>(string filename)
+		{
+			return DeserializeJson<T>(File.ReadAllText(filename));
+		}
 	}
 }

@@ -546,6 +546,37 @@ namespace Alvatec.InfiniteRunway
 
 			}
 		}
+
+		/// <summary>
+		/// Address of the cloud services (sign-in, configuration, sessions, logbook, weather,
+		/// purchases); every ApiCall server is reached here.
+		/// </summary>
+		[DataMember]
+		[ProtoBuf.ProtoMember(76)]
+		public string CloudServer { get; set; }
+
+		[DataMember]
+		[ProtoBuf.ProtoMember(77)]
+		public bool fullscreenMode { get; set; }
+
+		[DataMember]
+		[ProtoBuf.ProtoMember(78)]
+		public bool VerticleSync { get; set; }
+
+		/// <summary>
+		/// Frames a second at most; 0 lets the game run without a fixed time step.
+		/// </summary>
+		[DataMember]
+		[ProtoBuf.ProtoMember(79)]
+		public int MaxRefreshRate { get; set; }
+
+		[DataMember]
+		[ProtoBuf.ProtoMember(80)]
+		public int AntiAliasingSamplingN0 { get; set; }
+
+		[DataMember]
+		[ProtoBuf.ProtoMember(81)]
+		public Resolution Resolution { get; set; }
         #endregion generic settings
 
         [DataMember]
@@ -609,6 +640,10 @@ namespace Alvatec.InfiniteRunway
 			GeneralVolume = 1f;
 			ShowPerformanceMetrics = PerformanceMetricsVerbosity.Off;
 			VoicePitch = VoicePitchSteps.Normal;
+			CloudServer = "http://127.0.0.1:5080/";
+			VerticleSync = true;
+			MaxRefreshRate = 60;
+			Resolution = new Resolution(1280, 720);
 		}
     }
 

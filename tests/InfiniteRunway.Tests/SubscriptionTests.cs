@@ -1,0 +1,27 @@
+using System.Threading.Tasks;
+using Alvatec.InfiniteRunway;
+using Xunit;
+
+namespace InfiniteRunway.Tests
+{
+    // The stand-in signs in every user without a subscription: the token's subscription claim opens no regions.
+    public class SubscriptionTests
+    {
+        [Fact]
+        public async Task AnUnpaidUserDoesNotGetAllRegionsOrAirplanes()
+        {
+            var server = AuthTests.StartServer();
+            var game = new InfiniteRunwayGame();
+
+            game.AuthManager = new AuthManager();
+            await game.AuthManager.AuthenticateWithAuthProvider(AuthProvider.Discourse, "unpaid-pilot");
+
+            Assert.True(game.AuthManager.Status.LoggedIn);
+            Assert.False(game.AuthManager.Status.IsSubscriptionValid);
+            Assert.False(game.CloudService.HasAllRegions);
+            Assert.False(game.CloudService.HasAllAirplanes);
+            Assert.False(game.CloudService.IsLocationAvailable(47.46, 8.55));
+            server.Stop();
+        }
+    }
+}
