@@ -8,6 +8,12 @@ namespace Alvatec.Framework
     /// </summary>
     public struct EffectFeature
     {
+        public enum Aerial
+        {
+            Off,
+            On
+        }
+
         public enum Atmosphere
         {
             Off,
@@ -44,12 +50,19 @@ namespace Alvatec.Framework
             LogarithmicPixelOffset,
         }
 
+        public enum DepthOutput
+        {
+            Off,
+            On
+        }
+
         public enum Fog
         {
             Off,
             
             GroundIn,
-            GroundOut
+            GroundOut,
+            Exponential2
         }
 
         public enum Output
@@ -58,7 +71,15 @@ namespace Alvatec.Framework
 
             DepthClear,
             Alpha,
-            Alpha_DepthTest
+            Alpha_DepthTest,
+
+            // Outputs the renderer's callers select.
+            Albedo,
+            Emissive,
+            Decal,
+            AdditiveSmoke,
+            ColorPBR,
+            ColorEmissiveAlpha
         }
 
         /// <summary>

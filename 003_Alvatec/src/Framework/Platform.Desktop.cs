@@ -11,7 +11,7 @@ namespace Alvatec.Framework {
 	/// </summary>
 	public static class Platform {
 		public static Version AppVersion { get; } = typeof(Platform).Assembly.GetName().Version;
-		public static string UserAgent { get; } = $"{typeof(Platform).Assembly.GetName().Name}/{AppVersion} ({RuntimeInformation.OSDescription})";
+		public static string UserAgent { get; } = $"Desktop/{AppVersion} ({RuntimeInformation.OSDescription})";
 
 		private static string SecureStoragePath(string key) {
 			return Path.Combine(FileSystem.AppDataRoot, "SecureStorage", key);

@@ -435,6 +435,15 @@ namespace Alvatec.InfiniteRunway
         public string Name { get; set; }
 
         #endregion
+
+        [ProtoMember(4)]
+        public RampStartType StartType { get; set; }
+        [ProtoMember(5)]
+        public byte EquipmentTypes { get; set; }
+        [ProtoMember(6)]
+        public RampSize Size { get; set; }
+        [ProtoMember(7)]
+        public RampOperationType OperationType { get; set; }
     }
 
     [ProtoContract]
@@ -726,10 +735,7 @@ namespace Alvatec.InfiniteRunway
     {
         #region Location
 
-        /// <summary>
-        /// Member numbers here start at 0, unlike the other types in this file.
-        /// </summary>
-        [ProtoMember(0)]
+        [ProtoMember(1)]
         public Coordinate Location { get; set; }
         #endregion
     }
@@ -739,7 +745,7 @@ namespace Alvatec.InfiniteRunway
     {
         #region WindingOrder
 
-        [ProtoMember(0)]
+        [ProtoMember(5)]
         public WindingOrder WindingOrder { get; set; }
 
         #endregion
@@ -778,7 +784,7 @@ namespace Alvatec.InfiniteRunway
     {
         #region WindingOrder
 
-        [ProtoMember(0)]
+        [ProtoMember(4)]
         public WindingOrder WindingOrder { get; set; }
 
         #endregion
@@ -810,16 +816,13 @@ namespace Alvatec.InfiniteRunway
     {
         #region Center
 
-        [ProtoMember(0)]
+        [ProtoMember(1)]
         public Coordinate Center { get; set; }
 
         #endregion
 
         #region Radius
 
-        /// <summary>
-        /// Radius uses tag 2, skipping 1.
-        /// </summary>
         [ProtoMember(2)]
         public float Radius { get; set; }
 
@@ -831,7 +834,7 @@ namespace Alvatec.InfiniteRunway
     {
         #region Class
 
-        [ProtoMember(0)]
+        [ProtoMember(7)]
         public AirspaceClass Class { get; set; }
 
         #endregion

@@ -3,7 +3,7 @@ using ProtoBuf;
 namespace Alvatec.InfiniteRunway {
     [ProtoContract]
     public interface IWaypoint {
-        [ProtoMember(0)]
+        [ProtoMember(3)]
         Coordinate Location { get; set; }
         [ProtoMember(1)]
         string ICAO { get; set; }
