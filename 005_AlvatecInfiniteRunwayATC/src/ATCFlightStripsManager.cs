@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections.Concurrent;
+using RenleLix.Cloud.Multiplayer.Shared;
 
 namespace Alvatec.InfiniteRunway.ATC
 {

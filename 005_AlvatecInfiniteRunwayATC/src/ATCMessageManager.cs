@@ -282,8 +282,4 @@ namespace Alvatec.InfiniteRunway.ATC {
       return messages;
     }
   }
-
-  public class DisconnectionEventArgs : EventArgs {
-    public ConnectionClosedReason Reason { get; set; }
-  }
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ProtoBuf;
 using System.Runtime.Serialization;
-using Alvatec.InfiniteRunway.ATC.Utils;
+using RenleLix.Cloud.Multiplayer.Shared.Utils;
 using LZ4;
 using System.Xml.Serialization;
 

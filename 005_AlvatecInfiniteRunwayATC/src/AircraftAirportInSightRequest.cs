@@ -22,7 +22,7 @@ namespace Alvatec.InfiniteRunway.ATC
             var canShow = base.CanShow(strip, lastReceivedMessage);
             if (strip != null && strip.State != null && strip.State.ContainsKey(EntityState.ATCGuidance))
             {
-                if (strip.State[EntityState.ATCGuidance] == AviationDataCommon.Models.ATCGuidanceType.Visual.ToString())
+                if (strip.State[EntityState.ATCGuidance] == ATCGuidanceType.Visual.ToString())
                     canShow = true;
             }
             else

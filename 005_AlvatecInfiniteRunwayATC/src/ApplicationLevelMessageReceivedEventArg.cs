@@ -185,6 +185,8 @@ namespace Alvatec.InfiniteRunway.ATC
         /// </summary>
         public PositionReport[] Reports { get; set; }
 
+        public DateTime ReceivedTime { get; set; }
+
         /// <summary>
         /// The reports array holds PositionReport values of the same type that
         /// PositionReportEventArgs carries one at a time.

@@ -27,18 +27,21 @@ namespace Alvatec.InfiniteRunway.ATC
         [ProtoMember(1)]
         public Guid FrequencyID
         {
+            get { return _frequencyId; }
             set { _frequencyId = value; }
         }
         [DataMember]
         [ProtoMember(2)]
         public Guid UserID
         {
+            get { return _userId; }
             set { _userId = value; }
         }
         [DataMember]
         [ProtoMember(3)]
         public string Username
         {
+            get { return _username; }
             set { _username = value; }
         }
         [DataMember]
@@ -48,12 +51,14 @@ namespace Alvatec.InfiniteRunway.ATC
         [ProtoMember(5)]
         public float Rating
         {
+            get { return _rating; }
             set { _rating = value; }
         }
         [DataMember]
         [ProtoMember(6)]
         public WorldEntity Entity
         {
+            get { return _entity; }
             set { _entity = value; }
         }
 
@@ -63,18 +68,22 @@ namespace Alvatec.InfiniteRunway.ATC
         /// </summary>
         public string FacilityCode
         {
+            get { return _facilityCode; }
             set { _facilityCode = value; }
         }
         public ATCEntityType Type
         {
+            get { return _type; }
             set { _type = value; }
         }
         public double Longitude
         {
+            get { return _longitude; }
             set { _longitude = value; }
         }
         public double Latitude
         {
+            get { return _latitude; }
             set { _latitude = value; }
         }
     }

@@ -16,7 +16,7 @@ namespace Alvatec.InfiniteRunway.ATC
         /// </summary>
         [DataMember]
         [ProtoMember(1)]
-        public ATCFlightStrip[] FlightStrips { set { flightStrips = value; } }
+        public ATCFlightStrip[] FlightStrips { get { return flightStrips; } set { flightStrips = value; } }
     }
 
     [DataContract]
@@ -39,31 +39,31 @@ namespace Alvatec.InfiniteRunway.ATC
         /// </summary>
         [DataMember]
         [ProtoMember(1)]
-        public Guid FrequencyID { set { frequencyID = value; } }
+        public Guid FrequencyID { get { return frequencyID; } set { frequencyID = value; } }
         /// <summary>
         /// Facility code
         /// </summary>
         [DataMember]
         [ProtoMember(2)]
-        public string FacilityCode { set { facilityCode = value; } }
+        public string FacilityCode { get { return facilityCode; } set { facilityCode = value; } }
         /// <summary>
         /// Facility type
         /// </summary>
         [DataMember]
         [ProtoMember(3)]
-        public ATCEntityType Type { set { type = value; } }
+        public ATCEntityType Type { get { return type; } set { type = value; } }
         /// <summary>
         /// Facility location
         /// </summary>
         [DataMember]
         [ProtoMember(4)]
-        public Coordinate Location { set { location = value; } }
+        public Coordinate Location { get { return location; } set { location = value; } }
         /// <summary>
         /// Frequency (may be inactive to prevent metadata leaks)
         /// </summary>
         [DataMember]
         [ProtoMember(5)]
-        public int IntegerFrequency { set { integerFrequency = value; } }
+        public int IntegerFrequency { get { return integerFrequency; } set { integerFrequency = value; } }
     }
 
     /// <summary>
@@ -79,11 +79,11 @@ namespace Alvatec.InfiniteRunway.ATC
 
         [DataMember]
         [ProtoMember(2)]
-        public FrequencyInfo[] Frequencies { set { frequencies = value; } }
+        public FrequencyInfo[] Frequencies { get { return frequencies; } set { frequencies = value; } }
 
         [DataMember]
         [ProtoMember(3)]
-        public string DebugStr { set { debugStr = value; } }
+        public string DebugStr { get { return debugStr; } set { debugStr = value; } }
     }
 
     [DataContract]
@@ -94,7 +94,7 @@ namespace Alvatec.InfiniteRunway.ATC
 
         [DataMember]
         [ProtoMember(1)]
-        public WorldEntity[] Entities { set { entities = value; } }
+        public WorldEntity[] Entities { get { return entities; } set { entities = value; } }
     }
 
     /// <summary>
@@ -131,15 +131,15 @@ namespace Alvatec.InfiniteRunway.ATC
         
         [DataMember]
         [ProtoMember(1)]
-        public Guid[] Entities { set { ids = value; } }
+        public Guid[] Entities { get { return ids; } set { ids = value; } }
 
         [DataMember]
         [ProtoMember(2)]
-        public string[] CallSigns { set { callSigns = value; } }
+        public string[] CallSigns { get { return callSigns; } set { callSigns = value; } }
 
         [DataMember]
         [ProtoMember(3)]
-        public string[] SynthesizableNames { set { synthesizableNames = value; } }
+        public string[] SynthesizableNames { get { return synthesizableNames; } set { synthesizableNames = value; } }
     }
 
     //
@@ -155,7 +155,7 @@ namespace Alvatec.InfiniteRunway.ATC
 
         [DataMember]
         [ProtoMember(1)]
-        public AircraftStateInfo[] StateUpdates { set { stateUpdates = value; } }
+        public AircraftStateInfo[] StateUpdates { get { return stateUpdates; } set { stateUpdates = value; } }
 
         /// <summary>
         /// This is excluded from protobuf and has no DataMember, so it is computed locally and
@@ -226,6 +226,15 @@ namespace Alvatec.InfiniteRunway.ATC
         }
 
         /// <summary>
+        /// Name of the state constant with the given ID, or the ID itself when no constant has it.
+        /// </summary>
+        public static string GetName(int id)
+        {
+            var field = typeof(AircraftStateInfo).GetFields().FirstOrDefault(f => f.IsLiteral && (int)f.GetRawConstantValue() == id);
+            return field != null ? field.Name : id.ToString();
+        }
+
+        /// <summary>
         /// Change identifier. Feel free to use your own IDs for forced updates as well. If the ID is smaller than 1 million, it will demux to the client's AircraftUpdate event
         /// for any listeners. If it's 1 million or bigger, it will demux to the client's AircraftStateChange event for the client's AircraftStateSubscriptionManager
         /// to update any subscribers.
@@ -234,24 +243,24 @@ namespace Alvatec.InfiniteRunway.ATC
         /// </summary>
         [DataMember]
         [ProtoMember(1)]
-        public int ID { set { id = value; } }
+        public int ID { get { return id; } set { id = value; } }
         /// <summary>
         /// Value to report
         /// </summary>
         [DataMember]
         [ProtoMember(2)]
-        public string Value { set { this.value = value; } }
+        public string Value { get { return this.value; } set { this.value = value; } }
         /// <summary>
         /// The ID to report back to, such as the PlayerHubID or an AIObjectID.
         /// </summary>
         [DataMember]
         [ProtoMember(5)]
-        public Guid EmitterID { set { this.emitterID = value; } }
+        public Guid EmitterID { get { return this.emitterID; } set { this.emitterID = value; } }
         /// <summary>
         /// Bypasses the "don't report unless changed" to report the state
         /// </summary>
         [DataMember]
         [ProtoMember(6)]
-        public bool Force { set { this.force = value; } }
+        public bool Force { get { return this.force; } set { this.force = value; } }
     }
 }

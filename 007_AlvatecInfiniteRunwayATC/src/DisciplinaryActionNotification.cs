@@ -9,19 +9,19 @@ namespace Alvatec.InfiniteRunway.ATC
     public class DisciplinaryActionNotification : PacketBase
     {
         [DataMember, ProtoMember(1)]
-        public DisciplinaryActionType Action { private get; set; }
+        public DisciplinaryActionType Action { get; set; }
         /// <summary>
         /// Protobuf-net encodes TimeSpan with its own representation, so both ends must use
         /// protobuf-net.
         /// </summary>
         [DataMember, ProtoMember(2)]
-        public TimeSpan Duration { private get; set; }
+        public TimeSpan Duration { get; set; }
         [DataMember, ProtoMember(3)]
-        public string Message { private get; set; }
+        public string Message { get; set; }
         /// <summary>
         /// Name shown to the user as the one who took the action.
         /// </summary>
         [DataMember, ProtoMember(4)]
-        public string InitiatorName { private get; set; }
+        public string InitiatorName { get; set; }
     }
 }

@@ -11,6 +11,6 @@ namespace Alvatec.InfiniteRunway.ATC
     public class DisconnectedEntitiesList : PacketBase
     {
         [DataMember, ProtoMember(1)]
-        public Guid[] IDs { private get; set; }
+        public Guid[] IDs { get; set; }
     }
 }

@@ -14,8 +14,8 @@ namespace Alvatec.InfiniteRunway.ATC
         /// Reason and Message travel together; Message is free text beside the enumerated reason.
         /// </summary>
         [DataMember, ProtoMember(1)]
-        public DisconnectionReason Reason { private get; set; }
+        public DisconnectionReason Reason { get; set; }
         [DataMember, ProtoMember(2)]
-        public string Message { private get; set; }
+        public string Message { get; set; }
     }
 }

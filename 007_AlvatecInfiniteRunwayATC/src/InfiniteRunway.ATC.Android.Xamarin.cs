@@ -11,5 +11,9 @@ namespace Alvatec.InfiniteRunway.ATC {
 		/// double values in System.Math.
 		/// </summary>
 		public const float TwoPi = 6.2831855f;
+
+		public static float ToDegrees(float radians) {
+			return Microsoft.Xna.Framework.MathHelper.ToDegrees(radians);
+		}
 	}
 }

@@ -47,6 +47,7 @@ namespace Alvatec.InfiniteRunway.ATC
 	[ProtoInclude (2056, typeof (LiveStatisticsResponse))]
 	[ProtoInclude (2057, typeof (ReplayWarningMessage))]
 	[ProtoInclude (2058, typeof (ReplayEvent))]
+	[ProtoInclude (2059, typeof (UsernameUpdate))]
 	public class PacketBase
 	{
 		// Only TimeStamp is serialized; ReplayOnly stays local and reads false after

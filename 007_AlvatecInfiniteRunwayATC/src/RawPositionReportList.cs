@@ -16,13 +16,13 @@ namespace Alvatec.InfiniteRunway.ATC
         /// report.
         /// </summary>
         [DataMember, ProtoMember(1)]
-        public byte[][] Reports { private get; set; }
+        public byte[][] Reports { get; set; }
         /// <summary>
         /// Ignored fields stay local and are never sent, so a receiver always sees their defaults.
         /// </summary>
         [IgnoreDataMember, ProtoIgnore]
-        public int RangeChunkIndex { private get; set; }
+        public int RangeChunkIndex { get; set; }
         [IgnoreDataMember, ProtoIgnore]
-        public DeliveryMethod DeliveryMethod { private get; set; }
+        public DeliveryMethod DeliveryMethod { get; set; }
     }
 }

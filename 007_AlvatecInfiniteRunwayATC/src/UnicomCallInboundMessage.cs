@@ -11,12 +11,8 @@ namespace Alvatec.InfiniteRunway.ATC
     [DataContract]
     public class UnicomCallInboundMessage : ATCMessage
     {
-        /// <summary>
-        /// Protobuf field 1 has no public getter, so other code can set the position but cannot
-        /// read it back.
-        /// </summary>
         [ProtoMember(1)]
-        public string AirplanePosition { private get; set; }
+        public string AirplanePosition { get; set; }
 
 
         public UnicomCallInboundMessage()

@@ -10,15 +10,12 @@ namespace Alvatec.InfiniteRunway.ATC
     [DataContract, ProtoContract]
     public class WelcomePacket : PacketBase
     {
-        /// <summary>
-        /// Getters are private, so only serializers read these values.
-        /// </summary>
         [DataMember, ProtoMember(1)]
-        public string ProtocolVersion { private get; set; }
+        public string ProtocolVersion { get; set; }
         /// <summary>
         /// Count of connected users at the moment the connection was accepted.
         /// </summary>
         [DataMember, ProtoMember(2)]
-        public int ConnectedUserCount { private get; set; }
+        public int ConnectedUserCount { get; set; }
     }
 }

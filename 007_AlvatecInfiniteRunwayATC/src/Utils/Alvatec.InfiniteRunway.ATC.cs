@@ -176,22 +176,6 @@ namespace Alvatec.InfiniteRunway.ATC.Utils
 		}
 	}
 
-	public class CompressionUtils
-	{
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public CompressionUtils()
-		{
-		}
-	}
-
-	public class FrequencyID
-	{
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public FrequencyID()
-		{
-		}
-	}
-
 	/// <summary>
 	/// For axes a and b, the derived terms follow from two rules: flattening is (a - b) / a, and
 	/// the first eccentricity squared is (a² - b²) / a². As an example, a = 2 and b = 1 give
@@ -654,12 +638,6 @@ namespace Alvatec.InfiniteRunway.ATC
 		[System.Runtime.Serialization.EnumMemberAttribute]
 		[ProtoBuf.ProtoEnumAttribute]
 		Overcast = 4,
-	}
-
-	public enum ConnectionClosedReason
-	{
-		UserDisconnected = 0,
-		NetworkError = 1,
 	}
 
 	public enum ConnectionProtocol

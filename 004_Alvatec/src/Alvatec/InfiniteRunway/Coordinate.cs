@@ -71,6 +71,16 @@ namespace Alvatec.InfiniteRunway
 			return Latitude.Equals (other.Latitude) && Longitude.Equals (other.Longitude);
 		}
 
+		/// <summary>
+		/// Great-circle distance in metres between two positions given in degrees.
+		/// </summary>
+		public static double Distance(double latitude1, double longitude1, double latitude2, double longitude2)
+		{
+			var from = new Coordinate(longitude1, latitude1);
+			var to = new Coordinate(longitude2, latitude2);
+			return Datum.Wgs84.Distance(ref from, ref to);
+		}
+
 		public Vector3 ToVector3()
 		{
 			// The float cast drops precision, so a Vector3 round trip may not compare equal.

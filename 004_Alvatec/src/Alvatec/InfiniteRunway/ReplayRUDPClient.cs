@@ -1,4 +1,5 @@
 using RenleLix.Cloud.Multiplayer.Shared;
+using Alvatec.InfiniteRunway.ATC;
 using Lidgren.Network;
 using System;
 using System.Diagnostics;

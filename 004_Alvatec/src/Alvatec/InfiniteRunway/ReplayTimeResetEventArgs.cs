@@ -1,5 +1,6 @@
 using System;
 using RenleLix.Cloud.Multiplayer.Shared;
+using Alvatec.InfiniteRunway.ATC;
 
 namespace Alvatec.InfiniteRunway
 {

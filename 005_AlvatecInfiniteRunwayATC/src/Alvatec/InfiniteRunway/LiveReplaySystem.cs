@@ -8,6 +8,7 @@ using System.Linq;
 using System.Threading;
 using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.ATC.Logging;
+using RenleLix.Cloud.Multiplayer.Shared;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -613,7 +614,7 @@ namespace Alvatec.InfiniteRunway
 
 			using (FileStream fs = File.OpenRead(file.Replace("trk", "json")))
 			{
-				manifest = Alvatec.InfiniteRunway.ATC.Serializer.DeserializeJsonFromStream<RecorderFileManifest>(fs);
+				manifest = Serializer.DeserializeJsonFromStream<RecorderFileManifest>(fs);
 			}
 
 			messageQueue = new ConcurrentQueue<BufferInfo>();
@@ -1178,8 +1179,8 @@ namespace Alvatec.InfiniteRunway
             {
                 var pos = packet as PositionReport;
 
-                Utils.Vector3D pos2 = new Utils.Vector3D(pos.XPosition, pos.YPosition, pos.ZPosition);
-                Utils.Geodesy.WorldToLatLon(Utils.Ellipsoid.Default, ref pos2, out var lat, out var lng, out var msl);
+                Framework.Vector3D pos2 = new Framework.Vector3D(pos.XPosition, pos.YPosition, pos.ZPosition);
+                Framework.Geodesy.WorldToLatLon(Framework.Ellipsoid.Default, ref pos2, out var lat, out var lng, out var msl);
 
                 if (story.Longitudes == null)
                 {
@@ -1245,8 +1246,8 @@ namespace Alvatec.InfiniteRunway
 
                     }
 
-                    Utils.Vector3D pos1 = new Utils.Vector3D(pos.XPosition, pos.YPosition, pos.ZPosition);
-                    Utils.Geodesy.WorldToLatLon(Utils.Ellipsoid.Default, ref pos1, out var clat, out var clng, out var cmsl);
+                    Framework.Vector3D pos1 = new Framework.Vector3D(pos.XPosition, pos.YPosition, pos.ZPosition);
+                    Framework.Geodesy.WorldToLatLon(Framework.Ellipsoid.Default, ref pos1, out var clat, out var clng, out var cmsl);
 
                     double previousValue = 0;
 

@@ -1,5 +1,5 @@
-using Alvatec.Common;
 using Alvatec.InfiniteRunway;
+using Alvatec.InfiniteRunway.ATC;
 using LZ4;
 using ProtoBuf;
 using ProtoBuf.Meta;
@@ -474,7 +474,7 @@ namespace RenleLix.Cloud.Multiplayer.Shared
                         Reports = newList.Reports != null ? newList.Reports : new PositionReport[] { }
                     });
                 }
-                else if (message is Shared.ActiveATCList2 atcl2)
+                else if (message is ActiveATCList2 atcl2)
                 {
                     Entity.OnActiveATCListReceived(atcl2);
                     if (ActiveATCFrequencies == null)
@@ -741,7 +741,7 @@ namespace RenleLix.Cloud.Multiplayer.Shared
                     // Position reports are sent unreliably and sequenced, so a stale update is
                     // dropped rather than retransmitted. Everything else is reliable and ordered
                     // on channel 0.
-                    if (packet is Shared.PositionReport)
+                    if (packet is PositionReport)
                     {
                         deliveryMethod = NetDeliveryMethod.UnreliableSequenced;
                     }

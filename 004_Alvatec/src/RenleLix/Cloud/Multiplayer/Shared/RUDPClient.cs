@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Lidgren.Network;
 using System.Collections.Generic;
 using Alvatec.InfiniteRunway;
+using Alvatec.InfiniteRunway.ATC;
 using System.IO;
 
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using Lidgren.Network;
+using Alvatec.InfiniteRunway.ATC;
 using System.Threading.Tasks;
 using System.IO;
 

@@ -23,7 +23,7 @@ namespace RenleLix.Cloud.Multiplayer.Shared
         static readonly RuntimeTypeModel customSerializer;
         static Serializer()
         {
-            customSerializer = TypeModel.Create();
+            customSerializer = RuntimeTypeModel.Create();
             customSerializer.UseImplicitZeroDefaults = false;
             InitializeSerializer(customSerializer);
             InitializeSerializer(RuntimeTypeModel.Default);

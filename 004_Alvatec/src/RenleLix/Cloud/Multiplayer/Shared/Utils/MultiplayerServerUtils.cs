@@ -29,7 +29,7 @@ namespace RenleLix.Cloud.Multiplayer.Shared.Utils
 
             var poserUTMTransform = MatrixD.Identity;
 
-            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, latitude, longititude, altitude, xV, yV, zV, ref poserUTMTransform);
+            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, latitude, longititude, altitude, xV, yV, zV, out poserUTMTransform);
 
             return poserUTMTransform;
         }
