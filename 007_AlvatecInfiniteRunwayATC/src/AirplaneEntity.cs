@@ -29,6 +29,15 @@ namespace Alvatec.InfiniteRunway.ATC
 		public string VirtualOrganization { get { return virtualOrganization; } set { virtualOrganization = value; } }
 
 		/// <summary>
+		/// The pilot's messages for the facility it talks to, replies to its last received message
+		/// first.
+		/// </summary>
+		public override MessageBase[] GetCurrentMessages (WorldEntity receiver)
+		{
+			return ATCMessageManager.Instance.GetAircraftMessages (receiver, this, receiver, LastReceivedMessage);
+		}
+
+		/// <summary>
 		/// Currently a no-op; the report is ignored.
 		/// </summary>
 		public void SendPositionReport (PacketBase report)

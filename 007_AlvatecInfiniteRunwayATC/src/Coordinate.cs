@@ -100,9 +100,12 @@ namespace Alvatec.InfiniteRunway.ATC
             return Datum.Wgs84.Distance(ref from, ref to);
         }
 
+        /// <summary>
+        /// Initial great-circle bearing in degrees, 0 to 360 clockwise from north.
+        /// </summary>
         public static void Bearing(ref Coordinate start, ref Coordinate end, out double result)
         {
-            result = 0;
+            result = (Framework.Geodesy.Bearing(start.latitudeInRadians, start.longitudeInRadians, end.latitudeInRadians, end.longitudeInRadians) + 360) % 360;
         }
 
         /// <summary>
