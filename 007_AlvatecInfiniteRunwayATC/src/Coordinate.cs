@@ -90,22 +90,9 @@ namespace Alvatec.InfiniteRunway.ATC
             result = 0;
         }
 
-        /// <summary>
-        /// Great-circle distance in metres, as Datum.Wgs84 computes it.
-        /// </summary>
-        public static double Distance(Coordinate start, Coordinate end)
-        {
-            var from = new Alvatec.InfiniteRunway.Coordinate(start.Longitude, start.Latitude);
-            var to = new Alvatec.InfiniteRunway.Coordinate(end.Longitude, end.Latitude);
-            return Datum.Wgs84.Distance(ref from, ref to);
-        }
-
-        /// <summary>
-        /// Initial great-circle bearing in degrees, 0 to 360 clockwise from north.
-        /// </summary>
         public static void Bearing(ref Coordinate start, ref Coordinate end, out double result)
         {
-            result = (Framework.Geodesy.Bearing(start.latitudeInRadians, start.longitudeInRadians, end.latitudeInRadians, end.longitudeInRadians) + 360) % 360;
+            result = 0;
         }
 
         /// <summary>

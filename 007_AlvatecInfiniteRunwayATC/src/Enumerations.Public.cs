@@ -154,25 +154,6 @@ namespace Alvatec.InfiniteRunway.ATC
         Final
     }
 
-    public enum WeatherReportStatus
-    {
-        Unknown,
-        Downloading,
-        Unavailable,
-        Available
-    }
-
-    public enum WeatherFlightRule
-    {
-        Unknown,
-        /// <summary>
-        /// Examples of the sky condition reported for each category.
-        /// </summary>
-        VFR,  // CLR, SKC
-        MVFR, // SCT025, BKN025
-        IFR  // OVC005, VV005
-    }
-
     public enum PatternHand
     {
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.ATC;
 using RenleLix.Cloud.Multiplayer.Shared;
 using Xunit;
@@ -58,6 +59,25 @@ namespace InfiniteRunway.Tests
 
             Assert.Equal("San Francisco Ground, N123AB, ready for pushback with information B, requesting Runway 28L", request.ToString(false));
             Assert.Equal("San Francisco Ground, November one two three alpha bravo, ready for push back with information B, requesting Runway 2 8 Left", request.ToString(true));
+        }
+
+        [Fact]
+        public void InboundCallGivesDistanceAndBearingFromTheTower()
+        {
+            var airport = new ATCAirportDefinition { ICAO = "KSFO", Location = new Coordinate(-122.4, 37.6) };
+            airport.Runways.Add(new ATCRunway { HighEndIdentifier = "28L", LowEndIdentifier = "10R" });
+            var tower = new TowerEntity { ID = Guid.NewGuid(), Name = "San Francisco Tower", AirportDefinition = airport };
+            // 0.21 degrees east at 37.6 N: 0.21 * pi / 180 * cos(37.6) * 6371009 m = 18501 m = 9.99 NM,
+            // initial bearing 89.9 degrees.
+            plane.Location = new Coordinate(-122.19, 37.6);
+            plane.LastPosition = new PositionReport { Altitude = 3040 };
+            var inbound = plane.GetCurrentMessages(tower).OfType<AircraftInboundRequest>().Single();
+            var landing = inbound.MessageOptions[0];
+            inbound.SelectedOptions.Add(landing);
+            inbound.SelectedOptions.Add(landing.Children[0]);
+
+            Assert.Equal("San Francisco Tower, N123AB is 10 Nautical Miles to the East at 3,000 feet, inbound for landing", inbound.ToString(false));
+            Assert.Equal("San Francisco Tower, November one two three alpha bravo is 10 Nautical Miles to the East at 3,000 feet, inbound for Landing", inbound.ToString(true));
         }
 
         [Fact]

@@ -615,31 +615,6 @@ namespace Alvatec.InfiniteRunway.ATC
 		Maintain = 2,
 	}
 
-	/// <summary>
-	/// Coverage increases with the number, from Clear at 0 to Overcast at 4. Comparisons like
-	/// coverage &gt;= Broken rely on that order, and on it being fixed on the wire.
-	/// </summary>
-	[System.Runtime.Serialization.DataContractAttribute]
-	[ProtoBuf.ProtoContractAttribute]
-	public enum CloudCoverage
-	{
-		[System.Runtime.Serialization.EnumMemberAttribute]
-		[ProtoBuf.ProtoEnumAttribute]
-		Clear = 0,
-		[System.Runtime.Serialization.EnumMemberAttribute]
-		[ProtoBuf.ProtoEnumAttribute]
-		Few = 1,
-		[System.Runtime.Serialization.EnumMemberAttribute]
-		[ProtoBuf.ProtoEnumAttribute]
-		Scattered = 2,
-		[System.Runtime.Serialization.EnumMemberAttribute]
-		[ProtoBuf.ProtoEnumAttribute]
-		Broken = 3,
-		[System.Runtime.Serialization.EnumMemberAttribute]
-		[ProtoBuf.ProtoEnumAttribute]
-		Overcast = 4,
-	}
-
 	public enum ConnectionProtocol
 	{
 		TCP = 0,

@@ -72,13 +72,28 @@ namespace Alvatec.InfiniteRunway
 		}
 
 		/// <summary>
+		/// Great-circle distance in metres.
+		/// </summary>
+		public static double Distance(Coordinate start, Coordinate end)
+		{
+			return Datum.Wgs84.Distance(ref start, ref end);
+		}
+
+		/// <summary>
 		/// Great-circle distance in metres between two positions given in degrees.
 		/// </summary>
 		public static double Distance(double latitude1, double longitude1, double latitude2, double longitude2)
 		{
-			var from = new Coordinate(longitude1, latitude1);
-			var to = new Coordinate(longitude2, latitude2);
-			return Datum.Wgs84.Distance(ref from, ref to);
+			return Distance(new Coordinate(longitude1, latitude1), new Coordinate(longitude2, latitude2));
+		}
+
+		/// <summary>
+		/// Initial great-circle bearing in degrees, 0 to 360 clockwise from north.
+		/// </summary>
+		public static void Bearing(ref Coordinate start, ref Coordinate end, out double result)
+		{
+			result = (Framework.Geodesy.Bearing(Framework.MathHelperD.ToRadians(start.Latitude), Framework.MathHelperD.ToRadians(start.Longitude),
+				Framework.MathHelperD.ToRadians(end.Latitude), Framework.MathHelperD.ToRadians(end.Longitude)) + 360) % 360;
 		}
 
 		public Vector3 ToVector3()
