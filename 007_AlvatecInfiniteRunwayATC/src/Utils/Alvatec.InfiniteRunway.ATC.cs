@@ -176,22 +176,6 @@ namespace Alvatec.InfiniteRunway.ATC.Utils
 		}
 	}
 
-	public class CompressionUtils
-	{
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public CompressionUtils()
-		{
-		}
-	}
-
-	public class FrequencyID
-	{
-		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public FrequencyID()
-		{
-		}
-	}
-
 	/// <summary>
 	/// For axes a and b, the derived terms follow from two rules: flattening is (a - b) / a, and
 	/// the first eccentricity squared is (a² - b²) / a². As an example, a = 2 and b = 1 give
@@ -629,37 +613,6 @@ namespace Alvatec.InfiniteRunway.ATC
 		Descend = 1,
 		[ProtoBuf.ProtoEnumAttribute]
 		Maintain = 2,
-	}
-
-	/// <summary>
-	/// Coverage increases with the number, from Clear at 0 to Overcast at 4. Comparisons like
-	/// coverage &gt;= Broken rely on that order, and on it being fixed on the wire.
-	/// </summary>
-	[System.Runtime.Serialization.DataContractAttribute]
-	[ProtoBuf.ProtoContractAttribute]
-	public enum CloudCoverage
-	{
-		[System.Runtime.Serialization.EnumMemberAttribute]
-		[ProtoBuf.ProtoEnumAttribute]
-		Clear = 0,
-		[System.Runtime.Serialization.EnumMemberAttribute]
-		[ProtoBuf.ProtoEnumAttribute]
-		Few = 1,
-		[System.Runtime.Serialization.EnumMemberAttribute]
-		[ProtoBuf.ProtoEnumAttribute]
-		Scattered = 2,
-		[System.Runtime.Serialization.EnumMemberAttribute]
-		[ProtoBuf.ProtoEnumAttribute]
-		Broken = 3,
-		[System.Runtime.Serialization.EnumMemberAttribute]
-		[ProtoBuf.ProtoEnumAttribute]
-		Overcast = 4,
-	}
-
-	public enum ConnectionClosedReason
-	{
-		UserDisconnected = 0,
-		NetworkError = 1,
 	}
 
 	public enum ConnectionProtocol
