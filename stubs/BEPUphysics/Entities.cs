@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using BEPUphysics.Collidables.MobileCollidables;
 using BEPUphysics.CollisionShapes;
 using BEPUphysics.MathExtensions;
+using BEPUphysics.Vehicle;
 using Microsoft.Xna.Framework;
 
 namespace BEPUphysics.Entities
@@ -22,12 +23,19 @@ namespace BEPUphysics.Entities
         public float AngularDamping { get; set; }
         public object Tag { get; set; }
         public EntityCollidable CollisionInformation { get; } = new EntityCollidable();
+        public ActivityInformation ActivityInformation { get; }
 
         /// <summary>
         /// Height of the body's lowest point below Position (negative or zero).
         /// </summary>
         internal float BottomOffset;
         internal bool IsTouching;
+        internal List<Wheel> Wheels = new List<Wheel>();
+
+        public Entity()
+        {
+            ActivityInformation = new ActivityInformation(this);
+        }
 
         public Matrix3X3 OrientationMatrix => Matrix3X3.CreateFromQuaternion(Orientation);
 
@@ -51,6 +59,24 @@ namespace BEPUphysics.Entities
         public void GetVelocityOfPoint(Vector3 point, out Vector3 velocity)
         {
             velocity = LinearVelocity + Vector3.Cross(AngularVelocity, point - Position);
+        }
+    }
+}
+
+namespace BEPUphysics.Entities
+{
+    public class ActivityInformation
+    {
+        private readonly Entity entity;
+
+        internal ActivityInformation(Entity entity)
+        {
+            this.entity = entity;
+        }
+
+        public void Activate()
+        {
+            entity.IsActive = true;
         }
     }
 }

@@ -6,9 +6,26 @@ namespace Alvatec.Framework
     /// <summary>
     /// Base for definitions whose property setters tell listeners which property changed.
     /// </summary>
-    public class NotifyPropertyChangedObject : INotifyPropertyChanged
+    public class NotifyPropertyChangedObject : INotifyPropertyChanged, INotifyPropertyChanging
     {
         public event PropertyChangedEventHandler PropertyChanged;
+
+        private PropertyChangingEventHandler propertyChanging;
+
+        /// <summary>
+        /// Implemented explicitly, so that subclasses can call PropertyChanging(name) before they
+        /// store a new value.
+        /// </summary>
+        event PropertyChangingEventHandler INotifyPropertyChanging.PropertyChanging
+        {
+            add { propertyChanging += value; }
+            remove { propertyChanging -= value; }
+        }
+
+        protected void PropertyChanging(string propertyName)
+        {
+            propertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
+        }
 
         protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {

@@ -54,7 +54,7 @@ namespace Alvatec.InfiniteRunway.Core
                     PropertyChanging("CameraName");
                     cameraName = value;
 
-                    PropertyChanged("CameraName");
+                    OnPropertyChanged("CameraName");
                 }
             }
         }
@@ -70,7 +70,7 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     PropertyChanging("Position");
                     position = value;
-                    PropertyChanged("Position");
+                    OnPropertyChanged("Position");
                 }
             }
         }
@@ -86,7 +86,7 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     PropertyChanging("AngleY");
                     angleY = value;
-                    PropertyChanged("AngleY");
+                    OnPropertyChanged("AngleY");
                 }
             }
         }
@@ -102,7 +102,7 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     PropertyChanging("AngleX");
                     angleX = value;
-                    PropertyChanged("AngleX");
+                    OnPropertyChanged("AngleX");
                 }
             }
         }
@@ -117,7 +117,7 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     PropertyChanging("ShakeRatio");
                     shakeRatio = value;
-                    PropertyChanged("ShakeRatio");
+                    OnPropertyChanged("ShakeRatio");
                 }
             }
         }
@@ -132,7 +132,7 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     PropertyChanging("IsVisible");
                     isVisible = value;
-                    PropertyChanged("IsVisible");
+                    OnPropertyChanged("IsVisible");
                 }
             }
         }
@@ -161,7 +161,7 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     PropertyChanging("MaxAngleY");
                     maxAngleY = value;
-                    PropertyChanged("MaxAngleY");
+                    OnPropertyChanged("MaxAngleY");
                 }
             }
         }
@@ -176,7 +176,7 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     PropertyChanging("MaxAngleX");
                     maxAngleX = value;
-                    PropertyChanged("MaxAngleX");
+                    OnPropertyChanged("MaxAngleX");
                 }
             }
         }
@@ -193,7 +193,7 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     PropertyChanging("Inside");
                     inside = value;
-                    PropertyChanged("Inside");
+                    OnPropertyChanged("Inside");
                 }
             }
         }
@@ -209,7 +209,7 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     PropertyChanging("HideObjects");
                     hide = value;
-                    PropertyChanged("HideObjects");
+                    OnPropertyChanged("HideObjects");
                 }
             }
         }
@@ -224,7 +224,7 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     PropertyChanging("DefaultFov");
                     defaultFov = value;
-                    PropertyChanged("DefaultFov");
+                    OnPropertyChanged("DefaultFov");
                 }
             }
         }
@@ -238,7 +238,7 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     PropertyChanging("HideAircraft");
                     hideAircraft = value;
-                    PropertyChanged("HideAircraft");
+                    OnPropertyChanged("HideAircraft");
                 }
             }
         }
@@ -252,7 +252,7 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     PropertyChanging("CameraType");
                     cameraType = value;
-                    PropertyChanged("CameraType");
+                    OnPropertyChanged("CameraType");
                 }
             }
         }
@@ -269,7 +269,7 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     PropertyChanging("ImpactedByGForces");
                     impactedByGForces = value;
-                    PropertyChanged("ImpactedByGForces");
+                    OnPropertyChanged("ImpactedByGForces");
                 }
             }
         }

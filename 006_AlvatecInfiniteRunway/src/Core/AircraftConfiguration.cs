@@ -202,16 +202,18 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(13)]
     public WeightPointDefinition[] WeightPointDefinitions
     {
+      get => weightPointDefinitions;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => weightPointDefinitions = value;
     }
 
     [DataMember]
     [ProtoMember(14)]
     public WheelDefinition[] WheelDefinitions
     {
+      get => wheelDefinitions;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => wheelDefinitions = value;
     }
 
     [DataMember]
@@ -487,6 +489,44 @@ namespace Alvatec.InfiniteRunway.Core
 
     }
 
+    PhysicsDefinition physicsDefinition;
+    float weight;
+    float steeringAngle;
+    bool brakesApplied;
+
+    /// <summary>
+    /// Built from WheelDefinitions and WeightPointDefinitions on first use and not stored; the
+    /// physics adds to its lists.
+    /// </summary>
+    public PhysicsDefinition PhysicsDefinition => physicsDefinition ??= new PhysicsDefinition(wheelDefinitions, weightPointDefinitions);
+
+    /// <summary>
+    /// Total mass in kg that the weight points share by their PercentageLoad. Not stored.
+    /// </summary>
+    public float Weight
+    {
+      get => weight;
+      set => SetProperty(ref weight, value);
+    }
+
+    /// <summary>
+    /// Steering from -30 to 30, mapped onto each steering wheel's SteeringLimit. Not stored.
+    /// </summary>
+    public float SteeringAngle
+    {
+      get => steeringAngle;
+      set => SetProperty(ref steeringAngle, value);
+    }
+
+    /// <summary>
+    /// Whether the wheel brakes are held. Not stored.
+    /// </summary>
+    public bool BrakesApplied
+    {
+      get => brakesApplied;
+      set => SetProperty(ref brakesApplied, value);
+    }
+
     /// <summary>
     /// This property has no DataMember or ProtoMember, so it is never stored in either form.
     /// </summary>
@@ -516,7 +556,7 @@ namespace Alvatec.InfiniteRunway.Core
     }
 
     [DataMember]
-    [ProtoMember(45)]
+    [ProtoMember(58)]
     public SpecialActionGroup[] SpecialActions
     {
       [MethodImpl(MethodImplOptions.NoInlining)]
@@ -598,7 +638,7 @@ namespace Alvatec.InfiniteRunway.Core
     }
 
     [DataMember]
-    [ProtoMember(52)]
+    [ProtoMember(59)]
     public float CockpitCameraPitchOffset 
     {
       [MethodImpl(MethodImplOptions.NoInlining)]
@@ -606,7 +646,7 @@ namespace Alvatec.InfiniteRunway.Core
     }
 
     [DataMember]
-    [ProtoMember(53)]
+    [ProtoMember(60)]
     public float SteeringDamperReferenceSpeed
     {
       [MethodImpl(MethodImplOptions.NoInlining)]

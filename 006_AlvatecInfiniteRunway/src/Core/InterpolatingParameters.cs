@@ -124,6 +124,11 @@ namespace Alvatec.InfiniteRunway.Core
         /// Angles and Values are other names for X and Y, so setting them also recomputes the
         /// bounds.
         /// </summary>
+        /// <summary>
+        /// The flap deflection this table belongs to, by which a wing part sorts its tables.
+        /// </summary>
+        public float RawAngleOf => _flapDeflection;
+
         public float[] Angles
         {
             set

@@ -1,11 +1,18 @@
 namespace Alvatec.Physics
 {
     /// <summary>
-    /// Carries only the type of a physics force; ForceType keeps its default until assigned.
+    /// A physics force of a given type; ForceType keeps its default until assigned.
     /// </summary>
     public class Force
     {
         public ForceType ForceType;
+
+        /// <summary>
+        /// Where the force acts and its value, both in the aircraft's local frame; fields, so
+        /// that callers can set single components.
+        /// </summary>
+        public Microsoft.Xna.Framework.Vector3 Position;
+        public Microsoft.Xna.Framework.Vector3 Value;
 
         public Force()
         {

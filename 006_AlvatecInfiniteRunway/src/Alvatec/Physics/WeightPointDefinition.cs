@@ -45,6 +45,20 @@ namespace Alvatec.Physics
             set;
         }
 
+        /// <summary>
+        /// The box the point's mass fills; the same value as Dimensions.
+        /// </summary>
+        public Vector3 Size
+        {
+            get { return Dimensions; }
+            set { Dimensions = value; }
+        }
+
+        /// <summary>
+        /// The share of the aircraft's weight this point carries, 1.0 being all of it. Not stored.
+        /// </summary>
+        public double PercentageLoad { get; set; }
+
         [DataMember]
         [ProtoMember(3)]
         public Vector3 LocalPosition

@@ -7,7 +7,7 @@ using System.Text;
 namespace Alvatec.InfiniteRunway.Core;
 
 [DataContract]
-[ProtoContract]
+[ProtoContract(SkipConstructor = true)]
 public class FuelBurnData
 {
     [DataMember]

@@ -24,7 +24,7 @@ namespace Alvatec.Physics.BEPU
     public partial class AircraftPhysics : IAircraftPhysics
     {
         private bool disableLiveWeightUpdates;
-        public bool DisableLiveWeightUpdates { set => disableLiveWeightUpdates = value; }
+        public bool DisableLiveWeightUpdates { get => disableLiveWeightUpdates; set => disableLiveWeightUpdates = value; }
         public event EventHandler SetupCompleted;
         public event EventHandler Crashed;
         private static int AircraftIndex;
@@ -46,33 +46,33 @@ namespace Alvatec.Physics.BEPU
         /// <summary>
         /// Gets or sets whether the aircraft is on the ground
         /// </summary>
-        public bool IsOnGround { set => _isOnGround = value; }
+        public bool IsOnGround { get => _isOnGround; set => _isOnGround = value; }
 
         public AircraftConfiguration Configuration { set => configuration = value; }
 
         public CompoundBody MainBody { set => _mainBody = value; }
 
-        public Matrix OffsetTransform { set => offsetTransform = value; }
+        public Matrix OffsetTransform { get => offsetTransform; set => offsetTransform = value; }
 
         /// <summary>
         /// Gets the offset between the world's centre and the aircraft
         /// </summary>
-        public Matrix InverseOffsetTransform { set => inverseOffsetTransform = value; }
+        public Matrix InverseOffsetTransform { get => inverseOffsetTransform; set => inverseOffsetTransform = value; }
 
         /// <summary>
         /// Gets the physics world offset
         /// </summary>
-        public Vector3D WorldOffset { set => worldOffset = value; }
+        public Vector3D WorldOffset { get => worldOffset; set => worldOffset = value; }
 
         private Matrix inverseOffsetTransform;
         protected Matrix transform;
         private Matrix currentRotationMatrix;
 
-        public Matrix Transform { set => transform = value; }
+        public Matrix Transform { get => transform; set => transform = value; }
 
         private Alvatec.Framework.MatrixD transformD;
 
-        public MatrixD TransformD { set => transformD = value; }
+        public MatrixD TransformD { get => transformD; set => transformD = value; }
 
         private Vector3D worldOffset;
 
@@ -83,6 +83,10 @@ namespace Alvatec.Physics.BEPU
         public Dictionary<WheelDefinition, Vector3> OriginalWheelPositions { set => originalWheelPositions = value; }
 
         public IWheel[] Wheels => _wheelArray;
+
+        public Vector3 LinearVelocity => _mainBody == null ? Vector3.Zero : _mainBody.LinearVelocity;
+
+        public Vector3 AngularVelocity => _mainBody == null ? Vector3.Zero : _mainBody.AngularVelocity;
 
         public AircraftPhysics(BEPUPhysicsEngine engine)
         {
@@ -126,6 +130,14 @@ namespace Alvatec.Physics.BEPU
         }
         
         /// <summary>
+        /// The scenery object and model IDs play no part in the physics.
+        /// </summary>
+        public void Create(Model model, int objectID, int modelID, AircraftConfiguration configuration)
+        {
+            Create(model, configuration);
+        }
+
+        /// <summary>
         /// Creates the aircraft model.
         /// </summary>
         public void Create(Model model, AircraftConfiguration configuration)
@@ -137,6 +149,7 @@ namespace Alvatec.Physics.BEPU
                 Destroy();
             }
             configuration.PropertyChanged += Configuration_PropertyChanged;
+            configuration.PropertyChanged += ConfigurationPropertyChanged;
             _wheels = new List<BEPUWheel>();
             // Indices are assigned before wheels are built, so each wheel's Index matches its slot
             // in the definition list and in Wheels.
@@ -243,6 +256,7 @@ namespace Alvatec.Physics.BEPU
             _mainBody.AngularDamping = 0f;
             // The body starts with 0.05 along Z instead of being at rest.
             _vehicle.Body.LinearVelocity = new Vector3(0f, 0f, 0.05f);
+            Engine.Space.Add(_vehicle);
         }
 
         /// <summary>
@@ -339,12 +353,26 @@ namespace Alvatec.Physics.BEPU
             foreach (WheelDefinition param in configuration.PhysicsDefinition.Wheels)
             {
                 // The attachment point is taken from LinkedObjectAxis.
-                BEPUWheel beupwheel = new BEPUWheel(param, new Vector3(param.LinkedObjectAxis.X, param.LinkedObjectAxis.Y, param.LinkedObjectAxis.Z), model.Tag is RenderableModel && ((RenderableModel)model.Tag).IsUnifiedModel);
+                BEPUWheel beupwheel = new BEPUWheel(param, new Vector3(param.LinkedObjectAxis.X, param.LinkedObjectAxis.Y, param.LinkedObjectAxis.Z), model?.Tag is RenderableModel && ((RenderableModel)model.Tag).IsUnifiedModel);
+                beupwheel.Wheel = new Wheel(beupwheel.AttachmentPoint, param.Radius);
+                _vehicle.AddWheel(beupwheel.Wheel);
                 _wheels.Add(beupwheel);
                 beupwheel.IsSkidding = false;
             }
             _wheelArray = _wheels.ToArray<BEPUWheel>();
             ResetWheelProperties();
+        }
+
+        /// <summary>
+        /// New wheels share the load equally and brake as the configuration says.
+        /// </summary>
+        private void ResetWheelProperties()
+        {
+            foreach (BEPUWheel wheel in _wheels)
+            {
+                wheel.PercentageLoad = 1.0 / _wheels.Count;
+                wheel.BrakingPercentage = configuration.BrakesApplied && wheel.Definition.IsAffectedByBrakes ? 1f : 0f;
+            }
         }
 
         /// <summary>
@@ -358,6 +386,7 @@ namespace Alvatec.Physics.BEPU
             }
             DestroyVehicle();
             configuration.PropertyChanged -= Configuration_PropertyChanged;
+            configuration.PropertyChanged -= ConfigurationPropertyChanged;
         }
 
         private void DestroyVehicle()
@@ -410,6 +439,32 @@ namespace Alvatec.Physics.BEPU
             {
                 Engine.SetGravity(new Vector3(0, (float)configuration.PhysicsDefinition.Gravity, 0));
             }
+
+            // Wheels take their definitions' values; the body's place gives the transform.
+            foreach (BEPUWheel wheel in _wheels)
+            {
+                wheel.Update(dt);
+            }
+            _isOnGround = _wheels.Any(wheel => wheel.IsColliding);
+            transform = Matrix.CreateFromQuaternion(_mainBody.Orientation) * Matrix.CreateTranslation(_mainBody.Position);
+        }
+
+        /// <summary>
+        /// The range of the aircraft's steering angle, which Configuration_PropertyChanged holds
+        /// to -30..30.
+        /// </summary>
+        private (float Left, float Right) OnSteeringSet(float steeringAngle)
+        {
+            return (-30f, 30f);
+        }
+
+        /// <summary>
+        /// Maps value linearly from fromLow..fromHigh onto toLow..toHigh, e.g. 15 from -30..30
+        /// onto -10..10 gives 5.
+        /// </summary>
+        private static float MapRange(float value, float fromLow, float fromHigh, float toLow, float toHigh)
+        {
+            return toLow + (value - fromLow) * (toHigh - toLow) / (fromHigh - fromLow);
         }
 
         public void ClearShapes()

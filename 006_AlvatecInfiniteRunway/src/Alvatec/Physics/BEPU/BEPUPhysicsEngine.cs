@@ -1,10 +1,11 @@
 namespace Alvatec.Physics.BEPU
 {
     using InfiniteRunway;
+    using Alvatec.Framework;
     using BEPUphysics;
     using Microsoft.Xna.Framework;
 
-    public class BEPUPhysicsEngine
+    public class BEPUPhysicsEngine : IAircraftPhysicsEngine
     {
         private BEPUphysics.Space _space = new BEPUphysics.Space();
         private Coordinate tmpOriginLocation;
@@ -18,7 +19,20 @@ namespace Alvatec.Physics.BEPU
         private bool recenterRequested;
         private float _timeStep;
 
-        public float TimeStep { set => _timeStep = value; }
+        public float TimeStep { get => _timeStep; set => _timeStep = value; }
+
+        /// <summary>
+        /// The space is made with the engine, so there is nothing left to set up.
+        /// </summary>
+        public bool Initialize()
+        {
+            return true;
+        }
+
+        public IAircraftPhysics CreateAircraft()
+        {
+            return new AircraftPhysics(this);
+        }
 
         /// <summary>
         /// Steps with the fixed TimeStep. The dt passed in is ignored, so TimeStep must be set
@@ -43,5 +57,20 @@ namespace Alvatec.Physics.BEPU
         }
 
         public Coordinate OriginLocation { set => tmpOriginLocation = value; }
+
+        /// <summary>
+        /// The physics works in single precision in the tangent frame of OriginLocation (Y up,
+        /// east X); this maps that frame into the world.
+        /// </summary>
+        public MatrixD PhysicsOriginLocalToWorld
+        {
+            get
+            {
+                Geodesy.LatLonToTagentFrame(Ellipsoid.Default, MathHelperD.ToRadians(tmpOriginLocation.Latitude), MathHelperD.ToRadians(tmpOriginLocation.Longitude), tmpOriginLocation.Altitude, 0, 0, 0, out MatrixD localToWorld);
+                return localToWorld;
+            }
+        }
+
+        public MatrixD PhysicsOriginWorldToLocal => MatrixD.Invert(PhysicsOriginLocalToWorld);
     }
 }

@@ -21,30 +21,33 @@ namespace Alvatec.Physics.BEPU
         private float loadInKg;
         private float brakingPercentage;
 
-        public bool IsColliding { get; }
+        /// <summary>
+        /// Whether the wheel stands on the ground.
+        /// </summary>
+        public bool IsColliding => _wheel != null && _wheel.HasSupport;
 
         /// <summary>
         /// Gets or sets whether the renderer is notifying
         /// the wheel to play a skidding sound.
         /// </summary>
-        public bool IsSkidding { set => isSkidding = value; }
+        public bool IsSkidding { get => isSkidding; set => isSkidding = value; }
 
         public event EventHandler<Alvatec.Physics.ContactEventArgs> GroundContact;
-        public object Tag { set => tag = value; }
+        public object Tag { get => tag; set => tag = value; }
 
         /// <summary>
         /// Gets or sets the percentage of total load this wheel should bare.
         /// This controls suspension compression.
         /// </summary>
-        public double PercentageLoad { set => percentageLoad = value; }
+        public double PercentageLoad { get => percentageLoad; set => percentageLoad = value; }
 
         /// <summary>
         /// Gets or sets the load in kg this wheel is currently bearing, this 
         /// controls tyre rotation and squashing.
         /// </summary>
-        public float LoadInKg { set => loadInKg = value; }
+        public float LoadInKg { get => loadInKg; set => loadInKg = value; }
 
-        public float BrakingPercentage { set => brakingPercentage = value; }
+        public float BrakingPercentage { get => brakingPercentage; set => brakingPercentage = value; }
 
         /// <summary>
         /// Gets the definition which produced this wheel.
@@ -54,7 +57,7 @@ namespace Alvatec.Physics.BEPU
         public BEPUphysics.Vehicle.Wheel Wheel { get => _wheel; set => _wheel = value; }
 
         public Matrix Transform { set => transform = value; }
-        public Vector3 AttachmentPoint { set => attachmentPoint = value; }
+        public Vector3 AttachmentPoint { get => attachmentPoint; set => attachmentPoint = value; }
 
         private Vector3 attachmentPoint;
 
@@ -83,6 +86,13 @@ namespace Alvatec.Physics.BEPU
             // Braking is on/off: any percentage above zero engages the brake fully, so partial
             // values act as 1.
             _wheel.Brake.IsBraking = brakingPercentage > 0f;
+
+            // Ground contact is reported once, when the wheel first touches down.
+            if (IsColliding && !lastContactState)
+            {
+                GroundContact?.Invoke(this, new Alvatec.Physics.ContactEventArgs());
+            }
+            lastContactState = IsColliding;
         }
 
         internal void Render()

@@ -1,0 +1,11 @@
+using System;
+
+namespace Alvatec.Physics
+{
+    /// <summary>
+    /// Raised by a wheel when it touches the ground.
+    /// </summary>
+    public class ContactEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alvatec.InfiniteRunway.Core
+{
+    public enum ReverseThrustRestrictions
+    {
+        None
+    }
+}
