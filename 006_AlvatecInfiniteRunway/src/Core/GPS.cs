@@ -10,30 +10,26 @@ namespace Alvatec.InfiniteRunway.Core
     {
         private bool navModeEnabled = false;
 
+        private Coordinate nextWaypoint;
+
         public Coordinate NextWaypoint
         {
-            set
-            {
-
-            }
+            get { return nextWaypoint; }
+            set { nextWaypoint = value; }
         }
 
         public bool NavModeEnabled
         {
-            set
-            {
-
-            }
+            get { return navModeEnabled; }
+            set { navModeEnabled = value; }
         }
 
         private string nextWaypointName;
 
         public string NextWaypointName
         {
-            set
-            {
-
-            }
+            get { return nextWaypointName; }
+            set { nextWaypointName = value; }
         }
 
         public void SetDirectTo(string ICAOCode)
