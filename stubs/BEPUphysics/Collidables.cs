@@ -15,10 +15,23 @@ namespace BEPUphysics.Collidables
 
     public class StaticMesh : Collidable, ISpaceObject
     {
+        private AffineTransform worldTransform = new AffineTransform(Matrix3X3.CreateScale(1f), Vector3.Zero);
+        private Vector3[] worldVertices;
+        private BoundingBox worldBounds;
+
         public Space Space { get; set; }
-        public AffineTransform WorldTransform { get; set; } = new AffineTransform(Matrix3X3.CreateScale(1f), Vector3.Zero);
         public StaticMeshShape Shape { get; } = new StaticMeshShape();
         public TriangleMesh Mesh => new TriangleMesh(Shape.TriangleMeshData);
+
+        public AffineTransform WorldTransform
+        {
+            get => worldTransform;
+            set
+            {
+                worldTransform = value;
+                worldVertices = null;
+            }
+        }
 
         public StaticMesh(Vector3[] vertices, int[] indices)
         {
@@ -27,19 +40,32 @@ namespace BEPUphysics.Collidables
 
         /// <summary>
         /// The highest world-space triangle whose x-z projection holds (x, z), height interpolated
-        /// across the triangle; false when no triangle lies under the point.
+        /// across the triangle; false when no triangle lies under the point. The vertices are
+        /// moved into the world once per transform.
         /// </summary>
         public bool TryGetHeight(float x, float z, out float height)
         {
             height = float.MinValue;
-            Vector3[] vertices = Shape.TriangleMeshData.Vertices;
+            if (worldVertices == null)
+            {
+                Vector3[] vertices = Shape.TriangleMeshData.Vertices;
+                worldVertices = new Vector3[vertices.Length];
+                for (int i = 0; i < vertices.Length; i++)
+                {
+                    worldVertices[i] = worldTransform.Transform(vertices[i]);
+                }
+                worldBounds = BoundingBox.CreateFromPoints(worldVertices);
+            }
+            if (x < worldBounds.Min.X || x > worldBounds.Max.X || z < worldBounds.Min.Z || z > worldBounds.Max.Z)
+            {
+                return false;
+            }
             int[] indices = Shape.TriangleMeshData.Indices;
-            AffineTransform transform = WorldTransform;
             for (int i = 0; i + 2 < indices.Length; i += 3)
             {
-                Vector3 a = transform.Transform(vertices[indices[i]]);
-                Vector3 b = transform.Transform(vertices[indices[i + 1]]);
-                Vector3 c = transform.Transform(vertices[indices[i + 2]]);
+                Vector3 a = worldVertices[indices[i]];
+                Vector3 b = worldVertices[indices[i + 1]];
+                Vector3 c = worldVertices[indices[i + 2]];
                 float d = (b.Z - c.Z) * (a.X - c.X) + (c.X - b.X) * (a.Z - c.Z);
                 if (d == 0f)
                 {
