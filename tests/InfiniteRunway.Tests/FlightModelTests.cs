@@ -9,8 +9,9 @@ namespace InfiniteRunway.Tests
 {
     /// <summary>
     /// A 1000 kg aircraft on three wheels (nose wheel unbraked, two braked main wheels with
-    /// friction 0.8) stands on a flat runway. Each step the aircraft pushes its weight and its
-    /// engine thrust into the physics as local impulses, as the aircraft does for its forces.
+    /// friction 0.8) stands on a flat runway the physics engine made it. The physics body feels
+    /// no gravity of its own, so each step the aircraft's weight and engine thrust go in as local
+    /// impulses through AddLocalForceAtLocalPosition, the way the aircraft hands over its forces.
     /// </summary>
     public class FlightModelTests
     {
