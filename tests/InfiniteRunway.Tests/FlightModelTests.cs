@@ -9,7 +9,7 @@ namespace InfiniteRunway.Tests
 {
     /// <summary>
     /// A 1000 kg aircraft on three wheels (nose wheel unbraked, two braked main wheels with
-    /// friction 0.8) stands on a flat runway the physics engine made it. The physics body feels
+    /// friction 0.8) stands on a flat runway mesh in the engine's space. The physics body feels
     /// no gravity of its own, so each step the aircraft's weight and engine thrust go in as local
     /// impulses through AddLocalForceAtLocalPosition, the way the aircraft hands over its forces.
     /// </summary>
