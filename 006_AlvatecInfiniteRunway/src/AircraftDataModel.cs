@@ -3,14 +3,13 @@ using System.Linq;
 using System.Runtime.Serialization;
 
 using Alvatec.InfiniteRunway.Core;
-using Alvatec.InfiniteRunway.Ui.Metal;
 
 namespace Alvatec.InfiniteRunway {
     /// <summary>
     /// Model for one installed aircraft package; reference setters reject null with
     /// ArgumentNullException.
     /// </summary>
-    public class AircraftDataModel {
+    public partial class AircraftDataModel {
         private AircraftConfiguration configuration;
         private string path;
         private string name;
@@ -34,16 +33,25 @@ namespace Alvatec.InfiniteRunway {
         /// </summary>
         [IgnoreDataMember]
         public AircraftConfiguration Configuration {
+            get {
+                return this.configuration;
+            }
             set {
                 this.configuration = value ?? throw new ArgumentNullException(nameof(value));
             }
         }
         public string Path {
+            get {
+                return this.path;
+            }
             set {
                 this.path = value ?? throw new ArgumentNullException(nameof(value));
             }
         }
         public string Name {
+            get {
+                return this.name;
+            }
             set {
                 this.name = value ?? throw new ArgumentNullException(nameof(value));
             }
@@ -51,11 +59,17 @@ namespace Alvatec.InfiniteRunway {
         public Guid ID { set; get; }
 
         public string ShortName {
+            get {
+                return this.shortName;
+            }
             set {
                 this.shortName = value ?? throw new ArgumentNullException(nameof(value));
             }
         }
         public string Manufacturer {
+            get {
+                return this.manufacturer;
+            }
             set {
                 this.manufacturer = value ?? throw new ArgumentNullException(nameof(value));
             }
@@ -66,18 +80,27 @@ namespace Alvatec.InfiniteRunway {
             }
         }
         public LiveryDefinition[] Liveries {
+            get {
+                return this.liveries;
+            }
             set {
                 this.liveries = value ?? throw new ArgumentNullException(nameof(value));
             }
         }
         [IgnoreDataMember]
         public Package PackageManifest {
+            get {
+                return this.packageManifest;
+            }
             set {
                 this.packageManifest = value ?? throw new ArgumentNullException(nameof(value));
             }
         }
         [IgnoreDataMember]
         public ConfigurationPackage ConfigurationPackage {
+            get {
+                return this.configurationPackage;
+            }
             set {
                 this.configurationPackage = value ?? throw new ArgumentNullException(nameof(value));
             }
@@ -85,35 +108,18 @@ namespace Alvatec.InfiniteRunway {
 
         public AircraftDataModel() { }
 
-        /// <summary>
-        /// Every value is copied from the package, so a null name, path, description or livery list
-        /// in the manifest throws from the matching setter.
-        /// </summary>
-        public AircraftDataModel(Package airplanePackage, ConfigurationPackage configuration) {
-            this.PackageManifest = airplanePackage;
-            this.ConfigurationPackage = configuration;
-            // The package is stored first because every later line reads from it.
-            this.ID = this.packageManifest.ID;
-            this.Path = this.packageManifest.DirectoryPath;
-            this.Name = this.packageManifest.Name;
-            this.ShortName = this.packageManifest.ShortName;
-            this.Manufacturer = this.packageManifest.Manufacturer;
-            // The exact, case-sensitive manufacturer string marks a soft rework; this line needs
-            // the Manufacturer assignment above it.
-            this.IsSoftRework = this.manufacturer.Equals("Alvatec.FSDeveloper");
-            this.Description = this.packageManifest.Description;
-            this.Class = this.packageManifest.PerformanceClass;
-            // Livery entries are built once here and do not follow later changes to the manifest.
-            this.Liveries = this.packageManifest.LiveryTextures.Select(l => new LiveryDefinition(l)).ToArray();
-            this.IsProOnly = this.packageManifest.IsProOnly;
-        }
-
         public string Description {
+            get {
+                return this.description;
+            }
             set {
                 this.description = value ?? throw new ArgumentNullException(nameof(value));
             }
         }
         public AircraftClass Class {
+            get {
+                return this.pClass;
+            }
             set {
                 this.pClass = value;
             }
@@ -138,18 +144,20 @@ namespace Alvatec.InfiniteRunway {
         }
 
         public string AircraftTypeDesignator {
+            get {
+                return this.aircraftTypeDesignator;
+            }
             set {
                 this.aircraftTypeDesignator = value ?? throw new ArgumentNullException(nameof(value));
             }
         }
         public bool IsProOnly {
+            get {
+                return this.isProOnly;
+            }
             set {
                 this.isProOnly = value;
             }
         }
-        /// <summary>
-        /// False when the model was built without a package, for example by deserialization.
-        /// </summary>
-        public bool Purchased => this.packageManifest != null && this.packageManifest.Purchased;
     }
 }

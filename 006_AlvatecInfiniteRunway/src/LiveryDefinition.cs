@@ -1,14 +1,13 @@
 using System;
 
 using Alvatec.InfiniteRunway.Core;
-using Alvatec.InfiniteRunway.Ui.Metal;
 
 namespace Alvatec.InfiniteRunway {
     /// <summary>
     /// Model of one livery built from a livery package; reference setters reject null, except
     /// Description.
     /// </summary>
-    public class LiveryDefinition {
+    public partial class LiveryDefinition {
         private LiveryPackage package;
         private string name;
         private string description;
@@ -22,6 +21,9 @@ namespace Alvatec.InfiniteRunway {
         private bool aerialRefuelingTanker;
 
         public LiveryPackage Package {
+            get {
+                return this.package;
+            }
             set {
                 this.package = value ?? throw new ArgumentNullException(nameof(value));
             }
@@ -30,31 +32,19 @@ namespace Alvatec.InfiniteRunway {
         public LiveryDefinition() {
         }
 
-        public LiveryDefinition(LiveryPackage livery) {
-            // Package is set first because every other value is copied from it.
-            this.Package = livery;
-            this.ID = this.package.ID;
-            this.Name = this.package.Name;
-            this.Description = this.package.Description;
-            this.IsDefault = this.package.IsDefault;
-            this.IsProOnly = this.package.IsProOnly;
-            this.TexturePrefix = this.package.TexturePrefix;
-            // The package's arrays are stored as given, so later changes through those arrays show
-            // up here.
-            this.VisibleGroups = this.package.VisibleGroups;
-            this.VariationPrefix = this.package.VariationPrefix;
-            this.AnimationGroups = this.package.AnimationGroups;
-            this.AerialRefueling = this.package.AerialRefueling;
-            this.AerialRefuelingTanker = this.package.AerialRefuelingTanker;
-        }
-
         public Guid ID { set; get; }
         public string Name {
+            get {
+                return this.name;
+            }
             set {
                 this.name = value ?? throw new ArgumentNullException(nameof(value));
             }
         }
         public string Description {
+            get {
+                return this.description;
+            }
             set {
                 // Null and empty descriptions both become the empty string, so a livery never
                 // rejects a missing description.
@@ -65,41 +55,65 @@ namespace Alvatec.InfiniteRunway {
             }
         }
         public bool IsDefault {
+            get {
+                return this.isDefault;
+            }
             set {
                 this.isDefault = value;
             }
         }
         public bool IsProOnly {
+            get {
+                return this.proOnly;
+            }
             set {
                 this.proOnly = value;
             }
         }
         public string TexturePrefix {
+            get {
+                return this.texturePrefix;
+            }
             set {
                 this.texturePrefix = value ?? throw new ArgumentNullException(nameof(value));
             }
         }
         public string[] VisibleGroups {
+            get {
+                return this.visibleGroups;
+            }
             set {
                 this.visibleGroups = value ?? throw new ArgumentNullException(nameof(value));
             }
         }
         public string VariationPrefix {
+            get {
+                return this.variationPrefix;
+            }
             set {
                 this.variationPrefix = value ?? throw new ArgumentNullException(nameof(value));
             }
         }
         public string[] AnimationGroups {
+            get {
+                return this.animationGroups;
+            }
             set {
                 this.animationGroups = value ?? throw new ArgumentNullException(nameof(value));
             }
         }
         public bool AerialRefueling {
+            get {
+                return this.aerialRefueling;
+            }
             set {
                 this.aerialRefueling = value;
             }
         }
         public bool AerialRefuelingTanker {
+            get {
+                return this.aerialRefuelingTanker;
+            }
             set {
                 this.aerialRefuelingTanker = value;
             }

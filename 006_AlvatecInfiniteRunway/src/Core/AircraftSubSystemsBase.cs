@@ -24,6 +24,14 @@ namespace Alvatec.InfiniteRunway.Core
 
         public AircraftSubSystemsBase(IAircraftSystems aircraftSystems)
         {
+            _aircraftSystems = aircraftSystems;
+        }
+
+        /// <summary>
+        /// For subsystems made before their systems, which assign AircraftSystems later.
+        /// </summary>
+        public AircraftSubSystemsBase()
+        {
         }
 
         //////////////////////////////////////////////////////////////////////////
@@ -47,9 +55,7 @@ namespace Alvatec.InfiniteRunway.Core
         /// </summary>
         public IAircraftSystems AircraftSystems
         {
-            // This is null until someone assigns it. The constructor takes an aircraftSystems
-            // argument but does not store it. Derived classes that use AircraftSystems must have
-            // it set first.
+            // Null for a subsystem made without its systems until someone assigns it.
             get { return _aircraftSystems; }
             set { _aircraftSystems = value; }
         }

@@ -68,6 +68,10 @@ namespace Alvatec.InfiniteRunway.Core
         /// </remarks>
         public float AileronAngle
         {
+            get
+            {
+                return this._AileronAngle;
+            }
             set
             {
                 this._AileronAngleInterpolator.Target = value;
@@ -125,6 +129,7 @@ namespace Alvatec.InfiniteRunway.Core
             this.aircraft = aircraft;
             this.manager = manager;
             this.definition = definition;
+            this._AileronAngleInterpolator = new FloatInterpolator();
         }
         #endregion
 

@@ -31,6 +31,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(2)]
         public Vector3 Position
         {
+            get
+            {
+                return this.position;
+            }
             set
             {
                 this.position = value;
@@ -42,6 +46,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(3)]
         public string[] Nodes
         {
+            get
+            {
+                return this.nodes;
+            }
             set
             {
                 this.nodes = value;
@@ -53,6 +61,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(14)]
         public string[] HighSpeedSpinningNodes
         {
+            get
+            {
+                return this.highSpeedSpinningNodes;
+            }
             set
             {
                 this.highSpeedSpinningNodes = value;
@@ -64,6 +76,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(13)]
         public string[] LowSpeedSpinningNodes
         {
+            get
+            {
+                return this.lowSpeedSpinningNodes;
+            }
             set
             {
                 this.lowSpeedSpinningNodes = value;
@@ -100,6 +116,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(4)]
         public float MaxThrust
         {
+            get
+            {
+                return this.maxThrust;
+            }
             set
             {
                 this.maxThrust = value;
@@ -115,6 +135,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(5)]
         public float MaxThrustFuelBurn
         {
+            get
+            {
+                return this.maxThrustFuelBurn;
+            }
             set
             {
                 this.maxThrustFuelBurn = value;
@@ -130,6 +154,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(6)]
         public TableInterpolator N1ByThrottle
         {
+            get
+            {
+                return this.n1ByThrottle;
+            }
             set
             {
                 this.n1ByThrottle = value;
@@ -144,6 +172,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(7)]
         public TableInterpolator N2ByN1
         {
+            get
+            {
+                return this.n2ByN1;
+            }
             set
             {
                 this.n2ByN1 = value;
@@ -158,6 +190,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(8)]
         public TableInterpolator RPMByN1
         {
+            get
+            {
+                return this.rpmByN1;
+            }
             set
             {
                 this.rpmByN1 = value;
@@ -173,6 +209,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(9)]
         public TableInterpolator ThrustByPressureAltitude
         {
+            get
+            {
+                return this.thrustByPressureAltitude;
+            }
             set
             {
                 this.thrustByPressureAltitude = value;
@@ -209,11 +249,21 @@ namespace Alvatec.InfiniteRunway.Core
         public EngineDefinition()
         {        }
 
+        /// <summary>
+        /// Unit direction of the thrust in the aircraft's frame; forward (-Z) unless an engine
+        /// model turns it, as a helicopter rotor does to point it up.
+        /// </summary>
+        public Vector3 ThrustDirection { get; set; } = Vector3.Forward;
+
         private double propDiskDragCoeficient;
 
         [DataMember, ProtoMember(12)]
         public double PropDiskDragCoeficient
         {
+            get
+            {
+                return this.propDiskDragCoeficient;
+            }
             set
             {
                 this.propDiskDragCoeficient = value;
@@ -228,6 +278,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember]
         public FuelBurnData FuelBurnData 
         {
+            get
+            {
+                return this.fuelBurnData;
+            }
             set
             {
                 this.fuelBurnData = value;
@@ -241,6 +295,10 @@ namespace Alvatec.InfiniteRunway.Core
         private bool hasLowSpeedNodes = false;
         public bool HasLowSpeedNodes
         {
+            get
+            {
+                return this.hasLowSpeedNodes;
+            }
             set
             {
                 this.hasLowSpeedNodes = value;
@@ -250,6 +308,10 @@ namespace Alvatec.InfiniteRunway.Core
         private bool hasHighSpeedNodes = false;
         public bool HasHighSpeedNodes
         {
+            get
+            {
+                return this.hasHighSpeedNodes;
+            }
             set
             {
                 this.hasHighSpeedNodes = value;

@@ -72,6 +72,41 @@ namespace Alvatec.InfiniteRunway.Core
         {
         }
 
+        /// <summary>
+        /// The commands the aircraft is flown with this frame: Roll, Pitch and Rudder from -1 to 1,
+        /// Thrust from 0 (idle) to 1 (full). Update takes them from the axes; the autopilot then
+        /// changes them.
+        /// </summary>
+        public float Roll { get; set; }
+        public float Pitch { get; set; }
+        public float Rudder { get; set; }
+        public float Thrust { get; set; }
+
+        /// <summary>
+        /// Flap deflection asked for, 0 to 1 of the flaps' range; ActualFlapsAmount is where the
+        /// flaps are.
+        /// </summary>
+        public float FlapsAmount { get; set; }
+        public float ActualFlapsAmount { get; set; }
+
+        public float Aibreakes { get; set; }
+        public float SpeedBrakes { get; set; }
+        public bool Fold { get; set; }
+
+        /// <summary>
+        /// Reads the axes (each from -1000 to 1000) into the commands. The throttle axis reads
+        /// 1000 at idle and -1000 at full power, as a throttle lever's axis does.
+        /// </summary>
+        public void Update(float dt)
+        {
+            foreach (FlightCommandAxis axis in Axes)
+                axis.Update(dt);
+            Roll = RollAxis.Value / 1000f;
+            Pitch = PitchAxis.Value / 1000f;
+            Rudder = YawAxis.Value / 1000f;
+            Thrust = (1000f - ThrottleAxis.Value) / 2000f;
+        }
+
         #region Network
 
         public void SetNetworkJoystickAxes()
@@ -92,7 +127,8 @@ namespace Alvatec.InfiniteRunway.Core
         public int DeadZone
         {
             set
-            {                
+            {
+                _deadZone = value;
             }
         }
         /// <summary>
@@ -125,6 +161,10 @@ namespace Alvatec.InfiniteRunway.Core
         float _overrideValue;
         public float OverrideValue
         {
+            get
+            {
+                return _overrideValue;
+            }
             set
             {
                 _overrideValue = value;
@@ -142,10 +182,18 @@ namespace Alvatec.InfiniteRunway.Core
         public bool Inverse { get; set; }
       
         float internalValue;
+        /// <summary>
+        /// The axis' value as of the last Update, from -1000 to 1000.
+        /// </summary>
         public float Value
         {
+            get
+            {
+                return internalValue;
+            }
             set
-            {                
+            {
+                internalValue = value;
             }
         }
 
@@ -156,12 +204,22 @@ namespace Alvatec.InfiniteRunway.Core
         {
             get
             {
-                return 0;
+                return _axis == null ? 0 : _axis.Value;
             }
         }
 
+        /// <summary>
+        /// The override value while Override is set, else the controller axis with its dead zone
+        /// and sensitivity; then inverted if asked, plus the additional value.
+        /// </summary>
         public void Update(float dt)
-        {            
+        {
+            float value = enableOverride ? _overrideValue : AxisValue;
+            if (!enableOverride && EnableDeadZone && System.Math.Abs(value) < _deadZone)
+                value = 0;
+            if (!enableOverride && EnableSensitivity)
+                value *= sensitivity;
+            internalValue = (Inverse ? -value : value) + _AdditionalValue;
         }
 
         string _description;
