@@ -194,8 +194,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(12)]
     public WingDefinition[] WingDefinitions
     {
+      get => wingDefinitions;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => wingDefinitions = value;
     }
 
     [DataMember]
@@ -220,8 +221,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(15)]
     public ControlSurfaceDefinition[] ControlSurfacesDefinitions
     {
+      get => controlSurfacesDefinitions;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => controlSurfacesDefinitions = value;
     }
 
     [DataMember]
@@ -244,8 +246,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(18)]
     public double FuselageDragCoeficient
     {
+      get => fuselageDragCoeficient;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => fuselageDragCoeficient = value;
     }
 
     [DataMember]
@@ -260,8 +263,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(20)]
     public EngineDefinition[] EngineDefinitions
     {
+      get => engineDefinitions;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => engineDefinitions = value;
     }
 
     /// <summary>
@@ -272,8 +276,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(21, IsRequired = true)]
     public bool HasRetractibleGear
     {
+      get => hasRetractibleGear;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => hasRetractibleGear = value;
     }
 
     [DataMember]
@@ -455,8 +460,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(43)]
     public FlapsConfiguration[] FlapsConfiguration
     {
+      get => flapsConfiguration;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => flapsConfiguration = value;
     }
 
     [DataMember]
@@ -542,8 +548,9 @@ namespace Alvatec.InfiniteRunway.Core
     /// </summary>
     public bool HasReverseThrust
     {
+      get => hasReverseThrust;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => hasReverseThrust = value;
     }
 
     /// <summary>

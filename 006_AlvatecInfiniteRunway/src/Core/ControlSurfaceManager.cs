@@ -16,6 +16,10 @@ namespace Alvatec.InfiniteRunway.Core
 
         public ControlSurface[] ControlSurfaces
         {
+            get
+            {
+                return this.controlSurfaces;
+            }
             set
             {
                 this.controlSurfaces = value;
@@ -87,6 +91,8 @@ namespace Alvatec.InfiniteRunway.Core
                 for (int i = 0; i < this.controlSurfaces.Length; i++)
                 {
                     ControlSurface controlSurface = this.controlSurfaces[i];
+                    // The surface moves towards last frame's target before this frame's is set.
+                    controlSurface.Update(dt);
                     switch (controlSurface.Definition.ControlSurfaceType)
                     {
                         case ControlSurfaceType.Rudder:
@@ -228,6 +234,37 @@ namespace Alvatec.InfiniteRunway.Core
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// The first surface that moves the given section of the model, or null if the aircraft
+        /// has none; both flaps are the flaps, and all spoilers the air brake.
+        /// </summary>
+        public ControlSurface GetControlSurface(eSections section)
+        {
+            ControlSurfaceType type;
+            switch (section)
+            {
+                case eSections.LeftAileron: type = ControlSurfaceType.LeftAileron; break;
+                case eSections.RightAileron: type = ControlSurfaceType.RightAileron; break;
+                case eSections.Elevator: type = ControlSurfaceType.Elevator; break;
+                case eSections.Rudder: type = ControlSurfaceType.Rudder; break;
+                case eSections.LeftFlap:
+                case eSections.RightFlap: type = ControlSurfaceType.Flaps; break;
+                case eSections.Spoilers:
+                case eSections.LeftSpoilers:
+                case eSections.RightSpoilers: type = ControlSurfaceType.AirBrake; break;
+                case eSections.ElevatorTrim: type = ControlSurfaceType.ElevatorTrim; break;
+                case eSections.RudderTrim: type = ControlSurfaceType.RudderTrim; break;
+                case eSections.AileronTrim: type = ControlSurfaceType.AileronTrim; break;
+                default: return null;
+            }
+            if (this.controlSurfaces == null)
+                return null;
+            foreach (ControlSurface controlSurface in this.controlSurfaces)
+                if (controlSurface.Definition.ControlSurfaceType == type)
+                    return controlSurface;
+            return null;
         }
     }
 }

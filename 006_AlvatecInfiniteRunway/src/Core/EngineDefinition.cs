@@ -20,6 +20,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(1)]
         public string EngineTypeName
         {
+            get
+            {
+                return this.engineTypeName;
+            }
             set
             {
                 this.engineTypeName = value;

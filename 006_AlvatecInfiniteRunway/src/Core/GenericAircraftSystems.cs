@@ -1,30 +1,5 @@
-using Alvatec.Framework.Vars;
-using Alvatec.InfiniteRunway.Physics;
 using Alvatec.Physics;
 using Newtonsoft.Json;
-#if IPHONE
-using NativeAircraftAttitude = Alvatec.InfiniteRunway.iOS.Core.AircraftAttitude;
-using NativeAircraftSystems = Alvatec.InfiniteRunway.iOS.Core.AircraftSystems;
-using NativeContactPad = Alvatec.InfiniteRunway.iOS.Core.ContactPad;
-using NativeControlInput = Alvatec.InfiniteRunway.iOS.Core.Input.ControlInput;
-using NativeGenericAircraftSystems = Alvatec.InfiniteRunway.iOS.Core.GenericAircraftSystems;
-using NativePhysicsUpdateFlags = Alvatec.InfiniteRunway.iOS.Core.Physics.PhysicsUpdateFlags;
-using NativeRegion = Alvatec.InfiniteRunway.iOS.Core.Geometry.Region;
-using NativeUserAircraft = Alvatec.InfiniteRunway.iOS.Core.UserAircraft;
-using NativeVector2 = Alvatec.InfiniteRunway.iOS.Core.Vector2;
-using NativeVector3 = Alvatec.InfiniteRunway.iOS.Core.Vector3;
-#else
-using NativeAircraftAttitude = Alvatec.RenleLix.Native.Core.AircraftAttitude;
-using NativeAircraftSystems = Alvatec.RenleLix.Native.Core.AircraftSystems;
-using NativeContactPad = Alvatec.RenleLix.Native.Core.ContactPad;
-using NativeControlInput = Alvatec.RenleLix.Native.Core.Input.ControlInput;
-using NativeGenericAircraftSystems = Alvatec.RenleLix.Native.Core.GenericAircraftSystems;
-using NativePhysicsUpdateFlags = Alvatec.RenleLix.Native.Core.Physics.PhysicsUpdateFlags;
-using NativeRegion = Alvatec.RenleLix.Native.Core.Geometry.Region;
-using NativeUserAircraft = Alvatec.RenleLix.Native.Core.UserAircraft;
-using NativeVector2 = Alvatec.RenleLix.Native.Core.Vector2;
-using NativeVector3 = Alvatec.RenleLix.Native.Core.Vector3;
-#endif
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,9 +10,7 @@ namespace Alvatec.InfiniteRunway.Core
     public partial class GenericAircraftSystems : IAircraftSystems
     {
         AircraftConfiguration configuration;
-        Gyroscope gyroscope = null;
         Autopilot autopilot = null;
-        TCAS tcas = null;
         IGPS gps = null;
         IUserAircraft aircraft = null;
         float lastWeightUpdateTime = -2;
@@ -49,32 +22,24 @@ namespace Alvatec.InfiniteRunway.Core
         bool hasReverseThrust;
         ReverseThrustRestrictions reverseRestrictions = ReverseThrustRestrictions.None;
 
-        public Gyroscope Gyroscope
-        {
-            set
-            {
-                gyroscope = value;
-            }
-        }
-
         public Autopilot Autopilot
         {
+            get
+            {
+                return autopilot;
+            }
             set
             {
                 autopilot = value;
             }
         }
 
-        public TCAS TCAS
-        {
-            set
-            {
-                tcas = value;
-            }
-        }
-
         public IGPS GPS
         {
+            get
+            {
+                return gps;
+            }
             set
             {
                 gps = value;
@@ -83,6 +48,10 @@ namespace Alvatec.InfiniteRunway.Core
 
         public IUserAircraft Aircraft
         {
+            get
+            {
+                return aircraft;
+            }
             set
             {
                 aircraft = value;
@@ -99,169 +68,43 @@ namespace Alvatec.InfiniteRunway.Core
             this.aircraft = aircraft;
         }
 
-        private void CreateFuelTanks(AircraftConfiguration configuration)
+        /// <summary>
+        /// The engines update; then fuel and the gear contacts.
+        /// </summary>
+        public virtual void Update(float dt)
         {
-            if (configuration.Info.Type == "Airline")
-            {
-                float capacity = configuration.Info.Capacity ?? 14000;
-                allFuelTanks = new GenericFuelTank[1];
-                allFuelTanks[0] = new GenericFuelTank
-                {
-                    Capacity = capacity,
-                    Consumed = 0,
-                    DisableFuelComsumption = true,
-                    Name = "LowFuel",
-                    Remaining = capacity,
-                    WeightPoint = null
-                };
-                selectedFuelTanks = allFuelTanks;
-                return;
-            }
-            var tanks = new List<GenericFuelTank>();
-            tankWeightPoints = new Alvatec.Physics.WeightPointDefinition[0];
-            if (configuration.Filesystem.FuelTanks.Length > 0)
-            {
-                tankWeightPoints = configuration.Filesystem.FuelTanks;
-            }
-            else if (configuration.WeightPoints.FuelTanks.Length > 0)
-            {
-                tankWeightPoints = configuration.WeightPoints.FuelTanks;
-            }
-            
-            float waterCapacityGallons = 10f;
-            int index = 0;
-            double num2 = 0.37;
-            WeightPointDefinition[] fuelTanks = configuration.WeightPoints.FuelTanks;
-            foreach (WeightPointDefinition weightPointDefinition in fuelTanks)
-            {
-                double val = (float)(index + 1) * (double)(weightPointDefinition.Capacity - waterCapacityGallons) / (float)fuelTanks.Length;
-                GenericFuelTank genericFuelTank = new GenericFuelTank();
-                genericFuelTank.Capacity = val;
-                genericFuelTank.Remaining = 0;
-                genericFuelTank.Index = index;
-                genericFuelTank.WeightPoint = weightPointDefinition;
-                genericFuelTank.Name = weightPointDefinition.Name ?? string.Format("Tank {0}", index + 1);
-
-                genericFuelTank.ConsumptionStartValue = num2;
-                tanks.Add(genericFuelTank);
-                num2 = val;
-                index++;
-            }
-            GenericFuelTank genericFuelTank2 = new GenericFuelTank();
-            genericFuelTank2.Capacity = tanks.Sum((t) => t.Capacity);
-            genericFuelTank2.Consumed = 0;
-            genericFuelTank2.DisableFuelComsumption = true;
-            genericFuelTank2.Name = "LowFuel";
-            genericFuelTank2.Remaining = genericFuelTank2.Capacity;
-            genericFuelTank2.WeightPoint = null;
-            tanks.Add(genericFuelTank2);
-            allFuelTanks = tanks.ToArray();
-            selectedFuelTanks = new GenericFuelTank[tankWeightPoints.Length];
-            for (int j = 0; j < selectedFuelTanks.Length; j++)
-            {
-                selectedFuelTanks[j] = allFuelTanks[j];
-            }
+            foreach (IAircraftEngine engine in engines)
+                engine.Update(dt);
+            UpdateFuelAndContacts(dt);
         }
+
+        partial void UpdateFuelAndContacts(float dt);
 
         public virtual void UpdateVariable(float dt)
         {
-            if (OnGround())
-            {
-                NativeControlInput.StabilizerLower();
-            }
+            UpdateNativeVariables(dt);
         }
 
-        public virtual void Update(float dt)
+        partial void UpdateNativeVariables(float dt);
+
+        /// <summary>
+        /// Starts every engine, at once when the start-up sequence is skipped.
+        /// </summary>
+        public virtual void AutoStart(bool skipStartupSequence)
         {
-            // Don't allow fuel dumping when we're not flying. 
-            if (UserAircraft.Instance.Altitude < BugFixes.Fix038Params.LowAltitudeThreshold)
-                StopFuelDumping();
-
-            if (!NativeUserAircraft.Instance.PhysicsFlags.Equals(0))
-            {
-                NativeUserAircraft.Instance.PhysicsFlags = NativePhysicsUpdateFlags.All;
-            }
-            NativeContactPad contactPad = NativeUserAircraft.Instance.ContactPad;
-            bool onGround = NativeUserAircraft.Instance.OnGround;
-            bool hasBeenOnGround = NativeUserAircraft.Instance.HasBeenOnGround;
-            for (int i = 0; i < tankWeightPoints.Length; i++)
-            {
-                WeightPointDefinition weightPointDefinition = tankWeightPoints[i];
-                if (!(weightPointDefinition.Name == "LowFuel"))
-                {
-                    GenericFuelTank genericFuelTank = allFuelTanks[i];
-                    if (genericFuelTank == null)
-                    {
-                        allFuelTanks[i] = (genericFuelTank = new GenericFuelTank());
-                        genericFuelTank.Capacity = tankWeightPoints[i].Capacity;
-                        genericFuelTank.Remaining = tankWeightPoints[i].Capacity;
-                        genericFuelTank.WeightPoint = tankWeightPoints[i];
-                        genericFuelTank.ResetConsumption();
-                        if (i < 4)
-                        {
-                            genericFuelTank.ConsumptionStartValue = 0.47000000000000003 + (double)(float)i * 0.1;
-                        }
-                        else
-                        {
-                            genericFuelTank.ConsumptionStartValue = 0.87;
-                        }
-                    }
-                    genericFuelTank.FuelDumpState = contactPad.FuelDumpState;
-                    if (lastWeightUpdateTime > -2)
-                    {
-                        float num = dt;
-                        if (genericFuelTank.FuelDumpState != 0)
-                        {
-                            double num2 = genericFuelTank.WeightPoint.DumpRate * (double)aircraft.DumpValve * (double)num / 60;
-                            num2 += (double)reverseRestrictions;
-                            genericFuelTank.Consumed += num2;
-                            SimLogger.Log("Dumping {0} kg of fuel from \"{1}\" ({2} kg remaining)", num2, genericFuelTank.Name, genericFuelTank.Remaining);
-                            if (genericFuelTank.Remaining <= 0)
-                            {
-                                SimLogger.Log("Fuel tank \"{0}\" is empty, stopping dump", genericFuelTank.Name);
-                                StopFuelDumping();
-                            }
-                        }
-                        if (BugFixes.EnableBugFixes && onGround && !hasBeenOnGround && i < 4 && i != 0 && i != 3)
-                        {
-                            WeightPointDefinition weightPointDefinition2 = tankWeightPoints[0];
-                            GenericFuelTank genericFuelTank2 = allFuelTanks[0];
-                            if (genericFuelTank2 != null && ((weightPointDefinition2.Position.X < 0 && genericFuelTank.WeightPoint.Position.X > 0) || (weightPointDefinition2.Position.X > 0 && genericFuelTank.WeightPoint.Position.X < 0)))
-                            {
-                                SimLogger.Log("[BUGFIX][FUEL 010] Preventing fuel exchange between opposing wings  {0} - {1}", weightPointDefinition2.Name, genericFuelTank.Name);
-                                genericFuelTank2.FuelDumpState = FuelDumpState.None;
-                            }
-                        }
-                    }
-                    int index = contactPad.GetIndex((NativeRegion)weightPointDefinition.Region, (NativeVector2)weightPointDefinition.Position);
-                    if (index >= 0)
-                    {
-                        NativeVector3 extendedLandingGearWeight = contactPad.ExtendedLandingGearWeight;
-                        NativeVector3 extendedLandingGearGround = contactPad.ExtendedLandingGearGround;
-                        NativeVector3[] contactWeights = contactPad.ContactWeights;
-                        double num3 = 0;
-                        for (int j = 0; j < extendedLandingGearWeight.Count; j++)
-                        {
-                            num3 += extendedLandingGearWeight[j];
-                        }
-                        if (num3 > 1)
-                        {
-                            double num4 = num3 / 5000;
-                            contactWeights[index] = new NativeVector3(0, 0, (float)((double)weightPointDefinition.Weight * num4)) + contactWeights[index];
-                        }
-                        contactWeights[index] = new NativeVector3();
-                    }
-                }
-            }
-            float dt2 = (float)allFuelTanks[0].Consumed;
-            NativeUserAircraft.Instance.SetFuelDumped(dt2);
-
-
-            lastWeightUpdateTime = dt;
+            foreach (IAircraftEngine engine in engines)
+                engine.AutoStart(skipStartupSequence);
+            AutoStartNative(skipStartupSequence);
         }
+
+        partial void AutoStartNative(bool skipStartupSequence);
 
         public IAircraftEngine[] Engines
         {
+            get
+            {
+                return engines;
+            }
             set
             {
                 engines = value;
@@ -272,32 +115,12 @@ namespace Alvatec.InfiniteRunway.Core
             }
         }
 
-        public virtual void AutoStart(bool skipStartupSequence)
-        {
-            if (skipStartupSequence)
-            {
-                NativeAircraftSystems.Instance.AircraftVar(delegate
-                {
-                    aircraft.AutoStart();
-                    foreach (IAircraftEngine aircraftEngine in engines)
-                    {
-                        if (Array.IndexOf(engines, aircraftEngine) < 2)
-                        {
-                            AgsHacks.FixElectricalStarterState(aircraftEngine);
-                        }
-                        else if (hasReverseThrust)
-                        {
-                            AgsHacks.FixElectricalStarterState(aircraftEngine);
-                        }
-                    }
-                    NativeUserAircraft.Instance.TriggerGearRetract();
-                    aircraft.ResetStabilizerSpeedMeters();
-                });
-            }
-        }
-
         public GenericFuelTank[] FuelTanks
         {
+            get
+            {
+                return allFuelTanks;
+            }
             set
             {
                 if (value.Length < 1)
@@ -312,6 +135,10 @@ namespace Alvatec.InfiniteRunway.Core
 
         public GenericFuelTank[] SelectedFuelTanks
         {
+            get
+            {
+                return selectedFuelTanks;
+            }
             set
             {
                 selectedFuelTanks = value;
@@ -320,6 +147,10 @@ namespace Alvatec.InfiniteRunway.Core
 
         public bool HasReverseThrust
         {
+            get
+            {
+                return hasReverseThrust;
+            }
             set
             {
                 hasReverseThrust = value;
@@ -328,6 +159,10 @@ namespace Alvatec.InfiniteRunway.Core
 
         public ReverseThrustRestrictions ReverseRestrictions
         {
+            get
+            {
+                return reverseRestrictions;
+            }
             set
             {
                 reverseRestrictions = value;

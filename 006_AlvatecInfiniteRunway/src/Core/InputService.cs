@@ -94,6 +94,7 @@ namespace Alvatec.InfiniteRunway.Core
         public InputService(IntPtr handle)
         {
             Instance = this;
+            iex = new FlightCommands();
             keyboard = new KeyboardDevice();
             keyboard.CreateDevice(handle);
             iey = new MouseDevice();

@@ -4,30 +4,23 @@ using Microsoft.Xna.Framework;
 using Alvatec.Physics;
 using Alvatec.Framework;
 using System.ComponentModel;
-using Alvatec.Physics.Articulation;
-using Alvatec.Physics.Wings;
-using Alvatec.InfiniteRunway.Models;
-using Alvatec.Physics.Readers;
-using Alvatec.Core;
-using Alvatec.RenleLix.Core;
+using System.Linq;
 
 namespace Alvatec.InfiniteRunway.Core {
     /// <summary>
     /// Aircraft flown by the player. It adds fuel, weights, gear, physics, placement and replay
     /// handling on top of AircraftBase.
     /// </summary>
-    public class UserAircraft : AircraftBase {
+    public partial class UserAircraft : AircraftBase {
 
         public event EventHandler AircraftLanded;
 
         public event EventHandler Crashed;
 
         /// <summary>
-        /// Read-only from outside; this file never assigns it, so callers must allow for null.
+        /// The aircraft the player flies, set when it is made; null before.
         /// </summary>
         public static UserAircraft Instance { get; private set; }
-
-        private Planet planet;
 
         /// <summary>
         /// Snapshots of past aircraft state, emptied again each time Initialize runs.
@@ -37,19 +30,37 @@ namespace Alvatec.InfiniteRunway.Core {
         private static UserAircraft userAircraft;
         private FlightAnalyzer flightAnalyzer;
         private IAircraftPhysics aircraftPhysics;
-        private Wing[] wings;
         private float fuselageDrag;
+        public FlightAnalyzer FlightAnalyzer { get { return flightAnalyzer; } set { flightAnalyzer = value; } }
+
         /// <summary>
-        /// These setters throw away the value they are given, so assigning through them leaves the
-        /// private fields as they were.
+        /// The aircraft's body in the physics engine; whoever makes the aircraft gives it one from
+        /// the engine before Initialize.
         /// </summary>
-        public FlightAnalyzer FlightAnalyzer { set { } }
-        public Alvatec.Physics.IAircraftPhysics AircraftPhysics { set { } }
-        public Wing[] Wings { set { } }
-        public float FuselageDrag { set { } }
+        public Alvatec.Physics.IAircraftPhysics AircraftPhysics { get { return aircraftPhysics; } set { aircraftPhysics = value; } }
+        public float FuselageDrag { get { return fuselageDrag; } set { fuselageDrag = value; } }
 
         private bool isBraking = false;
-        public bool IsBraking { set { } }
+
+        /// <summary>
+        /// The wheel brakes, held on the braked wheels while set.
+        /// </summary>
+        public bool IsBraking {
+            get { return isBraking; }
+            set {
+                isBraking = value;
+                Configuration.BrakesApplied = value;
+                State.IsBraking = value;
+            }
+        }
+
+        /// <summary>
+        /// The aircraft's last frame: its length, its velocity through the physics frame and its
+        /// heading, for the rates in the flight state.
+        /// </summary>
+        private float lastDt;
+        private Vector3 lastVelocity;
+        private float lastHeading;
 
         private bool independentModelLoading;
         private bool independentPhysics;
@@ -75,47 +86,40 @@ namespace Alvatec.InfiniteRunway.Core {
         public bool EnablePhysics { set { } }
 
         public bool EnablePhysicsRendering { set { } }
-        public UserAircraft() : base() {
-
+        public UserAircraft() : this(true) {
         }
-        public UserAircraft(bool userControlled) : base() {
 
+        public UserAircraft(bool userControlled) : base() {
+            Instance = this;
+            UserControlled = userControlled;
+            State = new AircraftState();
         }
 
         /// <summary>
-        /// Steps run in order: model loading, then fuel, then resetting replay history and control
-        /// state. Fuel is read after the model is loaded.
+        /// Loads the configuration with its systems, engines and control surfaces, creates the
+        /// physics body from it, then the model and the saved state. The flaps begin retracted and
+        /// the throttle at idle.
         /// </summary>
         public override void Initialize(AircraftDataModel model, Guid livery, TextureQuality textureQuality, bool loadInternalSounds, Guid guid = default) {
             // Subscribes every time Initialize runs, so two calls on the same instance attach the
             // handler twice.
             InputService.DeviceListUpdated += InputService_DeviceListUpdated;
 
-            Aircraft = model;
+            AircraftDataModel = model;
+            CurrentLiveryID = livery;
+            LoadConfiguration(model);
+            InitializePhysics();
             LoadAircraftModel(model, livery);
-
-            this.loadInternalSounds = loadInternalSounds;
-
-            // loadSave may be null; a null fuel value is passed on to GetStartingFuel.
-            GetStartingFuel(loadSave?.Fuel);
+            LoadSavedState(loadInternalSounds);
 
             _aircraftStates = new Queue<SavedAircraftState>();
-            // The queue was created on the line above, so this Clear has nothing to remove.
-            _aircraftStates.Clear();
-
-            // Set only after the model and fuel are in place.
-            loadingCompleted = true;
-            // Flaps begin retracted, both the current angle and the requested one.
-            currentFlapAngle = 0;
-            RequestedFlapAngle = 0;
-            meter1.RequestedVolume = 0;
-            meter2.RequestedVolume = 0;
-            meter3.RequestedVolume = 0;
-            // The audio manager is disposed at the end of setup. Later code must not use it again
-            // unless it is rebuilt.
-            audioManager.Dispose();
-
+            FlapsIndex = 0;
+            FlightCommands.ThrottleAxis.Override = true;
+            FlightCommands.ThrottleAxis.OverrideValue = 1000;
+            InitializationComplete();
         }
+
+        partial void LoadSavedState(bool loadInternalSounds);
 
         /// <summary>
         /// A change in the list of input devices rebuilds the axis overrides.
@@ -127,18 +131,28 @@ namespace Alvatec.InfiniteRunway.Core {
         private static void UpdateAxisOverrides() {
         }
 
+        /// <summary>
+        /// Builds the body from the configuration's weight points and wheels.
+        /// </summary>
         protected override void InitializePhysics() {
+            aircraftPhysics.SetupCompleted += PhysicsSetupCompleted;
+            aircraftPhysics.Crashed += AirplaneCrashed;
+            aircraftPhysics.Create(null, 0, 0, Configuration);
         }
 
         protected override void InitializationComplete() {
         }
 
-        private void ReplayManager_RecordKeyFrame(object sender, KeyFrameRecordEventArgs e) {
-        }
-
         protected virtual void PhysicsSetupCompleted(object sender, EventArgs e) { }
 
+        /// <summary>
+        /// After the engines have burnt fuel: the fuel left, and the weights unless live weight
+        /// updates are off.
+        /// </summary>
         public void UpdateFuel(float dt) {
+            State.FuelRemaining = Systems.FuelTanks == null ? 0 : (float)Systems.FuelTanks.Sum(t => t.Remaining);
+            if (!aircraftPhysics.DisableLiveWeightUpdates)
+                ApplyWeights();
         }
 
         private void CheckRefueling(float dt) {
@@ -154,6 +168,11 @@ namespace Alvatec.InfiniteRunway.Core {
         }
 
         public override void Destroy() {
+            aircraftPhysics.Destroy();
+            Systems.Dispose();
+            base.Destroy();
+            if (Instance == this)
+                Instance = null;
         }
 
         protected virtual void AirplaneCrashed(object sender, EventArgs e) { }
@@ -161,23 +180,38 @@ namespace Alvatec.InfiniteRunway.Core {
         private void WheelGroundContact(object sender, ContactEventArgs e) { }
 
         /// <summary>
-        /// Trim effects are set up right after the base model loads, and before the model file is
-        /// handled.
+        /// The configuration gives the control surfaces, the engines (of the type each definition
+        /// names, a turbine otherwise), a fuel tank per fuel weight point and the autopilot; the
+        /// flight commands are the input service's when there is one.
         /// </summary>
-        protected override void LoadAircraftModel(AircraftDataModel dataModel, Guid livery) {
-            base.LoadAircraftModel(dataModel, livery);
-            SetupElevatorTrimEffect();
-            SetupAileronTrimEffect();
-            HandleModelFileRemoval(dataModel);
-
-            // When models load independently, the scene meshes go back to the render container;
-            // null entries and a null container are skipped.
-            if (independentModelLoading) {
-                sceneContainer?.ForEach(mesh => mesh?.Recycle(renderContainer));
-            }
-        }
-
         protected override void LoadConfiguration(AircraftDataModel model) {
+            Configuration = model.Configuration;
+            FlightCommands = InputService.Instance?.FlightCommands ?? new FlightCommands();
+
+            ControlSurfaceManager = new ControlSurfaceManager(this) { FlightCommands = FlightCommands };
+            ControlSurfaceManager.ControlSurfaces = (Configuration.ControlSurfacesDefinitions ?? new ControlSurfaceDefinition[0])
+                .Select(d => new ControlSurface(ControlSurfaceManager, d, this)).ToArray();
+
+            GenericAircraftSystems systems = new GenericAircraftSystems(Configuration, this);
+            systems.HasReverseThrust = Configuration.HasReverseThrust;
+            EngineDefinition[] engineDefinitions = Configuration.EngineDefinitions ?? new EngineDefinition[0];
+            IAircraftEngine[] engines = new IAircraftEngine[engineDefinitions.Length];
+            for (int i = 0; i < engines.Length; i++) {
+                Type type = engineDefinitions[i].EngineTypeName == null ? null : Type.GetType(typeof(GenericJetEngine).Namespace + "." + engineDefinitions[i].EngineTypeName);
+                engines[i] = type != null && typeof(IAircraftEngine).IsAssignableFrom(type)
+                    ? (IAircraftEngine)Activator.CreateInstance(type, systems, engineDefinitions[i])
+                    : new GenericTurbineEngine(systems, engineDefinitions[i]);
+                engines[i].EngineIndex = i;
+            }
+            systems.Engines = engines;
+            systems.FuelTanks = (Configuration.WeightPointDefinitions ?? new WeightPointDefinition[0])
+                .Where(w => w.WeightPointType == WeightPointType.FuelTank)
+                .Select((w, i) => new GenericFuelTank { AircraftSystems = systems, Name = w.Name ?? "Tank " + (i + 1), Capacity = w.MaxMass, Remaining = w.Mass, WeightPoint = w })
+                .ToArray();
+            systems.Autopilot = new Autopilot { FlightCommands = FlightCommands, AircraftState = State };
+            systems.GPS = new GPS();
+            Systems = systems;
+            ApplyWeights();
         }
 
         private void Configuration_PropertyChanged(object sender, PropertyChangedEventArgs e) {
@@ -186,19 +220,113 @@ namespace Alvatec.InfiniteRunway.Core {
         private void CreateWings() {
         }
 
+        /// <summary>
+        /// The aircraft's weight is the sum of its weight points, a fuel tank's being the fuel in
+        /// it; each point carries its share.
+        /// </summary>
         public void ApplyWeights() {
+            WeightPointDefinition[] points = Configuration.WeightPointDefinitions;
+            if (points == null || points.Length == 0)
+                return;
+            float[] masses = points.Select(w => w.Mass).ToArray();
+            if (Systems?.FuelTanks != null)
+                foreach (GenericFuelTank tank in Systems.FuelTanks)
+                    masses[Array.IndexOf(points, tank.WeightPoint)] = (float)tank.Remaining;
+            float total = masses.Sum();
+            for (int i = 0; i < points.Length; i++)
+                points[i].PercentageLoad = total > 0 ? masses[i] / total : 0;
+            Configuration.Weight = total;
         }
 
+        /// <summary>
+        /// Gear that does not retract stays down; the physics is told where the gear is.
+        /// </summary>
         internal override void SetGearState(GearState state, bool force = false) {
+            if (!Configuration.HasRetractibleGear && state != GearState.Down)
+                return;
+            State.GearState = state;
+            if (state == GearState.Down || state == GearState.MovingDown)
+                aircraftPhysics.GearDown();
+            else
+                aircraftPhysics.GearUp();
+            base.SetGearState(state, force);
         }
 
         internal void ToogleLandingGearState() {
+            SetGearState(State.GearState == GearState.Down ? GearState.Up : GearState.Down);
         }
 
         public override void UpdateVariable(float dt) {
         }
 
+        /// <summary>
+        /// Works out the flight state from the body: place, attitude against the local horizon and
+        /// north, speeds over the ground and through the air (still air, standard atmosphere),
+        /// accelerations and rates over the last frame.
+        /// </summary>
         private void GetPositionFromPhysics() {
+            Matrix local = aircraftPhysics.Transform;
+            MatrixD world = aircraftPhysics.TransformD;
+            Vector3D worldPosition = world.Translation;
+            Geodesy.WorldToLatLon(Ellipsoid.Default, ref worldPosition, out double latitude, out double longitude, out double altitude);
+            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, latitude, longitude, altitude, 0, 0, 0, out MatrixD tangentFrame);
+
+            // Axes of the body and the velocity, in the world and then against east, up and north.
+            Vector3D forward = world.Forward, up = world.Up, right = world.Right;
+            Matrix toBody = Matrix.Invert(local);
+            toBody.Translation = Vector3.Zero;
+            Vector3 bodyVelocity = Vector3.TransformNormal(aircraftPhysics.LinearVelocity, toBody);
+            Vector3D velocity = Vector3D.TransformNormal(new Vector3D(bodyVelocity.X, bodyVelocity.Y, bodyVelocity.Z), world);
+            Vector3D east = tangentFrame.Right, upward = tangentFrame.Up, north = tangentFrame.Forward;
+
+            AircraftState state = State;
+            state.Transformation = world;
+            state.TangentFrame = tangentFrame;
+            state.Position = local.Translation;
+            state.Location = new Coordinate(MathHelperD.ToDegrees(longitude), MathHelperD.ToDegrees(latitude), altitude);
+            state.AltitudeMSL = FlightSimUtils.ConvertMetersToFeet((float)altitude);
+            state.IsOnGround = aircraftPhysics.IsOnGround;
+            // The physics frame's origin lies on the ground under the start, so height in it is
+            // height above the ground there.
+            state.AltitudeAGL = state.IsOnGround ? 0 : FlightSimUtils.ConvertMetersToFeet(local.Translation.Y);
+
+            float heading = (float)MathHelperD.ToDegrees(Math.Atan2(Vector3D.Dot(forward, east), Vector3D.Dot(forward, north)));
+            state.HeadingTrue = (heading + 360) % 360;
+            state.MagneticDeviation = FlightSimUtils.MagneticVariation;
+            state.HeadingMagnetic = (state.HeadingTrue - state.MagneticDeviation + 360) % 360;
+            state.Pitch = (float)MathHelperD.ToDegrees(Math.Asin(Math.Clamp(Vector3D.Dot(forward, upward), -1, 1)));
+            state.Bank = (float)MathHelperD.ToDegrees(Math.Atan2(-Vector3D.Dot(right, upward), Vector3D.Dot(up, upward)));
+
+            double northSpeed = Vector3D.Dot(velocity, north), eastSpeed = Vector3D.Dot(velocity, east);
+            state.GroundSpeed = (float)Math.Sqrt(northSpeed * northSpeed + eastSpeed * eastSpeed);
+            state.GroundSpeedKts = FlightSimUtils.ConvertMetersPerSecToKnots(state.GroundSpeed);
+            state.LocalGroundSpeedKts = FlightSimUtils.ConvertMetersPerSecToKnots(-bodyVelocity.Z);
+            state.CourseTrue = state.GroundSpeed > 0.1f ? ((float)MathHelperD.ToDegrees(Math.Atan2(eastSpeed, northSpeed)) + 360) % 360 : state.HeadingTrue;
+            state.VerticalSpeed = (float)Vector3D.Dot(velocity, upward);
+
+            // International standard atmosphere: T = 288.15 - 0.0065 h, p = 101325 (T / 288.15)^5.256.
+            double temperature = 288.15 - 0.0065 * altitude;
+            double density = 101325 * Math.Pow(temperature / 288.15, 5.256) / (287.05 * temperature);
+            float trueAirspeed = aircraftPhysics.LinearVelocity.Length();
+            state.TrueAirspeedVector = aircraftPhysics.LinearVelocity;
+            state.TrueAirspeed = FlightSimUtils.ConvertMetersPerSecToKnots(trueAirspeed);
+            state.IndicatedAirspeed = (float)(trueAirspeed * Math.Sqrt(density / 1.225));
+            state.IndicatedAirspeedKts = FlightSimUtils.ConvertMetersPerSecToKnots(state.IndicatedAirspeed);
+            state.MachNumber = (float)(trueAirspeed / Math.Sqrt(1.4 * 287.05 * temperature));
+            state.AngleOfAttack = trueAirspeed > 1
+                ? ((float)MathHelper.ToDegrees((float)Math.Atan2(-bodyVelocity.Y, -bodyVelocity.Z)), (float)MathHelper.ToDegrees((float)Math.Atan2(bodyVelocity.X, -bodyVelocity.Z)))
+                : (0f, 0f);
+
+            // What the body feels: its acceleration less gravity, in its own axes (1 g up at rest).
+            if (lastDt > 0) {
+                Vector3 acceleration = (aircraftPhysics.LinearVelocity - lastVelocity) / lastDt - new Vector3(0, (float)Configuration.PhysicsDefinition.Gravity, 0);
+                state.Acceleration = Vector3.TransformNormal(acceleration, toBody);
+                state.GForce = state.Acceleration.Y / 9.81f;
+                float turn = state.HeadingTrue - lastHeading;
+                state.TurnRate = (turn > 180 ? turn - 360 : turn < -180 ? turn + 360 : turn) / lastDt;
+            }
+            lastVelocity = aircraftPhysics.LinearVelocity;
+            lastHeading = state.HeadingTrue;
         }
 
         private void UpdateGearWarning() {}
@@ -212,13 +340,47 @@ namespace Alvatec.InfiniteRunway.Core {
         private void UpdateStallWarning() {
         }
 
+        /// <summary>
+        /// One frame: the flight state from where the physics left the body, the flight commands
+        /// onto steering and the systems, then the engines' forces and the weight into the body.
+        /// The physics engine steps after all aircraft have updated.
+        /// </summary>
         public override void Update(float dt) {
+            GetPositionFromPhysics();
+            FlightCommands.Update(dt);
+            Configuration.SteeringAngle = FlightCommands.Rudder * 30;
+            Rearwards = State.LocalGroundSpeedKts < 0;
+            base.Update(dt);
+
+            foreach (IAircraftEngine engine in Systems.Engines) {
+                foreach (Force force in engine.Forces) {
+                    Vector3 impulse = force.Value * dt, position = force.Position;
+                    aircraftPhysics.AddLocalForceAtLocalPosition(ref impulse, ref position);
+                }
+            }
+            // The body feels no gravity of its own: the weight goes in straight down the physics
+            // frame, turned into the body's axes.
+            Matrix toBody = Matrix.Invert(aircraftPhysics.Transform);
+            toBody.Translation = Vector3.Zero;
+            Vector3 weight = Vector3.TransformNormal(new Vector3(0, (float)Configuration.PhysicsDefinition.Gravity * Configuration.Weight * dt, 0), toBody);
+            Vector3 centre = Vector3.Zero;
+            aircraftPhysics.AddLocalForceAtLocalPosition(ref weight, ref centre);
+            aircraftPhysics.Update(dt);
+            lastDt = dt;
         }
 
         private void ApplyJetBlast(float dt) {
         }
 
+        /// <summary>
+        /// The engines' throttle levers follow the thrust command; after the systems have run,
+        /// the fuel they burnt is taken off.
+        /// </summary>
         public override void UpdateSystems(float dt) {
+            foreach (IAircraftEngine engine in Systems.Engines)
+                engine.ThrottleLeverPosition = FlightCommands.Thrust;
+            base.UpdateSystems(dt);
+            UpdateFuel(dt);
         }
 
         public void RenderPhysics(DebugRenderer debugRenderer) {
@@ -226,19 +388,29 @@ namespace Alvatec.InfiniteRunway.Core {
 
         private void RenderWind() {}
 
-        protected virtual void OnAircraftPositionReset() {}
+        protected virtual void OnAircraftPositionReset() {
+            base.OnAircraftPositionReset();
+        }
+
+        protected override void LoadAircraftModel(AircraftDataModel dataModel, Guid livery) {
+            base.LoadAircraftModel(dataModel, livery);
+            LoadModelFiles(dataModel);
+        }
+
+        partial void LoadModelFiles(AircraftDataModel dataModel);
 
         public void SetAircraftPositionAtNearestRunway() { }
 
-        private void SetTakeoffAircraftPosition(Runway runway, RunwayEnd runwayEnd)
-        {
+        /// <summary>
+        /// Places the aircraft at the coordinates and altitude (metres above sea level), its nose
+        /// on the true heading and pitched up by pitch (degrees), moving along it at velocity (m/s).
+        /// </summary>
+        public void SetAircraftPosition(Coordinate coords, float altitude, float heading, float velocity, float pitch) {
+            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, MathHelperD.ToRadians(coords.Latitude), MathHelperD.ToRadians(coords.Longitude), altitude,
+                MathHelperD.ToRadians(-heading), MathHelperD.ToRadians(pitch), 0, out MatrixD transform);
+            SetAircraftPosition(transform, transform.Forward * velocity, Vector3.Zero, true);
         }
 
-        public void SetAircraftPosition(Coordinate coords, float altitude, float heading, float velocity, float pitch) {}
-
-        internal void SetAircraftPosition(Situation situation) {}
-
-        public void SetLandingPosition(Runway runway, RunwayEnd runwayEnd, float distance) {}
         private static void SetFuel(float percentage) {
         }
 
@@ -248,12 +420,27 @@ namespace Alvatec.InfiniteRunway.Core {
         private void SetAircraftLights(bool enabled) {
         }
 
-        private void SetAircraftPosition(MatrixD transform, Alvatec.Framework.Vector3D velocity, Vector3 angularVelocity, bool notify, float defaultPitch = 0.0f) {}
+        /// <summary>
+        /// Places the body at the world transform with the world velocity, pitched up by a further
+        /// defaultPitch degrees, and tells listeners if asked.
+        /// </summary>
+        private void SetAircraftPosition(MatrixD transform, Alvatec.Framework.Vector3D velocity, Vector3 angularVelocity, bool notify, float defaultPitch = 0.0f) {
+            aircraftPhysics.TransformD = MatrixD.CreateRotationX(MathHelperD.ToRadians(defaultPitch)) * transform;
+            // The physics frame is turned from the world by the same rotation as the body's two
+            // transforms differ by.
+            Matrix local = aircraftPhysics.Transform;
+            MatrixD toLocal = MatrixD.Invert(aircraftPhysics.TransformD);
+            Vector3D bodyVelocity = Vector3D.TransformNormal(velocity, toLocal);
+            Vector3 physicsVelocity = Vector3.TransformNormal(new Vector3((float)bodyVelocity.X, (float)bodyVelocity.Y, (float)bodyVelocity.Z), local);
+            aircraftPhysics.ResetPosition(local, physicsVelocity, angularVelocity);
+            lastDt = 0;
+            GetPositionFromPhysics();
+            if (notify)
+                OnAircraftPositionReset();
+        }
 
         internal void SetAircraftPositionAtNearestFinalApproach(float distance) {
         }
-
-        internal void SetAircraftPositionAtNearestFinalApproach(Airport airport, float distance) {}
 
         internal void SetAircraftPositionAtNearestParking() {}
 
@@ -262,10 +449,6 @@ namespace Alvatec.InfiniteRunway.Core {
         public void Reset15SecondsAgo() {
         }
 
-        public Alvatec.InfiniteRunway.Coordinate LastResetLocation {
-            // Writes straight through to the runway core service; this class keeps no copy.
-            set => runwayCoreService.LastResetLocation = value;
-        }
         public bool DisableAllDrag {
             set { }
         }

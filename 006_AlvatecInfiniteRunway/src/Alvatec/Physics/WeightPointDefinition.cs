@@ -77,7 +77,11 @@ namespace Alvatec.Physics
         [ProtoMember(4)]
         public float Mass
         {
-            // Write-only, and assignment raises neither PropertyChanged nor ShapeChanged.
+            get
+            {
+                return _mass;
+            }
+            // Assignment raises neither PropertyChanged nor ShapeChanged.
             set
             {
                 _mass = value;

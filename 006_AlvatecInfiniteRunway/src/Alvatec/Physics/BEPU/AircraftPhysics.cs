@@ -72,7 +72,20 @@ namespace Alvatec.Physics.BEPU
 
         private Alvatec.Framework.MatrixD transformD;
 
-        public MatrixD TransformD { get => transformD; set => transformD = value; }
+        /// <summary>
+        /// The body's transform in the world, in double precision: Transform carried out of the
+        /// physics frame by the engine's origin. Setting it places the body there.
+        /// </summary>
+        public MatrixD TransformD
+        {
+            get => transformD;
+            set
+            {
+                transformD = value;
+                transform = (value * Engine.PhysicsOriginWorldToLocal).ToMatrix();
+                ResetPosition(transform, LinearVelocity, AngularVelocity);
+            }
+        }
 
         private Vector3D worldOffset;
 
@@ -447,6 +460,8 @@ namespace Alvatec.Physics.BEPU
             }
             _isOnGround = _wheels.Any(wheel => wheel.IsColliding);
             transform = Matrix.CreateFromQuaternion(_mainBody.Orientation) * Matrix.CreateTranslation(_mainBody.Position);
+            Matrix t = transform;
+            transformD = new MatrixD(t.M11, t.M12, t.M13, t.M14, t.M21, t.M22, t.M23, t.M24, t.M31, t.M32, t.M33, t.M34, t.M41, t.M42, t.M43, t.M44) * Engine.PhysicsOriginLocalToWorld;
         }
 
         /// <summary>
