@@ -13,8 +13,8 @@ namespace InfiniteRunway.Tests
     /// <summary>
     /// The user aircraft as the program makes it: its body from the physics engine, then
     /// Initialize from the data model, placed on a runway at the physics origin heading north, its
-    /// engine started and its throttle set through the flight commands. Each frame the aircraft
-    /// updates, then the physics engine steps. A 1000 kg aircraft on three wheels (braked main
+    /// engine started; the throttle and brakes are worked through the commands the keys and the
+    /// HUD run. Each frame the aircraft updates, then the physics engine steps. A 1000 kg aircraft on three wheels (braked main
     /// wheels, friction 0.8) has one jet of 300 kg static thrust: N1 = 0.2 at idle and 1 at full
     /// throttle, thrust = 300 kg x N1^2.5.
     /// </summary>
@@ -22,7 +22,7 @@ namespace InfiniteRunway.Tests
     {
         const float Dt = 1f / 60f;
 
-        static (BEPUPhysicsEngine, UserAircraft) OnRunway()
+        static (BEPUPhysicsEngine, UserAircraft, CommandsManager) OnRunway()
         {
             BEPUPhysicsEngine engine = new BEPUPhysicsEngine { TimeStep = Dt };
             engine.Initialize();
@@ -50,10 +50,13 @@ namespace InfiniteRunway.Tests
             aircraft.Initialize(new AircraftDataModel { Configuration = configuration }, Guid.Empty, TextureQuality.Low, false);
             // Wheels hang 0.5 + 0.3 + 0.3 m below the body's centre.
             aircraft.SetAircraftPosition(new Coordinate(0, 0), 1.1f, 0, 0, 0);
-            aircraft.Systems.AutoStart(true);
-            // Full throttle, as the throttle slider or lever sets it.
-            aircraft.FlightCommands.ThrottleAxis.OverrideValue = -1000;
-            return (engine, aircraft);
+            CommandsManager commands = new CommandsManager();
+            commands.Initialize();
+            commands.AutoStart.Execute();
+            // From idle to full throttle: twenty presses of a twentieth each.
+            for (int i = 0; i < 20; i++)
+                commands.ThrottleUpCommand.Execute();
+            return (engine, aircraft, commands);
         }
 
         static WheelDefinition Wheel(float x, float z, bool braked)
@@ -73,7 +76,7 @@ namespace InfiniteRunway.Tests
         [Fact]
         public void FullThrottleGainsGroundSpeed()
         {
-            (BEPUPhysicsEngine engine, UserAircraft aircraft) = OnRunway();
+            (BEPUPhysicsEngine engine, UserAircraft aircraft, CommandsManager commands) = OnRunway();
             Run(engine, aircraft, 10f);
             // N1 closes 2.5% of its gap a frame, N1 = 1 - 0.8 e^(-1.52 t); spooling up costs
             // D = integral of (1 - N1^2.5) dt = 0.96 s of full thrust. With rolling friction 0.02 g:
@@ -88,8 +91,8 @@ namespace InfiniteRunway.Tests
         [Fact]
         public void BrakesHoldAgainstFullThrottle()
         {
-            (BEPUPhysicsEngine engine, UserAircraft aircraft) = OnRunway();
-            aircraft.IsBraking = true;
+            (BEPUPhysicsEngine engine, UserAircraft aircraft, CommandsManager commands) = OnRunway();
+            commands.BrakesCommand.Execute();
             Run(engine, aircraft, 5f);
             // Braked main wheels hold 2 x 0.8 x mg/3 = 0.53 mg against 0.3 mg of thrust.
             Assert.True(aircraft.State.GroundSpeed < 0.01f);

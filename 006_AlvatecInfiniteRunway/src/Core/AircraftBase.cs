@@ -421,6 +421,20 @@ namespace Alvatec.InfiniteRunway.Core
         }
 
         /// <summary>
+        /// Moves the flaps to a setting of the configuration's flaps, held within them; the flight
+        /// commands ask for the matching share of full flap.
+        /// </summary>
+        internal void SetFlapsIndex(int index)
+        {
+            int settings = Configuration.FlapsConfiguration == null ? 0 : Configuration.FlapsConfiguration.Length;
+            if (settings == 0)
+                return;
+            FlapsIndex = Math.Clamp(index, 0, settings - 1);
+            FlightCommands.FlapsAmount = settings > 1 ? FlapsIndex / (float)(settings - 1) : 0;
+            FlapsIndexChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
         /// Set while the aircraft flies inverted with its controls reversed.
         /// </summary>
         public bool Flipped { get; set; }

@@ -16,8 +16,13 @@ namespace Alvatec.InfiniteRunway.Core
         /// </summary>
         public string Name
         {
+            get
+            {
+                return _name;
+            }
             set
             {
+                _name = value;
             }
         }
 
@@ -28,8 +33,13 @@ namespace Alvatec.InfiniteRunway.Core
         /// </summary>
         public string Value
         {
+            get
+            {
+                return _value;
+            }
             set
             {
+                _value = value;
             }
         }
     }

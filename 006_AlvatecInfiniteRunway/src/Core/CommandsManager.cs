@@ -182,418 +182,495 @@ namespace Alvatec.InfiniteRunway.Core
         /// </summary>
         public event EventHandler<CommandExecutedEventArgs> CommandExecuted;
 
-        /// <summary>
-        /// Every command property is write-only. Code outside this class can replace a command but
-        /// cannot read it back through these properties. The getter-less shape repeats for every
-        /// property below.
-        /// </summary>
         public SimulatorCommand RollLeftCommand
         {
+            get { return rollLeftCommand; }
             set { rollLeftCommand = value; }
         }
 
         public SimulatorCommand RollRightCommand
         {
+            get { return rollRightCommand; }
             set { rollRightCommand = value; }
         }
 
         public SimulatorCommand PitchUpCommand
         {
+            get { return pitchUpCommand; }
             set { pitchUpCommand = value; }
         }
 
         public SimulatorCommand PitchDownCommand
         {
+            get { return pitchDownCommand; }
             set { pitchDownCommand = value; }
         }
 
         public SimulatorCommand ThrottleUpCommand
         {
+            get { return throttleUpCommand; }
             set { throttleUpCommand = value; }
         }
 
         public SimulatorCommand ThrottleDownCommand
         {
+            get { return throttleDownCommand; }
             set { throttleDownCommand = value; }
         }
 
         public SimulatorCommand ResetControlSurfacesCommand
         {
+            get { return resetControlSurfacesCommand; }
             set { resetControlSurfacesCommand = value; }
         }
 
         public SimulatorCommand ElevatorTrimUpCommand
         {
+            get { return elevatorTrimUpCommand; }
             set { elevatorTrimUpCommand = value; }
         }
 
         public SimulatorCommand ElevatorTrimDownCommand
         {
+            get { return elevatorTrimDownCommand; }
             set { elevatorTrimDownCommand = value; }
         }
 
         public SimulatorCommand SetThrottleCommand
         {
+            get { return setThrottleCommand; }
             set { setThrottleCommand = value; }
         }
 
         public SimulatorCommand SetCockpitCameraCommand
         {
+            get { return setCockpitCameraCommand; }
             set { setCockpitCameraCommand = value; }
         }
 
         public SimulatorCommand SetVirtualCockpitCameraCommand
         {
+            get { return setVirtualCockpitCameraCommand; }
             set { setVirtualCockpitCameraCommand = value; }
         }
 
         public SimulatorCommand SetTowerCameraCommand
         {
+            get { return setTowerCameraCommand; }
             set { setTowerCameraCommand = value; }
         }
 
         public SimulatorCommand SetOnboardCameraCommand
         {
+            get { return setOnboardCameraCommand; }
             set { setOnboardCameraCommand = value; }
         }
 
         public SimulatorCommand SetFlyByCameraCommand
         {
+            get { return setFlyByCameraCommand; }
             set { setFlyByCameraCommand = value; }
         }
 
         public SimulatorCommand SetFollowCameraCommand
         {
+            get { return setFollowCameraCommand; }
             set { setFollowCameraCommand = value; }
         }
 
         public SimulatorCommand NextCameraCommand
         {
+            get { return nextCameraCommand; }
             set { nextCameraCommand = value; }
         }
 
         public SimulatorCommand PreviousCameraCommand
         {
+            get { return previousCameraCommand; }
             set { previousCameraCommand = value; }
         }
 
         public SimulatorCommand CameraMoveLeft
         {
+            get { return cameraMoveLeft; }
             set { cameraMoveLeft = value; }
         }
 
         public SimulatorCommand CameraMoveRight
         {
+            get { return cameraMoveRight; }
             set { cameraMoveRight = value; }
         }
 
         public SimulatorCommand CameraMoveDown
         {
+            get { return cameraMoveDown; }
             set { cameraMoveDown = value; }
         }
 
         public SimulatorCommand CameraMoveUp
         {
+            get { return cameraMoveUp; }
             set { cameraMoveUp = value; }
         }
 
         public SimulatorCommand CameraMoveHorizontal
         {
+            get { return cameraMoveHorizontal; }
             set { cameraMoveHorizontal = value; }
         }
 
         public SimulatorCommand CameraMoveVertical
         {
+            get { return cameraMoveVertical; }
             set { cameraMoveVertical = value; }
         }
 
         public SimulatorCommand CameraZoomIn
         {
+            get { return cameraZoomIn; }
             set { cameraZoomIn = value; }
         }
 
         public SimulatorCommand CameraZoomOut
         {
+            get { return cameraZoomOut; }
             set { cameraZoomOut = value; }
         }
 
         public SimulatorCommand CameraReset
         {
+            get { return cameraReset; }
             set { cameraReset = value; }
         }
 
         public SimulatorCommand SetCOMFrequenciesCommand
         {
+            get { return setCOMFrequenciesCommand; }
             set { setCOMFrequenciesCommand = value; }
         }
 
         public SimulatorCommand ToggleATCWindowCommand
         {
+            get { return toggleATCWindowCommand; }
             set { toggleATCWindowCommand = value; }
         }
 
         public SimulatorCommand ATCEntry1Command
         {
+            get { return atcEntry1Command; }
             set { atcEntry1Command = value; }
         }
 
         public SimulatorCommand ATCEntry2Command
         {
+            get { return atcEntry2Command; }
             set { atcEntry2Command = value; }
         }
 
         public SimulatorCommand ATCEntry3Command
         {
+            get { return atcEntry3Command; }
             set { atcEntry3Command = value; }
         }
 
         public SimulatorCommand ATCEntry4Command
         {
+            get { return atcEntry4Command; }
             set { atcEntry4Command = value; }
         }
 
         public SimulatorCommand ATCEntry5Command
         {
+            get { return atcEntry5Command; }
             set { atcEntry5Command = value; }
         }
 
         public SimulatorCommand ATCEntry6Command
         {
+            get { return atcEntry6Command; }
             set { atcEntry6Command = value; }
         }
 
         public SimulatorCommand ATCEntry7Command
         {
+            get { return atcEntry7Command; }
             set { atcEntry7Command = value; }
         }
 
         public SimulatorCommand ATCEntry8Command
         {
+            get { return atcEntry8Command; }
             set { atcEntry8Command = value; }
         }
 
         public SimulatorCommand ATCEntry9Command
         {
+            get { return atcEntry9Command; }
             set { atcEntry9Command = value; }
         }
 
         public SimulatorCommand ATCEntry10Command
         {
+            get { return atcEntry10Command; }
             set { atcEntry10Command = value; }
         }
 
         public SimulatorCommand BrakesCommand
         {
+            get { return brakesCommand; }
             set { brakesCommand = value; }
         }
 
         public SimulatorCommand ParkingBrakesCommand
         {
+            get { return parkingBrakesCommand; }
             set { parkingBrakesCommand = value; }
         }
 
         public SimulatorCommand FlapsDown
         {
+            get { return flapsDown; }
             set { flapsDown = value; }
         }
 
         public SimulatorCommand FlapsUp
         {
+            get { return flapsUp; }
             set { flapsUp = value; }
         }
 
         public SimulatorCommand FlapsFullDown
         {
+            get { return flapsFullDown; }
             set { flapsFullDown = value; }
         }
 
         public SimulatorCommand FlapsFullUp
         {
+            get { return flapsFullUp; }
             set { flapsFullUp = value; }
         }
 
         public SimulatorCommand SetFlapsState
         {
+            get { return setFlapsState; }
             set { setFlapsState = value; }
         }
 
         public SimulatorCommand Spoilers
         {
+            get { return spoilers; }
             set { spoilers = value; }
         }
 
         public SimulatorCommand LandingGear
         {
+            get { return landingGear; }
             set { landingGear = value; }
         }
 
         public SimulatorCommand PushbackCommand
         {
+            get { return pushbackCommand; }
             set { pushbackCommand = value; }
         }
 
         public SimulatorCommand FuelDumpCommand
         {
+            get { return fuelDumpCommand; }
             set { fuelDumpCommand = value; }
         }
 
         public SimulatorCommand ReverseThrust
         {
+            get { return reverseThrust; }
             set { reverseThrust = value; }
         }
 
         public SimulatorCommand TaxiLightsCommand
         {
+            get { return taxiLightsCommand; }
             set { taxiLightsCommand = value; }
         }
 
         public SimulatorCommand LandingLightsCommand
         {
+            get { return landingLightsCommand; }
             set { landingLightsCommand = value; }
         }
 
         public SimulatorCommand StrobeLightsCommand
         {
+            get { return strobeLightsCommand; }
             set { strobeLightsCommand = value; }
         }
 
         public SimulatorCommand BeaconLightsCommand
         {
+            get { return beaconLightsCommand; }
             set { beaconLightsCommand = value; }
         }
 
         public SimulatorCommand NavLightsCommand
         {
+            get { return navLightsCommand; }
             set { navLightsCommand = value; }
         }
 
         public SimulatorCommand SetTaxiLightsCommand
         {
+            get { return setTaxiLightsCommand; }
             set { setTaxiLightsCommand = value; }
         }
 
         public SimulatorCommand SetLandingLightsCommand
         {
+            get { return setLandingLightsCommand; }
             set { setLandingLightsCommand = value; }
         }
 
         public SimulatorCommand SetStrobeLightsCommand
         {
+            get { return setStrobeLightsCommand; }
             set { setStrobeLightsCommand = value; }
         }
 
         public SimulatorCommand SetBeaconLightsCommand
         {
+            get { return setBeaconLightsCommand; }
             set { setBeaconLightsCommand = value; }
         }
 
         public SimulatorCommand SetNavLightsCommand
         {
+            get { return setNavLightsCommand; }
             set { setNavLightsCommand = value; }
         }
 
         public SimulatorCommand AddWaypointsCommand
         {
+            get { return addWaypointsCommand; }
             set { addWaypointsCommand = value; }
         }
 
         public SimulatorCommand ClearFlightPlanCommand
         {
+            get { return clearFlightPlanCommand; }
             set { clearFlightPlanCommand = value; }
         }
 
         public SimulatorCommand ActivateFlightPlanLegCommand
         {
+            get { return activateFlightPlanLegCommand; }
             set { activateFlightPlanLegCommand = value; }
         }
 
         public SimulatorCommand AutopilotToggleCommand
         {
+            get { return autopilotToggleCommand; }
             set { autopilotToggleCommand = value; }
         }
 
         public SimulatorCommand AutopilotSetStateCommand
         {
+            get { return autopilotSetStateCommand; }
             set { autopilotSetStateCommand = value; }
         }
 
         public SimulatorCommand AutopilotSetHeadingCommand
         {
+            get { return autopilotSetHeadingCommand; }
             set { autopilotSetHeadingCommand = value; }
         }
 
         public SimulatorCommand AutopilotSetAltitudeCommand
         {
+            get { return autopilotSetAltitudeCommand; }
             set { autopilotSetAltitudeCommand = value; }
         }
 
         public SimulatorCommand AutopilotSetVSCommand
         {
+            get { return autopilotSetVSCommand; }
             set { autopilotSetVSCommand = value; }
         }
 
         public SimulatorCommand AutopilotSetSpeedCommand
         {
+            get { return autopilotSetSpeedCommand; }
             set { autopilotSetSpeedCommand = value; }
         }
 
         public SimulatorCommand AutopilotSetHeadingStateCommand
         {
+            get { return autopilotSetHeadingStateCommand; }
             set { autopilotSetHeadingStateCommand = value; }
         }
 
         public SimulatorCommand AutopilotSetAltitudeStateCommand
         {
+            get { return autopilotSetAltitudeStateCommand; }
             set { autopilotSetAltitudeStateCommand = value; }
         }
 
         public SimulatorCommand AutopilotSetVSStateCommand
         {
+            get { return autopilotSetVSStateCommand; }
             set { autopilotSetVSStateCommand = value; }
         }
 
         public SimulatorCommand AutopilotSetSpeedStateCommand
         {
+            get { return autopilotSetSpeedStateCommand; }
             set { autopilotSetSpeedStateCommand = value; }
         }
 
         public SimulatorCommand AutopilotSetApproachModeStateCommand
         {
+            get { return autopilotSetApproachModeStateCommand; }
             set { autopilotSetApproachModeStateCommand = value; }
         }
 
         public SimulatorCommand AutopilotSetLNavApproachModeStateCommand
         {
+            get { return autopilotSetLNavApproachModeStateCommand; }
             set { autopilotSetLNavApproachModeStateCommand = value; }
         }
 
         public SimulatorCommand AutoStart
         {
+            get { return autoStart; }
             set { autoStart = value; }
         }
 
         public SimulatorCommand StartEngine
         {
+            get { return startEngine; }
             set { startEngine = value; }
         }
 
         public SimulatorCommand StopEngine
         {
+            get { return stopEngine; }
             set { stopEngine = value; }
         }
 
         public SimulatorCommand ToggleHUD
         {
+            get { return toggleHUD; }
             set { toggleHUD = value; }
         }
 
         public SimulatorCommand ToggleFlightPathVector
         {
+            get { return toggleFlightPathVector; }
             set { toggleFlightPathVector = value; }
         }
 
         public SimulatorCommand TogglePause
         {
+            get { return togglePause; }
             set { togglePause = value; }
         }
 
@@ -628,10 +705,12 @@ namespace Alvatec.InfiniteRunway.Core
 
             ThrottleUpCommand = new SimulatorCommand("ThrottleUp", paramList =>
             {
+                StepAxis(UserAircraft.Instance?.FlightCommands?.ThrottleAxis, -ThrottleStep);
             });
 
             ThrottleDownCommand = new SimulatorCommand("ThrottleDown", paramList =>
             {
+                StepAxis(UserAircraft.Instance?.FlightCommands?.ThrottleAxis, ThrottleStep);
             });
 
             ResetControlSurfacesCommand = new SimulatorCommand("ResetControlSurfaces", paramList =>
@@ -640,16 +719,23 @@ namespace Alvatec.InfiniteRunway.Core
 
             ElevatorTrimUpCommand = new SimulatorCommand("ElevatorTrimUp", paramList =>
             {
+                StepAxis(UserAircraft.Instance?.FlightCommands?.ElevatorTrimAxis, TrimStep);
             });
 
             ElevatorTrimDownCommand = new SimulatorCommand("ElevatorTrimDown", paramList =>
             {
+                StepAxis(UserAircraft.Instance?.FlightCommands?.ElevatorTrimAxis, -TrimStep);
             });
 
             // Uses the (value, dt) form, like the camera move and zoom commands, so its action
             // takes a value together with a time step instead of a parameter list.
             SetThrottleCommand = new SimulatorCommand("SetThrottle", (value, dt) =>
             {
+                FlightCommandAxis throttle = UserAircraft.Instance?.FlightCommands?.ThrottleAxis;
+                if (throttle == null)
+                    return;
+                throttle.Override = true;
+                throttle.OverrideValue = MathHelper.Clamp(value, -1000, 1000);
             });
 
             SetCockpitCameraCommand = new SimulatorCommand("SetCockpitCamera", paramList =>
@@ -778,34 +864,46 @@ namespace Alvatec.InfiniteRunway.Core
             });
 
 
+            // The brakes, and the parking brake holding them, toggle.
             BrakesCommand = new SimulatorCommand("Brakes", paramList =>
             {
+                if (UserAircraft.Instance != null)
+                    UserAircraft.Instance.IsBraking = !UserAircraft.Instance.IsBraking;
             });
             ParkingBrakesCommand = new SimulatorCommand("ParkingBrakes", paramList =>
             {
+                if (UserAircraft.Instance != null)
+                    UserAircraft.Instance.IsBraking = !UserAircraft.Instance.IsBraking;
             });
             FlapsDown = new SimulatorCommand("FlapsDown", paramList =>
             {
+                UserAircraft.Instance?.SetFlapsIndex(UserAircraft.Instance.FlapsIndex + 1);
             });
             FlapsUp = new SimulatorCommand("FlapsUp", paramList =>
             {
+                UserAircraft.Instance?.SetFlapsIndex(UserAircraft.Instance.FlapsIndex - 1);
             });
             FlapsFullDown = new SimulatorCommand("FlapsFullDown", paramList =>
             {
+                UserAircraft.Instance?.SetFlapsIndex(int.MaxValue);
             });
             FlapsFullUp = new SimulatorCommand("FlapsFullUp", paramList =>
             {
+                UserAircraft.Instance?.SetFlapsIndex(0);
             });
             // SetFlapsState uses the parameter-list form, while FlapsDown, FlapsUp, FlapsFullDown
             // and FlapsFullUp step or jump without needing one.
             SetFlapsState = new SimulatorCommand("SetFlapsState", paramList =>
             {
+                if (paramList != null && paramList.Length > 0 && int.TryParse(paramList[0].Value, out int index))
+                    UserAircraft.Instance?.SetFlapsIndex(index);
             });
             Spoilers = new SimulatorCommand("Spoilers", paramList =>
             {
             });
             LandingGear = new SimulatorCommand("LandingGear", paramList =>
             {
+                UserAircraft.Instance?.ToogleLandingGearState();
             });
             PushbackCommand = new SimulatorCommand("Pushback", paramList =>
             {
@@ -815,6 +913,7 @@ namespace Alvatec.InfiniteRunway.Core
             });
             ReverseThrust = new SimulatorCommand("ReverseThrust", paramList =>
             {
+                UserAircraft.Instance?.SetReverseState(!UserAircraft.Instance.State.ReverseThrustState, false);
             });
 
             // Each light has a toggle command, like TaxiLights, and a matching Set command, like
@@ -853,9 +952,15 @@ namespace Alvatec.InfiniteRunway.Core
             AutopilotSetApproachModeStateCommand = new SimulatorCommand("AutopilotSetApproachModeState", paramList => { });
             AutopilotSetLNavApproachModeStateCommand = new SimulatorCommand("AutopilotSetLNavApproachModeState", paramList => { });
 
-            AutoStart = new SimulatorCommand("AutoStart", paramList => { });
-            StartEngine = new SimulatorCommand("StartEngine", paramList => { });
-            StopEngine = new SimulatorCommand("StopEngine", paramList => { });
+            // AutoStart brings the engines to idle at once; StartEngine runs their start-up.
+            AutoStart = new SimulatorCommand("AutoStart", paramList => UserAircraft.Instance?.Systems.AutoStart(true));
+            StartEngine = new SimulatorCommand("StartEngine", paramList => UserAircraft.Instance?.Systems.AutoStart(false));
+            StopEngine = new SimulatorCommand("StopEngine", paramList =>
+            {
+                if (UserAircraft.Instance != null)
+                    foreach (IAircraftEngine engine in UserAircraft.Instance.Systems.Engines)
+                        engine.AutoStop();
+            });
 
             ToggleHUD = new SimulatorCommand("ToggleHUD", paramList => { });
             ToggleFlightPathVector = new SimulatorCommand("ToggleFlightPathVector", paramList => { });
@@ -890,6 +995,23 @@ namespace Alvatec.InfiniteRunway.Core
                 var eventArgs = new CommandExecutedEventArgs { Command = simulatorCommand };
                 CommandExecuted(this, eventArgs);
             }
+        }
+
+        /// <summary>
+        /// A throttle key press moves the lever a twentieth of its travel; a trim press a fortieth.
+        /// </summary>
+        const float ThrottleStep = 100;
+        const float TrimStep = 50;
+
+        /// <summary>
+        /// Takes the axis over from its controller and moves it by step, within -1000..1000.
+        /// </summary>
+        static void StepAxis(FlightCommandAxis axis, float step)
+        {
+            if (axis == null)
+                return;
+            axis.Override = true;
+            axis.OverrideValue = MathHelper.Clamp(axis.OverrideValue + step, -1000, 1000);
         }
     }
 }

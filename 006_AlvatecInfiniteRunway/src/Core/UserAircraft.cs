@@ -252,6 +252,18 @@ namespace Alvatec.InfiniteRunway.Core {
             base.SetGearState(state, force);
         }
 
+        /// <summary>
+        /// Engines that can reverse send their thrust forward; others are left alone.
+        /// </summary>
+        public override void SetReverseState(bool value, bool force) {
+            if (!Systems.HasReverseThrust)
+                return;
+            foreach (GenericJetEngine engine in Systems.Engines.OfType<GenericJetEngine>())
+                engine.ReverseThrustState = value;
+            State.ReverseThrustState = value;
+            base.SetReverseState(value, force);
+        }
+
         internal void ToogleLandingGearState() {
             SetGearState(State.GearState == GearState.Down ? GearState.Up : GearState.Down);
         }
@@ -349,6 +361,7 @@ namespace Alvatec.InfiniteRunway.Core {
             GetPositionFromPhysics();
             FlightCommands.Update(dt);
             Configuration.SteeringAngle = FlightCommands.Rudder * 30;
+            TrimPitch = FlightCommands.ElevatorTrimAxis.Value / 1000f;
             Rearwards = State.LocalGroundSpeedKts < 0;
             base.Update(dt);
 
