@@ -1,7 +1,5 @@
 using System;
 using Alvatec.Framework;
-using Alvatec.Framework.Graphics;
-using Foundation;
 
 namespace Alvatec.InfiniteRunway.Core
 {

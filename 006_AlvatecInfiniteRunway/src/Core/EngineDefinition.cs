@@ -253,11 +253,17 @@ namespace Alvatec.InfiniteRunway.Core
         public EngineDefinition()
         {        }
 
+        private Vector3? thrustDirection;
+
         /// <summary>
         /// Unit direction of the thrust in the aircraft's frame; forward (-Z) unless an engine
-        /// model turns it, as a helicopter rotor does to point it up.
+        /// model turns it, as a helicopter rotor does to point it up. Not stored.
         /// </summary>
-        public Vector3 ThrustDirection { get; set; } = Vector3.Forward;
+        public Vector3 ThrustDirection
+        {
+            get { return thrustDirection ?? Vector3.Forward; }
+            set { thrustDirection = value; }
+        }
 
         private double propDiskDragCoeficient;
 

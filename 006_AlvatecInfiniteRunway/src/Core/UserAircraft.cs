@@ -97,8 +97,8 @@ namespace Alvatec.InfiniteRunway.Core {
 
         /// <summary>
         /// Loads the configuration with its systems, engines and control surfaces, creates the
-        /// physics body from it, then the model and the saved state. The flaps begin retracted and
-        /// the throttle at idle.
+        /// physics body from it, then the model and the saved state. The flaps begin retracted,
+        /// the gear down and the throttle at idle.
         /// </summary>
         public override void Initialize(AircraftDataModel model, Guid livery, TextureQuality textureQuality, bool loadInternalSounds, Guid guid = default) {
             // Subscribes every time Initialize runs, so two calls on the same instance attach the
@@ -114,6 +114,7 @@ namespace Alvatec.InfiniteRunway.Core {
 
             _aircraftStates = new Queue<SavedAircraftState>();
             FlapsIndex = 0;
+            State.GearState = GearState.Down;
             FlightCommands.ThrottleAxis.Override = true;
             FlightCommands.ThrottleAxis.OverrideValue = 1000;
             InitializationComplete();
