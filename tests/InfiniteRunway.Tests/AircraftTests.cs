@@ -22,7 +22,7 @@ namespace InfiniteRunway.Tests
     {
         const float Dt = 1f / 60f;
 
-        static (BEPUPhysicsEngine, UserAircraft, CommandsManager) OnRunway()
+        static (BEPUPhysicsEngine, UserAircraft, CommandsManager) OnRunway(double fuselageDrag = 0)
         {
             BEPUPhysicsEngine engine = new BEPUPhysicsEngine { TimeStep = Dt };
             engine.Initialize();
@@ -33,6 +33,7 @@ namespace InfiniteRunway.Tests
             {
                 WeightPointDefinitions = new[] { new WeightPointDefinition(Vector3.Zero, new Vector3(2, 1, 6), 1000) },
                 WheelDefinitions = new[] { Wheel(0, -2, false), Wheel(-1.5f, 1, true), Wheel(1.5f, 1, true) },
+                FuselageDragCoeficient = fuselageDrag,
                 EngineDefinitions = new[]
                 {
                     new EngineDefinition
@@ -97,6 +98,16 @@ namespace InfiniteRunway.Tests
             // Braked main wheels hold 2 x 0.8 x mg/3 = 0.53 mg against 0.3 mg of thrust.
             Assert.True(aircraft.State.GroundSpeed < 0.01f);
             Assert.True(Math.Abs(aircraft.State.Position.Z) < 0.05f);
+        }
+
+        [Fact]
+        public void FuselageDragLimitsTheSpeed()
+        {
+            // Thrust less rolling friction, 2943 - 196 = 2747 N, equals 1/2 rho v^2 C at
+            // v = 20 m/s for C = 2747 / (0.5 x 1.225 x 400) = 11.21 (sea level, rho = 1.225).
+            (BEPUPhysicsEngine engine, UserAircraft aircraft, CommandsManager commands) = OnRunway(11.21);
+            Run(engine, aircraft, 30f);
+            Assert.InRange(aircraft.State.GroundSpeed, 19.8f, 20.2f);
         }
     }
 }

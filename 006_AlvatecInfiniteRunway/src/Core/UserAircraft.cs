@@ -176,7 +176,15 @@ namespace Alvatec.InfiniteRunway.Core {
                 Instance = null;
         }
 
-        protected virtual void AirplaneCrashed(object sender, EventArgs e) { }
+        /// <summary>
+        /// Unless crashes are off, the aircraft is crashed and listeners are told.
+        /// </summary>
+        protected virtual void AirplaneCrashed(object sender, EventArgs e) {
+            if (crashDisabled)
+                return;
+            State.IsCrashed = true;
+            Crashed?.Invoke(this, EventArgs.Empty);
+        }
 
         private void WheelGroundContact(object sender, ContactEventArgs e) { }
 
@@ -317,9 +325,8 @@ namespace Alvatec.InfiniteRunway.Core {
             state.CourseTrue = state.GroundSpeed > 0.1f ? ((float)MathHelperD.ToDegrees(Math.Atan2(eastSpeed, northSpeed)) + 360) % 360 : state.HeadingTrue;
             state.VerticalSpeed = (float)Vector3D.Dot(velocity, upward);
 
-            // International standard atmosphere: T = 288.15 - 0.0065 h, p = 101325 (T / 288.15)^5.256.
             double temperature = 288.15 - 0.0065 * altitude;
-            double density = 101325 * Math.Pow(temperature / 288.15, 5.256) / (287.05 * temperature);
+            double density = AirDensity(state.AltitudeMSL);
             float trueAirspeed = aircraftPhysics.LinearVelocity.Length();
             state.TrueAirspeedVector = aircraftPhysics.LinearVelocity;
             state.TrueAirspeed = FlightSimUtils.ConvertMetersPerSecToKnots(trueAirspeed);
@@ -340,6 +347,15 @@ namespace Alvatec.InfiniteRunway.Core {
             }
             lastVelocity = aircraftPhysics.LinearVelocity;
             lastHeading = state.HeadingTrue;
+        }
+
+        /// <summary>
+        /// Air density (kg/m³) of the international standard atmosphere at an altitude in feet:
+        /// T = 288.15 - 0.0065 h, p = 101325 (T / 288.15)^5.256, rho = p / (287.05 T).
+        /// </summary>
+        private static double AirDensity(float altitudeFeet) {
+            double temperature = 288.15 - 0.0065 * FlightSimUtils.ConvertFeetToMeters(altitudeFeet);
+            return 101325 * Math.Pow(temperature / 288.15, 5.256) / (287.05 * temperature);
         }
 
         private void UpdateGearWarning() {}
@@ -376,6 +392,14 @@ namespace Alvatec.InfiniteRunway.Core {
             // frame, turned into the body's axes.
             Matrix toBody = Matrix.Invert(aircraftPhysics.Transform);
             toBody.Translation = Vector3.Zero;
+            // The fuselage's drag, 1/2 rho v^2 times its drag coefficient (which carries its area),
+            // against the motion through the air.
+            Vector3 airVelocity = Vector3.TransformNormal(aircraftPhysics.LinearVelocity, toBody);
+            fuselageDrag = allDragDisabled ? 0 : (float)(0.5 * AirDensity(State.AltitudeMSL) * airVelocity.LengthSquared() * Configuration.FuselageDragCoeficient);
+            if (fuselageDrag > 0) {
+                Vector3 drag = -Vector3.Normalize(airVelocity) * fuselageDrag * dt, centreOfDrag = Vector3.Zero;
+                aircraftPhysics.AddLocalForceAtLocalPosition(ref drag, ref centreOfDrag);
+            }
             Vector3 weight = Vector3.TransformNormal(new Vector3(0, (float)Configuration.PhysicsDefinition.Gravity * Configuration.Weight * dt, 0), toBody);
             Vector3 centre = Vector3.Zero;
             aircraftPhysics.AddLocalForceAtLocalPosition(ref weight, ref centre);
@@ -464,7 +488,8 @@ namespace Alvatec.InfiniteRunway.Core {
         }
 
         public bool DisableAllDrag {
-            set { }
+            get { return allDragDisabled; }
+            set { allDragDisabled = value; }
         }
         public string WeightStatistics {
             set { }
@@ -475,7 +500,8 @@ namespace Alvatec.InfiniteRunway.Core {
 
         public bool DisableCrash
         {
-            set { }
+            get { return crashDisabled; }
+            set { crashDisabled = value; }
         }
     }
 }
