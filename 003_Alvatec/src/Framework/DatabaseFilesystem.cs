@@ -166,7 +166,7 @@ namespace Alvatec.Framework {
 
 				// Fetch result if found
 				if(raw.sqlite3_step (matchIdStmt) == raw.SQLITE_ROW) {
-					string foundName = raw.sqlite3_column_text(matchIdStmt, 0);
+					string foundName = raw.sqlite3_column_text(matchIdStmt, 0).utf8_to_string();
 					return foundName;
 				}
 				return null;
@@ -301,7 +301,7 @@ namespace Alvatec.Framework {
 					// Position is 0 for a pooled buffer, so the length becomes exactly the blob
 					// size.
 					buffer.SetLength(length + buffer.Position);
-					raw.sqlite3_blob_read (blob, buffer.GetBuffer(), length, (int)buffer.Position);
+					raw.sqlite3_blob_read (blob, buffer.GetBuffer().AsSpan(0, length), (int)buffer.Position);
 					raw.sqlite3_blob_close(blob);
 					blob.Dispose();
 					buffer.Seek(0, SeekOrigin.Begin);
@@ -373,7 +373,7 @@ namespace Alvatec.Framework {
 				byte[] bb = buffer.GetBuffer();
 				b.CopyTo(bb, 0);
 
-				raw.sqlite3_blob_write(blob, buffer.GetBuffer(), length, (int)buffer.Position);
+				raw.sqlite3_blob_write(blob, buffer.GetBuffer().AsSpan(0, length), (int)buffer.Position);
 				raw.sqlite3_blob_close(blob);
 
 				blob.Dispose();
@@ -402,7 +402,7 @@ namespace Alvatec.Framework {
 
 				int length = raw.sqlite3_blob_bytes(blob);
 				buffer.SetLength(length + buffer.Position);
-				raw.sqlite3_blob_read (blob, buffer.GetBuffer(), length, (int)buffer.Position);
+				raw.sqlite3_blob_read (blob, buffer.GetBuffer().AsSpan(0, length), (int)buffer.Position);
 				raw.sqlite3_blob_close(blob);
 
 				blob.Dispose();
@@ -414,7 +414,7 @@ namespace Alvatec.Framework {
 
 				int writeLength = raw.sqlite3_blob_bytes(writeBlob);
 				buffer.SetLength(writeLength + buffer.Position);
-				raw.sqlite3_blob_read (writeBlob, buffer.GetBuffer(), writeLength, (int)buffer.Position);
+				raw.sqlite3_blob_read (writeBlob, buffer.GetBuffer().AsSpan(0, writeLength), (int)buffer.Position);
 				raw.sqlite3_blob_close(writeBlob);
 
 				writeBlob.Dispose();
@@ -470,7 +470,7 @@ namespace Alvatec.Framework {
 		private static void CheckResult(int result) {
 			if(result != raw.SQLITE_OK) {
 				var errStr = raw.sqlite3_errstr(result);
-				throw new InvalidOperationException(errStr);
+				throw new InvalidOperationException(errStr.utf8_to_string());
 			}
 		}
 
@@ -566,7 +566,7 @@ namespace Alvatec.Framework {
 				lock(writeConnection) {
 					// Write to db
 					CheckResult(raw.sqlite3_bind_text(writeFileStatement, 1, filename));
-					CheckResult(raw.sqlite3_bind_blob(writeFileStatement, 2, serializedBytes, serializedBytes.Length));
+					CheckResult(raw.sqlite3_bind_blob(writeFileStatement, 2, serializedBytes));
 
 					// The step result is not checked, and a failed insert is silently dropped.
 					raw.sqlite3_step (writeFileStatement);

@@ -25,7 +25,7 @@ namespace Alvatec.Framework
 
 		static Serializer()
 		{
-			customSerializer = ProtoBuf.Meta.TypeModel.Create();
+			customSerializer = ProtoBuf.Meta.RuntimeTypeModel.Create();
             customSerializer.UseImplicitZeroDefaults = false;
 
 			InitializeSerializer(customSerializer);
@@ -90,6 +90,30 @@ namespace Alvatec.Framework
 		public static T Deserialize<T>( Stream stream )
 		{
             return (T)customSerializer.Deserialize( stream, null, typeof(T));
+		}
+
+		/// <summary>
+		/// The item's protobuf bytes; compressed, they are a 4-byte uncompressed length followed by
+		/// one LZ4 block, as ReadInt and LZ4Codec.Decode read them back.
+		/// </summary>
+		public static byte[] CreatePBFArray<T>(T item, bool compress)
+		{
+			var stream = new MemoryStream();
+			customSerializer.Serialize(stream, item);
+			if (!compress)
+				return stream.ToArray();
+			byte[] encoded = new byte[4 + K4os.Compression.LZ4.LZ4Codec.MaximumOutputSize((int)stream.Length)];
+			BitConverter.GetBytes((int)stream.Length).CopyTo(encoded, 0);
+			int length = K4os.Compression.LZ4.LZ4Codec.Encode(stream.GetBuffer(), 0, (int)stream.Length, encoded, 4, encoded.Length - 4);
+			Array.Resize(ref encoded, 4 + length);
+			return encoded;
+		}
+
+		public static int ReadInt(Stream stream)
+		{
+			byte[] bytes = new byte[4];
+			stream.ReadExactly(bytes, 0, 4);
+			return BitConverter.ToInt32(bytes, 0);
 		}
 
 

@@ -233,6 +233,113 @@ namespace Alvatec.Framework
             return Sample(level, latlon, samples, samples.Length);
         }
 
+        /// <summary>
+        /// Samples count positions (latlon pairs) at a level: each reads its four neighbouring texels
+        /// on the level's pixel grid (texel centres at +0.5), grouped so each tile is fetched once,
+        /// and ResolveSamples blends them. A tile that neither this sampler nor the fallback sampler
+        /// can fetch gives FallbackData to its samples, and the call returns false.
+        /// </summary>
+        public bool Sample(int level, double[] latlon, TSample[] samples, int count)
+        {
+            var fetchBuffer = fetchBufferPool.Take();
+            var faces = sampleFaceBufferPool.Take();
+            var dxdy = dxdyBufferPool.Take();
+            var keys = multisampleTileMortonCodeBufferPool.Take();
+            var items = multisampleIndexBufferPool.Take();
+            var multisamples = multisampleBufferPool.Take();
+            var pixelXY = multisampleXYBufferPool.Take();
+            var tileXY = sortedMultisampleXYBufferPool.Take();
+            bool complete = true;
+            try
+            {
+                LatLonToFaceUV(latlon, faces, dxdy, count);
+                LevelSizeInPixels(level, out int width, out int height);
+
+                for (int i = 0; i < count; i++)
+                {
+                    double x = dxdy[i * 2 + 0] * width - 0.5;
+                    double y = dxdy[i * 2 + 1] * height - 0.5;
+                    int x0 = (int)Math.Floor(x);
+                    int y0 = (int)Math.Floor(y);
+                    dxdy[i * 2 + 0] = x - x0;
+                    dxdy[i * 2 + 1] = y - y0;
+
+                    // Order matches ResolveSamples: (x0, y0), (x1, y0), (x0, y1), (x1, y1); the face edge clamps.
+                    for (int k = 0; k < 4; k++)
+                    {
+                        int m = i * 4 + k;
+                        int px = Math.Clamp(x0 + (k & 1), 0, width - 1);
+                        int py = Math.Clamp(y0 + (k >> 1), 0, height - 1);
+                        pixelXY[m * 2 + 0] = px;
+                        pixelXY[m * 2 + 1] = py;
+                        tileXY[m * 2 + 0] = px / TileSize;
+                        tileXY[m * 2 + 1] = py / TileSize;
+                        items[m] = m;
+                    }
+                }
+
+                int multisampleCount = count * 4;
+                SpaceFillingCurve.MortonEncode(tileXY, keys, multisampleCount);
+                RadixSort(keys, radixSortTmpKeys.Value, items, radixSortTmpItems.Value, multisampleCount);
+
+                // Runs of the same tile; the Morton code keeps 16 bits an axis and no face, so runs split on the exact tile.
+                var ranges = tlRanges.Value;
+                int rangeCount = 0;
+                for (int j = 0; j < multisampleCount; j++)
+                {
+                    int m = items[j];
+                    int p = j > 0 ? items[j - 1] : -1;
+                    if (p < 0 || faces[m / 4] != faces[p / 4] || tileXY[m * 2] != tileXY[p * 2] || tileXY[m * 2 + 1] != tileXY[p * 2 + 1])
+                        ranges[rangeCount++] = new Range { Offset = j, Count = 0 };
+                    ranges[rangeCount - 1].Count++;
+                }
+
+                for (int r = 0; r < rangeCount; r++)
+                {
+                    int first = items[ranges[r].Offset];
+                    var tileKey = new TileKey(faces[first / 4], level, tileXY[first * 2], tileXY[first * 2 + 1]);
+                    bool fetched = Fetch(tileKey, fetchBuffer) || (FallbackTileSampler != null && FallbackTileSampler.Fetch(tileKey, fetchBuffer));
+                    for (int j = ranges[r].Offset; j < ranges[r].Offset + ranges[r].Count; j++)
+                    {
+                        int m = items[j];
+                        if (fetched)
+                        {
+                            int tx = pixelXY[m * 2 + 0] - tileKey.X * TileSize;
+                            int ty = pixelXY[m * 2 + 1] - tileKey.Y * TileSize;
+                            multisamples[m] = fetchBuffer[ty * TileSize + tx];
+                        }
+                        else
+                        {
+                            multisamples[m] = default(TFetch);
+                            // Marks the multisample failed; its tile was read at the start of its run.
+                            tileXY[m * 2] = -1;
+                            complete = false;
+                        }
+                    }
+                }
+
+                ResolveSamples(multisamples, dxdy, samples, count);
+
+                if (!complete)
+                    for (int m = 0; m < multisampleCount; m++)
+                        if (tileXY[m * 2] == -1)
+                            samples[m / 4] = FallbackData;
+
+                return complete;
+            }
+            finally
+            {
+                fetchBufferPool.Add(fetchBuffer);
+                sampleFaceBufferPool.Add(faces);
+                dxdyBufferPool.Add(dxdy);
+                multisampleTileMortonCodeBufferPool.Add(keys);
+                multisampleIndexBufferPool.Add(items);
+                multisampleBufferPool.Add(multisamples);
+                multisampleXYBufferPool.Add(pixelXY);
+                sortedMultisampleXYBufferPool.Add(tileXY);
+            }
+        }
+
         #endregion
 
         #region Radix Sort

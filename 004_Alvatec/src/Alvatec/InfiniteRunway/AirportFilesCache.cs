@@ -236,7 +236,7 @@ namespace Alvatec.InfiniteRunway
                 var success = SQLitePCL.raw.sqlite3_step(stmt) == SQLitePCL.raw.SQLITE_ROW;
 
                 // etag is null when no row exists.
-                etag = success ? SQLitePCL.raw.sqlite3_column_text(stmt, 1) : null;
+                etag = success ? SQLitePCL.raw.sqlite3_column_text(stmt, 1).utf8_to_string() : null;
                 return success;
             }
             finally
@@ -271,10 +271,10 @@ namespace Alvatec.InfiniteRunway
                 {
                     // The caller's buffer must hold at least count bytes, since the blob is copied
                     // into it from offset 0.
-                    CheckResult(SQLitePCL.raw.sqlite3_column_blob(stmt, 0, data, 0));
+                    SQLitePCL.raw.sqlite3_column_blob(stmt, 0).CopyTo(data);
                 }
 
-                etag = success ? SQLitePCL.raw.sqlite3_column_text(stmt, 1) : null;
+                etag = success ? SQLitePCL.raw.sqlite3_column_text(stmt, 1).utf8_to_string() : null;
                 expires = success ? new DateTimeOffset(SQLitePCL.raw.sqlite3_column_int64(stmt, 2), TimeSpan.Zero) : new DateTimeOffset();
 
                 return success;
@@ -313,14 +313,14 @@ namespace Alvatec.InfiniteRunway
                     // Grows the stream so GetBuffer covers the target range before the blob is
                     // copied to the current position.
                     data.SetLength(data.Position + count + 1);
-                    CheckResult(SQLitePCL.raw.sqlite3_column_blob(connection.ReadStatement, 0, data.GetBuffer(), (int)data.Position));
+                    SQLitePCL.raw.sqlite3_column_blob(connection.ReadStatement, 0).CopyTo(data.GetBuffer().AsSpan((int)data.Position));
                     // set the position back to where we want the application code to write
                     data.SetLength(data.Position + count);
                     // Leaves the position just after the copied bytes, where the length also ends.
                     data.Seek(count, SeekOrigin.Current);
                 }
 
-                etag = success ? SQLitePCL.raw.sqlite3_column_text(connection.ReadStatement, 1) : null;
+                etag = success ? SQLitePCL.raw.sqlite3_column_text(connection.ReadStatement, 1).utf8_to_string() : null;
                 expires = success ? new DateTimeOffset(SQLitePCL.raw.sqlite3_column_int64(connection.ReadStatement, 2), TimeSpan.Zero) : new DateTimeOffset();
 
                 return success;
@@ -367,7 +367,7 @@ namespace Alvatec.InfiniteRunway
             lock (writeLock)
             {
                 CheckResult(SQLitePCL.raw.sqlite3_bind_text(writeStatement, 1, icao));
-                CheckResult(SQLitePCL.raw.sqlite3_bind_blob(writeStatement, 2, data, count));
+                CheckResult(SQLitePCL.raw.sqlite3_bind_blob(writeStatement, 2, new ReadOnlySpan<byte>(data, 0, count)));
                 CheckResult(SQLitePCL.raw.sqlite3_bind_text(writeStatement, 3, etag));
                 CheckResult(SQLitePCL.raw.sqlite3_bind_int64(writeStatement, 4, expires.UtcTicks));
                 long now = DateTimeOffset.UtcNow.UtcTicks;
@@ -401,7 +401,7 @@ namespace Alvatec.InfiniteRunway
                 Array.Copy(memoryStreamData, data.Position, localData, 0, count);
 
                 CheckResult(SQLitePCL.raw.sqlite3_bind_text(writeStatement, 1, icao));
-                CheckResult(SQLitePCL.raw.sqlite3_bind_blob(writeStatement, 2, localData, count));
+                CheckResult(SQLitePCL.raw.sqlite3_bind_blob(writeStatement, 2, new ReadOnlySpan<byte>(localData, 0, count)));
                 CheckResult(SQLitePCL.raw.sqlite3_bind_text(writeStatement, 3, etag));
                 CheckResult(SQLitePCL.raw.sqlite3_bind_int64(writeStatement, 4, expires.UtcTicks));
                 long now = DateTimeOffset.UtcNow.UtcTicks;
@@ -506,7 +506,7 @@ namespace Alvatec.InfiniteRunway
         {
             if (result != SQLitePCL.raw.SQLITE_OK)
             {
-                var error = SQLitePCL.raw.sqlite3_errstr(result);
+                var error = SQLitePCL.raw.sqlite3_errstr(result).utf8_to_string();
 
                 // A full disk is raised as IOException so callers can tell it apart from other
                 // SQLite errors, which become InvalidOperationException.
