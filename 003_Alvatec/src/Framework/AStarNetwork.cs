@@ -105,8 +105,8 @@ namespace Alvatec.Framework
             // order. The list is empty when node has no entry.
             edges.Reverse();
 
-            // The path is Whole only when it ends at the goal. Otherwise it is a Segment.
-            PathType pathType = node == goal ? PathType.Whole : PathType.Segment;
+            // The path is Complete only when it ends at the goal. Otherwise it is a ClosestApproach.
+            PathType pathType = node == goal ? PathType.Complete : PathType.ClosestApproach;
             return new AStarPath(pathType, edges);
         }
 

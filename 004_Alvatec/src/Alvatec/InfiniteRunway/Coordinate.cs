@@ -71,6 +71,10 @@ namespace Alvatec.InfiniteRunway
 			return Latitude.Equals (other.Latitude) && Longitude.Equals (other.Longitude);
 		}
 
+		public double LatitudeRad { get { return Alvatec.Framework.MathHelperD.ToRadians(Latitude); } }
+
+		public double LongitudeRad { get { return Alvatec.Framework.MathHelperD.ToRadians(Longitude); } }
+
 		public Vector3 ToVector3()
 		{
 			// The float cast drops precision, so a Vector3 round trip may not compare equal.
