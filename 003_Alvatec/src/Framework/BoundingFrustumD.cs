@@ -52,6 +52,11 @@ namespace Alvatec.Framework
             };
         }
 
+        public void GetCorners(Vector3D[] corners)
+        {
+            GetCorners().CopyTo(corners, 0);
+        }
+
         private static Vector3D Corner(PlaneD a, PlaneD b, PlaneD c)
         {
             var bc = Vector3D.Cross(b.Normal, c.Normal);

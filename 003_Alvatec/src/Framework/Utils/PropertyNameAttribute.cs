@@ -29,6 +29,9 @@ namespace Alvatec.Framework.Utils {
 		public PropertyNameAttribute(string name, string description, int index) : this(name, description, index, "General") {
 		}
 
+		public PropertyNameAttribute(string name, string description = "") : this(name, description, 0) {
+		}
+
 		public string Name
 		{
 			get { return name; }

@@ -3,7 +3,7 @@ using ProtoBuf;
 namespace RenleLix.Cloud.Multiplayer.Shared
 {
     /// <summary>
-    /// Serialized as None=0 and Hold=1.
+    /// Serialized as None=0, Hold=1 and Taxi=2.
     /// </summary>
     [ProtoContract]
     public enum PathItemAction 
@@ -12,5 +12,7 @@ namespace RenleLix.Cloud.Multiplayer.Shared
         None,
         [ProtoEnum]
         Hold,
+        [ProtoEnum]
+        Taxi,
     }
 }

@@ -19,6 +19,8 @@ namespace RenleLix.Cloud.Multiplayer.Shared
         [ProtoEnum]
         Parking,
         [ProtoEnum]
-        RunwayEdge
+        RunwayEdge,
+        [ProtoEnum]
+        HoldApproved
     }
 }
