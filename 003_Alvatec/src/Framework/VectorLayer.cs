@@ -23,7 +23,11 @@ namespace Alvatec.Framework
             [ProtoEnum]
             LineTo = 0x01,
             [ProtoEnum]
-            ClosePath = 0x02
+            ClosePath = 0x02,
+            [ProtoEnum]
+            Marker = 0x03,
+            [ProtoEnum]
+            Outline = 0x04
         }
 
         public enum FeatureType : byte

@@ -32,6 +32,33 @@ namespace Alvatec.InfiniteRunway
 		/// the last node in the sequence not to be closed implicitly.
 		/// </summary>
 		[ProtoEnum]
-		TerminatingBezierNode = 116
+		TerminatingBezierNode = 116,
+		/// <summary>The scenery editor's names: the row codes above, and the kinds that only its own paths use.</summary>
+		[ProtoEnum]
+		SimpleLine = Node,
+		[ProtoEnum]
+		Curve = BezierNode,
+		[ProtoEnum]
+		CurveStart = BezierNode,
+		[ProtoEnum]
+		LineEnd = ImplicitLoopCloseNode,
+		[ProtoEnum]
+		Stop = ImplicitLoopCloseNode,
+		[ProtoEnum]
+		CurveEnd = BezierImplicitLoopCloseNode,
+		[ProtoEnum]
+		StopCurve = BezierImplicitLoopCloseNode,
+		[ProtoEnum]
+		OpenLineEnd = TerminatingNode,
+		[ProtoEnum]
+		Start = 200,
+		[ProtoEnum]
+		StartCurve = 201,
+		[ProtoEnum]
+		Taxipoint = 202,
+		[ProtoEnum]
+		CornerSmooth = 203,
+		[ProtoEnum]
+		CornerMedium = 204
 	}
 }

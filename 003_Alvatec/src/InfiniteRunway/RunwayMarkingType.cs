@@ -26,6 +26,17 @@ namespace Alvatec.InfiniteRunway
 		NonPrecisionApproachUK = 4,
 		/// <summary> Precision Approach UK Runway Markings. </summary>
 		[ProtoEnum]
-		PrecisionApproachUK = 5
+		PrecisionApproachUK = 5,
+		/// <summary>The scenery editor's names for the same kinds.</summary>
+		[ProtoEnum]
+		NonPrecision = NonPrecisionApproach,
+		[ProtoEnum]
+		PrecisionNonInstrument = NonPrecisionApproach,
+		[ProtoEnum]
+		Precision = PrecisionApproach,
+		[ProtoEnum]
+		UkNonPrecision = NonPrecisionApproachUK,
+		[ProtoEnum]
+		UkPrecision = PrecisionApproachUK
     }
 }

@@ -17,5 +17,7 @@ namespace Alvatec.InfiniteRunway
 		/// <summary>Concrete.</summary>
 		[ProtoEnum]
 		Concrete = 2,
+		[ProtoEnum]
+		None = NoSurface,
     }
 }

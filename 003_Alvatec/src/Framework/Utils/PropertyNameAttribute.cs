@@ -26,10 +26,7 @@ namespace Alvatec.Framework.Utils {
 		/// <summary>
 		/// Shorthand that places the property in the "General" category with default warnings.
 		/// </summary>
-		public PropertyNameAttribute(string name, string description, int index) : this(name, description, index, "General") {
-		}
-
-		public PropertyNameAttribute(string name, string description = "") : this(name, description, 0) {
+		public PropertyNameAttribute(string name, string description = "", int group = 0) : this(name, description, group, "General") {
 		}
 
 		public string Name

@@ -1,6 +1,6 @@
 using System;
 using Alvatec.Framework;
-using Alvatec.Framework.VectorLayer;
+using static Alvatec.Framework.VectorLayer;
 using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

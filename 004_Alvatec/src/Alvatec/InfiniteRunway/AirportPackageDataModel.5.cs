@@ -4,12 +4,10 @@ using Alvatec.Framework;
 using System.Linq;
 using GeoJSON.Net.Feature;
 using GeoJSON.Net.Geometry;
-using OpenTK;
 using Alvatec.InfiniteRunway.Core;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
 using System.Linq.Expressions;
-using Alvatec.InfiniteRunway.Authoring;
 
 namespace Alvatec.InfiniteRunway
 {

@@ -1,5 +1,4 @@
 using Alvatec.Framework;
-using Alvatec.InfiniteRunway.Aircraft;
 using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -11,7 +10,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
-using static Alvatec.InfiniteRunway.Core.ApplicationState;
 
 namespace Alvatec.InfiniteRunway
 {

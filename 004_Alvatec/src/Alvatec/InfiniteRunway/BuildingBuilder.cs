@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using Alvatec.Framework;
 using Alvatec.Framework.Utils;
-using Alvatec.Simulator;
 using LibTessDotNet;
 
 namespace Alvatec.InfiniteRunway

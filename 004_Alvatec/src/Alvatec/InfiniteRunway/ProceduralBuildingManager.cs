@@ -3,11 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 
-using Android.Content;
-using Android.OS;
-using Android.Views;
-using Android.Widget;
-
 using Microsoft.Xna.Framework.Graphics;
 using Alvatec.Framework;
 

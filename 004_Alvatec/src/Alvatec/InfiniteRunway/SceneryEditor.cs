@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Alvatec.Framework;
-using Alvatec.Framework.VectorLayer;
+using static Alvatec.Framework.VectorLayer;
 using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,11 +1,7 @@
 using Alvatec.Framework;
 using Alvatec.Framework.Utils;
-using Android.Util;
 
 using static System.Collections.Specialized.BitVector32;
-using Java.Nio;
-using static Android.Content.ClipData;
-using static Android.InputMethodServices.InputMethodService;
 
 namespace Alvatec.InfiniteRunway
 {

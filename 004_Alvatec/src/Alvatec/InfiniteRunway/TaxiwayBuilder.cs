@@ -8,8 +8,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Alvatec.Framework;
 
 using Vector3 = Microsoft.Xna.Framework.Vector3;
-using Coordinate = Alvatec.InfiniteRunway.Core.Coordinate;
-using PathNode = Alvatec.InfiniteRunway.Core.PathNode<Alvatec.InfiniteRunway.Core.Coordinate>;
+using Coordinate = Alvatec.InfiniteRunway.Coordinate;
+using PathNode = Alvatec.InfiniteRunway.PathNode<Alvatec.InfiniteRunway.Coordinate>;
 
 namespace Alvatec.InfiniteRunway
 {

@@ -266,7 +266,7 @@ namespace Alvatec.InfiniteRunway
                                 for (uint k = commandOffset; k < commandOffset + commandCount; k++)
                                 {
                                     var command = layer.Commands[k];
-                                    if (command == VectorLayer.CommandType.Close) // close path command
+                                    if (command == VectorLayer.CommandType.ClosePath) // close path command
                                     {
                                         // A polygon needs at least three points; shorter paths are
                                         // dropped.

@@ -167,7 +167,7 @@ namespace Alvatec.InfiniteRunway
                 {
                     // Close commands have no vertex and do not advance the vertex index. Every
                     // other command uses one X,Y pair.
-                    if (layer.Commands[(int)k] == VectorLayer.CommandType.Close)
+                    if (layer.Commands[(int)k] == VectorLayer.CommandType.ClosePath)
                     {
                         continue;
                     }

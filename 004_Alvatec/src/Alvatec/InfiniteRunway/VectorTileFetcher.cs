@@ -155,7 +155,7 @@ namespace Alvatec.InfiniteRunway
                 outputMemoryStreamPool.Add(new MemoryStream());
             }
             
-            tileCache = new TileCache<VectorTile>(cacheCapacity);
+            tileCache = new TileCache<VectorTile>(cacheCapacity, 1);
         }
         /// <summary>
         /// Fetch tile data for the specified key.
@@ -236,8 +236,8 @@ namespace Alvatec.InfiniteRunway
                 // each use.
                 stream.Seek(0, SeekOrigin.Begin);
                 stream.SetLength(0);
-                var responseCode = tileSource.Load(tileSet, tileKey, stream, ref readLength);
-                if (responseCode == TileSourceResponseCode.OK)
+                var responseCode = tileSource.Load(tileSet, tileKey, stream, out readLength);
+                if (responseCode == TileSourceResponseCode.Ok)
                 {
                     if (readLength > 0)
                     {
@@ -270,7 +270,7 @@ namespace Alvatec.InfiniteRunway
                             // Data is corrupted
                             stream.Seek(0, SeekOrigin.Begin);
                             stream.SetLength(0);
-                            if (tileSource.Load(tileSet, tileKey, stream, ref readLength, true) == TileSourceResponseCode.OK && readLength > 0)
+                            if (tileSource.Load(tileSet, tileKey, stream, out readLength, true) == TileSourceResponseCode.Ok && readLength > 0)
                             {
                                 stream.Seek(0, SeekOrigin.Begin);
                                 int decompressedLength = ReadInt(stream);
@@ -293,7 +293,7 @@ namespace Alvatec.InfiniteRunway
                     SystemStatusService.Instance.SetSystemStatus(SystemStatusType.TileServer, SystemStatus.OK);
                     return found;
                 }
-                else if (responseCode == TileSourceResponseCode.DiskFull)
+                else if (responseCode == TileSourceResponseCode.DiskException)
                 {
                     SystemStatusService.Instance.SetSystemStatus(SystemStatusType.TileServer, SystemStatus.Error, ErrorManager.TileSystemDiskFull);
                     return false;
