@@ -516,6 +516,8 @@ namespace Alvatec.InfiniteRunway
         [ProtoMember(2)]
         public float Altitude { get; set; }
 
+        public float Elevation { get { return Altitude; } }
+
         #endregion
 
         #region Name

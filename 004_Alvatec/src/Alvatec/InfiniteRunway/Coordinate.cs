@@ -75,6 +75,19 @@ namespace Alvatec.InfiniteRunway
 
 		public double LongitudeRad { get { return Alvatec.Framework.MathHelperD.ToRadians(Longitude); } }
 
+		public static Coordinate FromRad(double latitudeRad, double longitudeRad)
+		{
+			return new Coordinate(Alvatec.Framework.MathHelperD.ToDegrees(longitudeRad), Alvatec.Framework.MathHelperD.ToDegrees(latitudeRad));
+		}
+
+		/// <summary>
+		/// Great-circle distance in meters.
+		/// </summary>
+		public static double Distance(Coordinate a, Coordinate b)
+		{
+			return Alvatec.Framework.Geodesy.Distance(Alvatec.Framework.Ellipsoid.Default, a.LatitudeRad, a.LongitudeRad, b.LatitudeRad, b.LongitudeRad);
+		}
+
 		public Vector3 ToVector3()
 		{
 			// The float cast drops precision, so a Vector3 round trip may not compare equal.
