@@ -254,5 +254,30 @@ namespace Alvatec.Framework
 				}
 			}
 		}
+
+		public static string SerializeJsonDataContract<T>(T data)
+		{
+			return SerializeJson(data);
+		}
+
+		public static T DeserializeJsonDataContract<T>(string jsonData)
+		{
+			return DeserializeJson<T>(jsonData);
+		}
+
+		public static T DeserializeJsonFromStreamDataContract<T>(Stream stream)
+		{
+			return (T)new DataContractJsonSerializer(typeof(T)).ReadObject(stream);
+		}
+
+		public static void SerializeJsonToFile<T>(string filename, T data)
+		{
+			File.WriteAllText(filename, SerializeJson(data));
+		}
+
+		public static T DeserializeJsonFromFile<T>(string filename)
+		{
+			return DeserializeJson<T>(File.ReadAllText(filename));
+		}
 	}
 }
