@@ -57,6 +57,10 @@ namespace Alvatec.InfiniteRunway
 		public static bool LiveMode { set => _liveMode = value; }
 		public static bool ControllerMode { set => _controllerMode = value; }
 		public static bool ReplayMode { get => _playbackMode; internal set => _playbackMode = value ; }
+		/// <summary>
+		/// Set while the scenery editor is open: airports then keep each object's GeoJSON feature for saving.
+		/// </summary>
+		public static bool SceneryEditor { get; set; }
 
 		[ProtoContract]
 		public class ProductsData

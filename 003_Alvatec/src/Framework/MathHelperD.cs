@@ -141,7 +141,7 @@ namespace Alvatec.Framework
             return Lerp(value1, value2, result);
         }
 
-        public static double ToDegrees(double radians)
+        public static double ToDegrees(this double radians)
         {
             // Factor = 180 / pi
             return radians * 57.295779513082320876798154814105;

@@ -37,5 +37,18 @@ namespace Alvatec.Framework
 
 	        return null;
 		}
+
+		/// <summary>
+		/// Index of the first bone with that name, or -1.
+		/// </summary>
+		public static int FindBone(Model model, string name, bool ignoreCase)
+		{
+			for (int boneIndex = 0; boneIndex < model.Bones.Count; boneIndex++)
+			{
+				if (string.Equals(model.Bones[boneIndex].Name, name, ignoreCase ? System.StringComparison.OrdinalIgnoreCase : System.StringComparison.Ordinal)) return boneIndex;
+			}
+
+			return -1;
+		}
     }
 }

@@ -279,5 +279,10 @@ namespace Alvatec.Framework
 		{
 			return DeserializeJson<T>(File.ReadAllText(filename));
 		}
+
+		public static void SerializeJsonToFile_NewtonSoft<T>(string filename, T data)
+		{
+			File.WriteAllText(filename, Newtonsoft.Json.JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.Indented));
+		}
 	}
 }

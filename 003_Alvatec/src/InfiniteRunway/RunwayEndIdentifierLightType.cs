@@ -16,6 +16,8 @@ namespace Alvatec.InfiniteRunway
 		OmniDirectional = 1,
 		/// <summary> Uni-Directional Runway EndLight Type </summary>
 		[ProtoEnum]
-		UniDirectional = 2
+		UniDirectional = 2,
+		[ProtoEnum]
+		Flashing = 3
     }
 }

@@ -35,6 +35,9 @@ namespace Alvatec.InfiniteRunway
 		Snow = 14,
 		/// <summary>Transparent.</summary>
 		[ProtoEnum]
-		Transparent = 15
+		Transparent = 15,
+		/// <summary>Dirty asphalt, its texture repeated twenty times closer.</summary>
+		[ProtoEnum]
+		Asphalt_Asp_Dirty = 20
     }
 }

@@ -49,7 +49,13 @@ namespace Alvatec.InfiniteRunway
         [ProtoEnum] [PropertyGrid(false, "Hold Lights")] HoldLights = 103,
         [ProtoEnum] [PropertyGrid(false, "Pulsating Amber Lights")] PuslatingAmberLights = 104,
         [ProtoEnum] [PropertyGrid(false, "Runway Safety Zone Centerline Lights")] RunwaySafetyZoneCenterlineLights = 105,
-        [ProtoEnum] [PropertyGrid(false, "Critical Zone Lights")] CritizalZoneLights = 106       
+        [ProtoEnum] [PropertyGrid(false, "Critical Zone Lights")] CritizalZoneLights = 106,
+        [ProtoEnum] Centerline = TaxiwayCenterlineLights,
+        [ProtoEnum] Taxiway_Lights = TaxiwayEdgeLights,
+        [ProtoEnum] Centerline_Orange = RunwaySafetyZoneCenterlineLights,
+        [ProtoEnum] LeadOff = 200,
+        [ProtoEnum] LeadOn = 201,
+        [ProtoEnum] LeadOn_with_CenterLine = 202
     }
 
     /// <summary>

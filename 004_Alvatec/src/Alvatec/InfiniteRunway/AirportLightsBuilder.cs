@@ -287,6 +287,36 @@ namespace Alvatec.InfiniteRunway
             feature.commandCount++;
         }
 
+        private ref Feature AddNewFeature()
+        {
+            features.EnsureCapacity(features.count + 1, true);
+            ref Feature feature = ref features.array[features.count++];
+            feature.Reset();
+            return ref feature;
+        }
+
+        /// <summary>
+        /// A row of count lights from one point to the other (one light when they are the same) at
+        /// the airport's elevation, shining toward direction (degrees true) unless they face the camera.
+        /// </summary>
+        private ref Feature DrawLightVector(AirportDefinition airport, ref Coordinate from, ref Coordinate to, int count, Color color, float direction, bool faceCamera = false, float scale = 1.0f, bool bidirectional = false, ushort[] blinkPattern = null)
+        {
+            ref Feature feature = ref AddNewFeature();
+            AddNewCommand(ref feature, CommandType.Marker, (float)from.Longitude, (float)from.Latitude);
+            AddNewCommand(ref feature, CommandType.Outline, (float)to.Longitude, (float)to.Latitude);
+            feature.elevation = (float)FlightSimUtils.ConvertFeetToMeters(airport.ElevationInFeet);
+            feature.lightCount = count;
+            feature.color = color;
+            feature.currentDirection = direction;
+            feature.scale = scale;
+            feature.blinkPattern = blinkPattern;
+            if (faceCamera)
+                SetOptionFaceCamera(ref feature.options);
+            if (bidirectional)
+                SetOptionBidirectional(ref feature.options);
+            return ref feature;
+        }
+
         private void DrawTaxiwayLights(AirportDefinition airport, SceneryManagerTaxiwayLine itemInfo)
         {
             float distance = 0.0f;
@@ -395,7 +425,7 @@ namespace Alvatec.InfiniteRunway
                 Coordinate position = end.Location;
                 // Each end point is moved inward by its displaced threshold along its own heading,
                 // so the lights start at the landing threshold.
-                Datum.Wgs84.RhumbDestination(ref position, end.Heading, end.DisplacedThreshold, ref coordinates[i]);
+                Datum.Wgs84.RhumbDestination(ref position, end.Heading, end.DisplacedThreshold, out coordinates[i]);
             }
 
             float sidebarOffset = runway.Width * 0.5f;
@@ -424,8 +454,8 @@ namespace Alvatec.InfiniteRunway
                 if (runwayEnd.REILType != RunwayEndIdentifierLightType.None)
                 {
                     // Render the runway end identifier lights (REIL)
-                    Datum.Wgs84.RhumbDestination(ref position, rightHeading, runwayThresholdSideBarOffset, ref outer);
-                    Datum.Wgs84.RhumbDestination(ref position, leftHeading, runwayThresholdSideBarOffset, ref inner);
+                    Datum.Wgs84.RhumbDestination(ref position, rightHeading, runwayThresholdSideBarOffset, out outer);
+                    Datum.Wgs84.RhumbDestination(ref position, leftHeading, runwayThresholdSideBarOffset, out inner);
 
                     DrawLightVector(airport, ref outer, ref inner, 2,
                         runwayEndLightWhite,
@@ -439,14 +469,14 @@ namespace Alvatec.InfiniteRunway
                 if (runway.HasEdgeLights)
                 {
                     // Runway Edge lights
-                    Datum.Wgs84.RhumbDestination(ref position, rightHeading, runwayEndSideBarOffset, ref outer);
-                    Datum.Wgs84.RhumbDestination(ref position2, rightHeading, runwayEndSideBarOffset, ref inner);
+                    Datum.Wgs84.RhumbDestination(ref position, rightHeading, runwayEndSideBarOffset, out outer);
+                    Datum.Wgs84.RhumbDestination(ref position2, rightHeading, runwayEndSideBarOffset, out inner);
 
                     DrawLightVector(airport, ref outer, ref inner, (int)(remainder / 61.0f), runwayEndLightWhite, runwayEnd.Heading).runway = runway.HighEnd.Identifier;
 
                     // Runway end (red) and threshold (green) lights across the runway
-                    Datum.Wgs84.RhumbDestination(ref position, rightHeading, sidebarOffset, ref outer);
-                    Datum.Wgs84.RhumbDestination(ref position, leftHeading, sidebarOffset, ref inner);
+                    Datum.Wgs84.RhumbDestination(ref position, rightHeading, sidebarOffset, out outer);
+                    Datum.Wgs84.RhumbDestination(ref position, leftHeading, sidebarOffset, out inner);
 
                     DrawLightVector(airport, ref outer, ref inner, 8, runwayEndLightRed, runwayEnd.Heading, false, 1.0f).runway = runway.HighEnd.Identifier;
 
@@ -499,15 +529,15 @@ namespace Alvatec.InfiniteRunway
             Coordinate to = default;
             // 305 m is about 1000 ft and 610 m about 2000 ft, the zone boundaries in the comment
             // above.
-            Datum.Wgs84.RhumbDestination(ref point1, direction, 305.0, ref to);
+            Datum.Wgs84.RhumbDestination(ref point1, direction, 305.0, out to);
             DrawLightVector(airport, ref from, ref to, 10, runwayEndLightRed, direction, false, 1.0f).runway = id;
             from = to;
-            Datum.Wgs84.RhumbDestination(ref to, direction, 610.0, ref to);
+            Datum.Wgs84.RhumbDestination(ref to, direction, 610.0, out to);
             DrawLightVector(airport, ref from, ref to, 20, runwayEndLightRed, direction, false, 1.0f).runway = id;
             // The white row is moved back 7.5 m so it sits between the red lights of the
             // alternating zone.
-            Datum.Wgs84.RhumbDestination(ref from, direction - 180.0f, 7.5, ref from);
-            Datum.Wgs84.RhumbDestination(ref to, direction - 180.0f, 7.5, ref to);
+            Datum.Wgs84.RhumbDestination(ref from, direction - 180.0f, 7.5, out from);
+            Datum.Wgs84.RhumbDestination(ref to, direction - 180.0f, 7.5, out to);
             DrawLightVector(airport, ref from, ref to, 20, runwayEndLightWhite, direction, false, 1.0f).runway = id;
             from = to;
             to = point2;
@@ -529,14 +559,14 @@ namespace Alvatec.InfiniteRunway
             totalTime += (uint)(dt * 1000.0f);
 
             MatrixD world = default;
-            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, airportLocation.LatitudeRad, airportLocation.LongitudeRad, 0.0, 0.0, 0.0, 0.0, ref world);
+            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, airportLocation.LatitudeRad, airportLocation.LongitudeRad, 0.0, 0.0, 0.0, 0.0, out world);
 
             MatrixD inverted = default;
-            MatrixD.Invert(ref world, ref inverted);
+            MatrixD.Invert(ref world, out inverted);
 
             Matrix projection;
             projection = default(Matrix);
-            inverted.ToMatrix(ref projection);
+            inverted.ToMatrix(out projection);
 
             var shading = InfiniteRunwayCore.Instance.ShadingData;
 
@@ -1283,7 +1313,7 @@ namespace Alvatec.InfiniteRunway
                     BufferType = BufferType.UserBuffer,
                     PrimitiveIndex = -1
                 };
-                worldD.ToMatrix(ref elementCalls.meshToWorldMatrices[elementIndex]);
+                worldD.ToMatrix(out elementCalls.meshToWorldMatrices[elementIndex]);
                 position.ToVector3(ref elementCalls.positions[elementIndex]);
             }
         }

@@ -424,7 +424,7 @@ namespace Alvatec.InfiniteRunway
 
                                         for (int i = 0; i < list.Count; i++)
                                         {
-                                            Geodesy.LatLonToWorld(Alvatec.Framework.Ellipsoid.Default, MathHelperD.ToRadians(list[i].Latitude), MathHelperD.ToRadians(list[i].Longitude), this.AirportElevation, ref nToC, ref eToC);
+                                            Geodesy.LatLonToWorld(Alvatec.Framework.Ellipsoid.Default, MathHelperD.ToRadians(list[i].Latitude), MathHelperD.ToRadians(list[i].Longitude), this.AirportElevation, out nToC, out eToC);
 
                                             PathNode<Coordinate> pathNode = new PathNode<Coordinate>()
                                             {

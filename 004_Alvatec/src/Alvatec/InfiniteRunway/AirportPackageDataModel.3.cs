@@ -928,9 +928,9 @@ namespace Alvatec.InfiniteRunway
         {
             // Create runway pavement
             Vector3D highEnd = new Vector3D();
-            Geodesy.LatLonToNormal(highEnd, MathHelperD.ToRadians(runway.HighEnd.Location.Latitude), MathHelperD.ToRadians(runway.HighEnd.Location.Longitude));
+            Geodesy.LatLonToNormal(MathHelperD.ToRadians(runway.HighEnd.Location.Latitude), MathHelperD.ToRadians(runway.HighEnd.Location.Longitude), out highEnd);
             Vector3D lowEnd = new Vector3D();
-            Geodesy.LatLonToNormal(lowEnd, MathHelperD.ToRadians(runway.LowEnd.Location.Latitude), MathHelperD.ToRadians(runway.LowEnd.Location.Longitude));
+            Geodesy.LatLonToNormal(MathHelperD.ToRadians(runway.LowEnd.Location.Latitude), MathHelperD.ToRadians(runway.LowEnd.Location.Longitude), out lowEnd);
 
             // Both displacements use the high end's heading, so one axis is used for the whole
             // runway.
@@ -940,12 +940,12 @@ namespace Alvatec.InfiniteRunway
             // P2 is reused for both ends. The high end is moved by its overrun along heading plus
             // π, and the low end by its overrun along heading, so the two ends move in opposite
             // directions.
-            Geodesy.Destination(Ellipsoid.Default, highEnd, runway.HighEnd.Overrun, heading + MathHelperD.PI, P2);
+            Geodesy.Destination(Ellipsoid.Default, highEnd, runway.HighEnd.Overrun, heading + MathHelperD.PI, out P2);
             double lat1, lon1;
-            Geodesy.NormalToLatLon(P2, out lat1, out lon1);
-            Geodesy.Destination(Ellipsoid.Default, lowEnd, runway.LowEnd.Overrun, heading, P2);
+            Geodesy.NormalToLatLon(ref P2, out lat1, out lon1);
+            Geodesy.Destination(Ellipsoid.Default, lowEnd, runway.LowEnd.Overrun, heading, out P2);
             double lat4, lon4;
-            Geodesy.NormalToLatLon(P2, out lat4, out lon4);
+            Geodesy.NormalToLatLon(ref P2, out lat4, out lon4);
 
             var pathNodeList = new List<PathNode<Coordinate>>();
             pathNodeList.Add(new PathNode<Coordinate>() { Location = new Coordinate(MathHelperD.ToDegrees(lat1), MathHelperD.ToDegrees(lon1)) });

@@ -160,7 +160,7 @@ namespace Alvatec.InfiniteRunway
 						Alvatec.Framework.Geodesy.WorldToLatLon(
 							Alvatec.Framework.Ellipsoid.Default,
 							ref transformedPositon,
-							ref latitude, ref longitude, ref altitude);
+							out latitude, out longitude, out altitude);
 						positionsLine.Add(new Position(latitude.ToDegrees(), longitude.ToDegrees()));
 					}
 
@@ -261,7 +261,7 @@ namespace Alvatec.InfiniteRunway
 							Alvatec.Framework.Geodesy.WorldToLatLon(
 								Alvatec.Framework.Ellipsoid.Default,
 								ref transformedPositon,
-								ref latitude, ref longitude, ref altitude);
+								out latitude, out longitude, out altitude);
 
 							positions.Add(new Position(latitude.ToDegrees(), longitude.ToDegrees()));
 						}

@@ -49,7 +49,7 @@ namespace Alvatec.InfiniteRunway
                 MatrixD m = MatrixD.Identity;
                 // Definition elevation is in feet and is converted here, while the property
                 // elevation below is already passed through as metres.
-                Geodesy.LatLonToTagentFrame(Ellipsoid.Default, MathHelperD.ToRadians(airport.Definition.Location.Latitude), MathHelperD.ToRadians(airport.Definition.Location.Longitude), FlightSimUtils.ConvertFeetToMeters(airport.Definition.ElevationInFeet), 0, 0, 0, ref m);
+                Geodesy.LatLonToTagentFrame(Ellipsoid.Default, MathHelperD.ToRadians(airport.Definition.Location.Latitude), MathHelperD.ToRadians(airport.Definition.Location.Longitude), FlightSimUtils.ConvertFeetToMeters(airport.Definition.ElevationInFeet), 0, 0, 0, out m);
                 buildingManager.ReferenceTangentFrame = m;
             }
             else if (AirportProperties != null)
@@ -57,7 +57,7 @@ namespace Alvatec.InfiniteRunway
                 if(AirportProperties != null)
                 {
                     MatrixD m = MatrixD.Identity;
-                    Geodesy.LatLonToTagentFrame(Ellipsoid.Default, MathHelperD.ToRadians(AirportProperties.Latitude), MathHelperD.ToRadians(AirportProperties.Longitude), AirportProperties.Elevation, 0, 0, 0, ref m);
+                    Geodesy.LatLonToTagentFrame(Ellipsoid.Default, MathHelperD.ToRadians(AirportProperties.Latitude), MathHelperD.ToRadians(AirportProperties.Longitude), AirportProperties.Elevation, 0, 0, 0, out m);
                     buildingManager.ReferenceTangentFrame = m;
                 }
             }

@@ -687,8 +687,8 @@ namespace Alvatec.InfiniteRunway
                     int counter = 0;
                     foreach (var edge in path.Edges)
                     {
-                        Geodesy.LatLonToWorld(Ellipsoid.Default, edge.Start.Position.LatitudeRad, edge.Start.Position.LongitudeRad, elevation, out wp1);
-                        Geodesy.LatLonToWorld(Ellipsoid.Default, edge.End.Position.LatitudeRad, edge.End.Position.LongitudeRad, elevation, out wp2);
+                        Geodesy.LatLonToWorld(Ellipsoid.Default, edge.Start.Position.LatitudeRad, edge.Start.Position.LongitudeRad, elevation, out wp1, out _);
+                        Geodesy.LatLonToWorld(Ellipsoid.Default, edge.End.Position.LatitudeRad, edge.End.Position.LongitudeRad, elevation, out wp2, out _);
 
                         double distance = Geodesy.Distance(Ellipsoid.Default, edge.Start.Position.LatitudeRad, edge.Start.Position.LongitudeRad, edge.End.Position.LatitudeRad, edge.End.Position.LongitudeRad);
 

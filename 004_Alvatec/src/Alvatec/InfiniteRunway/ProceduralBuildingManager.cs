@@ -366,7 +366,7 @@ namespace Alvatec.InfiniteRunway
                 // The old pavement builder is disposed even when pavements are hidden; Render
                 // still calls Draw on it in that case.
                 pavementBuilder?.Dispose();
-                if (SceneryEditor.ShowPavements == PaintCategoryHelper.ViewState.All)
+                if (SceneryEditor.ShowPavements == SceneryEditor.ShowMode.On)
                 {
                     pavementBuilder = new TaxiwayBuilder();
                     pavementBuilder.Begin();

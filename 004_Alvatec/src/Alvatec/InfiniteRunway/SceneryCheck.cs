@@ -365,7 +365,7 @@ namespace Alvatec.InfiniteRunway
                     var start = thisEnd.Location;
 
                     // A zero-distance rhumb move copies each end location into runwayPosition.
-                    Datum.Wgs84.RhumbDestination(ref start, thisEnd.Heading, 0, ref runwayPosition[y]);
+                    Datum.Wgs84.RhumbDestination(ref start, thisEnd.Heading, 0, out runwayPosition[y]);
                 }
 
 
@@ -385,9 +385,9 @@ namespace Alvatec.InfiniteRunway
                     Coordinate originLeft = new Coordinate();
                     Coordinate originRight = new Coordinate();
 
-                    Datum.Wgs84.RhumbDestination(ref thisCoordinate, hdgOpp, width, ref originLeft);
+                    Datum.Wgs84.RhumbDestination(ref thisCoordinate, hdgOpp, width, out originLeft);
 
-                    Datum.Wgs84.RhumbDestination(ref thisCoordinate, hdgNorm, width, ref originRight);
+                    Datum.Wgs84.RhumbDestination(ref thisCoordinate, hdgNorm, width, out originRight);
 
                     // Each end adds its left then right corner. The order is what
                     // PointInCoordinatesPolygon receives as the runway outline.

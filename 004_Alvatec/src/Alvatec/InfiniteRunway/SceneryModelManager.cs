@@ -1197,11 +1197,11 @@ namespace Alvatec.InfiniteRunway
                         {
                             delta.Normalize();
 
-                            Geodesy.NormalToTangentFrame(ref zenith, ref delta, ref worldMatrix);
+                            Geodesy.NormalToTangentFrame(ref zenith, ref delta, out worldMatrix);
                         }
                         else
                         {
-                            Geodesy.NormalToTangentFrame(ref zenith, ref worldMatrix);
+                            Geodesy.NormalToTangentFrame(ref zenith, out worldMatrix);
                         }
 
 

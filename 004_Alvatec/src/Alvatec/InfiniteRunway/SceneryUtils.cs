@@ -177,7 +177,7 @@ namespace Alvatec.InfiniteRunway
                 for (int i = 0; i < positions.Count; i++)
                 {
                     var p = positions[i];
-                    Geodesy.CubefaceToWorld(Ellipsoid.Default, cubeface, p.X, p.Y, altitude, ref bezier3d);
+                    Geodesy.CubefaceToWorld(Ellipsoid.Default, cubeface, p.X, p.Y, altitude, out bezier3d);
                     newCoordinates.Add(bezier3d);
                 }
             }
@@ -433,7 +433,7 @@ namespace Alvatec.InfiniteRunway
                     for (int i = 0; i < list.Count; i++)
                     {
                         var p = list[i];
-                        Geodesy.CubefaceToWorld(Ellipsoid.Default, cubeface, p.X, p.Y, altitude, ref bezier3d);
+                        Geodesy.CubefaceToWorld(Ellipsoid.Default, cubeface, p.X, p.Y, altitude, out bezier3d);
                         list[i] = bezier3d;
                     }
                 }
