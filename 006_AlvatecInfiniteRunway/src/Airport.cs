@@ -26,9 +26,20 @@ namespace Alvatec.InfiniteRunway
 
         public float ElevationInMeters { get; private set; }
 
+        /// <summary>
+        /// The airport's scenery (pavements, markings, buildings, models, lights), once loaded.
+        /// </summary>
+        public AirportPackageDataModel sceneryDataModel;
+
         public Airport(AirportDefinition definition)
         {
             Definition = definition;
+            ElevationInMeters = (float)Core.FlightSimUtils.ConvertFeetToMeters(definition.ElevationInFeet);
+        }
+
+        public SceneryManagerItemBase GetObjectInfo(int id)
+        {
+            return sceneryDataModel.GetObjectInfo(id);
         }
 
         /// <summary>

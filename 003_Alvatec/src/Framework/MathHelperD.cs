@@ -297,7 +297,7 @@ namespace Alvatec.Framework
         /// <param name="point">The point to test</param>
         /// <param name="polygon">The vertices of the polygon</param>
         /// <returns>True if the point is inside the polygon</returns>
-        public static bool PointInPolygon(ref Vector2D point, Vector2D[] polygon)
+        public static bool PointInPolygon(ref Vector2D point, System.Collections.Generic.IList<Vector2D> polygon)
         {
             /*
              * This algorithm uses the Jordan curve theorem, which basically states that 
@@ -311,10 +311,10 @@ namespace Alvatec.Framework
             bool oddNodes = false;
 
             // j starts at the last vertex so that the first edge closes the polygon
-            int j = polygon.Length - 1;
+            int j = polygon.Count - 1;
 
             // increment through how many vertices a polygon has
-            for (int i = 0; i < polygon.Length; i++)
+            for (int i = 0; i < polygon.Count; i++)
             {
                 // Get the x and y coordinates on the polygon
                 double vertexX1 = polygon[i].X;
@@ -356,7 +356,7 @@ namespace Alvatec.Framework
         /// </summary>
         /// <param name="points">Polygon coordinates</param>
         /// <returns>Bounding coordinates</returns>
-        public static RectangleD GetBounds(Vector2D[] points)
+        public static RectangleD GetBounds(System.Collections.Generic.IEnumerable<Vector2D> points)
         {
             // Double.MinValue is the most negative double, so the first point sets all four
             // bounds.

@@ -39,6 +39,15 @@ namespace Alvatec.Framework
         }
 
         /// <summary>
+        /// Names the calling thread, once, so profiles and debuggers can tell worker threads apart.
+        /// </summary>
+        public static void SetCurrentThreadName(string name)
+        {
+            if (System.Threading.Thread.CurrentThread.Name == null)
+                System.Threading.Thread.CurrentThread.Name = name;
+        }
+
+        /// <summary>
         /// Closes the root's timing for the previous frame and reopens it at the same elapsed time.
         /// The first call counts the time since the static constructor ran.
         /// </summary>

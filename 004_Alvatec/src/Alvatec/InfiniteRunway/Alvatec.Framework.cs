@@ -701,6 +701,8 @@ namespace Alvatec.InfiniteRunway {
         Beacon = 13,
         [System.Runtime.Serialization.EnumMemberAttribute()]
         LandingGuidanceLight = 14,
+        Building = PolygonBasedBuilding,
+        BuildingColumn = PolygonBasedBuilding,
     }
 	
 	/// <summary>

@@ -414,7 +414,7 @@ namespace Alvatec.InfiniteRunway
                                 // then returns that entry with its preallocated Vertices array, so
                                 // the loop below fills it without allocating.
                                 bepuTileCache.Write(request.TileKey, null);
-                                bepuTileCache.Read(request.TileKey, outTile);
+                                bepuTileCache.Read(request.TileKey, out outTile);
 
                                 // We transform all the triangles into a localized space computed for this tile, that way the physics mesh can be remotely far from
                                 // the launch point, without loss of precision.
@@ -828,7 +828,7 @@ namespace Alvatec.InfiniteRunway
                                         // preallocated vertex array. See the matching lines in
                                         // StartGroundPhysicsWorker.
                                         bepuTileCache.Write(tileKey, null);
-                                        bepuTileCache.Read(tileKey, outTile);
+                                        bepuTileCache.Read(tileKey, out outTile);
 
                                         // We transform all the triangles into a localized space computed for this tile, that way the physics mesh can be remotely far from
                                         // the launch point, without loss of precision.

@@ -845,7 +845,7 @@ namespace Alvatec.InfiniteRunway
                 // origin.
                 worldMatrix.Translation -= shading.cameraPositionD;
                 var meshToWorldMatrix = new Matrix();
-                worldMatrix.ToMatrix(ref meshToWorldMatrix);
+                worldMatrix.ToMatrix(out meshToWorldMatrix);
 
                 var callIndex = index + i;
                 call.centers[callIndex] = center;
@@ -922,7 +922,7 @@ namespace Alvatec.InfiniteRunway
                 worldMatrix.Translation.ToVector3(ref position);
                 worldMatrix.Translation -= shading.cameraPositionD;
                 var meshToWorldMatrix = new Matrix();
-                worldMatrix.ToMatrix(ref meshToWorldMatrix);
+                worldMatrix.ToMatrix(out meshToWorldMatrix);
 
                 var callIndex = index + i;
                 call.centers[callIndex] = center;
@@ -980,7 +980,7 @@ namespace Alvatec.InfiniteRunway
                 worldMatrix.Translation.ToVector3(ref position);
                 worldMatrix.Translation -= shading.cameraPositionD;
                 var meshToWorldMatrix = new Matrix();
-                worldMatrix.ToMatrix(ref meshToWorldMatrix);
+                worldMatrix.ToMatrix(out meshToWorldMatrix);
 
                 var callIndex = index + i;
                 ref var uberCall = ref calls[callIndex];
