@@ -18,7 +18,15 @@ namespace Alvatec.InfiniteRunway
         [ProtoEnum] D = 4,
         [ProtoEnum] E = 5,
         [ProtoEnum] F = 6,
-        [ProtoEnum] RampSmall = 7
+        [ProtoEnum] RampSmall = 7,
+        [ProtoEnum] Unknown = None,
+        [ProtoEnum] Small = A,
+        [ProtoEnum] Medium = B,
+        [ProtoEnum] Large = C,
+        [ProtoEnum] Heavy = D,
+        [ProtoEnum] VeryHeavy = E,
+        [ProtoEnum] HeavyAirliner = E,
+        [ProtoEnum] Extreme = F
     }
 
     /// <summary>
