@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using Alvatec.Framework;
+using ProtoBuf;
+using Xunit;
+
+namespace InfiniteRunway.Tests
+{
+    public class DatabaseFilesystemTests
+    {
+        [ProtoContract]
+        public class Info
+        {
+            [ProtoMember(1)] public int MinLevel { get; set; }
+            [ProtoMember(2)] public string Name { get; set; }
+        }
+
+        [Fact]
+        public void FilesAndNameTablesWrittenByTheFactoryReadBack()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "db_" + Guid.NewGuid().ToString("N"), "aviation.db");
+            // The reader's type sets up SQLite for the process, the factory's does not.
+            var database = new DatabaseFilesystem();
+            try
+            {
+                using (var factory = new DatabaseFilesystem.DatabaseFactory(path, true))
+                {
+                    factory.AddFile("plain", new Info { MinLevel = 4, Name = "EGLL" });
+                    // Compressed: a 4-byte length, then one LZ4 block.
+                    factory.AddFile("packed", new Info { MinLevel = 7, Name = new string('x', 500) }, true);
+                    factory.AddNameLocationTable("airports", new[] { "KSFO", "EGLL", "LFPG" });
+                }
+
+                using (database)
+                {
+                    database.Open(path);
+                    Info plain = database.ReadFile<Info>("plain");
+                    Assert.Equal(4, plain.MinLevel);
+                    Assert.Equal("EGLL", plain.Name);
+                    Info packed = database.ReadFile<Info>("packed", true);
+                    Assert.Equal(7, packed.MinLevel);
+                    Assert.Equal(500, packed.Name.Length);
+                    // Ids are 0-based row numbers; names match without case.
+                    Assert.Equal(1, database.GetIdForName("airports", "egll"));
+                    Assert.Equal("LFPG", database.GetNameFromId("airports", 2));
+                    Assert.Equal(-1, database.GetIdForName("airports", "KJFK"));
+                }
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(path), true);
+            }
+        }
+    }
+}
