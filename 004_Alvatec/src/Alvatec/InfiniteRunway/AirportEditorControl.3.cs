@@ -1,5 +1,4 @@
 using Alvatec.Framework;
-using Alvatec.Framework.Integration;
 using Alvatec.InfiniteRunway.Core;
 using GeoJSON.Net.Feature;
 using GeoJSON.Net.Geometry;
@@ -22,6 +21,7 @@ namespace Alvatec.InfiniteRunway
 {
     public partial class AirportEditorControl : Grid
     {
+#if false // repeats of fields that AirportEditorControl.cs declares
         private Button texturingButton;
         private FlowLayoutControl rightSideControls;
         public static AirportPackageDataModel SceneryDataModel;
@@ -42,6 +42,7 @@ namespace Alvatec.InfiniteRunway
         private CursorAction cursorAction;
         private List<int> elevationQueryObjectIDs;
         private ContextMenuEx facadeSelectionMenu;
+#endif
 
         private void Instance_Paused(object sender, EventArgs e)
         {

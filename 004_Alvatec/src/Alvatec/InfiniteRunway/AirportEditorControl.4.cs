@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework.Graphics;
 using Alvatec.InfiniteRunway.Core;
-using Alvatec.GUI;
-using Alvatec.InfiniteRunway.ViewModels;
 using Alvatec.Input;
 using Alvatec.InfiniteRunway.UI;
 using PropertyItem = Alvatec.InfiniteRunway.UI.PropertyItem;

@@ -3,26 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 
-using Android.App;
-using Android.Graphics;
-using Alvatec.Framework.Net;
-using Alvatec.Framework.Geojson;
-using Alvatec.RenleLix.API;
-using Alvatec.InfiniteRunway.Buildings;
 using Alvatec.InfiniteRunway.Core;
-using Alvatec.InfiniteRunway.Database;
-using Alvatec.InfiniteRunway.Models;
-using Alvatec.InfiniteRunway.Physics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Color = Microsoft.Xna.Framework.Color;
 using Newtonsoft.Json;
-using Color4 = OpenTK.Graphics.Color4;
 using JsonConverter = System.Text.Json.Serialization.JsonConverter;
 using System.IO.Compression;
 using System.Net.Http;
-using Xamarin.Essentials;
 
 namespace Alvatec.InfiniteRunway
 {

@@ -1,5 +1,3 @@
-using Alvatec.Assets;
-using Alvatec.Default;
 using Alvatec.PRIRETRO;
 
 namespace Alvatec.InfiniteRunway {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Alvatec.Framework;
-using Alvatec.InfiniteRunway.Util;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using static Alvatec.InfiniteRunway.BuildingBuilder;

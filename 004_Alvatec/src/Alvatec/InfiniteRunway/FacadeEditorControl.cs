@@ -1,5 +1,4 @@
-using AirportInfinity;
-using BuildingBuilder;
+using static Alvatec.InfiniteRunway.BuildingBuilder;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Alvatec.Networking;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;

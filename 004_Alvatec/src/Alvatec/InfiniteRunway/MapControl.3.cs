@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Alvatec.Framework;
-using Alvatec.Framework.ApplicationModel;
 using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.Core;
 
 using RenleLix.Cloud.Multiplayer.Shared;
 
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Utilities;
 
 namespace Alvatec.InfiniteRunway
 {

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Graphics;
 using RenleLix.Cloud.Multiplayer.Shared;
-using RenleLix.Cloud.Multiplayer.Shared.Packets.ATC;
 using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.Framework;

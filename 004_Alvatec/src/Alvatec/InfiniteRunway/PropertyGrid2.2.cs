@@ -4,14 +4,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Alvatec.Framework;
-using Alvatec.Framework.Extensions;
 using Alvatec.Framework.Utils;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Alvatec.InfiniteRunway.UI;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.Input;
-using Alvatec.InfiniteRunway.Library;
 using System.ComponentModel;
 
 namespace Alvatec.InfiniteRunway

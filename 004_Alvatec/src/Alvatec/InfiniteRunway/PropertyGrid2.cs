@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Alvatec.Framework.Utils;
-using Alvatec.Framework.UI;
 using Alvatec.InfiniteRunway.UI;
 using Microsoft.Xna.Framework;
-using Alvatec.InfiniteRunway.Inputs;
 
 using Color = Microsoft.Xna.Framework.Color;
 using Rectangle = Microsoft.Xna.Framework.Rectangle;

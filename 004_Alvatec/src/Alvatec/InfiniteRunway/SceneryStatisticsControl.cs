@@ -1,5 +1,3 @@
-using Alvatec.Api.Models;
-using Alvatec.Api.Services;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
