@@ -21,28 +21,6 @@ namespace Alvatec.InfiniteRunway
 {
     public partial class AirportEditorControl : Grid
     {
-#if false // repeats of fields that AirportEditorControl.cs declares
-        private Button texturingButton;
-        private FlowLayoutControl rightSideControls;
-        public static AirportPackageDataModel SceneryDataModel;
-        private GroupFlowLayoutControl modelsFlowControl;
-        public static SelectionInfo CurrentSelectionInfo;
-        private PropertyGrid2 objectPropertyGrid;
-        private Grid rightSection;
-        private Button editorModeButton;
-        private ContextMenuEx itemsListFilterMenu;
-        private float lastLatOffsetValue = 0;
-        private float lastLonOffsetValue = 0;
-        private Planet.ElevationQuery? elevationQuery;
-        private bool holeStart = false;
-        private ContextMenuEx selectionMenu;
-        private FacadeEditorControl facadeEditor;
-        private FacadeAssignmentControl facadeAssignmentControl;
-        private List<ContainerPopupControl> popupControls;
-        private CursorAction cursorAction;
-        private List<int> elevationQueryObjectIDs;
-        private ContextMenuEx facadeSelectionMenu;
-#endif
 
         private void Instance_Paused(object sender, EventArgs e)
         {
