@@ -13,7 +13,7 @@ namespace Alvatec.InfiniteRunway
         /// <summary>
         /// Stays null until the first AddChild, so every loop first checks for null.
         /// </summary>
-        private List<UIControl> children;
+        protected List<UIControl> children;
 
         public List<UIControl> Children
         {

@@ -76,7 +76,7 @@ namespace Alvatec.InfiniteRunway
             };
 
             items.Add(item);
-            children.Add(control);
+            base.AddChild(control);
 
             IsDirty = true;
         }
@@ -96,7 +96,7 @@ namespace Alvatec.InfiniteRunway
             };
 
             items.Add(item);
-            children.Add(control);
+            base.AddChild(control);
             
             IsDirty = true;
         }
@@ -121,6 +121,25 @@ namespace Alvatec.InfiniteRunway
         protected override void OnBoundsChanged()
         {
             IsLayoutDirty = true;
+        }
+
+        public DockLayout Layout { get; set; }
+
+        public void UpdateLayout()
+        {
+            if (Layout != null)
+                Layout.Arrange(this);
+        }
+
+        /// <summary>
+        /// The first control below this grid with the given name and type.
+        /// </summary>
+        public T Get<T>(string name) where T : UIControl
+        {
+            var found = new List<T>();
+            if (Children != null)
+                FindControls<T>(Children, found);
+            return found.FirstOrDefault(c => c.Name == name);
         }
 
         public bool DisableSmartScaling

@@ -6,6 +6,7 @@ using Alvatec.Framework;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Input.Touch;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -29,305 +30,122 @@ namespace Alvatec.InfiniteRunway
 	}
 
 	/// <summary>
-	/// Owns the root controls, turns raw touch and key input into per-frame state, and runs the
-	/// modal dialog chain and drag captures.
+	/// Owns a page's root controls: finds them by name, hands each frame's touches to the controls
+	/// under the finger, draws them, and keeps the modal dialog shown over them.
 	/// </summary>
 	public class UIManager
 	{
-		class InvertedDuplicateKeyComparer<TKey> : IComparer<TKey>
-			where TKey : IComparable
-		{
-			public InvertedDuplicateKeyComparer()
-			{
-			}
-		}
-
 		List<UIControl> rootControls;
-		List<int> activeIDs;
 
-		/// <summary>
-		/// Static so a drag started in one manager instance can still be read when the drag ends;
-		/// keyed by each control's UniqueID.
-		/// </summary>
-		protected static Dictionary<int, UIControl> capturedControls; //Necessary so dragged data can be carried
-		private static UIControl currentModalControl;
+		public static UIManager Instance { get; private set; }
 
 		public static event EventHandler<TouchActionEventArgs> FingerPressed = delegate { };
 		public static event EventHandler<TouchActionEventArgs> FingerMoved = delegate { };
 		public static event EventHandler<TouchActionEventArgs> FingerReleased = delegate { };
 
 		public static event EventHandler ModalDialogChanged = delegate { };
-		public static event EventHandler<OverlayRenderEventArgs> RenderOverlay;
+
 		public List<UIControl> Children
 		{
-			set
-			{
-				this.rootControls = value;
-			}
+			get { return this.rootControls; }
+			set { this.rootControls = value; }
 		}
-		private int renderingIndex;
 
-		private List<UIControl> modalControlList;
-		private List<int> pressedItems;
-
-		private RectangleShape modalDialogBackground;
-		private UIControl currentDialogControl;
+		private static UIControl currentModalControl;
 
 		public static UIControl ModalControl
 		{
-			set
-			{
-				currentModalControl = value;
-			}
+			get { return currentModalControl; }
+			set { currentModalControl = value; }
 		}
 
 		public UIManager()
 		{
-			this.activeIDs = new List<int>();
-			this.pressedItems = new List<int>();
-		}
-
-		public void Initialize()
-		{
-		}
-
-		public void Resize(int width, int height)
-		{
+			this.rootControls = new List<UIControl>();
+			Instance = this;
 		}
 
 		/// <summary>
-		/// Input is gathered before children update so every control sees this frame's set of
-		/// active touch IDs.
+		/// Touches go to the modal dialog alone while one is shown, else to every root.
 		/// </summary>
 		public void Update(float dt, int width, int height)
 		{
-			UpdateInputs(dt);
+			ProcessEvents(TouchLayer.Instance.ListTouchEvents());
 
-			foreach (UIControl child in rootControls)
+			foreach (UIControl child in rootControls.ToArray())
 			{
-				child.Update(dt, width, height);
-			}
-		}
-
-		private void UpdateInputs(float dt)
-		{
-			// activeIDs holds only touches first seen this frame, so it must be emptied before
-			// reading new events.
-			activeIDs.Clear();
-
-			object inputSession = InputManager.Manager.BeginInput();
-
-			while (InputManager.Manager.NextEvent(inputSession, out TouchInput touch))
-			{
-				// Moved events pass even while input is blocked, so a finger already down keeps
-				// being tracked.
-				if (UserInterfaceManager.Manager.AllowInput || touch.State == TouchInputState.Moved)
-				{
-					// A touch enters pressedItems once, on its first Pressed or Moved event, and
-					// only then counts as newly active.
-					if (!pressedItems.Contains(touch.ID) && (touch.State == TouchInputState.Moved || touch.State == TouchInputState.Pressed))
-					{
-						pressedItems.Add(touch.ID);
-						activeIDs.Add(touch.ID);
-					}
-
-					// Released and Cancelled both end a touch; a cancelled touch that is left in
-					// the list would stay pressed forever.
-					if (pressedItems.Contains(touch.ID) && (touch.State == TouchInputState.Released || touch.State == TouchInputState.Cancelled))
-					{
-						pressedItems.Remove(touch.ID);
-					}
-				}
-			}
-
-			InputManager.Manager.EndInput(inputSession);
-
-			inputSession = InputManager.Manager.BeginKeyInput();
-
-			while (InputManager.Manager.NextKeyEvent(inputSession, out KeyEvent keyEvent))
-			{
-				// Either X or Y toggles the performance overlay, and each key press flips it once.
-				if (keyEvent.State == KeyInputState.Pressed && (keyEvent.Key == Keys.X || keyEvent.Key == Keys.Y))
-				{
-					RenderStats.ShowPerfStats = !RenderStats.ShowPerfStats;
-				}
-
-				if (keyEvent.State == KeyInputState.Pressed && keyEvent.Key == Keys.S)
-				{
-					RenderStats.ShowStats = !RenderStats.ShowStats;
-				}
-			}
-
-			InputManager.Manager.EndKeyInput(inputSession);
-		}
-
-		/// <summary>
-		/// Raises finger events for each captured touch, then hands the output queue to every root
-		/// in order and clears idle time when a non-move event arrived.
-		/// </summary>
-		private void ProcessEvents()
-		{
-			object session;
-
-			List<TouchActionEventArgs> events;
-
-			Dictionary<TouchActionEventArgs, UIControl> eventOwners;
-
-			session = InputManager.Manager.BeginCapture();
-
-			TouchActionEventArgs capture = new TouchActionEventArgs();
-
-			var inputChanged = false;
-
-			while (InputManager.Manager.NextCapture(session, ref capture))
-			{
-				if (capture.State == TouchInputState.Pressed)
-				{
-					FingerPressed?.Invoke(this, capture);
-				}
-
-				if (capture.State == TouchInputState.Moved)
-				{
-					FingerMoved?.Invoke(this, capture);
-				}
-
-				if (capture.State == TouchInputState.Released)
-				{
-					FingerReleased?.Invoke(this, capture);
-				}
-
-				// Pure moves do not count as user activity, so hovering or dragging alone never
-				// resets the idle timer.
-				if (capture.State != TouchInputState.Moved)
-				{
-					inputChanged = true;
-				}
-			}
-
-			if (InputManager.Manager.EndCapture(session) && inputChanged)
-			{
-				UserInterfaceManager.Manager.InputReceived = true;
-			}
-
-			var index = 0;
-			var count = rootControls.Count;
-
-			foreach (var root in rootControls)
-			{
-				session = InputManager.Manager.BeginOutput();
-
-				events = new List<TouchActionEventArgs>();
-				eventOwners = new Dictionary<TouchActionEventArgs, UIControl>();
-
-				// SortedList rejects duplicate keys, so the custom comparer is what lets several
-				// events share the same Order value.
-				var orderedEvents = new SortedList<int, TouchActionEventArgs>(new InvertedDuplicateKeyComparer<int>());
-
-				var received = false;
-
-				while (InputManager.Manager.NextOutput(session, out TouchInput touch))
-				{
-					var touchArgs = InputManager.Manager.Find(touch.ID);
-
-					// One touch can produce several output events; each argument object is
-					// dispatched only once per root.
-					if (!events.Contains(touchArgs))
-					{
-						events.Add(touchArgs);
-					}
-
-					if (touch.State != TouchInputState.Moved && touch.State != TouchInputState.Hovering)
-					{
-						received = true;
-					}
-				}
-
-				if (InputManager.Manager.EndOutput(session) && received)
-				{
-					UserInterfaceManager.Manager.InputReceived = true;
-				}
-
-				// When a modal is active, the last root, which is the one drawn on top, is told it
-				// has lost focus.
-				if (index == (count - 1) && currentModalControl != null)
-				{
-					root.LostFocus();
-				}
-
-				int depth = root.GetDepth();
-
-				// Children start one level below the root's own depth, and each nesting level adds
-				// one.
-				DispatchMessages(root.Children, depth + 1, events);
-
-				foreach (TouchActionEventArgs touchEvent in events)
-				{
-					AddEvent(eventOwners, touchEvent, root);
-					orderedEvents.Add(touchEvent.Order, touchEvent);
-				}
-
-				index++;
-			}
-
-			if (UserInterfaceManager.Manager.InputReceived)
-			{
-				UserInterfaceManager.Manager.InputIdleTime = 0;
-				UserInterfaceManager.Manager.InputReceived = false;
+				child.Update(dt);
 			}
 		}
 
 		/// <summary>
-		/// Depth-first walk: a parent receives state and messages before any of its descendants.
+		/// Each touch goes to the controls whose touch area holds it, parent before children. A
+		/// release also goes to the control that saw the press, so it can finish a click.
 		/// </summary>
-		private void DispatchMessages(List<UIControl> Children, int depth, List<TouchActionEventArgs> events)
+		private void ProcessEvents(List<TouchActionEventArgs> events)
 		{
-			foreach (UIControl child in Children)
+			foreach (var touch in events)
 			{
-				child.SetState(this.activeIDs, depth, events);
+				var controls = new List<UIControl>(4);
+				var position = touch.Position;
+				if (currentModalControl != null)
+					GetControlsAtLocation(new List<UIControl>() { currentModalControl }, ref position, controls);
+				else
+					GetControlsAtLocation(rootControls, ref position, controls);
 
-				child.SendMessages(events);
-
-				DispatchMessages(child.Children, depth + 1, events);
+				switch (touch.State)
+				{
+					case TouchLocationState.Pressed:
+						FingerPressed(this, touch);
+						foreach (var control in controls)
+							control.OnFingerPressed(touch);
+						break;
+					case TouchLocationState.Moved:
+						FingerMoved(this, touch);
+						foreach (var control in controls)
+							control.OnFingerMoved(touch);
+						break;
+					case TouchLocationState.Released:
+						FingerReleased(this, touch);
+						foreach (var control in controls)
+							control.OnFingerReleased(touch);
+						break;
+				}
 			}
 		}
 
-		/// <summary>
-		/// Keeps the first owner recorded for an event and ignores later duplicates instead of
-		/// throwing.
-		/// </summary>
-		private void AddEvent(Dictionary<TouchActionEventArgs, UIControl> events, TouchActionEventArgs @event, UIControl child)
-		{
-			if (!events.ContainsKey(@event))
-			{
-				events.Add(@event, child);
-			}
-		}
-
-		/// <summary>
-		/// renderingIndex ends as the index of the last visible root, or -1 when none is visible.
-		/// </summary>
 		public void Render(RenderingContext context)
 		{
-			renderingIndex = -1;
-			for (int i = 0; i < rootControls.Count; i++)
+			foreach (var child in rootControls)
 			{
-				var child = rootControls[i];
-
-				UserInterfaceManager.Manager.RenderingQueue.DetectControlsInside(child);
-
-				if (child.Visibility == Visibility.Visible)
-				{
-					this.renderingIndex = i;
-
-					// Each root draws with the renderer chosen for its type, and the previous
-					// renderer is restored afterwards so later roots are not affected.
-					BaseRenderer previousRenderer = RenderManager.Manager.CurrentRenderer;
-
-					RenderManager.Manager.SetRenderer(child.GetType());
+				if (child.IsVisible)
 					child.Render(context);
-					RenderManager.Manager.SetRenderer(previousRenderer.GetType());
+			}
+		}
+
+		/// <summary>
+		/// The first control with this name, searching every root depth-first.
+		/// </summary>
+		public UIControl FindControl(string name)
+		{
+			return FindControl(rootControls, name);
+		}
+
+		private static UIControl FindControl(IEnumerable<UIControl> controls, string name)
+		{
+			foreach (var control in controls)
+			{
+				if (control.Name == name)
+					return control;
+				var container = control as ContainerControl;
+				if (container != null && container.Children != null)
+				{
+					var found = FindControl(container.Children, name);
+					if (found != null)
+						return found;
 				}
 			}
+			return null;
 		}
 
 		internal void AddChild(UIControl control)
@@ -340,39 +158,23 @@ namespace Alvatec.InfiniteRunway
 			rootControls.Remove(control);
 		}
 
-		internal void UpdateLayout()
+		public void AddPage(PageBase page)
 		{
-			foreach (UIControl item in rootControls)
-			{
-				UpdateLayout(item);
-			}
-		}
-
-		private void UpdateLayout(UIControl item)
-		{
-			item.UpdateLayout();
-			foreach (UIControl child in item.Children)
-			{
-				UpdateLayout(child);
-			}
+			WindowContainer.Instance.Navigate(page);
 		}
 
 		/// <summary>
-		/// Walks the list backwards so unloading assets cannot shift entries that have not been
-		/// visited yet.
+		/// Only the page on top can leave; a page further down stays.
 		/// </summary>
-		internal void Dispose()
+		public void RemovePage(PageBase page)
 		{
-			List<string> textureAssets = AssetManager.Manager.GetContainedAssetsThatContain(ApplicationInfo.AssetTypes.Texture);
+			if (WindowContainer.Instance.CurrentPage == page)
+				WindowContainer.Instance.GoBack();
+		}
 
-			for (int i = textureAssets.Count - 1; i >= 0; i--)
-			{
-				ArrayElement asset = AssetManager.Manager.GetAsset(textureAssets[i]);
-
-				AssetManager.Manager.UnloadAsset(asset);
-			}
-
-			AssetManager.Manager.UnloadFile(ApplicationInfo.AssetFile);
+		public void PopCurrentPage()
+		{
+			WindowContainer.Instance.GoBack();
 		}
 
 		/// <summary>
@@ -381,41 +183,24 @@ namespace Alvatec.InfiniteRunway
 		/// </summary>
 		internal void ShowDialog(ContainerControl control)
 		{
-			InputManager.Manager.ClearTouchInputs();
-
-			UIManager.ModalControl = control;
-
-			currentModalControl.IsHitTestVisible = true;
-
-			SetModal(currentModalControl);
-
-			// Only the first dialog in the chain turns on the dimming background; later dialogs
-			// reuse it.
-			if (control == modalControlList[0])
-			{
-				modalDialogBackground.IsHitTestVisible = true;
-				modalDialogBackground.Visibility = Visibility.Visible;
-			}
+			foreach (var touch in TouchLayer.Instance.ListTouchEvents())
+				TouchLayer.Instance.ReleaseTouchEvent(touch);
+			SetModal(control);
 		}
 
 		/// <summary>
-		/// At most one dialog sits in rootControls at a time; the previous one is removed and
-		/// hidden before the new one is added.
+		/// At most one dialog sits in rootControls at a time; the previous one is removed before
+		/// the new one is added.
 		/// </summary>
 		internal void SetModal(UIControl control)
 		{
-			if (currentDialogControl != null)
-			{
-				rootControls.Remove(currentDialogControl);
-				currentDialogControl.Visibility = Visibility.Hidden;
-			}
+			if (currentModalControl != null)
+				rootControls.Remove(currentModalControl);
 
-			currentDialogControl = control;
+			currentModalControl = control;
 
-			if (!rootControls.Contains(currentDialogControl))
-			{
-				rootControls.Add(currentDialogControl);
-			}
+			if (control != null && !rootControls.Contains(control))
+				rootControls.Add(control);
 
 			ModalDialogChanged?.Invoke(this, null);
 		}
@@ -423,113 +208,33 @@ namespace Alvatec.InfiniteRunway
 		internal void ResetModal()
 		{
 			if (currentModalControl == null)
-			{
 				return;
-			}
-
-			modalDialogBackground.Visibility = Visibility.Visible;
-
-			currentModalControl.IsHitTestVisible = false;
-			UIManager.ModalControl = null;
 			CloseDialog();
 		}
 
-		/// <summary>
-		/// Moves to the next dialog in modalControlList, or wraps to the first. The background is
-		/// hidden only when the first dialog was the one closing.
-		/// </summary>
 		internal void CloseDialog()
 		{
-			int currentIndex = modalControlList.IndexOf(currentDialogControl);
-
-			if (currentIndex < modalControlList.Count - 1)
-			{
-				SetModal(modalControlList[currentIndex + 1]);
-			}
-			else
-			{
-				SetModal(modalControlList[0]);
-
-				if (currentIndex == 0)
-				{
-					modalDialogBackground.IsHitTestVisible = false;
-					modalDialogBackground.Visibility = Visibility.Hidden;
-				}
-			}
-		}
-
-		private object draggedObject;
-
-		public object DraggedObject { set { draggedObject = value; } }
-		public Vector2 DragPosition { set { } }
-
-		/// <summary>
-		/// Clears pressed touches so the drag owns input, and records every hit control under the
-		/// start point by UniqueID.
-		/// </summary>
-		internal void StartDrag(Vector2 vector2, object tag)
-		{
-			pressedItems.Clear();
-
-			capturedControls = new Dictionary<int, UIControl>();
-
-			var controls = new List<UIControl>(4);
-
-			GetControlsAtLocation(ref vector2, controls);
-
-			foreach (UIControl control in controls)
-			{
-				capturedControls.Add(control.UniqueID, control);
-			}
-		}
-
-		internal void EndDrag(Vector2 vector2, UIControl originControl, object tag)
-		{
-			capturedControls.Clear();
-
-			var controls = new List<UIControl>(4);
-
-			GetControlsAtLocation(ref vector2, controls);
-		}
-
-		internal void UpdateDrag(Vector2 vector2, object tag)
-		{
-			var controls = new List<UIControl>(4);
-
-			GetControlsAtLocation(ref vector2, controls);
-		}
-
-		internal void GetControlsAtLocation(ref Vector2 position, List<UIControl> controls)
-		{
-			controls.Clear();
-
-			GetControlsAtLocation(rootControls, ref position, controls);
+			SetModal(null);
 		}
 
 		/// <summary>
-		/// A control with absolute input disabled is skipped together with its whole subtree.
-		/// Otherwise hits are collected parent first, then children.
+		/// Hidden or disabled controls are skipped together with their whole subtree. Otherwise
+		/// hits are collected parent first, then children.
 		/// </summary>
 		private void GetControlsAtLocation(List<UIControl> children, ref Vector2 position, List<UIControl> controls)
 		{
 			foreach (UIControl child in children)
 			{
-				if (!child.IsAbsoluteInputEnabled)
-				{
+				if (!child.IsVisible || !child.Enabled)
 					continue;
-				}
 
-				if (child.HitTest(position))
-				{
+				if (child.TouchBounds.Contains(position))
 					controls.Add(child);
-				}
 
-				GetControlsAtLocation(child.Children, ref position, controls);
+				var container = child as ContainerControl;
+				if (container != null && container.Children != null)
+					GetControlsAtLocation(container.Children, ref position, controls);
 			}
 		}
-
-		private float inputIdleTime;
-
-		public float InputIdleTime { set { inputIdleTime = value; } }
 	}
 }

@@ -1,10 +1,5 @@
-using Alvatec.Social;
-using Alvatec.Framework.Input;
-using Alvatec.Flight;
 using System;
 using Alvatec.Framework;
-using Alvatec.InfiniteCore;
-using Alvatec.RenleLix.RealismHub;
 using Alvatec.InfiniteRunway;
 
 using Microsoft.Xna.Framework;

@@ -1,14 +1,20 @@
 using Alvatec.Framework;
 using System;
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Alvatec.InfiniteRunway.UI;
+#if LOCATIONPAGE
 using Alvatec.Atc;
+#endif
 using System.Diagnostics;
 using Alvatec.InfiniteRunway.Core;
 
 namespace Alvatec.InfiniteRunway
 {
+#if LOCATIONPAGE
+    // ATCFacilityEntry and LocationPage are not compiling yet: they need Alvatec.Atc, Frequency,
+    // MapItemInfoControl; PageBase below is built.
     /// <summary>
     /// Data for one ATC frequency row, stored in the list item's Tag.
     /// </summary>
@@ -45,6 +51,8 @@ namespace Alvatec.InfiniteRunway
         { set { facilityState = value; } }
     }
 
+#endif
+
     /// <summary>
     /// Base for all pages: owns the root grid the page's layout is loaded into, plus size and
     /// navigation hooks.
@@ -62,12 +70,14 @@ namespace Alvatec.InfiniteRunway
         private UIManager uiManager;
         private int width, height;
 
-        public Texture2D BackgroundImage { set { backgroundImage = value; } }
-        public Rectangle Bounds { set { resizeGrid.Bounds = value; } }
-        public bool Visible { set { resizeGrid.Visible = value; } }
-        public bool ShowBackground { set { showBackground = value; } }
-        public bool OverrideBackButtonBehaviour { set { overrideBackButtonBehaviour = value; } }
+        public Texture2D BackgroundImage { get { return backgroundImage; } set { backgroundImage = value; } }
+        public Rectangle Bounds { get { return resizeGrid.Bounds; } set { resizeGrid.Bounds = value; } }
+        public bool Visible { get { return resizeGrid.IsVisible; } set { resizeGrid.Visibility = value; } }
+        public bool ShowBackground { get { return showBackground; } set { showBackground = value; } }
+        public bool OverrideBackButtonBehaviour { get { return overrideBackButtonBehaviour; } set { overrideBackButtonBehaviour = value; } }
         public UIManager UIManager { get { return uiManager; } set { uiManager = value; } }
+        public bool BlurBackground { get; set; }
+        public Vector2 AdPosition { get; set; }
 
         static PageBase()
         {
@@ -92,11 +102,27 @@ namespace Alvatec.InfiniteRunway
 
             showBackground = false;
             visible = true;
+            uiManager = new UIManager() { Children = new List<UIControl>() { resizeGrid } };
+        }
 
+        /// <summary>
+        /// One frame: the page's controls take this frame's touches, then the page updates.
+        /// </summary>
+        public void Update(float dt)
+        {
+            if (uiManager != null)
+                uiManager.Update(dt, width, height);
+            Udpate(dt);
         }
 
         public virtual void Udpate(float dt)
         {
+        }
+
+        public void AlignPageToWindow()
+        {
+            Resize(Alvatec.InfiniteRunway.PlatformManager.ScreenWidth, Alvatec.InfiniteRunway.PlatformManager.ScreenHeight);
+            SizeResizeGrid(true);
         }
 
         public virtual void Resize(int width, int height)
@@ -160,6 +186,11 @@ namespace Alvatec.InfiniteRunway
 
         public virtual void OnNavigatedFrom(PageBase nextPage)
         {
+            OnNavigatedFrom();
+        }
+
+        public virtual void OnNavigatedFrom()
+        {
         }
 
         public virtual void Destroy()
@@ -172,11 +203,12 @@ namespace Alvatec.InfiniteRunway
         protected void LoadFromXaml(string path)
         {
             resizeGrid = LayoutReader.Read(path);
-            resizeGrid.Align();
+            uiManager = new UIManager() { Children = new List<UIControl>() { resizeGrid } };
             Resize(Alvatec.InfiniteRunway.PlatformManager.ScreenWidth, Alvatec.InfiniteRunway.PlatformManager.ScreenHeight);
         }
     }
 
+#if LOCATIONPAGE
     /// <summary>
     /// Map page for choosing an ATC facility at the current airport, or for looking around during
     /// flight.
@@ -554,4 +586,5 @@ namespace Alvatec.InfiniteRunway
         }
         #endregion
     }
+#endif
 }

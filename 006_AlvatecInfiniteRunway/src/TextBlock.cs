@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Text;
 using Alvatec.Framework;
 using Alvatec.Input;
+using Key = Microsoft.Xna.Framework.Input.Keys;
 using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway

@@ -35,6 +35,7 @@ namespace Alvatec.InfiniteRunway
     
         public ScalingType ScalingType
         {
+            get { return this.scalingType; }
             set { this.scalingType = value; }
         }
     
@@ -44,11 +45,13 @@ namespace Alvatec.InfiniteRunway
     
         public int TouchInputPriority
         {
+            get { return this.touchInputPriority; }
             set { this.touchInputPriority = value; }
         }
     
         public object Tag
         {
+            get { return this.tag; }
             set { this.tag = value; }
         }
     
@@ -60,6 +63,7 @@ namespace Alvatec.InfiniteRunway
     
         public int Depth
         {
+            get { return this.depth; }
             set { this.depth = value; }
         }
     
@@ -67,6 +71,7 @@ namespace Alvatec.InfiniteRunway
     
         public Color Background
         {
+            get { return this.background; }
             set 
             { 
             	this.background = value;
@@ -77,6 +82,7 @@ namespace Alvatec.InfiniteRunway
     
         public Margin Margin
         {
+            get { return this.margin; }
             set 
             { 
             	this.margin = value;
@@ -86,6 +92,7 @@ namespace Alvatec.InfiniteRunway
 		private bool enabled;
 
 		public virtual bool Enabled {
+			get { return this.enabled; }
 			set {
 				this.enabled = value;
 			}
@@ -95,6 +102,7 @@ namespace Alvatec.InfiniteRunway
 
 		public string Name
 		{
+			get { return this.name; }
 			set 
 			{
 				this.name = value;
@@ -105,12 +113,14 @@ namespace Alvatec.InfiniteRunway
 
         public float Opacity
         {
+            get { return this.opacity; }
             set { this.opacity = value; }
         }
     
 		private HorizontalAlignment horizontalAlignment;
 
 		public HorizontalAlignment HorizontalAlignment {
+			get { return this.horizontalAlignment; }
 			set {
 				this.horizontalAlignment = value;
             }
@@ -131,6 +141,7 @@ namespace Alvatec.InfiniteRunway
 
 		public virtual bool Visibility
         {
+            get { return this.visibility; }
             set { this.visibility = value; }
         }
     
@@ -239,6 +250,7 @@ namespace Alvatec.InfiniteRunway
         private UIControl parent;
 
 		public UIControl Parent {
+			get { return this.parent; }
 			set {
 				this.parent = value;
 			}
@@ -278,6 +290,7 @@ namespace Alvatec.InfiniteRunway
     
         public static UIControl CapturedInputControl
         {
+            get { return UIControl.capturedInputControl; }
             set { UIControl.capturedInputControl = value; }
         }
         public bool HasCapturedInput
@@ -555,6 +568,7 @@ namespace Alvatec.InfiniteRunway
     
         public bool OverrideCapturedInputs
         {
+            get { return this.overrideCapturedInputs; }
             set { this.overrideCapturedInputs = value; }
         }
     
@@ -585,6 +599,7 @@ namespace Alvatec.InfiniteRunway
         }
 
 		public float TotalTraveledDistance {
+			get { return this.totalTraveledDistance; }
 			set {
 				this.totalTraveledDistance = value;
 			}

@@ -26,6 +26,7 @@ namespace Alvatec.InfiniteRunway
 
 		public Stack<PageBase> Pages
 		{
+			get { return pages; }
 			set
 			{
 				pages = value;
@@ -37,6 +38,7 @@ namespace Alvatec.InfiniteRunway
 
 		public Type PreviousPage
 		{
+			get { return previousPage; }
 			set
 			{
 				previousPage = value;
@@ -45,6 +47,7 @@ namespace Alvatec.InfiniteRunway
 
 		public int WindowWidth
 		{
+			get { return adjustedWindowWidth; }
 			set
 			{
 				// The usable width is the window width minus the left and right safe-zone insets.
@@ -56,6 +59,7 @@ namespace Alvatec.InfiniteRunway
 
 		public int WindowHeight
 		{
+			get { return adjustedWindowHeight; }
 			set
 			{
 				adjustedWindowHeight = value - _touchSafeZone.Top - _touchSafeZone.Bottom;
@@ -66,6 +70,7 @@ namespace Alvatec.InfiniteRunway
 		private PaddingRectangle _touchSafeZone;
 		public PaddingRectangle TouchSafeZone
 		{
+			get { return _touchSafeZone; }
 			set
 			{
 				// The old insets are added back before the new ones are subtracted, so the zone
@@ -188,8 +193,11 @@ namespace Alvatec.InfiniteRunway
 			// The flag is cleared first, and every page in the stack is realigned, not only the
 			// visible one.
 			needsResize = false;
-			context.DisplayWidth = width;
-			context.DisplayHeight = height;
+			if (context != null)
+			{
+				context.DisplayWidth = width;
+				context.DisplayHeight = height;
+			}
 
 			foreach (var page in pages)
 			{
@@ -203,9 +211,8 @@ namespace Alvatec.InfiniteRunway
 			// configuration is set, and also for a pass-through CachedHorizontalScrollerView.
 			if (!Configuration.IsReForJ && CurrentPage.BlurBackground)
 				context.SetFilter(Alvatec.Framework.Filter.BackgroundBlur);
-			else if ((CurrentPage as CachedHorizontalScrollerView)?.PassThrough == true)
-				context.SetFilter(Alvatec.Framework.Filter.BackgroundBlur);
 
+			this.context = context;
 			pages.Peek().Render(context);
 		}
 
@@ -242,11 +249,12 @@ namespace Alvatec.InfiniteRunway
 
 			// When the current page is not removed, previousPage keeps whatever value it had
 			// before.
+			CurrentPage.OnNavigatedFrom(page);
 			if (removeCurrentPageFromStack)
 				previousPage = pages.Pop().GetType();
 
 			pages.Push(page);
-			CachedHorizontalScrollerView.IsHomeInitialized = false;
+			page.OnNavigatedTo();
 			CurrentPageChanged?.Invoke(this, new PageChangedEventArgs(previousPage, page.GetType(), removeCurrentPageFromStack));
 
 			// Touches that are not persistent are released, so the new page does not receive a
@@ -275,18 +283,15 @@ namespace Alvatec.InfiniteRunway
 
 			// Pages are popped until the top page has the requested type. That type must be on the
 			// stack, or the pops empty it and CurrentPage throws.
+			var leaving = CurrentPage;
 			if (typeToGoBackTo != null)
 				while (CurrentPage.GetType() != typeToGoBackTo)
 					previousPage = pages.Pop().GetType();
 			else
 				previousPage = pages.Pop().GetType();
 
-			// The home flag stays initialised only when the page now on top has the same type as
-			// the last page popped.
-			if (CurrentPage.GetType() != previousPage)
-				CachedHorizontalScrollerView.IsHomeInitialized = false;
-			else
-				CachedHorizontalScrollerView.IsHomeInitialized = true;
+			leaving.OnNavigatedFrom(CurrentPage);
+			CurrentPage.OnNavigatedTo();
 
 			CurrentPageChanged?.Invoke(this, new PageChangedEventArgs(previousPage, CurrentPage.GetType()));
 
@@ -302,7 +307,7 @@ namespace Alvatec.InfiniteRunway
 
 		private void ProcessGoBack()
 		{
-			Resize(ScreenLayout.ScreenWidth, ScreenLayout.ScreenHeight);
+			Resize(PlatformManager.ScreenWidth, PlatformManager.ScreenHeight);
 		}
 	}
 }

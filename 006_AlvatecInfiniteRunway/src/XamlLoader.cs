@@ -18,27 +18,30 @@ namespace Alvatec.InfiniteRunway
 		{
 			{"ContainerControl", typeof(ContainerControl)},
 			{"Grid", typeof(Grid)},
-			{"DataGrid", typeof(DataGridControl)},
-			{"Label", typeof(Label)},
-			{"ListView", typeof(ListView)},
+			{"Canvas", typeof(Canvas)},
 			{"Button", typeof(Button)},
-			{"Panel", typeof(Panel)},
-			{"Message", typeof(Message)},
-			{"ProgressBar", typeof(ProgressBarControl)},
-			{"Toggle", typeof(Toggle)},
-			{"Slider", typeof(Slider)},
-			{"Icon", typeof(Icon)},
+			{"OverlayButton", typeof(OverlayButton)},
 			{"Image", typeof(Image)},
-			{"NumberPicker", typeof(NumberPicker)},
 			{"TextBlock", typeof(TextBlock)},
-			{"TextBox", typeof(TextBox)},
-			{"Framebuffer2D", typeof(Framebuffer2D)},
-			{"TabControl", typeof(TabControl)},
-			{"ContentContainerControl", typeof(ContentContainerControl)},
-			{"ScrollViewer", typeof(ScrollViewer)},
-			{"ListViewItemContainer", typeof(ListViewItemContainer)},
-			{"NavigationBar", typeof(NavigationBar)},
+			{"RectangleShape", typeof(RectangleShape)},
+			{"Spinner", typeof(Spinner)},
 		};
+
+		/// <summary>
+		/// Reads a layout whose root is a Canvas.
+		/// </summary>
+		public static Canvas Load(string path)
+		{
+			return LayoutReader.Read<Canvas>(path);
+		}
+
+		public static Canvas LoadPage(string path, bool fillScreen = true)
+		{
+			var canvas = Load(path);
+			if (fillScreen)
+				canvas.Bounds = new Rectangle(0, 0, PlatformManager.ScreenWidth, PlatformManager.ScreenHeight);
+			return canvas;
+		}
 
 		private const float defaultWidth = 800f;
 		private const float defaultHeight = 480f;
@@ -58,14 +61,11 @@ namespace Alvatec.InfiniteRunway
 		/// Only child elements that carry a Name attribute become controls; unnamed children are
 		/// ignored here.
 		/// </summary>
-		private static void ProcessElement(ContainerControl containerControl, XElement element)
+		internal static void ProcessElement(ContainerControl containerControl, XElement element)
 		{
 			string elementName = element.Name.LocalName;
 
 			var namedElements = element.Elements().Where(x => x.Attributes().Any(y => y.Name.LocalName == "Name"));
-
-			containerControl.AutoScaleWidthPercent = EnableAutoLayoutScaling;
-			containerControl.AutoScaleHeightPercent = EnableAutoLayoutScaling;
 
 			foreach (XElement child in namedElements)
 			{
@@ -76,18 +76,19 @@ namespace Alvatec.InfiniteRunway
 				{
 					// If construction throws, the placeholder Control is kept, so instance is
 					// still non-null below.
-					var instance = new Control();
+					var instance = new UIControl();
 					try
 					{
-						instance = (Control)Activator.CreateInstance(type);
+						instance = (UIControl)Activator.CreateInstance(type);
 					}
 					catch (Exception e)
 					{
-						MiniLogger.Log("Failed to create control instance for " + childName + " as " + type.Name + ": " + e.ToString());
+						System.Diagnostics.Debug.WriteLine("Failed to create control instance for " + childName + " as " + type.Name + ": " + e.ToString());
 					}
 
 					if (instance != null)
 					{
+						instance.Name = child.Attribute("Name").Value;
 						// Grid children are placed through their X/Y/Rows/Columns attributes; all
 						// other containers simply append the child.
 						if (containerControl is Grid)
@@ -99,13 +100,6 @@ namespace Alvatec.InfiniteRunway
 							containerControl.AddChild(instance);
 						}
 
-						if (containerControl is TabControl)
-						{
-							TabItem item = TabItem.Create((TabControl)containerControl, instance);
-						}
-
-						FillProperties(child, instance);
-
 						// The recursion assumes the new instance is a ContainerControl; for other
 						// types the cast gives null.
 						if (child.HasElements)
@@ -116,7 +110,7 @@ namespace Alvatec.InfiniteRunway
 				}
 				else
 				{
-					MiniLogger.Log("Could not find Type for " + childName);
+					System.Diagnostics.Debug.WriteLine("Could not find Type for " + childName);
 				}
 			}
 		}
@@ -155,353 +149,7 @@ namespace Alvatec.InfiniteRunway
 				float.TryParse(element.Attributes("RowHeight").FirstOrDefault().Value, out rowHeight);
 			}
 
-			grid.AddChildToGrid(instance, row, column, rowSpan, columnSpan, rowWidth, rowHeight);
-		}
-
-		private static void CreateTabControl(XElement element, UIControl instance)
-		{
-			if (instance.GetType().GetProperty("Columns") != null)
-			{
-				if (element.Attribute("Columns") != null)
-				{
-					int columnNumber;
-					if (int.TryParse(element.Attributes("Columns").FirstOrDefault().Value, out columnNumber))
-					{
-						((TabControl)instance).MaximumTabsPerRow = columnNumber;
-					}
-				}
-			}
-		}
-
-		/// <summary>
-		/// Each size entry is a number or "*"; "*" is stored as -1. Tokens that are neither are
-		/// dropped, so "100,*,x" gives [100, -1].
-		/// </summary>
-		private static void CreateGrid(XElement element, UIControl instance)
-		{
-			List<Double> rowHeight = new List<Double>();
-			List<Double> columnWidth = new List<Double>();
-
-			if (element.Attribute("ColumnSizes") != null)
-			{
-				var columns = element.Attributes("ColumnSizes").FirstOrDefault().Value;
-
-				foreach (var column in columns.Split(','))
-				{
-					double width;
-					if (double.TryParse(column.Trim(), out width))
-					{
-						columnWidth.Add(width);
-					}
-					else if (column.Trim() == "*")
-					{
-						columnWidth.Add(-1.0);
-					}
-				}
-			}
-			if (element.Attribute("RowSizes") != null)
-			{
-				var row = element.Attributes("RowSizes").FirstOrDefault().Value;
-
-				foreach (var height in row.Split(','))
-				{
-					double height2;
-					if (double.TryParse(height.Trim(), out height2))
-					{
-						rowHeight.Add(height2);
-					}
-					else if (height.Trim() == "*")
-					{
-						rowHeight.Add(-1.0);
-					}
-				}
-			}
-			((Grid)instance).ColumnSizes = columnWidth.ToArray();
-			((Grid)instance).RowSizes = rowHeight.ToArray();
-		}
-
-		private static void CreateDataGrid(XElement element, UIControl instance)
-		{
-			List<Double> columnWidth = new List<Double>();
-
-			if (element.Attribute("ColumnSizes") != null)
-			{
-				var columns = element.Attributes("ColumnSizes").FirstOrDefault().Value;
-
-				foreach (var column in columns.Split(','))
-				{
-					double width;
-					if (double.TryParse(column.Trim(), out width))
-					{
-						columnWidth.Add(width);
-					}
-					else if (column.Trim() == "*")
-					{
-						columnWidth.Add(-1.0);
-					}
-				}
-			}
-
-			((DataGridControl)instance).Columns = columnWidth.ToArray();
-		}
-
-		/// <summary>
-		/// Bounds and values are parsed as double and then converted to decimal. The change steps
-		/// accept whole integers only.
-		/// </summary>
-		private static void CreateSlider(XElement element, UIControl instance)
-		{
-			if (element.Attribute("Minimum") != null)
-			{
-				double minimum;
-				if (double.TryParse(element.Attributes("Minimum").FirstOrDefault().Value, out minimum))
-				{
-					((Slider)instance).Minimum = (decimal)minimum;
-				}
-			}
-			if (element.Attribute("Maximum") != null)
-			{
-				double maximum;
-				if (double.TryParse(element.Attributes("Maximum").FirstOrDefault().Value, out maximum))
-				{
-					((Slider)instance).Maximum = (decimal)maximum;
-				}
-			}
-			if (element.Attribute("Value") != null)
-			{
-				double value;
-				if (double.TryParse(element.Attributes("Value").FirstOrDefault().Value, out value))
-				{
-					((Slider)instance).Value = (decimal)value;
-				}
-			}
-			if (element.Attribute("LargeChange") != null)
-			{
-				int largeChange;
-				if (int.TryParse(element.Attributes("LargeChange").FirstOrDefault().Value, out largeChange))
-				{
-					((Slider)instance).LargeChange = largeChange;
-				}
-			}
-			if (element.Attribute("SmallChange") != null)
-			{
-				int smallChange;
-				if (int.TryParse(element.Attributes("SmallChange").FirstOrDefault().Value, out smallChange))
-				{
-					((Slider)instance).SmallChange = smallChange;
-				}
-			}
-		}
-
-		/// <summary>
-		/// Applies type-specific setup first, then reads the generic layout properties from child
-		/// elements.
-		/// </summary>
-		private static void FillProperties(XElement element, object instance)
-		{
-			bool parsed;
-			switch (element.Name.LocalName)
-			{
-				case "Grid":
-					CreateGrid(element, (UIControl)instance);
-					break;
-				case "DataGrid":
-					CreateDataGrid(element, (UIControl)instance);
-					break;
-				case "Slider":
-					CreateSlider(element, (UIControl)instance);
-					break;
-				case "TextBlock":
-					CreateTextBlock(element, (UIControl)instance);
-					break;
-				case "TabControl":
-					CreateTabControl(element, (UIControl)instance);
-					break;
-				default:
-					break;
-			}
-
-			foreach (XElement child in element.Elements())
-			{
-				string propertyName = child.Name.LocalName;
-
-				// A child named "Parent.Prop" is treated as a property of the element, and the
-				// part after the dot is matched as the property name.
-				bool checkingSubElement = propertyName.StartsWith(element.Name.LocalName + ".");
-
-				int startIndex = checkingSubElement ? propertyName.IndexOf('.') + 1 : 0;
-				int endIndex = checkingSubElement ? (propertyName.IndexOf('.') + 1 + (propertyName.Length - (propertyName.IndexOf('.') + 1))) : propertyName.Length;
-
-				string subPropertyName = "";
-				string subValueName = "";
-				string subElementName = "";
-
-				if (checkingSubElement)
-				{
-					subPropertyName = propertyName.Substring(propertyName.IndexOf('.') + 1, propertyName.Length - (propertyName.IndexOf('.') + 1));
-					subValueName = subPropertyName.StartsWith("DragDrop") && subPropertyName.Contains(" ") ? XamlPropertyParser.ExtractSubArguments(subPropertyName) : "";
-					subElementName = subPropertyName.StartsWith("DragDrop") && subPropertyName.Contains(" ") ? "DragDrop" : "";
-					// For a "DragDrop" name containing a space, the trailing argument text and the
-					// separators are cut from the matched name.
-					endIndex = endIndex - subValueName.Length - (subValueName.Length > 0 ? 1 : 0) - (subElementName.Length > 0 ? 1 : 0);
-				}
-
-				string valueName = element.Value.StartsWith("{") && element.Value.EndsWith("}") ? XamlPropertyParser.ExtractArguments(element.Value) : "";
-				string elementName = element.Value.StartsWith("{") && element.Value.EndsWith("}") && element.Value.Contains(" ") ? element.Value.Substring(element.Value.IndexOf("{") + 1, element.Value.IndexOf(" ") - (element.Value.IndexOf("{") + 1) ) : "";
-
-				string methodName = "";
-
-				if (checkingSubElement && element.Value.StartsWith("{"))
-				{
-					if (!subPropertyName.StartsWith("DragDrop"))
-					{
-						if (subPropertyName.Contains(" "))
-						{
-							methodName = XamlPropertyParser.ExtractSubArguments(subPropertyName);
-						}
-					}
-					else
-					{
-						methodName = element.Value.Substring(1, element.Value.Length - 2).Trim();
-					}
-				}
-				else if (element.Value.StartsWith("{") && element.Value.Contains(" "))
-				{
-					methodName = XamlPropertyParser.ExtractArguments(element.Value);
-				}
-
-				// The switch below reads element.Value, the element's combined text, rather than
-				// the child's own value.
-				object value = null;
-					switch (propertyName.Substring(startIndex, endIndex - startIndex))
-					{
-						case "X":
-							parsed = element.Value.StartsWith("{") && element.Value.EndsWith("}") && element.Value.Contains("X,");
-							if (parsed)
-							{
-								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(double));
-								value = new Binding((Control)instance, "X", (BindingModes)returnValue, typeof(double));
-								((Binding)value).Apply();
-							}
-							else
-							{
-								// Positions are scaled from the 800x480 reference, either to the
-								// screen or to 1920x1080. For example, x = 400 maps to 960 when
-								// scaling is off.
-								if (XamlPropertyParser.FloatTryParse(element.Value, out float x))
-								{
-									((UIControl)instance).X = (x * (EnableAutoLayoutScaling ? Visuals.EffectiveWidth : 1920)) / defaultWidth;
-								}
-							}
-							break;
-						case "Y":
-							parsed = element.Value.StartsWith("{") && element.Value.EndsWith("}") && element.Value.Contains("Y,");
-							if (parsed)
-							{
-								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(double));
-								value = new Binding((Control)instance, "Y", (BindingModes)returnValue, typeof(double));
-								((Binding)value).Apply();
-							}
-							else
-							{
-								if (XamlPropertyParser.FloatTryParse(element.Value, out float y))
-								{
-									((UIControl)instance).Y = (y * (EnableAutoLayoutScaling ? Visuals.EffectiveHeight : 1080)) / defaultHeight;
-								}
-							}
-							break;
-						case "Width":
-							parsed = element.Value.StartsWith("{") && element.Value.EndsWith("}") && element.Value.Contains("Width,");
-							if (parsed)
-							{
-								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(double));
-								value = new Binding((Control)instance, "Width", (BindingModes)returnValue, typeof(double));
-								((Binding)value).Apply();
-							}
-							else
-							{
-								((UIControl)instance).Width = double.Parse(element.Value);
-							}
-							break;
-						case "Height":
-							parsed = element.Value.StartsWith("{") && element.Value.EndsWith("}") && element.Value.Contains("Height,");
-							if (parsed)
-							{
-								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(double));
-								value = new Binding((Control)instance, "Height", (BindingModes)returnValue, typeof(double));
-								((Binding)value).Apply();
-							}
-							else
-							{
-								((UIControl)instance).Height = double.Parse(element.Value);
-							}
-							break;
-						case "HorizontalContentAlignment":
-						case "HorizontalAlignment":
-							parsed = element.Value.StartsWith("{") && element.Value.EndsWith("}") && element.Value.Contains("HorizontalAlignment");
-							if (parsed)
-							{
-								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(HorizontalAlignment));
-								value = new Binding((Control)instance, "HorizontalAlignment", (BindingModes)returnValue, typeof(HorizontalAlignment));
-								((Binding)value).Apply();
-							}
-							else
-							{
-								((UIControl)instance).HorizontalAlignment = (HorizontalAlignment)Enum.Parse(typeof(HorizontalAlignment), element.Value, true);
-							}
-							break;
-						case "VerticalContentAlignment":
-						case "VerticalAlignment":
-							parsed = element.Value.StartsWith("{") && element.Value.EndsWith("}") && element.Value.Contains("VerticalAlignment");
-							if (parsed)
-							{
-								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(VerticalAlignment));
-								value = new Binding((Control)instance, "VerticalAlignment", (BindingModes)returnValue, typeof(VerticalAlignment));
-								((Binding)value).Apply();
-							}
-							else
-							{
-								((UIControl)instance).VerticalAlignment = (VerticalAlignment)Enum.Parse(typeof(VerticalAlignment), element.Value, true);
-							}
-							break;
-						default:
-							break;
-					}
-			}
-		}
-
-		/// <summary>
-		/// Brace text that contains "Text=" becomes a binding; any other text is assigned
-		/// literally.
-		/// </summary>
-		private static void CreateTextBlock(XElement element, UIControl instance)
-		{
-			if (string.IsNullOrEmpty(element.Value))
-			{
-				return;
-			}
-
-			string value = element.Value.StartsWith("{") && element.Value.Contains(" ") ? XamlPropertyParser.ExtractArguments(element.Value) : "";
-			string elementName = element.Value.StartsWith("{") && element.Value.Contains(" ") ? element.Value.Substring(element.Value.IndexOf("{") + 1, element.Value.IndexOf(" ") - (element.Value.IndexOf("{") + 1)) : "";
-
-			bool check = element.Value.StartsWith("{") && element.Value.Contains(" ") && element.Value.Contains("Text=");
-
-			object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(string));
-
-			switch (check)
-			{
-				case true:
-					if (returnValue is KeyValuePair<BindingModes, string> modes)
-					{
-						Binding<string> binding = new Binding<string>(((TextBlock)instance), "Text", modes.Key);
-						binding.ConverterMethodName = modes.Value;
-						binding.Apply();
-					}
-					break;
-				default:
-						((TextBlock)instance).Text = element.Value;
-					break;
-			}
+			grid.AddChild(column, row, columnSpan, rowSpan, instance);
 		}
 	}
 }

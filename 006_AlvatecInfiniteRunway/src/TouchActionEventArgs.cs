@@ -1,0 +1,42 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+
+namespace Alvatec.InfiniteRunway
+{
+    /// <summary>
+    /// One finger's event as the controls receive it: which finger, its state, where it is and
+    /// where it was.
+    /// </summary>
+    public class TouchActionEventArgs : EventArgs
+    {
+        public int ID { get; set; }
+        public int Index { get; set; }
+        public TouchLocationState State { get; set; }
+        public Vector2 Position { get; set; }
+        public Vector2 PreviousPosition { get; set; }
+        public TouchAction Action { get; set; }
+        public bool Handled { get; set; }
+        public int Order { get; set; }
+
+        public Vector2 Location { get { return Position; } }
+
+        public TouchActionEventArgs()
+        {
+        }
+
+        public TouchActionEventArgs(TouchAction action)
+        {
+            Action = action;
+        }
+
+        public TouchActionEventArgs(int index, TouchLocationState state, Vector2 position, Vector2 previousPosition)
+        {
+            ID = index;
+            Index = index;
+            State = state;
+            Position = position;
+            PreviousPosition = previousPosition;
+        }
+    }
+}
