@@ -33,6 +33,14 @@ namespace Alvatec.InfiniteRunway
             base.Render(context);
         }
     
+        /// <summary>
+        /// The bound property of the bound object, or null when the control is not bound to one.
+        /// </summary>
+        protected Binding Binding
+        {
+            get { return this.boundProperty == null ? null : new Binding(this.boundInstance, this.boundProperty.Name); }
+        }
+
         public bool IsBound
         {
             get { return this._stateBindingHandle != null; }
@@ -57,8 +65,7 @@ namespace Alvatec.InfiniteRunway
 			if (this.boundProperty != null) {
                 if (this.converter != null)
                 {
-                    var target = this.converter.ToTarget(this.boundProperty.GetValue(this.boundInstance, null));
-                    this.converter.UpdateSource(this.boundProperty, target);
+                    newValue = this.converter.ConvertBack(newValue, this.boundProperty.PropertyType, null, System.Globalization.CultureInfo.CurrentCulture);
                 }
                 else if (!this.boundProperty.PropertyType.IsInstanceOfType(newValue))
                 {
@@ -156,7 +163,7 @@ namespace Alvatec.InfiniteRunway
         
 			// The handle made in the constructor is disposed with the control.
 			if (this._stateBindingHandle != null)
-				this._stateBindingHandle.Dispose();
+				this._stateBindingHandle = StateHandle.Invalid;
         }
 
         private string bindingStringFormat;

@@ -9,7 +9,7 @@ namespace Alvatec.InfiniteRunway
     /// Touch button with text or image content, optional icon, flashing, long press and a loading
     /// spinner.
     /// </summary>
-    public class Button : BindableUIControl
+    public partial class Button : BindableUIControl
     {
         public Action<Button, RenderingContext> Rendering;
 
@@ -57,6 +57,7 @@ namespace Alvatec.InfiniteRunway
         {
 			showLoadingSpinner = false;
             loadingSpinner = new Spinner();
+            UpdateFont();
         }
 
         public bool ShowLoadingSpinner
@@ -166,13 +167,15 @@ namespace Alvatec.InfiniteRunway
 
 		protected override void CheckLongPress()
 		{
+			bool wasLongPressed = longPressCalled;
 			base.CheckLongPress();
 
-			// A long press also counts as a click, and flashing ends first so the click sees the
-			// normal background.
-			if(eventInterpreter.HasLongPressedEvent) {
+			// A long press also counts as a click, once, and flashing ends first so the click
+			// sees the normal background; the release after it is no second click.
+			if(longPressEnabled && !wasLongPressed && longPressCalled) {
                 EndFlashing();
 				OnButtonClicked();
+				_hasOutstandingMoveEvents = false;
 			}
 		}
 
@@ -183,14 +186,11 @@ namespace Alvatec.InfiniteRunway
 
             if (_hasOutstandingMoveEvents)
             {
-				// Pending move events are consumed once per frame, so BeginFlashing runs at most
-				// once per frame.
+				// While a press is pending, flashing begins once.
 				if (ShouldBeginFlashing())
 				{
 					BeginFlashing();
 				}
-					
-				_hasOutstandingMoveEvents = false;
             }
 
 			CheckLongPress();
@@ -203,8 +203,8 @@ namespace Alvatec.InfiniteRunway
 			// A zero font size collapses the button to an empty rectangle at the origin and skips
 			// the flashing timer.
 			if(FontSize == 0 ) {
-				LocationX = 0;
-				LocationY = 0;
+				X = 0;
+				Y = 0;
 				Width = 0;
 				Height = 0;
 
@@ -243,11 +243,10 @@ namespace Alvatec.InfiniteRunway
             }
             else
             {
-                var buttonBounds = RenderBounds;
+                var buttonBounds = Bounds;
 
-                // Touch coordinates are in draw space and must be converted before testing against
-                // RenderBounds.
-                if (!buttonBounds.Contains(TouchPanel.DrawXToNormalX(e.X), TouchPanel.DrawYToNormalY(e.Y)))
+                // Touch positions are in the same screen pixels as the bounds.
+                if (!buttonBounds.Contains(e.Position))
                 {
                     _hasOutstandingMoveEvents = false;
                 }
@@ -263,14 +262,16 @@ namespace Alvatec.InfiniteRunway
         internal override void OnFingerPressed(TouchActionEventArgs e)
         {
 			// A disabled button ignores presses, so no flashing starts.
-			if (disabled)
+			if (!Enabled)
             {
                 return;
             }
 
-            DebugEx.Information("Button.OnFingerPressed");
+            System.Diagnostics.Debug.WriteLine("Button.OnFingerPressed");
 
             base.OnFingerPressed(e);
+			_hasOutstandingMoveEvents = true;
+			fingerDown = true;
 			if (enableFlashing)
 			{
 				flashingTimer = 0;
@@ -289,8 +290,10 @@ namespace Alvatec.InfiniteRunway
             {
                 OnButtonClicked();
             }
+            _hasOutstandingMoveEvents = false;
 
             base.OnFingerReleased(e);
+			fingerDown = false;
 			EndFlashing();
 
             if(showBoundValue)
@@ -327,7 +330,9 @@ namespace Alvatec.InfiniteRunway
             // origin.
             var localBounds = new Rectangle(0, 0, theme.NormalizeLength (Width), theme.NormalizeLength (Height));
 
+            context.PushTranslation(Bounds.X, Bounds.Y);
             RenderButton(context, ref localBounds);
+            context.Pop();
 		}
 
 		protected void RenderButton(RenderingContext context, ref Rectangle localBounds)
@@ -336,7 +341,7 @@ namespace Alvatec.InfiniteRunway
             var foreground = ForegroundColor;
             var theme = ThemeManager.Shared.Theme;
 
-            if (disabled)
+            if (!Enabled)
             {
                 foreground = DisabledForegroundColor;
             }
@@ -349,7 +354,7 @@ namespace Alvatec.InfiniteRunway
                         foreground = CheckedForegroundColor;
                         // A checked, pressed button uses a blend: 60% of the way from the theme
                         // foreground to a lightened background.
-                        background = Color.Lerp(theme.ControlForegroundColor, ColorUtil.Lighter(BackgroundColor, 0.4f), 0.6f);
+                        background = Color.Lerp(theme.ControlForegroundColor, Color.Lerp(BackgroundColor, Color.White, 0.4f), 0.6f);
                     }
                     else
                     {
@@ -361,7 +366,7 @@ namespace Alvatec.InfiniteRunway
 
             // Background, image and icon are clipped to the bounds; text is drawn after the pop
             // and is not clipped.
-            context.PushClippingRectangle(localBounds);
+            context.PushClip(new Rectangle(Bounds.Location, localBounds.Size));
 			RenderBackground(context, ref localBounds, ref background);
 
 			if (_image != null)
@@ -393,10 +398,10 @@ namespace Alvatec.InfiniteRunway
 						iconBounds = new Rectangle(localBounds.Width / 2 - iconWidth / 2, localBounds.Height - iconHeight - iconPadding, iconWidth,iconHeight);
 						break;
 				}
-				context.Draw(_icon, iconBounds, foreground);
+				context.DrawImage(_icon, iconBounds, foreground);
 			}
 
-			context.PopClippingRectangle();
+			context.Pop();
 
 			if (words.Length > 0)
 			{
@@ -411,7 +416,7 @@ namespace Alvatec.InfiniteRunway
 						// Each line is stacked under the previous one with theme line spacing and
 						// centred horizontally.
 						textbounds.Y = localBounds.Y + s * (textbounds.Height + theme.LineSpacing);
-						context.DrawText(word, textbounds, null, foreground, ControlState == State.Disabled ? Color.Black : ColorUtil.Lighter(BackgroundColor, 0.8f));
+						DrawText(context, word, textbounds, null, foreground, !Enabled ? Color.Black : Color.Lerp(BackgroundColor, Color.White, 0.8f));
 					}
 				}
 				else
@@ -427,12 +432,12 @@ namespace Alvatec.InfiniteRunway
 						{
 							// The shadow is the same text at 20% opacity in black, offset by one
 							// pixel.
-							context.PushLayerOpacity(.2f);
-							context.DrawText(word, new Rectangle(textbounds.X + 1, textbounds.Y + 1, textbounds.Width, textbounds.Height), null, Color.Black, null);
-							context.PopLayer();
+							context.PushOpacity(.2f);
+							DrawText(context, word, new Rectangle(textbounds.X + 1, textbounds.Y + 1, textbounds.Width, textbounds.Height), null, Color.Black, null);
+							context.Pop();
 						}
 
-						context.DrawText(word, textbounds, null, foreground, null);
+						DrawText(context, word, textbounds, null, foreground, null);
 					}
 				}
 			}
@@ -466,7 +471,7 @@ namespace Alvatec.InfiniteRunway
 				// Centres the scaled image within the image's own bounds, not the button's.
 				var position = new Vector2 (messageWidth, messageHeight) / 2 - (imageSize / 2);
 
-                context.Draw(_image, new Rectangle((int)position.X, (int)position.Y, (int)imageSize.X, (int)imageSize.Y),
+                context.DrawImage(fingerDown && pressedImage != null ? pressedImage : _image, new Rectangle((int)position.X, (int)position.Y, (int)imageSize.X, (int)imageSize.Y),
 					Color.White);
             } 
         }
@@ -476,7 +481,7 @@ namespace Alvatec.InfiniteRunway
             if (showBackground) {
                 // Background is skipped while the default image is used.
                 if (!isUsingDefaultImage) {
-                    context.FillRoundedRectangle (background, localBounds, ControlStyle.CornerRounding);
+                    context.DrawRectangle (localBounds, background, Color.Transparent, 0, Theme.CornerRadius);
                 }
             }
         }
@@ -579,7 +584,7 @@ namespace Alvatec.InfiniteRunway
             set {
 				_imageGlyphFontSize = value;
 				// Applies the size at once only when a glyph font is set.
-				if(Glyph != null) {
+				if(_imageGlyphFontFamily != null) {
 					FontSize = _imageGlyphFontSize;
 				}
             }
@@ -596,7 +601,6 @@ namespace Alvatec.InfiniteRunway
         {
             // Sets the button font to the appropriate font based on its font size
             var theme = ThemeManager.Shared.Theme;
-            var set = theme.GetFontSet(Glyph);
 
             // for multiple lines, respect the longest
             int maxSize = 0;
@@ -609,7 +613,7 @@ namespace Alvatec.InfiniteRunway
 				// otherwise the glyph size is taken as the width.
 				if(_imageGlyphFontSize == 0)
 				{
-					FontSize = theme.NormalizeLength(Theme.FontSize.Small);
+					FontSize = theme.NormalizeLength(Theme.TextSizes.Small);
 					foreach (string line in lines)
 					{
 						var size = theme.MeasureWord(line, HorizontalAlignment.Center, VerticalAlignment.Middle, theme.NormalizeLength(true, 100));
@@ -625,7 +629,7 @@ namespace Alvatec.InfiniteRunway
 				}
             }
 
-            if (Glyph == null)
+            if (_imageGlyphFontFamily == null)
             {
 				if(_imageGlyph != null) {
 					int int_result;
@@ -635,28 +639,28 @@ namespace Alvatec.InfiniteRunway
 						ImageGlyph = ((char)int_result).ToString();
 
 						var size = theme.MeasureIconWithAdditionalPadding(_imageGlyph, _imageGlyphFontSize, theme.NormalizeLength(85));
-						Width = theme.RevertLength ((int)size.x);
+						Width = theme.RevertLength ((int)size.X);
 						Height = Width;
 					} else {
-						BoundFontSize = Theme.FontSize.Medium;
+						BoundFontSize = Theme.TextSizes.Medium;
 						FontSize = theme.NormalizeLength(BoundFontSize);
 					}
 				} else {
 					if(textAlignment == HorizontalAlignment.Left) {
-						FontSize = theme.NormalizeLength(FontStyle.SmallLeft);
-						BoundFontSize = FontStyle.SmallLeft;
+						FontSize = theme.NormalizeLength(Theme.TextSizes.Small);
+						BoundFontSize = Theme.TextSizes.Small;
 					} else {
-	                    BoundFontSize = Theme.FontSize.Small;
+	                    BoundFontSize = Theme.TextSizes.Small;
 	                    FontSize = theme.NormalizeLength(BoundFontSize);
 	                    // Steps from Small to Medium to Large while the widest line exceeds the
 	                    // normalized font size.
 	                    if (maxSize > FontSize)
 	                    {
-	                        BoundFontSize = Theme.FontSize.Medium;
+	                        BoundFontSize = Theme.TextSizes.Medium;
 	                        FontSize = theme.NormalizeLength(BoundFontSize);
 	                        if (maxSize > FontSize)
 	                        {
-	                            BoundFontSize = Theme.FontSize.Large;
+	                            BoundFontSize = Theme.TextSizes.Large;
 	                            FontSize = theme.NormalizeLength(BoundFontSize);
 	                        }
 	                    }
@@ -666,7 +670,7 @@ namespace Alvatec.InfiniteRunway
             else
             {
                 // With a glyph font, only BoundFontSize is derived back from the current FontSize.
-                BoundFontSize = set.ConvertToFontSize(FontSize);
+                BoundFontSize = theme.RevertLength((int)FontSize);
             }
         }
         #endregion

@@ -14,7 +14,7 @@ namespace Alvatec.InfiniteRunway
 		private bool background;
 		private bool outline;
 
-		public Color BackgroundColor { set { this.backgroundColor = value; } }
+		public Color BackgroundColor { get { return this.backgroundColor; } set { this.backgroundColor = value; } }
 		public Color BorderColor { set { this.borderColor = value; } }
 
 		public Canvas()
@@ -36,13 +36,16 @@ namespace Alvatec.InfiniteRunway
 
 		protected override void OnBoundsChanged()
 		{
-			foreach (InfiniteRunwayUIControl control in children)
+			foreach (UIControl control in children)
 			{
-				// The canvas position is added to each child's current bounds. A child at (5,5) in
-				// a canvas at (100,50) ends up at (105,55).
-				control.Bounds = new Rectangle(Bounds.X + control.Bounds.X, Bounds.Y + control.Bounds.Y, control.Bounds.Width, control.Bounds.Height);
+				// The canvas's move is added to each child's current bounds. A child at (5,5) in
+				// a canvas moved from (0,0) to (100,50) ends up at (105,55).
+				control.Bounds = new Rectangle(Bounds.X - placedAt.X + control.Bounds.X, Bounds.Y - placedAt.Y + control.Bounds.Y, control.Bounds.Width, control.Bounds.Height);
 			}
+			placedAt = Bounds.Location;
 		}
+
+		private Point placedAt;
 
 		public override void Render(RenderingContext context)
 		{
@@ -50,10 +53,10 @@ namespace Alvatec.InfiniteRunway
 			{
 				// Background and outline are both off unless ShowBackground or ShowOutline is set.
 				if (background)
-					ImageRenderer.Render(TextureLibrary.WhiteElement, Bounds, null, context, backgroundColor, Rotation);
+					context.DrawRectangle(Bounds, backgroundColor);
 
 				if (outline)
-					ImageRenderer.Render(TextureLibrary.BlackHole, Bounds, null, context, borderColor, Rotation);
+					context.DrawRectangle(Bounds, Color.Transparent, borderColor, 1);
 
 				for (int i = 0; i < children.Count; i++)
 					if (children[i].Visibility)

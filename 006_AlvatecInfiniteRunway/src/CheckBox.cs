@@ -76,17 +76,19 @@ namespace Alvatec.InfiniteRunway
 		public override void Render(RenderingContext context)
         {
 			// A disabled checkbox draws nothing at all.
-			if (disabled)
+			if (!Enabled)
             {
 				return;
 			}
 
 			var theme = ThemeManager.Shared.Theme;
             var bounds = new Rectangle(0, 0, theme.NormalizeLength(Width), theme.NormalizeLength(Height));
-            context.PushClippingRectangle(bounds);
+            context.PushClip(new Rectangle(Bounds.Location, bounds.Size));
             RenderControl(context);
+            context.PushTranslation(Bounds.X, Bounds.Y);
             DrawCheckbox(context, ref bounds);
-			context.PopClippingRectangle();
+            context.Pop();
+			context.Pop();
 		}
 
         private void RenderControl(RenderingContext context)
@@ -101,10 +103,10 @@ namespace Alvatec.InfiniteRunway
 		public virtual void DrawCheckbox(RenderingContext context, ref Rectangle bounds)
         {
 			if (Checked) {
-				context.FillRoundedRectangle (BackgroundColor, bounds, ControlStyle.CornerRounding);
+				context.DrawRectangle (bounds, BackgroundColor, Color.Transparent, 0, Theme.CornerRadius);
 			}
 			else  {
-				context.DrawRoundedRectangle (ForegroundColor, bounds, ControlStyle.CornerRounding,ControlStyle.BorderThickness);
+				context.DrawRectangle (bounds, Color.Transparent, ForegroundColor, Theme.BorderThickness, Theme.CornerRadius);
 			}
 		}
         #region IBindable Implementation

@@ -9,12 +9,12 @@ namespace Alvatec.InfiniteRunway
         bool hasStar;
         double percentage;
 
-        public bool HasStar { set { hasStar = value; } }
+        public bool HasStar { get { return hasStar; } set { hasStar = value; } }
         public double Percentage { get { return percentage; } set { percentage = value; } }
     }
 
     /// <summary>
-    /// A column's start, requested width and measured width; all are write-only here.
+    /// A column's start, requested width and measured width.
     /// </summary>
     public class ColumnDefinition : GridDefinitionBase
     {
@@ -22,8 +22,22 @@ namespace Alvatec.InfiniteRunway
         int width;
         int actualWidth;
 
-        public int Start { set { start = value; } }
-        public int Width { set { width = value; } }
-        public int ActualWidth { set { actualWidth = value; } }
+        public int Start { get { return start; } set { start = value; } }
+        public int Width { get { return width; } set { width = value; } }
+        public int ActualWidth { get { return actualWidth; } set { actualWidth = value; } }
+
+        /// <summary>
+        /// The column's share of the free width when it is a star column, else its width.
+        /// </summary>
+        public int Size
+        {
+            set
+            {
+                if (HasStar)
+                    Percentage = value;
+                else
+                    width = value;
+            }
+        }
     }
 }

@@ -10,12 +10,16 @@ namespace Alvatec.InfiniteRunway
 	/// </summary>
 	public class ContainerControl : UIControl
 	{
-        /// <summary>
-        /// Stays null until the first AddChild, so every loop first checks for null.
-        /// </summary>
-        protected List<UIControl> children;
+        protected List<UIControl> children = new List<UIControl>();
 
-        public List<UIControl> Children
+        /// <summary>
+        /// Whether the children keep their place and size as shares of this container's width
+        /// and height; the layout loader sets them.
+        /// </summary>
+        public bool AutoScaleWidthPercent { get; set; }
+        public bool AutoScaleHeightPercent { get; set; }
+
+        public override List<UIControl> Children
         {
             get { return this.children; }
             set { this.children = value; }
@@ -61,10 +65,21 @@ namespace Alvatec.InfiniteRunway
         {
             if (this.children == null)
                 this.children = new List<UIControl>();
+            // A control is a child once, however often it is added.
+            if (this.children.Contains(control))
+                return;
             this.children.Add(control);
+            control.Parent = this;
             this.InvalidateLayout();
         }
     
+        public void RemoveChild(UIControl control)
+        {
+            this.children.Remove(control);
+            control.Parent = null;
+            this.InvalidateLayout();
+        }
+
         public virtual void AddChild(UIControl control, int size)
         {
             this.AddChild(control);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Alvatec.Framework;
-using Alvatec.Content;
 
 #if __IOS__
 using UIKit;
@@ -11,9 +10,6 @@ using Alvatec.iPhone;
 #elif __ANDROID__
 using Android.Widget;
 using Alvatec.Droid;
-#else
-using System.Windows;
-using System.Windows.Controls;
 #endif
 
 namespace Alvatec.InfiniteRunway
@@ -87,7 +83,7 @@ namespace Alvatec.InfiniteRunway
 					RemoveChild(headerGrid);
 
 				headerGrid = new Grid();
-				headerGrid.Background = Colors.MediumBlue;
+				headerGrid.Background = Color.MediumBlue;
 				headerGrid.RowDefinitions = new List<RowDefinition>() { 
 					new RowDefinition() { Height = 25 }
 				};
@@ -98,7 +94,7 @@ namespace Alvatec.InfiniteRunway
 
 				skeletonGrid.RowDefinitions = new List<RowDefinition>() { 
 					new RowDefinition() { Height = 25 },
-					new RowDefinition() { Star = true }
+					new RowDefinition() { HasStar = true }
 				};
 			}
 			else
@@ -107,7 +103,7 @@ namespace Alvatec.InfiniteRunway
 					RemoveChild(headerGrid);
 
 				skeletonGrid.RowDefinitions = new List<RowDefinition>() { 
-					new RowDefinition() { Star = true }
+					new RowDefinition() { HasStar = true }
 				};
 				skeletonGrid.AddChild(0, 0, listBox);
 			}
@@ -117,7 +113,7 @@ namespace Alvatec.InfiniteRunway
 			};
 
 			if (this.listBox != null)
-				this.listBox.Grid.IsLayoutDirty = true;
+				this.listBox.RequestUpdateForPresentation();
 		}
 
 		#region Source Denormalization
@@ -161,24 +157,29 @@ namespace Alvatec.InfiniteRunway
 				SelectedIndexChanged(this, e);
 		}
 
+		/// <summary>
+		/// Draws one cell: the row's item, the cell's text, its column and where it lies.
+		/// </summary>
+		public delegate void RenderingCellDelegate(DataGrid grid, RenderingContext context, object item, string value, DataGridColumnDefinition columnDefinition, Rectangle rowBounds, int columnIndex, Rectangle cellBounds, Color foreground);
+
 		public event RenderingCellDelegate CellRendering;
 		private void listBox_RenderingItem(ListBox list, RenderingContext context, object item, Rectangle bounds, Color foreground, int rowIndex)
 		{
 			if (this.RenderingRow != null)
-				this.RenderingRow(this, context, item, bounds, foreground, rowIndex);
+				this.RenderingRow(list, context, item, bounds, foreground, rowIndex);
 
 		}
 
 		public void SetColumnText(int index, string str)
 		{
 			if (headerGrid != null)
-				((Label)headerGrid.Children[index]).Text = str;
+				((TextBlock)headerGrid.Children[index]).Text = str;
 		}
 
 		public void SetColumnTextAlignment(int index, HorizontalAlignment alignment)
 		{
 			if (headerGrid != null)
-				((Label)headerGrid.Children[index]).HorizontalTextAlignment = alignment;
+				((TextBlock)headerGrid.Children[index]).TextAlignment = alignment;
 		}
 
 		public void AddColumn(DataGridColumnDefinition columnDefinition)
@@ -190,7 +191,7 @@ namespace Alvatec.InfiniteRunway
 
 			if (this.headerGrid != null)
 			{
-				Label lb = new Label();
+				TextBlock lb = new TextBlock();
 				headerGrid.AddChild(this.columns.Count - 1, 0, lb);
 			}
 		}

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Alvatec.Framework;
 using System.Reflection;
-using Alvatec.Content;
 
 #if __MOBILE__
 using UIKit;
@@ -49,7 +48,7 @@ namespace Alvatec.InfiniteRunway
 
 		public void SetBinding(Type parent, string propertyName)
 		{
-			boundProperty = parent.GetPrcProperty(propertyName);
+			boundProperty = parent.GetProperty(propertyName);
 			this.binding = propertyName;
 		}
 
@@ -63,7 +62,21 @@ namespace Alvatec.InfiniteRunway
 
 		internal void SetBinding(Type type)
 		{
-			boundProperty = type.GetPrcProperty(binding);
+			boundProperty = type.GetProperty(binding);
+		}
+
+		/// <summary>
+		/// The cell text of a row: the bound property's value, converted and formatted when the
+		/// column says so.
+		/// </summary>
+		internal string GetText(object item)
+		{
+			if (item == null || binding == null)
+				return string.Empty;
+			object value = (boundProperty ?? item.GetType().GetProperty(binding))?.GetValue(item, null);
+			if (converter != null)
+				value = converter.Convert(value, typeof(string), null, System.Globalization.CultureInfo.CurrentCulture);
+			return stringFormat != null ? string.Format(stringFormat, value) : value?.ToString() ?? string.Empty;
 		}
 
 		public void SetValueConverter(Type converterType)

@@ -3,7 +3,8 @@ using Microsoft.Xna.Framework;
 namespace Alvatec.InfiniteRunway
 {
     /// <summary>
-    /// Lays a grid's children over the grid's whole area.
+    /// Lays a grid's children over the grid's whole area, each inside its margin and at its own
+    /// size where its alignment is not stretched.
     /// </summary>
     public class DockLayout
     {
@@ -12,7 +13,7 @@ namespace Alvatec.InfiniteRunway
             if (container.Children == null)
                 return;
             foreach (var child in container.Children)
-                child.Bounds = container.Bounds;
+                child.Bounds = Grid.Place(child, container.Bounds);
         }
     }
 }

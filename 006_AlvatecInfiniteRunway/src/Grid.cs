@@ -14,14 +14,14 @@ using Alvatec.Framework;
 
 namespace Alvatec.InfiniteRunway
 {
-    public class Grid : ContainerControl
+    public partial class Grid : ContainerControl
     {
         List<ColumnDefinition> columns;
         List<RowDefinition> rows;
         List<GridItem> items;
 
-        public List<ColumnDefinition> ColumnDefinitions { set { columns = value; } }
-        public List<RowDefinition> RowDefinitions { set { rows = value; } }
+        public List<ColumnDefinition> ColumnDefinitions { get { return columns; } set { columns = value; } }
+        public List<RowDefinition> RowDefinitions { get { return rows; } set { rows = value; } }
 
         bool showLines;
         bool measured;
@@ -42,6 +42,8 @@ namespace Alvatec.InfiniteRunway
         public Grid()
         {
             items = new List<GridItem>();
+            columns = new List<ColumnDefinition>();
+            rows = new List<RowDefinition>();
         }
 
         /// <summary>
@@ -113,6 +115,11 @@ namespace Alvatec.InfiniteRunway
 
 		public override void Render(RenderingContext context)
 		{
+			if (!IsVisible)
+				return;
+			if (Background.A > 0)
+				context.DrawRectangle(Bounds, Background);
+			base.Render(context);
 		}
 
         /// <summary>
@@ -125,10 +132,12 @@ namespace Alvatec.InfiniteRunway
 
         public DockLayout Layout { get; set; }
 
-        public void UpdateLayout()
+        public override void UpdateLayout()
         {
             if (Layout != null)
                 Layout.Arrange(this);
+            else
+                ArrangeCells();
         }
 
         /// <summary>
@@ -160,11 +169,13 @@ namespace Alvatec.InfiniteRunway
 
             public int Column
             {
+                get { return column; }
                 set { column = value; }
             }
 
             public int Row
             {
+                get { return row; }
                 set { row = value; }
             }
 
@@ -176,11 +187,13 @@ namespace Alvatec.InfiniteRunway
 
             public int ColumnSpan
             {
+                get { return columnSpan; }
                 set { columnSpan = value; }
             }
 
             public int RowSpan
             {
+                get { return rowSpan; }
                 set { rowSpan = value; }
             }
         }

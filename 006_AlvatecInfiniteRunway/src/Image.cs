@@ -40,28 +40,12 @@ namespace Alvatec.InfiniteRunway
                 if (_source == value)
                     return;
 
-                // When the content manager denies raw texture access, the new path is ignored and
-                // the old texture stays in place.
-                if (InfiniteRunway.Instance.ContentManager.DenyRawTextureAccess)
-                {
-                    Console.WriteLine("Denying texture on image");
-                    return;
-                }
-
-                // An attached image positioned beyond the right screen edge in invisible mode is
-                // not loaded, so nothing is downloaded for it.
-                if (InfiniteRunway.Instance.InvisibleMode && base.Parent != null && base.Bounds.X > InfiniteRunway.Instance.ScreenBounds.Width)
-                {
-                    Console.WriteLine("Skipping resource download because cockpit is invisible");
-                    return;
-                }
-
 				// The old texture is disposed before the new one loads, so a failed load leaves
 				// the image with no bitmap.
 				Dispose ();
 				_source = value;
 				CurrentResourceType = ResourceType.Local;
-				Bitmap = InfiniteRunway.Instance.ContentManager.LoadTexture2D (value);
+				Bitmap = AssetManager.Manager.LoadTexture (ApplicationInfo.AssetFile, value);
             }
         }
         #endregion
@@ -89,7 +73,7 @@ namespace Alvatec.InfiniteRunway
 
 			// The whole source texture is scaled into Bounds, so the aspect ratio and the Stretch
 			// value are not applied when drawing.
-			context.SpriteBatch.Draw(Bitmap, new Rectangle((int)(currentX), Bounds.Y, Bounds.Width, Bounds.Height), new Rectangle(0, 0, Bitmap.Width, Bitmap.Height), color * opacity, rotation, Vector2.Zero, SpriteEffects.None, 0.5f);
+			context.DrawImage(Bitmap, new Rectangle((int)(currentX), Bounds.Y, Bounds.Width, Bounds.Height), new Rectangle(0, 0, Bitmap.Width, Bitmap.Height), color * opacity);
         }
         #endregion
 
@@ -117,6 +101,7 @@ namespace Alvatec.InfiniteRunway
         Texture2D bitmap;
         public Texture2D Bitmap
         {
+            get { return bitmap; }
             // The aspect ratio is stored only for a non-null bitmap, so a null keeps the previous
             // ratio; a 200x100 texture gives 2.0.
             set
@@ -126,6 +111,10 @@ namespace Alvatec.InfiniteRunway
                     currentAspectRatio = ((float)bitmap.Width / (float)bitmap.Height);
             }
         }
+
+        public ResourceType CurrentResourceType { get; set; }
+
+        public bool BlockRendering { get; set; }
 
         float rotation;
         public float Rotation

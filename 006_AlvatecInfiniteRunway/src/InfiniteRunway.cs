@@ -6,6 +6,7 @@ using Alvatec.Framework;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Input.Touch;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -39,6 +40,15 @@ namespace Alvatec.InfiniteRunway
 		{
 			public InvertedDuplicateKeyComparer()
 			{
+			}
+
+			/// <summary>
+			/// Larger keys first; equal keys never compare equal, so duplicates are kept.
+			/// </summary>
+			public int Compare(TKey x, TKey y)
+			{
+				int result = y.CompareTo(x);
+				return result == 0 ? 1 : result;
 			}
 		}
 
@@ -102,6 +112,7 @@ namespace Alvatec.InfiniteRunway
 		public void Update(float dt, int width, int height)
 		{
 			UpdateInputs(dt);
+			ProcessEvents();
 
 			foreach (UIControl child in rootControls)
 			{
@@ -181,24 +192,24 @@ namespace Alvatec.InfiniteRunway
 
 			while (InputManager.Manager.NextCapture(session, ref capture))
 			{
-				if (capture.State == TouchInputState.Pressed)
+				if (capture.State == TouchLocationState.Pressed)
 				{
 					FingerPressed?.Invoke(this, capture);
 				}
 
-				if (capture.State == TouchInputState.Moved)
+				if (capture.State == TouchLocationState.Moved)
 				{
 					FingerMoved?.Invoke(this, capture);
 				}
 
-				if (capture.State == TouchInputState.Released)
+				if (capture.State == TouchLocationState.Released)
 				{
 					FingerReleased?.Invoke(this, capture);
 				}
 
 				// Pure moves do not count as user activity, so hovering or dragging alone never
 				// resets the idle timer.
-				if (capture.State != TouchInputState.Moved)
+				if (capture.State != TouchLocationState.Moved)
 				{
 					inputChanged = true;
 				}
@@ -315,7 +326,7 @@ namespace Alvatec.InfiniteRunway
 
 				UserInterfaceManager.Manager.RenderingQueue.DetectControlsInside(child);
 
-				if (child.Visibility == Visibility.Visible)
+				if (child.Visibility)
 				{
 					this.renderingIndex = i;
 
@@ -394,7 +405,7 @@ namespace Alvatec.InfiniteRunway
 			if (control == modalControlList[0])
 			{
 				modalDialogBackground.IsHitTestVisible = true;
-				modalDialogBackground.Visibility = Visibility.Visible;
+				modalDialogBackground.Visibility = true;
 			}
 		}
 
@@ -407,7 +418,7 @@ namespace Alvatec.InfiniteRunway
 			if (currentDialogControl != null)
 			{
 				rootControls.Remove(currentDialogControl);
-				currentDialogControl.Visibility = Visibility.Hidden;
+				currentDialogControl.Visibility = false;
 			}
 
 			currentDialogControl = control;
@@ -427,7 +438,7 @@ namespace Alvatec.InfiniteRunway
 				return;
 			}
 
-			modalDialogBackground.Visibility = Visibility.Visible;
+			modalDialogBackground.Visibility = true;
 
 			currentModalControl.IsHitTestVisible = false;
 			UIManager.ModalControl = null;
@@ -453,7 +464,7 @@ namespace Alvatec.InfiniteRunway
 				if (currentIndex == 0)
 				{
 					modalDialogBackground.IsHitTestVisible = false;
-					modalDialogBackground.Visibility = Visibility.Hidden;
+					modalDialogBackground.Visibility = false;
 				}
 			}
 		}

@@ -86,7 +86,7 @@ namespace Alvatec.InfiniteRunway
 
                 button.Opacity = Opacities.ButtonMainMenu;
                 // The text padding is changed directly, so Redraw is needed to apply it.
-                button.TextBlock.Padding.Top = 10f;
+                button.TextBlock.Padding.Top = 10;
                 button.TextBlock.Redraw();
 
                 // Every social button, not only the "tw" one, uses this long-press handler.

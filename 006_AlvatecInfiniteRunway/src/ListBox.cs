@@ -13,7 +13,7 @@ namespace Alvatec.InfiniteRunway
     /// Scrolling list whose rows come from ItemFactory, with a single selection where -1 means
     /// nothing is selected.
     /// </summary>
-    public class ListBox : ScrollViewer
+    public partial class ListBox : ScrollViewer
     {
         public event EventHandler SelectedIndexChanged;
         public event EventHandler ItemTapped;
@@ -80,6 +80,7 @@ namespace Alvatec.InfiniteRunway
 
         public int ItemHeight
         {
+            get { return itemHeight; }
             set
             {
                 itemHeight = value;
@@ -88,6 +89,7 @@ namespace Alvatec.InfiniteRunway
 
         public int SelectedIndex
         {
+            get { return _selectedIndex; }
             set
             {
                 if (_selectedIndex == value)
@@ -115,6 +117,7 @@ namespace Alvatec.InfiniteRunway
 
         public object SelectedItem
         {
+            get { return _selectedIndex >= 0 && internalList != null && _selectedIndex < internalList.Count ? internalList[_selectedIndex] : null; }
             set
             {
                 // Matches by IndexOf against the copied list, so for duplicate entries the first
@@ -201,7 +204,7 @@ namespace Alvatec.InfiniteRunway
         #region Render
         protected override void RenderFocusedOutline(RenderingContext context)
         {
-            if (!HasFocus)
+            if (!IsFocused)
                 return;
         }
 
@@ -221,7 +224,7 @@ namespace Alvatec.InfiniteRunway
 
             UpdateSource();
 
-            if (HasFocus)
+            if (IsFocused)
             {
                 // While focused, keeps two rows above and below the selection in view; index 1
                 // gives topIndex -1 and a positive offset.
@@ -242,6 +245,7 @@ namespace Alvatec.InfiniteRunway
             }
 
             base.Render(context);
+            RenderItems(context);
         }
 
         protected virtual void RenderItem(RenderingContext context, int yIndex, object item, Rectangle itemBounds, Color foregroundColor)
@@ -253,16 +257,16 @@ namespace Alvatec.InfiniteRunway
                 if (yIndex % 2 == 0)
                 {
                     if (yIndex == SelectedIndex)
-                        context.SpriteBatch.FillRectangle(new Rectangle(itemBounds.X, itemBounds.Y, bounds.Width, itemHeight), new Color((byte)0xE2, (byte)0xE0, (byte)0xEC));
+                        context.DrawRectangle(new Rectangle(itemBounds.X, itemBounds.Y, bounds.Width, itemHeight), new Color((byte)0xE2, (byte)0xE0, (byte)0xEC));
                     else
-                        context.SpriteBatch.FillRectangle(new Rectangle(itemBounds.X, itemBounds.Y, bounds.Width, itemHeight), new Color((byte)0xE1, (byte)0xE1, (byte)0xE1, (byte)0x80));
+                        context.DrawRectangle(new Rectangle(itemBounds.X, itemBounds.Y, bounds.Width, itemHeight), new Color((byte)0xE1, (byte)0xE1, (byte)0xE1, (byte)0x80));
                 }
                 else if(yIndex == SelectedIndex)
-                    context.SpriteBatch.FillRectangle(new Rectangle(itemBounds.X, itemBounds.Y, bounds.Width, itemHeight), new Color((byte)0xE2, (byte)0xE0, (byte)0xEC));
+                    context.DrawRectangle(new Rectangle(itemBounds.X, itemBounds.Y, bounds.Width, itemHeight), new Color((byte)0xE2, (byte)0xE0, (byte)0xEC));
             }
 
 
-            foreach (KeyValuePair<Control, Rectangle> kvp in listItemControls)
+            foreach (KeyValuePair<UIControl, Rectangle> kvp in listItemControls)
             {
                 if(kvp.Key!=null)
                     kvp.Key.Bounds = new Rectangle(kvp.Value.X, kvp.Value.Y + itemBounds.Y, kvp.Value.Width, kvp.Value.Height);
@@ -296,7 +300,7 @@ namespace Alvatec.InfiniteRunway
 
             // The roll offset is subtracted to get a position in content coordinates; with -100
             // scroll, a tap 50 below the top is at 150.
-            var offset = e.TapPosition.Y - Bounds.Y - roll.CurrentValue;
+            var offset = e.Position.Y - Bounds.Y - roll.CurrentValue;
             if (offset < 0)
                 return;
 
@@ -328,10 +332,11 @@ namespace Alvatec.InfiniteRunway
         #region ItemCount
         public int ItemCount
         {
+            get { return ItemFactory.Count; }
             set
             {
                 // Grows the factory, resizes the scroll range, then calls the update callback for
-                // each item with an empty rectangle.
+                // each item.
                 ItemFactory.Enlarge(value);
 
                 roll.Update(value * itemHeight);
@@ -339,7 +344,7 @@ namespace Alvatec.InfiniteRunway
                 for (int i = 0; i < ItemCount; i++)
                 {
                     if (updatingItemTemplateCallback != null)
-                        updatingItemTemplateCallback(this, ItemFactory.GetItem(i), new Rectangle());
+                        updatingItemTemplateCallback(0, ItemFactory.GetItem(i));
                 }
             }
         }

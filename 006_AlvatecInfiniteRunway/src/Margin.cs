@@ -26,21 +26,25 @@ namespace Alvatec.InfiniteRunway
 
 		public double Bottom
 		{
+			get { return this.bottom; }
 			set { this.bottom = value; }
 		}
 
 		public double Left
 		{
+			get { return this.left; }
 			set { this.left = value; }
 		}
 
 		public double Right
 		{
+			get { return this.right; }
 			set { this.right = value; }
 		}
 
 		public double Top
 		{
+			get { return this.top; }
 			set { this.top = value; }
 		}
     }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway {
-    public class ResizableListBox : ScrollViewer {
+    public partial class ResizableListBox : ScrollViewer {
         ResizableUpdatingItemDelegate udpatingItem;
         protected object _itemsSource;
         int[] itemHeights;
@@ -78,7 +78,7 @@ namespace Alvatec.InfiniteRunway {
             if (internalList == null)
             {
                 Height = 0;
-                MaximumY = 0;
+                TotalHeight = 0;
                 return;
             }
             // The counts of items and heights must match, or the update throws.
@@ -88,26 +88,26 @@ namespace Alvatec.InfiniteRunway {
                     $"The length of `Items` and `ItemHeights` must be the same in a `ListBox` control. {internalList.Count} != {itemHeights.Length}");
             }
 			Height = Math.Max(0, internalList == null ? 0 : (itemHeights != null && itemHeights.Length > 0 ? itemHeights[itemHeights.Length - 1] : internalList.Count * LineHeight));
-            MaximumY = Height;
+            TotalHeight = Height;
         }
 
         protected override void RenderFocusedOutline(Alvatec.Framework.RenderingContext context)
         {
-            context.DrawRectangle(Bounds, Color.White.WithOpacity(0.45f), 2);
+            context.DrawRectangle(Bounds, Color.Transparent, Color.White.WithOpacity(0.45f), 2);
         }
 
         public override void SetFocus()
         {
             base.SetFocus();
-            Parent.FocusedControl = this;
+            FocusedControl = this;
         }
         
         public override void Render (Alvatec.Framework.RenderingContext context) {
 			if (internalList == null) {
 				return;
 			}
-            context.SetScissorRectangle(ScreenBounds);
-			context.FillRectangle(ScreenBounds, BackgroundColor);
+            context.PushClip(ScreenBounds);
+			context.DrawRectangle(ScreenBounds, BackgroundColor);
             
             int screenBottom = ScreenBounds.Bottom;
             int yOffset = OffsetY;
@@ -135,18 +135,18 @@ namespace Alvatec.InfiniteRunway {
                     var lineBounds = new Rectangle(
                         ScreenBounds.Left,
                         startY,
-                        Math.Max(Width, internalList == null ? 0 : LineWidth),
+                        (int)Math.Max(Width, internalList == null ? 0 : LineWidth),
                         endY - startY);
                     if (_selectedIndex == i) {
-						context.FillRectangle(lineBounds, SecondaryColor.WithAlpha(70));
+						context.DrawRectangle(lineBounds, SecondaryColor.WithAlpha(70));
                     }
                     if (showAlternatingBackground && i % 2 == 0) {
-                        context.FillRectangle(lineBounds, RenderingForeground.WithOpacity(0.05f));
+                        context.DrawRectangle(lineBounds, RenderingForeground.WithOpacity(0.05f));
                     }
                     RenderItem(context, i, internalList[i], lineBounds, RenderingForeground);
 
                     if (!hideSeparatorLines) {
-                        context.FillRectangle(new Rectangle(0, lineBounds.Bottom, lineBounds.Width, 1), RenderingForeground.WithAlpha(0x10));
+                        context.DrawRectangle(new Rectangle(0, lineBounds.Bottom, lineBounds.Width, 1), RenderingForeground.WithAlpha(0x10));
                     }
                     // startY does not advance for items that are skipped above the top edge.
                     startY = endY;
@@ -155,6 +155,7 @@ namespace Alvatec.InfiniteRunway {
                     FirstVisibleIndex = i + 1;
                 }
             }
+            context.Pop();
             base.Render(context);
 
             // Keeps FirstVisibleIndex below LastVisibleIndex for the Update pass.
@@ -166,16 +167,16 @@ namespace Alvatec.InfiniteRunway {
 
         protected virtual void RenderItem (Alvatec.Framework.RenderingContext context, int yIndex, object item, Rectangle itemBounds, Color foregroundColor) {
             if (RenderingItem != null) {
-                RenderingItem(this, context, item, itemBounds, foregroundColor);
+                RenderingItem(this, context, item, itemBounds, foregroundColor, yIndex);
             }
         }
 
         public override void Update (float p) {
-            bool wasNotPressed = !Pressed;
+            bool wasNotPressed = !FingerDown;
             base.Update(p);
             
             // ItemTapped fires only on the frame where Pressed changes from false to true.
-            if (ItemTapped != null && IsVisible && wasNotPressed && Pressed == true) {
+            if (ItemTapped != null && IsVisible && wasNotPressed && FingerDown == true) {
                 ItemTapped(null, EventArgs.Empty);
             }
             if (UpdatingItem != null && IsVisible && internalList != null) {
@@ -187,7 +188,7 @@ namespace Alvatec.InfiniteRunway {
                 }
                 LastVisibleIndex = Math.Min(internalList.Count, (int)Math.Max(0, (-OffsetY + Height + LineHeight - 1) / LineHeight) + FirstVisibleIndex);
                 for (int i = FirstVisibleIndex; i < LastVisibleIndex; i++) {
-                    UpdatingItem(this, internalList[i], p);
+                    UpdatingItem(p, internalList[i]);
                 }
             }
         }

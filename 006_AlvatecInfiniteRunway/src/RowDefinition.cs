@@ -7,13 +7,13 @@ namespace Alvatec.InfiniteRunway
 {
     #region RowDefinition
     /// <summary>
-    /// Row layout entry whose values can be set but not read back from outside this class.
+    /// Row layout entry: where the row starts, the height asked for and the height laid out.
     /// </summary>
     public class RowDefinition : GridDefinitionBase
     {
-        public int Start { set; private get; }
-        public int Height { set; private get; }
-        public int ActualHeight { set; private get; }
+        public int Start { set; get; }
+        public int Height { set; get; }
+        public int ActualHeight { set; get; }
     }
     #endregion
 }

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using System.Linq;
 using Microsoft.Xna.Framework.Input.Touch;
-using Alvatec.Framework.UI.Localization;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -119,10 +118,10 @@ namespace Alvatec.InfiniteRunway
         {
             lastScrollOffset = scrollOffset;
             context.PushTransform(TotalTransform);
-            context.PushClip(LocalBounds);
+            context.PushClip(Bounds);
             base.Render(context);
-            context.PopClip();
-            context.PopTransform();
+            context.Pop();
+            context.Pop();
         }
 
         protected override void OnBoundsChanged()
@@ -151,10 +150,10 @@ namespace Alvatec.InfiniteRunway
                 }
                 // Speed is in pixels per 60 Hz frame, scaled by the average tick length; e.g. a
                 // 1/30 s tick moves twice as far.
-                this.ScrollOffset = this.ScrollOffset + scrollingSpeed * (View.tickAverageSeconds / (1f / 60f));
+                this.ScrollOffset = this.ScrollOffset + scrollingSpeed * (p / (1f / 60f));
                 scrollDirty = true;
             }
-            if (scrollingSpeed > 300f)
+            if (scrollingSpeed > 300f && Debugger.IsAttached)
             {
                 Debugger.Break();
             }

@@ -50,11 +50,19 @@ namespace Alvatec.InfiniteRunway
 				// not clamped or snapped, and SliderPositionChanged is not raised.
 				if (DataContext != null && Label != null)
 				{
-					dynamic thisValue = value;
-					DataContext.SetValue(thisValue, Label);
+					new Binding(DataContext, Label).SetValue(value);
 				}
 			}
 		}
+
+		/// <summary>
+		/// The name of the data context's property the value is written to.
+		/// </summary>
+		public string Label { get; set; }
+
+		public int LargeChange { get; set; }
+
+		public int SmallChange { get; set; }
 
 		public float Maximum
 		{
@@ -126,13 +134,12 @@ namespace Alvatec.InfiniteRunway
 
 		public Slider()
 		{
-			Components.Add(UIComponent.Slider);
 		}
 
 		internal override void OnFingerMoved(TouchActionEventArgs e)
 		{
 			if (mouseButtonPressed)
-				UpdateValue(e.TouchPoint.Position);
+				UpdateValue(e.Position);
 
 			base.OnFingerMoved(e);
 		}
@@ -140,7 +147,7 @@ namespace Alvatec.InfiniteRunway
 		internal override void OnFingerPressed(TouchActionEventArgs e)
 		{
 			mouseButtonPressed = true;
-			UpdateValue(e.TouchPoint.Position);
+			UpdateValue(e.Position);
 
 			base.OnFingerPressed(e);
 		}
@@ -196,8 +203,7 @@ namespace Alvatec.InfiniteRunway
 
 			if (DataContext != null && Label != null)
 			{
-				dynamic val = this.value;
-				DataContext.SetValue(val, Label);
+				new Binding(DataContext, Label).SetValue(this.value);
 			}
 
 			// This event is raised with a null sender, and it fires even when the value did not
@@ -219,13 +225,7 @@ namespace Alvatec.InfiniteRunway
 				case SliderOrientation.Horizontal:
 					// Only the horizontal orientation draws a track and calls the thumb hooks. A
 					// vertical slider draws only its text.
-					ImageRenderer.Render(
-						TextureLibrary.RoundedRectangle,
-						new Rectangle(renderableRectangle.X, renderableRectangle.Center.Y - 6, renderableRectangle.Width - 2, 10),
-						null,
-						context,
-						trackColor
-					);
+					context.DrawRectangle(new Rectangle(renderableRectangle.X, renderableRectangle.Center.Y - 6, renderableRectangle.Width - 2, 10), trackColor, Color.Transparent, 0, 5);
 
 					RenderControl(context, ref renderableRectangle);
 					break;
@@ -236,16 +236,9 @@ namespace Alvatec.InfiniteRunway
 				// The text is drawn at 70% of the default font size, centred below the track's
 				// midline.
 				float fontScale = .7f;
-				dynamic renderText = text;
-				Vector2 textSize = FontLibrary.Default.BitmapFonts.MeasureText(renderText, FontLibrary.DefaultFontSize * fontScale);
-				FontLibrary.Default.BitmapFonts.RenderText(
-							context,
-							renderText,
-							PositionUtilities.CreateVectorCenteredHorizontallyInBounds(new Vector2(renderableRectangle.Center.X, renderableRectangle.Center.Y + verticalOffset + 6), textSize),
-							FontLibrary.DefaultFontSize * fontScale,
-							Color.White,
-							SpriteEffects.None,
-							FontPrintSettings.Center);
+				int font = UIUtils.GetFontForCurrentDpi(Theme.DefaultFontFamily, (int)(Theme.TextSizes.Normal * fontScale));
+				Vector2 textSize = context.MeasureString(font, text);
+				context.DrawString(text, renderableRectangle.Center.X - textSize.X / 2, renderableRectangle.Center.Y + verticalOffset + 6, font, Color.White);
 			}
 		}
 

@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
-using Xamarin.Essentials;
+using System.Collections.Generic;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -18,6 +18,20 @@ namespace Alvatec.InfiniteRunway
 			Facebook, Instagram, Twitter, Forum, Website, SupportEmail, YouTube
 		}
 
+		public static SocialMediaManager Instance { get; } = new SocialMediaManager();
+
+		/// <summary>
+		/// The networks the publisher has a link for, and the support address when there is one.
+		/// </summary>
+		public IEnumerable<SocialNetwork> SocialNetworks
+		{
+			get
+			{
+				string matcher = ApplicationInfo.Publisher.Replace(" ", "");
+				return Enum.GetValues<SocialNetwork>().Where(n => n == SocialNetwork.SupportEmail ? ApplicationInfo.GameSupportEmail != "" : GetAttribute(n.ToString(), matcher) != "");
+			}
+		}
+
 		public static void OpenSocialNetwork(SocialNetwork network)
 		{
 			string matcher;
@@ -27,32 +41,32 @@ namespace Alvatec.InfiniteRunway
 			switch (network)
 			{
 				case SocialNetwork.Facebook:
-					MiniLogger.Log("Opening " + network.ToString() + " to: " + GetAttribute("Facebook", matcher));
-					Launcher.OpenAsync(new Uri("https://www.facebook.com/" + GetAttribute("Facebook", matcher)));
+					Log.Debug("{0}", "Opening " + network.ToString() + " to: " + GetAttribute("Facebook", matcher));
+					Platform.OpenUrl("https://www.facebook.com/" + GetAttribute("Facebook", matcher));
 					break;
 				// Instagram has no action here; selecting it does nothing.
 				case SocialNetwork.Instagram:
 					break;
 				case SocialNetwork.Twitter:
-					MiniLogger.Log("Opening " + network.ToString() + " to: " + GetAttribute("Twitter", matcher));
-					Launcher.OpenAsync(new Uri("https://twitter.com/" + GetAttribute("Twitter", matcher)));
+					Log.Debug("{0}", "Opening " + network.ToString() + " to: " + GetAttribute("Twitter", matcher));
+					Platform.OpenUrl("https://twitter.com/" + GetAttribute("Twitter", matcher));
 					break;
 				case SocialNetwork.Forum:
-					MiniLogger.Log("Opening " + network.ToString() + " to: " + GetAttribute("Forum", matcher));
-					Launcher.OpenAsync(new Uri("https://" + GetAttribute("Forum", matcher)));
+					Log.Debug("{0}", "Opening " + network.ToString() + " to: " + GetAttribute("Forum", matcher));
+					Platform.OpenUrl("https://" + GetAttribute("Forum", matcher));
 					break;
 				case SocialNetwork.Website:
-					MiniLogger.Log("Opening " + network.ToString() + " to: " + GetAttribute("Website", matcher));
+					Log.Debug("{0}", "Opening " + network.ToString() + " to: " + GetAttribute("Website", matcher));
 					// Website entries are opened over http, while forum and video entries use
 					// https.
-					Launcher.OpenAsync(new Uri("http://" + GetAttribute("Website", matcher)));
+					Platform.OpenUrl("http://" + GetAttribute("Website", matcher));
 					break;
 				case SocialNetwork.YouTube:
-					MiniLogger.Log("Opening " + network.ToString() + " to: " + GetAttribute("YouTube", matcher));
-					Launcher.OpenAsync(new Uri("https://" + GetAttribute("YouTube", matcher)));
+					Log.Debug("{0}", "Opening " + network.ToString() + " to: " + GetAttribute("YouTube", matcher));
+					Platform.OpenUrl("https://" + GetAttribute("YouTube", matcher));
 					break;
 				case SocialNetwork.SupportEmail:
-					Launcher.OpenAsync(new Uri("mailto:" + ApplicationInfo.GameSupportEmail));
+					Platform.OpenUrl("mailto:" + ApplicationInfo.GameSupportEmail);
 					break;
 				default:
 					break;

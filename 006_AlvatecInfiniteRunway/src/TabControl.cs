@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Alvatec.Framework.UI.Localization;
 using Alvatec.InfiniteRunway.UI;
 
 namespace Alvatec.InfiniteRunway
@@ -110,10 +109,10 @@ namespace Alvatec.InfiniteRunway
                 buttonsGrid.SetRelativeBoundsWidth(0f);
                 // With Dock.Left the strip is a fixed tabHeaderSize wide and ends 24 points above
                 // the container's bottom. The container is offset by that same width.
-                buttonsGrid.SetBounds(containerGrid.Bounds.Left, null, tabHeaderSize, null, containerGrid.Bounds.Bottom - UIUtilities.FromPoints(24));
-                buttonsGrid.Alignment = ContentAlignment.MiddleCenter;
+                buttonsGrid.SetBounds(containerGrid.Bounds.Left, null, tabHeaderSize, null, containerGrid.Bounds.Bottom - UIUtils.ScaleForCurrentDPI(24));
+                buttonsGrid.HorizontalAlignment = HorizontalAlignment.Center; buttonsGrid.VerticalAlignment = VerticalAlignment.Center;
                 containerGrid.SetBounds(tabHeaderSize, null, 0, null, 1f);
-                Alignment = ContentAlignment.BottomCenter;
+                HorizontalAlignment = HorizontalAlignment.Center; VerticalAlignment = VerticalAlignment.Bottom;
                 
             }
             else if (tabStripPlacement == Dock.Right)
@@ -152,8 +151,8 @@ namespace Alvatec.InfiniteRunway
             // Later tabs keep their old Index values.
             var index = tabs.IndexOf(tabItem);
             tabs.RemoveAt(index);
-            containerGrid.Controls.RemoveRange(index, 1);
-            buttonsGrid.Controls.RemoveRange(index,1);
+            containerGrid.Children.RemoveRange(index, 1);
+            buttonsGrid.Children.RemoveRange(index,1);
         }
 
         internal void AddTab(string header, UIControl control)
@@ -162,7 +161,7 @@ namespace Alvatec.InfiniteRunway
             tabItem.Text = header;
             tabItem.Control = control;
             tabItem.Index = tabs.Count;
-            tabItem.Pressed += (sender, e) =>
+            tabItem.ButtonClicked += (sender, e) =>
             {
                 SetSelectedTab(tabItem.Index);
             };
@@ -177,13 +176,13 @@ namespace Alvatec.InfiniteRunway
 
         public void RefreshTabs()
         {
-            IsDirty = true;
+            IsLayoutDirty = true;
             for (var i = 0; i < tabs.Count; i++) 
             {
                 var tabItem = tabs[i];
                 // Only the content whose Index matches is visible; an out-of-range index hides
                 // every tab.
-                tabItem.Control.Visible = tabItem.Index == selectedTabIndex;
+                tabItem.Control.Visibility = tabItem.Index == selectedTabIndex;
             }
         }
 
@@ -196,17 +195,31 @@ namespace Alvatec.InfiniteRunway
 
         protected override void OnBoundsChanged()
         {
-            UpdateTabStripPlacement();
+            // The first bounds come from the base constructor, before the strip exists.
+            if (buttonsGrid != null)
+                UpdateTabStripPlacement();
 
             base.OnBoundsChanged();
         }
 
         public override void Render(RenderingContext context)
         {
-            // Clears the whole back buffer before drawing the children, not just this control's
-            // bounds.
-            context.Graphics.GraphicsDevice.Clear(new Color(248, 248, 248, 255));
+            // Fills this control's bounds before drawing the children.
+            context.DrawRectangle(Bounds, new Color(248, 248, 248, 255));
             base.Render(context);
+        }
+
+        /// <summary>
+        /// How many tab columns the strip has.
+        /// </summary>
+        public int MaximumTabsPerRow
+        {
+            set
+            {
+                buttonsGrid.ColumnDefinitions.Clear();
+                for (var i = 0; i < value; i++)
+                    buttonsGrid.AddColumnDefinition(100, UnitType.Percent, 0);
+            }
         }
 
         public int SelectedTabIndex

@@ -1,7 +1,7 @@
 using Alvatec.Framework;
 using Microsoft.Xna.Framework;
 using System;
-using Alvatec.Framework.UI.Localization;
+using System.Linq;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -53,16 +53,25 @@ namespace Alvatec.InfiniteRunway
             }
         }
 
+        /// <summary>
+        /// Adds the control as a new tab of the tab control, headed by the control's name.
+        /// </summary>
+        public static TabItem Create(TabControl tabControl, UIControl control)
+        {
+            tabControl.AddTab(control.Name, control);
+            return (TabItem)tabControl.Children.OfType<Grid>().First().Children.Last();
+        }
+
         public TabItem() : base()
         {
-            StringID = "tabItem";
+            Name = "tabItem";
         }
 
         protected override void RenderBackground(RenderingContext context, ref Rectangle localBounds, ref Color background)
         {
             // Index is compared with its own backing field, so this is always true and every tab
             // draws the checked colour.
-            background = Index == selectedTabIndex ? checkedBackgroundColor : ColorUtils.WHITE;
+            background = Index == selectedTabIndex ? checkedBackgroundColor : Color.White;
         }
     }
 }

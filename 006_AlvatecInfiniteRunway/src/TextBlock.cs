@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Text;
 using Alvatec.Framework;
 using Alvatec.Input;
-using Key = Microsoft.Xna.Framework.Input.Keys;
 using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway
@@ -14,7 +13,7 @@ namespace Alvatec.InfiniteRunway
     /// native dialog or in-place keyboard input when isEditableTwoFingerScroll is set. Layout is
     /// redone lazily in Render whenever textDirty is set.
     /// </summary>
-    public class TextBlock : BindableUIControl
+    public partial class TextBlock : BindableUIControl
     {
 
 
@@ -363,13 +362,13 @@ namespace Alvatec.InfiniteRunway
                     set { glyph = value; }
                 }
 
-                public static IconStyle Pencil { get; } = new IconStyle(Alvatec.Framework.Char.Pencil);
-                public static IconStyle LookingGlass { get; } = new IconStyle(Alvatec.Framework.Char.LookingGlass);
-                public static IconStyle Cross { get; } = new IconStyle(Alvatec.Framework.Char.XMark);
+                public static IconStyle Pencil { get; } = new IconStyle(Theme.Glyphs.Pencil);
+                public static IconStyle LookingGlass { get; } = new IconStyle(Theme.Glyphs.Search);
+                public static IconStyle Cross { get; } = new IconStyle(Theme.Glyphs.Close);
 
-                public static IconStyle CheckMark { get; } = new IconStyle(Alvatec.Framework.Char.CheckMark);
+                public static IconStyle CheckMark { get; } = new IconStyle(Theme.Glyphs.Check);
 
-                public static IconStyle Atc { get; } = new IconStyle(Alvatec.Framework.Char.Atc);
+                public static IconStyle Atc { get; } = new IconStyle(Theme.Glyphs.Atc);
             }
 
             private IconStyle icon;
@@ -422,17 +421,24 @@ namespace Alvatec.InfiniteRunway
                 switch (visibility)
                 {
                     case VisibilityType.Always:
-                        // The glyph is drawn at the default Point, not at a measured spot.
-                        // MeasureActionButton has an empty body.
-                        context.SpriteBatch.DrawString(context.MainFont, Icon.Value, color, new Point());
+                        context.DrawString(Icon.Value, position.X, position.Y, actionButtonFont, color);
                         break;
                 }
             }
 
+            /// <summary>
+            /// Places the glyph inside the padding at the left or right end, centred vertically.
+            /// </summary>
             private void MeasureActionButton(RenderingContext context, Rectangle localBounds, Padding padding, bool isLeft)
             {
-
+                actionButtonFontSize = Theme.TextSizes.Normal;
+                actionButtonFont = UIUtils.GetFontForCurrentDpi(Theme.DefaultGlyphFontFamily, (int)actionButtonFontSize);
+                Vector2 size = context.MeasureString(actionButtonFont, Icon.Value);
+                Width = size.X;
+                position = new Vector2(isLeft ? localBounds.X + padding.Left : localBounds.Right - padding.Right - size.X, localBounds.Center.Y - size.Y / 2);
             }
+
+            private Vector2 position;
 
             public float Width
             {
@@ -457,7 +463,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         protected override void OnFocusedControlChanged()
         {
-            if (HasFocus)
+            if (IsFocused)
             {
                 if (isEditableTwoFingerScroll)
                 {
@@ -517,8 +523,6 @@ namespace Alvatec.InfiniteRunway
         public TextBlock()
             : base()
         {
-            this.LeftActionButton = new ActionButton(ActionButton.IconStyle.Pencil);
-            this.RightActionButton = new ActionButton(ActionButton.IconStyle.Pencil);
             stringBuilder = new StringBuilder();
             textBuilder = new StringBuilder();
             sb = new StringBuilder();
@@ -580,13 +584,13 @@ namespace Alvatec.InfiniteRunway
                 Key.Z,
                 Key.Space,
                 Key.Divide,
-                Key.Comma,
+                Key.OemComma,
                 Key.Decimal,
-                Key.Foward,
+                Key.OemQuestion,
                 Key.OemMinus,
                 Key.OemOpenBrackets,
                 Key.OemCloseBrackets,
-                Key.Period,
+                Key.OemPeriod,
                 Key.OemPlus,
                 Key.PageDown
             };
@@ -623,7 +627,7 @@ namespace Alvatec.InfiniteRunway
         {
             if (isEditableTwoFingerScroll)
             {
-                if (HasFocus == false)
+                if (IsFocused == false)
                 {
                     tappedX = (int)e.GetPosition(Container).X;
                     OnFocusedControlChanged();
@@ -758,9 +762,9 @@ namespace Alvatec.InfiniteRunway
         {
             if (((key >= Key.D0 && key <= Key.D9)
             || (key >= Key.A && key <= Key.Z)
-            || key == Key.Space || key == Key.Divide || key == Key.Comma
-            || key == Key.Decimal || key == Key.Foward || key == Key.OemMinus || key == Key.OemOpenBrackets || key == Key.OemCloseBrackets ||
-            key == Key.Period || key == Key.OemPlus) && cursor < textBuilder.Length)
+            || key == Key.Space || key == Key.Divide || key == Key.OemComma
+            || key == Key.Decimal || key == Key.OemQuestion || key == Key.OemMinus || key == Key.OemOpenBrackets || key == Key.OemCloseBrackets ||
+            key == Key.OemPeriod || key == Key.OemPlus) && cursor < textBuilder.Length)
             {
                 textDirty = true;
                 cursor += 1;
@@ -791,7 +795,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public void UpdateText(string text)
         {
-            if (HasFocus)
+            if (IsFocused)
             {
                 textBuilder.Clear();
                 textBuilder.AppendLine(text);
@@ -806,15 +810,15 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         internal override void InvalidateLayout()
         {
-            if (currentPosition != new Point() || currentBounds != new Bounds())
+            if (currentPosition != new Point() || currentBounds != new Rectangle())
             {
                 currentPosition = new Point();
-                currentBounds = new Bounds();
+                currentBounds = new Rectangle();
                 textDirty = true;
             }
 
-            if (Bounds == Bounds.Unset && Container != null)
-                Bounds = Container.ContentBounds;
+            if (Bounds == Rectangle.Empty && Container != null)
+                Bounds = Container.Bounds;
 
             base.InvalidateLayout();
         }
@@ -828,11 +832,11 @@ namespace Alvatec.InfiniteRunway
         {
             base.Update(p);
 
-            // Every frame overwrites Text from the bound delegate, or with an empty string when
-            // there is none. Anything assigned directly is replaced on the next Update.
-            Text = contentDelegate != null ? contentDelegate() : string.Empty;
+            // Every frame takes Text from the bound delegate when there is one.
+            if (contentDelegate != null)
+                Text = contentDelegate();
 
-            if (isEditableTwoFingerScroll && HasFocus == true)
+            if (isEditableTwoFingerScroll && IsFocused == true)
             {
                 HandleKeyboardInput();
             }
@@ -849,10 +853,13 @@ namespace Alvatec.InfiniteRunway
             if (font > 0)
                 this.font = MeasureFont(TextAlignment, true);
 
-            context.SpriteBatch.DisableClippingCaching = true;
-
-            foreach (var c in Controls)
+            foreach (var c in Children)
                 c.Render(context);
+
+            // Text is drawn in the control's own coordinates, from its top-left corner.
+            context.PushTranslation(Bounds.X, Bounds.Y);
+            if (showBackground == true)
+                context.DrawRectangle(this.LocalBounds, backgroundColor);
 
             Rectangle localBounds;
             Color color;
@@ -921,7 +928,7 @@ namespace Alvatec.InfiniteRunway
                 int displayCursor;
                 displayCursor = textBuilder.Length;
 
-                lines = WordWrap(stringBuilder.ToString(), context.MainFont, (int)(localBounds.Width - Padding.Left - Padding.Right)
+                lines = WordWrap(stringBuilder.ToString(), Font, (int)(localBounds.Width - Padding.Left - Padding.Right)
                     , (int)(localBounds.Height - Padding.Top - Padding.Bottom), out charOffset, out visibleTextWidth);
 
                 // Initialize display builder
@@ -931,7 +938,7 @@ namespace Alvatec.InfiniteRunway
                 if (NullCheck.Length > 0)
                 {
                     stringBuilder.Clear();
-                    if (Controls.Count > 0)
+                    if (Children.Count > 0)
                     {
                         if (showPlaceHolderTextInEditBox)
                         {
@@ -1002,16 +1009,16 @@ namespace Alvatec.InfiniteRunway
                             displayBuilder.Append(TextStringBuilder);
                         else
                             displayBuilder.Clear();
-                        WordWrap(TextStringBuilder.ToString(), context.MainFont, (int)(localBounds.Width - Padding.Left - Padding.Right)
+                        WordWrap(TextStringBuilder.ToString(), Font, (int)(localBounds.Width - Padding.Left - Padding.Right)
                             , (int)(localBounds.Height - Padding.Top - Padding.Bottom), out charOffset, out visibleTextWidth);
                     }
                 }
             }
 
-            var font1 = context.MainFont;
+            var font1 = Font;
 
-            bool editOn = isEditableTwoFingerScroll && HasFocus;
-            font1.ClippingRectangleEnabled = (clipToBounds && !lastLineOutsideVisibleBounds);
+            bool editOn = isEditableTwoFingerScroll && IsFocused;
+            clippingRectangleEnabled = (clipToBounds && !lastLineOutsideVisibleBounds);
             lastLineOutsideVisibleBounds = false;
 
             // A single line is drawn according to edit state and prefix. Several lines are stacked
@@ -1033,8 +1040,8 @@ namespace Alvatec.InfiniteRunway
                             if (line0Length >= 2)
                             {
                                 var strZoom1 = line0.Substring(0, line0Length - 1);
-                                var wholeAdvanceWidth = font1.MeasureString(line0).Width;
-                                var highSightEdgeOffsetLeft = font1.MeasureString(strZoom1).Width;
+                                var wholeAdvanceWidth = context.MeasureString(font1, line0).X;
+                                var highSightEdgeOffsetLeft = context.MeasureString(font1, strZoom1).X;
                                 var highSightEdgeOffsetRight = wholeAdvanceWidth - highSightEdgeOffsetLeft;
 
                                 if (Prefix == null)
@@ -1044,13 +1051,13 @@ namespace Alvatec.InfiniteRunway
                                     // used, so the end of the text stays visible.
                                     if (left + highSightEdgeOffsetRight >= right)
                                     {
-                                        context.SpriteBatch.DrawString(font1, line[0], localBounds, color, TextAlignment,
+                                        DrawString(context, font1, line[0], localBounds, color, TextAlignment,
                                             VerticalAlignment.Stretch, new Padding(Padding.Left, (int)Math.Round(right - (left + highSightEdgeOffsetRight)), Padding.Top, Padding.Bottom),
                                             renderWithPadding);
                                     }
                                     else
                                     {
-                                        context.SpriteBatch.DrawString(font1, line[0], localBounds, color, HorizontalAlignment.Left,
+                                        DrawString(context, font1, line[0], localBounds, color, HorizontalAlignment.Left,
                                             VerticalAlignment.Stretch, Padding, renderWithPadding);
                                     }
                                 }
@@ -1058,17 +1065,17 @@ namespace Alvatec.InfiniteRunway
                                 {
                                     if (left + highSightEdgeOffsetRight >= right)
                                     {
-                                        context.SpriteBatch.DrawString(font1, Prefix + "", localBounds, color,
+                                        DrawString(context, font1, Prefix + "", localBounds, color,
                                             HorizontalAlignment.Stretch,
                                             VerticalAlignment.Stretch, new Padding(Padding.Left, 0, Padding.Top, Padding.Bottom),
                                             renderWithPadding);
-                                        context.SpriteBatch.DrawString(font1, line[0], localBounds, color, TextAlignment,
+                                        DrawString(context, font1, line[0], localBounds, color, TextAlignment,
                                             VerticalAlignment.Stretch, new Padding(Padding.Left, (int)Math.Round(right - (left + highSightEdgeOffsetRight)), Padding.Top, Padding.Bottom),
                                             renderWithPadding);
                                     }
                                     else
                                     {
-                                        context.SpriteBatch.DrawString(font1, Prefix + "" + line[0], localBounds, color, HorizontalAlignment.Left,
+                                        DrawString(context, font1, Prefix + "" + line[0], localBounds, color, HorizontalAlignment.Left,
                                             VerticalAlignment.Stretch, Padding, renderWithPadding);
                                     }
 
@@ -1076,7 +1083,7 @@ namespace Alvatec.InfiniteRunway
                             }
                             else
                             {
-                                context.SpriteBatch.DrawString(font1, line[0], localBounds, color, HorizontalAlignment.Left,
+                                DrawString(context, font1, line[0], localBounds, color, HorizontalAlignment.Left,
                                     VerticalAlignment.Stretch, Padding, renderWithPadding);
                             }
                         }
@@ -1084,12 +1091,12 @@ namespace Alvatec.InfiniteRunway
                         {
                             if (forceEditableAlignment)
                             {
-                                context.SpriteBatch.DrawString(font1, line[0], localBounds, color, HorizontalAlignment.Left,
+                                DrawString(context, font1, line[0], localBounds, color, HorizontalAlignment.Left,
                                     VerticalAlignment.Stretch, Padding, renderWithPadding);
                             }
                             else
                             {
-                                context.SpriteBatch.DrawString(font1, line[0], localBounds, color, TextAlignment,
+                                DrawString(context, font1, line[0], localBounds, color, TextAlignment,
                                     VerticalAlignment.Stretch, Padding, renderWithPadding);
                             }
                         }
@@ -1098,13 +1105,13 @@ namespace Alvatec.InfiniteRunway
 
                         foreach (string str in line)
                         {
-                            context.SpriteBatch.DrawString(font1, str, localBounds, color, TextAlignment, VerticalAlignment.Top, new Padding(Padding.Left, Padding.Right, localBounds.Y + Padding.Top, (int)Math.Ceiling(Padding.Bottom + font1.LineSpacing)), renderWithPadding);
+                            DrawString(context, font1, str, localBounds, color, TextAlignment, VerticalAlignment.Top, new Padding(Padding.Left, Padding.Right, localBounds.Y + Padding.Top, (int)Math.Ceiling(Padding.Bottom + LineSpacing(context, font1))), renderWithPadding);
 
-                            localBounds.Y += (int)Math.Ceiling(font1.LineSpacing);
+                            localBounds.Y += (int)Math.Ceiling(LineSpacing(context, font1));
 
                             // Setting this flag turns off clipping on the next frame, so a
                             // truncated last line is not cut a second time.
-                            if (localBounds.Y > BoundsInScreenSpace.Y + BoundsInScreenSpace.Height - Padding.Bottom - (int)font1.LineSpacing + 1)
+                            if (localBounds.Y > BoundsInScreenSpace.Y + BoundsInScreenSpace.Height - Padding.Bottom - (int)LineSpacing(context, font1) + 1)
                             {
                                 lastLineOutsideVisibleBounds = true;
                                 break;
@@ -1114,44 +1121,31 @@ namespace Alvatec.InfiniteRunway
                 }
             }
 
-            font1.ClippingRectangleEnabled = false;
+            clippingRectangleEnabled = false;
 
-            context.SpriteBatch.DisableClippingCaching = false;
-
-            if (showOutline && !forceEditableAlignment)
+            if (showOutline)
             {
                 var newRect = this.LocalBounds;
-                context.SpriteBatch.DrawMultilineString(font1, "█", newRect, Foreground, TextAlignment, VerticalAlignment, Padding, true);
-            }
-
-            if (showOutline && forceEditableAlignment)
-            {
-                var newRect = this.LocalBounds;
-                context.SpriteBatch.DrawMultilineString(font1, "█", newRect, Foreground, HorizontalAlignment.Left, VerticalAlignment.Center, Padding, true);
-            }
-
-            if(showBackground == true)
-            {
-                var newRect = this.LocalBounds;
-                context.SpriteBatch.DrawMultilineString(font1, "█", newRect, Foreground, TextAlignment, VerticalAlignment, Padding, true);
+                context.DrawRectangle(newRect, Color.Transparent, outlineColor, 1);
             }
 
             // The pointer position is recorded only when it lies inside the bounds translated to
             // screen space.
             var rectangle = this.LocalBounds;
             rectangle.Offset(Bounds.TopLeft);
-            if (rectangle.Contains(context.ActivePointerLocation))
+            if (rectangle.Contains(Microsoft.Xna.Framework.Input.Mouse.GetState().Position))
             {
-                oldContainerScreenPosition = context.ActivePointerLocation;
+                oldContainerScreenPosition = Microsoft.Xna.Framework.Input.Mouse.GetState().Position;
             }
 
-            LeftActionButton.Draw(context, localBounds, Padding, currentForegroundColor, true);
-            RightActionButton.Draw(context, localBounds, Padding, color, false);
+            LeftActionButton?.Draw(context, localBounds, Padding, currentForegroundColor, true);
+            RightActionButton?.Draw(context, localBounds, Padding, color, false);
+            context.Pop();
 
 
             // While focused, the text is pushed to the edit input only once. The next push waits
             // until isEditableInputOpen is cleared on blur.
-            if (HasFocus && isEditableInputOpen == false)
+            if (IsFocused && isEditableInputOpen == false)
             {
                 Game.SetEditTextContent(this, TextStringBuilder != null ? TextStringBuilder.ToString() : text);
                 isEditableInputOpen = true;
@@ -1159,7 +1153,7 @@ namespace Alvatec.InfiniteRunway
         }
 
         private bool shadow;
-        private Color foreground;
+        private Color foreground = Color.White;
         private bool isPassword;
         private VerticalAlignment verticalTextAlignment;
         private bool fitToContent;

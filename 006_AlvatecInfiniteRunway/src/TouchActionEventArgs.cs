@@ -21,6 +21,14 @@ namespace Alvatec.InfiniteRunway
 
         public Vector2 Location { get { return Position; } }
 
+        /// <summary>
+        /// The position from the control's top-left corner, or on the screen for none.
+        /// </summary>
+        public Vector2 GetPosition(UIControl relativeTo)
+        {
+            return relativeTo == null ? Position : Position - new Vector2(relativeTo.Bounds.X, relativeTo.Bounds.Y);
+        }
+
         public TouchActionEventArgs()
         {
         }

@@ -9,7 +9,7 @@ namespace Alvatec.InfiniteRunway
 	/// Base on-screen control. Holds layout bounds, a touch rectangle, focus and input-capture
 	/// state, and turns raw finger events into click, long-press, pinch and release events.
 	/// </summary>
-	public class UIControl : IDisposable
+	public partial class UIControl : IDisposable
 	{
         /// <summary>
         /// Every event starts with an empty handler, so raising it never meets null even with no
@@ -109,7 +109,7 @@ namespace Alvatec.InfiniteRunway
 			}
 		}
 
-		private float opacity;
+		protected float opacity;
 
         public float Opacity
         {
@@ -152,7 +152,7 @@ namespace Alvatec.InfiniteRunway
     
         private bool isDirty;
 
-        private Rectangle bounds;
+        protected Rectangle bounds;
 		
         public Rectangle Bounds {
         	get {
@@ -330,6 +330,7 @@ namespace Alvatec.InfiniteRunway
 
         public string FontFamily
         {
+            get { return this._fontFamily; }
             set
             {
                 this._fontFamily = value;
@@ -338,8 +339,13 @@ namespace Alvatec.InfiniteRunway
         }
         public float FontSize
         {
+            get { return this._fontSize; }
             set
             {
+                // Setting the same size again does nothing, so an UpdateFont that sets the size
+                // it computed ends there.
+                if (this._fontSize == value)
+                    return;
                 this._fontSize = value;
                 this.UpdateFont();
             }
@@ -370,12 +376,7 @@ namespace Alvatec.InfiniteRunway
             // Draws only between BeginAsyncOperation and EndAsyncOperation.
             if (!this.asyncOperationPending)
                 return;
-            context.SpriteBatch.Draw(context.LoadingSprite, new Rectangle((int)this.overlayX, (int)this.overlayY, context.LoadingSprite.Width, context.LoadingSprite.Height), Color.White);
-            // Loads the default resource pack on demand if its font has not been loaded yet.
-            if (DefaultResourcePack.Arial17Spritefont == null)
-            {
-                DefaultResourcePack.LoadPack(context.Content, context.Device);
-            }
+            context.DrawString(this.asyncLoadingText, this.overlayX, this.overlayY, UIUtils.GetFont(Theme.DefaultFontFamily, Theme.TextSizes.Normal), Color.White);
             this.updates = (this.updates + 1);
         }
     
@@ -415,7 +416,7 @@ namespace Alvatec.InfiniteRunway
         {
 			// A press held past 300 ms counts as a long press. It fires once, and the timer stops
 			// so the release is not taken as a click.
-			if (this.pressTimer != null && this.pressTimer.ElapsedMilliseconds > 300L)
+			if (this.pressTimer != null && this.pressTimer.IsRunning && this.pressTimer.ElapsedMilliseconds > 300L)
 			{
                 this.longPressCalled = true;
 				this.pressTimer.Stop();
@@ -449,6 +450,7 @@ namespace Alvatec.InfiniteRunway
 	
         public float Height
         {
+            get { return this.Bounds.Height; }
             // The float is floored, so 12.9 becomes 12. Setting it goes through Bounds and can
             // raise a bounds change.
             set { this.Bounds = new Rectangle(this.Bounds.X, this.Bounds.Y, this.Bounds.Width, (int)Math.Floor((double)value)); }
@@ -456,6 +458,7 @@ namespace Alvatec.InfiniteRunway
     
         public float Width
         {
+            get { return this.Bounds.Width; }
             set { this.Bounds = new Rectangle(this.Bounds.X, this.Bounds.Y, (int)Math.Floor((double)value), this.Bounds.Height); }
         }
     
@@ -501,6 +504,7 @@ namespace Alvatec.InfiniteRunway
         internal virtual void OnFingerPressed(TouchActionEventArgs e)
         {
             this.longPressCalled = false;
+            this.fingerDown = true;
             this.pressIndex = e.Index;
             if (this.pressTimer == null)
                 this.pressTimer = new Stopwatch();

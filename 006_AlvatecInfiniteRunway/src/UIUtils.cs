@@ -1,7 +1,4 @@
-using Alvatec.Content;
 using Alvatec.Framework;
-using Alvatec.Graphics;
-using Alvatec.InfiniteRunway.VirtualReality;
 using Microsoft.Xna.Framework;
 using System;
 using System.Collections.Generic;
@@ -10,12 +7,6 @@ using System.Text;
 
 namespace Alvatec.InfiniteRunway
 {
-    public enum ScalingType
-    {
-        LetterBox,
-        Fit
-    };
-
     public static class UIUtils
     {
         /// <summary>
@@ -38,11 +29,11 @@ namespace Alvatec.InfiniteRunway
                 {
                     // For example, a 1024x600 screen counts as a tablet and an 800x600 screen does
                     // not.
-                    return UIConfiguration.ScreenWidth >= 900 && UIConfiguration.ScreenHeight >= 550;
+                    return PlatformManager.ScreenWidth >= 900 && PlatformManager.ScreenHeight >= 550;
                 }
                 else
                 {
-                    var workingDpi = Math.Max(GraphicsSettings.Shared.ScreenHorizontalDpi, GraphicsSettings.Shared.ScreenVerticalDpi);
+                    var workingDpi = PlatformManager.ScreenDpi;
                     return workingDpi >= ReferenceDPI;
                 }
             }
@@ -55,11 +46,11 @@ namespace Alvatec.InfiniteRunway
         private static void RefreshRatio()
         {
             // lastWidth and lastHeight are compared here but not assigned in this method.
-            if (lastWidth != UIConfiguration.ScreenWidth ||
-                lastHeight != UIConfiguration.ScreenHeight)
+            if (lastWidth != PlatformManager.ScreenWidth ||
+                lastHeight != PlatformManager.ScreenHeight)
             {
-                ratioX = UIConfiguration.ScreenWidth / (float)UIConfiguration.SuggestedUIWidth;
-                ratioY = UIConfiguration.ScreenHeight / (float)UIConfiguration.SuggestedUIHeight;
+                ratioX = PlatformManager.ScreenWidth / (float)PlatformManager.SuggestedUIWidth;
+                ratioY = PlatformManager.ScreenHeight / (float)PlatformManager.SuggestedUIHeight;
 
                 if (ratioX > ratioY)
                 {
@@ -120,13 +111,12 @@ namespace Alvatec.InfiniteRunway
             if (image == null)
                 return;
 
-            // The context color is saved here so the tint does not leak into later draws. It is
-            // restored at the end.
-            var originalColor = context.Color;
+            // The tint is passed with the draw, so it does not leak into later draws.
+            var color = Color.White;
 
             if (isChecked)
             {
-                context.Color = Color.Black;
+                color = Color.Black;
             }
 
             if (image != null)
@@ -135,12 +125,12 @@ namespace Alvatec.InfiniteRunway
                 var imageRect = new Rectangle();
 
                 if (fingerDown)
-                    context.Color = Color.OrangeRed;
+                    color = Color.OrangeRed;
                 else
-                    context.Color = foregroundColor;
+                    color = foregroundColor;
 
                 if (!enabled)
-                    context.Color = disabledForegroundColor;
+                    color = disabledForegroundColor;
 
                 var width = 0;
                 var height = 0;
@@ -170,33 +160,48 @@ namespace Alvatec.InfiniteRunway
                 imageRect.Width = width;
                 imageRect.Height = height;
 
-                context.DrawTexture(image, imageRect);
+                context.DrawImage(image, imageRect, color);
             }
 
-            context.Color = originalColor;
             return;
         }
 
+        /// <summary>
+        /// How layout values are read: Dpi in points of a 96 dpi screen, Resolution in pixels of
+        /// the suggested UI size.
+        /// </summary>
         public static ScalingType ScalingType
         {
-            set
-            {
-                scalingType = value;
-                // Fit mode makes the screen size equal the suggested UI size, so both ratios come
-                // out as 1.
-                if (scalingType == ScalingType.Fit)
-                {
-                    UIConfiguration.ScreenWidth = UIConfiguration.SuggestedUIWidth;
-                    UIConfiguration.ScreenHeight = UIConfiguration.SuggestedUIHeight;
-                }
-            }
+            get { return scalingType; }
+            set { scalingType = value; }
+        }
+
+        /// <summary>
+        /// A length in points of a 96 dpi screen in this screen's pixels: at 144 dpi 10 gives 15.
+        /// </summary>
+        public static int ScaleForCurrentDPI(int value)
+        {
+            return (int)Math.Round(value * PlatformManager.ScreenDpi / 96f);
+        }
+
+        /// <summary>
+        /// A font of the UI's rendering context, by family name and size in points.
+        /// </summary>
+        public static int GetFont(string name, float size)
+        {
+            return RenderingContext.Instance.GetFont(name, size);
+        }
+
+        public static int GetFontForCurrentDpi(string name, int size)
+        {
+            return GetFont(name, ScaleForCurrentDPI(size));
         }
 
         public static Color[] ProcedureColors;
         internal static void SetButtonStyle(Button button)
         {
             button.BackgroundColor = Color.Transparent;
-            button.ForegroundColor = GameBrightnessProvider.Shared.HighlightColor;
+            button.ForegroundColor = Theme.OrangeColor;
         }
     }
 }

@@ -18,26 +18,26 @@ namespace Alvatec.InfiniteRunway
 		{
 			{"ContainerControl", typeof(ContainerControl)},
 			{"Grid", typeof(Grid)},
-			{"DataGrid", typeof(DataGridControl)},
-			{"Label", typeof(Label)},
-			{"ListView", typeof(ListView)},
+			{"DataGrid", typeof(DataGrid)},
+			{"Label", typeof(TextBlock)},
+			{"ListView", typeof(ListBox)},
 			{"Button", typeof(Button)},
-			{"Panel", typeof(Panel)},
-			{"Message", typeof(Message)},
-			{"ProgressBar", typeof(ProgressBarControl)},
-			{"Toggle", typeof(Toggle)},
+			{"Panel", typeof(Canvas)},
+			{"Message", typeof(TextBlock)},
+			{"ProgressBar", typeof(ProgressSlider)},
+			{"Toggle", typeof(CheckBox)},
 			{"Slider", typeof(Slider)},
-			{"Icon", typeof(Icon)},
+			{"Icon", typeof(Image)},
 			{"Image", typeof(Image)},
-			{"NumberPicker", typeof(NumberPicker)},
+			{"NumberPicker", typeof(Slider)},
 			{"TextBlock", typeof(TextBlock)},
-			{"TextBox", typeof(TextBox)},
-			{"Framebuffer2D", typeof(Framebuffer2D)},
+			{"TextBox", typeof(TextBlock)},
+			{"Framebuffer2D", typeof(Image)},
 			{"TabControl", typeof(TabControl)},
-			{"ContentContainerControl", typeof(ContentContainerControl)},
+			{"ContentContainerControl", typeof(ContainerControl)},
 			{"ScrollViewer", typeof(ScrollViewer)},
-			{"ListViewItemContainer", typeof(ListViewItemContainer)},
-			{"NavigationBar", typeof(NavigationBar)},
+			{"ListViewItemContainer", typeof(ContainerControl)},
+			{"NavigationBar", typeof(Grid)},
 		};
 
 		private const float defaultWidth = 800f;
@@ -58,7 +58,7 @@ namespace Alvatec.InfiniteRunway
 		/// Only child elements that carry a Name attribute become controls; unnamed children are
 		/// ignored here.
 		/// </summary>
-		private static void ProcessElement(ContainerControl containerControl, XElement element)
+		internal static void ProcessElement(ContainerControl containerControl, XElement element)
 		{
 			string elementName = element.Name.LocalName;
 
@@ -76,14 +76,14 @@ namespace Alvatec.InfiniteRunway
 				{
 					// If construction throws, the placeholder Control is kept, so instance is
 					// still non-null below.
-					var instance = new Control();
+					var instance = new UIControl();
 					try
 					{
-						instance = (Control)Activator.CreateInstance(type);
+						instance = (UIControl)Activator.CreateInstance(type);
 					}
 					catch (Exception e)
 					{
-						MiniLogger.Log("Failed to create control instance for " + childName + " as " + type.Name + ": " + e.ToString());
+						Log.Debug("{0}", "Failed to create control instance for " + childName + " as " + type.Name + ": " + e.ToString());
 					}
 
 					if (instance != null)
@@ -116,7 +116,7 @@ namespace Alvatec.InfiniteRunway
 				}
 				else
 				{
-					MiniLogger.Log("Could not find Type for " + childName);
+					Log.Debug("{0}", "Could not find Type for " + childName);
 				}
 			}
 		}
@@ -242,7 +242,7 @@ namespace Alvatec.InfiniteRunway
 				}
 			}
 
-			((DataGridControl)instance).Columns = columnWidth.ToArray();
+			((DataGrid)instance).ColumnWidths = columnWidth.ToArray();
 		}
 
 		/// <summary>
@@ -256,7 +256,7 @@ namespace Alvatec.InfiniteRunway
 				double minimum;
 				if (double.TryParse(element.Attributes("Minimum").FirstOrDefault().Value, out minimum))
 				{
-					((Slider)instance).Minimum = (decimal)minimum;
+					((Slider)instance).Minimum = (float)minimum;
 				}
 			}
 			if (element.Attribute("Maximum") != null)
@@ -264,7 +264,7 @@ namespace Alvatec.InfiniteRunway
 				double maximum;
 				if (double.TryParse(element.Attributes("Maximum").FirstOrDefault().Value, out maximum))
 				{
-					((Slider)instance).Maximum = (decimal)maximum;
+					((Slider)instance).Maximum = (float)maximum;
 				}
 			}
 			if (element.Attribute("Value") != null)
@@ -272,7 +272,7 @@ namespace Alvatec.InfiniteRunway
 				double value;
 				if (double.TryParse(element.Attributes("Value").FirstOrDefault().Value, out value))
 				{
-					((Slider)instance).Value = (decimal)value;
+					((Slider)instance).Value = (float)value;
 				}
 			}
 			if (element.Attribute("LargeChange") != null)
@@ -380,7 +380,7 @@ namespace Alvatec.InfiniteRunway
 							if (parsed)
 							{
 								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(double));
-								value = new Binding((Control)instance, "X", (BindingModes)returnValue, typeof(double));
+								value = new Binding((UIControl)instance, "X", (BindingModes)returnValue, typeof(double));
 								((Binding)value).Apply();
 							}
 							else
@@ -390,7 +390,7 @@ namespace Alvatec.InfiniteRunway
 								// scaling is off.
 								if (XamlPropertyParser.FloatTryParse(element.Value, out float x))
 								{
-									((UIControl)instance).X = (x * (EnableAutoLayoutScaling ? Visuals.EffectiveWidth : 1920)) / defaultWidth;
+									((UIControl)instance).X = (x * (EnableAutoLayoutScaling ? PlatformManager.ScreenWidth : 1920)) / defaultWidth;
 								}
 							}
 							break;
@@ -399,14 +399,14 @@ namespace Alvatec.InfiniteRunway
 							if (parsed)
 							{
 								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(double));
-								value = new Binding((Control)instance, "Y", (BindingModes)returnValue, typeof(double));
+								value = new Binding((UIControl)instance, "Y", (BindingModes)returnValue, typeof(double));
 								((Binding)value).Apply();
 							}
 							else
 							{
 								if (XamlPropertyParser.FloatTryParse(element.Value, out float y))
 								{
-									((UIControl)instance).Y = (y * (EnableAutoLayoutScaling ? Visuals.EffectiveHeight : 1080)) / defaultHeight;
+									((UIControl)instance).Y = (y * (EnableAutoLayoutScaling ? PlatformManager.ScreenHeight : 1080)) / defaultHeight;
 								}
 							}
 							break;
@@ -415,12 +415,12 @@ namespace Alvatec.InfiniteRunway
 							if (parsed)
 							{
 								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(double));
-								value = new Binding((Control)instance, "Width", (BindingModes)returnValue, typeof(double));
+								value = new Binding((UIControl)instance, "Width", (BindingModes)returnValue, typeof(double));
 								((Binding)value).Apply();
 							}
 							else
 							{
-								((UIControl)instance).Width = double.Parse(element.Value);
+								((UIControl)instance).Width = (float)double.Parse(element.Value);
 							}
 							break;
 						case "Height":
@@ -428,12 +428,12 @@ namespace Alvatec.InfiniteRunway
 							if (parsed)
 							{
 								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(double));
-								value = new Binding((Control)instance, "Height", (BindingModes)returnValue, typeof(double));
+								value = new Binding((UIControl)instance, "Height", (BindingModes)returnValue, typeof(double));
 								((Binding)value).Apply();
 							}
 							else
 							{
-								((UIControl)instance).Height = double.Parse(element.Value);
+								((UIControl)instance).Height = (float)double.Parse(element.Value);
 							}
 							break;
 						case "HorizontalContentAlignment":
@@ -442,7 +442,7 @@ namespace Alvatec.InfiniteRunway
 							if (parsed)
 							{
 								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(HorizontalAlignment));
-								value = new Binding((Control)instance, "HorizontalAlignment", (BindingModes)returnValue, typeof(HorizontalAlignment));
+								value = new Binding((UIControl)instance, "HorizontalAlignment", (BindingModes)returnValue, typeof(HorizontalAlignment));
 								((Binding)value).Apply();
 							}
 							else
@@ -456,7 +456,7 @@ namespace Alvatec.InfiniteRunway
 							if (parsed)
 							{
 								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(VerticalAlignment));
-								value = new Binding((Control)instance, "VerticalAlignment", (BindingModes)returnValue, typeof(VerticalAlignment));
+								value = new Binding((UIControl)instance, "VerticalAlignment", (BindingModes)returnValue, typeof(VerticalAlignment));
 								((Binding)value).Apply();
 							}
 							else

@@ -1,4 +1,4 @@
-// Stand-in for the customised MonoGame's Color.TransparentBlack and Color.WithOpacity.
+// Stand-in for the customised MonoGame's Color.TransparentBlack, Color.WithOpacity and Color.WithAlpha.
 namespace Microsoft.Xna.Framework
 {
     public static class ColorExtensions
@@ -11,6 +11,11 @@ namespace Microsoft.Xna.Framework
             /// Scales every channel, as MonoGame's colors are premultiplied by alpha.
             /// </summary>
             public Color WithOpacity(float opacity) => color * opacity;
+
+            /// <summary>
+            /// The same colour with another alpha, e.g. for a translucent highlight.
+            /// </summary>
+            public Color WithAlpha(byte alpha) => new Color(color.R, color.G, color.B, alpha);
         }
     }
 }

@@ -17,6 +17,23 @@ namespace Alvatec.Framework
     {
         public bool EnableStringCaching { get; set; }
 
+        /// <summary>
+        /// The size of the window the pages are laid out in.
+        /// </summary>
+        public int DisplayWidth { get; set; }
+        public int DisplayHeight { get; set; }
+
+        /// <summary>
+        /// The filter the scene behind the current page is to be shown through, e.g. blurred
+        /// behind a dialog page.
+        /// </summary>
+        public Filter Filter { get; private set; }
+
+        public void SetFilter(Filter filter)
+        {
+            Filter = filter;
+        }
+
         private ContentManager Content { get; set; }
         public GraphicsDevice GraphicsDevice { get; private set; }
         private RenderTarget2D RenderTarget { get; set; }
@@ -49,8 +66,14 @@ namespace Alvatec.Framework
         private static readonly RasterizerState rasterizerStateClip = new RasterizerState() { CullMode = CullMode.None, ScissorTestEnable = true };
         private Rectangle beginScissorRectangle;
 
+        /// <summary>
+        /// The context made last: the one the UI loads its textures and fonts through.
+        /// </summary>
+        public static RenderingContext Instance { get; private set; }
+
         internal RenderingContext(ContentManager content, GraphicsDevice graphicsDevice, RenderTarget2D renderTarget)
         {
+            Instance = this;
             Content = content;
             GraphicsDevice = graphicsDevice;
             // Recreates the texel and SpriteBatch after a device reset.

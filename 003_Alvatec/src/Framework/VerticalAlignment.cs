@@ -1,7 +1,8 @@
 namespace Alvatec.Framework
 {
     /// <summary>
-    /// Implicit values run from 0 to 3 in this order, so reordering changes them.
+    /// Implicit values run from 0 to 3 in this order, so reordering changes them. Middle is
+    /// Center.
     /// </summary>
-    public enum VerticalAlignment { Top, Bottom, Center, Stretch }
+    public enum VerticalAlignment { Top, Bottom, Center, Stretch, Middle = Center }
 }

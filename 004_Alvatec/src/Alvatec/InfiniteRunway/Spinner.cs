@@ -48,7 +48,7 @@ namespace Alvatec.InfiniteRunway
 			if (TransformedBounds.Height > 0)
 			{
 				context.PushClip(TransformedBounds);
-				context.PushTransform(m);
+				context.PushTransform(m.ToMatrix());
                 context.DrawString("\uE832", ref tb, glyphFont, Color, VerticalAlignment.Middle, HorizontalAlignment.Middle);
 				context.Pop();
                 context.Pop();

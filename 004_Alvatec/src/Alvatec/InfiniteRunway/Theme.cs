@@ -6,7 +6,7 @@ namespace Alvatec.InfiniteRunway
     /// Central style values shared by every screen. Most members are mutable statics, so a write
     /// anywhere changes the look app-wide; treat them as read-only unless that is intended.
     /// </summary>
-    public class Theme
+    public partial class Theme
     {
         /// <summary>
         /// Must match the name used when the font is loaded; it is the same string as Fonts.Segoe.

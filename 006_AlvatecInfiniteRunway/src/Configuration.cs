@@ -1,0 +1,10 @@
+namespace Alvatec.InfiniteRunway
+{
+    /// <summary>
+    /// Build configuration flags; IsReForJ turns the background blur behind pages off.
+    /// </summary>
+    public static class Configuration
+    {
+        public static bool IsReForJ;
+    }
+}

@@ -1,0 +1,11 @@
+namespace Alvatec.InfiniteRunway
+{
+    /// <summary>
+    /// Whether a key went down or up this frame.
+    /// </summary>
+    public enum KeyInputState
+    {
+        Pressed,
+        Released
+    }
+}

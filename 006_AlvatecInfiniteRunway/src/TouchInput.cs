@@ -1,0 +1,17 @@
+namespace Alvatec.InfiniteRunway
+{
+    /// <summary>
+    /// One finger in one frame: which finger and what it did.
+    /// </summary>
+    public struct TouchInput
+    {
+        public int ID;
+        public TouchInputState State;
+
+        public TouchInput(int id, TouchInputState state)
+        {
+            ID = id;
+            State = state;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using System.IO;
+using Microsoft.Xna.Framework.Audio;
+
+namespace Alvatec.InfiniteRunway
+{
+    /// <summary>
+    /// The UI's short sounds, e.g. a click, played from Content/Sounds/name.wav; a sound without
+    /// a file stays silent.
+    /// </summary>
+    public class UISound
+    {
+        private readonly Dictionary<string, SoundEffect> sounds = new Dictionary<string, SoundEffect>();
+
+        public void Play(string name)
+        {
+            if (!sounds.TryGetValue(name, out SoundEffect sound))
+            {
+                string path = Path.Combine("Content", "Sounds", name + ".wav");
+                sound = File.Exists(path) ? SoundEffect.FromFile(path) : null;
+                sounds.Add(name, sound);
+            }
+            sound?.Play();
+        }
+    }
+}
