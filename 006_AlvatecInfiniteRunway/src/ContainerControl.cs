@@ -73,6 +73,23 @@ namespace Alvatec.InfiniteRunway
             this.InvalidateLayout();
         }
     
+        /// <summary>
+        /// The first control below this one with that name, searching each child before the
+        /// next.
+        /// </summary>
+        public UIControl FindControl(string name)
+        {
+            foreach (var item in this.children)
+            {
+                if (item.Name == name)
+                    return item;
+                var found = (item as ContainerControl)?.FindControl(name);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
         public void RemoveChild(UIControl control)
         {
             this.children.Remove(control);

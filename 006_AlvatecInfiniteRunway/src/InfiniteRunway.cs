@@ -33,7 +33,7 @@ namespace Alvatec.InfiniteRunway
 	/// Owns the root controls, turns raw touch and key input into per-frame state, and runs the
 	/// modal dialog chain and drag captures.
 	/// </summary>
-	public class UIManager
+	public partial class UIManager
 	{
 		class InvertedDuplicateKeyComparer<TKey> : IComparer<TKey>
 			where TKey : IComparable

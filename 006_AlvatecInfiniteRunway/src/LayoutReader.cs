@@ -7,7 +7,8 @@ namespace Alvatec.InfiniteRunway
 {
     /// <summary>
     /// Reads a layout file under Content/ into a control tree: the root element is the returned
-    /// container, and every named child element becomes a control of the element's type.
+    /// container, with the root's own settings, and every named child element becomes a control
+    /// of the element's type.
     /// </summary>
     public static class LayoutReader
     {
@@ -24,6 +25,7 @@ namespace Alvatec.InfiniteRunway
 
             var container = new T();
             container.Name = (string)root.Attribute("Name");
+            XamlLoader.FillProperties(root, container);
             XamlLoader.ProcessElement(container, root);
             return container;
         }

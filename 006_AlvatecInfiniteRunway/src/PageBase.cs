@@ -134,7 +134,7 @@ namespace Alvatec.InfiniteRunway
 
         private void backButtonClicked(object sender, EventArgs e)
         {
-            WindowContainer.Instance.GoBack();
+            uiManager.PopCurrentPage();
         }
 
         public virtual void OnNavigatedFrom(PageBase nextPage)

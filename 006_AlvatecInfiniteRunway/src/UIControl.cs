@@ -527,7 +527,10 @@ namespace Alvatec.InfiniteRunway
             if (e.Index == this.pressIndex && !this.longPressCalled)
             {
                 if (this.pressTimer != null && this.pressTimer.ElapsedMilliseconds <= 300L)
+                {
                     this.OnClicked();
+                    this.OnTap(e);
+                }
                 if (this.pressTimer != null)
                     this.pressTimer.Stop();
             }

@@ -185,6 +185,16 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
+        /// A length in pixels of the suggested UI size in this screen's pixels, by the smaller of
+        /// the two axis ratios: 10 on a screen twice the suggested size gives 20.
+        /// </summary>
+        public static int ScaleForCurrentResolution(int value)
+        {
+            RefreshRatio();
+            return (int)Math.Round(value * ratioXY);
+        }
+
+        /// <summary>
         /// A font of the UI's rendering context, by family name and size in points.
         /// </summary>
         public static int GetFont(string name, float size)

@@ -55,6 +55,25 @@ namespace Alvatec.InfiniteRunway
 		}
 
 		/// <summary>
+		/// The layout file at that path under Content/ as a canvas of its controls.
+		/// </summary>
+		public static Canvas Load(string path)
+		{
+			return LayoutReader.Read<Canvas>(path);
+		}
+
+		/// <summary>
+		/// A layout loaded as a page: it covers the screen unless asked not to.
+		/// </summary>
+		public static Canvas LoadPage(string path, bool fillScreen = true)
+		{
+			var page = Load(path);
+			if (fillScreen)
+				page.Bounds = new Rectangle(0, 0, PlatformManager.ScreenWidth, PlatformManager.ScreenHeight);
+			return page;
+		}
+
+		/// <summary>
 		/// Only child elements that carry a Name attribute become controls; unnamed children are
 		/// ignored here.
 		/// </summary>
@@ -297,7 +316,7 @@ namespace Alvatec.InfiniteRunway
 		/// Applies type-specific setup first, then reads the generic layout properties from child
 		/// elements.
 		/// </summary>
-		private static void FillProperties(XElement element, object instance)
+		internal static void FillProperties(XElement element, object instance)
 		{
 			bool parsed;
 			switch (element.Name.LocalName)
