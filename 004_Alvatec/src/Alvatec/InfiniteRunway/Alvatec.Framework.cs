@@ -55,6 +55,7 @@ namespace Alvatec.InfiniteRunway {
 	/// </summary>
 	public enum ErrorCode {
         Ok = 0,
+        None = Ok,
         UserNotFound = 1,
         MissingRequestParameters = 2,
         InvalidToken = 3,
@@ -310,14 +311,6 @@ namespace Alvatec.InfiniteRunway {
         Extra = 2,
     }
 	
-	/// <summary>
-	/// An enum with one member, used as a typed handle. Any integer other than -1 is a handle
-	/// value, and -1 means none.
-	/// </summary>
-	public enum InstrumentHandle {
-        Invalid = -1,
-    }
-
 	public enum JogAlignment {
         Top = 0,
         Left = 1,

@@ -71,6 +71,31 @@ namespace Alvatec.InfiniteRunway
 			return Latitude.Equals (other.Latitude) && Longitude.Equals (other.Longitude);
 		}
 
+		/// <summary>
+		/// Great-circle distance in metres.
+		/// </summary>
+		public static double Distance(Coordinate start, Coordinate end)
+		{
+			return Datum.Wgs84.Distance(ref start, ref end);
+		}
+
+		/// <summary>
+		/// Great-circle distance in metres between two positions given in degrees.
+		/// </summary>
+		public static double Distance(double latitude1, double longitude1, double latitude2, double longitude2)
+		{
+			return Distance(new Coordinate(longitude1, latitude1), new Coordinate(longitude2, latitude2));
+		}
+
+		/// <summary>
+		/// Initial great-circle bearing in degrees, 0 to 360 clockwise from north.
+		/// </summary>
+		public static void Bearing(ref Coordinate start, ref Coordinate end, out double result)
+		{
+			result = (Framework.Geodesy.Bearing(Framework.MathHelperD.ToRadians(start.Latitude), Framework.MathHelperD.ToRadians(start.Longitude),
+				Framework.MathHelperD.ToRadians(end.Latitude), Framework.MathHelperD.ToRadians(end.Longitude)) + 360) % 360;
+		}
+
 		public Vector3 ToVector3()
 		{
 			// The float cast drops precision, so a Vector3 round trip may not compare equal.
