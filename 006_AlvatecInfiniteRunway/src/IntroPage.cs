@@ -25,6 +25,8 @@ namespace Alvatec.InfiniteRunway
 
         Button replaysButton;
 
+        Grid menuGrid;
+
         public IntroPage() : base()
         {
             // The replay button is created before the other setup methods run. Its click handler
@@ -45,14 +47,47 @@ namespace Alvatec.InfiniteRunway
 
         void PrepareFlightModeButtons()
         {
+            soloButton = AddMenuButton("Solo", 0, 0, soloTextBlock_ButtonClicked);
+            multiplayerButton = AddMenuButton("Multiplayer", 1, 0, multiplayerTextBlock_ButtonClicked);
+            atcButton = AddMenuButton("ATC", 2, 0, atcTextBlock_ButtonClicked);
         }
 
         void UpdateFlightModeButtons()
         {
         }
 
+        /// <summary>
+        /// The menu is a grid of four columns in the middle of the page: the flight modes and the
+        /// replays on the first row, the logbook, settings and help on the second.
+        /// </summary>
         private void InitializeOptionButtons()
         {
+            InitializeResizeGrid();
+            menuGrid = new Grid();
+            menuGrid.Margin = new Margin(UIUtils.ScaleForCurrentDPI(80), UIUtils.ScaleForCurrentDPI(180), UIUtils.ScaleForCurrentDPI(80), UIUtils.ScaleForCurrentDPI(120));
+            menuGrid.ColumnSizes = new double[] { -1, -1, -1, -1 };
+            menuGrid.RowSizes = new double[] { -1, -1 };
+            resizeGrid.AddChild(menuGrid);
+
+            logbookButton = AddMenuButton("Logbook", 0, 1, logbook_ButtonClicked);
+            settingsButton = AddMenuButton("Settings", 1, 1, settings_ButtonClicked);
+            helpButton = AddMenuButton("Help", 2, 1, help_ButtonClicked);
+
+            replaysButton.Text = "Replays";
+            replaysButton.ShowBackground = true;
+            replaysButton.Margin = new Margin(UIUtils.ScaleForCurrentDPI(8));
+            menuGrid.AddChild(3, 0, replaysButton);
+        }
+
+        private Button AddMenuButton(string text, int column, int row, EventHandler clicked)
+        {
+            var button = new Button();
+            button.Text = text;
+            button.ShowBackground = true;
+            button.Margin = new Margin(UIUtils.ScaleForCurrentDPI(8));
+            button.ButtonClicked += clicked;
+            menuGrid.AddChild(column, row, button);
+            return button;
         }
 
         private void replay_ButtonClicked(object sender, EventArgs e)
@@ -127,6 +162,7 @@ namespace Alvatec.InfiniteRunway
 
         private void NavigateToPage(PageBase page)
         {
+            WindowContainer.Instance.Navigate(page);
         }
 
         private void atcTextBlock_ButtonClicked(object sender, EventArgs e)

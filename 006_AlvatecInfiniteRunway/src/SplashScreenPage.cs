@@ -39,15 +39,15 @@ namespace Alvatec.InfiniteRunway
         {
             var symbol = new RichText("Data Link");
 			symbol.DefaultFont = "DataLink Symbol";
-			symbol.DefaultFontSize = Screen.CalculateDefaultFontSize (150);
-            symbol.DefaultColor = Colors.White;
+            symbol.DefaultFontSize = UIUtils.ScaleForCurrentResolution (150);
+            symbol.DefaultColor = Color.White;
             symbol.Append("\n");
 			symbol.DefaultFont = "ExoMedium";
-			symbol.DefaultFontSize = Screen.CalculateDefaultFontSize (40);
+			symbol.DefaultFontSize = UIUtils.ScaleForCurrentResolution (40);
 			symbol.Append("Loading...");
             loadingTextBlock.RichText = symbol;
-            loadingTextBlock.HorizontalTextAlign = HorizontalTextAlign.Center;
-            loadingTextBlock.VerticalTextAlign = VerticalTextAlign.Top;
+            loadingTextBlock.TextAlignment = HorizontalAlignment.Center;
+            loadingTextBlock.VerticalTextAlignment = VerticalAlignment.Top;
             loadingTextBlock.Margin = new Margin(0, 16, 0, 0);
         }
 
@@ -83,8 +83,8 @@ namespace Alvatec.InfiniteRunway
                     // height.
                     alpha = MathHelper.Clamp(alpha + (dt * 5), 0, 1);
                     initialDataLoaded = (alpha < 1);
-                    loadingTextBlock.Alpha = 1 - alpha;
-                    loadingTextBlock.Margin = new Margin(0, 16 + (int)(alpha * Screen.Height / 4), 0, 0);
+                    loadingTextBlock.Opacity = 1 - alpha;
+                    loadingTextBlock.Margin = new Margin(0, 16 + (int)(alpha * PlatformManager.ScreenHeight / 4), 0, 0);
                     // Charge ahead so we are not visible for at least 5 frames before the application
                     // sends us away
                     renderedFrames++;
@@ -92,18 +92,18 @@ namespace Alvatec.InfiniteRunway
                 // Continue to show the logo at 100% until we are asked to leave
                 if (initialDataLoaded == false && navigatedAway == false)
                 {
-                    ifLogoImage.Alpha = 1;
+                    ifLogoImage.Opacity = 1;
                 }
             }
 
             // Runs every frame and sets the logo's alpha again, overriding the value set above.
-            ifLogoImage.Alpha = (1 - alpha);
+            ifLogoImage.Opacity = (1 - alpha);
         }
 
         public void ShowLoadingText(string text)
         {
             loadingTextBlock.Text = text;
-            loadingTextBlock.VerticalTextAlign = VerticalTextAlign.Middle;
+            loadingTextBlock.VerticalTextAlignment = VerticalAlignment.Middle;
             loadingTextBlock.Margin = new Margin(0, 0, 0, 0);
         }
 
@@ -123,7 +123,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         protected override void RenderBackground(RenderingContext context)
         {
-            context.ClearColor(new Color(140, 175, 213));
+            context.GraphicsDevice.Clear(new Color(140, 175, 213));
         }
     }
 }

@@ -52,6 +52,47 @@ namespace Alvatec.InfiniteRunway
             get { return Parent as ContainerControl; }
         }
 
+        private System.Diagnostics.Stopwatch fade;
+        private float fadeDuration, fadeDelay;
+
+        /// <summary>
+        /// Shows the rich text's characters in its font, size and colour.
+        /// </summary>
+        public RichText RichText
+        {
+            set
+            {
+                Text = value.ToString();
+                FontFamily = value.DefaultFont;
+                FontSize = value.DefaultFontSize;
+                Foreground = value.DefaultColor;
+            }
+        }
+
+        /// <summary>
+        /// After the delay, the text fades out over the duration, both in seconds.
+        /// </summary>
+        public void FadeOut(float duration, float delay)
+        {
+            fadeDuration = duration;
+            fadeDelay = delay;
+            fade = System.Diagnostics.Stopwatch.StartNew();
+        }
+
+        /// <summary>
+        /// How much of the text's colour shows: 1 until a fade begins, 0 once it ended.
+        /// </summary>
+        private float FadeFactor
+        {
+            get
+            {
+                if (fade == null)
+                    return 1;
+                float t = (float)fade.Elapsed.TotalSeconds - fadeDelay;
+                return fadeDuration <= 0 ? (t < 0 ? 1 : 0) : MathHelper.Clamp(1 - t / fadeDuration, 0, 1);
+            }
+        }
+
         /// <summary>
         /// Lays the text out again on the next draw.
         /// </summary>
@@ -132,7 +173,7 @@ namespace Alvatec.InfiniteRunway
             TextFormatFlags flags = clippingRectangleEnabled ? TextFormatFlags.Default : TextFormatFlags.NoClipping;
             flags |= horizontalAlignment == HorizontalAlignment.Center ? TextFormatFlags.HorizontalCenter : horizontalAlignment == HorizontalAlignment.Right ? TextFormatFlags.Right : TextFormatFlags.Left;
             flags |= verticalAlignment == VerticalAlignment.Top ? TextFormatFlags.Top : verticalAlignment == VerticalAlignment.Bottom ? TextFormatFlags.Bottom : TextFormatFlags.VerticalCenter;
-            context.DrawString(isPassword ? new string('*', value.Length) : value, bounds.X, bounds.Y, bounds.Width, bounds.Height, font, color, flags);
+            context.DrawString(isPassword ? new string('*', value.Length) : value, bounds.X, bounds.Y, bounds.Width, bounds.Height, font, color * FadeFactor * opacity, flags);
         }
     }
 }

@@ -46,6 +46,21 @@ namespace Alvatec.InfiniteRunway
 		}
 
 		/// <summary>
+		/// A picture drawn over the control's bounds before its content.
+		/// </summary>
+		public Microsoft.Xna.Framework.Graphics.Texture2D BackgroundImage { get; set; }
+
+		/// <summary>
+		/// Sizes the control by a rectangle meant for a screen of that width and height, scaled to
+		/// this screen.
+		/// </summary>
+		public void PercentSetup(Rectangle rectangle, float totalWidth, float totalHeight)
+		{
+			float sx = PlatformManager.ScreenWidth / totalWidth, sy = PlatformManager.ScreenHeight / totalHeight;
+			Bounds = new Rectangle((int)(rectangle.X * sx), (int)(rectangle.Y * sy), (int)(rectangle.Width * sx), (int)(rectangle.Height * sy));
+		}
+
+		/// <summary>
 		/// The top-left corner; moving it keeps the size.
 		/// </summary>
 		public float X

@@ -369,6 +369,8 @@ namespace Alvatec.InfiniteRunway
     
         public virtual void Render(RenderingContext context)
         {
+            if (this.BackgroundImage != null && this.visibility)
+                context.DrawImage(this.BackgroundImage, this.Bounds, Color.White * this.opacity);
         }
     
         public virtual void RenderAsyncOperationOverlay(RenderingContext context)

@@ -107,6 +107,8 @@ namespace Alvatec.InfiniteRunway
 
 					if (instance != null)
 					{
+						instance.Name = child.Attributes().First(a => a.Name.LocalName == "Name").Value;
+
 						// Grid children are placed through their X/Y/Rows/Columns attributes; all
 						// other containers simply append the child.
 						if (containerControl is Grid)

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Alvatec.Framework;
+using Alvatec.InfiniteRunway;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input.Touch;
+using Xunit;
+
+namespace InfiniteRunway.Tests
+{
+    // Controls load their fonts through the rendering context, which needs a graphics device: a
+    // hidden game's, under xvfb-run (Mesa's software OpenGL), made on the test's own thread.
+    // MonoGame takes the first thread that used it for its UI thread, so that is set to this one
+    // first. The tests of this collection run after the others, one at a time, so no other
+    // context replaces theirs meanwhile.
+    public class UIGraphics : IDisposable
+    {
+        private readonly Game game;
+
+        public UIGraphics()
+        {
+            typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetField("_mainThreadId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Environment.CurrentManagedThreadId);
+            game = new Game();
+            ((IGraphicsDeviceManager)new GraphicsDeviceManager(game)).CreateDevice();
+            new RenderingContext(null, game.GraphicsDevice, null);
+        }
+
+        public void Dispose()
+        {
+            game.Dispose();
+        }
+    }
+
+    [CollectionDefinition("UI", DisableParallelization = true)]
+    public class UICollection
+    {
+    }
+
+    [Collection("UI")]
+    public class PageNavigationTests
+    {
+        [Fact]
+        public void OkOnThePageOpenedFromIntroPageGoesBackToIt()
+        {
+            using var graphics = new UIGraphics();
+            var container = new WindowContainer(1280, 720, new WindowContainer.PaddingRectangle());
+            var intro = new IntroPage();
+            container.Pages = new Stack<PageBase>(new PageBase[] { intro });
+
+            container.Navigate(new ControllerLayoutPage());
+            Assert.IsType<ControllerLayoutPage>(container.CurrentPage);
+            Assert.Equal(2, container.Pages.Count);
+
+            // A tap on the OK button: finger 0 goes down on it and comes up at once.
+            var ok = (Button)container.CurrentPage.UIManager.FindControl("okButton");
+            var touch = new TouchActionEventArgs(0, TouchLocationState.Pressed, ok.Bounds.Center.ToVector2(), ok.Bounds.Center.ToVector2());
+            var touches = new List<TouchActionEventArgs> { touch };
+            ok.SetState(new List<int> { 0 }, 1, touches);
+            ok.SendMessages(touches);
+            touch.State = TouchLocationState.Released;
+            ok.SendMessages(touches);
+
+            Assert.Same(intro, container.CurrentPage);
+            Assert.Single(container.Pages);
+        }
+    }
+}
