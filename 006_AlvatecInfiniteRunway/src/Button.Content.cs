@@ -31,6 +31,14 @@ namespace Alvatec.InfiniteRunway
         protected int BoundFontSize { get; set; }
 
         /// <summary>
+        /// The theme's font at the button's font size.
+        /// </summary>
+        public override int Font
+        {
+            get { return UIUtils.GetFont(Theme.DefaultFontFamily, FontSize); }
+        }
+
+        /// <summary>
         /// The text's lines, measured again when the text or the font size changed.
         /// </summary>
         protected Word[] words
@@ -44,7 +52,7 @@ namespace Alvatec.InfiniteRunway
                     linesFontSize = FontSize;
                     string[] parts = current.Length == 0 ? new string[0] : current.Split('\n');
                     lines = new Word[parts.Length];
-                    int font = UIUtils.GetFont(Theme.DefaultFontFamily, FontSize);
+                    int font = Font;
                     for (int i = 0; i < parts.Length; i++)
                     {
                         Vector2 size = RenderingContext.Instance.MeasureString(font, parts[i]);
@@ -125,7 +133,12 @@ namespace Alvatec.InfiniteRunway
         protected void RefreshFromBoundValue()
         {
             if (boundProperty != null)
-                Text = boundProperty.GetValue(boundInstance, null)?.ToString();
+                Text = GetBoundValueString();
+        }
+
+        protected string GetBoundValueString()
+        {
+            return boundProperty?.GetValue(boundInstance, null)?.ToString();
         }
     }
 }

@@ -511,6 +511,7 @@ namespace Alvatec.InfiniteRunway
 
         bool showBoundValue;
         public bool ShowBoundValue {
+            get { return showBoundValue; }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set { showBoundValue = value; }
         }
@@ -544,6 +545,7 @@ namespace Alvatec.InfiniteRunway
         bool _shadow;
         public bool ShowShadow
         {
+            get { return _shadow; }
             set { _shadow = value; }
         }
 
@@ -562,6 +564,7 @@ namespace Alvatec.InfiniteRunway
 		HorizontalAlignment textAlignment;
 		public HorizontalAlignment TextAlignment
         {
+			get { return textAlignment; }
 			set { textAlignment=value; }
         }
 

@@ -34,14 +34,6 @@ namespace Alvatec.InfiniteRunway
             Text = text;
         }
 
-        /// <summary>
-        /// The control's own area, from its top-left corner.
-        /// </summary>
-        public Rectangle LocalBounds
-        {
-            get { return new Rectangle(0, 0, Bounds.Width, Bounds.Height); }
-        }
-
         public Rectangle BoundsInScreenSpace
         {
             get { return Bounds; }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Alvatec.Framework;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 
@@ -43,6 +44,27 @@ namespace Alvatec.InfiniteRunway
 		public Rectangle ScreenBounds
 		{
 			get { return Bounds; }
+		}
+
+		/// <summary>
+		/// The control's own area, from its top-left corner.
+		/// </summary>
+		public Rectangle LocalBounds
+		{
+			get { return new Rectangle(0, 0, Bounds.Width, Bounds.Height); }
+		}
+
+		/// <summary>
+		/// Controls draw straight to the screen; none draws into a target of its own.
+		/// </summary>
+		public bool IsRenderingOffScreen
+		{
+			get { return false; }
+		}
+
+		public virtual void RenderOffScreen(RenderingContext context)
+		{
+			Render(context);
 		}
 
 		/// <summary>

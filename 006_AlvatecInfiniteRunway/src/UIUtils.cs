@@ -194,6 +194,12 @@ namespace Alvatec.InfiniteRunway
             return (int)Math.Round(value * ratioXY);
         }
 
+        public static float ScaleForCurrentResolution(float value)
+        {
+            RefreshRatio();
+            return value * ratioXY;
+        }
+
         /// <summary>
         /// A font of the UI's rendering context, by family name and size in points.
         /// </summary>
@@ -205,6 +211,11 @@ namespace Alvatec.InfiniteRunway
         public static int GetFontForCurrentDpi(string name, int size)
         {
             return GetFont(name, ScaleForCurrentDPI(size));
+        }
+
+        public static int GetFontForCurrentResolution(string name, int size)
+        {
+            return GetFont(name, ScaleForCurrentResolution(size));
         }
 
         public static Color[] ProcedureColors;

@@ -78,8 +78,7 @@ namespace Alvatec.InfiniteRunway
             }
             if (!string.IsNullOrEmpty(Text))
             {
-                context.DrawString(base.Font, ref bounds, fgColor,
-                    VerticalAlignment.Bottom, HorizontalAlignment.Right, true, Text, base.ShowShadow, TextFormatFlags.Default);
+                context.DrawString(Text, ref bounds, base.Font, fgColor, VerticalAlignment.Bottom, HorizontalAlignment.Right);
             }
         }
 

@@ -96,8 +96,8 @@ namespace Alvatec.InfiniteRunway
             }
             
             context.DrawRectangle(this.TransformedBounds, new Color(0, 0, 0, 32));
-            context.DrawString(this.stringBuilder, ref this.transformedBounds, this.Font, Color.White,
-                VerticalAlignment.MIDDLE, this.TextAlignment, true, true, this.ShowShadow);
+            var textBounds = this.TransformedBounds;
+            context.DrawString(this.stringBuilder, ref textBounds, this.Font, Color.White, VerticalAlignment.Middle, this.TextAlignment);
         }
     }
 }
