@@ -151,6 +151,13 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
+        /// The network connection dropped; a page that shows live data reacts.
+        /// </summary>
+        public virtual void OnNetworkDropped()
+        {
+        }
+
+        /// <summary>
         /// Replaces resizeGrid with the loaded layout and sizes it to the screen.
         /// </summary>
         protected void LoadFromXaml(string path)

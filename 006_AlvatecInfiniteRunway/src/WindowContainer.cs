@@ -188,6 +188,14 @@ namespace Alvatec.InfiniteRunway
 			pages.Peek().Update(dt);
 		}
 
+		/// <summary>
+		/// One frame of the game: the pages are laid out in the window's usable area.
+		/// </summary>
+		public void Update(GameTime gameTime)
+		{
+			Udpate((float)gameTime.ElapsedGameTime.TotalSeconds, WindowWidth, WindowHeight);
+		}
+
 		internal void Resize(int width, int height)
 		{
 			// The flag is cleared first, and every page in the stack is realigned, not only the
