@@ -49,7 +49,7 @@ namespace Alvatec.InfiniteRunway
 		/// <summary>
 		/// A picture by asset name, e.g. "Images/Weather/Rain" is Content/Images/Weather/Rain.png.
 		/// </summary>
-		public Texture2D GetImage(string name)
+		public static Texture2D GetImage(string name)
 		{
 			return AssetManager.Manager.LoadTexture(ApplicationInfo.AssetFile, name);
 		}
