@@ -47,9 +47,9 @@ namespace Alvatec.InfiniteRunway
 
         void PrepareFlightModeButtons()
         {
-            soloButton = AddMenuButton("Solo", 0, 0, soloTextBlock_ButtonClicked);
-            multiplayerButton = AddMenuButton("Multiplayer", 1, 0, multiplayerTextBlock_ButtonClicked);
-            atcButton = AddMenuButton("ATC", 2, 0, atcTextBlock_ButtonClicked);
+            soloButton = AddMenuButton("soloButton", "Solo", 0, 0, soloTextBlock_ButtonClicked);
+            multiplayerButton = AddMenuButton("multiplayerButton", "Multiplayer", 1, 0, multiplayerTextBlock_ButtonClicked);
+            atcButton = AddMenuButton("atcButton", "ATC", 2, 0, atcTextBlock_ButtonClicked);
         }
 
         void UpdateFlightModeButtons()
@@ -69,19 +69,21 @@ namespace Alvatec.InfiniteRunway
             menuGrid.RowSizes = new double[] { -1, -1 };
             resizeGrid.AddChild(menuGrid);
 
-            logbookButton = AddMenuButton("Logbook", 0, 1, logbook_ButtonClicked);
-            settingsButton = AddMenuButton("Settings", 1, 1, settings_ButtonClicked);
-            helpButton = AddMenuButton("Help", 2, 1, help_ButtonClicked);
+            logbookButton = AddMenuButton("logbookButton", "Logbook", 0, 1, logbook_ButtonClicked);
+            settingsButton = AddMenuButton("settingsButton", "Settings", 1, 1, settings_ButtonClicked);
+            helpButton = AddMenuButton("helpButton", "Help", 2, 1, help_ButtonClicked);
 
+            replaysButton.Name = "replaysButton";
             replaysButton.Text = "Replays";
             replaysButton.ShowBackground = true;
             replaysButton.Margin = new Margin(UIUtils.ScaleForCurrentDPI(8));
             menuGrid.AddChild(3, 0, replaysButton);
         }
 
-        private Button AddMenuButton(string text, int column, int row, EventHandler clicked)
+        private Button AddMenuButton(string name, string text, int column, int row, EventHandler clicked)
         {
             var button = new Button();
+            button.Name = name;
             button.Text = text;
             button.ShowBackground = true;
             button.Margin = new Margin(UIUtils.ScaleForCurrentDPI(8));
@@ -185,8 +187,12 @@ namespace Alvatec.InfiniteRunway
         {
         }
 
+        /// <summary>
+        /// Help shows how the controls are laid out.
+        /// </summary>
         private void help_ButtonClicked(object sender, EventArgs e)
         {
+            NavigateToPage(new ControllerLayoutPage());
         }
     }
 }

@@ -41,27 +41,30 @@ namespace InfiniteRunway.Tests
     [Collection("UI")]
     public class PageNavigationTests
     {
+        // A tap: finger 0 goes down in the middle of the button and comes up at once.
+        private static void Tap(UIControl button)
+        {
+            var touch = new TouchActionEventArgs(0, TouchLocationState.Pressed, button.Bounds.Center.ToVector2(), button.Bounds.Center.ToVector2());
+            var touches = new List<TouchActionEventArgs> { touch };
+            button.SetState(new List<int> { 0 }, 1, touches);
+            button.SendMessages(touches);
+            touch.State = TouchLocationState.Released;
+            button.SendMessages(touches);
+        }
+
         [Fact]
-        public void OkOnThePageOpenedFromIntroPageGoesBackToIt()
+        public void HelpOnIntroPageOpensTheControllerLayoutAndOkGoesBack()
         {
             using var graphics = new UIGraphics();
             var container = new WindowContainer(1280, 720, new WindowContainer.PaddingRectangle());
             var intro = new IntroPage();
             container.Pages = new Stack<PageBase>(new PageBase[] { intro });
 
-            container.Navigate(new ControllerLayoutPage());
+            Tap(intro.UIManager.FindControl("helpButton"));
             Assert.IsType<ControllerLayoutPage>(container.CurrentPage);
             Assert.Equal(2, container.Pages.Count);
 
-            // A tap on the OK button: finger 0 goes down on it and comes up at once.
-            var ok = (Button)container.CurrentPage.UIManager.FindControl("okButton");
-            var touch = new TouchActionEventArgs(0, TouchLocationState.Pressed, ok.Bounds.Center.ToVector2(), ok.Bounds.Center.ToVector2());
-            var touches = new List<TouchActionEventArgs> { touch };
-            ok.SetState(new List<int> { 0 }, 1, touches);
-            ok.SendMessages(touches);
-            touch.State = TouchLocationState.Released;
-            ok.SendMessages(touches);
-
+            Tap(container.CurrentPage.UIManager.FindControl("okButton"));
             Assert.Same(intro, container.CurrentPage);
             Assert.Single(container.Pages);
         }
