@@ -55,6 +55,7 @@ namespace Alvatec.InfiniteRunway {
 	/// </summary>
 	public enum ErrorCode {
         Ok = 0,
+        None = Ok,
         UserNotFound = 1,
         MissingRequestParameters = 2,
         InvalidToken = 3,
