@@ -1,10 +1,5 @@
-using Alvatec.Social;
-using Alvatec.Framework.Input;
-using Alvatec.Flight;
 using System;
 using Alvatec.Framework;
-using Alvatec.InfiniteCore;
-using Alvatec.RenleLix.RealismHub;
 using Alvatec.InfiniteRunway;
 
 using Microsoft.Xna.Framework;
@@ -30,6 +25,8 @@ namespace Alvatec.InfiniteRunway
 
         Button replaysButton;
 
+        Grid menuGrid;
+
         public IntroPage() : base()
         {
             // The replay button is created before the other setup methods run. Its click handler
@@ -50,14 +47,49 @@ namespace Alvatec.InfiniteRunway
 
         void PrepareFlightModeButtons()
         {
+            soloButton = AddMenuButton("soloButton", "Solo", 0, 0, soloTextBlock_ButtonClicked);
+            multiplayerButton = AddMenuButton("multiplayerButton", "Multiplayer", 1, 0, multiplayerTextBlock_ButtonClicked);
+            atcButton = AddMenuButton("atcButton", "ATC", 2, 0, atcTextBlock_ButtonClicked);
         }
 
         void UpdateFlightModeButtons()
         {
         }
 
+        /// <summary>
+        /// The menu is a grid of four columns in the middle of the page: the flight modes and the
+        /// replays on the first row, the logbook, settings and help on the second.
+        /// </summary>
         private void InitializeOptionButtons()
         {
+            InitializeResizeGrid();
+            menuGrid = new Grid();
+            menuGrid.Margin = new Margin(UIUtils.ScaleForCurrentDPI(80), UIUtils.ScaleForCurrentDPI(180), UIUtils.ScaleForCurrentDPI(80), UIUtils.ScaleForCurrentDPI(120));
+            menuGrid.ColumnSizes = new double[] { -1, -1, -1, -1 };
+            menuGrid.RowSizes = new double[] { -1, -1 };
+            resizeGrid.AddChild(menuGrid);
+
+            logbookButton = AddMenuButton("logbookButton", "Logbook", 0, 1, logbook_ButtonClicked);
+            settingsButton = AddMenuButton("settingsButton", "Settings", 1, 1, settings_ButtonClicked);
+            helpButton = AddMenuButton("helpButton", "Help", 2, 1, help_ButtonClicked);
+
+            replaysButton.Name = "replaysButton";
+            replaysButton.Text = "Replays";
+            replaysButton.ShowBackground = true;
+            replaysButton.Margin = new Margin(UIUtils.ScaleForCurrentDPI(8));
+            menuGrid.AddChild(3, 0, replaysButton);
+        }
+
+        private Button AddMenuButton(string name, string text, int column, int row, EventHandler clicked)
+        {
+            var button = new Button();
+            button.Name = name;
+            button.Text = text;
+            button.ShowBackground = true;
+            button.Margin = new Margin(UIUtils.ScaleForCurrentDPI(8));
+            button.ButtonClicked += clicked;
+            menuGrid.AddChild(column, row, button);
+            return button;
         }
 
         private void replay_ButtonClicked(object sender, EventArgs e)
@@ -91,7 +123,7 @@ namespace Alvatec.InfiniteRunway
 
                 button.Opacity = Opacities.ButtonMainMenu;
                 // The text padding is changed directly, so Redraw is needed to apply it.
-                button.TextBlock.Padding.Top = 10f;
+                button.TextBlock.Padding.Top = 10;
                 button.TextBlock.Redraw();
 
                 // Every social button, not only the "tw" one, uses this long-press handler.
@@ -132,6 +164,7 @@ namespace Alvatec.InfiniteRunway
 
         private void NavigateToPage(PageBase page)
         {
+            WindowContainer.Instance.Navigate(page);
         }
 
         private void atcTextBlock_ButtonClicked(object sender, EventArgs e)
@@ -154,8 +187,12 @@ namespace Alvatec.InfiniteRunway
         {
         }
 
+        /// <summary>
+        /// Help shows how the controls are laid out.
+        /// </summary>
         private void help_ButtonClicked(object sender, EventArgs e)
         {
+            NavigateToPage(new ControllerLayoutPage());
         }
     }
 }

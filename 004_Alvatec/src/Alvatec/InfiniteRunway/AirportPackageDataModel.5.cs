@@ -4,12 +4,10 @@ using Alvatec.Framework;
 using System.Linq;
 using GeoJSON.Net.Feature;
 using GeoJSON.Net.Geometry;
-using OpenTK;
 using Alvatec.InfiniteRunway.Core;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
 using System.Linq.Expressions;
-using Alvatec.InfiniteRunway.Authoring;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -162,7 +160,7 @@ namespace Alvatec.InfiniteRunway
 						Alvatec.Framework.Geodesy.WorldToLatLon(
 							Alvatec.Framework.Ellipsoid.Default,
 							ref transformedPositon,
-							ref latitude, ref longitude, ref altitude);
+							out latitude, out longitude, out altitude);
 						positionsLine.Add(new Position(latitude.ToDegrees(), longitude.ToDegrees()));
 					}
 
@@ -263,7 +261,7 @@ namespace Alvatec.InfiniteRunway
 							Alvatec.Framework.Geodesy.WorldToLatLon(
 								Alvatec.Framework.Ellipsoid.Default,
 								ref transformedPositon,
-								ref latitude, ref longitude, ref altitude);
+								out latitude, out longitude, out altitude);
 
 							positions.Add(new Position(latitude.ToDegrees(), longitude.ToDegrees()));
 						}

@@ -55,6 +55,7 @@ namespace Alvatec.InfiniteRunway {
 	/// </summary>
 	public enum ErrorCode {
         Ok = 0,
+        None = Ok,
         UserNotFound = 1,
         MissingRequestParameters = 2,
         InvalidToken = 3,
@@ -693,6 +694,8 @@ namespace Alvatec.InfiniteRunway {
         Beacon = 13,
         [System.Runtime.Serialization.EnumMemberAttribute()]
         LandingGuidanceLight = 14,
+        Building = PolygonBasedBuilding,
+        BuildingColumn = PolygonBasedBuilding,
     }
 	
 	/// <summary>

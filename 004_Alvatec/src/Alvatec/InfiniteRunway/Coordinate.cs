@@ -71,6 +71,15 @@ namespace Alvatec.InfiniteRunway
 			return Latitude.Equals (other.Latitude) && Longitude.Equals (other.Longitude);
 		}
 
+		public double LatitudeRad { get { return Alvatec.Framework.MathHelperD.ToRadians(Latitude); } }
+
+		public double LongitudeRad { get { return Alvatec.Framework.MathHelperD.ToRadians(Longitude); } }
+
+		public static Coordinate FromRad(double latitudeRad, double longitudeRad)
+		{
+			return new Coordinate(Alvatec.Framework.MathHelperD.ToDegrees(longitudeRad), Alvatec.Framework.MathHelperD.ToDegrees(latitudeRad));
+		}
+
 		/// <summary>
 		/// Great-circle distance in metres.
 		/// </summary>
