@@ -376,8 +376,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(33)]
     public string AircraftSystemsType
     {
+      get => aircraftSystemsType;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => aircraftSystemsType = value;
     }
 
     [DataMember]

@@ -1,11 +1,7 @@
 using Alvatec.Framework;
-using Alvatec.Framework.Extensions;
 using Alvatec.Physics;
-using LibNoise.Xna;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Alvatec.Framework.Resources;
-using Alvatec.Framework.Extensions.Graphics;
 
 
 namespace Alvatec.InfiniteRunway.Core
@@ -55,6 +51,11 @@ namespace Alvatec.InfiniteRunway.Core
         /// </summary>
         G1000GDU _pfd;
         G1000GDU _mfd;
+
+        public G1000AircraftSystems(AircraftConfiguration configuration, IUserAircraft aircraft)
+            : base(configuration, aircraft)
+        {
+        }
 
         //////////////////////////////////////////////////////////////////////////
         ///                                                                    ///

@@ -2,13 +2,22 @@ namespace Alvatec.InfiniteRunway.Core
 {
     public class GenericLightSwitch : GenericElectricalSwitch
     {
+        public GenericLightSwitch(IAircraftSystems aircraftSystems)
+            : base(aircraftSystems)
+        {
+        }
+
         /// <summary>
-        /// Stays LightType.None until the write-only LightType property assigns it.
+        /// Stays LightType.None until the LightType property assigns it.
         /// </summary>
         private LightType lightType = LightType.None;
 
         public LightType LightType
         {
+            get
+            {
+                return lightType;
+            }
             set
             {
                 lightType = value;

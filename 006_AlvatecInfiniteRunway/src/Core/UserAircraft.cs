@@ -189,9 +189,10 @@ namespace Alvatec.InfiniteRunway.Core {
         private void WheelGroundContact(object sender, ContactEventArgs e) { }
 
         /// <summary>
-        /// The configuration gives the control surfaces, the engines (of the type each definition
-        /// names, a turbine otherwise), a fuel tank per fuel weight point and the autopilot; the
-        /// flight commands are the input service's when there is one.
+        /// The configuration gives the systems (of the type it names, generic otherwise), the
+        /// control surfaces, the engines (of the type each definition names, a turbine otherwise),
+        /// a fuel tank per fuel weight point and the autopilot; the flight commands are the input
+        /// service's when there is one.
         /// </summary>
         protected override void LoadConfiguration(AircraftDataModel model) {
             Configuration = model.Configuration;
@@ -201,7 +202,10 @@ namespace Alvatec.InfiniteRunway.Core {
             ControlSurfaceManager.ControlSurfaces = (Configuration.ControlSurfacesDefinitions ?? new ControlSurfaceDefinition[0])
                 .Select(d => new ControlSurface(ControlSurfaceManager, d, this)).ToArray();
 
-            GenericAircraftSystems systems = new GenericAircraftSystems(Configuration, this);
+            Type systemsType = Configuration.AircraftSystemsType == null ? null : Type.GetType(typeof(GenericAircraftSystems).Namespace + "." + Configuration.AircraftSystemsType);
+            GenericAircraftSystems systems = systemsType != null && typeof(GenericAircraftSystems).IsAssignableFrom(systemsType)
+                ? (GenericAircraftSystems)Activator.CreateInstance(systemsType, Configuration, this)
+                : new GenericAircraftSystems(Configuration, this);
             systems.HasReverseThrust = Configuration.HasReverseThrust;
             EngineDefinition[] engineDefinitions = Configuration.EngineDefinitions ?? new EngineDefinition[0];
             IAircraftEngine[] engines = new IAircraftEngine[engineDefinitions.Length];

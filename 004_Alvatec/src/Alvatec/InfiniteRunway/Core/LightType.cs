@@ -18,6 +18,7 @@ namespace Alvatec.InfiniteRunway.Core
         Custom1,
         Custom2,
         Custom3,
-        Custom4
+        Custom4,
+        None
     }
 }
