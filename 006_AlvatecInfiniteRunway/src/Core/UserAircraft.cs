@@ -80,12 +80,15 @@ namespace Alvatec.InfiniteRunway.Core {
         private bool crashDisabled;
         private bool allDragDisabled;
 
-        /// <summary>
-        /// The setter is empty, so assigning it changes nothing.
-        /// </summary>
-        public bool EnablePhysics { set { } }
+        private bool enablePhysics = true;
+        private bool enablePhysicsRendering;
 
-        public bool EnablePhysicsRendering { set { } }
+        /// <summary>
+        /// While off, the aircraft gives its body no forces and the body does not update.
+        /// </summary>
+        public bool EnablePhysics { get { return enablePhysics; } set { enablePhysics = value; } }
+
+        public bool EnablePhysicsRendering { get { return enablePhysicsRendering; } set { enablePhysicsRendering = value; } }
         public UserAircraft() : this(true) {
         }
 
@@ -385,6 +388,9 @@ namespace Alvatec.InfiniteRunway.Core {
             TrimPitch = FlightCommands.ElevatorTrimAxis.Value / 1000f;
             Rearwards = State.LocalGroundSpeedKts < 0;
             base.Update(dt);
+            lastDt = dt;
+            if (!enablePhysics)
+                return;
 
             foreach (IAircraftEngine engine in Systems.Engines) {
                 foreach (Force force in engine.Forces) {
@@ -408,7 +414,6 @@ namespace Alvatec.InfiniteRunway.Core {
             Vector3 centre = Vector3.Zero;
             aircraftPhysics.AddLocalForceAtLocalPosition(ref weight, ref centre);
             aircraftPhysics.Update(dt);
-            lastDt = dt;
         }
 
         private void ApplyJetBlast(float dt) {
