@@ -51,6 +51,7 @@ namespace Alvatec.InfiniteRunway.Core
     bool hasVirtualCockpit;
     bool hasAutopilot;
     DefaultSoundSet soundSet;
+    Vector3 cockpitCameraOffset;
     string aircraftSystemsType;
     float lightsScale;
     AnimationDefinitions[] animationDefinitions;
@@ -368,8 +369,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(32)]
     public Vector3 CockpitCameraOffset
     {
+      get => cockpitCameraOffset;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => cockpitCameraOffset = value;
     }
 
     [DataMember]
@@ -649,8 +651,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(59)]
     public float CockpitCameraPitchOffset 
     {
+      get => cockpitCameraPitchOffset;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => cockpitCameraPitchOffset = value;
     }
 
     [DataMember]

@@ -16,8 +16,20 @@ namespace Alvatec.InfiniteRunway.Core
         bool firstPinch;
         double maxScreenDistance;
 
+        string name;
+
         public AutoFovCamera() : base()
         {
+        }
+
+        public AutoFovCamera(string name) : base()
+        {
+            this.name = name;
+        }
+
+        public override string ToString()
+        {
+            return name ?? base.ToString();
         }
 
         public override void Create()
@@ -61,7 +73,7 @@ namespace Alvatec.InfiniteRunway.Core
             }
 
             lastDiff = currentDiff;
-            currentDiff = Math.Sqrt(Math.Pow(e.F1.X - e.F2.X, 2) + Math.Pow(e.F1.Y - e.F2.Y, 2));
+            currentDiff = Math.Sqrt(Math.Pow(e.F1.Position.X - e.F2.Position.X, 2) + Math.Pow(e.F1.Position.Y - e.F2.Position.Y, 2));
             
             // The first sample of a gesture becomes the reference distance that later samples
             // compare against.

@@ -15,6 +15,10 @@ namespace Alvatec.InfiniteRunway.Core
 
         public double Altitude
         {
+            get
+            {
+                return localPosition.Y;
+            }
             set
             {
                 localPosition.Y = value;
@@ -75,13 +79,18 @@ namespace Alvatec.InfiniteRunway.Core
 
         public Coordinate Location
         {
+            get
+            {
+                Vector3D position = Position;
+                Geodesy.WorldToLatLon(Ellipsoid.Default, ref position, out double lat, out double lon, out double height);
+                return new Coordinate(MathHelperD.ToDegrees(lon), MathHelperD.ToDegrees(lat), height);
+            }
             set
             {
-                // Builds the camera transform from a coordinate: tilt -90° about X, spin by
-                // longitude + 180 wrapped to 0..360 (-180 becomes 0, 90 becomes 270), tilt by
-                // latitude, then apply the planet world transform. Elevation is recalculated only
-                // after the new transform is in place.
-                Transform = MatrixD.CreateRotationX(MathHelper.ToRadians(-90)) * MatrixD.CreateRotationZ(MathHelper.ToRadians((float)(value.Longitude + 180) % 360)) * MatrixD.CreateRotationX(MathHelper.ToRadians((float)value.Latitude)) * Planet.WorldTransform;
+                // Builds the camera transform from a coordinate: the planet's tangent frame there,
+                // looking north. Elevation is recalculated only after the new transform is in place.
+                Geodesy.LatLonToTagentFrame(Ellipsoid.Default, value.LatitudeRad, value.LongitudeRad, value.Altitude, 0, 0, 0, out MatrixD frame);
+                Transform = frame;
                 CalculateCameraElevation();
             }
         }
@@ -109,11 +118,11 @@ namespace Alvatec.InfiniteRunway.Core
                 // handler, and null just detaches.
                 if (targetAircraft != null)
                 {
-                    targetAircraft.PositionUpdated -= AircraftPositionUpdated;
+                    targetAircraft.AircraftPositionReset -= AircraftPositionUpdated;
                 }
                 if (value != null)
                 {
-                    value.PositionUpdated += AircraftPositionUpdated;
+                    value.AircraftPositionReset += AircraftPositionUpdated;
                 }
                 targetAircraft = value;
             }
@@ -149,19 +158,7 @@ namespace Alvatec.InfiniteRunway.Core
             }
             set
             {
-                // Every planet gets a uniform scale of 1 - atan(rad(fov) / 2 * 0.35) plus the
-                // current yaw/pitch. For example, fov 60 gives atan(0.183) ≈ 0.181, so the scale
-                // is about 0.82. Each assignment rebuilds all planets and the frustum.
-                Matrix4x4 value2 = Matrix4x4.CreateRotationX(MathHelper.ToRadians(-90.0));
-                Matrix projection = Matrix.CreateScale(new Vector3((float)(1.0 - Math.Atan(MathHelper.ToRadians(value) / 2.0 * 0.35))));
-                projection = projection * MatrixD.ConvertToXnaDiscardTranslation(value2);
-                foreach (IPlanet planet in InRunway.Instance.Planets)
-                {
-                    planet.Transform = projection * MatrixD.ConvertToXnaDiscardTranslation(Matrix3X3D.CreateFromYawPitchRoll(-yaw, pitch, 0.0));
-                }
-                // The frustum is rebuilt from the inverted current transform before the new fov
-                // value is stored.
-                Frustum = new BoundingFrustumD(Transform.Inverted);
+                // The projection (GetProjectionMatrix) takes the field of view from here.
                 fov = value;
             }
         }
@@ -191,14 +188,13 @@ namespace Alvatec.InfiniteRunway.Core
 
         public double Near
         {
+            get
+            {
+                return near;
+            }
             set
             {
-                // With no frustum yet, the near value is not kept anywhere.
-                if (Frustum != null)
-                {
-                    Frustum.Near = value;
-                    Frustum.UpdateInternals();
-                }
+                near = value;
             }
         }
 
@@ -215,33 +211,19 @@ namespace Alvatec.InfiniteRunway.Core
             {
                 return showAircraftModel;
             }
-            // The hide flag is updated before the camera activates or deactivates. When this
-            // camera is not the current one, showing the model deactivates it and hiding the model
-            // activates it.
             set
             {
                 showAircraftModel = value;
-                if (value == true)
-                {
-                    InRunway.Instance.Simulation.RemoveFlags(GameFlags.HideModelVisible);
-                    if (InRunway.Instance.CurrentCamera != this)
-                    {
-                        Deactivate();
-                    }
-                }
-                else
-                {
-                    InRunway.Instance.Simulation.AddFlags(GameFlags.HideModelVisible);
-                    if (InRunway.Instance.CurrentCamera != this)
-                    {
-                        Activate();
-                    }
-                }
+                ShowAircraftModelChanged(value);
             }
         }
 
         public bool IsActive
         {
+            get
+            {
+                return isActive;
+            }
             set
             {
                 isActive = value;
@@ -258,7 +240,7 @@ namespace Alvatec.InfiniteRunway.Core
 
             // Starting pitch in radians: the default glide slope minus the look-down angle and the
             // start pitch.
-            pitch = MathHelper.ToRadians(
+            pitch = MathHelperD.ToRadians(
                 Settings.GlideSlope.OpenAlvatecDefaultGlideSlopeAngle -
                 Settings.GlideSlope.LookDownAngle -
                 Settings.GlideSlope.StartPitch);
@@ -269,7 +251,7 @@ namespace Alvatec.InfiniteRunway.Core
             // Detaches the position handler so a destroyed camera stops updating.
             if (targetAircraft != null)
             {
-                targetAircraft.PositionUpdated -= AircraftPositionUpdated;
+                targetAircraft.AircraftPositionReset -= AircraftPositionUpdated;
             }
         }
 
@@ -287,20 +269,25 @@ namespace Alvatec.InfiniteRunway.Core
 
         public virtual void Update(double dt)
         {
+            if (!DisableAltitudeAGL)
+            {
+                CalculateCameraElevation();
+            }
         }
 
         internal virtual void Activate()
         {
-
+            isActive = true;
         }
 
         internal virtual void Deactivate()
         {
+            isActive = false;
         }
 
         protected void SetViewMatrix(Vector3D cameraPosition, Vector3D targetPosition, Vector3D upVector)
         {
-            Transform = Matrix3X3D.CreateLookAt(cameraPosition, targetPosition, upVector);
+            Transform = CreateLookAt(cameraPosition, targetPosition, upVector);
         }
 
         internal void CapCameraElevation(ref Vector3D position)
@@ -310,12 +297,13 @@ namespace Alvatec.InfiniteRunway.Core
 
         internal void CapCameraElevation(ref Vector3D position, double minDist)
         {
-            // Raises the camera to the terrain ceiling plus minDist when Y + minDist falls under
-            // that ceiling. For example, with highest 100, ground offset 2 and minDist 70, Y = 20
-            // gives 90 < 102, so Y becomes 172.
-            if (position.Y + minDist < Planet.HighestElevation + LocalEnvironmentRef.ActiveEnvironment.GroundToSurface)
+            // Raises the camera along the ground's normal to minDist above the ground when it is
+            // lower. For example, with the ground at 100 and minDist 70, a camera 20 above the
+            // ellipsoid goes up to 170.
+            Geodesy.WorldToNormal(Ellipsoid.Default, ref position, out Vector3D normal, out double height);
+            if (height < groundElevation + minDist)
             {
-                position.Y = Planet.HighestElevation + LocalEnvironmentRef.ActiveEnvironment.GroundToSurface + minDist;
+                Geodesy.NormalToWorld(Ellipsoid.Default, ref normal, groundElevation + minDist, out position);
             }
         }
 
@@ -337,7 +325,6 @@ namespace Alvatec.InfiniteRunway.Core
         /// Default clearance used by the single-argument CapCameraElevation.
         /// </summary>
         protected double minGroundDistance = 10.0f;
-        private Planet planet;
         private CameraRotationType rotationType;
         protected AircraftBase targetAircraft;
         private BoundingFrustumD frustum;
@@ -345,7 +332,6 @@ namespace Alvatec.InfiniteRunway.Core
         private bool isViewNative;
         private bool showAircraftModel;
         private bool resetVelocity;
-        private static Planet.ElevationQuery? elevationQuery;
         private float elevationQueryResult;
         private bool use3DSound;
 

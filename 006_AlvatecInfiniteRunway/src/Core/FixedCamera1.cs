@@ -22,6 +22,10 @@ namespace Alvatec.InfiniteRunway.Core
         /// Distance that triggers a reset of the camera position.
         /// </summary>
         private double resetDistance;
+        /// <summary>
+        /// Where the camera is set down, in the aircraft's frame.
+        /// </summary>
+        private Vector3D offset;
 
         /// <summary>
         /// The setter is empty, so the name field does not change through it.
@@ -32,18 +36,23 @@ namespace Alvatec.InfiniteRunway.Core
 
         #region Constructors
 
-        /// <summary>
-        /// The offset argument is not used here; only the name goes to the base class.
-        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public FixedCamera1(string name, Vector3D offset) : base(name) {}
+        public FixedCamera1(string name, Vector3D offset) : base(name) {
+            this.offset = offset;
+        }
 
         #endregion
 
         #region Methods
 
+        /// <summary>
+        /// The camera stays where it was set down until the aircraft is twice the offset away.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Create() { }
+        public override void Create() {
+            base.Create();
+            resetDistance = 2 * offset.Length();
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Instance_OnTapped(object sender, EventArgs e) { }
@@ -55,16 +64,37 @@ namespace Alvatec.InfiniteRunway.Core
         internal override void Deactivate() {}
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal override void Activate() { }
+        internal override void Activate() {
+            base.Activate();
+            if (targetAircraft != null)
+                UpdateCameraPosition();
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override void ForceImmediateCameraUpdate() { }
+        protected override void ForceImmediateCameraUpdate() {
+            UpdateCameraPosition();
+        }
+
+        /// <summary>
+        /// Looks at the aircraft from where the camera stands, upright on the ground below it.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void Update(double dt) {
+            if (targetAircraft == null)
+                return;
+            Vector3D aircraftPosition = targetAircraft.TransformationD.Translation;
+            if (Vector3D.Distance(cameraPositionD, aircraftPosition) > resetDistance)
+                UpdateCameraPosition();
+            Geodesy.WorldToNormal(Ellipsoid.Default, ref cameraPositionD, out Vector3D up, out double height);
+            SetViewMatrix(cameraPositionD, aircraftPosition, up);
+            base.Update(dt);
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Update(double dt) { }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private void UpdateCameraPosition() { }
+        private void UpdateCameraPosition() {
+            cameraPositionD = Vector3D.Transform(offset, targetAircraft.TransformationD);
+            CapCameraElevation(ref cameraPositionD);
+        }
 
         #endregion
 

@@ -45,6 +45,7 @@ namespace Alvatec.InfiniteRunway.Core
         private float targetXAngle;
         private float targetYAngle;
         private double targetFov;
+        private Vector3D targetLocalPosition;
         public Vector3D LocalPosition {
             // Sets only the target, so the camera can move toward it instead of jumping.
             set => targetLocalPosition = value; 

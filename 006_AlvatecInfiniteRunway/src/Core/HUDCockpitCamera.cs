@@ -1,4 +1,4 @@
-using Microsoft.Xna.Framework;
+using Alvatec.Framework;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
@@ -15,22 +15,62 @@ namespace Alvatec.InfiniteRunway.Core {
         /// NoInlining keeps each member as its own method in the call stack.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Create() { }
+        public override void Create() {
+            base.Create();
+            ShowAircraftModel = false;
+            AttachedToPlane = true;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal override void Activate() { }
+        internal override void Activate() {
+            base.Activate();
+            if (targetAircraft?.Configuration != null) {
+                targetAircraft.Configuration.PropertyChanged -= Configuration_PropertyChanged;
+                targetAircraft.Configuration.PropertyChanged += Configuration_PropertyChanged;
+            }
+            offsetSet = false;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Destroy() { }
+        public override void Destroy() {
+            if (targetAircraft?.Configuration != null)
+                targetAircraft.Configuration.PropertyChanged -= Configuration_PropertyChanged;
+            base.Destroy();
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void Configuration_PropertyChanged(object sender, PropertyChangedEventArgs e) { }
+        private void Configuration_PropertyChanged(object sender, PropertyChangedEventArgs e) {
+            offsetSet = false;
+        }
 
+        /// <summary>
+        /// The pilot's eye: the configuration's cockpit camera offset in the aircraft's frame,
+        /// pitched by its pitch offset (degrees).
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void UpdateCameraOffset() { }
+        private void UpdateCameraOffset() {
+            var configuration = targetAircraft.Configuration;
+            var offset = configuration.CockpitCameraOffset;
+            localTransform = MatrixD.CreateRotationX(MathHelperD.ToRadians(configuration.CockpitCameraPitchOffset)) * MatrixD.CreateTranslation(offset.X, offset.Y, offset.Z);
+            offsetSet = true;
+        }
 
+        /// <summary>
+        /// Rides with the aircraft, looking along its nose.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override void Update(double dt) { }
+        public override void Update(double dt) {
+            if (targetAircraft?.Configuration == null)
+                return;
+            if (!offsetSet)
+                UpdateCameraOffset();
+            Transform = targetAircraft.TransformationD;
+            base.Update(dt);
+        }
+
+        public override string ToString() {
+            return cameraName;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HUDCockpitCamera() { }

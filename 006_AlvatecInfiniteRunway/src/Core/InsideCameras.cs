@@ -5,5 +5,10 @@ namespace Alvatec.InfiniteRunway.Core
 	/// </summary>
 	public class InsideCameras : CameraContainer
 	{
+		public InsideCameras()
+		{
+			Name = "Inside";
+			AddCamera(new HUDCockpitCamera());
+		}
 	}
 }

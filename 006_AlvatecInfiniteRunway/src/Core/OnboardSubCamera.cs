@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Input;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.InfiniteRunway.Core.Utils;
-using Alvatec.InfiniteRunway.Core.Text;
 
 using LibNoise.Xna;
 using LibNoise.Xna.Generator;

@@ -4,7 +4,6 @@ using LibNoise.Xna.Generator;
 using LibNoise.Xna.Operator;
 using Microsoft.Xna.Framework;
 
-using Alvatec.RenleLix.StateMachine;
 using Alvatec.Framework;
 using System.Runtime.CompilerServices;
 
