@@ -3,7 +3,11 @@ using System;
 using Android.Runtime;
 using Xamarin.Essentials;
 #endif
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
+using System.Net;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -12,8 +16,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.IO.MemoryMappedFiles;
 using System.Runtime.ExceptionServices;
-using Alvatec.RenleLix.Atc;
-using Alvatec.StringCipher;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 #if ANDROID
@@ -32,7 +34,6 @@ using Alvatec.InfiniteRunway.Core;
 using Alvatec.InfiniteRunway.LocalAPI;
 using InfiniteRunwayOlympus;
 using Microsoft.Xna.Framework.Input;
-using Mono.Libproc;
 #if PLATFORM_GOOGLIANS
 using Android.App;
 using Android.Content;
@@ -47,10 +48,7 @@ using Alvatec.SteamWrapper;
 #endif
 using System.Net.NetworkInformation;
 using System.Net.Http;
-using Alvatec.InfiniteRunway.Core.store;
-using InfiniteRunwayOlympus.store;
 using Alvatec.InfiniteRunway.Utils;
-using Alvatec.Android;
 using Task = System.Threading.Tasks.Task;
 
 namespace Alvatec.InfiniteRunway
@@ -60,7 +58,7 @@ namespace Alvatec.InfiniteRunway
         private APIConnectionManager apiConnectionManager;
         private ApplicationSettings settings;
 
-        public ApplicationSettings Settings { set => settings = value; }
+        public ApplicationSettings Settings { get => settings; set => settings = value; }
 
         protected WindowContainer windowContainer;
         protected InfiniteRunwayCore infiniteRunway;
@@ -70,25 +68,25 @@ namespace Alvatec.InfiniteRunway
         private PackageManager packageManager;
 
         public RenleLixCloudService CloudService { get => cloudService; private set => cloudService = value; }
-        public AuthManager AuthManager { set => authManager = value; }
-        public PackageManager PackageManager { set => packageManager = value; }
+        public AuthManager AuthManager { get => authManager; set => authManager = value; }
+        public PackageManager PackageManager { get => packageManager; set => packageManager = value; }
 
         private static InfiniteRunwayGame instance;
 
         public static InfiniteRunwayGame Instance { get => instance; private set => instance = value; }
 
         private GraphicsDeviceManager graphics;
-        public GraphicsDeviceManager Graphics { set => graphics = value; }
+        public GraphicsDeviceManager Graphics { get => graphics; set => graphics = value; }
 
         private CommandsManager _commandManager;
-        public CommandsManager CommandManager { set => _commandManager = value; }
+        public CommandsManager CommandManager { get => _commandManager; set => _commandManager = value; }
 
         private InputService _inputService;
-        public InputService InputService { set => _inputService = value; }
+        public InputService InputService { get => _inputService; set => _inputService = value; }
 
 
         private float deltaTime = 0;
-        public float TotalGameTime { set => deltaTime = value; }
+        public float TotalGameTime { get => (float)UptimeInSeconds; set => deltaTime = value; }
 
         private int oldScreenWidth = 0;
         private int oldScreenHeight = 0;
@@ -125,6 +123,7 @@ namespace Alvatec.InfiniteRunway
         private RenderingContext renderingContext;
         public RenderingContext RenderingContext
         {
+            get => renderingContext;
             set => renderingContext = value;
         }
 
@@ -136,7 +135,17 @@ namespace Alvatec.InfiniteRunway
 
         public InfiniteRunwayGame()
         {
+            Instance = this;
             LoadSettings();
+
+            graphics = new GraphicsDeviceManager(this);
+            graphics.PreparingDeviceSettings += Graphics_PreparingDeviceSettings;
+            graphics.DeviceResetting += Graphics_DeviceResetting;
+            graphics.DeviceReset += Graphics_DeviceReset;
+            Window.ClientSizeChanged += OnResize;
+            Activated += InfiniteRunwayGame_Activated;
+            Deactivated += InfiniteRunwayGame_Deactivated;
+            Content.RootDirectory = "Content";
         }
 
         /// <summary>
@@ -280,6 +289,11 @@ namespace Alvatec.InfiniteRunway
         {
             GameWindow window = (GameWindow)sender;
 
+            PlatformManager.ScreenWidth = window.ClientBounds.Width;
+            PlatformManager.ScreenHeight = window.ClientBounds.Height;
+            windowContainer.WindowWidth = window.ClientBounds.Width;
+            windowContainer.WindowHeight = window.ClientBounds.Height;
+
             if (lastOrientation != window.CurrentOrientation)
             {
                 if (_inputService != null)
@@ -320,7 +334,18 @@ namespace Alvatec.InfiniteRunway
             apiConnectionManager = new APIConnectionManager();
             apiConnectionManager.Start();
 
+            _inputService = new InputService(Window.Handle);
+            _commandManager = new CommandsManager();
+            _commandManager.Initialize();
+            remoteLogSystem = new RemoteLogSystem(new IPEndPoint(IPAddress.Loopback, RemoteLogPort));
+            CloudService = new RenleLixCloudService();
+            authManager = new AuthManager();
+            packageManager = new PackageManager();
+            weatherManagerService = new WeatherManagerService(this);
+            Task.Run(async () => globalConfiguration = await ApiCall.GetGlobalConfig());
+
             base.Initialize();
+            InitializeTargetElapsedTime();
             BeginTick();
 
             redirectDebugFile();
@@ -368,7 +393,7 @@ namespace Alvatec.InfiniteRunway
         {
             graphics.SynchronizeWithVerticalRetrace = settings.VerticleSync && settings.MaxRefreshRate >= applicationToMaxRefreshRate();
             if (graphics.SynchronizeWithVerticalRetrace)
-                InactiveSleepTime = TimeSpan.FromSeconds(1d / GraphicsDevice.DisplayMode.RefreshRate);
+                InactiveSleepTime = TimeSpan.FromSeconds(1d / applicationToMaxRefreshRate());
 
             if (settings.MaxRefreshRate == 0)
                 IsFixedTimeStep = false;
@@ -444,7 +469,7 @@ namespace Alvatec.InfiniteRunway
                 windowContainer.Update(gameTime);
         }
 
-        public override void BeginTick()
+        public void BeginTick()
         {
             try
             {
@@ -508,9 +533,31 @@ namespace Alvatec.InfiniteRunway
             }
         }
 
+        /// <summary>
+        /// The window shows the splash screen while the core loads the world and the player is
+        /// signed in.
+        /// </summary>
+        protected override void LoadContent()
+        {
+            windowContainer = new WindowContainer(Window.ClientBounds.Width, Window.ClientBounds.Height, new WindowContainer.PaddingRectangle());
+            windowContainer.Pages = new Stack<PageBase>(new PageBase[] { new SplashScreenPage() });
+            mainRenderTargetHeight = GraphicsDevice.PresentationParameters.BackBufferHeight;
+            OnResize(Window, EventArgs.Empty);
+
+            infiniteRunway = new InfiniteRunwayCore();
+            Task.Run(() => authManager.InitializeAuthentication());
+        }
+
         protected override void Update(GameTime gameTime)
         {
+            BeginTick();
             Shaders.TotalTime = (float)UptimeInSeconds;
+
+            while (mainThreadActions.TryDequeue(out Action action))
+                action();
+
+            if (infiniteRunway.InitializationComplete && windowContainer.CurrentPage is SplashScreenPage)
+                windowContainer.Navigate(new IntroPage(), true);
 
             try
             {
@@ -553,7 +600,23 @@ namespace Alvatec.InfiniteRunway
             renderingContext.RenderPostEffectQuad(vertices, ref pixel);
         }
 
-        public override void EndTick()
+        protected override void Draw(GameTime gameTime)
+        {
+            renderingContext.Begin();
+            windowContainer.Render(renderingContext);
+            renderingContext.End();
+
+            EndTick();
+
+            GraphicsDevice.SetRenderTarget(null);
+            renderingContext.Begin();
+            renderingContext.DrawImage(mainRenderTarget, GraphicsDevice.Viewport.Bounds);
+            renderingContext.End();
+
+            base.Draw(gameTime);
+        }
+
+        public void EndTick()
         {
             if (infiniteRunway != null)
                 infiniteRunway.EndTick();
@@ -694,15 +757,16 @@ namespace Alvatec.InfiniteRunway
                 infiniteRunway.MemoryWarningReceived();
         }
 
-        public GlobalConfiguration GlobalConfiguration { set => globalConfiguration = value; }
+        public GlobalConfiguration GlobalConfiguration { get => globalConfiguration; set => globalConfiguration = value; }
 
-        public WeatherManagerService WeatherManagerService { set => weatherManagerService = value; }
+        public WeatherManagerService WeatherManagerService { get => weatherManagerService; set => weatherManagerService = value; }
 
         private const string SettingsFilename = "Settings.json";
         private bool loadPending;
         private bool savePending;
 
         private GlobalConfiguration globalConfiguration;
+        private WeatherManagerService weatherManagerService;
         private bool terminating;
         private bool loaded;
 
@@ -711,6 +775,105 @@ namespace Alvatec.InfiniteRunway
         private static string fileImport;
 
         public static string ImportedFile { get => fileImport; internal set => fileImport = value; }
+
+        /// <summary>
+        /// The remote log server listens on this loopback port.
+        /// </summary>
+        public const int RemoteLogPort = 10114;
+
+        private static readonly Stopwatch uptime = Stopwatch.StartNew();
+        private static TextWriter debugWriter = TextWriter.Null;
+        private readonly ConcurrentQueue<Action> mainThreadActions = new ConcurrentQueue<Action>();
+        private Resolution currentResolution;
+
+        public static double UptimeInSeconds => uptime.Elapsed.TotalSeconds;
+
+        /// <summary>
+        /// Debug text goes to debug.log in the app data folder.
+        /// </summary>
+        private void redirectDebugFile()
+        {
+            Directory.CreateDirectory(FileSystem.AppDataRoot);
+            debugWriter = TextWriter.Synchronized(new StreamWriter(Path.Combine(FileSystem.AppDataRoot, "debug.log")) { AutoFlush = true });
+        }
+
+        public static void WriteDebug(string text)
+        {
+            debugWriter.WriteLine(text);
+        }
+
+        private static void Info(string text)
+        {
+            WriteDebug(text);
+        }
+
+        /// <summary>
+        /// Switches the language of the texts; pages already built keep theirs.
+        /// </summary>
+        public static void SetCultureInfo(CultureInfo culture, bool startup)
+        {
+            CultureInfo.DefaultThreadCurrentCulture = culture;
+            CultureInfo.DefaultThreadCurrentUICulture = culture;
+            CultureInfo.CurrentCulture = culture;
+            CultureInfo.CurrentUICulture = culture;
+            Alvatec.InfiniteRunway.Resources.AppResources.Culture = culture;
+        }
+
+        private void Reload()
+        {
+            createMainRenderTarget();
+        }
+
+        /// <summary>
+        /// The pages and the scene are drawn into this target, then scaled onto the window.
+        /// </summary>
+        private void createMainRenderTarget()
+        {
+            mainRenderTarget?.Dispose();
+            mainRenderTarget = new RenderTarget2D(GraphicsDevice, Math.Max(1, mainRenderTargetWidth), Math.Max(1, mainRenderTargetHeight), false,
+                SurfaceFormat.Color, DepthFormat.Depth24Stencil8, 0, RenderTargetUsage.PreserveContents);
+        }
+
+        private string GetServerAddress()
+        {
+            return settings.CloudServer;
+        }
+
+        /// <summary>
+        /// Runs the action on the game's thread at the start of the next update.
+        /// </summary>
+        public void RunOnMainThread(Action action)
+        {
+            mainThreadActions.Enqueue(action);
+        }
+
+        /// <summary>
+        /// MonoGame does not tell the display's refresh rate: 60 Hz is taken.
+        /// </summary>
+        private int applicationToMaxRefreshRate()
+        {
+            return 60;
+        }
+
+        /// <summary>
+        /// The screenshot is the last frame drawn.
+        /// </summary>
+        private void EndScreenshot()
+        {
+            screenshotContext.RenderTarget = mainRenderTarget;
+            screenshotContext.Capturing = false;
+        }
+
+        /// <summary>
+        /// The path with the extension, or with " (2)", " (3)", ... before it if that file exists.
+        /// </summary>
+        private static string extractFreeFileName(string path, string extension)
+        {
+            string name = Path.ChangeExtension(path, extension);
+            for (int i = 2; File.Exists(name); i++)
+                name = Path.ChangeExtension(path, null) + " (" + i + ")" + extension;
+            return name;
+        }
 
         public struct ScreenshotContext
         {

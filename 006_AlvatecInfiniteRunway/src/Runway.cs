@@ -90,6 +90,18 @@ namespace Alvatec.InfiniteRunway
         {
         }
 
+        /// <summary>
+        /// An add-on runway laid over one of an airport's runways; the manager lists it as the
+        /// player's.
+        /// </summary>
+        public Runway(InfiniteRunwayOlympus.RunwayManager manager, Runway runway, LocalAPI.Runway addonRunway, bool userRunway)
+            : this(runway.definition, runway.airport)
+        {
+            manager.UserRunways.Add(new InfiniteRunwayOlympus.UserRunway { Airport = addonRunway.Airport, Designator = addonRunway.Runway });
+        }
+
+        public string Name => definition.ToString();
+
         private void GetRunwayBounds()
         {
         }

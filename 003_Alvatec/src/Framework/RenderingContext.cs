@@ -13,7 +13,7 @@ namespace Alvatec.Framework
     /// Wraps a SpriteBatch and keeps nested clip, opacity and transform state. Every Push must be
     /// matched by one Pop, which undoes the most recent push of any kind.
     /// </summary>
-    public class RenderingContext
+    public partial class RenderingContext
     {
         public bool EnableStringCaching { get; set; }
 

@@ -80,6 +80,10 @@ namespace Alvatec.InfiniteRunway.Core
 
         public TouchHelper TouchHelper { get; } = new TouchHelper();
 
+        public MotionHelper MotionHelper { get; } = new MotionHelper();
+
+        public Microsoft.Xna.Framework.Vector2 MousePosition => iey.Position;
+
 
         public static InputService Instance { get; private set; }
 
@@ -166,6 +170,13 @@ namespace Alvatec.InfiniteRunway.Core
         public void LateUpdate()
         {
             MouseHelper.DiabledCursor = false;
+        }
+
+        /// <summary>
+        /// The devices keep nothing from one frame to the next: each Update reads them anew.
+        /// </summary>
+        public void ClearFrameEvents()
+        {
         }
 
         public void UpdateCompleted()

@@ -24,6 +24,15 @@ namespace Alvatec.Framework.Utils {
         Stopwatch lastPingStats = Stopwatch.StartNew();
         List<string> pingResponses = new List<string>();
 
+        /// <summary>
+        /// The connection to the server that Reconnect opened last.
+        /// </summary>
+        public StateObject State { get; private set; }
+
+        public void Reconnect(string address) {
+            State = new StateObject(address);
+        }
+
         public NetworkConnectionTester() {
             pingSender.PingCompleted += new PingCompletedEventHandler(pingSender_PingCompleted);
             Ping();

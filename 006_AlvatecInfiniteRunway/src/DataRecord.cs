@@ -1,0 +1,7 @@
+namespace Alvatec.InfiniteRunway
+{
+    public class DataRecord
+    {
+        public long TotalDurationMilliseconds { get; set; }
+    }
+}

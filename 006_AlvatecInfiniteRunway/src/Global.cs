@@ -1,0 +1,7 @@
+namespace Alvatec.InfiniteRunway
+{
+    public static class Global
+    {
+        public static AirportDirectory AirportManager { get; } = new AirportDirectory();
+    }
+}

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace InfiniteRunwayOlympus
+{
+    /// <summary>
+    /// The add-on runways the player has, by airport and designator.
+    /// </summary>
+    public class RunwayManager
+    {
+        public List<UserRunway> UserRunways { get; } = new List<UserRunway>();
+    }
+}

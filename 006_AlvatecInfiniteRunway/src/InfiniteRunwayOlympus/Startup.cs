@@ -1,0 +1,7 @@
+namespace InfiniteRunwayOlympus
+{
+    public static class Startup
+    {
+        public static RunwayManager RunwayManager { get; } = new RunwayManager();
+    }
+}

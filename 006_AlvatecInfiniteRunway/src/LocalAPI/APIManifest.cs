@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Alvatec.InfiniteRunway.LocalAPI
+{
+    public class APIManifest
+    {
+        public List<Runway> Runways { get; } = new List<Runway>();
+    }
+}
