@@ -1,4 +1,4 @@
-// Stand-in for the game's cloud servers (sign-in, configuration, logbook, packages, NOTAMs), answering on loopback.
+// Stand-in for the game's cloud servers (sign-in, configuration, logbook, packages, NOTAMs, sessions) and its live server, answering on loopback.
 using System;
 using System.Threading;
 
@@ -11,7 +11,9 @@ namespace InfiniteRunway.Server
             int port = args.Length > 0 ? int.Parse(args[0]) : 5080;
             var server = new CloudServer(port);
             server.Start();
-            Console.WriteLine("Listening on " + server.Address);
+            var live = new LiveServer(10100);
+            live.Start();
+            Console.WriteLine("Listening on " + server.Address + " and the live server on UDP port " + live.Port);
             Thread.Sleep(Timeout.Infinite);
         }
     }

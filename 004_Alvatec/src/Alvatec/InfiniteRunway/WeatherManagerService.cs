@@ -6,7 +6,6 @@ using GeoJSON.Net.Geometry;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Newtonsoft.Json;
-using Org.Apache.Http.Conn;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

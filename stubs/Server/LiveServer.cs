@@ -1,0 +1,73 @@
+// Stand-in for the game's live multiplayer server: greets each session that announces its entity.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using K4os.Compression.LZ4;
+using Alvatec.InfiniteRunway.ATC;
+using Lidgren.Network;
+using RenleLix.Cloud.Multiplayer.Shared;
+
+namespace InfiniteRunway.Server
+{
+    /// <summary>
+    /// A live session (NetworkedATCWorld) first sends its entity in an EntityInfoUpdateList; the
+    /// answer is a WelcomePacket with the number of sessions greeted so far. Packets to the client are
+    /// LZ4 blocks, as the game connects with compression on.
+    /// </summary>
+    public class LiveServer
+    {
+        public const string ProtocolVersion = "1.0";
+
+        readonly NetServer server;
+        readonly HashSet<NetConnection> sessions = new HashSet<NetConnection>();
+        bool running;
+
+        public int Port => server.Port;
+
+        public LiveServer(int port)
+        {
+            server = new NetServer(new NetPeerConfiguration("RenleLix") { Port = port });
+        }
+
+        public void Start()
+        {
+            server.Start();
+            running = true;
+            Task.Run(() =>
+            {
+                while (running)
+                {
+                    var msg = server.ReadMessage();
+                    if (msg == null)
+                        Thread.Sleep(5);
+                    else if (msg.MessageType == NetIncomingMessageType.Data)
+                        Answer(msg);
+                }
+            });
+        }
+
+        public void Stop()
+        {
+            running = false;
+            server.Shutdown("stand-in stopped");
+        }
+
+        void Answer(NetIncomingMessage msg)
+        {
+            var packet = Serializer.Deserialize<PacketBase>(new MemoryStream(msg.Data));
+            if (!(packet is EntityInfoUpdateList))
+                return;
+
+            sessions.Add(msg.SenderConnection);
+            var welcome = new MemoryStream();
+            Serializer.Serialize<PacketBase>(welcome, new WelcomePacket { ProtocolVersion = ProtocolVersion, ConnectedUserCount = sessions.Count });
+            var block = new byte[LZ4Codec.MaximumOutputSize((int)welcome.Length)];
+            int length = LZ4Codec.Encode(welcome.ToArray(), 0, (int)welcome.Length, block, 0, block.Length);
+            var reply = server.CreateMessage();
+            reply.Write(block.AsSpan(0, length).ToArray());
+            server.SendMessage(reply, msg.SenderConnection, NetDeliveryMethod.ReliableOrdered, 0);
+        }
+    }
+}
