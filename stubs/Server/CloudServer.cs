@@ -97,6 +97,9 @@ namespace InfiniteRunway.Server
                     case "unlink":
                         reply = Update(path, Parse(body), context.Request.Headers["Authorization"], ref status);
                         break;
+                    case "discourse":
+                        Discourse(context);
+                        return;
                     case "GlobalConfiguration.aspx":
                         reply = new { Configuration = new[] { new { Key = "AppReviewEnabled", Value = "false" } } };
                         break;
@@ -123,6 +126,25 @@ namespace InfiniteRunway.Server
             context.Response.StatusCode = status;
             context.Response.ContentType = "application/json";
             context.Response.OutputStream.Write(data, 0, data.Length);
+            context.Response.Close();
+        }
+
+        /// <summary>
+        /// The forum sign-in: discourse/url gives the sign-in page, which at once sends the browser back to
+        /// redirectTo with a payload that signs in as the forum user of this computer.
+        /// </summary>
+        void Discourse(HttpListenerContext context)
+        {
+            string redirectTo = context.Request.QueryString["redirectTo"];
+            if (context.Request.Url.AbsolutePath.EndsWith("/url"))
+            {
+                byte[] data = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(Address + "discourse/sso?redirectTo=" + Uri.EscapeDataString(redirectTo)));
+                context.Response.OutputStream.Write(data, 0, data.Length);
+            }
+            else
+            {
+                context.Response.Redirect(redirectTo + "?payload=forum-" + Environment.UserName);
+            }
             context.Response.Close();
         }
 

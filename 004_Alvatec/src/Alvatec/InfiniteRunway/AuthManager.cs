@@ -631,7 +631,7 @@ namespace Alvatec.InfiniteRunway
       Status.LastUpdated = DateTime.UtcNow;
     }
 
-    public void HandleErrorMessage(ErrorCode error, bool canRetry, Action callback)
+    public void HandleErrorMessage(ErrorCode error, bool canRetry = false, Action callback = null)
     {
       ErrorManager.HandleErrorMessage(error, canRetry, callback);
       // LastUpdated is set here too, so watchers of it notice failures as well as successes.

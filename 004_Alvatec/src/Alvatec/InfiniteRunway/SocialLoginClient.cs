@@ -1,11 +1,6 @@
 using System;
 
 using System.Threading.Tasks;
-using Android.Content;
-using Android.OS;
-using AndroidX.Core.Util;
-using Alvatec.InfiniteRunway.Services.Auth;
-using Xamarin.Essentials;
 
 namespace Alvatec.InfiniteRunway
 {
