@@ -366,7 +366,7 @@ namespace Alvatec.InfiniteRunway
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static async Task<RankingResult[]> GetRankings(RankingType type, RenleLix.DataTypes.TimeScope scope)
+        public static async Task<RankingResult[]> GetRankings(RankingType type, global::RenleLix.DataTypes.TimeScope scope)
         {
             RankingResult[] info = null;
 

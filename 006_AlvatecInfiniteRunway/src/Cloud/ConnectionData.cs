@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.Serialization;
 using ProtoBuf;
 
 using Alvatec.Framework;
@@ -336,43 +337,5 @@ namespace Alvatec.InfiniteRunway.Cloud
 				violations = value;
 			}
 		}
-	}
-
-	[DataContract]
-	public class ViolationEntry
-	{
-		double type;
-		DateTimeOffset date;
-
-		[DataMember]
-		public double Type { set { type = value; } }
-
-		[DataMember]
-		public DateTimeOffset Date { set { date = value; } }
-	}
-
-	[DataContract]
-	public class ReportEntry
-	{
-		short type;
-		DateTimeOffset creationTime;
-		string creatorId;
-		string description;
-		string flightId;
-
-		[DataMember]
-		public short Type { set { type = value; } }
-
-		[DataMember]
-		public DateTimeOffset CreationTime { set { creationTime = value; } }
-
-		[DataMember]
-		public string CreatorID { set { creatorId = value; } }
-
-		[DataMember]
-		public string Description { set { description = value; } }
-
-		[DataMember]
-		public string FlightID { set { flightId = value; } }
 	}
 }
