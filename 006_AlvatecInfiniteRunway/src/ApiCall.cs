@@ -110,13 +110,13 @@ namespace Alvatec.InfiniteRunway
 
 				requests.Add(new AtmosphereDataRequest
 				{
-					Altitude = (uint)(10 + i * 1),
+					Altitude = (int)(10 + i * 1),
 					Point = point
 				});
 
 				requests.Add(new AtmosphereDataRequest
 				{
-					Altitude = (uint)(flOffset + i * altitude),
+					Altitude = (int)(flOffset + i * altitude),
 					Point = point
 				});
 
@@ -124,7 +124,7 @@ namespace Alvatec.InfiniteRunway
 				{
 					requests.Add(new AtmosphereDataRequest
 					{
-						Altitude = (uint)((flOffset + 18000) / 2),
+						Altitude = (int)((flOffset + 18000) / 2),
 						Point = point
 					});
 				}
@@ -133,7 +133,7 @@ namespace Alvatec.InfiniteRunway
 				{
 					requests.Add(new AtmosphereDataRequest
 					{
-						Altitude = (uint)((flOffset + 10000) / 2),
+						Altitude = (int)((flOffset + 10000) / 2),
 						Point = point
 					});
 				}
@@ -165,22 +165,22 @@ namespace Alvatec.InfiniteRunway
         {
             if (tokenInfo != null)
             {
-                if (tokenInfo.provider == AuthProvider.GooglePlay)
+                if (tokenInfo.Provider == AuthProvider.GooglePlay)
                 {
-                    password = tokenInfo.accessToken;
-                    firstname = tokenInfo.firstName;
-                    lastname = tokenInfo.lastName;
-                    email = tokenInfo.email;
+                    password = tokenInfo.AccessToken;
+                    firstname = tokenInfo.FirstName;
+                    lastname = tokenInfo.LastName;
+                    email = tokenInfo.Email;
                     provider = AuthProvider.GooglePlay;
                 }
-                else if ((tokenInfo.provider == AuthProvider.Facebook) ||
-                    (tokenInfo.provider == AuthProvider.GoogleSignIn))
+                else if ((tokenInfo.Provider == AuthProvider.Facebook) ||
+                    (tokenInfo.Provider == AuthProvider.GoogleSignIn))
                 {
-                    password = tokenInfo.accessToken;
-                    firstname = tokenInfo.firstName;
-                    lastname = tokenInfo.lastName;
-                    email = tokenInfo.email;
-                    provider = tokenInfo.provider;
+                    password = tokenInfo.AccessToken;
+                    firstname = tokenInfo.FirstName;
+                    lastname = tokenInfo.LastName;
+                    email = tokenInfo.Email;
+                    provider = tokenInfo.Provider;
                     login = null;
                 }
             }
@@ -464,8 +464,8 @@ namespace Alvatec.InfiniteRunway
 			var jsonResponse = await ApiCall.SendWebRequest(ApiCall.PurchaseServer, "PurchaseAPI/CheckSubscriptionExLogin", postData);
 			var response = Newtonsoft.Json.JsonConvert.DeserializeObject<CheckSubscriptionExLoginResponse>(jsonResponse, NewtonsoftEnumConverter.ConverterOptions);
 
-			CurrentLoginResponse.recurlyAccountCode = response.recurlyAccountCode;
-			CurrentLoginResponse.subscriptions = response.subscriptions;
+			CurrentLoginResponse.RecurlyAccountCode = response.RecurlyAccountCode;
+			CurrentLoginResponse.Subscriptions = response.Subscriptions;
 
 			return response;
 		}
@@ -496,21 +496,21 @@ namespace Alvatec.InfiniteRunway
             var responseError = Newtonsoft.Json.JsonConvert.DeserializeObject<Cloud.CreateUserResponse>(response, NewtonsoftEnumConverter.ConverterOptions);
 
             // If our email has been successfully updated, but our password fails... we need to revert the email
-            if ( ((responseError == null) || (responseError.result == Cloud.CreateUserResult.Success)) &&
-                 (currentUser.email != newUser.email) &&
-                 (!String.IsNullOrEmpty(newUser.password)) )
+            if ( ((responseError == null) || (responseError.Result == Cloud.CreateUserResult.Success)) &&
+                 (currentUser.Email != newUser.Email) &&
+                 (!String.IsNullOrEmpty(newUser.Password)) )
             {
                 var revertUser = new Cloud.UserInfo();
 
                 // "Copy" the existing login info
-                revertUser.email = newUser.email;
-                revertUser.password = newUser.password;
+                revertUser.Email = newUser.Email;
+                revertUser.Password = newUser.Password;
 
                 // Set the new email to the existing one
-                revertUser.newEmail = currentUser.email;
+                revertUser.NewEmail = currentUser.Email;
 
                 // NOW push the change (by zero'ing out the password.. meaning "don't reset the password!")
-                revertUser.password = null;
+                revertUser.Password = null;
 
                 var revertData = Newtonsoft.Json.JsonConvert.SerializeObject(revertUser, NewtonsoftEnumConverter.ConverterOptions);
                  

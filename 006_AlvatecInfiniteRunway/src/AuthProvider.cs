@@ -3,6 +3,6 @@ namespace Alvatec.InfiniteRunway {
     /// None is 0, so it is the default for an unset value.
     /// </summary>
     public enum AuthProvider {
-        None, Google, Facebook, RenleLix, Apple, SignInWithAppleFromAndroid, AppStoreReceipt, PlayStoreReceipt, Discourse, LegacyUserInfo, GoogleServerToken, SignInWithApple, FacebookServerToken, DBLogin
+        None, Google, Facebook, RenleLix, Apple, SignInWithAppleFromAndroid, AppStoreReceipt, PlayStoreReceipt, Discourse, LegacyUserInfo, GoogleServerToken, SignInWithApple, FacebookServerToken, DBLogin, GooglePlay, GoogleSignIn
     }
 }

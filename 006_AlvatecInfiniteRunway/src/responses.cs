@@ -14,6 +14,11 @@ namespace Alvatec.InfiniteRunway
         public string Refresh { get; set; }
         [DataMember(Name = "errorCode")]
         public ErrorCode ErrorCode { get; set; }
+        /// <summary>
+        /// The older API's subscription details of the signed-in player.
+        /// </summary>
+        public string RecurlyAccountCode { get; set; }
+        public Cloud.SubscriptionStatus[] Subscriptions { get; set; }
         public LoginResponse()
         {
         }

@@ -20,5 +20,10 @@ namespace Alvatec.InfiniteRunway.Cloud
         /// </summary>
         [DataMember]
         public int Altitude { set { altitude = value; } }
+
+        /// <summary>
+        /// Sets the latitude and longitude.
+        /// </summary>
+        public PointInfo Point { set { latitude = value.Latitude; longitude = value.Longitude; } }
     }
 }

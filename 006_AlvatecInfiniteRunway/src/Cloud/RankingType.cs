@@ -16,5 +16,8 @@ namespace Alvatec.InfiniteRunway.Cloud
         /// <summary>Landings</summary>
         [EnumMember]
         Landing = 2,
+        /// <summary>Flight score</summary>
+        [EnumMember]
+        FlightScore = 3,
     }
 }

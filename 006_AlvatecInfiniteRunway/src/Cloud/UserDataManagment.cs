@@ -234,6 +234,8 @@ namespace Alvatec.InfiniteRunway.Cloud
 		/// <value>The status.</value>
 		[DataMember]
 		public short Status { get; set; }
+
+		public CreateUserResult Result { get; set; }
 	}
 
 	/// <summary>
@@ -276,6 +278,17 @@ namespace Alvatec.InfiniteRunway.Cloud
 		/// <value>The request time.</value>
 		[DataMember]
 		public DateTime RequestTimeUtc { get; set; }
+
+		/// <summary>
+		/// The provider the token is from, and the player it names, for the older API's sign-in.
+		/// </summary>
+		public AuthProvider Provider { get; set; }
+
+		public string FirstName { get; set; }
+
+		public string LastName { get; set; }
+
+		public string Email { get; set; }
 	}
 
 	/// <summary>
@@ -326,6 +339,11 @@ namespace Alvatec.InfiniteRunway.Cloud
 		/// <value>The profile information.</value>
 		[DataMember]
 		public string ProfileInformation { get; set; }
+
+		/// <summary>
+		/// For an update: the new e-mail address (the old one is Email).
+		/// </summary>
+		public string NewEmail { get; set; }
 
 		/// <summary>
 		/// Gets or sets the user password.

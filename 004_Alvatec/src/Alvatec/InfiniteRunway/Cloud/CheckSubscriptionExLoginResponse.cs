@@ -13,6 +13,8 @@ namespace Alvatec.InfiniteRunway.Cloud {
 		[DataMember]
 		public SubscriptionStatus[] Subscriptions { get; set; }
         [DataMember]
+        public string RecurlyAccountCode { get; set; }
+        [DataMember]
         public string State { get; set; }
         [DataMember]
         public int Code { get; set; }

@@ -1,0 +1,7 @@
+namespace Alvatec.InfiniteRunway.Cloud
+{
+    public enum CreateUserResult
+    {
+        Success
+    }
+}

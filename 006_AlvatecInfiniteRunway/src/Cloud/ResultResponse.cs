@@ -1,0 +1,7 @@
+namespace Alvatec.InfiniteRunway.Cloud
+{
+    public class ResultResponse
+    {
+        public bool result { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alvatec.InfiniteRunway.Cloud
+{
+    public class SystemTimings
+    {
+        public SystemTimingItem[] Items { get; set; }
+    }
+}
