@@ -48,7 +48,7 @@ namespace Alvatec.InfiniteRunway
 
 		public static ConcurrentDictionary<string, APICallStats> APIStatistics = new ConcurrentDictionary<string, APICallStats>();
 		private static Dictionary<string, HttpClient> httpClients = new Dictionary<string, HttpClient>();
-		private static readonly HttpClient callClient = new HttpClient();
+		private static readonly HttpClient callClient = new HttpClient(new HttpClientHandler { UseCookies = false });
 
 		const string TimeZoneInfoRequestString = "GetTimeZone.aspx?latitude={0}&longitude={1}&currentTime={2}";
 

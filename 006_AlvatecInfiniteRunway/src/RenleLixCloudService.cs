@@ -8,7 +8,7 @@ namespace Alvatec.InfiniteRunway
 	/// sign-in sets HasAllRegions and HasAllAirplanes from the access token's subscription claim
 	/// and clears them on sign-out.
 	/// </summary>
-	public class RenleLixCloudService : CloudService
+	public partial class RenleLixCloudService : CloudService
 	{
 		public bool HasAllRegions { get; set; }
 

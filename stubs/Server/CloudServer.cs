@@ -106,6 +106,9 @@ namespace InfiniteRunway.Server
                     case "API" when path == "API/GetLogbook":
                         reply = new { TotalCount = 0, PageIndex = 0, TotalPages = 0, Flights = new object[0] };
                         break;
+                    case "users" when path.EndsWith("/grade"):
+                        reply = new { gradeDetails = (object)null, totalXP = 0, atcOperations = 0, atcRank = (int?)null };
+                        break;
                     case "API" when path == "API/Sessions":
                         reply = new[] { new { Id = "live", Name = "Live", Server = "127.0.0.1", ServerRegion = "local", MaxUsers = 100, Description = "Live server stand-in" } };
                         break;

@@ -48,6 +48,7 @@ namespace Alvatec.Framework
         /// </summary>
         private static readonly RasterizerState rasterizerStateClip = new RasterizerState() { CullMode = CullMode.None, ScissorTestEnable = true };
         private Rectangle beginScissorRectangle;
+        private BlendState batchBlendState = BlendState.AlphaBlend;
 
         internal RenderingContext(ContentManager content, GraphicsDevice graphicsDevice, RenderTarget2D renderTarget)
         {
@@ -101,7 +102,16 @@ namespace Alvatec.Framework
             beginSamplerState = GraphicsDevice.SamplerStates[0];
             beginScissorRectangle = GraphicsDevice.ScissorRectangle;
 
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.LinearClamp, DepthStencilState.None, rasterizerStateClip);
+            spriteBatch.Begin(SpriteSortMode.Deferred, batchBlendState, SamplerState.LinearClamp, DepthStencilState.None, rasterizerStateClip);
+        }
+
+        /// <summary>
+        /// As Begin, with images blended by the given state until End.
+        /// </summary>
+        public void Begin(BlendState blendState)
+        {
+            batchBlendState = blendState;
+            Begin();
         }
 
         /// <summary>
@@ -111,6 +121,7 @@ namespace Alvatec.Framework
         {
             FlushPaths();
             spriteBatch.End();
+            batchBlendState = BlendState.AlphaBlend;
 
             GraphicsDevice.RasterizerState = beginRasterizerState;
 
@@ -947,7 +958,7 @@ namespace Alvatec.Framework
             {
                 spriteBatch.End();
                 GraphicsDevice.ScissorRectangle = cachedClip;
-                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.LinearClamp, DepthStencilState.None, rasterizerState);
+                spriteBatch.Begin(SpriteSortMode.Deferred, batchBlendState, SamplerState.LinearClamp, DepthStencilState.None, rasterizerState);
             }
         }
 
@@ -1086,7 +1097,7 @@ namespace Alvatec.Framework
             pathPending = false;
             spriteBatch.End();
             pathRenderer.Submit(drawPathBatch ??= DrawPathBatch);
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.LinearClamp, DepthStencilState.None, rasterizerStateClip);
+            spriteBatch.Begin(SpriteSortMode.Deferred, batchBlendState, SamplerState.LinearClamp, DepthStencilState.None, rasterizerStateClip);
         }
 
         private void DrawPathBatch(PathRenderer.DrawCommand[] commands, int commandCount, PathRenderer.Vertex[] vertices, int vertexCount, int[] indices, int indexCount)

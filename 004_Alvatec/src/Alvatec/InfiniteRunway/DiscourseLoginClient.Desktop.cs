@@ -21,7 +21,7 @@ namespace Alvatec.InfiniteRunway
             string callback = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/discourse_redirect/";
             listener.Stop();
 
-            var response = await ApiCall.CallMethod(ApiCall.AuthenticationServer, $"discourse/url?redirectTo={Uri.EscapeDataString(callback)}&deviceName={Uri.EscapeDataString(Environment.MachineName)}");
+            var response = await ApiCall.CallMethod(ApiCall.AuthenticationServer, $"discourse/url?redirectTo={Uri.EscapeDataString(callback)}&deviceName={Uri.EscapeDataString(Environment.MachineName)}", null);
             if (!(response?.IsSuccessStatusCode ?? false))
             {
                 HandleError();
