@@ -1,7 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
+using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Utils;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 
 namespace Alvatec.InfiniteRunway.Core
 {
@@ -46,6 +49,11 @@ namespace Alvatec.InfiniteRunway.Core
 
         public bool ShowDebug { get; set; }
 
+        /// <summary>
+        /// The fog the scene's effects draw.
+        /// </summary>
+        public EffectFeature.Fog FogQuality { get; set; } = EffectFeature.Fog.Exponential2;
+
         public bool NeedReLogin { get; set; }
 
         public bool ScreenshotCapture { get; set; }
@@ -55,6 +63,7 @@ namespace Alvatec.InfiniteRunway.Core
         /// </summary>
         public Exception Exception { get; private set; }
 
+        private readonly GraphicsDevice graphicsDevice;
         private bool isPaused;
         private Task initialization;
         private readonly Stopwatch tickTime = new Stopwatch();
@@ -77,26 +86,36 @@ namespace Alvatec.InfiniteRunway.Core
             set { IsPaused = value; }
         }
 
-        public InfiniteRunwayCore()
+        public InfiniteRunwayCore(GraphicsDevice graphicsDevice)
         {
             Instance = this;
+            this.graphicsDevice = graphicsDevice;
             GameState = GameState.Loading;
             InAppPurchaseManager = new PlayStoreManager();
             TimeController = new TimeController();
             initialization = Task.Run(() =>
             {
+                InitializeSituation();
                 InitializeScenery();
                 InitializeAircraft();
+                InitializeCameras();
                 InitializeATC();
+                InitializeInstruments();
             });
         }
 
+        partial void InitializeSituation();
         partial void InitializeScenery();
         partial void InitializeAircraft();
+        partial void InitializeCameras();
         partial void InitializeATC();
+        partial void InitializeInstruments();
         partial void UpdateScenery(float dt);
         partial void UpdateAircraft(float dt);
+        partial void UpdateCameras(float dt);
         partial void UpdateATC(float dt);
+        partial void DrawScenery();
+        partial void DrawInstruments(GameTime gameTime, RenderingContext context);
 
         /// <summary>
         /// Advances the world by the time since the last tick, scaled by TimeMultiplier; while
@@ -126,12 +145,25 @@ namespace Alvatec.InfiniteRunway.Core
             {
                 UpdateScenery(dt);
                 UpdateAircraft(dt);
+                UpdateCameras(dt);
                 UpdateATC(dt);
             }
             catch (Exception e)
             {
                 Exception = Exception ?? e;
             }
+        }
+
+        /// <summary>
+        /// Draws the world and the cockpit instruments into the render targets bound now; the
+        /// instruments leave their canvas bound.
+        /// </summary>
+        public void Draw(GameTime gameTime, RenderingContext context)
+        {
+            if (!InitializationComplete)
+                return;
+            DrawScenery();
+            DrawInstruments(gameTime, context);
         }
 
         public void EndTick()

@@ -544,7 +544,7 @@ namespace Alvatec.InfiniteRunway
             mainRenderTargetHeight = GraphicsDevice.PresentationParameters.BackBufferHeight;
             OnResize(Window, EventArgs.Empty);
 
-            infiniteRunway = new InfiniteRunwayCore();
+            infiniteRunway = new InfiniteRunwayCore(GraphicsDevice);
             Task.Run(() => authManager.InitializeAuthentication());
         }
 
@@ -602,6 +602,9 @@ namespace Alvatec.InfiniteRunway
 
         protected override void Draw(GameTime gameTime)
         {
+            infiniteRunway.Draw(gameTime, renderingContext);
+            GraphicsDevice.SetRenderTarget(mainRenderTarget);
+
             renderingContext.Begin();
             windowContainer.Render(renderingContext);
             renderingContext.End();

@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Alvatec.InfiniteRunway.Core
+{
+    /// <summary>
+    /// The cameras, in containers (inside the cabin, on the ground, ...), one of them current, and
+    /// the shading data of what the current camera sees.
+    /// </summary>
+    public partial class InfiniteRunwayCore
+    {
+        public const double NearPlane = 0.1, FarPlane = 100000;
+
+        public event EventHandler CameraChanged;
+
+        public event EventHandler CameraListChanged;
+
+        public List<CameraContainer> CameraContainers { get; } = new List<CameraContainer>();
+
+        public CameraContainer CurrentCameraContainer { get; private set; }
+
+        public CameraBase CurrentCamera => CurrentCameraContainer?.CurrentCamera;
+
+        public ShadingData ShadingData { get; } = new ShadingData();
+
+        partial void InitializeCameras()
+        {
+            CameraContainers.Add(new InsideCameras());
+            CameraContainers.Add(new GroundCameras());
+            CurrentCameraContainer = CameraContainers[0];
+            CameraListChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        partial void UpdateCameras(float dt)
+        {
+            if (CurrentCamera == null)
+                return;
+            CurrentCamera.Update(dt);
+            ShadingData.Update(CurrentCamera, NearPlane, FarPlane);
+        }
+
+        /// <summary>
+        /// Makes the camera current, with the container that holds it.
+        /// </summary>
+        public void SetCurrentCamera(CameraBase camera)
+        {
+            CurrentCameraContainer = CameraContainers.First(c => c.Cameras.Contains(camera));
+            CurrentCameraContainer.CurrentCamera = camera;
+            CameraChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void SetCurrentCameraContainer(Type type)
+        {
+            CurrentCameraContainer = CameraContainers.First(c => c.GetType() == type);
+            CameraChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void NextCamera()
+        {
+            StepCamera(1);
+        }
+
+        public void PreviousCamera()
+        {
+            StepCamera(-1);
+        }
+
+        public void NextCameraContainer()
+        {
+            StepContainer(1);
+        }
+
+        public void PreviousCameraContainer()
+        {
+            StepContainer(-1);
+        }
+
+        private void StepCamera(int step)
+        {
+            var cameras = CurrentCameraContainer.Cameras;
+            if (cameras.Count == 0)
+                return;
+            int index = (cameras.IndexOf(CurrentCameraContainer.CurrentCamera) + step + cameras.Count) % cameras.Count;
+            SetCurrentCamera(cameras[index]);
+        }
+
+        private void StepContainer(int step)
+        {
+            int index = (CameraContainers.IndexOf(CurrentCameraContainer) + step + CameraContainers.Count) % CameraContainers.Count;
+            CurrentCameraContainer = CameraContainers[index];
+            CameraChanged?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}

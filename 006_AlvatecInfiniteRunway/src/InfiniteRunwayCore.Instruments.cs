@@ -1,0 +1,23 @@
+using Alvatec.Framework;
+using Microsoft.Xna.Framework;
+
+namespace Alvatec.InfiniteRunway.Core
+{
+    /// <summary>
+    /// The cockpit instruments draw into one shared canvas every frame.
+    /// </summary>
+    public partial class InfiniteRunwayCore
+    {
+        public const int InstrumentCanvasSize = 2048;
+
+        partial void InitializeInstruments()
+        {
+            InstrumentManager.Initialize(graphicsDevice, InstrumentCanvasSize, InstrumentCanvasSize);
+        }
+
+        partial void DrawInstruments(GameTime gameTime, RenderingContext context)
+        {
+            InstrumentManager.Update(gameTime, context);
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+
+namespace Alvatec.InfiniteRunway.Core
+{
+    /// <summary>
+    /// The situation the player sets up in the menus and flies (aircraft, start location, time,
+    /// weather); it is kept with the settings.
+    /// </summary>
+    public partial class InfiniteRunwayCore
+    {
+        public Situation RunSituation
+        {
+            get { return ApplicationSettings.Instance.Situation; }
+            set { ApplicationSettings.Instance.Situation = value; }
+        }
+
+        public Situation CurrentSituation => RunSituation;
+
+        partial void InitializeSituation()
+        {
+            if (RunSituation == null)
+                RunSituation = new Situation();
+        }
+
+        /// <summary>
+        /// Sets the situation's weather back to the default and its time to the game's time.
+        /// </summary>
+        public void ResetWeatherAndTimeConditions()
+        {
+            CurrentSituation.Weather = new WeatherState();
+            CurrentSituation.LocalTime = TimeController.LocalGameTime;
+        }
+
+        /// <summary>
+        /// Ends the flight and goes back to the main menu; ended runs after.
+        /// </summary>
+        public void EndGame(Action ended)
+        {
+            GameState = GameState.MainMenu;
+            IsPaused = false;
+            ended?.Invoke();
+        }
+
+        public void ExitGame()
+        {
+            EndGame(null);
+        }
+    }
+}
