@@ -9,6 +9,7 @@ using Xunit;
 
 namespace InfiniteRunway.Tests
 {
+    [Collection("Instruments")]
     public class InstrumentTests
     {
         // Needs a display: the tests run under xvfb-run (Mesa's software OpenGL).
