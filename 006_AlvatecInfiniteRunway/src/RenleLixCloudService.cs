@@ -15,6 +15,11 @@ namespace Alvatec.InfiniteRunway
 		public bool HasAllAirplanes { get; set; }
 
 		/// <summary>
+		/// The live session the player is in; null when flying alone.
+		/// </summary>
+		public static Cloud.SessionInfo CurrentSession { get; set; }
+
+		/// <summary>
 		/// The regions known to the game; without a subscription only those marked Available can
 		/// be flown in.
 		/// </summary>

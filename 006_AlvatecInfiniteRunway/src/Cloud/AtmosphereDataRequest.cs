@@ -20,10 +20,5 @@ namespace Alvatec.InfiniteRunway.Cloud
         /// </summary>
         [DataMember]
         public int Altitude { set { altitude = value; } }
-
-        /// <summary>
-        /// Sets the latitude and longitude.
-        /// </summary>
-        public PointInfo Point { set { latitude = value.Latitude; longitude = value.Longitude; } }
     }
 }

@@ -14,6 +14,11 @@ namespace Alvatec.InfiniteRunway.Cloud
         [DataMember] public double Latitude { get; set; }
         [DataMember] public double Longitude { get; set; }
         [DataMember] public int    Altitude  { get; set; }
+
+        /// <summary>
+        /// Sets the latitude and longitude.
+        /// </summary>
+        public PointInfo Point { set { Latitude = value.Latitude; Longitude = value.Longitude; } }
     }
 
     [DataContract]
