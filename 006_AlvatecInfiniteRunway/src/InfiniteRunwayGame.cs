@@ -137,6 +137,7 @@ namespace Alvatec.InfiniteRunway
         {
             Instance = this;
             LoadSettings();
+            CloudService = new RenleLixCloudService();
 
             graphics = new GraphicsDeviceManager(this);
             graphics.PreparingDeviceSettings += Graphics_PreparingDeviceSettings;
@@ -338,7 +339,6 @@ namespace Alvatec.InfiniteRunway
             _commandManager = new CommandsManager();
             _commandManager.Initialize();
             remoteLogSystem = new RemoteLogSystem(new IPEndPoint(IPAddress.Loopback, RemoteLogPort));
-            CloudService = new RenleLixCloudService();
             authManager = new AuthManager();
             packageManager = new PackageManager();
             weatherManagerService = new WeatherManagerService(this);

@@ -24,6 +24,9 @@ namespace InfiniteRunway.Tests
             server.Start();
             FileSystem.AppDataRoot = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
             ApplicationSettings.Instance = new ApplicationSettings { CloudServer = server.Address };
+            // The game reads its settings from Settings.json when it is made.
+            Directory.CreateDirectory(FileSystem.AppDataRoot);
+            File.WriteAllText(Path.Combine(FileSystem.AppDataRoot, "Settings.json"), "{\"CloudServer\":\"" + server.Address + "\"}");
             return server;
         }
 
