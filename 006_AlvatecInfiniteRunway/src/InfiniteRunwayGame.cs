@@ -289,6 +289,8 @@ namespace Alvatec.InfiniteRunway
         public void OnResize(object sender, EventArgs e)
         {
             GameWindow window = (GameWindow)sender;
+            if (windowContainer == null)
+                return;
 
             PlatformManager.ScreenWidth = window.ClientBounds.Width;
             PlatformManager.ScreenHeight = window.ClientBounds.Height;
