@@ -30,7 +30,7 @@ namespace Alvatec.Framework
         /// </summary>
         static FileSystem()
         {
-            string folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            string folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
             ContentRoot = folder + Path.DirectorySeparatorChar;
             AppDataRoot = ContentRoot;            
         }
