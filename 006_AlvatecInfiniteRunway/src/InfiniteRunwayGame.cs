@@ -140,6 +140,9 @@ namespace Alvatec.InfiniteRunway
             CloudService = new RenleLixCloudService();
 
             graphics = new GraphicsDeviceManager(this);
+            graphics.PreferredBackBufferWidth = settings.Resolution.Width;
+            graphics.PreferredBackBufferHeight = settings.Resolution.Height;
+            setFullscreenModeFromSettings();
             graphics.PreparingDeviceSettings += Graphics_PreparingDeviceSettings;
             graphics.DeviceResetting += Graphics_DeviceResetting;
             graphics.DeviceReset += Graphics_DeviceReset;
@@ -432,7 +435,7 @@ namespace Alvatec.InfiniteRunway
             e.GraphicsDeviceInformation.PresentationParameters.BackBufferWidth = settings.Resolution.Width;
             e.GraphicsDeviceInformation.PresentationParameters.BackBufferHeight = settings.Resolution.Height;
             e.GraphicsDeviceInformation.PresentationParameters.BackBufferFormat = SurfaceFormat.Color;
-            e.GraphicsDeviceInformation.PresentationParameters.IsFullScreen = true;
+            e.GraphicsDeviceInformation.PresentationParameters.IsFullScreen = settings.fullscreenMode;
             e.GraphicsDeviceInformation.PresentationParameters.PresentationInterval = settings.VerticleSync ? PresentInterval.One : PresentInterval.Immediate;
 
 #if A || ANDROID
