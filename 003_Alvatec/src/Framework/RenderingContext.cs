@@ -46,7 +46,7 @@ namespace Alvatec.Framework
         /// <summary>
         /// No culling, so sprites stay visible when a negative scale reverses their winding.
         /// </summary>
-        private static readonly RasterizerState rasterizerStateClip = new RasterizerState() { CullMode = CullMode.None, ScissorTestEnable = true };
+        private readonly RasterizerState rasterizerStateClip = new RasterizerState() { CullMode = CullMode.None, ScissorTestEnable = true };
         private Rectangle beginScissorRectangle;
         private BlendState batchBlendState = BlendState.AlphaBlend;
 
@@ -312,22 +312,22 @@ namespace Alvatec.Framework
         /// Even-odd mask: every triangle covering a pixel inverts its stencil value. Starting from
         /// 0, pixels covered an odd number of times end nonzero.
         /// </summary>
-        private static readonly DepthStencilState depthStencilStateFillMaskEvenOdd = new DepthStencilState() { DepthBufferWriteEnable = false, DepthBufferEnable = false, StencilEnable = true, StencilFail = StencilOperation.Keep, StencilDepthBufferFail = StencilOperation.Keep, StencilPass = StencilOperation.Invert, StencilFunction = CompareFunction.Always, ReferenceStencil = 0, StencilMask = unchecked((int)0xFFFFFFFF) };
+        private readonly DepthStencilState depthStencilStateFillMaskEvenOdd = new DepthStencilState() { DepthBufferWriteEnable = false, DepthBufferEnable = false, StencilEnable = true, StencilFail = StencilOperation.Keep, StencilDepthBufferFail = StencilOperation.Keep, StencilPass = StencilOperation.Invert, StencilFunction = CompareFunction.Always, ReferenceStencil = 0, StencilMask = unchecked((int)0xFFFFFFFF) };
         /// <summary>
         /// Non-zero mask: front faces increment and back faces decrement, so the stencil holds the
         /// winding count.
         /// </summary>
-        private static readonly DepthStencilState depthStencilStateFillMaskNonZero = new DepthStencilState() { DepthBufferWriteEnable = false, DepthBufferEnable = false, StencilEnable = true, StencilFail = StencilOperation.Keep, StencilDepthBufferFail = StencilOperation.Keep, StencilPass = StencilOperation.Increment, StencilFunction = CompareFunction.Always, CounterClockwiseStencilFail = StencilOperation.Keep, CounterClockwiseStencilDepthBufferFail = StencilOperation.Keep, CounterClockwiseStencilPass = StencilOperation.Decrement, CounterClockwiseStencilFunction = CompareFunction.Always, TwoSidedStencilMode = true, ReferenceStencil = 0, StencilMask = unchecked((int)0xFFFFFFFF) };
+        private readonly DepthStencilState depthStencilStateFillMaskNonZero = new DepthStencilState() { DepthBufferWriteEnable = false, DepthBufferEnable = false, StencilEnable = true, StencilFail = StencilOperation.Keep, StencilDepthBufferFail = StencilOperation.Keep, StencilPass = StencilOperation.Increment, StencilFunction = CompareFunction.Always, CounterClockwiseStencilFail = StencilOperation.Keep, CounterClockwiseStencilDepthBufferFail = StencilOperation.Keep, CounterClockwiseStencilPass = StencilOperation.Decrement, CounterClockwiseStencilFunction = CompareFunction.Always, TwoSidedStencilMode = true, ReferenceStencil = 0, StencilMask = unchecked((int)0xFFFFFFFF) };
         /// <summary>
         /// Cover pass: draws only where the stencil is nonzero, and Zero resets those pixels so the
         /// next polygon starts from a clear stencil.
         /// </summary>
-        private static readonly DepthStencilState depthStencilStateFill = new DepthStencilState() { DepthBufferWriteEnable = true, DepthBufferEnable = false, StencilEnable = true, StencilFail = StencilOperation.Keep, StencilDepthBufferFail = StencilOperation.Keep, StencilPass = StencilOperation.Zero, StencilFunction = CompareFunction.NotEqual, ReferenceStencil = 0, StencilMask = unchecked((int)0xFFFFFFFF) };
+        private readonly DepthStencilState depthStencilStateFill = new DepthStencilState() { DepthBufferWriteEnable = true, DepthBufferEnable = false, StencilEnable = true, StencilFail = StencilOperation.Keep, StencilDepthBufferFail = StencilOperation.Keep, StencilPass = StencilOperation.Zero, StencilFunction = CompareFunction.NotEqual, ReferenceStencil = 0, StencilMask = unchecked((int)0xFFFFFFFF) };
         /// <summary>
         /// Turns off colour writes on all four render targets, so the mask pass changes only the
         /// stencil.
         /// </summary>
-        private static readonly BlendState blendStateNone = new BlendState() { ColorWriteChannels = ColorWriteChannels.None, ColorWriteChannels1 = ColorWriteChannels.None, ColorWriteChannels2 = ColorWriteChannels.None, ColorWriteChannels3 = ColorWriteChannels.None, };
+        private readonly BlendState blendStateNone = new BlendState() { ColorWriteChannels = ColorWriteChannels.None, ColorWriteChannels1 = ColorWriteChannels.None, ColorWriteChannels2 = ColorWriteChannels.None, ColorWriteChannels3 = ColorWriteChannels.None, };
 
         private static VertexPosition2Color[] polygonVertices;
         private static short[] polygonIndices;
