@@ -14,14 +14,14 @@ using Alvatec.Framework;
 
 namespace Alvatec.InfiniteRunway
 {
-    public class Grid : ContainerControl
+    public partial class Grid : ContainerControl
     {
         List<ColumnDefinition> columns;
         List<RowDefinition> rows;
         List<GridItem> items;
 
-        public List<ColumnDefinition> ColumnDefinitions { set { columns = value; } }
-        public List<RowDefinition> RowDefinitions { set { rows = value; } }
+        public List<ColumnDefinition> ColumnDefinitions { get { return columns; } set { columns = value; } }
+        public List<RowDefinition> RowDefinitions { get { return rows; } set { rows = value; } }
 
         bool showLines;
         bool measured;
@@ -42,6 +42,8 @@ namespace Alvatec.InfiniteRunway
         public Grid()
         {
             items = new List<GridItem>();
+            columns = new List<ColumnDefinition>();
+            rows = new List<RowDefinition>();
         }
 
         /// <summary>
@@ -76,7 +78,7 @@ namespace Alvatec.InfiniteRunway
             };
 
             items.Add(item);
-            children.Add(control);
+            base.AddChild(control);
 
             IsDirty = true;
         }
@@ -96,7 +98,7 @@ namespace Alvatec.InfiniteRunway
             };
 
             items.Add(item);
-            children.Add(control);
+            base.AddChild(control);
             
             IsDirty = true;
         }
@@ -113,6 +115,11 @@ namespace Alvatec.InfiniteRunway
 
 		public override void Render(RenderingContext context)
 		{
+			if (!IsVisible)
+				return;
+			if (Background.A > 0)
+				context.DrawRectangle(Bounds, Background);
+			base.Render(context);
 		}
 
         /// <summary>
@@ -121,6 +128,27 @@ namespace Alvatec.InfiniteRunway
         protected override void OnBoundsChanged()
         {
             IsLayoutDirty = true;
+        }
+
+        public DockLayout Layout { get; set; }
+
+        public override void UpdateLayout()
+        {
+            if (Layout != null)
+                Layout.Arrange(this);
+            else
+                ArrangeCells();
+        }
+
+        /// <summary>
+        /// The first control below this grid with the given name and type.
+        /// </summary>
+        public T Get<T>(string name) where T : UIControl
+        {
+            var found = new List<T>();
+            if (Children != null)
+                FindControls<T>(Children, found);
+            return found.FirstOrDefault(c => c.Name == name);
         }
 
         public bool DisableSmartScaling
@@ -141,11 +169,13 @@ namespace Alvatec.InfiniteRunway
 
             public int Column
             {
+                get { return column; }
                 set { column = value; }
             }
 
             public int Row
             {
+                get { return row; }
                 set { row = value; }
             }
 
@@ -157,11 +187,13 @@ namespace Alvatec.InfiniteRunway
 
             public int ColumnSpan
             {
+                get { return columnSpan; }
                 set { columnSpan = value; }
             }
 
             public int RowSpan
             {
+                get { return rowSpan; }
                 set { rowSpan = value; }
             }
         }

@@ -9,7 +9,7 @@ namespace Alvatec.InfiniteRunway
 	/// Base on-screen control. Holds layout bounds, a touch rectangle, focus and input-capture
 	/// state, and turns raw finger events into click, long-press, pinch and release events.
 	/// </summary>
-	public class UIControl : IDisposable
+	public partial class UIControl : IDisposable
 	{
         /// <summary>
         /// Every event starts with an empty handler, so raising it never meets null even with no
@@ -35,6 +35,7 @@ namespace Alvatec.InfiniteRunway
     
         public ScalingType ScalingType
         {
+            get { return this.scalingType; }
             set { this.scalingType = value; }
         }
     
@@ -44,11 +45,13 @@ namespace Alvatec.InfiniteRunway
     
         public int TouchInputPriority
         {
+            get { return this.touchInputPriority; }
             set { this.touchInputPriority = value; }
         }
     
         public object Tag
         {
+            get { return this.tag; }
             set { this.tag = value; }
         }
     
@@ -60,6 +63,7 @@ namespace Alvatec.InfiniteRunway
     
         public int Depth
         {
+            get { return this.depth; }
             set { this.depth = value; }
         }
     
@@ -67,6 +71,7 @@ namespace Alvatec.InfiniteRunway
     
         public Color Background
         {
+            get { return this.background; }
             set 
             { 
             	this.background = value;
@@ -77,6 +82,7 @@ namespace Alvatec.InfiniteRunway
     
         public Margin Margin
         {
+            get { return this.margin; }
             set 
             { 
             	this.margin = value;
@@ -86,6 +92,7 @@ namespace Alvatec.InfiniteRunway
 		private bool enabled;
 
 		public virtual bool Enabled {
+			get { return this.enabled; }
 			set {
 				this.enabled = value;
 			}
@@ -95,22 +102,25 @@ namespace Alvatec.InfiniteRunway
 
 		public string Name
 		{
+			get { return this.name; }
 			set 
 			{
 				this.name = value;
 			}
 		}
 
-		private float opacity;
+		protected float opacity;
 
         public float Opacity
         {
+            get { return this.opacity; }
             set { this.opacity = value; }
         }
     
 		private HorizontalAlignment horizontalAlignment;
 
 		public HorizontalAlignment HorizontalAlignment {
+			get { return this.horizontalAlignment; }
 			set {
 				this.horizontalAlignment = value;
             }
@@ -131,6 +141,7 @@ namespace Alvatec.InfiniteRunway
 
 		public virtual bool Visibility
         {
+            get { return this.visibility; }
             set { this.visibility = value; }
         }
     
@@ -141,7 +152,7 @@ namespace Alvatec.InfiniteRunway
     
         private bool isDirty;
 
-        private Rectangle bounds;
+        protected Rectangle bounds;
 		
         public Rectangle Bounds {
         	get {
@@ -239,6 +250,7 @@ namespace Alvatec.InfiniteRunway
         private UIControl parent;
 
 		public UIControl Parent {
+			get { return this.parent; }
 			set {
 				this.parent = value;
 			}
@@ -278,6 +290,7 @@ namespace Alvatec.InfiniteRunway
     
         public static UIControl CapturedInputControl
         {
+            get { return UIControl.capturedInputControl; }
             set { UIControl.capturedInputControl = value; }
         }
         public bool HasCapturedInput
@@ -317,6 +330,7 @@ namespace Alvatec.InfiniteRunway
 
         public string FontFamily
         {
+            get { return this._fontFamily; }
             set
             {
                 this._fontFamily = value;
@@ -325,8 +339,13 @@ namespace Alvatec.InfiniteRunway
         }
         public float FontSize
         {
+            get { return this._fontSize; }
             set
             {
+                // Setting the same size again does nothing, so an UpdateFont that sets the size
+                // it computed ends there.
+                if (this._fontSize == value)
+                    return;
                 this._fontSize = value;
                 this.UpdateFont();
             }
@@ -350,6 +369,8 @@ namespace Alvatec.InfiniteRunway
     
         public virtual void Render(RenderingContext context)
         {
+            if (this.BackgroundImage != null && this.visibility)
+                context.DrawImage(this.BackgroundImage, this.Bounds, Color.White * this.opacity);
         }
     
         public virtual void RenderAsyncOperationOverlay(RenderingContext context)
@@ -357,12 +378,7 @@ namespace Alvatec.InfiniteRunway
             // Draws only between BeginAsyncOperation and EndAsyncOperation.
             if (!this.asyncOperationPending)
                 return;
-            context.SpriteBatch.Draw(context.LoadingSprite, new Rectangle((int)this.overlayX, (int)this.overlayY, context.LoadingSprite.Width, context.LoadingSprite.Height), Color.White);
-            // Loads the default resource pack on demand if its font has not been loaded yet.
-            if (DefaultResourcePack.Arial17Spritefont == null)
-            {
-                DefaultResourcePack.LoadPack(context.Content, context.Device);
-            }
+            context.DrawString(this.asyncLoadingText, this.overlayX, this.overlayY, UIUtils.GetFont(Theme.DefaultFontFamily, Theme.TextSizes.Normal), Color.White);
             this.updates = (this.updates + 1);
         }
     
@@ -402,7 +418,7 @@ namespace Alvatec.InfiniteRunway
         {
 			// A press held past 300 ms counts as a long press. It fires once, and the timer stops
 			// so the release is not taken as a click.
-			if (this.pressTimer != null && this.pressTimer.ElapsedMilliseconds > 300L)
+			if (this.pressTimer != null && this.pressTimer.IsRunning && this.pressTimer.ElapsedMilliseconds > 300L)
 			{
                 this.longPressCalled = true;
 				this.pressTimer.Stop();
@@ -436,6 +452,7 @@ namespace Alvatec.InfiniteRunway
 	
         public float Height
         {
+            get { return this.Bounds.Height; }
             // The float is floored, so 12.9 becomes 12. Setting it goes through Bounds and can
             // raise a bounds change.
             set { this.Bounds = new Rectangle(this.Bounds.X, this.Bounds.Y, this.Bounds.Width, (int)Math.Floor((double)value)); }
@@ -443,6 +460,7 @@ namespace Alvatec.InfiniteRunway
     
         public float Width
         {
+            get { return this.Bounds.Width; }
             set { this.Bounds = new Rectangle(this.Bounds.X, this.Bounds.Y, (int)Math.Floor((double)value), this.Bounds.Height); }
         }
     
@@ -488,6 +506,7 @@ namespace Alvatec.InfiniteRunway
         internal virtual void OnFingerPressed(TouchActionEventArgs e)
         {
             this.longPressCalled = false;
+            this.fingerDown = true;
             this.pressIndex = e.Index;
             if (this.pressTimer == null)
                 this.pressTimer = new Stopwatch();
@@ -510,7 +529,10 @@ namespace Alvatec.InfiniteRunway
             if (e.Index == this.pressIndex && !this.longPressCalled)
             {
                 if (this.pressTimer != null && this.pressTimer.ElapsedMilliseconds <= 300L)
+                {
                     this.OnClicked();
+                    this.OnTap(e);
+                }
                 if (this.pressTimer != null)
                     this.pressTimer.Stop();
             }
@@ -555,6 +577,7 @@ namespace Alvatec.InfiniteRunway
     
         public bool OverrideCapturedInputs
         {
+            get { return this.overrideCapturedInputs; }
             set { this.overrideCapturedInputs = value; }
         }
     
@@ -585,6 +608,7 @@ namespace Alvatec.InfiniteRunway
         }
 
 		public float TotalTraveledDistance {
+			get { return this.totalTraveledDistance; }
 			set {
 				this.totalTraveledDistance = value;
 			}

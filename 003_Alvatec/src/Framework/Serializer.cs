@@ -92,6 +92,30 @@ namespace Alvatec.Framework
             return (T)customSerializer.Deserialize( stream, null, typeof(T));
 		}
 
+		/// <summary>
+		/// The item's protobuf bytes; compressed, they are a 4-byte uncompressed length followed by
+		/// one LZ4 block, as ReadInt and LZ4Codec.Decode read them back.
+		/// </summary>
+		public static byte[] CreatePBFArray<T>(T item, bool compress)
+		{
+			var stream = new MemoryStream();
+			customSerializer.Serialize(stream, item);
+			if (!compress)
+				return stream.ToArray();
+			byte[] encoded = new byte[4 + K4os.Compression.LZ4.LZ4Codec.MaximumOutputSize((int)stream.Length)];
+			BitConverter.GetBytes((int)stream.Length).CopyTo(encoded, 0);
+			int length = K4os.Compression.LZ4.LZ4Codec.Encode(stream.GetBuffer(), 0, (int)stream.Length, encoded, 4, encoded.Length - 4);
+			Array.Resize(ref encoded, 4 + length);
+			return encoded;
+		}
+
+		public static int ReadInt(Stream stream)
+		{
+			byte[] bytes = new byte[4];
+			stream.ReadExactly(bytes, 0, 4);
+			return BitConverter.ToInt32(bytes, 0);
+		}
+
 
 
 
@@ -254,6 +278,11 @@ namespace Alvatec.Framework
 		public static T DeserializeJsonFromFile<T>(string filename)
 		{
 			return DeserializeJson<T>(File.ReadAllText(filename));
+		}
+
+		public static void SerializeJsonToFile_NewtonSoft<T>(string filename, T data)
+		{
+			File.WriteAllText(filename, Newtonsoft.Json.JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.Indented));
 		}
 	}
 }

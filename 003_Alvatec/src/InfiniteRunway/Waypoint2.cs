@@ -18,7 +18,15 @@ namespace Alvatec.InfiniteRunway
         [ProtoEnum] D = 4,
         [ProtoEnum] E = 5,
         [ProtoEnum] F = 6,
-        [ProtoEnum] RampSmall = 7
+        [ProtoEnum] RampSmall = 7,
+        [ProtoEnum] Unknown = None,
+        [ProtoEnum] Small = A,
+        [ProtoEnum] Medium = B,
+        [ProtoEnum] Large = C,
+        [ProtoEnum] Heavy = D,
+        [ProtoEnum] VeryHeavy = E,
+        [ProtoEnum] HeavyAirliner = E,
+        [ProtoEnum] Extreme = F
     }
 
     /// <summary>
@@ -49,7 +57,13 @@ namespace Alvatec.InfiniteRunway
         [ProtoEnum] [PropertyGrid(false, "Hold Lights")] HoldLights = 103,
         [ProtoEnum] [PropertyGrid(false, "Pulsating Amber Lights")] PuslatingAmberLights = 104,
         [ProtoEnum] [PropertyGrid(false, "Runway Safety Zone Centerline Lights")] RunwaySafetyZoneCenterlineLights = 105,
-        [ProtoEnum] [PropertyGrid(false, "Critical Zone Lights")] CritizalZoneLights = 106       
+        [ProtoEnum] [PropertyGrid(false, "Critical Zone Lights")] CritizalZoneLights = 106,
+        [ProtoEnum] Centerline = TaxiwayCenterlineLights,
+        [ProtoEnum] Taxiway_Lights = TaxiwayEdgeLights,
+        [ProtoEnum] Centerline_Orange = RunwaySafetyZoneCenterlineLights,
+        [ProtoEnum] LeadOff = 200,
+        [ProtoEnum] LeadOn = 201,
+        [ProtoEnum] LeadOn_with_CenterLine = 202
     }
 
     /// <summary>

@@ -194,32 +194,36 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(12)]
     public WingDefinition[] WingDefinitions
     {
+      get => wingDefinitions;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => wingDefinitions = value;
     }
 
     [DataMember]
     [ProtoMember(13)]
     public WeightPointDefinition[] WeightPointDefinitions
     {
+      get => weightPointDefinitions;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => weightPointDefinitions = value;
     }
 
     [DataMember]
     [ProtoMember(14)]
     public WheelDefinition[] WheelDefinitions
     {
+      get => wheelDefinitions;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => wheelDefinitions = value;
     }
 
     [DataMember]
     [ProtoMember(15)]
     public ControlSurfaceDefinition[] ControlSurfacesDefinitions
     {
+      get => controlSurfacesDefinitions;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => controlSurfacesDefinitions = value;
     }
 
     [DataMember]
@@ -242,8 +246,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(18)]
     public double FuselageDragCoeficient
     {
+      get => fuselageDragCoeficient;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => fuselageDragCoeficient = value;
     }
 
     [DataMember]
@@ -258,8 +263,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(20)]
     public EngineDefinition[] EngineDefinitions
     {
+      get => engineDefinitions;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => engineDefinitions = value;
     }
 
     /// <summary>
@@ -270,8 +276,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(21, IsRequired = true)]
     public bool HasRetractibleGear
     {
+      get => hasRetractibleGear;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => hasRetractibleGear = value;
     }
 
     [DataMember]
@@ -369,8 +376,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(33)]
     public string AircraftSystemsType
     {
+      get => aircraftSystemsType;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => aircraftSystemsType = value;
     }
 
     [DataMember]
@@ -453,8 +461,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(43)]
     public FlapsConfiguration[] FlapsConfiguration
     {
+      get => flapsConfiguration;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => flapsConfiguration = value;
     }
 
     [DataMember]
@@ -487,6 +496,44 @@ namespace Alvatec.InfiniteRunway.Core
 
     }
 
+    PhysicsDefinition physicsDefinition;
+    float weight;
+    float steeringAngle;
+    bool brakesApplied;
+
+    /// <summary>
+    /// Built from WheelDefinitions and WeightPointDefinitions on first use and not stored; the
+    /// physics adds to its lists.
+    /// </summary>
+    public PhysicsDefinition PhysicsDefinition => physicsDefinition ??= new PhysicsDefinition(wheelDefinitions, weightPointDefinitions);
+
+    /// <summary>
+    /// Total mass in kg that the weight points share by their PercentageLoad. Not stored.
+    /// </summary>
+    public float Weight
+    {
+      get => weight;
+      set => SetProperty(ref weight, value);
+    }
+
+    /// <summary>
+    /// Steering from -30 to 30, mapped onto each steering wheel's SteeringLimit. Not stored.
+    /// </summary>
+    public float SteeringAngle
+    {
+      get => steeringAngle;
+      set => SetProperty(ref steeringAngle, value);
+    }
+
+    /// <summary>
+    /// Whether the wheel brakes are held. Not stored.
+    /// </summary>
+    public bool BrakesApplied
+    {
+      get => brakesApplied;
+      set => SetProperty(ref brakesApplied, value);
+    }
+
     /// <summary>
     /// This property has no DataMember or ProtoMember, so it is never stored in either form.
     /// </summary>
@@ -502,8 +549,9 @@ namespace Alvatec.InfiniteRunway.Core
     /// </summary>
     public bool HasReverseThrust
     {
+      get => hasReverseThrust;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => hasReverseThrust = value;
     }
 
     /// <summary>
@@ -516,7 +564,7 @@ namespace Alvatec.InfiniteRunway.Core
     }
 
     [DataMember]
-    [ProtoMember(45)]
+    [ProtoMember(58)]
     public SpecialActionGroup[] SpecialActions
     {
       [MethodImpl(MethodImplOptions.NoInlining)]
@@ -598,7 +646,7 @@ namespace Alvatec.InfiniteRunway.Core
     }
 
     [DataMember]
-    [ProtoMember(52)]
+    [ProtoMember(59)]
     public float CockpitCameraPitchOffset 
     {
       [MethodImpl(MethodImplOptions.NoInlining)]
@@ -606,7 +654,7 @@ namespace Alvatec.InfiniteRunway.Core
     }
 
     [DataMember]
-    [ProtoMember(53)]
+    [ProtoMember(60)]
     public float SteeringDamperReferenceSpeed
     {
       [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,5 +1,4 @@
 using Alvatec.Framework;
-using Alvatec.InfiniteRunway.Aircraft;
 using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -11,7 +10,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
-using static Alvatec.InfiniteRunway.Core.ApplicationState;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -689,8 +687,8 @@ namespace Alvatec.InfiniteRunway
                     int counter = 0;
                     foreach (var edge in path.Edges)
                     {
-                        Geodesy.LatLonToWorld(Ellipsoid.Default, edge.Start.Position.LatitudeRad, edge.Start.Position.LongitudeRad, elevation, out wp1);
-                        Geodesy.LatLonToWorld(Ellipsoid.Default, edge.End.Position.LatitudeRad, edge.End.Position.LongitudeRad, elevation, out wp2);
+                        Geodesy.LatLonToWorld(Ellipsoid.Default, edge.Start.Position.LatitudeRad, edge.Start.Position.LongitudeRad, elevation, out wp1, out _);
+                        Geodesy.LatLonToWorld(Ellipsoid.Default, edge.End.Position.LatitudeRad, edge.End.Position.LongitudeRad, elevation, out wp2, out _);
 
                         double distance = Geodesy.Distance(Ellipsoid.Default, edge.Start.Position.LatitudeRad, edge.Start.Position.LongitudeRad, edge.End.Position.LatitudeRad, edge.End.Position.LongitudeRad);
 
