@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.Core;
-using Alvatec.InfiniteRunway.Infapedia;
 using Alvatec.InfiniteRunway.Weather;
 using Microsoft.Xna.Framework;
 using ProtoBuf;

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
 using Alvatec.Framework;
-using Alvatec.InfiniteRunway.Infapedia;
 using Microsoft.Xna.Framework;
 using ProtoBuf;
 namespace Alvatec.InfiniteRunway

@@ -559,13 +559,6 @@ namespace Alvatec.InfiniteRunway
 		[ProtoBuf.ProtoMember(77)]
 		public bool fullscreenMode { get; set; }
 
-		/// <summary>
-		/// The avatar template of the profile picture saved as ProfilePicture.png.
-		/// </summary>
-		[DataMember]
-		[ProtoBuf.ProtoMember(82)]
-		public string ProfilePictureTemplate { get; set; }
-
 		[DataMember]
 		[ProtoBuf.ProtoMember(78)]
 		public bool VerticleSync { get; set; }
