@@ -3,7 +3,10 @@ using Alvatec.Physics.BEPU;
 namespace Alvatec.InfiniteRunway.Core
 {
     /// <summary>
-    /// The player's aircraft and the physics it flies in.
+    /// The player's aircraft and the physics it flies in. The aircraft exists during a flight: the
+    /// flight's start makes it (its body from the physics engine, then Initialize from the data
+    /// model, placed at the start location). Each frame the aircraft updates, then the physics
+    /// steps.
     /// </summary>
     public partial class InfiniteRunwayCore
     {
@@ -21,13 +24,15 @@ namespace Alvatec.InfiniteRunway.Core
         partial void InitializeAircraft()
         {
             PhysicsEngine = new BEPUPhysicsEngine { TimeStep = PhysicsTimeStep };
-            Aircraft = new UserAircraft(true);
+            PhysicsEngine.Initialize();
         }
 
         partial void UpdateAircraft(float dt)
         {
-            PhysicsEngine.Update(dt);
+            if (Aircraft == null)
+                return;
             Aircraft.Update(dt);
+            PhysicsEngine.Update(dt);
         }
     }
 }
