@@ -8,11 +8,16 @@ namespace Alvatec.InfiniteRunway
 	/// sign-in sets HasAllRegions and HasAllAirplanes from the access token's subscription claim
 	/// and clears them on sign-out.
 	/// </summary>
-	public class RenleLixCloudService : CloudService
+	public partial class RenleLixCloudService : CloudService
 	{
 		public bool HasAllRegions { get; set; }
 
 		public bool HasAllAirplanes { get; set; }
+
+		/// <summary>
+		/// The live session the player is in; null when flying alone.
+		/// </summary>
+		public static Cloud.SessionInfo CurrentSession { get; set; }
 
 		/// <summary>
 		/// The regions known to the game; without a subscription only those marked Available can

@@ -97,11 +97,20 @@ namespace InfiniteRunway.Server
                     case "unlink":
                         reply = Update(path, Parse(body), context.Request.Headers["Authorization"], ref status);
                         break;
+                    case "discourse":
+                        Discourse(context);
+                        return;
                     case "GlobalConfiguration.aspx":
                         reply = new { Configuration = new[] { new { Key = "AppReviewEnabled", Value = "false" } } };
                         break;
                     case "API" when path == "API/GetLogbook":
                         reply = new { TotalCount = 0, PageIndex = 0, TotalPages = 0, Flights = new object[0] };
+                        break;
+                    case "users" when path.EndsWith("/grade"):
+                        reply = new { gradeDetails = (object)null, totalXP = 0, atcOperations = 0, atcRank = (int?)null };
+                        break;
+                    case "API" when path == "API/Sessions":
+                        reply = new[] { new { Id = "live", Name = "Live", Server = "127.0.0.1", ServerRegion = "local", MaxUsers = 100, Description = "Live server stand-in" } };
                         break;
                     case "API" when path == "API/GetNotams":
                         reply = new object[0];
@@ -120,6 +129,25 @@ namespace InfiniteRunway.Server
             context.Response.StatusCode = status;
             context.Response.ContentType = "application/json";
             context.Response.OutputStream.Write(data, 0, data.Length);
+            context.Response.Close();
+        }
+
+        /// <summary>
+        /// The forum sign-in: discourse/url gives the sign-in page, which at once sends the browser back to
+        /// redirectTo with a payload that signs in as the forum user of this computer.
+        /// </summary>
+        void Discourse(HttpListenerContext context)
+        {
+            string redirectTo = context.Request.QueryString["redirectTo"];
+            if (context.Request.Url.AbsolutePath.EndsWith("/url"))
+            {
+                byte[] data = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(Address + "discourse/sso?redirectTo=" + Uri.EscapeDataString(redirectTo)));
+                context.Response.OutputStream.Write(data, 0, data.Length);
+            }
+            else
+            {
+                context.Response.Redirect(redirectTo + "?payload=forum-" + Environment.UserName);
+            }
             context.Response.Close();
         }
 

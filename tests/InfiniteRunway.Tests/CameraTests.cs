@@ -19,7 +19,7 @@ namespace InfiniteRunway.Tests
         public void CameraBehindTheAircraftLooksAtIt()
         {
             Geodesy.LatLonToTagentFrame(Ellipsoid.Default, 47 * Math.PI / 180, 8 * Math.PI / 180, 1000, -Math.PI / 2, 0, 0, out MatrixD frame);
-            UserAircraft aircraft = new UserAircraft { TransformationD = frame };
+            AircraftBase aircraft = new AircraftBase { TransformationD = frame };
             FixedCamera1 camera = new FixedCamera1("Chase", new Vector3D(0, 0, 30));
             camera.Create();
             camera.TargetAircraft = aircraft;
@@ -31,6 +31,34 @@ namespace InfiniteRunway.Tests
             aircraft.TransformationD = MatrixD.CreateTranslation(0, 0, -20) * frame;
             camera.Update(0.1);
             AssertNear(new Vector3D(0, 0, -50), Vector3D.Transform(aircraft.TransformationD.Translation, camera.View));
+        }
+    }
+
+    // The core's ground cameras are the chase camera, then the flyby camera: the next-camera command
+    // steps from one to the other and from the last back to the first.
+    [Collection("Instruments")]
+    public class CameraSwitchTests : IClassFixture<StartTests.CoreGame>
+    {
+        readonly InfiniteRunwayCore core;
+
+        public CameraSwitchTests(StartTests.CoreGame game)
+        {
+            core = game.Core;
+        }
+
+        [Fact]
+        public void NextCameraCommandCyclesThroughTheCameras()
+        {
+            CommandsManager commands = new CommandsManager();
+            commands.Initialize();
+            core.SetCurrentCameraContainer(typeof(GroundCameras));
+            Assert.Equal("Chase", core.CurrentCamera.ToString());
+
+            commands.NextCameraCommand.Execute();
+            Assert.Equal("Flyby", core.CurrentCamera.ToString());
+
+            commands.NextCameraCommand.Execute();
+            Assert.Equal("Chase", core.CurrentCamera.ToString());
         }
     }
 }

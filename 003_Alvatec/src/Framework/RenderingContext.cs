@@ -13,7 +13,7 @@ namespace Alvatec.Framework
     /// Wraps a SpriteBatch and keeps nested clip, opacity and transform state. Every Push must be
     /// matched by one Pop, which undoes the most recent push of any kind.
     /// </summary>
-    public class RenderingContext
+    public partial class RenderingContext
     {
         public bool EnableStringCaching { get; set; }
 
@@ -63,8 +63,9 @@ namespace Alvatec.Framework
         /// <summary>
         /// No culling, so sprites stay visible when a negative scale reverses their winding.
         /// </summary>
-        private static readonly RasterizerState rasterizerStateClip = new RasterizerState() { CullMode = CullMode.None, ScissorTestEnable = true };
+        private readonly RasterizerState rasterizerStateClip = new RasterizerState() { CullMode = CullMode.None, ScissorTestEnable = true };
         private Rectangle beginScissorRectangle;
+        private BlendState batchBlendState = BlendState.AlphaBlend;
 
         /// <summary>
         /// The context made last: the one the UI loads its textures and fonts through.
@@ -124,7 +125,16 @@ namespace Alvatec.Framework
             beginSamplerState = GraphicsDevice.SamplerStates[0];
             beginScissorRectangle = GraphicsDevice.ScissorRectangle;
 
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.LinearClamp, DepthStencilState.None, rasterizerStateClip);
+            spriteBatch.Begin(SpriteSortMode.Deferred, batchBlendState, SamplerState.LinearClamp, DepthStencilState.None, rasterizerStateClip);
+        }
+
+        /// <summary>
+        /// As Begin, with images blended by the given state until End.
+        /// </summary>
+        public void Begin(BlendState blendState)
+        {
+            batchBlendState = blendState;
+            Begin();
         }
 
         /// <summary>
@@ -134,6 +144,7 @@ namespace Alvatec.Framework
         {
             FlushPaths();
             spriteBatch.End();
+            batchBlendState = BlendState.AlphaBlend;
 
             GraphicsDevice.RasterizerState = beginRasterizerState;
 
@@ -324,22 +335,22 @@ namespace Alvatec.Framework
         /// Even-odd mask: every triangle covering a pixel inverts its stencil value. Starting from
         /// 0, pixels covered an odd number of times end nonzero.
         /// </summary>
-        private static readonly DepthStencilState depthStencilStateFillMaskEvenOdd = new DepthStencilState() { DepthBufferWriteEnable = false, DepthBufferEnable = false, StencilEnable = true, StencilFail = StencilOperation.Keep, StencilDepthBufferFail = StencilOperation.Keep, StencilPass = StencilOperation.Invert, StencilFunction = CompareFunction.Always, ReferenceStencil = 0, StencilMask = unchecked((int)0xFFFFFFFF) };
+        private readonly DepthStencilState depthStencilStateFillMaskEvenOdd = new DepthStencilState() { DepthBufferWriteEnable = false, DepthBufferEnable = false, StencilEnable = true, StencilFail = StencilOperation.Keep, StencilDepthBufferFail = StencilOperation.Keep, StencilPass = StencilOperation.Invert, StencilFunction = CompareFunction.Always, ReferenceStencil = 0, StencilMask = unchecked((int)0xFFFFFFFF) };
         /// <summary>
         /// Non-zero mask: front faces increment and back faces decrement, so the stencil holds the
         /// winding count.
         /// </summary>
-        private static readonly DepthStencilState depthStencilStateFillMaskNonZero = new DepthStencilState() { DepthBufferWriteEnable = false, DepthBufferEnable = false, StencilEnable = true, StencilFail = StencilOperation.Keep, StencilDepthBufferFail = StencilOperation.Keep, StencilPass = StencilOperation.Increment, StencilFunction = CompareFunction.Always, CounterClockwiseStencilFail = StencilOperation.Keep, CounterClockwiseStencilDepthBufferFail = StencilOperation.Keep, CounterClockwiseStencilPass = StencilOperation.Decrement, CounterClockwiseStencilFunction = CompareFunction.Always, TwoSidedStencilMode = true, ReferenceStencil = 0, StencilMask = unchecked((int)0xFFFFFFFF) };
+        private readonly DepthStencilState depthStencilStateFillMaskNonZero = new DepthStencilState() { DepthBufferWriteEnable = false, DepthBufferEnable = false, StencilEnable = true, StencilFail = StencilOperation.Keep, StencilDepthBufferFail = StencilOperation.Keep, StencilPass = StencilOperation.Increment, StencilFunction = CompareFunction.Always, CounterClockwiseStencilFail = StencilOperation.Keep, CounterClockwiseStencilDepthBufferFail = StencilOperation.Keep, CounterClockwiseStencilPass = StencilOperation.Decrement, CounterClockwiseStencilFunction = CompareFunction.Always, TwoSidedStencilMode = true, ReferenceStencil = 0, StencilMask = unchecked((int)0xFFFFFFFF) };
         /// <summary>
         /// Cover pass: draws only where the stencil is nonzero, and Zero resets those pixels so the
         /// next polygon starts from a clear stencil.
         /// </summary>
-        private static readonly DepthStencilState depthStencilStateFill = new DepthStencilState() { DepthBufferWriteEnable = true, DepthBufferEnable = false, StencilEnable = true, StencilFail = StencilOperation.Keep, StencilDepthBufferFail = StencilOperation.Keep, StencilPass = StencilOperation.Zero, StencilFunction = CompareFunction.NotEqual, ReferenceStencil = 0, StencilMask = unchecked((int)0xFFFFFFFF) };
+        private readonly DepthStencilState depthStencilStateFill = new DepthStencilState() { DepthBufferWriteEnable = true, DepthBufferEnable = false, StencilEnable = true, StencilFail = StencilOperation.Keep, StencilDepthBufferFail = StencilOperation.Keep, StencilPass = StencilOperation.Zero, StencilFunction = CompareFunction.NotEqual, ReferenceStencil = 0, StencilMask = unchecked((int)0xFFFFFFFF) };
         /// <summary>
         /// Turns off colour writes on all four render targets, so the mask pass changes only the
         /// stencil.
         /// </summary>
-        private static readonly BlendState blendStateNone = new BlendState() { ColorWriteChannels = ColorWriteChannels.None, ColorWriteChannels1 = ColorWriteChannels.None, ColorWriteChannels2 = ColorWriteChannels.None, ColorWriteChannels3 = ColorWriteChannels.None, };
+        private readonly BlendState blendStateNone = new BlendState() { ColorWriteChannels = ColorWriteChannels.None, ColorWriteChannels1 = ColorWriteChannels.None, ColorWriteChannels2 = ColorWriteChannels.None, ColorWriteChannels3 = ColorWriteChannels.None, };
 
         private static VertexPosition2Color[] polygonVertices;
         private static short[] polygonIndices;
@@ -970,7 +981,7 @@ namespace Alvatec.Framework
             {
                 spriteBatch.End();
                 GraphicsDevice.ScissorRectangle = cachedClip;
-                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.LinearClamp, DepthStencilState.None, rasterizerState);
+                spriteBatch.Begin(SpriteSortMode.Deferred, batchBlendState, SamplerState.LinearClamp, DepthStencilState.None, rasterizerState);
             }
         }
 
@@ -1109,7 +1120,7 @@ namespace Alvatec.Framework
             pathPending = false;
             spriteBatch.End();
             pathRenderer.Submit(drawPathBatch ??= DrawPathBatch);
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.LinearClamp, DepthStencilState.None, rasterizerStateClip);
+            spriteBatch.Begin(SpriteSortMode.Deferred, batchBlendState, SamplerState.LinearClamp, DepthStencilState.None, rasterizerStateClip);
         }
 
         private void DrawPathBatch(PathRenderer.DrawCommand[] commands, int commandCount, PathRenderer.Vertex[] vertices, int vertexCount, int[] indices, int indexCount)

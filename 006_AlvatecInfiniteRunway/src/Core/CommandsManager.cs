@@ -764,10 +764,12 @@ namespace Alvatec.InfiniteRunway.Core
 
             NextCameraCommand = new SimulatorCommand("NextCamera", paramList =>
             {
+                InfiniteRunwayCore.Instance?.NextCamera();
             });
 
             PreviousCameraCommand = new SimulatorCommand("PreviousCamera", paramList =>
             {
+                InfiniteRunwayCore.Instance?.PreviousCamera();
             });
 
             // The camera move and zoom commands take a value and a time step. A handler can then
