@@ -6,6 +6,7 @@ using Xunit;
 
 namespace InfiniteRunway.Tests
 {
+    [Collection("Commands")]
     public class CommandsTests
     {
         class TestAxis : IControllerAxis
