@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
 using Xunit;
@@ -35,20 +36,16 @@ namespace InfiniteRunway.Tests
     }
 
     // The core's ground cameras are the chase camera, then the flyby camera: the next-camera command
-    // steps from one to the other and from the last back to the first.
+    // steps from one to the other and from the last back to the first. The core makes its cameras
+    // while it loads, before the parts that need a graphics device.
     [Collection("Instruments")]
-    public class CameraSwitchTests : IClassFixture<StartTests.CoreGame>
+    public class CameraSwitchTests
     {
-        readonly InfiniteRunwayCore core;
-
-        public CameraSwitchTests(StartTests.CoreGame game)
-        {
-            core = game.Core;
-        }
-
         [Fact]
         public void NextCameraCommandCyclesThroughTheCameras()
         {
+            InfiniteRunwayCore core = new InfiniteRunwayCore(null);
+            Assert.True(SpinWait.SpinUntil(() => core.CurrentCameraContainer != null, TimeSpan.FromSeconds(30)));
             CommandsManager commands = new CommandsManager();
             commands.Initialize();
             core.SetCurrentCameraContainer(typeof(GroundCameras));
