@@ -3,7 +3,6 @@ namespace Alvatec.InfiniteRunway
     using System;
     using System.Runtime.CompilerServices;
     using Alvatec.Framework;
-    using Alvatec.RenleLix.UI;
     using Alvatec.InfiniteRunway;
     using Alvatec.InfiniteRunway.Core;
     using Alvatec.InfiniteRunway.UI;

@@ -1,14 +1,10 @@
-using Foundation;
 namespace Alvatec.InfiniteRunway
 {
     using System.Runtime.CompilerServices;
 
     using Alvatec.Framework;
     using Alvatec.RenleLix;
-    using Alvatec.RenleLix.Aircraft;
-    using Alvatec.RenleLix.UI;
     using Alvatec.InfiniteRunway.Core;
-    using Alvatec.InfiniteRunway.Core.States;
     using Alvatec.InfiniteRunway.UI;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework;
