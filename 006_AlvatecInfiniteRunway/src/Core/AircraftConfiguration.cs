@@ -151,8 +151,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(7)]
     public float BoundingRadius
     {
+      get => boundingRadius;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => boundingRadius = value;
     }
 
     /// <summary>

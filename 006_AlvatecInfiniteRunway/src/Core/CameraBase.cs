@@ -313,7 +313,7 @@ namespace Alvatec.InfiniteRunway.Core
 
         public bool DisableRendering { private get; set; }
 
-        public bool UserInteractionDisabled { private get; set; }
+        public bool UserInteractionDisabled { get; set; }
 
         public virtual void Reset()
         {

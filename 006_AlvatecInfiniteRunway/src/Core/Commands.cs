@@ -65,6 +65,7 @@ namespace Alvatec.InfiniteRunway.Core
 
         public bool IsPressed
         {
+            get { return _isPressed; }
             set
             {
             }

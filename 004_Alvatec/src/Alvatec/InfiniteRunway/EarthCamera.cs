@@ -59,7 +59,7 @@ namespace Alvatec.InfiniteRunway
             // exceeds 0.1 the step passes the target.
             distance += (targetDistance - distance) * dt * 10;
 
-            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, MathHelperD.ToRadians(UserAircraft.Instance.State.Location.Latitude), MathHelperD.ToRadians(UserAircraft.Instance.State.Location.Longitude), distance, 0, 0, 0, ref tangentFrame);
+            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, MathHelperD.ToRadians(UserAircraft.Instance.State.Location.Latitude), MathHelperD.ToRadians(UserAircraft.Instance.State.Location.Longitude), distance, 0, 0, 0, out tangentFrame);
             SetViewMatrix(tangentFrame.Translation, Vector3D.Zero, tangentFrame.Forward);
 
             base.Update(dt);
@@ -89,7 +89,7 @@ namespace Alvatec.InfiniteRunway
 
             // This frame sits at latitude and longitude zero until the next Update places it over
             // the aircraft.
-            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, 0, 0, distance, 0, 0, 0, ref tangentFrame);
+            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, 0, 0, distance, 0, 0, 0, out tangentFrame);
 
             base.Activate();
         }

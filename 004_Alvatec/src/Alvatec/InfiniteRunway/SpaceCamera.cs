@@ -63,7 +63,7 @@ namespace Alvatec.InfiniteRunway
 
             // Positioned at the constructor's fixed altitude rather than distance, with angles of
             // 90 and -20 degrees given in radians.
-            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, latitude, longitude, altitude, MathHelperD.ToRadians(90), MathHelperD.ToRadians(-20), 0, ref tangentFrame);
+            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, latitude, longitude, altitude, MathHelperD.ToRadians(90), MathHelperD.ToRadians(-20), 0, out tangentFrame);
 
             counter += dt * 0.0001;
             // Latitude drifts by at most 0.05 radians per frame, and longitude moves by speed
@@ -99,7 +99,7 @@ namespace Alvatec.InfiniteRunway
 
             // Like the top camera, this frame starts at latitude and longitude zero until Update
             // rebuilds it.
-            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, 0, 0, distance, 0, 0, 0, ref tangentFrame);
+            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, 0, 0, distance, 0, 0, 0, out tangentFrame);
 
             if (UserAircraft.Instance != null)
             {

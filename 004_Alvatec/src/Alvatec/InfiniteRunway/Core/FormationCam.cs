@@ -84,7 +84,7 @@ namespace Alvatec.InfiniteRunway.Core
 			double latRad = Alvatec.Framework.MathHelperD.ToRadians(this.latitude);
 			double lonRad = Alvatec.Framework.MathHelperD.ToRadians(this.longitude);
 			Alvatec.Framework.MatrixD transformd = Alvatec.Framework.MatrixD.Identity;
-			Alvatec.Framework.Geodesy.LatLonToTagentFrame(Alvatec.Framework.Ellipsoid.Default, latRad, lonRad, this.altitude, this.yaw, this.pitch, this.roll, ref transformd);
+			Alvatec.Framework.Geodesy.LatLonToTagentFrame(Alvatec.Framework.Ellipsoid.Default, latRad, lonRad, this.altitude, this.yaw, this.pitch, this.roll, out transformd);
 			this.Transform = transformd;
 
 			base.SetDiscreetCameraPosition();
@@ -108,7 +108,7 @@ namespace Alvatec.InfiniteRunway.Core
 					Alvatec.Framework.MathHelperD.ToRadians(-aircraft.State.CourseTrue),
 					0,
 					0,
-					ref aircraftFrame);
+					out aircraftFrame);
 
 				float groundSpeed = aircraft.State.GroundSpeed;
 				// Initial velocity points along the course heading and is scaled by ground speed.
@@ -413,7 +413,7 @@ namespace Alvatec.InfiniteRunway.Core
 							Alvatec.Framework.MatrixD camMov = Alvatec.Framework.MatrixD.CreateTranslation(this.direction.X * this.speed * dt, 0, -this.direction.Z * this.speed * dt);
 							Alvatec.Framework.MatrixD t1 = Alvatec.Framework.MatrixD.CreateFromYawPitchRoll(this.yaw, this.pitch, this.roll);
 							Alvatec.Framework.MatrixD final = camMov * t1;
-							Alvatec.Framework.Geodesy.WorldToTangentFrame(Alvatec.Framework.Ellipsoid.Default, ref pos, 0, 0, 0, ref transformd);
+							Alvatec.Framework.Geodesy.WorldToTangentFrame(Alvatec.Framework.Ellipsoid.Default, ref pos, 0, 0, 0, out transformd);
 							this.Transform = final * transformd;
 						}
 					}
@@ -675,7 +675,7 @@ namespace Alvatec.InfiniteRunway.Core
 							{
 								Alvatec.Framework.MatrixD final = camMov * t1;
 
-								Alvatec.Framework.Geodesy.WorldToTangentFrame(Alvatec.Framework.Ellipsoid.Default, ref pos, 0, 0, 0, ref transformd2);
+								Alvatec.Framework.Geodesy.WorldToTangentFrame(Alvatec.Framework.Ellipsoid.Default, ref pos, 0, 0, 0, out transformd2);
 
 								Alvatec.Framework.MatrixD result = final * transformd2;
 								// A move that would take the camera more than 5000 units from
