@@ -47,6 +47,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(1)]
         public string CameraName
         {
+            get { return cameraName; }
             set
             {
                 if (cameraName != value)

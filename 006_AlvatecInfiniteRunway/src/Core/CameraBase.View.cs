@@ -8,7 +8,7 @@ namespace Alvatec.InfiniteRunway.Core
     /// world coordinates (those of Geodesy: Right, Up and Backward rows, then the position), so
     /// the camera looks along its Forward; the view matrix is its inverse.
     /// </summary>
-    public abstract partial class CameraBase
+    public abstract partial class CameraBase : NotifyPropertyChangedObject
     {
         protected Vector3D localPosition;
         protected Vector3D localRotation;
@@ -107,6 +107,14 @@ namespace Alvatec.InfiniteRunway.Core
             public static class DefaultFormationField
             {
                 public const double FovX = 60, FovY = 45;
+            }
+
+            public static class ActiveProfile
+            {
+                public static class Camera
+                {
+                    public const double ZoomSpeed = 1;
+                }
             }
 
             public static class GlideSlope

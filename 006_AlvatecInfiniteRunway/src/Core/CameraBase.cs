@@ -125,6 +125,7 @@ namespace Alvatec.InfiniteRunway.Core
                     value.AircraftPositionReset += AircraftPositionUpdated;
                 }
                 targetAircraft = value;
+                OnPropertyChanged();
             }
         }
 

@@ -19,7 +19,7 @@ namespace Alvatec.InfiniteRunway.Core
     /// An onboard camera driven by pinch zoom, taps and angle overrides, with Perlin-based shake
     /// over time.
     /// </summary>
-    public class OnboardSubCamera : CameraBase
+    public partial class OnboardSubCamera : CameraBase
     {
         double xDelta;
         double yDelta;
@@ -67,11 +67,18 @@ namespace Alvatec.InfiniteRunway.Core
         TableInterpolator airShakeInterpolator;
         TableInterpolator groundShakeInterpolator;
 
+        bool IsDirty;
+
+        partial void SubscribeTouch();
+
+        partial void UnsubscribeTouch();
+
         public double gOffset;
         public double sideGOffset;
 
         public AircraftCameraDefinition CameraDefinition
         {
+            get { return cameraDefinition; }
             set
             {
                 // The assignment and its change notifications happen only when a different
@@ -83,7 +90,7 @@ namespace Alvatec.InfiniteRunway.Core
                     cameraDefinition = value;
                     if (value != null)
                     {
-                        DefaultFov = value.DefaultFov;
+                        defaultFov = value.DefaultFov;
                         TargetYOffset = value.Position.Y;
                         TargetXOffset = value.Position.X;
                         TargetZOffset = value.Position.Z;
@@ -92,7 +99,7 @@ namespace Alvatec.InfiniteRunway.Core
                     // the new target position.
                     XOffset = YOffset = ZOffset = 0;
 
-                    PropertyChanged("CameraDefinition");
+                    OnPropertyChanged("CameraDefinition");
                 }
             }
         }
@@ -105,9 +112,9 @@ namespace Alvatec.InfiniteRunway.Core
         public double ZAngleOverride { set { zAngle = value; } }
         public bool EnableAngleOverride { set { enableAngleOverride = value; } }
 
-        public double XAngle { set { if (xAngle != value) { PropertyChanging("XAngle"); xAngle = value; PropertyChanged("XAngle"); } } }
-        public double YAngle { set { if (yAngle != value) { PropertyChanging("YAngle"); yAngle = value; PropertyChanged("YAngle"); } } }
-        public double ZAngle { set { if (zAngle != value) { PropertyChanging("ZAngle"); zAngle = value; PropertyChanged("ZAngle"); } } }
+        public double XAngle { set { if (xAngle != value) { PropertyChanging("XAngle"); xAngle = value; OnPropertyChanged("XAngle"); } } }
+        public double YAngle { set { if (yAngle != value) { PropertyChanging("YAngle"); yAngle = value; OnPropertyChanged("YAngle"); } } }
+        public double ZAngle { set { if (zAngle != value) { PropertyChanging("ZAngle"); zAngle = value; OnPropertyChanged("ZAngle"); } } }
         public double TargetYOffset { get; internal set; }
         public double TargetXOffset { get; internal set; }
         public double TargetZOffset { get; internal set; }
@@ -119,8 +126,8 @@ namespace Alvatec.InfiniteRunway.Core
 
         public OnboardSubCamera(AircraftCameraDefinition definition)
         {
-            cameraDefinition = definition;
-            camera.PropertyChanged += camera_PropertyChanged;
+            CameraDefinition = definition;
+            PropertyChanged += camera_PropertyChanged;
         }
 
         #endregion
@@ -129,9 +136,9 @@ namespace Alvatec.InfiniteRunway.Core
         {
             // Losing the camera target drops the definition, which zeroes the offsets through the
             // setter.
-            if (e.PropertyName == "Target")
+            if (e.PropertyName == "TargetAircraft")
             {
-                if (camera.Target == null)
+                if (TargetAircraft == null)
                 {
                     CameraDefinition = null;
                 }
@@ -140,19 +147,13 @@ namespace Alvatec.InfiniteRunway.Core
 
         public override void Create()
         {
+            base.Create();
+            AttachedToPlane = true;
         }
 
         public override void Destroy()
         {
-            // These must be the same action objects that Activate subscribed to, or the handlers
-            // stay attached and fire after the camera is gone.
-            var pinchCompletedAction = InputManager.Map.PinchCompleted();
-            var pinchAction = InputManager.Map.Pinch(0);
-            var tappedAction = InputManager.Map.Tapped(0);
-
-            pinchCompletedAction.Completed -= PinchedCompleted;
-            pinchAction.Action -= Pinched;
-            tappedAction.Tapped -= Tapped;
+            UnsubscribeTouch();
         }
 
         void PinchedCompleted(object sender, EventArgs e)
@@ -196,20 +197,13 @@ namespace Alvatec.InfiniteRunway.Core
 
         internal override void Deactivate()
         {
+            base.Deactivate();
         }
 
         internal override void Activate()
         {
-            var pinchCompletedAction = InputManager.Map.PinchCompleted();
-            var pinchAction = InputManager.Map.Pinch(0);
-            var tappedAction = InputManager.Map.Tapped(0);
-
-            // Handlers are attached on every Activate and removed only in Destroy. Calling
-            // Activate twice without Destroy attaches each handler twice, so each pinch zooms
-            // twice.
-            pinchCompletedAction.Completed += PinchedCompleted;
-            pinchAction.Action += Pinched;
-            tappedAction.Tapped += Tapped;
+            base.Activate();
+            SubscribeTouch();
 
             Reset();
         }
@@ -218,8 +212,8 @@ namespace Alvatec.InfiniteRunway.Core
         {
 			// A tap restarts both shake tables at the current time, using the same arguments as
 			// Reset.
-			airShakeInterpolator = new TableInterpolator(time, Math.PI * 30, 0.5, 0.2);
-			groundShakeInterpolator = new TableInterpolator(time, Math.PI * 30, 0.5, 0.2);
+			airShakeInterpolator = new TableInterpolator(new[] { time, time + Math.PI * 30 }, new[] { 0.5, 0.2 });
+			groundShakeInterpolator = new TableInterpolator(new[] { time, time + Math.PI * 30 }, new[] { 0.5, 0.2 });
         }
 
         /// <summary>
@@ -245,18 +239,16 @@ namespace Alvatec.InfiniteRunway.Core
             // state.
             if (cameraDefinition == null) return;
 
-            // The field of view is set from the stored defaultFov negated, before DefaultFov is
-            // reloaded from the definition on the next line. The projection therefore uses
-            // whatever value was stored before this call.
-            camera.FieldOfView = (float)-defaultFov;
-            camera.UpVector = Vector3.Up;
-            DefaultFov = cameraDefinition.DefaultFov;
+            IsDirty = true;
+            // The field of view is the definition's, when it gives one.
+            defaultFov = cameraDefinition.DefaultFov;
+            if (defaultFov > 0)
+                Fov = defaultFov;
             // MinFov widens with the size of the target Y angle, in steps of about 0.2222π rad
             // (40°). If defaultFov is 1 and targetYAngle is 0.2222π, MinFov = -1 - 1 * 0.2 = -1.2,
             // and MaxFov is then -0.6.
             MinFov = -defaultFov - ((Math.Abs(targetYAngle) / (Math.PI * 0.2222)) * (defaultFov * 0.2));
             MaxFov = MinFov * 0.5;
-            camera.UpdateProjectionImmediately();
 
             time = 0;
 
@@ -284,12 +276,38 @@ namespace Alvatec.InfiniteRunway.Core
             groundShakeNoise.OctaveCount = 1;
             groundShakeNoise.Quality = QualityMode.Medium;
 
-			airShakeInterpolator = new TableInterpolator(time, Math.PI * 30, 0.5, 0.2);
-			groundShakeInterpolator = new TableInterpolator(time, Math.PI * 30, 0.5, 0.2);
+			airShakeInterpolator = new TableInterpolator(new[] { time, time + Math.PI * 30 }, new[] { 0.5, 0.2 });
+			groundShakeInterpolator = new TableInterpolator(new[] { time, time + Math.PI * 30 }, new[] { 0.5, 0.2 });
         }
 
+        /// <summary>
+        /// Rides with the aircraft at its offsets in the aircraft's frame, which ease toward their
+        /// targets (at once after a reset), turned by its angles; with the override on, the angles
+        /// ease toward the override's.
+        /// </summary>
         public override void Update(double dt)
         {
+            if (targetAircraft == null || cameraDefinition == null)
+                return;
+            double ease = IsDirty ? 1 : Math.Min(dt * 5, 1);
+            IsDirty = false;
+            XOffset += (TargetXOffset - XOffset) * ease;
+            YOffset += (TargetYOffset - YOffset) * ease;
+            ZOffset += (TargetZOffset - ZOffset) * ease;
+            if (enableAngleOverride)
+            {
+                xAngle += (targetXAngle - xAngle) * ease;
+                yAngle += (targetYAngle - yAngle) * ease;
+                zAngle += (targetZAngle - zAngle) * ease;
+            }
+            localTransform = MatrixD.CreateFromYawPitchRoll(yAngle, xAngle, zAngle) * MatrixD.CreateTranslation(XOffset, YOffset, ZOffset);
+            Transform = targetAircraft.TransformationD;
+            base.Update(dt);
+        }
+
+        public override string ToString()
+        {
+            return cameraDefinition?.CameraName;
         }
     }
 }
