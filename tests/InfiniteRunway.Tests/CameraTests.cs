@@ -2,26 +2,55 @@ using System;
 using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace InfiniteRunway.Tests
 {
     public class CameraTests
     {
+        // The aircraft flies level at 1000 m over 47N 8E heading east.
+        static MatrixD AircraftFrame()
+        {
+            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, 47 * Math.PI / 180, 8 * Math.PI / 180, 1000, -Math.PI / 2, 0, 0, out MatrixD frame);
+            return frame;
+        }
+
         static void AssertNear(Vector3D expected, Vector3D actual)
         {
             Assert.True(Vector3D.Distance(expected, actual) < 1e-6, $"expected {expected}, got {actual}");
         }
 
-        // The aircraft flies level at 1000 m over 47N 8E heading east; a camera set down 30 m behind
-        // it (+Z of its frame) looks at it: in view space the aircraft lies on the view axis (-Z)
-        // 30 m away. Flying 20 m on, it is 50 m down the axis of the camera that stayed put.
+        // A camera riding 30 m behind (+Z of the aircraft's frame) and 5 m above the aircraft,
+        // pitched down by atan(5/30), has it on its view axis (-Z) sqrt(30^2 + 5^2) m away, also
+        // after the aircraft has flown 100 m on and turned a quarter.
         [Fact]
-        public void CameraBehindTheAircraftLooksAtIt()
+        public void FollowCameraBehindTheAircraftLooksAtIt()
         {
-            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, 47 * Math.PI / 180, 8 * Math.PI / 180, 1000, -Math.PI / 2, 0, 0, out MatrixD frame);
+            MatrixD frame = AircraftFrame();
             AircraftBase aircraft = new AircraftBase { TransformationD = frame };
-            FixedCamera1 camera = new FixedCamera1("Chase", new Vector3D(0, 0, 30));
+            OnboardSubCamera camera = new OnboardSubCamera(new AircraftCameraDefinition { CameraName = "Follow", Position = new Vector3(0, 5, 30), AngleX = -(float)Math.Atan2(5, 30) });
+            camera.Create();
+            camera.TargetAircraft = aircraft;
+            camera.Activate();
+            Vector3D seen = new Vector3D(0, 0, -Math.Sqrt(925));
+
+            camera.Update(0.1);
+            AssertNear(seen, Vector3D.Transform(frame.Translation, camera.View));
+
+            aircraft.TransformationD = MatrixD.CreateRotationY(Math.PI / 2) * MatrixD.CreateTranslation(0, 0, -100) * frame;
+            camera.Update(0.1);
+            AssertNear(seen, Vector3D.Transform(aircraft.TransformationD.Translation, camera.View));
+        }
+
+        // A camera set down 30 m behind the aircraft looks at it from there: 30 m down its view
+        // axis, and 50 m once the aircraft has flown 20 m on.
+        [Fact]
+        public void FlybyCameraStaysWhereItWasSetDownAndLooksAtTheAircraft()
+        {
+            MatrixD frame = AircraftFrame();
+            AircraftBase aircraft = new AircraftBase { TransformationD = frame };
+            FixedCamera1 camera = new FixedCamera1("Flyby", new Vector3D(0, 0, 30));
             camera.Create();
             camera.TargetAircraft = aircraft;
             camera.Activate();
@@ -35,9 +64,9 @@ namespace InfiniteRunway.Tests
         }
     }
 
-    // The core's ground cameras are the chase camera, then the flyby camera: the next-camera command
-    // steps from one to the other and from the last back to the first. The core makes its cameras
-    // while it loads, before the parts that need a graphics device.
+    // The core's ground cameras are the follow camera, then the flyby camera: the next-camera
+    // command steps from one to the other and from the last back to the first. The core makes its
+    // cameras while it loads, before the parts that need a graphics device.
     [Collection("Instruments")]
     public class CameraSwitchTests
     {
@@ -49,13 +78,13 @@ namespace InfiniteRunway.Tests
             CommandsManager commands = new CommandsManager();
             commands.Initialize();
             core.SetCurrentCameraContainer(typeof(GroundCameras));
-            Assert.Equal("Chase", core.CurrentCamera.ToString());
+            Assert.Equal("Follow", core.CurrentCamera.ToString());
 
             commands.NextCameraCommand.Execute();
             Assert.Equal("Flyby", core.CurrentCamera.ToString());
 
             commands.NextCameraCommand.Execute();
-            Assert.Equal("Chase", core.CurrentCamera.ToString());
+            Assert.Equal("Follow", core.CurrentCamera.ToString());
         }
     }
 }

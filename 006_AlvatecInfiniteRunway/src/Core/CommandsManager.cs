@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 
@@ -740,6 +741,7 @@ namespace Alvatec.InfiniteRunway.Core
 
             SetCockpitCameraCommand = new SimulatorCommand("SetCockpitCamera", paramList =>
             {
+                SetCamera(c => c is HUDCockpitCamera);
             });
 
             SetVirtualCockpitCameraCommand = new SimulatorCommand("SetVirtualCockpitCamera", paramList =>
@@ -756,10 +758,12 @@ namespace Alvatec.InfiniteRunway.Core
 
             SetFlyByCameraCommand = new SimulatorCommand("SetFlyByCamera", paramList =>
             {
+                SetCamera(c => c.ToString() == "Flyby");
             });
 
             SetFollowCameraCommand = new SimulatorCommand("SetFollowCamera", paramList =>
             {
+                SetCamera(c => c.ToString() == "Follow");
             });
 
             NextCameraCommand = new SimulatorCommand("NextCamera", paramList =>
@@ -1004,6 +1008,16 @@ namespace Alvatec.InfiniteRunway.Core
         /// </summary>
         const float ThrottleStep = 100;
         const float TrimStep = 50;
+
+        /// <summary>
+        /// Makes the core's first camera that matches current.
+        /// </summary>
+        static void SetCamera(Func<CameraBase, bool> match)
+        {
+            CameraBase camera = InfiniteRunwayCore.Instance?.CameraContainers.SelectMany(c => c.Cameras).FirstOrDefault(match);
+            if (camera != null)
+                InfiniteRunwayCore.Instance.SetCurrentCamera(camera);
+        }
 
         /// <summary>
         /// Takes the axis over from its controller and moves it by step, within -1000..1000.

@@ -1,9 +1,11 @@
 using Alvatec.Framework;
+using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway.Core
 {
     /// <summary>
-    /// The cameras that watch the aircraft from outside it.
+    /// The cameras that watch the aircraft from outside it: one following 30 m behind and 5 m
+    /// above it, looking down at it, and one set down ahead of it that it flies by.
     /// </summary>
     public class GroundCameras : CameraContainer
     {
@@ -11,7 +13,7 @@ namespace Alvatec.InfiniteRunway.Core
         {
             Name = "Ground";
             Index = 1;
-            AddCamera(new FixedCamera1("Chase", new Vector3D(0, 5, 30)));
+            AddCamera(new OnboardSubCamera(new AircraftCameraDefinition { CameraName = "Follow", Position = new Vector3(0, 5, 30), AngleX = -(float)System.Math.Atan2(5, 30) }));
             AddCamera(new FixedCamera1("Flyby", new Vector3D(30, 5, -300)));
         }
     }
