@@ -3,9 +3,6 @@ using Alvatec.Framework;
 using RenleLix.DataTypes;
 using Microsoft.Xna.Framework;
 using ProtoBuf;
-using UIKit;
-using Google.SignIn;
-using Facebook.LoginKit;
 using Alvatec.InfiniteRunway.Cloud;
 
 namespace Alvatec.InfiniteRunway

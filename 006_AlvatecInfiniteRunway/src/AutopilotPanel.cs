@@ -1,4 +1,3 @@
-using Foundation;
 namespace Alvatec.InfiniteRunway
 {
     using System.Runtime.CompilerServices;

@@ -1,5 +1,3 @@
-using Facebook.CoreKit;
-using Facebook.LoginKit;
 using Alvatec.Framework;
 using Microsoft.Xna.Framework;
 

@@ -1,15 +1,12 @@
 using Alvatec.Framework;
 using Alvatec;
 using MapKit;
-using Foundation;
-using UIKit;
 using UIImage = UIKit.UIImage;
 using CGContext=CoreGraphics.CGContext;
 using CGPath=CoreGraphics.CGPath;
 using UIColor = UIKit.UIColor;
 using CGColor = CoreGraphics.CGColor;
 using Rectangle = Microsoft.Xna.Framework.Rectangle;
-using CoreGraphics;
 using CoreText;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;

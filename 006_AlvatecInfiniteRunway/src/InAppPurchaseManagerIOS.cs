@@ -1,7 +1,4 @@
 using System;
-using Foundation;
-using UIKit;
-using StoreKit;
 using Alvatec.InfiniteRunway.Utils;
 
 namespace Alvatec.InfiniteRunway

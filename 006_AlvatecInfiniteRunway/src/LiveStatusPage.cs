@@ -4,11 +4,9 @@ using System.Diagnostics;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Cloud;
 
-using Foundation;
 
 using Microsoft.Xna.Framework;
 
-using UIKit;
 
 namespace Alvatec.InfiniteRunway
 {

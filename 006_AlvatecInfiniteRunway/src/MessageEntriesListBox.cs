@@ -6,7 +6,6 @@ using Alvatec.Framework.UIControls;
 using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
-using UIKit;
 
 namespace Alvatec.InfiniteRunway
 {

@@ -12,7 +12,6 @@ using Alvatec.Framework.Threading;
 using Alvatec.InfiniteRunway.Game;
 using System.Threading.Tasks;
 using ModalAlert;
-using UIKit;
 using System.IO.Compression;
 
 namespace Alvatec.InfiniteRunway

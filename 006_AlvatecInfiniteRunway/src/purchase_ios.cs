@@ -1,6 +1,3 @@
-using ObjCRuntime;
-using StoreKit;
-using Foundation;
 using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway

@@ -1,10 +1,8 @@
 using Alvatec.Framework;
-using Foundation;
 using System;
 using System.Drawing;
 using System.IO;
 using System.Runtime.CompilerServices;
-using UIKit;
 
 namespace Alvatec.InfiniteRunway.UI
 {

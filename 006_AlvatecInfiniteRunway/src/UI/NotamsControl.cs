@@ -1,6 +1,5 @@
 using Alvatec.Framework;
 using Alvatec.Framework.Advanced;
-using Foundation;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -10,7 +9,6 @@ using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization.Json;
 using System.Text;
-using UIKit;
 
 namespace Alvatec.InfiniteRunway.UI
 {

@@ -1,12 +1,3 @@
-using Android.App;
-using Android.Content;
-using Android.Content.PM;
-using Android.Net;
-using Android.Runtime;
-using Android.Systems;
-using Android.Views;
-using Android.Webkit;
-using Android.Widget;
 
 
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Alvatec.Input;
-using CoreMotion;
 
 
 namespace Alvatec.Inputs

@@ -1,4 +1,3 @@
-using Android.Speech.Tts;
 using Alvatec.Framework.Utils;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.InfiniteRunway.Core.XPFlightModel;
