@@ -48,6 +48,12 @@ namespace Alvatec.InfiniteRunway
 		LeftSpoilers,
 
         [EnumMember, ProtoEnum]
-		RightSpoilers
+		RightSpoilers,
+
+        /// <summary>
+        /// A part without a control surface.
+        /// </summary>
+        [EnumMember, ProtoEnum]
+		None
 	}
 }

@@ -18,6 +18,7 @@ namespace InfiniteRunway.Tests
     /// wheels, friction 0.8) has one jet of 300 kg static thrust: N1 = 0.2 at idle and 1 at full
     /// throttle, thrust = 300 kg x N1^2.5.
     /// </summary>
+    [Collection("Aircraft")]
     public class AircraftTests
     {
         const float Dt = 1f / 60f;

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using Alvatec.Framework;
+using Microsoft.Xna.Framework;
 using ProtoBuf;
 
 namespace Alvatec.InfiniteRunway.Core
@@ -20,6 +21,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(1)]
         public float[] X
         {
+            get { return _X; }
             set
             {
                 _X = value;
@@ -35,6 +37,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(2)]
         public float[] Y
         {
+            get { return _Y; }
             set
             {
                 _Y = value;
@@ -148,6 +151,74 @@ namespace Alvatec.InfiniteRunway.Core
         internal void SetLiftCoeficient(double angle, float liftCoef)
         {
             
+        }
+
+        /// <summary>
+        /// A wing section's state in flight, carried with its lift and drag parameters: where it
+        /// sits on the aircraft and how the air meets it, its shape, its control surface's angle,
+        /// the multipliers and angle its lift and drag are taken at, and its last lift force.
+        /// </summary>
+        public Vector3 Position { get; set; }
+        public Vector3 FluidVelocityVector { get; set; }
+        public Vector3 LocalVelocityVector { get; set; }
+        public float ConstantCoefficient { get; set; }
+        public double Twist { get; set; }
+        public double Camber { get; set; }
+        public double XRotationAngle { get; set; }
+        public double YRotationAngle { get; set; }
+        public double ZRotationAngle { get; set; }
+        public double Thickness { get; set; }
+        public double FlapDragCoeficient { get; set; }
+        public double ControlSurfaceAngle { get; set; }
+        public double LiftMultiplier { get; set; }
+        public float Multiplier { get; set; }
+        public bool Enabled { get; set; }
+        public float Angle { get; set; }
+        public float LiftForce { get; set; }
+
+        LiftTableInterpolator liftInterpolator;
+
+        /// <summary>
+        /// The lift coefficient at an angle of attack in degrees, read from the table, which holds
+        /// a value for each whole degree from -90 to 90.
+        /// </summary>
+        internal double GetLiftCoefficient(double angle)
+        {
+            liftInterpolator ??= new LiftTableInterpolator(X, Y);
+            return liftInterpolator.GetValue(angle);
+        }
+
+        /// <summary>
+        /// A copy that shares the tables.
+        /// </summary>
+        public PartLiftParameters Clone()
+        {
+            return (PartLiftParameters)MemberwiseClone();
+        }
+
+        /// <summary>
+        /// A copy taken at the angle of attack.
+        /// </summary>
+        public PartLiftParameters Interpolate(float angle)
+        {
+            PartLiftParameters parameters = Clone();
+            parameters.Angle = angle;
+            return parameters;
+        }
+
+        /// <summary>
+        /// A copy amount of the way from these parameters to other (0 these, 1 other) in angle and
+        /// lift force, with table's lift table.
+        /// </summary>
+        public PartLiftParameters Interpolate(PartLiftParameters other, float amount, PartLiftParameters table)
+        {
+            PartLiftParameters parameters = Clone();
+            parameters.Angle = MathHelper.Lerp(Angle, other.Angle, amount);
+            parameters.LiftForce = MathHelper.Lerp(LiftForce, other.LiftForce, amount);
+            parameters.X = table.X;
+            parameters.Y = table.Y;
+            parameters.liftInterpolator = table.liftInterpolator;
+            return parameters;
         }
     }
 }

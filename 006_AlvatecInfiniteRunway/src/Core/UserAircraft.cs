@@ -228,12 +228,17 @@ namespace Alvatec.InfiniteRunway.Core {
             systems.GPS = new GPS();
             Systems = systems;
             ApplyWeights();
+            CreateWings();
         }
 
         private void Configuration_PropertyChanged(object sender, PropertyChangedEventArgs e) {
         }
 
+        /// <summary>
+        /// A working wing for each of the configuration's wing definitions.
+        /// </summary>
         private void CreateWings() {
+            wings = (Configuration.WingDefinitions ?? new WingDefinition[0]).Select(d => new Wing(d, this) { Enabled = true }).ToArray();
         }
 
         /// <summary>
@@ -360,7 +365,7 @@ namespace Alvatec.InfiniteRunway.Core {
         /// Air density (kg/m³) of the international standard atmosphere at an altitude in feet:
         /// T = 288.15 - 0.0065 h, p = 101325 (T / 288.15)^5.256, rho = p / (287.05 T).
         /// </summary>
-        private static double AirDensity(float altitudeFeet) {
+        internal static double AirDensity(float altitudeFeet) {
             double temperature = 288.15 - 0.0065 * FlightSimUtils.ConvertFeetToMeters(altitudeFeet);
             return 101325 * Math.Pow(temperature / 288.15, 5.256) / (287.05 * temperature);
         }
@@ -378,7 +383,8 @@ namespace Alvatec.InfiniteRunway.Core {
 
         /// <summary>
         /// One frame: the flight state from where the physics left the body, the flight commands
-        /// onto steering and the systems, then the engines' forces and the weight into the body.
+        /// onto steering and the systems, then the engines' forces, the wings' lift and drag and
+        /// the weight into the body.
         /// The physics engine steps after all aircraft have updated.
         /// </summary>
         public override void Update(float dt) {
@@ -402,6 +408,11 @@ namespace Alvatec.InfiniteRunway.Core {
             // frame, turned into the body's axes.
             Matrix toBody = Matrix.Invert(aircraftPhysics.Transform);
             toBody.Translation = Vector3.Zero;
+            Vector3 wind = Vector3.Zero;
+            foreach (Wing wing in wings) {
+                wing.Update(dt, ref toBody, ref wind);
+                wing.ApplyForces();
+            }
             // The fuselage's drag, 1/2 rho v^2 times its drag coefficient (which carries its area),
             // against the motion through the air.
             Vector3 airVelocity = Vector3.TransformNormal(aircraftPhysics.LinearVelocity, toBody);

@@ -31,6 +31,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(2)]
         public double Span
         {
+            get { return _span; }
             set { _span = value; }
         }
 
@@ -40,6 +41,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(3, IsRequired = true)]
         public bool IsLeftSide
         {
+            get { return _isLeftSide; }
             set { _isLeftSide = value; }
         }
         
@@ -49,6 +51,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(4)]
         public double XRotationAngle
         {
+            get { return _xRotationAngle; }
             set { _xRotationAngle = value; }
         }
         
@@ -58,6 +61,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(5)]
         public double YRotationAngle
         {
+            get { return _yRotationAngle; }
             set { _yRotationAngle = value; }
         }
         
@@ -67,6 +71,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(6)]
         public double ZRotationAngle
         {
+            get { return _zRotationAngle; }
             set { _zRotationAngle = value; }
         }
         
@@ -76,6 +81,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(7)]
         public double Area
         {
+            get { return _area; }
             set { _area = value; }
         }
         
@@ -85,6 +91,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(8)]
         public double DragCoeficient
         {
+            get { return _dragCoeficient; }
             set { _dragCoeficient = value; }
         }
 
@@ -110,6 +117,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(11)]
         public WingPartDefinition[] WingPartDefinitions
         {
+            get { return _wingPartDefinitions?.ToArray(); }
             set
             { 
                 // The array is copied into a new list, so adding to the list later doesn't change

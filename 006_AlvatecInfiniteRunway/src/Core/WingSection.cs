@@ -262,12 +262,9 @@ namespace Alvatec.InfiniteRunway.Core
         {
             Vector3 zeroSteerVelocity = Vector3.Transform(SectionLocalVelocityVector, LocalMatrix);
 
-            // Now transform into angle
-            bool upwards = (zeroSteerVelocity.Y < 0);
-            // Mirrors the vector so its vertical part is never negative. As a result fRefAoA only
-            // ranges from 0 to 180 degrees, and air coming from below or above gives the same
-            // angle.
-            Vector2 refToWindVelo = new Vector2((upwards ? zeroSteerVelocity.Z : -zeroSteerVelocity.Z), (upwards ? -zeroSteerVelocity.Y : zeroSteerVelocity.Y));
+            // Now transform into angle: positive with the air coming from below the chord, which
+            // points along Z.
+            Vector2 refToWindVelo = new Vector2(zeroSteerVelocity.Z, -zeroSteerVelocity.Y);
 
             // A zero velocity normalizes to NaN, so the angle of attack becomes NaN when the
             // section has no airflow.
@@ -282,15 +279,10 @@ namespace Alvatec.InfiniteRunway.Core
             SlipAngle = (float)(Math.Atan2(zeroSteerVelocity.X, zeroSteerVelocity.Z) * MathUtils.ToDeg);
 
             // If we are viewing details, update the lift curves
-            if (parentWing.RenderWingData && (aircraft.AircraftInformationPanelVisible != eAircraftInformationPanelVisible.OFF))
-            {
-                // Curve samples are only gathered while the wing data panel is shown, so drawing
-                // the curves costs nothing otherwise.
-                interfaceLiftCurve.AddPoint((float)Math.Round(fRefAoADeg, 2), GetLiftCoefficient(_LiftParameters));
-                interfaceDragCurve.AddPoint((float)Math.Round(fRefAoADeg, 2), GetDragCoefficient(_DragParameters));
-                interfaceSideDragCurve.AddPoint((float)Math.Round(SlipAngle, 2), GetDragCoefficient(_DragParameters));
-            }
+            AddCurvePoints(fRefAoADeg);
         }
+
+        partial void AddCurvePoints(float fRefAoADeg);
 
         #endregion
 
@@ -302,10 +294,9 @@ namespace Alvatec.InfiniteRunway.Core
                 PartLiftParameters plRoot;
                 PartLiftParameters plTip;
 
-                // Rudders are excluded, so only the other control surfaces follow the aileron
-                // input. The deflection is the stick setting times MaxDeflectY.
-                if (this.ControlSurface != null && this.ControlSurface.Type != "Rudder")
-                    AileronAngle = aircraft.ControlsState.AileronSetting * (double)this.ControlSurface.MaxDeflectY;
+                // The deflection is the surface's command (-1 to 1) times its largest deflection.
+                if (this.ControlSurface != null)
+                    AileronAngle = this.ControlSurface.AileronAngle * (double)this.ControlSurface.Definition.MaxDeflection;
 
                 // Without a table, the section's own parameters serve as both root and tip, so the
                 // interpolation later in this method mixes the profile with itself.
@@ -319,10 +310,9 @@ namespace Alvatec.InfiniteRunway.Core
                 else
                     plTip = _LiftParameters;
 
-                // Each limit factor of 1 adds nothing. For example, a Mach proportion of 0.5 and a
-                // structure coefficient of 1 give 1 + 0.2 × 0.5 = 1.1.
-                float LiftBias = 1f + LIFT_BIAS * ((1f - aircraft.AircraftMACHLimitConicProportion) + (1f - aircraft.AircraftStructureLimitScaledCoefficient));
-                float DragBias = 1f + DRAG_BIAS * ((1f - aircraft.AircraftMACHLimitConicProportion) + (1f - aircraft.AircraftStructureLimitScaledCoefficient));
+                float LiftBias = 1f;
+                float DragBias = 1f;
+                LimitBias(ref LiftBias, ref DragBias);
 
                 /* Update values coming from the aircraft definition */
                 if (parentPartDefinition == null)
@@ -375,7 +365,7 @@ namespace Alvatec.InfiniteRunway.Core
 
                     // Spoilers and brakes reuse the lift parameters for drag, so the same object
                     // gets its Multiplier reset to the flap drag value below.
-                    if (_Section != eSections.SPOILER && _Section != eSections.BRAKE)
+                    if (!IsSpoiler)
                     {
                         if ((plRoot.Camber == 0.0f) && (plTip.Camber == 0.0f))
                         {
@@ -413,10 +403,7 @@ namespace Alvatec.InfiniteRunway.Core
                     TotalDragForce += GetDragCoefficient(tparameters);
 
                     // compute downwash
-                    if (_Section != eSections.SPOILER && _Section != eSections.BRAKE &&
-                        parentWing.Aircraft.AerodynamicState.Transonicity < parentWing.Aircraft.Configuration.TransonicityLimit * 0.9f &&
-                        parentWing.Aircraft.AerodynamicFlowState[eAirflowLayer.ExternalDownwash] != eAirflowState.None)
-                        Downwash(tparameters.LiftForce);
+                    ComputeDownwash(tparameters);
 
                 }
                 else
@@ -450,6 +437,34 @@ namespace Alvatec.InfiniteRunway.Core
             {
                 LiftForce = 0.0f;
             }
+        }
+
+        partial void LimitBias(ref float LiftBias, ref float DragBias);
+
+        partial void ComputeDownwash(PartLiftParameters tparameters);
+
+        /// <summary>
+        /// Spoilers, which also serve as air brakes.
+        /// </summary>
+        bool IsSpoiler => _Section == eSections.Spoilers || _Section == eSections.LeftSpoilers || _Section == eSections.RightSpoilers;
+
+        /// <summary>
+        /// rho v² S C_D of the parameters, which the caller halves with the sum: their zero-lift
+        /// drag coefficient times their multiplier, at their airspeed through the section and the
+        /// air's density at the aircraft's altitude; nothing while they are off.
+        /// </summary>
+        float GetDragCoefficient(PartLiftParameters parameters)
+        {
+            if (!parameters.Enabled)
+                return 0;
+            return (float)(UserAircraft.AirDensity(aircraft.State.AltitudeMSL) * parameters.LocalVelocityVector.LengthSquared() * _Surface * parameters.ConstantCoefficient * parameters.Multiplier);
+        }
+
+        /// <summary>
+        /// A section holds nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 
