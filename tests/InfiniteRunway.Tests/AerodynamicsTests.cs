@@ -63,10 +63,23 @@ namespace InfiniteRunway.Tests
         }
 
         /// <summary>
-        /// A 1000 kg aircraft with the wings given, a jet of 400 kg static thrust and an elevator
-        /// of 30 degrees, placed at the altitude (m) moving along its nose at the speed (m/s).
+        /// A jet of 400 kg static thrust, idling at N1 0.2.
         /// </summary>
-        static (BEPUPhysicsEngine, UserAircraft) Aircraft(float altitude, float speed, params WingDefinition[] wings)
+        static EngineDefinition Jet => new EngineDefinition
+        {
+            EngineTypeName = "GenericTurbineEngine",
+            Position = new Vector3(0, 0, -2),
+            MaxThrust = 400,
+            N1ByThrottle = new TableInterpolator(new double[] { 0, 1 }, new double[] { 0.2, 1 }),
+            N2ByN1 = new TableInterpolator(new double[] { 0, 1 }, new double[] { 0, 1 }),
+            RPMByN1 = new TableInterpolator(new double[] { 0, 1 }, new double[] { 0, 10000 }),
+        };
+
+        /// <summary>
+        /// A 1000 kg aircraft with the engine and wings given, an elevator of 30 degrees and flaps
+        /// of 20, placed at the altitude (m) moving along its nose at the speed (m/s).
+        /// </summary>
+        static (BEPUPhysicsEngine, UserAircraft) Aircraft(float altitude, float speed, EngineDefinition engineDefinition, params WingDefinition[] wings)
         {
             BEPUPhysicsEngine engine = new BEPUPhysicsEngine { TimeStep = Dt };
             engine.Initialize();
@@ -83,18 +96,7 @@ namespace InfiniteRunway.Tests
                     new ControlSurfaceDefinition { ControlSurfaceType = ControlSurfaceType.Elevator, MaxDeflection = 30 },
                     new ControlSurfaceDefinition { ControlSurfaceType = ControlSurfaceType.Flaps, MaxDeflection = 20 }
                 },
-                EngineDefinitions = new[]
-                {
-                    new EngineDefinition
-                    {
-                        EngineTypeName = "GenericTurbineEngine",
-                        Position = new Vector3(0, 0, -2),
-                        MaxThrust = 400,
-                        N1ByThrottle = new TableInterpolator(new double[] { 0, 1 }, new double[] { 0.2, 1 }),
-                        N2ByN1 = new TableInterpolator(new double[] { 0, 1 }, new double[] { 0, 1 }),
-                        RPMByN1 = new TableInterpolator(new double[] { 0, 1 }, new double[] { 0, 10000 }),
-                    }
-                }
+                EngineDefinitions = new[] { engineDefinition }
             };
             UserAircraft aircraft = new UserAircraft { AircraftPhysics = engine.CreateAircraft() };
             aircraft.Initialize(new AircraftDataModel { Configuration = configuration }, Guid.Empty, TextureQuality.Low, false);
@@ -116,7 +118,7 @@ namespace InfiniteRunway.Tests
         {
             // At 1000 m and 50 m/s a wing side set at 4 degrees meets the air at 4 degrees:
             // C_L = 0.4, L = 1/2 x 1.1117 x 50² x 8 x 0.4 = 4447 N, half on each section.
-            (_, UserAircraft aircraft) = Aircraft(1000, 50, Side(false, Vector3.Zero, 5, 1.6, 4, eSections.None, 0));
+            (_, UserAircraft aircraft) = Aircraft(1000, 50, Jet, Side(false, Vector3.Zero, 5, 1.6, 4, eSections.None, 0));
             aircraft.Update(Dt);
             double expected = 0.5 * Density(1000) * 50 * 50 * 8 * 0.4;
             Assert.Equal(4447, expected, 0);
@@ -128,7 +130,7 @@ namespace InfiniteRunway.Tests
         {
             // Half flap on a 20 degree flap is 10 degrees, between its 0 and 20 degree tables:
             // at no incidence C_L = 0.4, the same lift as the wing above at 4 degrees.
-            (_, UserAircraft aircraft) = Aircraft(1000, 50, Side(false, Vector3.Zero, 5, 1.6, 0, eSections.LeftFlap, 0, 20));
+            (_, UserAircraft aircraft) = Aircraft(1000, 50, Jet, Side(false, Vector3.Zero, 5, 1.6, 0, eSections.LeftFlap, 0, 20));
             aircraft.FlightCommands.FlapsAmount = 0.5f;
             aircraft.ControlSurfaceManager.GetControlSurface(eSections.LeftFlap).SetAileronAngleImmediate(0.5f);
             aircraft.Update(Dt);
@@ -138,7 +140,7 @@ namespace InfiniteRunway.Tests
         [Fact]
         public void PullingTheElevatorPastRotationSpeedLiftsOff()
         {
-            (BEPUPhysicsEngine engine, UserAircraft aircraft) = Aircraft(1.1f, 0,
+            (BEPUPhysicsEngine engine, UserAircraft aircraft) = Aircraft(1.1f, 0, Jet,
                 Side(false, Vector3.Zero, 5, 1.6, 0, eSections.None, 0), Side(true, Vector3.Zero, 5, 1.6, 0, eSections.None, 0),
                 Side(false, new Vector3(0, 0, 5), 1.5, 1, 0, eSections.Elevator, -30, 0, 30), Side(true, new Vector3(0, 0, 5), 1.5, 1, 0, eSections.Elevator, -30, 0, 30));
             CommandsManager commands = new CommandsManager();
@@ -172,6 +174,29 @@ namespace InfiniteRunway.Tests
             Assert.False(aircraft.State.IsOnGround);
             Assert.True(aircraft.State.VerticalSpeed > 0);
             Assert.True(aircraft.State.Pitch > 5);
+        }
+
+        [Fact]
+        public void PropellerPullsWithItsPowerOverTheAirspeed()
+        {
+            // A 160 hp piston engine whose propeller pulls 300 kg standing still, at full
+            // throttle: 2943 N at rest, and at 50 m/s the power over the airspeed,
+            // 160 x 745.7 / 50 = 2386 N.
+            foreach ((float speed, float thrust) in new[] { (0f, 2943f), (50f, 2386f) })
+            {
+                (_, UserAircraft aircraft) = Aircraft(1000, speed, new EngineDefinition
+                {
+                    EngineTypeName = "PistonEngine",
+                    MaxThrust = 300,
+                    MaximumHorsepower = 160,
+                    N1ByThrottle = new TableInterpolator(new double[] { 0, 1 }, new double[] { 0.1, 1 }),
+                });
+                Assert.IsType<PistonEngine>(aircraft.Systems.Engines[0]);
+                aircraft.Systems.AutoStart(true);
+                aircraft.FlightCommands.ThrottleAxis.OverrideValue = -1000;
+                aircraft.Update(Dt);
+                Assert.InRange(aircraft.Systems.Engines[0].Forces[0].Value.Length(), thrust - 2, thrust + 2);
+            }
         }
     }
 }

@@ -6,6 +6,8 @@ using Xunit;
 
 namespace InfiniteRunway.Tests
 {
+    // The commands register with the one input service, which the aircraft tests use too.
+    [Collection("Aircraft")]
     public class CommandsTests
     {
         class TestAxis : IControllerAxis

@@ -349,5 +349,10 @@ namespace Alvatec.InfiniteRunway.Core
         public float StaticMaxRPM { get; internal set; }
         [DataMember]
         public float StartupDuration { get; internal set; }
+        /// <summary>
+        /// A piston engine's power, which its propeller's thrust in flight is limited by.
+        /// </summary>
+        [DataMember]
+        public float MaximumHorsepower { get; set; }
     }
 }

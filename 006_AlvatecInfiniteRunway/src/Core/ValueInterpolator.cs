@@ -14,6 +14,15 @@ namespace Alvatec.InfiniteRunway.Core
 
 		public double Multiplier { get; set; }
 
+		/// <summary>
+		/// The current value.
+		/// </summary>
+		public float Value
+		{
+			get { return (float)CurrentValue; }
+			set { CurrentValue = value; }
+		}
+
 		private double _lastTime;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
