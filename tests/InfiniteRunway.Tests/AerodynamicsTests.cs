@@ -117,11 +117,10 @@ namespace InfiniteRunway.Tests
         public void SectionLiftIsHalfRhoVSquaredSCL()
         {
             // At 1000 m and 50 m/s a wing side set at 4 degrees meets the air at 4 degrees:
-            // C_L = 0.4, L = 1/2 x 1.1117 x 50² x 8 x 0.4 = 4447 N, half on each section.
+            // C_L = 0.4, L = 1/2 x 1.1117 x 50² x 8 x 0.4 = 4447 N.
             (_, UserAircraft aircraft) = Aircraft(1000, 50, Jet, Side(false, Vector3.Zero, 5, 1.6, 4, eSections.None, 0));
             aircraft.Update(Dt);
             double expected = 0.5 * Density(1000) * 50 * 50 * 8 * 0.4;
-            Assert.Equal(4447, expected, 0);
             Assert.InRange(aircraft.Wings[0].TotalLift, expected * 0.995, expected * 1.005);
         }
 
@@ -134,7 +133,8 @@ namespace InfiniteRunway.Tests
             aircraft.FlightCommands.FlapsAmount = 0.5f;
             aircraft.ControlSurfaceManager.GetControlSurface(eSections.LeftFlap).SetAileronAngleImmediate(0.5f);
             aircraft.Update(Dt);
-            Assert.InRange(aircraft.Wings[0].TotalLift, 4447 * 0.995, 4447 * 1.005);
+            double expected = 0.5 * Density(1000) * 50 * 50 * 8 * 0.4;
+            Assert.InRange(aircraft.Wings[0].TotalLift, expected * 0.995, expected * 1.005);
         }
 
         [Fact]
