@@ -8,6 +8,8 @@ namespace Alvatec.InfiniteRunway.Core
     {
         partial void SubscribeTouch()
         {
+            if (JoystickPanningArea.Instance == null)
+                return;
             // Removed first, so a second Activate does not attach each handler twice.
             UnsubscribeTouch();
             JoystickPanningArea.Instance.PinchedCompleted += PinchedCompleted;
@@ -17,6 +19,8 @@ namespace Alvatec.InfiniteRunway.Core
 
         partial void UnsubscribeTouch()
         {
+            if (JoystickPanningArea.Instance == null)
+                return;
             JoystickPanningArea.Instance.PinchedCompleted -= PinchedCompleted;
             JoystickPanningArea.Instance.Pinched -= Pinched;
             JoystickPanningArea.Instance.Tapped -= Tapped;
