@@ -18,7 +18,6 @@ namespace Alvatec.InfiniteRunway.Core
         protected Vector3D targetPositionD;
         MatrixD matrix = MatrixD.Identity;
         bool isActive;
-        double near = 0.1;
 
         /// <summary>
         /// Height of the ground under the camera above the ellipsoid, in meters; sea level until

@@ -189,13 +189,8 @@ namespace Alvatec.InfiniteRunway.Core
 
         public double Near
         {
-            get
-            {
-                return near;
-            }
             set
             {
-                near = value;
             }
         }
 
