@@ -3,7 +3,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Alvatec.InfiniteRunway.UI;
-using Alvatec.Atc;
 using System.Diagnostics;
 using Alvatec.InfiniteRunway.Core;
 

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Diagnostics;
@@ -11,16 +12,14 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Graphics;
 using Alvatec.InfiniteRunway.UI;
-using Alvatec.InfiniteRunway.States;
 using Alvatec.InfiniteRunway.Cloud;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
-using Alvatec.Logging;
 using Color = Microsoft.Xna.Framework.Color;
 using Vector3 = Microsoft.Xna.Framework.Vector3;
-using Ray = Alvatec.InfiniteRunway.Core.Ray;
 using Alvatec.Framework.AviationData;
 using Alvatec.InfiniteRunway.ATC;
+using RenleLix.Cloud.Multiplayer.Shared;
 using Action = System.Action;
 #endregion
 
@@ -117,14 +116,6 @@ namespace Alvatec.InfiniteRunway
         private bool includeILSClearance;
         private int oceanicTracksFont;
         private float proceduresOpacity;
-        private bool showProcedures;
-        /// <summary>
-        /// When the filter is null, no filtering is applied unless the rendering code handles null
-        /// separately. Treat empty and null as distinct cases.
-        /// </summary>
-        private ProcedureType[] procedureFilter;
-        private ProcedureTransition selectedTransition;
-        private ProcedureTransition selectedRunwayTransition;
         private int imageGlyphFont;
         private int imageGlyphFontSmall;
         private int imageGlyphFontTiny;
@@ -133,17 +124,62 @@ namespace Alvatec.InfiniteRunway
         public event EventHandler SelectedItemChanged;
 
         /// <summary>
-        /// Sets the selected item
+        /// Sets the selected item; a change raises SelectedItemChanged.
         /// </summary>
         public object SelectedItem
         {
-            // This property has no getter, so callers cannot read the selection back through it.
-            // The value lives in the private selectedItem field.
+            get
+            {
+                return selectedItem;
+            }
             set
             {
-
+                if (!Equals(selectedItem, value))
+                {
+                    selectedItem = value;
+                    SelectedItemChanged?.Invoke(this, EventArgs.Empty);
+                }
             }
         }
+
+        /// <summary>
+        /// The users a replay follows; null outside replays.
+        /// </summary>
+        public BindingList<Guid> FilteredUsers;
+
+        /// <summary>
+        /// Label boxes of the procedures drawn this frame, so later labels move clear of them.
+        /// </summary>
+        private Rectangle[] bounds = new Rectangle[64];
+
+        /// <summary>
+        /// Where the finger went down on the map.
+        /// </summary>
+        private Vector2? mouseDownPosition;
+
+        private int lastScrollWheelValue;
+
+        /// <summary>
+        /// The controller's taxi route editing: the editor of the route items, the points asked
+        /// for, the routes found between them, the aircraft they are for, the point being dragged
+        /// and the editor item pressed.
+        /// </summary>
+        private TaxiPathEditor taxiwayPathEditor;
+        private List<Coordinate> taxiPathRequestedPoints;
+        private AStarPath[] currentTaxiAStarPaths;
+        private NetworkedAircraft taxiGraphCurrentAircraft;
+        private bool taxiPathUpdatePending;
+        private int movingPointIndex = -1;
+        private TaxiwayPathItem pressedTaxiwayPathItem;
+        private StringBuilder taxiwayPathString = new StringBuilder();
+
+        /// <summary>
+        /// The selected ATC aircraft's filed route in world positions, the aircraft a replay
+        /// located last, and the speech whose speaker blinks.
+        /// </summary>
+        private Vector3D[] ATCAircraftFPL;
+        private Guid locatedPlaneID;
+        private SpeechSystem speechService;
         #endregion
 
         #region Settings
@@ -259,18 +295,26 @@ namespace Alvatec.InfiniteRunway
         #endregion
 
         #region Region Data
-        public void ZoomIn() { }
+        public void ZoomIn() { Camera.ZoomIn(); }
 
-        public void ZoomOut() { }
+        public void ZoomOut() { Camera.ZoomOut(); }
 
-        public void ZoomOutToPlanet() { }
+        public void ZoomOutToPlanet()
+        {
+            Geodesy.NormalToWorld(Ellipsoid.Default, ref Camera.CenterLocation, 0, out Vector3D center);
+            Camera.CenterToLocation(center, true, Camera.MaxAltitude);
+        }
         /// <summary>
-        /// Double tap event
+        /// Double tap event: flies to the point tapped at half the altitude
         /// </summary>
         /// <param name="e"></param>
         protected override void OnFingerDoubleTap(TouchActionEventArgs e)
         {
-
+            base.OnFingerDoubleTap(e);
+            if (!DisablePanning && mapTilesManager.FromMap((int)e.Position.X, (int)e.Position.Y, out Vector3D world))
+            {
+                Camera.CenterToLocation(world, true, Camera.Altitude / 2);
+            }
         }
         /// <summary>
         /// Shows an waypoint
@@ -280,6 +324,12 @@ namespace Alvatec.InfiniteRunway
         /// <param name="select">Should we select it?</param>
         public void ShowWaypoint(IWaypoint wpt, double altitude = 10000, bool select = true)
         {
+            Geodesy.LatLonToWorld(Ellipsoid.Default, wpt.Location.LatitudeRad, wpt.Location.LongitudeRad, 0, out Vector3D world, out Vector3D normal);
+            Camera.CenterToLocation(world, true, altitude);
+            if (select)
+            {
+                SelectedItem = wpt;
+            }
         }
 
         /// <summary>
@@ -292,7 +342,10 @@ namespace Alvatec.InfiniteRunway
 
         private partial class AirspaceAltitudeComparer : IComparer
         {
-
+            public int Compare(object x, object y)
+            {
+                return ((Airspace)x).Floor.CompareTo(((Airspace)y).Floor);
+            }
         }
 
 
@@ -365,11 +418,34 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// Constructor
+        /// Constructor: the map shows start locations and navaids, and has its own orbit camera
         /// </summary>
         public MapControl()
         {
-
+            Settings.ShowStartLocation = true;
+            Settings.ShowNavaids = true;
+            Settings.ShowRunwayNumbers = true;
+            ButtonsVisible = true;
+            SelectClosestItem = true;
+            Camera = new OrbitCamera();
+            Camera.Create();
+            Camera.IsActive = true;
+            Camera.OnUserInteraction += MapControl2_Camera_OnUSerInteraction;
+            mapTilesManager = MapTilesManager.Instance;
+            SelectedProcedures = new List<Procedure>();
+            ProcedureFilter = new ProcedureType[0];
+            CurrentFlightTrack = new List<FlightPositionReport>();
+            tappedItems = new List<object>();
+            lastFingerTimer = new Stopwatch();
+            maxFilterAltitude = double.MaxValue;
+            minFilterAltitude = double.MinValue;
+            touchAreaDp = UIUtils.ScaleForCurrentDPI(25);
+            aircraftTextFont = -1;
+            imageGlyphFont = UIUtils.GetFontForCurrentDpi(Theme.DefaultGlyphFontFamily, 20);
+            imageGlyphFontSmall = UIUtils.GetFontForCurrentDpi(Theme.DefaultGlyphFontFamily, 14);
+            imageGlyphFontTiny = UIUtils.GetFontForCurrentDpi(Theme.DefaultGlyphFontFamily, 10);
+            imageGlyphFontTinnyTiny = UIUtils.GetFontForCurrentDpi(Theme.DefaultGlyphFontFamily, 6);
+            InitButtons();
         }
 
         private void World_FlightStripsUpdateReceived(object sender, FlightStripsUpdateReceivedEventArgs e)
@@ -502,7 +578,8 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public override void Dispose()
         {
-
+            Camera.OnUserInteraction -= MapControl2_Camera_OnUSerInteraction;
+            base.Dispose();
         }
         #endregion
 
@@ -510,12 +587,27 @@ namespace Alvatec.InfiniteRunway
 
         #region Render
         /// <summary>
-        /// Called by the Engine to Render
+        /// Called by the Engine to Render: the tiles, the selected item, the start locations (or
+        /// the runway numbers), then the buttons
         /// </summary>
         /// <param name="context"></param>
         public override void Render(RenderingContext context)
         {
-
+            if (!Visibility)
+            {
+                return;
+            }
+            mapTilesManager.Settings = Settings;
+            mapTilesManager.SelectedItem = selectedItem;
+            context.PushClip(Bounds);
+            mapTilesManager.StartRender(context, Bounds, Camera, 1, out LineGeometryContext lineGeometryContext);
+            RenderItems(context, lineGeometryContext, selectedItem);
+            RenderStartLocations(context, selectedItem);
+            RenderSelectedStartLocation(context, selectedItem);
+            RenderRunwayNumbers(context);
+            mapTilesManager.EndRender(context);
+            context.Pop();
+            base.Render(context);
         }
 
         private void RenderOceanicTracks(RenderingContext context, LineGeometryContext lineGeometryContext)
@@ -541,122 +633,36 @@ namespace Alvatec.InfiniteRunway
 
 		}
 
-        private void RenderAirspace(RenderingContext context, LineGeometryContext lineGeometryContext, Airspace airspace, bool showNames)
-        {
-
-		}
         #region Aps
         /// <summary>
         /// Procedures opacity
         /// </summary>
         public float ProceduresOpacity { get { return proceduresOpacity; } internal set{ proceduresOpacity= value ; } }
 		
-		/// <summary>
-		/// Show procedures
-		/// </summary>
-		public bool ShowProcedures { private get { return showProcedures; } set{ showProcedures= value ; } }
-		/// <summary>
-		/// Sets the approach filter
-		/// </summary>
-        public ProcedureType[] ProcedureFilter { private get { return procedureFilter; } set{ procedureFilter= value ; } }
 		
         /// <summary>
         /// Sets the procedures
         /// </summary>
-        public List<Procedure> SelectedProcedures { set; private get; }
+        public List<Procedure> SelectedProcedures { get; set; }
 
-        /// <summary>
-        /// Sets the selected runway transition
-        /// </summary>
-        public ProcedureTransition SelectedTransition { private get { return selectedTransition; } set{ selectedTransition= value ; } }
 		
-		/// <summary>
-		/// Sets the selceted runway transition
-		/// </summary>
-		public ProcedureTransition SelectedRunwayTransition { private get { return selectedRunwayTransition; } set{ selectedRunwayTransition= value ; } }
 
-        /// <summary>
-        /// Renders the selected approach
-        /// </summary>
-        private void RenderApproaches(RenderingContext context, LineGeometryContext lineGeometryContext)
-        {
-            
-		}
 
-        private void RenderProcedureLegWaypoints(RenderingContext context, ProcedureLeg[] legs)
-        {
-
-		}
         #endregion
 
         #region Regions
-        private void RenderRegions(LineGeometryContext context)
-        {
-
-		}
         #endregion
 
         #region Start Location
-        private void RenderSelectedStartLocation(RenderingContext context, object selectedItem)
-        {
-			
-		}
-        private void RenderStartLocation(RenderingContext context, Coordinate location, string glyph, int glyphFont, Color glyphColor, string text, int textFont, Color textColor, float glyphRotationDegrees = 0)
-        {
-
-		}
-        /// <summary>
-        /// Render start locations
-        /// </summary>
-        private void RenderStartLocations(RenderingContext context, object selectedItem)
-        {
-			
-		}
-        /// <summary>
-        /// Renders the runway numbers
-        /// </summary>
-        private void RenderRunwayNumbers(RenderingContext context)
-        {
-		}
 		#endregion
 
 		#region NOTAM Mapping
-		/// <summary>
-		/// Render notams
-		/// </summary>
-		private void RenderNotams(RenderingContext context, LineGeometryContext lineGeometryContext)
-        {
-
-		}
-        private void RenderNotam(RenderingContext context, LineGeometryContext lineGeometryContext, Notam notam)
-        {
-
-		}
 		#endregion
 		#region Utility
-		/// <summary>
-		/// Scratch render
-		/// </summary>
-		private void DrawCircle(LineGeometryContext lineGeometryContext, Vector3D position, double radiusMeter, double segments = 36, double start = 0, double end = 360)
-        {
-
-		}
 
 
-        /// <summary>
-        /// Render the planes
-        /// </summary>
-        /// <param name="context"></param>
-        void RenderAircraft(RenderingContext context, LineGeometryContext lineGeometryContext)
-        {
-
-        }
 
 
-        void RenderExtendedFlightStripCircle(RenderingContext context, NetworkedAircraft aircraft)
-        {
-
-		}
 
         /// <summary>
         /// Hashset used to keep track of airplanes in general (to indicate if we should resend the request)
@@ -693,28 +699,9 @@ namespace Alvatec.InfiniteRunway
             Color.Green
         };
 
-        private void GetAircraftColor(NetworkedAircraft aircraft, bool isTunedToFrequency, out Color aircraftColor, out Color textColor)
-        {
-            // Both out parameters must be assigned on every path before the method returns. Black
-            // is the value a caller gets unless a later assignment replaces it.
-            aircraftColor = Color.Black;
-            textColor = Color.Black;
-		}
 
-        private void RenderAircraftTrail(LineGeometryContext lineGeometryContext, Coordinate aircraftLocation, Queue<ATC.Coordinate> trail)
-        {
 
-		}
 
-        private void RenderATCAircraftFPL(LineGeometryContext lineGeometryContext)
-        {
-
-		}
-
-        private void RenderAircraftBreadcrumbs(RenderingContext context, Coordinate aircraftLocation, Queue<ATC.Coordinate> trail)
-        {
-
-		}
 
         /// <summary>
         /// Airplane heading detection
@@ -732,19 +719,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         int aircraftTextFont;
 
-        private void RenderAircraftProjection(RenderingContext context, NetworkedAircraft aircraft)
-        {       
-            
-		}
-        private void RenderAircraft(RenderingContext context, Coordinate location, string icon, float heading, Color color)
-        {
-			
-		}
 
-        private void RenderAircraftText(RenderingContext context, NetworkedAircraft airplane, Vector2 screenPosition, Color color)
-        {
-
-		}
 
         /// <summary>
         /// This builder is shared across calls, so each use must clear it first. It also must not
@@ -752,34 +727,11 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         StringBuilder stringBuilder = new StringBuilder();
 
-        private void RenderAircraftTextATC(RenderingContext context, NetworkedAircraft aircraft, Vector2 screenPosition, Vector2 iconSize, Color color)
-        {
-
-		}
-
-        private void RenderAircraftTextReplay(RenderingContext context, NetworkedAircraft aircraft, Vector2 screenPosition, Vector2 iconSize, Color color)
-        {
-
-		}
-
-        /// <summary>
-        /// Render flight track
-        /// </summary>
-        private void RenderFlightTrack(LineGeometryContext lineGeometryContext)
-        {
-
-		}
-
-        private void RenderReplayFlightTrack(LineGeometryContext lineGeometryContext, NetworkedAircraft aircraft)
-        {
-
-		}
 
 
-        private void RenderReplayAircraftLocator(RenderingContext context, NetworkedAircraft aircraft, Vector2 screenPosition)
-        {
 
-		}
+
+
 
         /// <summary>
         /// These fields keep heading indicator state from one frame to the next. They start at 0,
@@ -789,24 +741,10 @@ namespace Alvatec.InfiniteRunway
         float apHeadingOpacity;
         float apHeadingTargetOpacity;
         float headingTrackIndicatorTime;
-        /// <summary>
-        /// Draw flight plan
-        /// </summary>
-        private void RenderFlightPlan(RenderingContext context, LineGeometryContext lineGeometryContext, FlightPlan flightPlan)
-        {
-
-		}
 
         float altitudeReachPointDistance;
         private int atcAircraftFPLPoints;
 
-        /// <summary>
-        /// Renders autopilot helpers
-        /// </summary>
-        private void RenderAutopilotHelpers(RenderingContext context)
-        {
-
-        }
 
         /// <summary>
         /// Render hold marks
@@ -824,7 +762,7 @@ namespace Alvatec.InfiniteRunway
 		/// <param name="selectedItem">Items to highlight</param>
 		private void RenderItems(RenderingContext context, LineGeometryContext lineGeometryContext, object selectedItem)
         {
-
+            mapTilesManager.RenderMapItem(context, lineGeometryContext, selectedItem);
         }
 
         private void RenderFilterInfo(RenderingContext context)
@@ -839,12 +777,22 @@ namespace Alvatec.InfiniteRunway
         #endregion
         #region Update
         /// <summary>
-        /// Update the map
+        /// Update the map: the wheel zooms, the camera moves, the tiles follow it, and the buttons
+        /// hide after buttonTimeout seconds without input
         /// </summary>
         /// <param name="dt"></param>
         public override void Update(float dt)
         {
-
+            ProcessScrollWheel(dt);
+            Camera.Update(dt);
+            mapTilesManager.Update(dt, Bounds, Camera);
+            airplaneTextTimer += dt;
+            buttonHideCurrentTime += dt;
+            if (buttonHideCurrentTime > buttonTimeout)
+            {
+                SetButtonsVisible(false);
+            }
+            base.Update(dt);
         }
 
 
@@ -875,15 +823,26 @@ namespace Alvatec.InfiniteRunway
         float buttonHideCurrentTime;
 
         /// <summary>
-        /// States the flag fro the buttons
+        /// States the flag fro the buttons: zoom in and out
         /// </summary>
         private void InitButtons()
         {
-
+            zoomInButton = new Button { ImageGlyph = Theme.Glyphs.SearchPlus };
+            zoomInButton.ButtonClicked += (sender, e) => ZoomIn();
+            AddChild(zoomInButton);
+            zoomOutButton = new Button { ImageGlyph = Theme.Glyphs.SearchMinus };
+            zoomOutButton.ButtonClicked += (sender, e) => ZoomOut();
+            AddChild(zoomOutButton);
+            UpdateButtonPosition();
         }
         protected override void OnBoundsChanged()
         {
-
+            base.OnBoundsChanged();
+            // The base constructor sizes the control before the buttons exist.
+            if (zoomInButton != null)
+            {
+                UpdateButtonPosition();
+            }
         }
     
 
@@ -904,22 +863,27 @@ namespace Alvatec.InfiniteRunway
 		}
 
         /// <summary>
-        /// Update the button position
+        /// Update the button position: stacked at the bottom right
         /// </summary>
         private void UpdateButtonPosition()
         {
-
+            int size = UIUtils.ScaleForCurrentDPI(44);
+            int margin = UIUtils.ScaleForCurrentDPI(10);
+            zoomInButton.Bounds = new Rectangle(Bounds.Right - size - margin, Bounds.Bottom - 2 * (size + margin), size, size);
+            zoomOutButton.Bounds = new Rectangle(Bounds.Right - size - margin, Bounds.Bottom - size - margin, size, size);
         }
 
 
         private void SetButtonsVisible(bool visible)
         {
-           
+            zoomInButton.Visibility = visible && ButtonsVisible;
+            zoomOutButton.Visibility = visible && ButtonsVisible;
         }
 
         private void MapControl2_Camera_OnUSerInteraction(object sender, EventArgs e)
         {
-
+            buttonHideCurrentTime = 0;
+            SetButtonsVisible(true);
         }
         #endregion
 
@@ -968,7 +932,7 @@ namespace Alvatec.InfiniteRunway
         /// <summary>
         /// Sets the entity
         /// </summary>
-        public ATCEntity Entity { set{ entity= value ; } }
+        public ATCEntity Entity { get { return entity; } set{ entity= value ; } }
 
         /// <summary>
         /// Sets the list of items that have been tapped
@@ -995,26 +959,63 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public bool ShowCallSignsWhenSelected;
 		#region Input
+        /// <summary>
+        /// Drags the map: the ground under the finger's last position moves under its new one
+        /// </summary>
 		internal override void OnFingerMoved(TouchActionEventArgs e)
         {
-
+            base.OnFingerMoved(e);
+            TotalTraveledDistance += (e.Position - e.PreviousPosition).Length();
+            if (DisablePanning)
+            {
+                return;
+            }
+            mapTilesManager.FromMap((int)e.PreviousPosition.X, (int)e.PreviousPosition.Y, out Vector3D from);
+            mapTilesManager.FromMap((int)e.Position.X, (int)e.Position.Y, out Vector3D to);
+            Camera.CenterLocation += Vector3D.Normalize(from) - Vector3D.Normalize(to);
+            Camera.CenterLocation.Normalize();
+            TrackingAirplane = false;
         }
 
         internal override void OnFingerPressed(TouchActionEventArgs e)
         {
-
+            base.OnFingerPressed(e);
+            mouseDownPosition = e.Position;
+            TotalTraveledDistance = 0;
+            lastFingerTimer.Restart();
+            Camera.StopAnimations();
+            MapControl2_Camera_OnUSerInteraction(this, EventArgs.Empty);
         }
         /// <summary>
         /// Events
         /// </summary>
         internal override void OnFingerReleased(TouchActionEventArgs e)
         {
-
+            base.OnFingerReleased(e);
+            lastFingerTimer.Stop();
         }
 
+        /// <summary>
+        /// A tap that did not drag selects the closest item under the finger; a tap on no item
+        /// clears the selection unless MaintainSelectionWhenNoItemFound
+        /// </summary>
         internal override void OnTap(TouchActionEventArgs e)
         {
-
+            base.OnTap(e);
+            if (TotalTraveledDistance > touchAreaDp)
+            {
+                return;
+            }
+            tappedItems.Clear();
+            GetTappedItems(e.Position, tappedItems);
+            if (tappedItems.Count > 0)
+            {
+                SelectedItem = tappedItems[0];
+            }
+            else if (!MaintainSelectionWhenNoItemFound)
+            {
+                SelectedItem = null;
+            }
         }
 
         ContextMenuEx contextMenu;
@@ -1041,7 +1042,67 @@ namespace Alvatec.InfiniteRunway
         /// <param name="tappedItems">The found items are added to this list</param>
         private void GetTappedItems(Vector2 screenLocation, List<object> tappedItems)
         {
+            if (!mapTilesManager.FromMap((int)screenLocation.X, (int)screenLocation.Y, out Vector3D world))
+            {
+                return;
+            }
+            var airports = InfiniteRunwayCore.Instance.AviationDataManager.AirportDefinitions;
 
+            // Start locations and runway ends (and their final approach points) within the touch
+            // area of the airports in view.
+            if (StartLocationVisible())
+            {
+                foundNearby.Clear();
+                mapTilesManager.FindVisibleItems(foundNearby);
+                foreach (uint id in foundNearby)
+                {
+                    AirportDefinition airport = id < airports.AirportCount ? airports.GetAirportFromId((int)id) : null;
+                    if (airport == null)
+                    {
+                        continue;
+                    }
+                    foreach (Alvatec.InfiniteRunway.StartLocation startLocation in airport.StartLocations)
+                    {
+                        if ((mapTilesManager.ToScreen(startLocation.Location) - screenLocation).Length() < touchAreaDp)
+                        {
+                            tappedItems.Add(new StartLocation { Airport = airport, StartLoc = startLocation });
+                        }
+                    }
+                    foreach (RunwayDefinition runway in airport.Runways)
+                    {
+                        foreach (RunwayEndDefinition runwayEnd in runway.RunwayEnds)
+                        {
+                            if ((mapTilesManager.ToScreen(runwayEnd.Location) - screenLocation).Length() < touchAreaDp)
+                            {
+                                tappedItems.Add(new StartLocation { Airport = airport, StartLoc = runwayEnd });
+                            }
+                            if (!CloudService.LiveMode && (mapTilesManager.ToScreen(Runway.ProjectFinalApproach(runwayEnd, Runway.UIApproachDistanceMeters)) - screenLocation).Length() < touchAreaDp)
+                            {
+                                tappedItems.Add(new StartLocation { Airport = airport, StartLoc = runwayEnd, IsFinalApproach = true });
+                            }
+                        }
+                    }
+                }
+            }
+
+            // Airports whose reference point is within the touch area, at the map's scale there.
+            if (!Settings.DisableAirportSelection)
+            {
+                mapItemsFound.Clear();
+                double metersPerPixel = Camera.Altitude * Math.Tan(MathHelperD.PiOver4 / 2) * 2 / Bounds.Height;
+                mapTilesManager.FindNearbyItems(world, touchAreaDp * metersPerPixel, mapItemsFound);
+                foreach (uint id in mapItemsFound)
+                {
+                    if (id < airports.AirportCount)
+                    {
+                        tappedItems.Add(airports.GetAirportFromId((int)id));
+                    }
+                }
+            }
+
+            Geodesy.WorldToLatLon(Ellipsoid.Default, ref world, out double latitude, out double longitude, out double altitude);
+            distanceComparer.SetCenterLocation(latitude, longitude);
+            tappedItems.Sort(distanceComparer);
 		}
 
         /// <summary>
@@ -1071,7 +1132,46 @@ namespace Alvatec.InfiniteRunway
             /// <param name="lonRad">Longitude in radians</param>
             public void SetCenterLocation(double latRad, double lonRad)
             {
+                lat = latRad;
+                lon = lonRad;
+            }
 
+            public int Compare(object x, object y)
+            {
+                return Distance(x).CompareTo(Distance(y));
+            }
+
+            /// <summary>
+            /// Airspaces, and anything without a location, sort last.
+            /// </summary>
+            private double Distance(object item)
+            {
+                if (item is StartLocation)
+                {
+                    item = ((StartLocation)item).StartLoc;
+                }
+                Coordinate location;
+                if (item is IWaypoint)
+                {
+                    location = ((IWaypoint)item).Location;
+                }
+                else if (item is Alvatec.InfiniteRunway.StartLocation)
+                {
+                    location = ((Alvatec.InfiniteRunway.StartLocation)item).Location;
+                }
+                else if (item is RunwayEndDefinition)
+                {
+                    location = ((RunwayEndDefinition)item).Location;
+                }
+                else if (item is NetworkedAircraft)
+                {
+                    location = ((NetworkedAircraft)item).Location;
+                }
+                else
+                {
+                    return double.MaxValue;
+                }
+                return Geodesy.Distance(Ellipsoid.Default, lat, lon, location.LatitudeRad, location.LongitudeRad);
             }
         }
 
@@ -1087,11 +1187,24 @@ namespace Alvatec.InfiniteRunway
         int touchAreaDp;
 
         /// <summary>
-        /// Process the scroll
+        /// Process the scroll: the mouse wheel over the map zooms in or out
         /// </summary>
         private void ProcessScrollWheel(float dt)
         {
-
+            var mouse = Microsoft.Xna.Framework.Input.Mouse.GetState();
+            if (Bounds.Contains(mouse.X, mouse.Y) && mouse.ScrollWheelValue != lastScrollWheelValue)
+            {
+                if (mouse.ScrollWheelValue > lastScrollWheelValue)
+                {
+                    ZoomIn();
+                }
+                else
+                {
+                    ZoomOut();
+                }
+                MapControl2_Camera_OnUSerInteraction(this, EventArgs.Empty);
+            }
+            lastScrollWheelValue = mouse.ScrollWheelValue;
         }
         #endregion
         #endregion

@@ -706,6 +706,27 @@ namespace Alvatec.Framework
             return str;
         }
 
+        /// <summary>
+        /// As for a font name: the string if it fits, else its longest prefix with "..." that
+        /// fits.
+        /// </summary>
+        public string GetNonWrappableText(int font, string str, int width)
+        {
+            if (MeasureString(font, str).X <= width)
+            {
+                return str;
+            }
+            for (int i = str.Length; i > 0; --i)
+            {
+                string buildStr = str.Substring(0, i) + "...";
+                if (MeasureString(font, buildStr).X <= width)
+                {
+                    return buildStr;
+                }
+            }
+            return str;
+        }
+
         public void DrawString(string font, ref Rectangle bounds, Color color, VerticalAlignment verticalAlignment, HorizontalAlignment horizontalAlignment, bool wrap, string str)
         {
             DrawString(font, ref bounds, color, verticalAlignment, horizontalAlignment, wrap, str, false);
@@ -1416,6 +1437,24 @@ namespace Alvatec.Framework
         public void DrawString(StringBuilder text, float x, float y, int font, Color color)
         {
             DrawString(text, x, y, 0, 0, font, color, TextFormatFlags.NoClipping);
+        }
+
+        /// <summary>
+        /// With shadow, the text goes first in the shadow colour, moved right and down by the
+        /// offset.
+        /// </summary>
+        public void DrawString(string text, float x, float y, int font, Color color, bool shadow, Color shadowColor, float shadowOffset)
+        {
+            DrawString(textBuilder.Clear().Append(text), x, y, font, color, shadow, shadowColor, shadowOffset);
+        }
+
+        public void DrawString(StringBuilder text, float x, float y, int font, Color color, bool shadow, Color shadowColor, float shadowOffset)
+        {
+            if (shadow)
+            {
+                DrawString(text, x + shadowOffset, y + shadowOffset, font, shadowColor);
+            }
+            DrawString(text, x, y, font, color);
         }
 
         public void DrawString(string text, float x, float y, float width, float height, int font, Color color)

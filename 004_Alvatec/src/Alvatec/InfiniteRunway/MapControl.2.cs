@@ -337,7 +337,7 @@ namespace Alvatec.InfiniteRunway
 
             // The circle path is closed without fill, so the circle is only visible through the
             // Stroke above. When no strip control is open, nothing is stroked.
-            context.ClosePath(fill: false);
+            context.ClosePath(false);
         }
 
         /// <summary>
@@ -507,8 +507,8 @@ namespace Alvatec.InfiniteRunway
                 Geodesy.LatLonToWorld(
                     Ellipsoid.Default,
                     breadCrumb.LatitudeRad, breadCrumb.LongitudeRad, 0,
-                    ref crumbWorld,
-                    ref crumbNormal);
+                    out crumbWorld,
+                    out crumbNormal);
 
                 if (first)
                 {
@@ -541,8 +541,8 @@ namespace Alvatec.InfiniteRunway
                 Geodesy.LatLonToWorld(
                     Ellipsoid.Default,
                     aircraftLocation.LatitudeRad, aircraftLocation.LongitudeRad, 0,
-                    ref aircraftWorld,
-                    ref aircraftNormal);
+                    out aircraftWorld,
+                    out aircraftNormal);
 
                 lineGeometryContext.LineTo(aircraftWorld.X, aircraftWorld.Y, aircraftWorld.Z);
                 lineGeometryContext.SetColor(AircraftTrailColorLUT[lastIndex]);
@@ -986,8 +986,8 @@ namespace Alvatec.InfiniteRunway
                     MathHelperD.ToRadians(position.Latitude),
                     MathHelperD.ToRadians(position.Longitude),
                     0,
-                    ref positionWorld,
-                    ref positionNormal);
+                    out positionWorld,
+                    out positionNormal);
 
                 if(firstSegment)
                 {

@@ -42,7 +42,7 @@ namespace Alvatec.InfiniteRunway
                         }
                         else
                         {
-                            lineGeometryContext.GeodesicTo(world.X, world.Y, world.Z);
+                            lineGeometryContext.GeodesicTo(world.X, world.Y, world.Z, Ellipsoid.Default);
                         }
                     }
 

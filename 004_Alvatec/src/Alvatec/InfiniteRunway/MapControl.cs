@@ -7,6 +7,7 @@ using Alvatec.InfiniteRunway.Core;
 using Alvatec.InfiniteRunway.Utils;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using MathHelper = Microsoft.Xna.Framework.MathHelper;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -122,7 +123,7 @@ namespace Alvatec.InfiniteRunway
                 Vector3D positionECEF = Vector3D.Zero;
                 Vector3D normal = Vector3D.Zero;
                 // Points are projected at height 0, so the outline sits on the ellipsoid surface.
-                Geodesy.LatLonToWorld(Ellipsoid.Default, latitude.ToRadians(), longitude.ToRadians(), 0, ref positionECEF, ref normal);
+                Geodesy.LatLonToWorld(Ellipsoid.Default, MathHelperD.ToRadians(latitude), MathHelperD.ToRadians(longitude), 0, out positionECEF, out normal);
                 if (liFirst)
                 {
                     liFirst = false;
@@ -212,7 +213,7 @@ namespace Alvatec.InfiniteRunway
 
                         Vector3D positionECEF = Vector3D.Zero;
                         Vector3D normal = Vector3D.Zero;
-                        Geodesy.LatLonToWorld(Ellipsoid.Default, leg.Latitude.ToRadians(), leg.Longitude.ToRadians(), 0, ref positionECEF, ref normal);
+                        Geodesy.LatLonToWorld(Ellipsoid.Default, MathHelperD.ToRadians(leg.Latitude), MathHelperD.ToRadians(leg.Longitude), 0, out positionECEF, out normal);
                         if (isFirst)
                         {
                             isFirst = false;
@@ -274,7 +275,7 @@ namespace Alvatec.InfiniteRunway
 
                                 Vector3D positionECEF = Vector3D.Zero;
                                 Vector3D normal = Vector3D.Zero;
-                                Geodesy.LatLonToWorld(Ellipsoid.Default, leg.Latitude.ToRadians(), leg.Longitude.ToRadians(), 0, ref positionECEF, ref normal);
+                                Geodesy.LatLonToWorld(Ellipsoid.Default, MathHelperD.ToRadians(leg.Latitude), MathHelperD.ToRadians(leg.Longitude), 0, out positionECEF, out normal);
                                 if (isFirst)
                                 {
                                     isFirst = false;
@@ -534,23 +535,23 @@ namespace Alvatec.InfiniteRunway
 
                 Vector2 mapCoord = mapTilesManager.ToMap(leg.Latitude, leg.Longitude, out float heading);
 
-                IconType iconType = IconType.Fix;
+                IconType iconType = IconType.FixTriangle;
 
                 stringBuilder.Clear();
 
                 if (leg.Type == typeof(NDB))
                 {
-                    iconType = IconType.Ndb;
+                    iconType = IconType.NDB;
                     stringBuilder.Append(leg.Identifier);
                 }
                 else if (leg.Type == typeof(VOR))
                 {
-                    iconType = IconType.Vor;
+                    iconType = IconType.VOR;
                     stringBuilder.Append(leg.Identifier);
                 }
                 else
                 {
-                    iconType = IconType.Fix;
+                    iconType = IconType.FixTriangle;
                     stringBuilder.Append(leg.Identifier);
                 }
 
@@ -613,14 +614,14 @@ namespace Alvatec.InfiniteRunway
                     // The corners go in order: north-east, north-west, south-west, south-east.
                     // CloseGeodesic then closes the loop back to north-east, and each region
                     // starts its own sub-path.
-                    Geodesy.LatLonToWorld(Ellipsoid.Default, region.MaxLatitude.ToRadians(), region.MaxLongitude.ToRadians(), 0, ref positionEcef, ref normal);
+                    Geodesy.LatLonToWorld(Ellipsoid.Default, MathHelperD.ToRadians(region.MaxLatitude), MathHelperD.ToRadians(region.MaxLongitude), 0, out positionEcef, out normal);
                     context.MoveTo(positionEcef.X, positionEcef.Y, positionEcef.Z);
-                    Geodesy.LatLonToWorld(Ellipsoid.Default, region.MaxLatitude.ToRadians(), region.MinLongitude.ToRadians(), 0, ref positionEcef, ref normal);
+                    Geodesy.LatLonToWorld(Ellipsoid.Default, MathHelperD.ToRadians(region.MaxLatitude), MathHelperD.ToRadians(region.MinLongitude), 0, out positionEcef, out normal);
                     context.GeodesicTo(positionEcef.X, positionEcef.Y, positionEcef.Z, Ellipsoid.Default);
 
-                    Geodesy.LatLonToWorld(Ellipsoid.Default, region.MinLatitude.ToRadians(), region.MinLongitude.ToRadians(), 0, ref positionEcef, ref normal);
+                    Geodesy.LatLonToWorld(Ellipsoid.Default, MathHelperD.ToRadians(region.MinLatitude), MathHelperD.ToRadians(region.MinLongitude), 0, out positionEcef, out normal);
                     context.GeodesicTo(positionEcef.X, positionEcef.Y, positionEcef.Z, Ellipsoid.Default);
-                    Geodesy.LatLonToWorld(Ellipsoid.Default, region.MinLatitude.ToRadians(), region.MaxLongitude.ToRadians(), 0, ref positionEcef, ref normal);
+                    Geodesy.LatLonToWorld(Ellipsoid.Default, MathHelperD.ToRadians(region.MinLatitude), MathHelperD.ToRadians(region.MaxLongitude), 0, out positionEcef, out normal);
                     context.GeodesicTo(positionEcef.X, positionEcef.Y, positionEcef.Z, Ellipsoid.Default);
                     context.CloseGeodesic(Ellipsoid.Default);
                 }
@@ -773,7 +774,7 @@ namespace Alvatec.InfiniteRunway
                     windSpeed = FlightSimUtils.ConvertKnotsToMetersPerSecond(weather.WindSpeed);
                 }
 
-                for (int j = 0; j < ar.StartLocations.Length; j++)
+                for (int j = 0; j < ar.StartLocations.Count; j++)
                 {
                     Alvatec.InfiniteRunway.StartLocation n = ar.StartLocations[j];
                     bool valid = Airport.IsStartLocationCompatibleWithAircraft(n, Alvatec.InfiniteRunway.Core.InfiniteRunwayCore.Instance.CurrentSituation.AircraftModel, false);
@@ -878,7 +879,7 @@ namespace Alvatec.InfiniteRunway
 
             Vector3D origin = new Vector3D();
             Vector3D normal = new Vector3D();
-            Geodesy.LatLonToWorld(Ellipsoid.Default, notam.Latitude.ToRadians(), notam.Longitude.ToRadians(), 0, ref origin, ref normal);
+            Geodesy.LatLonToWorld(Ellipsoid.Default, MathHelperD.ToRadians(notam.Latitude), MathHelperD.ToRadians(notam.Longitude), 0, out origin, out normal);
 
             lineGeometryContext.BeginLine();
             lineGeometryContext.SetWidth(4);
@@ -898,8 +899,8 @@ namespace Alvatec.InfiniteRunway
 
         private void DrawCircle(LineGeometryContext lineGeometryContext, Vector3D position, double radiusMeter, double segments = 36, double start = 0, double end = 360)
         {
-            double startAngle = start.ToRadians();
-            double endAngle = end.ToRadians();
+            double startAngle = MathHelperD.ToRadians(start);
+            double endAngle = MathHelperD.ToRadians(end);
             bool first = true;
 
             var destinationVector = new Vector3D();
@@ -909,7 +910,7 @@ namespace Alvatec.InfiniteRunway
             // joins the gap.
             for (double angle = startAngle; angle < endAngle; angle += endAngle / segments)
             {
-                Geodesy.Destination(Ellipsoid.Default, position, radiusMeter, angle, ref destinationVector);
+                Geodesy.Destination(Ellipsoid.Default, position, radiusMeter, angle, out destinationVector);
                 // Each destination point is scaled by the mean radius to get a world position, so
                 // the circle sits on a sphere rather than the ellipsoid.
                 destinationVector *= Ellipsoid.EarthMeanRadius.MeanRadius;
