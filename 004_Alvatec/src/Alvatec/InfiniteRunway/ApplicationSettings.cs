@@ -300,6 +300,13 @@ namespace Alvatec.InfiniteRunway
 		[DataMember]
 		public Dictionary<string, MapControl.MapSettingsEx> MapSettings { get; set; } = new Dictionary<string, MapControl.MapSettingsEx>();
 
+		/// <summary>
+		/// Address of the tile server the terrain and the map load their tiles from.
+		/// </summary>
+		[DataMember]
+		[ProtoBuf.ProtoMember(83)]
+		public string TileServer { get; set; }
+
 		[DataMember]
 		[ProtoBuf.ProtoMember(52)]
 		[PropertyName("Settings.General.Connect.Title", "Settings.General.Connect.Subtitle", 50)]
@@ -641,6 +648,7 @@ namespace Alvatec.InfiniteRunway
 			ShowPerformanceMetrics = PerformanceMetricsVerbosity.Off;
 			VoicePitch = VoicePitchSteps.Normal;
 			CloudServer = "http://127.0.0.1:5080/";
+			TileServer = "http://127.0.0.1:5080/tiles/";
 			VerticleSync = true;
 			MaxRefreshRate = 60;
 			Resolution = new Resolution(1280, 720);

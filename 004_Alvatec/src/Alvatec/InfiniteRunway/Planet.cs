@@ -518,6 +518,7 @@ namespace Alvatec.InfiniteRunway
 
             TileCache   = new SqliteTileCache(Path.Combine(FileSystem.ContentRoot, "TileCache"), cacheSize, 4L);
             TileSource  = new HttpTileSource(TileCache);
+            SetTileServerURL(ApplicationSettings.Instance.TileServer);
 
             var availableCores  = Environment.ProcessorCount;
             var cpuCores        = Environment.ProcessorCount;
