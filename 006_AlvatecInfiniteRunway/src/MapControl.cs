@@ -148,6 +148,24 @@ namespace Alvatec.InfiniteRunway
         public BindingList<Guid> FilteredUsers;
 
         /// <summary>
+        /// Where a map was tapped last.
+        /// </summary>
+        public static Coordinate ClickLocation;
+
+        /// <summary>
+        /// An ATC aircraft picked on the map.
+        /// </summary>
+        public class ATCAircraftWaypoint
+        {
+            public NetworkedAircraft Airplane;
+            public Guid ID { get { return Airplane.ID; } }
+            public string Name { get { return Airplane.Name; } }
+            public string UserName { get { return Airplane.UserName; } }
+            public string AircraftName { get { return Airplane.AircraftName; } }
+            public string SituationString { get { return Airplane.SituationString; } }
+        }
+
+        /// <summary>
         /// Label boxes of the procedures drawn this frame, so later labels move clear of them.
         /// </summary>
         private Rectangle[] bounds = new Rectangle[64];
@@ -1101,6 +1119,7 @@ namespace Alvatec.InfiniteRunway
             }
 
             Geodesy.WorldToLatLon(Ellipsoid.Default, ref world, out double latitude, out double longitude, out double altitude);
+            ClickLocation = Coordinate.FromRad(latitude, longitude);
             distanceComparer.SetCenterLocation(latitude, longitude);
             tappedItems.Sort(distanceComparer);
 		}
