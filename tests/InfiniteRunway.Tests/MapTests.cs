@@ -45,6 +45,43 @@ namespace InfiniteRunway.Tests
             AssertNear(123, 456, map.ToMap(world, out opacity));
         }
 
+        // A map tile's items are markers at offsets from the tile centre in 1/Multiplier face
+        // units: tile (1, 0) of level 1 on face 2 spans u 0.5..1, v 0..0.5, so offsets (0, 0) and
+        // (250, 0) at 1000 a unit lie at face (0.75, 0.25) and (1.0, 0.25). Hidden navaids are
+        // not found.
+        [Fact]
+        public void MapTileItemsAreFoundWhereTheirFaceOffsetsPutThem()
+        {
+            var layers = new VectorLayer[(int)VectorLayer.Layers.Total];
+            layers[(int)VectorLayer.Layers.MapItems] = new VectorLayer
+            {
+                Vertices = new[] { 0, 0, 250, 0 },
+                Commands = new[] { VectorLayer.CommandType.Marker, VectorLayer.CommandType.Marker },
+                CommandOffsets = new uint[] { 1, 1 },
+                AttributeKeys = new[] { (byte)Alvatec.Framework.VectorDataAttribute.Id, (byte)Alvatec.Framework.VectorDataAttribute.Name, (byte)Alvatec.Framework.VectorDataAttribute.IconType },
+                AttributeValues = new object[] { 7u, "LSZH", (int)IconType.ToweredAirport, 9u, "ZUE", (int)IconType.VOR },
+                Attributes = new uint[] { 0, 0, 1, 1, 2, 2, 0, 3, 1, 4, 2, 5 },
+                AttributeOffsets = new uint[] { 6, 6 },
+            };
+            var tile = new MapTilesManager.MapTile { Key = new TileKey(2, 1, 1, 0), Data = new VectorTile { Layers = layers, Multiplier = 1000, U = 0.5, V = 0, Face = 2 } };
+            tile.Process();
+            var settings = new MapControl.MapSettings { ShowNavaids = true };
+            tile.FillAttribs(null, null, ref settings);
+            Geodesy.CubefaceToWorld(Ellipsoid.Default, 2, 0.75, 0.25, 0, out Vector3D airport);
+            Geodesy.CubefaceToWorld(Ellipsoid.Default, 2, 1.0, 0.25, 0, out Vector3D vor);
+
+            var found = new List<uint>();
+            tile.SearchItems(airport, 1, found);
+            tile.SearchItems(vor, 1, found);
+            Assert.Equal(new uint[] { 7, 9 }, found);
+
+            settings.ShowNavaids = false;
+            tile.FillAttribs(null, null, ref settings);
+            found.Clear();
+            tile.SearchItems(vor, 1, found);
+            Assert.Empty(found);
+        }
+
         static void AssertNear(double x, double y, Vector2 screen)
         {
             Assert.Equal(x, screen.X, 0.5);
