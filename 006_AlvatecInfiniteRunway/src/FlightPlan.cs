@@ -197,7 +197,7 @@ namespace Alvatec.InfiniteRunway
         {
             // The altitude is set before the recompute so that ComputeWaypointsData sees it. A
             // null wpt throws here, before any recompute happens.
-            wpt.UserAltitude = altitude;
+            wpt.Altitude = altitude;
             ComputeWaypointsData();
         }
 

@@ -31,7 +31,7 @@ namespace Alvatec.InfiniteRunway
 
         private SituationStartLocation _runway;
 
-        private TimePreset _timePreset = TimePreset.Day;
+        private TimePreset _timePreset = TimePreset.Noon;
 
         private ATCSituation atcSituation;
 

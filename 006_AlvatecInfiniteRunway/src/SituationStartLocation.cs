@@ -151,7 +151,7 @@ namespace Alvatec.InfiniteRunway
                     stringBuilder.Append(", ");
                     StringBuilder stringBuilder2 = stringBuilder;
                     RunwayDefinition runwayDefinition = this.RunwayDefinition;
-                    stringBuilder2.Append(Runway.Name(runwayDefinition));
+                    stringBuilder2.Append(runwayDefinition.ToString());
                 }
                 stringBuilder.Append(" (");
                 stringBuilder.Append(this.AirportIdentifier);
@@ -177,8 +177,13 @@ namespace Alvatec.InfiniteRunway
 
         public string ICAO
         {
+            get
+            {
+                return this.airportIdentifier;
+            }
             set
             {
+                this.airportIdentifier = value;
             }
         }
 
