@@ -100,6 +100,7 @@ namespace Alvatec.InfiniteRunway.Core
                 InitializeAircraft();
                 InitializeCameras();
                 InitializeATC();
+                InitializeReplay();
                 InitializeInstruments();
             });
         }
@@ -109,11 +110,13 @@ namespace Alvatec.InfiniteRunway.Core
         partial void InitializeAircraft();
         partial void InitializeCameras();
         partial void InitializeATC();
+        partial void InitializeReplay();
         partial void InitializeInstruments();
         partial void UpdateScenery(float dt);
         partial void UpdateAircraft(float dt);
         partial void UpdateCameras(float dt);
         partial void UpdateATC(float dt);
+        partial void UpdateReplay(float dt);
         partial void DrawScenery();
         partial void DrawInstruments(GameTime gameTime, RenderingContext context);
 
@@ -147,6 +150,7 @@ namespace Alvatec.InfiniteRunway.Core
                 UpdateAircraft(dt);
                 UpdateCameras(dt);
                 UpdateATC(dt);
+                UpdateReplay(dt);
             }
             catch (Exception e)
             {
