@@ -1,11 +1,7 @@
 using System;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.ATC;
-using Alvatec.InfiniteRunway.Core.Render;
-using Alvatec.InfiniteRunway.Renderer.Render;
 using Microsoft.Xna.Framework;
-using Color = Alvatec.Framework.Color;
-using MathHelper = Alvatec.Framework.MathHelper;
 using Vector3 = Microsoft.Xna.Framework.Vector3;
 
 namespace Alvatec.InfiniteRunway
