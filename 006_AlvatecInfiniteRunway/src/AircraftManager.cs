@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Alvatec;
 using Alvatec.Framework;
-using Alvatec.GameMath;
-using Alvatec.Graphics;
 using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
 using Newtonsoft.Json;
@@ -20,6 +19,19 @@ namespace Alvatec.InfiniteRunway {
         private WeightAndBalanceSettings weightAndBalance;
 
         public static AircraftManager Instance { get; private set; }
+
+        /// <summary>
+        /// The aircraft of the package catalogue, one data model each (PackageManager fills it).
+        /// </summary>
+        public static List<AircraftDataModel> AircraftDataModels { get; set; }
+
+        public static AircraftDataModel GetAircraftDataModelByID(Guid id) {
+            return AircraftDataModels?.FirstOrDefault(x => x.ID == id);
+        }
+
+        public static AircraftDataModel GetAircraftByID(Guid id) {
+            return GetAircraftDataModelByID(id);
+        }
 
         public List<AircraftDataModel> Airplanes {
             set {

@@ -33,6 +33,7 @@ namespace Alvatec.InfiniteRunway {
         }
 
         public Guid ID { set; get; }
+        public int Index { get; set; }
         public string Name {
             get {
                 return this.name;
