@@ -1,4 +1,5 @@
 using Alvatec.Framework;
+using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.Cloud;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.InfiniteRunway.Weather;

@@ -1,4 +1,5 @@
 using Alvatec.Framework;
+using Alvatec.InfiniteRunway.ATC;
 using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway.Weather
@@ -53,9 +54,9 @@ namespace Alvatec.InfiniteRunway.Weather
                 }
 
                 // The black outline is independent of the fill: it is skipped for Unavailable,
-                // Default or an Undefined rule, but drawn while Downloading, so a pending report
+                // Unknown or an Unknown rule, but drawn while Downloading, so a pending report
                 // shows an uncoloured outline.
-                if (weatherReport.Status != WeatherReportStatus.Unavailable && weatherReport.Status != WeatherReportStatus.Default && weatherReport.WeatherFlightRule != WeatherFlightRule.Undefined)
+                if (weatherReport.Status != WeatherReportStatus.Unavailable && weatherReport.Status != WeatherReportStatus.Unknown && weatherReport.WeatherFlightRule != WeatherFlightRule.Unknown)
                 {
                     context.DrawString("\uE844", ref iconRectangle, iconFont, Color.Black, VerticalAlignment.Center, HorizontalAlignment.Center);
                 }
