@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Alvatec.InfiniteRunway.ATC;
 using RenleLix.Cloud.Multiplayer.Shared;
 
 namespace Alvatec.InfiniteRunway.Core
