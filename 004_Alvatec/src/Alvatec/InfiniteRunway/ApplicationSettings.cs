@@ -461,7 +461,7 @@ namespace Alvatec.InfiniteRunway
 		}
 
 		[DataMember]
-		[ProtoBuf.ProtoMember(72)]
+		[ProtoBuf.ProtoMember(73)]
 		public string LastContentManifestETag { get; set; }
 
 		[DataMember]
@@ -479,7 +479,7 @@ namespace Alvatec.InfiniteRunway
 				// The locale is resolved lazily from the UI culture, e.g. "de" becomes Locale.de
 				// if that name exists. A name with no matching member, such as "xx", becomes en.
 				// Reading this property therefore also sets the app culture.
-				if (this.currentLocale == Locale.unknown)
+				if (this.currentLocale == Locale.NotSet)
 				{
 					Locale l;
 					if (Enum.TryParse<Locale>(System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName, out l))
@@ -532,9 +532,9 @@ namespace Alvatec.InfiniteRunway
 					// Away from the settings page a value is taken only while the locale is still
 					// unknown. Later assignments there are dropped, and an unknown value becomes
 					// en.
-					if (this.currentLocale == Locale.unknown)
+					if (this.currentLocale == Locale.NotSet)
 					{
-						if(value == Locale.unknown)
+						if(value == Locale.NotSet)
 						{
 							value = Locale.en;
 						}
