@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using RenleLix.Cloud.Multiplayer.Shared;
 
 namespace Alvatec.InfiniteRunway.ATC
@@ -17,6 +18,8 @@ namespace Alvatec.InfiniteRunway.ATC
 
         public NetworkedATCWorld World { get; private set; }
 
+        private readonly ConcurrentDictionary<string, WeatherReport> weatherReports = new ConcurrentDictionary<string, WeatherReport>();
+
         public ATCManager()
         {
             Instance = this;
@@ -24,6 +27,11 @@ namespace Alvatec.InfiniteRunway.ATC
             World = new NetworkedATCWorld();
             World.MessageReceived += (sender, e) => MessageReceived?.Invoke(this, e);
             World.MessageSent += (sender, e) => MessageSent?.Invoke(this, e);
+            World.WeatherUpdateReceived += (sender, e) =>
+            {
+                foreach (var report in e.WeatherReports ?? new WeatherReport[0])
+                    weatherReports[report.ICAO.ToUpperInvariant()] = report;
+            };
         }
 
         /// <summary>
@@ -45,6 +53,23 @@ namespace Alvatec.InfiniteRunway.ATC
             if (World.Entity == null)
                 return;
             World.SendPacketAsync(new UsernameUpdate { Entities = new[] { World.Entity.ID }, Usernames = new[] { visible ? World.Entity.Username : string.Empty } });
+        }
+
+        /// <summary>
+        /// The airport's last weather report the session sent, or null.
+        /// </summary>
+        public WeatherReport GetWeatherReport(string icao)
+        {
+            WeatherReport report;
+            return weatherReports.TryGetValue(icao.ToUpperInvariant(), out report) ? report : null;
+        }
+
+        /// <summary>
+        /// Asks the session for the airports' weather; the reports come with WeatherUpdateReceived.
+        /// </summary>
+        public void DownloadWeatherUpdates(string[] icaos)
+        {
+            World.SendPacketAsync(new WeatherUpdateRequest { ICAO = icaos });
         }
 
         public void Update(float dt)

@@ -83,6 +83,7 @@ namespace RenleLix.Cloud.Multiplayer.Shared
         public event EventHandler<DisconnectedEntitiesListEventArgs> DisconnectedEntitiesListReceived = delegate { };
         public event EventHandler<EntityInfoUpdateListEventArgs> EntityInfoUpdateListReceived = delegate { };
         public event EventHandler<PongReceivedEventArgs> PongReceived = delegate { };
+        public event EventHandler<WeatherUpdateReceivedEventArgs> WeatherUpdateReceived = delegate { };
         public event EventHandler<LiveStatisticsReceivedEventArgs> LiveStatisticsReceived = delegate { };
         public event EventHandler<TextMessageReceivedEventArgs> TextMessageReceived = delegate { };
         public event EventHandler<SystemBroadcastMessageReceivedEventArgs> SystemBroadcastMessageReceived = delegate { };
@@ -537,6 +538,10 @@ namespace RenleLix.Cloud.Multiplayer.Shared
                     {
                         Entities = uel.Entities != null ? uel.Entities : new WorldEntity[] { }
                     });
+                }
+                else if (message is WeatherUpdateResponse wur)
+                {
+                    WeatherUpdateReceived(this, new WeatherUpdateReceivedEventArgs() { WeatherReports = wur.Reports });
                 }
                 else if (message is Pong pong)
                 {
