@@ -7,16 +7,9 @@ using System.IO;
 using System.IO.Compression;
 using System.Net;
 using Alvatec.Framework;
-using Alvatec.Framework.Render;
 using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.Core;
-using Alvatec.InfiniteRunway.Plugin;
-using Alvatec.InfiniteRunway.Renderer;
-using Alvatec.InfiniteRunway.Renderer.Screen;
 using Microsoft.Xna.Framework;
-using Xamarin.Essentials;
-using Color = Alvatec.Framework.Color;
-using MathHelper = Alvatec.Framework.MathHelper;
 using Vector2 = Microsoft.Xna.Framework.Vector2;
 
 namespace Alvatec.InfiniteRunway
