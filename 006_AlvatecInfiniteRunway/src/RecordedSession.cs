@@ -1,8 +1,5 @@
-using Alvatec.Calculations;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
-using Alvatec.InfiniteRunway.Repositories;
-using Alvatec.InfiniteRunway.Services;
 using System;
 using System.Collections.Generic;
 

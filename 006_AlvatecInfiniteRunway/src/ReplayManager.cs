@@ -1,6 +1,5 @@
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
-using Alvatec.InfiniteRunway.LegacyCore;
 using Microsoft.Xna.Framework;
 using System;
 using System.Collections.Generic;
@@ -18,7 +17,7 @@ namespace Alvatec.InfiniteRunway
 		long currentTime;
 
 		float deltaTime;
-		PlayState playState = PlayState.Session;
+		PlayState playState = PlayState.Disabled;
 		RecordedSession currentSession;
 		FlightKeyFrame previousKeyFrame, nextKeyFrame, workingKeyFrame;
         /// <summary>
