@@ -15,8 +15,6 @@ using imaging = Microsoft.Xna.Framework.Content;
 #endif
 
 using Alvatec.Framework;
-using Alvatec.Framework.Time;
-using Alvatec.Framework.Input;
 using Alvatec.InfiniteRunway;
 
 namespace Alvatec.InfiniteRunway
