@@ -38,6 +38,7 @@ namespace Alvatec.InfiniteRunway
             Register("boeing_757_autopilot_display", Boeing757AutopilotDisplay.Create, Boeing757AutopilotDisplay.Destroy, Boeing757AutopilotDisplay.Update, null, width: 96, height: 32);
             Register("boeing_757_blank_annunciator", Boeing757BlankAnnunciator.Create, Boeing757BlankAnnunciator.Destroy, Boeing757BlankAnnunciator.Update, null, width: 64, height: 40);
             Register("boeing_757_clock", Boeing757Clock.Create, Boeing757Clock.Destroy, Boeing757Clock.Update, null, width: 96, height: 40);
+            Register("boeing_757_landing_gear_panel", Boeing757LandingGearPanel.Create, Boeing757LandingGearPanel.Destroy, Boeing757LandingGearPanel.Update, null, width: 280, height: 128);
             Register("boeing_777_autopilot_display", Boeing777AutopilotDisplay.Create, Boeing777AutopilotDisplay.Destroy, Boeing777AutopilotDisplay.Update, null, width: 128, height: 48);
             Register("boeing_button_light", BoeingButtonLight.Create, BoeingButtonLight.Destroy, BoeingButtonLight.Update, null, width: 48, height: 32);
             Register("boeing_com_radio_display", BoeingComRadioDisplay.Create, BoeingComRadioDisplay.Destroy, BoeingComRadioDisplay.Update, BoeingComRadioDisplay.Render, width: 96, height: 32);
@@ -56,6 +57,7 @@ namespace Alvatec.InfiniteRunway
             Register("g3000_touch_control", G3000TouchControl.Create, G3000TouchControl.Destroy, G3000TouchControl.Update, null);
             Register("garmin_796", Garmin796.Create, Garmin796.Destroy, Garmin796.Update, Garmin796.Render, width: 480, height: 272);
             Register("garmin_g1000_nxi", GarminG1000Nxi.Create, GarminG1000Nxi.Destroy, GarminG1000Nxi.Update, GarminG1000Nxi.Render, null, GarminG1000Nxi.EndUpdate);
+            Register("stand_guidance_safedock_t1", SafedockT1.Create, SafedockT1.Destroy, SafedockT1.Update, null, width: 200, height: 200);
             Register("trig_tt21", TrigTT21Transponder.Create, TrigTT21Transponder.Destroy, TrigTT21Transponder.Update, null, width: 128, height: 48);
             Register("trig_ty91", TrigTY91Com.Create, TrigTY91Com.Destroy, TrigTY91Com.Update, null, width: 128, height: 48);
             Register("a320_altimeter_setting", A320AltimeterSetting.Create, A320AltimeterSetting.Destroy, A320AltimeterSetting.Update, null);
