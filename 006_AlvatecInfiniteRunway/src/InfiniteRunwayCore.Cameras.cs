@@ -45,15 +45,17 @@ namespace Alvatec.InfiniteRunway.Core
         /// </summary>
         public void SetCurrentCamera(CameraBase camera)
         {
+            CameraBase outgoing = CurrentCamera;
             CurrentCameraContainer = CameraContainers.First(c => c.Cameras.Contains(camera));
             CurrentCameraContainer.CurrentCamera = camera;
-            CameraChanged?.Invoke(this, EventArgs.Empty);
+            SwitchCamera(outgoing);
         }
 
         public void SetCurrentCameraContainer(Type type)
         {
+            CameraBase outgoing = CurrentCamera;
             CurrentCameraContainer = CameraContainers.First(c => c.GetType() == type);
-            CameraChanged?.Invoke(this, EventArgs.Empty);
+            SwitchCamera(outgoing);
         }
 
         public void NextCamera()
@@ -87,8 +89,22 @@ namespace Alvatec.InfiniteRunway.Core
 
         private void StepContainer(int step)
         {
+            CameraBase outgoing = CurrentCamera;
             int index = (CameraContainers.IndexOf(CurrentCameraContainer) + step + CameraContainers.Count) % CameraContainers.Count;
             CurrentCameraContainer = CameraContainers[index];
+            SwitchCamera(outgoing);
+        }
+
+        /// <summary>
+        /// The camera that was current stops and the one that is current now starts.
+        /// </summary>
+        private void SwitchCamera(CameraBase outgoing)
+        {
+            if (outgoing != CurrentCamera)
+            {
+                outgoing?.Deactivate();
+                CurrentCamera?.Activate();
+            }
             CameraChanged?.Invoke(this, EventArgs.Empty);
         }
     }

@@ -32,6 +32,8 @@ namespace Alvatec.InfiniteRunway.Core
 
         public TimeController TimeController { get; private set; }
 
+        public Simulation Simulation { get; } = new Simulation();
+
         /// <summary>
         /// Scales the simulated time: 1 is real time.
         /// </summary>

@@ -7,8 +7,15 @@ using Xunit;
 
 namespace InfiniteRunway.Tests
 {
+    [Collection("Instruments")]
     public class CameraTests
     {
+        // Cameras tell the running core when they show or hide the aircraft model.
+        public CameraTests()
+        {
+            new InfiniteRunwayCore(null);
+        }
+
         // The aircraft flies level at 1000 m over 47N 8E heading east.
         static MatrixD AircraftFrame()
         {
@@ -82,6 +89,7 @@ namespace InfiniteRunway.Tests
 
             commands.NextCameraCommand.Execute();
             Assert.Equal("Flyby", core.CurrentCamera.ToString());
+            Assert.True(core.CurrentCamera.IsActive);
 
             commands.NextCameraCommand.Execute();
             Assert.Equal("Follow", core.CurrentCamera.ToString());
