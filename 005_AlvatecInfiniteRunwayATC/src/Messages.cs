@@ -133,6 +133,12 @@ namespace Alvatec.InfiniteRunway.ATC
         /// Gets or sets precipitation descriptor type.
         /// </summary>
         public PrecipitationDescriptor Descriptor { get; set; }
+
+        /// <summary>
+        /// The heights of the air the layer covers and of its weather light, read by the
+        /// atmosphere's wind.
+        /// </summary>
+        public float layerFloor, layerCeiling, baseWeatherLightHeight, weatherLightHeight;
     }
 
     /// <summary>

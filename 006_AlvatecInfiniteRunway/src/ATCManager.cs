@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using RenleLix.Cloud.Multiplayer.Shared;
 
 namespace Alvatec.InfiniteRunway.ATC
@@ -17,6 +18,11 @@ namespace Alvatec.InfiniteRunway.ATC
         public event EventHandler<ATCMessageReceivedEventArgs> MessageSent;
 
         public NetworkedATCWorld World { get; private set; }
+
+        /// <summary>
+        /// The airports around the user's aircraft, nearest first; kept by the AirportManager.
+        /// </summary>
+        public IList<AirportDefinition> NearestAirports { get; set; }
 
         private readonly ConcurrentDictionary<string, WeatherReport> weatherReports = new ConcurrentDictionary<string, WeatherReport>();
 

@@ -12,26 +12,24 @@ namespace Alvatec.InfiniteRunway
     public partial class AircraftDataModel
     {
         /// <summary>
-        /// Every value is copied from the package, so a null name, path, description or livery list
-        /// in the manifest throws from the matching setter.
+        /// Every value is copied from the package and its configuration, so a null name, path or
+        /// description in the manifest throws from the matching setter. The caller adds the liveries.
         /// </summary>
         public AircraftDataModel(Package airplanePackage, ConfigurationPackage configuration) {
             this.PackageManifest = airplanePackage;
             this.ConfigurationPackage = configuration;
             // The package is stored first because every later line reads from it.
             this.ID = this.packageManifest.ID;
-            this.Path = this.packageManifest.DirectoryPath;
+            this.Path = this.packageManifest.Path;
             this.Name = this.packageManifest.Name;
-            this.ShortName = this.packageManifest.ShortName;
-            this.Manufacturer = this.packageManifest.Manufacturer;
+            this.ShortName = configuration.ShortName;
+            this.Manufacturer = configuration.Manufacturer;
             // The exact, case-sensitive manufacturer string marks a soft rework; this line needs
             // the Manufacturer assignment above it.
             this.IsSoftRework = this.manufacturer.Equals("Alvatec.FSDeveloper");
             this.Description = this.packageManifest.Description;
-            this.Class = this.packageManifest.PerformanceClass;
-            // Livery entries are built once here and do not follow later changes to the manifest.
-            this.Liveries = this.packageManifest.LiveryTextures.Select(l => new LiveryDefinition(l)).ToArray();
-            this.IsProOnly = this.packageManifest.IsProOnly;
+            this.Class = configuration.Class;
+            this.IsProOnly = configuration.IsProOnly;
         }
 
         /// <summary>

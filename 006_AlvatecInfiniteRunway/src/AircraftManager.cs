@@ -51,7 +51,7 @@ namespace Alvatec.InfiniteRunway {
         public void Load() {
             try {
             } catch (Exception ex) {
-                Logger.Error("Error reading aircraft list", ex);
+                Log.DebugRed("Error reading aircraft list: {0}", ex);
             }
         }
 

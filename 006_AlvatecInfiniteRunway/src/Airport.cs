@@ -99,5 +99,18 @@ namespace Alvatec.InfiniteRunway
             get { return magneticDeviation; }
             set { magneticDeviation = value; }
         }
+
+        /// <summary>
+        /// A start location suits the aircraft when its ramp is at least the aircraft's category,
+        /// or of unknown size unless requireKnownSize; with no aircraft every location suits.
+        /// </summary>
+        public static bool IsStartLocationCompatibleWithAircraft(StartLocation startLocation, AircraftDataModel aircraft, bool requireKnownSize)
+        {
+            if (aircraft == null || aircraft.ConfigurationPackage == null)
+                return true;
+            if (startLocation.Size == RampSize.Unknown)
+                return !requireKnownSize;
+            return (int)startLocation.Size >= (int)aircraft.ConfigurationPackage.Category;
+        }
     }
 }

@@ -1,16 +1,13 @@
 using Alvatec.Framework;
-using Alvatec.RenleLix.Atc;
-using Google.SignIn;
+using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using OpenTK.Graphics.ES20;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Text;
-using Xamarin.Essentials;
 using Rectangle = System.Drawing.Rectangle;
 
 namespace Alvatec.InfiniteRunway
@@ -19,7 +16,7 @@ namespace Alvatec.InfiniteRunway
     /// Owns the airport list and the surface texture tables, and drives the once-per-second wind
     /// and glide-slope refresh for all airports.
     /// </summary>
-    public class AirportManager
+    public partial class AirportManager
     {
         #region Properties
 
@@ -65,6 +62,7 @@ namespace Alvatec.InfiniteRunway
         #endregion
         public static GlidePathInfo CurrentGlidePath
         {
+            get { return _glidePathInfo; }
             set
             {
                 _glidePathInfo = value;
@@ -72,9 +70,10 @@ namespace Alvatec.InfiniteRunway
         }
         private bool disposed;
         static bool resourcesInvalidated = false;
-        private static List<GlidePathInfo> glidePaths;
+        private static List<GlidePathInfo> glidePaths = new List<GlidePathInfo>();
         public List<Airport> Airports
         {
+            get { return airports; }
             set { airports = value; }
         }
 
@@ -98,9 +97,9 @@ namespace Alvatec.InfiniteRunway
             runwayShouldersSurfaceTextureByType = new Dictionary<int, Texture2D>();
             pavementSurfaceTextureByType = new Dictionary<int, Texture2D>();
 
-            airportTextColor = SettingsManager.GetColor(Colors.Airport);
+            airportTextColor = Theme.ControlledAirportColor;
             builder = new StringBuilder(10);
-            textDistanceInterpolator = SettingsManager.GetTableInterpolator(InterpolationTables.RunwayNames);
+            textDistanceInterpolator = new TableInterpolator();
         }
 
         internal void ReloadResources()
@@ -127,17 +126,16 @@ namespace Alvatec.InfiniteRunway
             approachesUpdateTimer.Start();
             #endregion
 
-            _ = SettingsManager.GetTableInterpolator(InterpolationTables.MSL100kRVR3000);
             // The setting is in kilometres: the default 7 gives 7000 metres.
-            airportVisiblityRange = SettingsManager.GetFloatSetting(Settings.Airports, "Airport Visibility Range", 7.0f) * 1000.0f;
+            airportVisiblityRange = 7.0f * 1000.0f;
 
 
 
-            nearestAirportUpdateInterval = SettingsManager.GetFloatSetting(Settings.Performance, "Nearest Airport Update Interval", 1.0f);
+            nearestAirportUpdateInterval = 1.0f;
 
             #region AirportLookup
             airportLookupTime = 0.0f;
-            airportLookupInterval = SettingsManager.GetFloatSetting(Settings.Performance, "Airport Info Lookup Interval", 10.0f);
+            airportLookupInterval = 10.0f;
             #endregion
         }
 
@@ -176,18 +174,18 @@ namespace Alvatec.InfiniteRunway
                 foreach (RunwayDefinition runwayDefinition in definition.Runways)
                 {
                     Texture2D runwayTexture;
-                    if (runwaySurfaceTextureByType.TryGetValue(runwayDefinition.Surface, out Texture2D tex))
+                    if (runwaySurfaceTextureByType.TryGetValue((int)runwayDefinition.Surface, out Texture2D tex))
                         runwayTexture = tex;
                     else
-                        runwayTexture = Resources.DefaultSurfaceTexture;
+                        runwayTexture = Alvatec.Framework.TextureManager.Textures["Asphalt"].texture;
 
                     Texture2D shouldersTexture;
-                    if (runwayShouldersSurfaceTextureByType.TryGetValue(runwayDefinition.Surface, out Texture2D texture))
+                    if (runwayShouldersSurfaceTextureByType.TryGetValue((int)runwayDefinition.Surface, out Texture2D texture))
                         shouldersTexture = texture;
                     else
-                        shouldersTexture = Resources.DefaultShouldersTexture;
+                        shouldersTexture = Alvatec.Framework.TextureManager.Textures["Asphalt"].texture;
 
-                    Runway runway = new Runway(runwayDefinition, runwayTexture, shouldersTexture);
+                    Runway runway = new Runway(runwayDefinition, airport);
                     runways.Add(runway);
 
                     // Each runway keeps a back reference to its owning airport.
@@ -224,6 +222,7 @@ namespace Alvatec.InfiniteRunway
 
         public void Update(float dt)
         {
+            UpdateNearestAirport(dt);
             #region WindUpdate
             // Wind is refreshed at most once per second whatever the frame rate. The timer
             // restarts after the work, so the interval counts from the end of the refresh.
@@ -242,7 +241,7 @@ namespace Alvatec.InfiniteRunway
             // path is set, so the first refresh comes on the first frame after one is set.
             if (currentGlideSlopeUpdateTimer.Elapsed.TotalSeconds >= 1.0 && _glidePathInfo != null)
             {
-                foreach (GlidePathInfo.Runway runway in _glidePathInfo.Runways)
+                foreach (GlidePathInfo runway in new[] { _glidePathInfo })
                 {
                     #region Update glideslope indicator lights
                     if (runway.AirportIdentifier is not null && airports is not null)
@@ -277,9 +276,8 @@ namespace Alvatec.InfiniteRunway
 
             // Opaque pass: tile surfaces only. Lights are drawn later in RenderAlpha, after the
             // overlay parameters are set.
-            AirportTilesManager.Instance?.RenderTiles(dt, context.BoundaryEffect, context.PavementEffect, inside);
+            RenderSceneries(inside);
 
-            RenderingContext.CheckForGLErrors();
         }
 
         public void RenderAlpha(float dt)
@@ -289,11 +287,7 @@ namespace Alvatec.InfiniteRunway
                 return;
 
             #region Update Name Display Info
-            context.SetOverlayRenderingParameters();
-
-            AirportTilesManager.Instance?.RenderLights(dt, context.LightEffect);
-
-            RenderingContext.CheckForGLErrors();
+            RenderSceneryLights(dt);
             #endregion
         }
 
@@ -307,15 +301,15 @@ namespace Alvatec.InfiniteRunway
             // looked up yet.
             if (airportNamesFont == -1)
             {
-                airportNamesFont = Alvatec.Framework.Resources.FindFont("Airports");
-                runwayNamesFont = Alvatec.Framework.Resources.FindFont("Runways");
+                airportNamesFont = context.GetFont("Airports", TextAttributes.DefaultUITextSize);
+                runwayNamesFont = context.GetFont("Runways", TextAttributes.DefaultUITextSize);
             }
 
-            if (Alvatec.RenleLix.Atc.SettingsManager.GetIntegerSetting(Alvatec.RenleLix.Atc.Settings.Performance, "FpsStyle", 0) == 1)
+            if (InfiniteRunwayCore.Instance.ShowDebug)
             {
                 // Shifting right by 10 turns bytes into kilobytes, e.g. 2,097,152 bytes gives 2048
                 // KB.
-                long usesKBytes = Alvatec.Utils.MemoryUtilities.TotalGCHeapSize >> 10;
+                long usesKBytes = GC.GetTotalMemory(false) >> 10;
 
                 Color textColor;
                 Color bgColor;
@@ -336,7 +330,7 @@ namespace Alvatec.InfiniteRunway
 
                 lastUsedKBytes = usesKBytes;
 
-                int fps = Alvatec.RenleLix.Atc.ClientMain.FPS;
+                int fps = (int)framesPerSecond;
                 // The builder is reused each frame. The text reads like "60 204800KB".
                 builder.Remove(0, builder.Length);
                 builder.Append(fps);
@@ -365,19 +359,19 @@ namespace Alvatec.InfiniteRunway
         {
             if (context is not null)
             {
-                Aircraft aircraft = context.InfoAircraft;
+                WeatherState wind = InfiniteRunwayCore.Instance.CurrentSituation.Weather;
                 // The flag is cleared on the first airport processed, so within one update only
                 // that airport's runways see it set.
-                bool invalidateCrosswindTextures = context.GetBoolInfo("Aircraft.WindSpeedDirty");
+                bool invalidateCrosswindTextures = windSpeedDirty;
 
                 if (invalidateCrosswindTextures)
                 {
-                    context.SetBoolInfo("Aircraft.WindSpeedDirty", false);
+                    windSpeedDirty = false;
                 }
 
-                double speed = aircraft.Wind.Speed * Constants.MetersPerSecondToKnots;
+                double speed = wind.WindVelocity;
                 // Wind heading minus the airport's magnetic deviation.
-                double direction = aircraft.Wind.Heading - airport.MagneticDeviation;
+                double direction = wind.WindDirection - airport.MagneticDeviation;
 
                 foreach (Runway runway in airport.Runways)
                 {
@@ -385,8 +379,8 @@ namespace Alvatec.InfiniteRunway
                         runway.MarkCrosswindTextureInvalid(true);
 
                     #region 3D
-                    Vector3D vdiff = runway.Position3D - context.Location;
-                    Vector3D vup = context.Up;
+                    Vector3D vdiff = runway.Position3D - InfiniteRunwayCore.Instance.CurrentCamera.Position;
+                    Vector3D vup = InfiniteRunwayCore.Instance.CurrentCamera.Transform.Up;
                     // 3D rule: wind is kept only when the offset's dot product with up exceeds
                     // 0.7, otherwise it is zeroed.
                     if (vdiff.DotProduct(vup) > 0.7)
@@ -399,7 +393,7 @@ namespace Alvatec.InfiniteRunway
                     #region 2D
                     // 2D rule: runways within 20 km always get the wind, overriding the 3D result
                     // above.
-                    double distance = (runway.Position - context.Location).Length;
+                    double distance = (runway.Position - InfiniteRunwayCore.Instance.CurrentCamera.Position).Length();
                     if (distance < 20000.0)
                     {
                         runway.ReferenceWindSpeed = speed;
@@ -414,7 +408,7 @@ namespace Alvatec.InfiniteRunway
         {
             Vector3D position3D = highEnd ? runway.HighEndPosition3D : runway.LowEndPosition3D;
             Vector3D vdiff = position3D - airplanePos;
-            double airportDistance = vdiff.Length;
+            double airportDistance = vdiff.Length();
 
             // Runway labels farther than 30 km are not drawn.
             if (airportDistance > 30000.0)
@@ -424,7 +418,7 @@ namespace Alvatec.InfiniteRunway
             Vector3D normal = vdiff.Normalized;
 
             // Above 10668 m the multiplier shrinks in proportion, e.g. 21336 m gives 0.5.
-            double altitudeMultiplier = context.Altitude > 10668.0 ? 10668 / context.Altitude : 1.0;
+            double altitudeMultiplier = CameraAltitude > 10668.0 ? 10668 / CameraAltitude : 1.0;
 
             Color color = Settings.Current.NameDisplay.CurrentRunway;
             // The active runway's label is 25% brighter.
@@ -442,13 +436,11 @@ namespace Alvatec.InfiniteRunway
             float glyphSide = (float)context.LogicalScreenScale * 2.4f;
             #endregion
 
-            textRenderer.PrepareStringRendering(runwayNamesFont, context.LogicalScreenScale * TextAttributes.DefaultUITextSize, glyphSide, FontFace.Regular, currentRunway);
-            textRenderer.PrepareStringRendering(str);
 
             #region Scaling Calculation
             // This calculation gives us the text scale that correponds to the aircraft's altidude and not the distance to the runway number in space.
             // Thus, the scaling will work in the same way on the ground and in the air.
-            var dist = Math.Abs(context.Altitude - airportAltitude);
+            var dist = Math.Abs(CameraAltitude - airportAltitude);
 
             double scale;
             // Height above the airport is clamped to 25–10000 m. For example, 500 m gives a factor
@@ -458,9 +450,9 @@ namespace Alvatec.InfiniteRunway
             else scale = dist;
 
             var altitudeFactor = (float)(0.08 * scale / Settings.Current.NameDisplay.DefaultRunwayDistance);
-            var finalScale = altitudeFactor * RunwayManager.RunwayNumberDisplayScale;
+            var finalScale = altitudeFactor * InfiniteRunwayOlympus.RunwayManager.RunwayNumberDisplayScale;
 
-            var position = viewport.Project(new Vector3((float)airportPosition.x, (float)airportPosition.y, (float)airportPosition.z), projection, view, Matrix.Identity);
+            var position = viewport.Project(new Vector3((float)airportPosition.X, (float)airportPosition.Y, (float)airportPosition.Z), projection.ToMatrix(), view.ToMatrix(), Matrix.Identity);
             var testPos = new Vector2(position.X, position.Y);
             #endregion
 
@@ -470,9 +462,9 @@ namespace Alvatec.InfiniteRunway
             {
                 // Change the dot product here from 0.01 to something else.
                 // It determines the maximum angle that the runway numbers will fade from view, relative to the player.
-                if (Framework.Vector3D.Dot(normal, context.Front) > 0.01)
+                if (Framework.Vector3D.Dot(normal, InfiniteRunwayCore.Instance.CurrentCamera.Transform.Forward) > 0.01)
                 {
-                    RectD bounds = textRenderer.StringBounds(str) * 0.75 + new Point4D(5, 5, 5, 5);
+                    RectD bounds = RectD.FromSize(context.MeasureString(runwayNamesFont, str)) * 0.75 + new Point4D(5, 5, 5, 5);
 
                     RectD rectD = new RectD();
                     rectD.left = position.X - (float)bounds.Width * finalScale / 2.0;
@@ -481,7 +473,7 @@ namespace Alvatec.InfiniteRunway
                     rectD.top = position.Y + (float)bounds.Height * finalScale / 2.0;
 
                     // Adjust the visibility value here. Counterintuitively, the higher the value, the better.
-                    if (context.Visibility > 25_000) return;
+                    if (InfiniteRunwayCore.Instance.CurrentSituation.Weather.Visibility > 25_000) return;
 
                     Vector3 vc = new Vector3((float)(testPos.X + rectD.left), (float)(testPos.Y - rectD.bottom), 0.0f);
                     Vector3 vu1 = new Vector3((float)(testPos.X + rectD.right), (float)(testPos.Y - rectD.bottom), 0.0f);
@@ -506,12 +498,12 @@ namespace Alvatec.InfiniteRunway
                     }
 
                     // Labels are dropped above 2x simulation rate, or when alpha is 0.04 or less.
-                    if (context.SimulationRate > 2.0 || Alpha <= 0.04)
+                    if (InfiniteRunwayCore.Instance.TimeMultiplier > 2.0 || Alpha <= 0.04)
                     {
                         return;
                     }
 
-                    textRenderer.PushText(str, color, vc, vu1, vu2);
+                    context.DrawString(str, vc.X, vc.Y, runwayNamesFont, color);
                 }
             }
         }
@@ -522,10 +514,11 @@ namespace Alvatec.InfiniteRunway
         {
             // The change is queued through RenderingContext.Invoke, not applied on the calling
             // thread.
-            set { RenderingContext.Instance.Invoke(() => { AirportTilesManager.Instance.Visible = value; }); }
+            get { return visible; }
+            set { InfiniteRunwayGame.Instance.RunOnMainThread(() => { visible = value; }); }
         }
 
-        public static bool ComputeGlidePaths { set { RenderingContext.Instance.Invoke(() => { RunwayDiagnosticSystemManager.ComputeGlidePaths = value; }); } }
+        public static bool ComputeGlidePaths { get; set; }
         #endregion
 
         #region Methods

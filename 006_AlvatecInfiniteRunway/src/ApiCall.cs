@@ -311,6 +311,14 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
+        /// The zipped airport package at the manifest's address on the cloud server.
+        /// </summary>
+        public static async Task<Stream> DownloadAirportPackage(string url)
+        {
+            return await callClient.GetStreamAsync(ApiServer + url);
+        }
+
+        /// <summary>
         /// The user's profile picture at the avatar template's path, 128 pixels wide; null when
         /// there is none.
         /// </summary>
@@ -556,6 +564,45 @@ namespace Alvatec.InfiniteRunway
 			}
 
 			return false;
+		}
+
+		/// <summary>
+		/// The winds aloft around the position: the points AddWindSamplePoints lays out along the way.
+		/// </summary>
+		public static async Task GetWorldwideWeather(double latitude, double longitude, float altitude, Action<WeatherDataInfo> action)
+		{
+			RoundCoordinate(ref latitude, ref longitude);
+			var requests = new List<AtmosphereDataRequest>();
+			AddWindSamplePoints(latitude, longitude, altitude, requests);
+
+			string response = await ApiCall.SendWebRequest(ApiCall.WorldwideWeatherServer, "Weather/GetWorldwideWeather", JsonConvert.SerializeObject(requests));
+			var ret = JsonConvert.DeserializeObject<WeatherDataInfo>(response);
+			if (ret?.DataPoints != null)
+				action(ret);
+		}
+
+		/// <summary>
+		/// The gzip-compressed METAR file of all airports, handed over as a seekable stream.
+		/// </summary>
+		public static async Task GetMetars(Action<Stream> action)
+		{
+			action(new MemoryStream(await GetMap(WeatherServer, "{}", "Weather/GetMetars")));
+		}
+
+		/// <summary>
+		/// The gzip-compressed JSON of the oceanic tracks.
+		/// </summary>
+		public static async Task GetTracks(Action<Stream> action)
+		{
+			action(new MemoryStream(await GetMap(WeatherServer, "{}", "Weather/GetTracks")));
+		}
+
+		/// <summary>
+		/// The airport's digital ATIS text in the session.
+		/// </summary>
+		public static async Task<string> GetATIS(string icao, string sessionID)
+		{
+			return await SendWebRequest(WeatherServer, "Weather/GetATIS", JsonConvert.SerializeObject(new { icao, sessionID }));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -7,7 +7,6 @@ using System.Runtime.CompilerServices;
 using Alvatec;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Alvatec.InfiniteRunway.Graphics;
 using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.Cloud;
 using LibNoise.Xna;
@@ -20,6 +19,8 @@ using LibNoise.Xna.Generator;
 
 namespace Alvatec.InfiniteRunway
 {
+    using MathHelper = Microsoft.Xna.Framework.MathHelper;
+
     /// <summary>
     /// Atmosphere holds the temperature, dew point, visibility, wind, gust and
     /// turbulence state, eases weather changes over time and provides systems
@@ -92,6 +93,8 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         private WeatherLayer[] weatherLayers = new WeatherLayer[(int)WeatherLightPosition.Count];
 
+        private enum WeatherLightPosition { Surface, Count }
+
         private float airDensity;
         private float relativeAirDensity;
         private float actualPressure;
@@ -145,7 +148,7 @@ namespace Alvatec.InfiniteRunway
             this.weatherLayers[(int)WeatherLightPosition.Surface] = new WeatherLayer()
             {
                 layerFloor = 0.0f,
-                layerCeiling = Game.PositionInKms,
+                layerCeiling = float.MaxValue,
                 baseWeatherLightHeight = 1.0f,
                 weatherLightHeight = 1.0f
             };
@@ -165,7 +168,7 @@ namespace Alvatec.InfiniteRunway
             // The offset is a random value in 0..100. It shifts where the gust term in GetWind
             // samples the noise field, so separate Atmosphere instances do not produce the same
             // gust pattern.
-            this.gustOffset = Game.Random.NextFloat(0.0f, 1.0f) * 100.0f;
+            this.gustOffset = Random.Shared.NextSingle() * 100.0f;
         }
 
         public float Pressure
@@ -457,6 +460,7 @@ namespace Alvatec.InfiniteRunway
 
         public float Visibility
         {
+            get { return visibility; }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set { visibility = value; }
         }
@@ -517,19 +521,19 @@ namespace Alvatec.InfiniteRunway
         {
             // The weather layer is chosen from the position. Its floor and light heights then
             // scale how strongly height lowers the base wind.
-            var lightPosition = computeLightIndexFromPosition(position).ToWeatherLightIndex();
+            var lightPosition = WeatherLightPosition.Surface;
             var baseWeatherLightHeight = weatherLayers[(int)lightPosition].baseWeatherLightHeight;
             var weatherLightHeight = weatherLayers[(int)lightPosition].weatherLightHeight;
             // The factor falls as height rises above the layer floor. With the surface layer's
             // defaults (floor 0, base height 1, height 1) the divisor is 1.25, so y = 0.5 gives 1
             // - 0.4 = 0.6.
             float cfOfFlops = 1.0f - ((position.Y - weatherLayers[(int)lightPosition].layerFloor) * (1.0f / (baseWeatherLightHeight + weatherLightHeight * 0.25f)));
-            var clampedCfOfFlops = Calculator.Clamp(cfOfFlops);
+            var clampedCfOfFlops = MathHelper.Clamp(cfOfFlops, 0.0f, 1.0f);
 
             // Speed is 4 + 2 × the clamped factor (5.2 for a factor of 0.6). Gust is 3 × a noise
             // sample that moves with TotalTime. Turbulence is fixed at 0.3. This overload does not
             // read the eased windSpeed, gustSpeed or turbulenceFactor fields.
-            GetWind(ref position, ref outVector, 4.0f + clampedCfOfFlops * 2.0f, 3.0f * (float)turbulencePerlin.GetValue((double)position.X / 30.0 + gustOffset, Game.TotalTime, (double)position.Z / 30.0), 0.3f);
+            GetWind(ref position, ref outVector, 4.0f + clampedCfOfFlops * 2.0f, 3.0f * (float)turbulencePerlin.GetValue((double)position.X / 30.0 + gustOffset, InfiniteRunwayGame.Instance.TotalGameTime, (double)position.Z / 30.0), 0.3f);
         }
 
 
@@ -540,9 +544,9 @@ namespace Alvatec.InfiniteRunway
             // 5.144 before noise. The gust adds on X and subtracts on Z. Noise is sampled on a
             // 30-unit grid in x and z. The +128 and +256 offsets make the three axes read
             // different parts of the same noise field.
-            outVector.X = (windSpeed + gustSpeed) * 0.5144f + (float)turbulencePerlin.GetValue((double)position.X * (1.0 / 30.0), Game.TotalTime, (double)position.Z * (1.0 / 30.0)) * turbulenceFactor;
-            outVector.Y = (windSpeed + gustSpeed) * 0.5144f * (float)turbulencePerlin.GetValue((double)position.X * (1.0 / 30.0) + 128.0, Game.TotalTime, (double)position.Z * (1.0 / 30.0)) * 0.3f;
-            outVector.Z = (windSpeed - gustSpeed) * 0.5144f + (float)turbulencePerlin.GetValue((double)position.X * (1.0 / 30.0) + 256.0, Game.TotalTime, (double)position.Z * (1.0 / 30.0)) * turbulenceFactor;
+            outVector.X = (windSpeed + gustSpeed) * 0.5144f + (float)turbulencePerlin.GetValue((double)position.X * (1.0 / 30.0), InfiniteRunwayGame.Instance.TotalGameTime, (double)position.Z * (1.0 / 30.0)) * turbulenceFactor;
+            outVector.Y = (windSpeed + gustSpeed) * 0.5144f * (float)turbulencePerlin.GetValue((double)position.X * (1.0 / 30.0) + 128.0, InfiniteRunwayGame.Instance.TotalGameTime, (double)position.Z * (1.0 / 30.0)) * 0.3f;
+            outVector.Z = (windSpeed - gustSpeed) * 0.5144f + (float)turbulencePerlin.GetValue((double)position.X * (1.0 / 30.0) + 256.0, InfiniteRunwayGame.Instance.TotalGameTime, (double)position.Z * (1.0 / 30.0)) * turbulenceFactor;
             // The rotation uses windMatrix as UpdateWind last built it. A direction change only
             // shows here after the next Update.
             Vector3.Transform(ref outVector, ref windMatrix, out outVector);
@@ -557,66 +561,66 @@ namespace Alvatec.InfiniteRunway
             if (timeSurfaceTemperature < 1.0f) 
             {
                 timeSurfaceTemperature += dt * .1f;
-                surfaceTemperature = Calculator.Lerp(startSurfaceTemperature, targetSurfaceTemperature, timeSurfaceTemperature);
+                surfaceTemperature = MathHelper.Lerp(startSurfaceTemperature, targetSurfaceTemperature, timeSurfaceTemperature);
             }
 
             if (timeDewpoint < 1.0f)
             {
                 timeDewpoint += dt * .1f;
-                DewPoint = Calculator.Lerp(startDewpoint, targetDewpoint, timeDewpoint);
+                DewPoint = MathHelper.Lerp(startDewpoint, targetDewpoint, timeDewpoint);
             }
 
             if (timeCurrentTemperature < 1.0f)
             {
                 timeCurrentTemperature += dt * .1f;
-                currentTemperature = Calculator.Lerp(startCurrentTemperature, targetCurrentTemperature, timeCurrentTemperature);
+                currentTemperature = MathHelper.Lerp(startCurrentTemperature, targetCurrentTemperature, timeCurrentTemperature);
             }
 
             if (timeVisibility < 1.0f)
             {
                 timeVisibility += dt * .1f;
-                Visibility = Calculator.Lerp(startVisibility, targetVisibility, timeVisibility);
+                Visibility = MathHelper.Lerp(startVisibility, targetVisibility, timeVisibility);
             }
 
             if (timeTurbulence < 1.0f)
             {
                 timeTurbulence += dt * .1f;
-                turbulenceFactor = Calculator.Lerp(startTurbulence, targetTurbulence, timeTurbulence);
+                turbulenceFactor = MathHelper.Lerp(startTurbulence, targetTurbulence, timeTurbulence);
             }
 
             if (timeWindVelocity < 1.0f)
             {
                 timeWindVelocity += dt * .1f;
-                WindSpeed = Calculator.Lerp(startWindVelocity, targetWindVelocity, timeWindVelocity);
+                WindSpeed = MathHelper.Lerp(startWindVelocity, targetWindVelocity, timeWindVelocity);
             }
 
             if (timeGustVelocity < 1.0f)
             {
                 timeGustVelocity += dt * .1f;
-                GustSpeed = Calculator.Lerp(startGustVelocity, targetGustVelocity, timeGustVelocity);
+                GustSpeed = MathHelper.Lerp(startGustVelocity, targetGustVelocity, timeGustVelocity);
             }
 
             if (timeWindDirection < 1.0f)
             {
                 timeWindDirection += dt * .1f;
-                WindDirection = Calculator.Lerp(startWindDirection, targetWindDirection, timeWindDirection);
+                WindDirection = MathHelper.Lerp(startWindDirection, targetWindDirection, timeWindDirection);
             }
 
             if (timeGroundElevationAtDewpointSampling < 1.0f)
             {
                 timeGroundElevationAtDewpointSampling += dt * .1f;
-                GroundElevationAtDewpointSampling = Calculator.Lerp(startGroundElevationAtDewpointSampling, targetGroundElevationAtDewpointSampling, timeGroundElevationAtDewpointSampling);
+                GroundElevationAtDewpointSampling = MathHelper.Lerp(startGroundElevationAtDewpointSampling, targetGroundElevationAtDewpointSampling, timeGroundElevationAtDewpointSampling);
             }
 
             if (timeHumidityLayerAltitude < 1.0f)
             {
                 timeHumidityLayerAltitude += dt * .1f;
-                HumidityLayerThicknessMSL = Calculator.Lerp(startHumidityLayerAltitude, targetHumidityLayerAltitude, timeHumidityLayerAltitude);
+                HumidityLayerThicknessMSL = MathHelper.Lerp(startHumidityLayerAltitude, targetHumidityLayerAltitude, timeHumidityLayerAltitude);
             }
 
             // windMatrix turns by the negative of the direction about the Y axis. GetWind applies
             // this matrix to every sample.
-            var convertedWindDirection = windDirection.DegreesToRadians();            
+            var convertedWindDirection = MathHelper.ToRadians(windDirection);            
             Matrix.CreateRotationY(-convertedWindDirection, out windMatrix);
             
             // from kts to m/s          

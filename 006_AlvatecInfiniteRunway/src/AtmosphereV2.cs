@@ -68,8 +68,8 @@ namespace Alvatec.InfiniteRunway
         private const double c4Pi = 4.0 * Math.PI;
         private const double c2PI = 2.0 * Math.PI;
 
-        private LutFormat cScatteringFormat = LutFormat.LUT_FLOAT3;
-        private LutFormat cTransmittanceFormat = LutFormat.LUT_FLOAT3;
+        private LutFormat cScatteringFormat = LutFormat.Float;
+        private LutFormat cTransmittanceFormat = LutFormat.Float;
 
         private const double cMeshPlanetRadius = 6371000.0;
 
@@ -144,6 +144,16 @@ namespace Alvatec.InfiniteRunway
         {}
 
         AtmosphereConfiguration configuration;
+
+        public AtmosphereConfiguration Configuration => configuration;
+
+        /// <summary>
+        /// A display colour in the linear space the lights are lit in.
+        /// </summary>
+        public static Color HdrColor(Color sdr)
+        {
+            return new Color(new Vector3(MathF.Pow(sdr.R / 255f, 2.2f), MathF.Pow(sdr.G / 255f, 2.2f), MathF.Pow(sdr.B / 255f, 2.2f)));
+        }
 
         Texture2D sunShape;
 
@@ -417,9 +427,20 @@ namespace Alvatec.InfiniteRunway
         {}
 
         public bool DrawTerrain { [MethodImpl(MethodImplOptions.NoInlining)] get; } = false;
+
+        public CommonEffect TerrainEffect { get; }
+
+        public bool ApplyOnTerrain() => DrawTerrain;
         #endregion
 
         #region Methods
+
+        // A point along a view ray where the scattering is evaluated.
+        private struct Sample
+        {
+            public Vector3D Position;
+            public Vector3D Direction;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void GetResolution(string filename, out uint resx, out uint resy, out uint resz, out uint bpp, out uint format)

@@ -11,6 +11,8 @@ using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
 using Vector2 = Microsoft.Xna.Framework.Vector2;
+using ProcedureId = System.UInt32;
+using ProcedureDefinition = Alvatec.Framework.AviationData.Procedure;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -35,7 +37,7 @@ namespace Alvatec.InfiniteRunway
 
         private DatabaseFilesystem AviationDataFilesystem;
 
-        public class AviationDataProvider
+        public partial class AviationDataProvider
         {
             private DatabaseFilesystem dataSource;
             private LifoCache<uint, IWaypoint> cache;
@@ -100,7 +102,7 @@ namespace Alvatec.InfiniteRunway
 
                 for (int i = 0; i < count; ++i) {
                     var id = dataSource.Read<uint>(ref startId, namesArray, (ulong) 0);
-                    if (!cache.TryGetValue(id, out waypoint)) {
+                    if (!cache.Get(id, out waypoint)) {
                         // Ids whose top four bits equal 0xA are loaded as airports; every other id
                         // is loaded as an airspace.
                         var method = (System.Reflection.MethodInfo) typeMethodArray[(Type) ((id >> 28) == 0xA ? typeof(AirportDefinition) : typeof(Airspace))];
@@ -110,7 +112,7 @@ namespace Alvatec.InfiniteRunway
                         waypoint = (IWaypoint) method.Invoke(null, new object[] { dataSource, id });
                         // Each loaded waypoint is kept in the cache so repeated searches skip the
                         // reflective load.
-                        cache.Add(id, waypoint);
+                        cache.AddToCache(id, waypoint);
                     }
 
                     // The query is lowercased, so the match only ignores case if SearchName is
@@ -140,23 +142,23 @@ namespace Alvatec.InfiniteRunway
                 // provider must not overlap.
                 for (int i = 0; i < reusableResultsList.Count; ++i) {
                     var id = (uint) reusableResultsList[i];
-                    if (!cache.TryGetValue(id, out waypoint)) {
+                    if (!cache.Get(id, out waypoint)) {
                         // Same id rule as the name search: top four bits 0xA select an airport,
                         // anything else an airspace.
                         var method = (System.Reflection.MethodInfo) typeMethodArray[(Type) ((id >> 28) == 0xA ? typeof(AirportDefinition) : typeof(Airspace))];
                         waypoint = (IWaypoint) method.Invoke(null, new object[] { dataSource, id });
-                        cache.Add(id, waypoint);
+                        cache.AddToCache(id, waypoint);
                     }
                     results.Add(waypoint);
                 }
             }
         }
-        public class AirspaceDefinitionProvider
+        public partial class AirspaceDefinitionProvider
         {
             private DatabaseFilesystem dataSource;
             private LifoCache<int, Airspace> cache;
             private string airspaceArray;
-            private HilbertRTree rTree;
+            private RTree<uint>.SerializableRTree rTree;
             public uint AirspaceCount { get; private set; }
 
             public AirspaceDefinitionProvider(DatabaseFilesystem dataSource)
@@ -183,7 +185,7 @@ namespace Alvatec.InfiniteRunway
                 var nodeCount = dataSource.ReadGlobal<int>(ref startId);
                 var dataCount = dataSource.ReadGlobal<int>(ref startId);
 
-                this.rTree = new HilbertRTree()
+                this.rTree = new RTree<uint>.SerializableRTree()
                 {
                     RootNode = (uint) rootNode,
                     NodeCount = (uint) nodeCount,
@@ -205,7 +207,7 @@ namespace Alvatec.InfiniteRunway
                 }
             }
         }
-        public class AirportDefinitionProvider
+        public partial class AirportDefinitionProvider
         {
             private DatabaseFilesystem dataSource;
             private LifoCache<int, AirportDefinition> cache;
@@ -281,8 +283,8 @@ namespace Alvatec.InfiniteRunway
             ActiveAirportFacilities = new ConcurrentDictionary<int, byte>();
             ActiveAirspaces = new List<Airspace>();
 
-            VectorAviationTileFetcher = new VectorTileFetcher("https://tiles.example/aviation", 13);
-            VectorAdminTileFetcher = new VectorTileFetcher("https://tiles.example/admin", 13);
+            VectorAviationTileFetcher = OpenVectorTiles("https://tiles.example/aviation", 13);
+            VectorAdminTileFetcher = OpenVectorTiles("https://tiles.example/admin", 13);
 
             rangeByFrequency = new Dictionary<ATCEntityType, float>();
 
@@ -290,26 +292,26 @@ namespace Alvatec.InfiniteRunway
             // file copies.
             new Runnable(false,
                 async () => {
-                    var cacheDir = Path.Combine(FileSystem.AppDataDirectory, "Caches");
+                    var cacheDir = Path.Combine(FileSystem.AppDataRoot, "Caches");
 
                     aviationDBFilename = Path.Combine(cacheDir, aviationDB);
                     aviationDBURLFilename = Path.Combine(cacheDir, aviationDBURL);
 
                     // Leftover files from earlier layouts are removed before the current database
                     // is opened.
-                    if (File.Exists(Path.Combine(FileSystem.AppDataDirectory, oldDBPath)))
-                        File.Delete(Path.Combine(FileSystem.AppDataDirectory, oldDBPath));
+                    if (File.Exists(Path.Combine(FileSystem.AppDataRoot, oldDBPath)))
+                        File.Delete(Path.Combine(FileSystem.AppDataRoot, oldDBPath));
 
-                    if (File.Exists(Main.Instance.BackupApplicationData.AviationDataFilename))
-                        File.Delete(Main.Instance.BackupApplicationData.AviationDataFilename);
+                    if (File.Exists(Path.Combine(FileSystem.AppDataRoot, aviationDB)))
+                        File.Delete(Path.Combine(FileSystem.AppDataRoot, aviationDB));
 
-                    if (File.Exists(Main.Instance.BackupApplicationData.AviationDataURLFilename))
-                        File.Delete(Main.Instance.BackupApplicationData.AviationDataURLFilename);
+                    if (File.Exists(Path.Combine(FileSystem.AppDataRoot, aviationDBURL)))
+                        File.Delete(Path.Combine(FileSystem.AppDataRoot, aviationDBURL));
 
                     // The bundled database is copied into the cache directory only once; an
                     // existing copy is kept, including a newer downloaded one.
                     if (!File.Exists(aviationDBFilename)) {
-                        using var bundleStream = File.OpenRead(Path.Combine(Foundation.NSBundle.MainBundle.BundlePath, aviationDB));
+                        using var bundleStream = File.OpenRead(Path.Combine(AppContext.BaseDirectory, InfiniteRunwayGame.Instance.Content.RootDirectory, aviationDB));
 
                         using var stream = new FileStream(aviationDBFilename, FileMode.Create);
                         await bundleStream.CopyToAsync(stream);
@@ -317,7 +319,7 @@ namespace Alvatec.InfiniteRunway
 
                     if (!File.Exists(aviationDBURLFilename))
                     {
-                        using var bundleStream = File.OpenRead(Path.Combine(Foundation.NSBundle.MainBundle.BundlePath, aviationDBURL));
+                        using var bundleStream = File.OpenRead(Path.Combine(AppContext.BaseDirectory, InfiniteRunwayGame.Instance.Content.RootDirectory, aviationDBURL));
 
                         using var stream = new FileStream(aviationDBURLFilename, FileMode.Create);
                         await bundleStream.CopyToAsync(stream);
@@ -346,24 +348,24 @@ namespace Alvatec.InfiniteRunway
 
         private void FillSituation(ref LocationSearchItems searchItems, SituationStartLocation situation)
         {
-            searchItems.airport = situation.AirportIcao;
-            searchItems.runway = situation.Runway;
-            searchItems.departure = situation.Departure;
-            searchItems.latitude = (float) situation.Latitude;
-            searchItems.longitude = (float) situation.Longitude;
-            searchItems.facility = situation.FacilityIcao;
-            searchItems.moving = situation.Moving;
+            searchItems.airport = situation.AirportIdentifier;
+            searchItems.runway = situation.RunwayDefinition?.ToString();
+            searchItems.departure = !situation.IsFinalApproach;
+            searchItems.latitude = (float) situation.Location.Latitude;
+            searchItems.longitude = (float) situation.Location.Longitude;
+            searchItems.facility = situation.ICAO;
+            searchItems.moving = situation.IsFinalApproach;
         }
 
         internal void DownloadAirportData()
         {
             try
             {
-                AirportDefinitions.Load((uint) Main.Instance.Renderer.ClockTimeInMillis);
+                AirportDefinitions.Load((uint) Environment.TickCount);
             }
             catch (Exception e)
             {
-                Main.Instance.LogException(e, "Failed to load aviation data.");
+                Analytics.TrackError(e);
             }
         }
 

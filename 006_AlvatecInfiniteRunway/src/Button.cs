@@ -62,6 +62,7 @@ namespace Alvatec.InfiniteRunway
 
         public bool ShowLoadingSpinner
         {
+            get { return showLoadingSpinner; }
             set { showLoadingSpinner = value; }
         }
 
@@ -481,10 +482,13 @@ namespace Alvatec.InfiniteRunway
             if (showBackground) {
                 // Background is skipped while the default image is used.
                 if (!isUsingDefaultImage) {
-                    context.DrawRectangle (localBounds, background, Color.Transparent, 0, Theme.CornerRadius);
+                    context.DrawRectangle (localBounds, background, Color.Transparent, 0, RoundedCorners ? RoundedCornerRadius : Theme.CornerRadius);
                 }
             }
         }
+
+        public bool RoundedCorners { get; set; }
+        public int RoundedCornerRadius { get; set; }
 
         public event EventHandler ValueChanged;
 

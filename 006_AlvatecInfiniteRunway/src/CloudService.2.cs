@@ -51,6 +51,15 @@ namespace Alvatec.InfiniteRunway
         /// Sets the array of GameItems available in the store.
         /// </summary>
         public GameItem[] GameItems { set => products = value; }
+
+        /// <summary>
+        /// The store's item for the product; null when the store has not offered it.
+        /// </summary>
+        public GameItem GetGameItemByProductID(Guid productID)
+        {
+            return products?.FirstOrDefault(p => p.ProductID == productID);
+        }
+
         public event EventHandler<GameItemPurchaseEventArgs>	GameItemPurchaseStarted;
 		public event EventHandler<GameItemPurchaseEventArgs>	GameItemPurchaseCompleted;
         public event EventHandler<GameItemPurchaseEventArgs>	GameItemPurchaseFailed;

@@ -3,6 +3,8 @@ namespace Alvatec.InfiniteRunway
     using Alvatec.Framework;
     using Alvatec.InfiniteRunway.UI;
     using System.Collections.Generic;
+    using System.Linq;
+    using Microsoft.Xna.Framework;
 
     /// <summary>
     /// Scrolling list of fixed-height rows with optional separator lines.
@@ -40,6 +42,15 @@ namespace Alvatec.InfiniteRunway
         
         public ControlsListBox()
         {
+            ItemHeight = 40;
+            controls = new List<UIControl>();
+            grid = new Grid();
+            AddChild(grid);
+        }
+
+        public int Count
+        {
+            get { return controls.Count; }
         }
         /// <summary>
         /// Scrolls so that the given row is visible.
@@ -50,7 +61,9 @@ namespace Alvatec.InfiniteRunway
         }
         public override void Render(RenderingContext context)
         {
-
+            if (IsVisible && Background.A > 0)
+                context.DrawRectangle(Bounds, Background);
+            base.Render(context);
         }
 
         public override void Update(float p)
@@ -60,20 +73,30 @@ namespace Alvatec.InfiniteRunway
 
         private void RefreshBounds()
         {
-
+            grid.Bounds = new Rectangle(Bounds.X, Bounds.Y, Bounds.Width, totalItemsHeight);
+            grid.UpdateLayout();
         }
 
         public void AddControl(UIControl control)
         {
-
+            controls.Add(control);
+            RefreshItems();
         }
         internal void RemoveControl(UIControl control)
         {
-
+            controls.Remove(control);
+            RefreshItems();
         }
         private void RefreshItems()
         {
-
+            foreach (var control in grid.Children.ToList())
+                grid.RemoveChild(control);
+            grid.RowSizes = controls.Select(c => (double)ItemHeight).ToArray();
+            for (int i = 0; i < controls.Count; i++)
+                grid.AddChild(0, i, controls[i]);
+            totalItemsHeight = ItemHeight * controls.Count;
+            TotalHeight = totalItemsHeight;
+            RefreshBounds();
         }
 
         /// <summary>
@@ -82,11 +105,16 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         protected override void OnBoundsChanged()
         {
-
+            base.OnBoundsChanged();
+            // The first bounds come from the base constructor, before the grid exists.
+            if (grid != null)
+                RefreshBounds();
         }
 
         internal void Clear()
         {
+            controls.Clear();
+            RefreshItems();
 
         }
     }

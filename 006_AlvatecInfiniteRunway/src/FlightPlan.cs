@@ -55,7 +55,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         /// <value>The waypoints.</value>
         [DataMember]
-        public List<Waypoint> Waypoints { set { waypoints = value; } }
+        public List<Waypoint> Waypoints { get { return waypoints; } set { waypoints = value; } }
         /// <summary>
         /// These setters keep the caller's list instance rather than a copy, so later changes to
         /// that list show up here.
@@ -140,7 +140,7 @@ namespace Alvatec.InfiniteRunway
         /// value untouched.
         /// </summary>
         CrossTrackError xTrackError;
-        public CrossTrackError XTrackError { set { xTrackError = value; } }
+        public CrossTrackError XTrackError { get { return xTrackError; } set { xTrackError = value; } }
 
         float flightPlanUpdateTime;
         public float FlightPlanUpdateTime { set { flightPlanUpdateTime = value; } }
@@ -150,7 +150,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public float Track { set { track = value; } }
         float track;
-        public float Bearing { set { bearing = value; } }
+        public float Bearing { get { return bearing; } set { bearing = value; } }
 
         float bearing;
 
@@ -184,6 +184,22 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         /// <param name="builder">Provide a StringBuilder to avoid useless memory allocations</param>
         /// <param name="time">The time, in seconds, to represent.</param>
+        /// <summary>
+        /// Reads a point in the flight plan form of degrees and minutes, e.g. "4620N07805W" or
+        /// "46N078W".
+        /// </summary>
+        public static bool ParseWaypointCoordinates(string point, out Coordinate coordinate)
+        {
+            coordinate = new Coordinate();
+            var match = System.Text.RegularExpressions.Regex.Match(point ?? "", @"^(\d{2})(\d{2})?([NS])(\d{3})(\d{2})?([EW])$");
+            if (!match.Success)
+                return false;
+            double latitude = int.Parse(match.Groups[1].Value) + (match.Groups[2].Success ? int.Parse(match.Groups[2].Value) / 60.0 : 0);
+            double longitude = int.Parse(match.Groups[4].Value) + (match.Groups[5].Success ? int.Parse(match.Groups[5].Value) / 60.0 : 0);
+            coordinate = new Coordinate(match.Groups[6].Value == "E" ? longitude : -longitude, match.Groups[3].Value == "N" ? latitude : -latitude);
+            return true;
+        }
+
         public static void AppendTime(StringBuilder builder, float time)
         {
         }

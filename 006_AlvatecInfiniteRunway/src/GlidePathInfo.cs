@@ -1,11 +1,14 @@
 using System;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.ATC;
+using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
 using Vector3 = Microsoft.Xna.Framework.Vector3;
 
 namespace Alvatec.InfiniteRunway
 {
+	using MathHelper = Alvatec.InfiniteRunway.ATC.MathHelper;
+
 	public class GlidePathInfo
 	{
 		private Runway runway;
@@ -37,37 +40,44 @@ namespace Alvatec.InfiniteRunway
 		private MatrixD invertTangentFrameLandingPosition;
 
 		public Runway Runway
-		{ set { runway = value; } }
+		{ get { return runway; } set { runway = value; } }
 
 		public RunwayEnd RunwayEnd
 		{ set { runwayEnd = value; } }
 
 		public float DistanceToGlidePath
-		{ set { distanceToGlidePath = value; } }
+		{ get { return distanceToGlidePath; } set { distanceToGlidePath = value; } }
 
 		public float AirplaneTrackToRunwayHeadingDiff
 		{ set { airplaneTrackToRunwayHeadingDiff = value; } }
 
 		public bool InRange
-		{ set { inRange = value; } }
+		{ get { return inRange; } set { inRange = value; } }
 
 		public float Distance
-		{ set { distance = value; } }
+		{ get { return distance; } set { distance = value; } }
 
 		internal Coordinate LandingLocation
-		{ set { landingLocation = value; } }
+		{ get { return landingLocation; } set { landingLocation = value; } }
 
 		internal double LandingAltitude
 		{ set { landingAltitude = value; } }
 
 		internal float GlideSlopeAngle
-		{ set { glideSlopeAngle = value; } }
+		{ get { return glideSlopeAngle; } set { glideSlopeAngle = value; } }
 
 		internal string Identifier
-		{ set { identifier = value; } }
+		{ get { return identifier; } set { identifier = value; } }
+
+		/// <summary>
+		/// The ICAO code of the runway's airport.
+		/// </summary>
+		public string Icao => runway?.Airport?.Definition?.ICAO;
+		public string AirportIdentifier => Icao;
+		public float MeanGlideSlope => glideSlopeAngle;
 
 		internal float Bearing
-		{ set { bearing = value; } }
+		{ get { return bearing; } set { bearing = value; } }
 		
 		internal void ComputeAngles(bool force = false)
 		{
@@ -80,16 +90,16 @@ namespace Alvatec.InfiniteRunway
 
 			if (!force)
 			{
-				var ownShip = Main.Instance.Renderer.OwnShip;
+				var ownShip = UserAircraft.Instance.State;
 
-				var loc = ownShip.Location;
+				var loc = ownShip.Transformation.Translation;
 
-				var dif = tangentFrame.Position - loc;
+				var dif = tangentFrame.Translation - loc;
 
 				var lright = Vector3D.Dot(dif, tangentFrame.Right);
 				var lfw = Vector3D.Dot(dif, tangentFrame.Forward);				
 
-				float altitudeDiff = (float)(runway.Primary.LocationX.Altitude - ownShip.Location.Altitude);
+				float altitudeDiff = (float)(runway.Definition.LowEnd.Location.Altitude - ownShip.Location.Altitude);
 				// The vertical angle is the arctangent of height difference over forward distance;
 				// a zero forward distance gives an infinite ratio.
 				double tan = Math.Atan(altitudeDiff / lfw);
@@ -102,7 +112,7 @@ namespace Alvatec.InfiniteRunway
 
 				// The straight-line distance is divided by 1760 and scaled by 0.75; for example
 				// 3520 units gives 1.5.
-				Distance = (float) (((ownShip.Location - this.landingLocation).Length() / 1760) * 0.75);
+				Distance = (float) ((Coordinate.Distance(ownShip.Location, this.landingLocation) / 1760) * 0.75);
 
 				var distancetolandingMiles = (float) (distance);
 				horizontalAngle = MathHelper.wrapAngle((float) MathHelper.RadiansToDegrees(result));
@@ -124,7 +134,7 @@ namespace Alvatec.InfiniteRunway
 			// With force set, the angle step is skipped and both offsets stay zero, so the
 			// cylinder is placed at the landing altitude on the centreline.
 			if (force || inRange) {
-				var altSetting = Main.Instance.Renderer.OwnShip.PropertySet(EntityPropertyKind.AltitudeSetting, 29.92d);
+				var altSetting = StandardAltimeterSetting;
 
 				Vector3D offset;
 				// Feet are converted to meters with 0.3048; for example 1000 ft becomes 304.8 m.
@@ -152,27 +162,44 @@ namespace Alvatec.InfiniteRunway
 				result.Translation = offset;
 				result *= invertTangentFrameLandingPosition;
 
-				var altitude = Utilities.ComputeAltitude(result, (float)altSetting);
+				var altitude = ComputeAltitude(result, (float)altSetting);
 				var glideSlopeIntercept = Vector3D.Transform(new Vector3D(height, hozo, altitude), tangentFrameLandingPosition);
 
-				var max = glideSlopeIntercept.Altitude;
-				var origin = glideSlopeIntercept.Altitude - ((float)(Main.Instance.Renderer.OwnShip.Location.Altitude - runway.Primary.LocationX.Altitude)) / 2.0f;
+				var max = AltitudeOf(glideSlopeIntercept);
+				var origin = AltitudeOf(glideSlopeIntercept) - ((float)(UserAircraft.Instance.State.Location.Altitude - runway.Definition.LowEnd.Location.Altitude)) / 2.0f;
 
 				// When the aircraft is above the glide-slope intercept, the cylinder reaches up to
 				// the aircraft instead.
-				if (glideSlopeIntercept.Altitude < Main.Instance.Renderer.OwnShip.Location.Altitude)
+				if (AltitudeOf(glideSlopeIntercept) < UserAircraft.Instance.State.Location.Altitude)
 				{
-					max = Main.Instance.Renderer.OwnShip.Location.Altitude;
-                    origin = Main.Instance.Renderer.OwnShip.Location.Altitude - ((float)(Main.Instance.Renderer.OwnShip.Location.Altitude - runway.Primary.LocationX.Altitude)) / 2.0f;
+					max = UserAircraft.Instance.State.Location.Altitude;
+                    origin = UserAircraft.Instance.State.Location.Altitude - ((float)(UserAircraft.Instance.State.Location.Altitude - runway.Definition.LowEnd.Location.Altitude)) / 2.0f;
                 }
 
 				// The cylinder height is the top altitude minus the aircraft altitude, so it is
 				// zero when the aircraft sets the top.
-				var obj = Main.Instance.Renderer.Drawing.Cylinder(5E-3f, max - Main.Instance.Renderer.OwnShip.Location.Altitude, gold, origin);
+				var obj = GuidanceDrawing.Cylinder(5E-3f, max - UserAircraft.Instance.State.Location.Altitude, gold, origin);
 				
-				MatrixD.Transform(ref result, ref tangentFrameLandingPosition, out var frame);
+				MatrixD.Multiply(ref result, ref tangentFrameLandingPosition, out var frame);
 				obj.Frame(frame);
 			}
+		}
+
+		private const double StandardAltimeterSetting = 29.92;
+
+		/// <summary>
+		/// The altitude of a frame's position above the ellipsoid in feet, as an altimeter set to
+		/// altimeterSetting (inches of mercury) reads it: about 1000 ft per inch off standard.
+		/// </summary>
+		private static double ComputeAltitude(MatrixD frame, float altimeterSetting)
+		{
+			return AltitudeOf(frame.Translation) / 0.3048 + (altimeterSetting - StandardAltimeterSetting) * 1000.0;
+		}
+
+		private static double AltitudeOf(Vector3D position)
+		{
+			Geodesy.WorldToLatLon(Ellipsoid.Default, ref position, out _, out _, out double altitude);
+			return altitude;
 		}
 
 		private static readonly ColorM4b gold = new ColorM4b(Color.Gold);
@@ -180,7 +207,8 @@ namespace Alvatec.InfiniteRunway
 
 		public void Render()
 		{
-			Main.Instance.Renderer.SetBlendingMode(BlendingMode.PreMultiplied);
+			GuidanceDrawing.SetBlendState(Microsoft.Xna.Framework.Graphics.BlendState.AlphaBlend);
+			var tangentFrame = this.tangentFrame.ToMatrix();
 
 			for (var i = 0; i < runway.Points2D.Length; ++i)
 			{
@@ -198,7 +226,7 @@ namespace Alvatec.InfiniteRunway
 					vertex[j] = v;
 				}
 
-				Main.Instance.Renderer.Drawing.DrawLine(true, runwayColor, vertex);
+				GuidanceDrawing.DrawLine(true, runwayColor, vertex);
 			}
 
 			{
@@ -218,52 +246,61 @@ namespace Alvatec.InfiniteRunway
                 // The first corner is repeated so the line closes the rectangle.
                 vertex[4] = vertex[0]; 
 
-				Main.Instance.Renderer.Drawing.DrawLine(true, magenta, vertex);
+				GuidanceDrawing.DrawLine(true, magenta, vertex);
 			}
 		}
 		
 		public float HorizontalAngle
 		{
+            get { return horizontalAngle; }
             set { horizontalAngle = value; }
         }
 
         public float VerticalAngle
 		{
+            get { return verticalAngle; }
             set { verticalAngle = value; }
         }
 
         public string Name
 		{
+            get { return runwayName; }
             set { runwayName = value; }
         }
 
         public float Heading
 		{
+            get { return magHeading; }
             set { magHeading = value; }
         }
 
         public bool HasGlideSlope
 		{
+            get { return hasGlideSlope; }
             set { hasGlideSlope = value; }
         }
 
         public bool HasLocalizer
 		{
+            get { return hasLocalizer; }
             set { hasLocalizer = value; }
         }
 
         public Frequency Frequency
 		{
+            get { return freq; }
             set { freq = value; }
         }
 
         public float DistanceToLandingPath
 		{
+            get { return distanceToLandingPath; }
             set { distanceToLandingPath = value; }
         }
 
         public float DistanceToLoalizer
 		{
+            get { return distanceToLoalizer; }
             set { distanceToLoalizer = value; }
         }
 

@@ -2,8 +2,6 @@ using System;
 using Alvatec.Framework;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Alvatec.Logbook;
-using Alvatec.Assets;
 using Alvatec.Input;
 using Alvatec.InfiniteRunway.Cloud;
 

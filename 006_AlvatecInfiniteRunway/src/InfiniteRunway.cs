@@ -70,6 +70,10 @@ namespace Alvatec.InfiniteRunway
 		public static event EventHandler<OverlayRenderEventArgs> RenderOverlay;
 		public List<UIControl> Children
 		{
+			get
+			{
+				return this.rootControls;
+			}
 			set
 			{
 				this.rootControls = value;
@@ -85,6 +89,10 @@ namespace Alvatec.InfiniteRunway
 
 		public static UIControl ModalControl
 		{
+			get
+			{
+				return currentModalControl;
+			}
 			set
 			{
 				currentModalControl = value;

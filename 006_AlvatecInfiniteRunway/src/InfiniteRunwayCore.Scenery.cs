@@ -27,6 +27,8 @@ namespace Alvatec.InfiniteRunway.Core
             Atmosphere = new AtmosphereV2();
             Atmosphere.Initialize();
             Earth = new Planet(graphicsDevice, Ellipsoid.Default);
+            InfiniteRunwayGame.Instance.Services.AddService(Earth);
+            SimInterface.Instance = new SimInterface { AviationData = AviationDataManager, Atmosphere = AtmosphereModel };
         }
 
         partial void UpdateScenery(float dt)

@@ -185,6 +185,7 @@ namespace Alvatec.InfiniteRunway
 
         private void settings_ButtonClicked(object sender, EventArgs e)
         {
+            NavigateToPage(new SettingsPage());
         }
 
         /// <summary>

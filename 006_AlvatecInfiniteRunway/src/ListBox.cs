@@ -61,6 +61,7 @@ namespace Alvatec.InfiniteRunway
         {
             // The source is stored and only read by UpdateSource, which Render also calls on every
             // frame.
+            get { return _itemsSource; }
             set
             {
                 _itemsSource = value;

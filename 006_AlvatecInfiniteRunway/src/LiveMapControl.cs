@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Text;
 using Alvatec.Framework;
 using RenleLix.DataTypes;
+using Alvatec.InfiniteRunway.Cloud;
 using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway
@@ -17,7 +18,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         private static List<MapAirplaneAnimation> animations;
 
-        private static LiveStatusData liveStatusData;
+        private static WorldFlightStatus liveStatusData;
 
         private bool downloadInProgress;
 

@@ -103,7 +103,6 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public WorldFlightStatus LiveStatusData;
         private ContextMenuEx settingsContextMenu;
-        private ATCMapProceduresSelectionControl procedureSelectionControl;
         private double maxFilterAltitude;
         private double minFilterAltitude;
         private List<string> settingsItems;
@@ -176,20 +175,6 @@ namespace Alvatec.InfiniteRunway
         private Vector2? mouseDownPosition;
 
         private int lastScrollWheelValue;
-
-        /// <summary>
-        /// The controller's taxi route editing: the editor of the route items, the points asked
-        /// for, the routes found between them, the aircraft they are for, the point being dragged
-        /// and the editor item pressed.
-        /// </summary>
-        private TaxiPathEditor taxiwayPathEditor;
-        private List<Coordinate> taxiPathRequestedPoints;
-        private AStarPath[] currentTaxiAStarPaths;
-        private NetworkedAircraft taxiGraphCurrentAircraft;
-        private bool taxiPathUpdatePending;
-        private int movingPointIndex = -1;
-        private TaxiwayPathItem pressedTaxiwayPathItem;
-        private StringBuilder taxiwayPathString = new StringBuilder();
 
         /// <summary>
         /// The selected ATC aircraft's filed route in world positions, the aircraft a replay

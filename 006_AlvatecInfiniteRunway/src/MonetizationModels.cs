@@ -26,5 +26,9 @@ namespace Alvatec.InfiniteRunway
         public const string SixMonthsProSub = "item0f00a6fd496c4fd48d06d284c2eecd4b";
         public const string OneMonthProSub = "item2ed1852beba343158fa0d0eee3a0d64c";
         public const string YearProSub = "item49f73910946a42929f92c6ba2f1efcf5";
+        /// <summary>
+        /// The store's id of the monthly pro subscription: the hexadecimal part of its key.
+        /// </summary>
+        public static readonly System.Guid OneMonthProSubID = new System.Guid(OneMonthProSub.Substring(4));
     }
 }

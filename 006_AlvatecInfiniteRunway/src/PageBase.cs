@@ -30,6 +30,20 @@ namespace Alvatec.InfiniteRunway
         public bool OverrideBackButtonBehaviour { get { return overrideBackButtonBehaviour; } set { overrideBackButtonBehaviour = value; } }
         public UIManager UIManager { get { return uiManager; } set { uiManager = value; } }
         public bool BlurBackground { get; set; }
+        public bool AllowsModalInteraction { get; set; }
+
+        /// <summary>
+        /// The page's top controls: the children of its root grid, made on first use.
+        /// </summary>
+        protected List<UIControl> Controls
+        {
+            get
+            {
+                if (resizeGrid == null)
+                    InitializeResizeGrid();
+                return resizeGrid.Children;
+            }
+        }
         public Vector2 AdPosition { get; set; }
 
         static PageBase()
@@ -112,7 +126,10 @@ namespace Alvatec.InfiniteRunway
 
         protected virtual void RenderBackground(RenderingContext context)
         {
-            if (resizeGrid != null)
+            // The manager's roots are the page's grid and the dialogs shown over it.
+            if (uiManager != null)
+                uiManager.Render(context);
+            else if (resizeGrid != null)
                 resizeGrid.Render(context);
         }
 

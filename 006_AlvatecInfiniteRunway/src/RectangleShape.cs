@@ -13,6 +13,8 @@ namespace Alvatec.InfiniteRunway
         {
         }
 
+        public int CornerRadius { get; set; }
+
         /// <summary>
         /// Draws nothing; stroke and fill set on it have no visible effect.
         /// </summary>

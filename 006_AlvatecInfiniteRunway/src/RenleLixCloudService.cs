@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net.NetworkInformation;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -18,6 +19,24 @@ namespace Alvatec.InfiniteRunway
 		/// The live session the player is in; null when flying alone.
 		/// </summary>
 		public static Cloud.SessionInfo CurrentSession { get; set; }
+
+		/// <summary>
+		/// The controllers on duty in the live session, as the world status last gave them.
+		/// </summary>
+		public static Cloud.ActiveATCFacility[] ActiveATCFacilities { get; set; }
+
+		/// <summary>
+		/// How the player is playing, from the modes the cloud service is in.
+		/// </summary>
+		public static PlayMode PlayMode => ControllerMode ? PlayMode.ATC : LiveMode ? PlayMode.Multiplayer : ReplayMode ? PlayMode.Replay : PlayMode.SinglePlayer;
+
+		/// <summary>
+		/// The cloud can be reached: a network is up, or the cloud server is on this machine.
+		/// </summary>
+		public bool CheckNetworkAvailability()
+		{
+			return NetworkInterface.GetIsNetworkAvailable() || new Uri(ApiCall.ApiServer).IsLoopback;
+		}
 
 		/// <summary>
 		/// The regions known to the game; without a subscription only those marked Available can

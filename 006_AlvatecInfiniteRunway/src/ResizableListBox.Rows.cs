@@ -17,6 +17,14 @@ namespace Alvatec.InfiniteRunway
         public Color RenderingForeground { get; set; } = Color.White;
 
         /// <summary>
+        /// Lays the rows out again once the list has its size.
+        /// </summary>
+        public void Measure(Size size)
+        {
+            UpdateSource();
+        }
+
+        /// <summary>
         /// The screen y of the first row: the top of the list less the scroll offset.
         /// </summary>
         protected int OffsetY

@@ -57,6 +57,15 @@ namespace Alvatec.InfiniteRunway
         public static readonly double UIApproachDistanceMeters;
         public static readonly string VALID_RUNWAY_ID_CHARS;
 
+        /// <summary>
+        /// The point on the extended centre line the given distance before the runway end.
+        /// </summary>
+        public static Coordinate ProjectFinalApproach(RunwayEndDefinition runwayEnd, double distanceMeters)
+        {
+            Geodesy.Destination(runwayEnd.Location.LatitudeRad, runwayEnd.Location.LongitudeRad, distanceMeters, MathHelperD.ToRadians(runwayEnd.Heading + 180), out double latitude, out double longitude);
+            return Coordinate.FromRad(latitude, longitude);
+        }
+
         public float LengthBetweenThresholds { get; private set; }
         public float CenterLineWidth { get; private set; }
 
@@ -64,8 +73,61 @@ namespace Alvatec.InfiniteRunway
         public bool HasThresholdMarkings { get; private set; }
         public bool HasTouchdownZoneMarkings { get; private set; }
 
-        public RunwayDefinition Definition { set { } }
-        public Airport Airport { set { } }
+        public RunwayDefinition Definition { get { return definition; } set { definition = value; } }
+        public Airport Airport { get { return airport; } set { airport = value; } }
+
+        /// <summary>
+        /// The runway's centre in world space, set through the airport.
+        /// </summary>
+        public Vector3D PositionD { get; set; }
+        public Vector3D Position3D => PositionD;
+        public Vector3D Position => PositionD;
+        public Vector3D LowEndPosition3D => ToWorld(definition.LowEnd.Location);
+        public Vector3D HighEndPosition3D => ToWorld(definition.HighEnd.Location);
+
+        private static Vector3D ToWorld(Coordinate location)
+        {
+            Geodesy.LatLonToWorld(Ellipsoid.Default, location.LatitudeRad, location.LongitudeRad, location.Altitude, out Vector3D world, out _);
+            return world;
+        }
+
+        /// <summary>
+        /// The runway's outline in its tangent frame (x across, y along), in metres.
+        /// </summary>
+        public Vector2D[][] Points2D
+        {
+            get
+            {
+                double x = definition.Width / 2, y = definition.Length / 2;
+                return new[] { new[] { new Vector2D(-x, -y), new Vector2D(x, -y), new Vector2D(x, y), new Vector2D(-x, y), new Vector2D(-x, -y) } };
+            }
+        }
+
+        public string Identifier => Name;
+        public string LowEndID => definition.LowEnd.Identifier;
+        public string HighEndID => definition.HighEnd.Identifier;
+
+        /// <summary>
+        /// The wind at the runway in knots and degrees, for its crosswind display.
+        /// </summary>
+        public double ReferenceWindSpeed { get; set; }
+        public double ReferenceWindDirection { get; set; }
+        public bool CrosswindTextureInvalid { get; private set; }
+        public float GlideSlope { get; private set; }
+
+        public void MarkCrosswindTextureInvalid(bool invalid)
+        {
+            CrosswindTextureInvalid = invalid;
+        }
+
+        public void UpdateGlideslopeInfo(float glideSlope)
+        {
+            GlideSlope = glideSlope;
+        }
+
+        public void Destroy()
+        {
+        }
 
         public bool LightsOn { set { } }
         public bool ReilOn { set { } }
@@ -88,6 +150,8 @@ namespace Alvatec.InfiniteRunway
 
         public Runway(RunwayDefinition definition, Airport airport)
         {
+            this.definition = definition;
+            this.airport = airport;
         }
 
         /// <summary>

@@ -1,9 +1,7 @@
 using Alvatec.Framework;
-using Alvatec.Framework.UI.Localization;
 using Alvatec.Input;
 using Alvatec.InfiniteRunway.Core;
-using Alvatec.InfiniteRunway.Core.States;
-using Alvatec.InfiniteRunway.Input;
+using Alvatec.InfiniteRunway.Resources;
 using Alvatec.InfiniteRunway.UI;
 using Alvatec.InfiniteRunway.Utils;
 using Microsoft.Xna.Framework;
@@ -42,6 +40,18 @@ namespace Alvatec.InfiniteRunway
         {
             LoadPage(tabIndex);
         }
+
+        /// <summary>
+        /// The parts of the settings other pages open it at; each is shown on the tab of its index.
+        /// </summary>
+        public enum Sections
+        {
+            Membership_ProDashboard
+        }
+
+        public SettingsPage(Sections section) : this((int)section)
+        {
+        }
 		
         /// <summary>
         /// Tab order fixes the indices that tabIndex and TabPageIndex use: General 0, Live 1,
@@ -55,25 +65,25 @@ namespace Alvatec.InfiniteRunway
             tabItem.IconWidth = 64;
             tabItem.IconHeight = 64;
             tabItem.StringID = "Lbl.General";
-            tabControl.AddTab(GetLocalizedString("Lbl.General"), SetupGeneralPage());
+            tabControl.AddTab(AppResources.Settings_General, SetupGeneralPage());
 
             var tabItem2 = new TabItem();
             tabItem2.IconWidth = 64;
             tabItem2.IconHeight = 64;
             tabItem2.StringID = "Lbl.Live";
-            tabControl.AddTab(GetLocalizedString("Lbl.Live"), LiveOptions());
+            tabControl.AddTab(AppResources.Settings_Multiplayer, LiveOptions());
 
             var tabItem5 = new TabItem();
             tabItem5.IconWidth = 64;
             tabItem5.IconHeight = 64;
             tabItem5.StringID = "Lbl.Network";
-            tabControl.AddTab(GetLocalizedString("Lbl.Network"), NetworkControls.SetupNetworkControls());
+            tabControl.AddTab(AppResources.Settings_Controls_UseNetworkJoystick, NetworkControls.SetupNetworkControls());
 
             var tabItem3 = new TabItem();
             tabItem3.IconWidth = 64;
             tabItem3.IconHeight = 64;
             tabItem3.StringID = "Lbl.General";
-            tabControl.AddTab(GetLocalizedString("Lbl.Input"), SetupControlsPage());
+            tabControl.AddTab(AppResources.Settings_Controls, SetupControlsPage());
 
             if (AdvancedOptions())
             {
@@ -81,7 +91,7 @@ namespace Alvatec.InfiniteRunway
                 tabItem4.IconWidth = 64;
                 tabItem4.IconHeight = 64;
                 tabItem4.StringID = "Lbl.Advanced";
-                tabControl.AddTab(GetLocalizedString("Lbl.Advanced"), SetupAdvanced());
+                tabControl.AddTab(AppResources.Settings_Graphics, SetupAdvanced());
             }
 
             // Set after every tab is added, so RefreshTabs can hide all the other tab contents.
@@ -92,7 +102,7 @@ namespace Alvatec.InfiniteRunway
 
         private void about_ButtonClicked(object sender, EventArgs e)
         {
-            App.Instance.StateManager.RequestStateChange(StateManager.State.About);
+            // Opens the about page once 006 AboutPage.cs is built (it is written for another app).
         }
 
         private void propertyGrid_CanAddEnumItem(object sender, PropertyGridItemEventArgs e)
@@ -101,8 +111,8 @@ namespace Alvatec.InfiniteRunway
         }
         
         /// <summary>
-        /// Requests the restore-succeeded state only once no restore tasks remain. The state change
-        /// runs on the main thread because this callback may arrive on another thread.
+        /// Shows the settings again only once no restore tasks remain. The navigation runs on the
+        /// main thread because this callback may arrive on another thread.
         /// </summary>
         private void Callback(IAsyncResult ar)
         {
@@ -110,12 +120,11 @@ namespace Alvatec.InfiniteRunway
 
             if (restoreTasks.Count == 0)
             {
-                InvokeOnMainThread(() =>
+                InfiniteRunwayGame.Instance.RunOnMainThread(() =>
                 {
                     var restored = AppData.CurrentAppData.GetRestoredProducts();
-                    // Passes the last restored product and the number restored.
-                    App.Instance.StateManager.RequestStateChange(StateManager.State.RestoreSucceeded, this, restored.LastOrDefault(), restored.Count);
-                    App.Instance.Products.OnProductRestored();
+                    // Shows the settings again with the restored products in force.
+                    WindowContainer.Instance.Navigate(new SettingsPage(4), true);
                 });
             }
         }
@@ -157,14 +166,14 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         private void ProductsRestoreComplete(object sender, RestoreTransactionEventArgs e)
         {
-            InvokeOnMainThread(() =>
+            InfiniteRunwayGame.Instance.RunOnMainThread(() =>
             {
                 var result = e.RestoredProducts.Where(i => i == e.ProductRestored);
                 if (result.Count() > 0)
                 {
                     AppData.CurrentAppData.RestoreProduct(result.FirstOrDefault());
                     var restored = AppData.CurrentAppData.GetRestoredProducts();
-                    App.Instance.StateManager.RequestStateChange(StateManager.State.Settings, this, new LogbookPageData() { AllowBack = true, TabPageIndex = 4 });
+                    WindowContainer.Instance.Navigate(new SettingsPage(4), true);
                 }
             });
         }

@@ -62,6 +62,11 @@ namespace Alvatec.InfiniteRunway
             return (TabItem)tabControl.Children.OfType<Grid>().First().Children.Last();
         }
 
+        /// <summary>
+        /// The id of the header's localised text.
+        /// </summary>
+        public string StringID { get; set; }
+
         public TabItem() : base()
         {
             Name = "tabItem";

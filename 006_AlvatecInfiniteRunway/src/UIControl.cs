@@ -436,7 +436,7 @@ namespace Alvatec.InfiniteRunway
     
         public bool disposed;
 
-		private bool fingerDown;
+		protected bool fingerDown;
     
         protected virtual void UpdateDataContext()
         {

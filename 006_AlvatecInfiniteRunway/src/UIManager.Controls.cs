@@ -9,6 +9,8 @@ namespace Alvatec.InfiniteRunway
 	/// </summary>
 	public partial class UIManager
 	{
+		public static bool IsMac { get { return System.OperatingSystem.IsMacOS(); } }
+
 		/// <summary>
 		/// The first control with that name among the roots and everything below them.
 		/// </summary>

@@ -184,6 +184,16 @@ namespace Alvatec.InfiniteRunway
             return (int)Math.Round(value * PlatformManager.ScreenDpi / 96f);
         }
 
+        public static double ScaleForCurrentDPI(double value)
+        {
+            return value * PlatformManager.ScreenDpi / 96f;
+        }
+
+        public static float ScaleForCurrentDPI(float value)
+        {
+            return value * PlatformManager.ScreenDpi / 96f;
+        }
+
         /// <summary>
         /// A length in pixels of the suggested UI size in this screen's pixels, by the smaller of
         /// the two axis ratios: 10 on a screen twice the suggested size gives 20.
@@ -216,6 +226,11 @@ namespace Alvatec.InfiniteRunway
         public static int GetFontForCurrentResolution(string name, int size)
         {
             return GetFont(name, ScaleForCurrentResolution(size));
+        }
+
+        public static int ScaleFont(ScalingType scalingType, string name, int size)
+        {
+            return scalingType == ScalingType.Resolution ? GetFontForCurrentResolution(name, size) : GetFontForCurrentDpi(name, size);
         }
 
         public static Color[] ProcedureColors;

@@ -42,6 +42,7 @@ namespace Alvatec.InfiniteRunway
         [ProtoMember(1)]
         public float Visibility
         {
+            get { return this.visibility; }
             set
             {
                 // float.Equals treats NaN as equal to NaN, so NaN over NaN skips the write. The
@@ -57,6 +58,7 @@ namespace Alvatec.InfiniteRunway
         [ProtoMember(2)]
         public float WindDirection
         {
+            get { return this.windDirection; }
             set
             {
                 if (!this.windDirection.Equals(value))
@@ -70,6 +72,7 @@ namespace Alvatec.InfiniteRunway
         [ProtoMember(3)]
         public float WindVelocity
         {
+            get { return this.windVelocity; }
             set
             {
                 if (!this.windVelocity.Equals(value))
@@ -83,6 +86,7 @@ namespace Alvatec.InfiniteRunway
         [ProtoMember(4)]
         public float GustVelocity
         {
+            get { return this.gustVelocity; }
             set
             {
                 if (!this.gustVelocity.Equals(value))
@@ -96,6 +100,7 @@ namespace Alvatec.InfiniteRunway
         [ProtoMember(5)]
         public float Temperature
         {
+            get { return this.temperature; }
             set
             {
                 if (!this.temperature.Equals(value))
@@ -109,6 +114,7 @@ namespace Alvatec.InfiniteRunway
         [ProtoMember(6)]
         public float TurbulenceFactor
         {
+            get { return this.turbulenceFactor; }
             set
             {
                 if (!this.turbulenceFactor.Equals(value))
@@ -122,6 +128,7 @@ namespace Alvatec.InfiniteRunway
         [ProtoMember(7)]
         public float DewPoint
         {
+            get { return this.dewPoint; }
             set
             {
                 if (!this.dewPoint.Equals(value))
@@ -135,6 +142,7 @@ namespace Alvatec.InfiniteRunway
         [ProtoMember(8)]
         public float SurfaceTemperature
         {
+            get { return this.surfaceTemperature; }
             set
             {
                 if (!this.surfaceTemperature.Equals(value))
@@ -146,6 +154,7 @@ namespace Alvatec.InfiniteRunway
 
         public CloudLayer[] CloudLayers
         {
+            get { return this.cloudLayers; }
             set
             {
                 // Reference check. The caller's array is kept as is, not copied.
@@ -158,6 +167,7 @@ namespace Alvatec.InfiniteRunway
 
         public WeatherLayer[] WeatherLayers
         {
+            get { return this.weatherLayers; }
             set
             {
                 if (this.weatherLayers != value)

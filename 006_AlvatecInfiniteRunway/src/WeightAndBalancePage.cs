@@ -11,9 +11,7 @@ using System.Text;
 
 using System.IO;
 using Microsoft.Xna.Framework.Content;
-using Common.FileManager;
 using Alvatec.Framework;
-using Alvatec.Framework.WidgetFramework;
 using Microsoft.Xna.Framework.Graphics;
 using Alvatec.Physics;
 
@@ -57,8 +55,8 @@ namespace Alvatec.InfiniteRunway
         static WeightAndBalanceSettings()
         {
             // The save path is built once, when the class is first used, as a file named
-            // WeightAndBalance.bin under the file manager's root directory.
-            WeightAndBalanceSettingsFilename = Path.Combine(FileManager.RootDirectory(),
+            // WeightAndBalance.bin under the app data folder.
+            WeightAndBalanceSettingsFilename = Path.Combine(FileSystem.AppDataRoot,
                 "WeightAndBalance.bin");
         }
     }
@@ -188,10 +186,7 @@ namespace Alvatec.InfiniteRunway
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Destroy()
         {
-            // The key handler is cleared before the page is popped, so a key press can no longer
-            // reach this page after it has been destroyed.
-            OnKeyPressed = null;
-            FrameworkController.PopStack();
+            AlvatecNavigator.NavigateBackwards();
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]

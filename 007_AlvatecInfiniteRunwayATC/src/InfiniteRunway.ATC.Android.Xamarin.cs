@@ -15,5 +15,19 @@ namespace Alvatec.InfiniteRunway.ATC {
 		public static float ToDegrees(float radians) {
 			return Microsoft.Xna.Framework.MathHelper.ToDegrees(radians);
 		}
+
+		public const float RadiansToDegreesF = 180.0f / Pi;
+
+		public static double RadiansToDegrees(double radians) {
+			return radians * (180.0 / System.Math.PI);
+		}
+
+		/// <summary>
+		/// An angle in degrees brought into -180..180, e.g. 270 gives -90.
+		/// </summary>
+		public static float wrapAngle(float degrees) {
+			degrees %= 360.0f;
+			return degrees > 180.0f ? degrees - 360.0f : degrees <= -180.0f ? degrees + 360.0f : degrees;
+		}
 	}
 }

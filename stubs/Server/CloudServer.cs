@@ -118,6 +118,18 @@ namespace InfiniteRunway.Server
                     case "API" when path == "API/GetPackageManifest":
                         WritePackageManifest(context.Response);
                         return;
+                    case "Weather" when path == "Weather/GetMetars":
+                        WriteMetars(context.Response);
+                        return;
+                    case "Weather" when path == "Weather/GetTracks":
+                        WriteGzip(context.Response, Encoding.UTF8.GetBytes("[]"));
+                        return;
+                    case "Weather" when path == "Weather/GetATIS":
+                        context.Response.Close();
+                        return;
+                    case "Weather" when path == "Weather/GetWorldwideWeather":
+                        reply = new { dataPoints = new object[0], queryTimeMS = 0, currentWeatherFile = "" };
+                        break;
                     default:
                         status = 404;
                         reply = new { errorCode = MissingRequestParameters };
@@ -282,13 +294,29 @@ namespace InfiniteRunway.Server
                 SharedPackages = new object[0],
             };
 
+            WriteGzip(response, Encoding.UTF8.GetBytes(JsonSerializer.Serialize(manifest)));
+        }
+
+        /// <summary>
+        /// The METAR file: its time, the number of airports (none here), their ICAO codes and offsets.
+        /// </summary>
+        static void WriteMetars(HttpListenerResponse response)
+        {
+            var file = new MemoryStream();
+            using (var writer = new BinaryWriter(file))
+            {
+                writer.Write(DateTime.UtcNow.ToBinary());
+                writer.Write(0);
+            }
+            WriteGzip(response, file.ToArray());
+        }
+
+        static void WriteGzip(HttpListenerResponse response, byte[] content)
+        {
             using (var compressed = new MemoryStream())
             {
                 using (var gzip = new GZipStream(compressed, CompressionMode.Compress))
-                {
-                    byte[] json = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(manifest));
-                    gzip.Write(json, 0, json.Length);
-                }
+                    gzip.Write(content, 0, content.Length);
 
                 byte[] data = compressed.ToArray();
                 response.ContentType = "application/gzip";

@@ -1,4 +1,4 @@
-// Stand-in for the game's cloud servers (sign-in, configuration, logbook, packages, NOTAMs, sessions) and its live server, answering on loopback.
+// Stand-in for the game's cloud servers (sign-in, configuration, logbook, packages, NOTAMs, sessions, weather) and its live server, answering on loopback.
 using System;
 using System.Threading;
 

@@ -68,5 +68,20 @@ namespace InfiniteRunway.Tests
             Assert.Same(intro, container.CurrentPage);
             Assert.Single(container.Pages);
         }
+
+        [Fact]
+        public void SettingsOnIntroPageOpensTheSettingsAndBackReturns()
+        {
+            using var graphics = new UIGraphics();
+            var container = new WindowContainer(1280, 720, new WindowContainer.PaddingRectangle());
+            var intro = new IntroPage();
+            container.Pages = new Stack<PageBase>(new PageBase[] { intro });
+
+            Tap(intro.UIManager.FindControl("settingsButton"));
+            Assert.IsType<SettingsPage>(container.CurrentPage);
+
+            container.GoBack();
+            Assert.Same(intro, container.CurrentPage);
+        }
     }
 }

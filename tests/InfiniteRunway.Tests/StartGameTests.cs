@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;
@@ -11,15 +13,22 @@ using Xunit;
 
 namespace InfiniteRunway.Tests
 {
-    // The program's start: the window opens on the splash screen, the core loads, the main menu shows.
-    // Needs a display (xvfb-run); MonoGame runs one game loop a process, so this replaces StartTests' loop.
-    [Collection("Instruments")]
-    public class StartGameTests
+    // The program as it starts: the cloud stand-in on a free port, Settings.json pointing at it, the game run
+    // until the main menu has shown for three frames. Needs a display (xvfb-run). MonoGame runs one game loop
+    // a process: the tests that need the game share this one, apart from the other GL tests.
+    public class GameStart : IDisposable
     {
-        class TestGame : InfiniteRunwayGame
+        public class TestGame : InfiniteRunwayGame
         {
             public Type FirstPage;
-            public int IntroFrames;
+            public int IntroFrames, Completions, CompletionThread;
+            public readonly int RunThread = Environment.CurrentManagedThreadId;
+
+            protected override void LoadContent()
+            {
+                base.LoadContent();
+                InfiniteRunwayCore.Instance.InitializationCompleted += () => { Completions++; CompletionThread = Environment.CurrentManagedThreadId; };
+            }
 
             protected override void Update(GameTime gameTime)
             {
@@ -27,31 +36,89 @@ namespace InfiniteRunway.Tests
                 FirstPage ??= WindowContainer.Instance.CurrentPage.GetType();
                 if (WindowContainer.Instance.CurrentPage is IntroPage)
                     IntroFrames++;
-                if (IntroFrames == 3 || gameTime.TotalGameTime.TotalSeconds > 60)
+                if (IntroFrames == 3 || gameTime.TotalGameTime.TotalSeconds > 120)
                     Exit();
             }
         }
 
-        [Fact]
-        public void TheWindowShowsTheSplashScreenThenTheMainMenu()
+        public readonly CloudServer Server;
+        public readonly TestGame Game;
+
+        public GameStart()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            var server = new CloudServer(port);
-            server.Start();
+            Server = new CloudServer(port);
+            Server.Start();
             FileSystem.AppDataRoot = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(FileSystem.AppDataRoot);
-            File.WriteAllText(Path.Combine(FileSystem.AppDataRoot, "Settings.json"), "{\"CloudServer\":\"" + server.Address + "\"}");
+            File.WriteAllText(Path.Combine(FileSystem.AppDataRoot, "Settings.json"), "{\"CloudServer\":\"" + Server.Address + "\"}");
 
-            var game = new TestGame();
-            game.Run();
+            // MonoGame takes the first thread that used it for its UI thread: this one runs the game.
+            typeof(Microsoft.Xna.Framework.Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetField("_mainThreadId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Environment.CurrentManagedThreadId);
+            Game = new TestGame();
+            Game.Run();
+        }
 
-            Assert.Equal(typeof(SplashScreenPage), game.FirstPage);
-            Assert.Equal(3, game.IntroFrames);
+        public void Dispose()
+        {
+            Server.Stop();
+        }
+    }
+
+    [CollectionDefinition("Game", DisableParallelization = true)]
+    public class GameCollection : ICollectionFixture<GameStart>
+    {
+    }
+
+    [Collection("Game")]
+    public class StartGameTests
+    {
+        readonly GameStart start;
+
+        public StartGameTests(GameStart start)
+        {
+            this.start = start;
+        }
+
+        [Fact]
+        public void TheWindowShowsTheSplashScreenThenTheMainMenu()
+        {
+            Assert.Equal(typeof(SplashScreenPage), start.Game.FirstPage);
+            Assert.Equal(3, start.Game.IntroFrames);
             Assert.True(InfiniteRunwayCore.Instance.InitializationComplete);
-            server.Stop();
+            Assert.Null(InfiniteRunwayCore.Instance.Exception);
+            // The core finishes loading on a worker thread and reports it once, on the game's thread.
+            Assert.Equal(1, start.Game.Completions);
+            Assert.Equal(start.Game.RunThread, start.Game.CompletionThread);
+            Assert.Equal(GameState.MainMenu, InfiniteRunwayCore.Instance.GameState);
+        }
+
+        [Fact]
+        public void PausedCoreHoldsTheGameTimeAndDisablePauseKeepsItRunning()
+        {
+            var core = InfiniteRunwayCore.Instance;
+            int pauses = 0;
+            core.Paused += (s, e) => pauses++;
+
+            core.IsPaused = true;
+            DateTime held = core.TimeController.LocalGameTime;
+            Thread.Sleep(20);
+            core.BeginTick();
+            Assert.Equal(held, core.TimeController.LocalGameTime);
+
+            core.IsPaused = false;
+            Thread.Sleep(20);
+            core.BeginTick();
+            Assert.True(core.TimeController.LocalGameTime > held);
+
+            core.DisablePause = true;
+            core.IsPaused = true;
+            Assert.False(core.IsPaused);
+            Assert.Equal(2, pauses);
+            core.DisablePause = false;
         }
     }
 }

@@ -10,6 +10,7 @@ namespace Alvatec.Framework
             PageChanged,
             AircraftSelected,
             AuthLogin,
+            AuthStarted,
             StartLocationSelected
         }
 

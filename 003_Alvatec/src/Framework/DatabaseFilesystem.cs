@@ -9,7 +9,7 @@ namespace Alvatec.Framework {
 	/// <summary>
 	/// Read-only SQLite database
 	/// </summary>
-	public class DatabaseFilesystem: IDisposable {
+	public partial class DatabaseFilesystem: IDisposable {
 		/// <summary>
 		/// Sets how many read connections Open creates; each is a separate read-only handle, so at
 		/// most this many reads run at once and the rest block in Take.

@@ -1,6 +1,5 @@
 using System;
 using Alvatec.Framework;
-using Alvatec.Wms;
 
 namespace Alvatec.Framework
 {

@@ -11,7 +11,7 @@ namespace Alvatec.Framework
     /// A selector gives the bounds of each item as a (left, bottom, right, top) tuple,
     /// and the constructor sets the maximum number of items per node.
     /// </summary>
-    public class RTree<T>
+    public partial class RTree<T>
     {
         /// <summary>
         /// Item together with its bounds from the selector: Item1 is MinX, Item2 MinY, Item3 MaxX,

@@ -1440,6 +1440,15 @@ namespace Alvatec.Framework
             return textRenderer.MeasureString(font, text);
         }
 
+        /// <summary>
+        /// The size of the text in a box of that width and height; lines are not broken, so a
+        /// longer text takes the whole box.
+        /// </summary>
+        public Vector2 MeasureString(int font, StringBuilder text, float width, float height)
+        {
+            return Vector2.Min(textRenderer.MeasureString(font, text), new Vector2(width, height));
+        }
+
         public void DrawString(string text, float x, float y, int font, Color color)
         {
             DrawString(textBuilder.Clear().Append(text), x, y, 0, 0, font, color, TextFormatFlags.NoClipping);
@@ -1491,6 +1500,14 @@ namespace Alvatec.Framework
         public void DrawString(StringBuilder text, ref Rectangle bounds, int font, Color color, VerticalAlignment verticalAlignment, HorizontalAlignment horizontalAlignment)
         {
             DrawString(text, bounds, font, color, verticalAlignment, horizontalAlignment);
+        }
+
+        /// <summary>
+        /// Lines are not broken here, so wrap has no effect.
+        /// </summary>
+        public void DrawString(string text, ref Rectangle bounds, int font, Color color, VerticalAlignment verticalAlignment, HorizontalAlignment horizontalAlignment, bool wrap)
+        {
+            DrawString(text, ref bounds, font, color, verticalAlignment, horizontalAlignment);
         }
 
         public void DrawString(StringBuilder text, Rectangle bounds, int font, Color color, VerticalAlignment verticalAlignment, HorizontalAlignment horizontalAlignment)

@@ -36,6 +36,21 @@ namespace Alvatec.Framework
             return Math.Sqrt(X * X + Y * Y + Z * Z);
         }
 
+        public double DotProduct(Vector3D other)
+        {
+            return Dot(this, other);
+        }
+
+        public Vector3D Normalized
+        {
+            get
+            {
+                Vector3D result = this;
+                result.Normalize();
+                return result;
+            }
+        }
+
         public double LengthSquared()
         {
             return X * X + Y * Y + Z * Z;

@@ -11,7 +11,7 @@ namespace Alvatec.InfiniteRunway
     /// existing airports.
     /// </summary>
     [ProtoContract]
-    public class AirportDefinition : IWaypoint
+    public class AirportDefinition : DataSource, IWaypoint
     {
         [ProtoMember(1)]
         public string ICAO { get; set; }
@@ -53,6 +53,38 @@ namespace Alvatec.InfiniteRunway
         /// loading.
         /// </summary>
         public AirportClassification AirportClass { get; set; }
+
+        /// <summary>
+        /// The airport's id in the aviation data it was read from.
+        /// </summary>
+        public uint Id { get; set; }
+
+        public string Identifier => ICAO;
+
+        /// <summary>
+        /// The airport's procedures as the aviation database stores them, read by LoadProcedureData
+        /// into Procedures.
+        /// </summary>
+        public byte[] ProcedureBuffer { get; set; }
+        public Alvatec.Framework.AviationData.Procedure[] Procedures { get; set; }
+
+        public static AirportDefinition GetById(DatabaseFilesystem dataSource, uint id)
+        {
+            AirportDefinition airport = ReadRecord<AirportDefinition>(dataSource, id);
+            if (airport != null)
+                airport.Id = id;
+            return airport;
+        }
+
+        /// <summary>
+        /// The state of the airport's scenery package; not stored.
+        /// </summary>
+        public AirportPackageStatus Status { get; set; }
+
+        /// <summary>
+        /// The runway in use, by its name (e.g. "27L"); not stored.
+        /// </summary>
+        public string CurrentRunway { get; set; }
 
         /// <summary>
         /// Location.Altitude is in metres.

@@ -1,7 +1,7 @@
 namespace Alvatec.InfiniteRunway
 {
     /// <summary>
-    /// Defines the 4 different statuses for Airport packages + the Unknown status
+    /// Defines the 4 different statuses for Airport packages, the Unknown status and Removed
     /// </summary>
     public enum AirportPackageStatus
     {
@@ -12,6 +12,7 @@ namespace Alvatec.InfiniteRunway
         FullCoverage,
         ThreeDimensionalCoverage,
         TwoDimensionalCoverage,
-        LegacyWed
+        LegacyWed,
+        Removed
     }
 }

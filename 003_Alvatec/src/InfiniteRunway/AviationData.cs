@@ -617,6 +617,9 @@ namespace Alvatec.InfiniteRunway
             }
         }
 
+        public RunwayEndDefinition Primary => LowEnd;
+        public RunwayEndDefinition Secondary => HighEnd;
+
         #endregion
 
         /// <summary>
@@ -633,6 +636,14 @@ namespace Alvatec.InfiniteRunway
     [ProtoContract]
     public class RunwayEndDefinition
     {
+        /// <summary>
+        /// The end's id in the aviation database and the procedures (indices into the airport's
+        /// Procedures) that leave from it and lead to it.
+        /// </summary>
+        public uint Id { get; set; }
+        public List<uint> Departures { get; } = new List<uint>();
+        public List<uint> Arrivals { get; } = new List<uint>();
+
         public RunwayEndDefinition()
         {
             // Markers starts empty; Glideslope and Localizer stay null when the end has none.
@@ -832,8 +843,13 @@ namespace Alvatec.InfiniteRunway
     }
 
     [ProtoContract]
-    public class Airspace
+    public class Airspace : DataSource
     {
+        public static Airspace GetById(Alvatec.Framework.DatabaseFilesystem dataSource, uint id)
+        {
+            return ReadRecord<Airspace>(dataSource, id);
+        }
+
         #region Class
 
         [ProtoMember(7)]
@@ -882,6 +898,15 @@ namespace Alvatec.InfiniteRunway
         public Alvatec.Framework.RectangleF Bounds { get; set; }
 
         #endregion
+
+        [ProtoMember(8)]
+        public int ID { get; set; }
+
+        /// <summary>
+        /// The outline as latitude and longitude pairs in degrees, one after the other.
+        /// </summary>
+        [ProtoMember(9)]
+        public double[] Coordinates { get; set; }
 
         /// <summary>
         /// Commands and Bounds are set up front so a newly built airspace never exposes null for

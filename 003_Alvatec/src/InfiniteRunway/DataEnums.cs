@@ -45,6 +45,15 @@ namespace Alvatec.InfiniteRunway
         [ProtoEnum]GliderProhibited,
         [ProtoEnum]CTR,
         [ProtoEnum]WaveWindow,
-        [ProtoEnum]Unknown
+        [ProtoEnum]Unknown,
+        [ProtoEnum]AerialRefuelingArea,
+        [ProtoEnum]ClassE,
+        [ProtoEnum]ClassE2,
+        [ProtoEnum]ClassE3,
+        [ProtoEnum]ClassE4,
+        [ProtoEnum]ClassE5,
+        [ProtoEnum]ClassE6,
+        [ProtoEnum]FIR,
+        [ProtoEnum]UIR
     }
 }

@@ -9,6 +9,11 @@ namespace Alvatec.InfiniteRunway {
         string ICAO { get; set; }
         [ProtoMember(2)]
         string Name { get; set; }
+
+        /// <summary>
+        /// What a search by name matches, in lower case.
+        /// </summary>
+        string SearchName => (ICAO + " " + Name).ToLowerInvariant();
     }
     /// <summary>
     /// Values are implicit from 0, so NoBeacon is the default. Only append new members.

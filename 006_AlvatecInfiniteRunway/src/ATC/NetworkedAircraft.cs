@@ -4,15 +4,12 @@ using System.Diagnostics;
 using System.Text;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input.Touch;
 using Alvatec.Framework;
-using Alvatec.InfiniteRunway.Contracts;
 using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.InfiniteRunway.Cloud;
 using System.Net.Http;
-using Alvatec.InfiniteRunway.ModVersions;
 namespace Alvatec.InfiniteRunway.ATC
 {
 	/// <summary>
@@ -25,7 +22,7 @@ namespace Alvatec.InfiniteRunway.ATC
 		/// Most properties below are write-only from outside, because their getters are private, so
 		/// callers push values in but only this class reads them.
 		/// </summary>
-		public NetworkedAircraftFlightState FlightState { private get; set; }
+		public NetworkedAircraftFlightState FlightState { get; set; }
 		public AirplaneModelState ModelState { private get; set; }
 		public NetworkedAircraft.AircraftTextInfo AircraftText { get; set; }
 		public string Name { get; private set; }
@@ -34,26 +31,30 @@ namespace Alvatec.InfiniteRunway.ATC
 		public string SituationString { get; private set; }
 		public string SituationStringATC { get; private set; }
 		public string SituationStringShort { get; private set; }
-		public Alvatec.Framework.Vector3D CurrentVelocity { private get; set; }
+		public Alvatec.Framework.Vector3D CurrentVelocity { get; set; }
 		public float Distance { private get; set; }
 		public float Bearing { private get; set; }
-		public Alvatec.InfiniteRunway.AircraftDataModel AircraftDataModel { private get; set; }
+		public Alvatec.InfiniteRunway.AircraftDataModel AircraftDataModel { get; set; }
 		public bool TimedOut { private get; set; }
 		public double LastUpdate { private get; set; }
-		public Guid ID { private get; set; }
+		public Guid ID { get; set; }
 		public bool Disposed { private get; set; }
-		public AirplaneEntity Entity { private get; set; }
-		public PositionReport CurrentPosition { private get; set; }
+		public AirplaneEntity Entity { get; set; }
+		public PositionReport CurrentPosition { get; set; }
+		/// <summary>
+		/// Where the aircraft is: the place of its current position report.
+		/// </summary>
+		public Coordinate Location { get { return CurrentPosition.Location; } }
 		public PositionReport[] AirplanePositions { private get; set; }
 		/// <summary>
 		/// Queue of recent coordinates, so the oldest entry is the first one dequeued when the
 		/// trail is trimmed.
 		/// </summary>
-		public Queue<Coordinate> LastPositions { private get; set; }
+		public Queue<Coordinate> LastPositions { get; set; }
 		public AircraftBase Aircraft { private get; set; }
 		public int RenderIndex { private get; set; }
 		public int LoadIndex { private get; set; }
-		public TCASState TrafficState { private get; set; }
+		public TCASState TrafficState { get; set; }
 		public float DistanceFromUser { private get; set; }
 		public bool IsAdmin { private get; set; }
 		public bool IsModerator { private get; set; }

@@ -45,12 +45,21 @@ namespace Alvatec.InfiniteRunway.Cloud
         public DateTime LastUpdated { get; set; }
 
         /// <summary>
-        /// Converts this status through GetAsResponse, declared in another part of this partial
-        /// class, and hands the result to the map control.
+        /// Converts the flights' coordinates into map coordinates through the map control and
+        /// stores them in Positions, x and y of flight i at 2i and 2i+1.
         /// </summary>
         internal void Process(LiveMapControl liveMapControl)
         {
-            liveMapControl.ProcessStatus(GetAsResponse());
+            if (Flights != null && Flights.Length != 0)
+            {
+                Positions = new float[Flights.Length * 2];
+                int index = 0;
+                foreach (var flight in Flights)
+                {
+                    liveMapControl.ToMapFast(flight.Longitude, flight.Latitude, out Positions[index], out Positions[index + 1]);
+                    index += 2;
+                }
+            }
         }
     }
 }

@@ -70,6 +70,7 @@ namespace Alvatec.InfiniteRunway.Core
 
             public string Path
             {
+                get { return path; }
                 set
                 {
                     if (path == value)

@@ -43,6 +43,11 @@ namespace Alvatec.InfiniteRunway.Core
 			return meters / 0.3048f;
 		}
 
+		public static double ConvertMetersToFeet(double meters)
+		{
+			return meters / 0.3048;
+		}
+
 		public static float ConvertMetersToNauticalMiles(float meters)
 		{
 			return meters / 1852.0f;

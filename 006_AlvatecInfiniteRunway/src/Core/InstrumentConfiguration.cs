@@ -23,7 +23,7 @@ namespace Alvatec.InfiniteRunway.Core
 
         private string _name;
         [DataMember]
-        public string Name { set { _name = value; } }
+        public string Name { get { return _name; } set { _name = value; } }
 
         private string[] _inputs;
         [DataMember]

@@ -1,5 +1,4 @@
 using System;
-using Alvatec.Framework.Sim;
 
 namespace Alvatec.InfiniteRunway.Core
 {
@@ -14,8 +13,13 @@ namespace Alvatec.InfiniteRunway.Core
 
         public AircraftBase Aircraft
         {
+            get
+            {
+                return ijd;
+            }
             set
             {
+                ijd = value;
             }
         }
 
@@ -27,6 +31,7 @@ namespace Alvatec.InfiniteRunway.Core
             }
             internal set
             {
+                ije = value;
             }
         }
 
@@ -38,6 +43,7 @@ namespace Alvatec.InfiniteRunway.Core
             }
             internal set
             {
+                ijf = value;
             }
         }
 
@@ -49,20 +55,31 @@ namespace Alvatec.InfiniteRunway.Core
             }
             internal set
             {
+                ijg = value;
             }
         }
 
         public Atmosphere Atmosphere
         {
+            get
+            {
+                return ijh;
+            }
             set
             {
+                ijh = value;
             }
         }
 
         public static SimInterface Instance
         {
+            get
+            {
+                return iji;
+            }
             set
             {
+                iji = value;
             }
         }
 

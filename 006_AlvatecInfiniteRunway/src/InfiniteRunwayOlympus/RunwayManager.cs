@@ -8,5 +8,10 @@ namespace InfiniteRunwayOlympus
     public class RunwayManager
     {
         public List<UserRunway> UserRunways { get; } = new List<UserRunway>();
+
+        /// <summary>
+        /// Scales the runway numbers drawn over the runway ends.
+        /// </summary>
+        public static float RunwayNumberDisplayScale { get; set; } = 1.0f;
     }
 }

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Alvatec.Framework;
-using Alvatec.Framework.ControlLibrary;
-using Alvatec.Framework.ControlLibrary.Extensions;
-using Alvatec.Framework.ControlLibrary.Graphics;
-using Alvatec.Framework.PlatformInterface;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Device = Alvatec.Framework.Device;
 
 namespace Alvatec.InfiniteRunway.UI
 {
@@ -33,50 +28,31 @@ namespace Alvatec.InfiniteRunway.UI
         public ContextMenuItemEx()
         {
             infoTextBlock = new TextBlock();
-            infoTextBlock.Color = Color.White;
-            infoTextBlock.Texts = null;
+            infoTextBlock.Foreground = Color.White;
             infoTextBlock.Text = null;
-            infoTextBlock.Alignment = TextAlignment.MiddleLeft;
-            infoTextBlock.Font = ATCUITheme.UntitledSans(ATCUITheme.FontSize.Medium);
+            infoTextBlock.VerticalTextAlignment = VerticalAlignment.Center;
+            infoTextBlock.FontSize = Theme.TextSizes.Medium;
             infoTextBlock.HorizontalAlignment = HorizontalAlignment.Left;
             infoTextBlock.VerticalAlignment = VerticalAlignment.Stretch;
 
             this.Width = 256;
 
-            this.Add(infoTextBlock);
+            this.AddChild(0, 0, infoTextBlock);
 
         }
         /// <summary>
-        /// With a styled DataTemplate and an existing Fill, the fill is dropped before binding and
-        /// the template style is applied after, so the style decides the fill. Any exception is
+        /// The row shows DataContext.ToString(), or nothing for a null context. Any exception is
         /// swallowed and leaves the row partly bound.
         /// </summary>
         protected override void UpdateDataContext()
         {
             try
             {
-                bool isFill = (Fill != null);
-
-                if (isFill == true && DataTemplate != null && DataTemplate.Style != null)
-                    Fill = null;
-
-                base.UpdateDataContext();
-
-                if (isFill == true && DataTemplate != null && DataTemplate.Style != null)
-                    ApplyStyle(DataTemplate.Style);
-
                 if (infoTextBlock != null)
                     infoTextBlock.HorizontalAlignment = HorizontalAlignment.Left;
 
-                // A template renders the DataContext through ItemRenderFunction into Texts.
-                // Without one, Text gets DataContext.ToString(), or null for a null context.
-                if (DataTemplate != null)
-                {
-                    if (infoTextBlock != null)
-                        infoTextBlock.Texts = (DataTemplate.ItemRenderFunction != null) ? new string[] { DataTemplate.ItemRenderFunction(DataContext) } : null;
-                }
-                else if (infoTextBlock != null)
-                    infoTextBlock.Text = (DataContext != null) ? DataContext.ToString() : null;
+                if (infoTextBlock != null)
+                    infoTextBlock.Text = (DataContext != null) ? DataContext.ToString() : "";
 
             }
             catch (Exception ex)
@@ -91,25 +67,19 @@ namespace Alvatec.InfiniteRunway.UI
             // in" shows as "SIGN IN".
             infoTextBlock.Text = infoTextBlock.Text.ToUpper();
 
-            if (DataTemplate != null)
+            // The 32 px strip is drawn only for a selected row with a non-string DataContext. Its
+            // color comes from an ImageColor property found by reflection; it is skipped when
+            // hideSelectedIconColor is set or the property is missing.
+            if (DataContext is string == false && DataContext != null && IsSelected == true)
             {
-                // The 32 px icon strip is drawn only for a selected row with a styled template and
-                // a non-string DataContext. Its color comes from an ImageColor property found by
-                // reflection; it is skipped when hideSelectedIconColor is set or the property is
-                // missing.
-                if (DataTemplate.Style != null && DataContext is string == false && DataContext != null && IsSelected == true)
+                if (hideSelectedIconColor == false)
                 {
-                    if (hideSelectedIconColor == false)
+                    var mi = DataContext.GetType().GetProperty("ImageColor");
+
+                    if (mi != null)
                     {
-                        var mi = DataContext.GetType().GetProperty("ImageColor");
-
-                        if (mi != null)
-                        {
-                            context.DrawRectangle(0, 0, 32, Bounds.Height, (Color)Utilities.GetClone(mi.GetValue(DataContext, null)));
-                        }
+                        context.DrawRectangle(new Rectangle(Bounds.X, Bounds.Y, 32, Bounds.Height), (Color)mi.GetValue(DataContext, null));
                     }
-
-                    context.DrawGlyph(DataTemplate.Style.IconFont, (IsSelected == true) ? selectedGlyph : unselectedGlyph, new StyleSheet.StyleRule() { Font = new Rectangle(0, 0, 32, Bounds.Height), Scale = 1 });
                 }
             }
 
@@ -135,7 +105,16 @@ namespace Alvatec.InfiniteRunway.UI
         public IEnumerable<object> ItemsSource {
             set {
                 itemsSource = value;
-                itemsListBox.ItemSource = new List<object>(value);
+                itemsListBox.Clear();
+                var items = new List<object>(value);
+                for (int i = 0; i < items.Count; i++)
+                {
+                    ContextMenuItemCache[i].DataContext = items[i];
+                    ContextMenuItemCache[i].Tag = i;
+                    itemsListBox.AddControl(ContextMenuItemCache[i]);
+                }
+                if (ItemAdded != null)
+                    ItemAdded(this, EventArgs.Empty);
             }
         }
 
@@ -154,13 +133,14 @@ namespace Alvatec.InfiniteRunway.UI
                 if(value == true)
                 {
                     justClosed = true;
-                    Timeout.Set(100, () => { justClosed = false; });
+                    System.Threading.Tasks.Task.Delay(100).ContinueWith(t => { justClosed = false; });
                 }
             }
         }
 
         object selectedItem;
         public object SelectedItem {
+            get { return selectedItem; }
             set {
                 selectedItem = value;
             }
@@ -185,7 +165,8 @@ namespace Alvatec.InfiniteRunway.UI
         public ContextMenuEx()
         {
             // Subscribed here and removed in Dispose.
-            Instance.Paused += Instance_Paused;
+            if (Instance != null)
+                Instance.Deactivated += Instance_Paused;
 
             this.VerticalAlignment = VerticalAlignment.Stretch;
             this.HorizontalAlignment = HorizontalAlignment.Stretch;
@@ -193,14 +174,7 @@ namespace Alvatec.InfiniteRunway.UI
             itemsListBox = new ControlsListBox();
             itemsListBox.VerticalAlignment = VerticalAlignment.Top;
             itemsListBox.HorizontalAlignment = HorizontalAlignment.Left;
-            itemsListBox.SelectionEnabled = true;
-            itemsListBox.ListScroll.BorderBrush = new StyleSheet.NamedBrushAssociation() { BrushName = "HighlightMediumTransparencyBrush" };
-
-            itemsListBox.ItemAdded += delegate
-            {
-                if (ItemAdded != null)
-                    ItemAdded(this, EventArgs.Empty);
-            };
+            itemsListBox.Background = Theme.ModalBlueColor;
 
             if(ContextMenuItemCache[0] == null)
             {
@@ -210,43 +184,40 @@ namespace Alvatec.InfiniteRunway.UI
                 }
             }
 
-            itemsListBox.ComponentPool = ContextMenuItemCache;
+            this.AddChild(0, 0, itemsListBox);
 
-            this.Add(itemsListBox);
-
-            this.ApplyStyle("ContextMenuExStyle");
-
-            this.Visible = false;
+            this.Visibility = false;
 
         }
         
         /// <summary>
-        /// Runs on each Paused event. It hides the menu when the device is paused or the current
-        /// game is not ATCViz. It fits the width to the list, except within 100 ms of a close, on
-        /// mobile devices that are not phones, or in portrait.
+        /// Runs when the game window loses focus, and hides the menu then. It fits the width to
+        /// the rows, except within 100 ms of a close.
         /// </summary>
         void Instance_Paused(object sender, EventArgs e)
         {
-            if (Device.Instance.IsPaused == true || Instance.CurrentGame as ATCViz == null)
-                this.Visible = false;
+            if (!Instance.IsActive)
+                this.Visibility = false;
 
-            if (justClosed == false && Visible == true && !((!Device.Instance.IsPhone && Device.Instance.IsMobile == true) || Instance.IsPortraitOrientation))
+            if (justClosed == false && IsVisible == true)
             {
-                Width = itemsListBox.CalculateMinimumWidth();
+                Width = ContextMenuItemCache[0].Width;
             }
 
             // A scheduled close time that has been reached hides the menu and clears the schedule;
             // a null time never matches.
-            if (!contextCloseGameTime.Equals(null) && contextCloseGameTime <= Instance.GameTime)
+            if (!contextCloseGameTime.Equals(null) && contextCloseGameTime <= Instance.TotalGameTime)
             {
-                this.Visible = false;
+                this.Visibility = false;
                 contextCloseGameTime = null;
             }
         }
 
+        static InfiniteRunwayGame Instance { get { return InfiniteRunwayGame.Instance; } }
+
         void UIManager_ModalDialogChanged(object sender, EventArgs e)
         {
-            this.Visible = false;
+            this.Visibility = false;
         }
 
         public void Close()
@@ -261,9 +232,11 @@ namespace Alvatec.InfiniteRunway.UI
         public void Close(bool clicked)
         {
             justClosed = true;
-            this.Visible = false;
+            this.Visibility = false;
+            if (WindowContainer.Instance != null && WindowContainer.Instance.CurrentPage != null)
+                WindowContainer.Instance.CurrentPage.UIManager.RemoveChild(this);
 
-            Timeout.Set(100 , () => {
+            System.Threading.Tasks.Task.Delay(100).ContinueWith(t => {
                 justClosed = false;
             });
         }
@@ -273,8 +246,14 @@ namespace Alvatec.InfiniteRunway.UI
             for(int i = 0; i < ContextMenuItemCache.Length; i++)
             {
                 ContextMenuItemCache[i] = new ContextMenuItemEx();
+                ContextMenuItemCache[i].Clicked += (sender, e) => Opened?.control_Clicked(sender, e);
             }
         }
+
+        /// <summary>
+        /// The open menu, which the shared rows report their clicks to.
+        /// </summary>
+        static ContextMenuEx Opened;
 
         internal void Open(Vector2 position)
         {
@@ -284,24 +263,26 @@ namespace Alvatec.InfiniteRunway.UI
         internal void Open(Vector2 position, Rectangle maxBounds)
         {
             this.JustClosed = false;
-            this.Position = position;
+            this.Bounds = new Rectangle((int)position.X, (int)position.Y, (int)ContextMenuItemCache[0].Width, itemsListBox.ItemHeight * itemsListBox.Count);
 
             // Extra padding applies only when no bounds limit is given.
             this.ShowAdditionalPadding = (maxBounds == Rectangle.Empty);
-            itemsListBox.ComponentPool = ContextMenuItemCache;
+            Opened = this;
 
             // Set to -1 before showing and to 0 after, so each opening starts from the first item.
             SelectedIndex = -1;
 
-            this.Visible = true;
+            this.Visibility = true;
+            WindowContainer.Instance.CurrentPage.UIManager.AddChild(this);
 
             SelectedIndex = 0;
         }
 
         private void control_Clicked(object sender, EventArgs e)
         {
-            this.SelectedIndex = itemsListBox.SelectedIndex;
-                        
+            this.SelectedIndex = (int)((UIControl)sender).Tag;
+            this.selectedItem = ((UIControl)sender).DataContext;
+            Close(true);
 
             if (ItemClicked != null)
                 ItemClicked(this, EventArgs.Empty);
@@ -315,7 +296,7 @@ namespace Alvatec.InfiniteRunway.UI
         public override void Dispose()
         {
             if (Instance != null)
-                Instance.Paused -= Instance_Paused;
+                Instance.Deactivated -= Instance_Paused;
 
             base.Dispose();
         }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway.UI
 {
@@ -29,23 +30,7 @@ namespace Alvatec.InfiniteRunway.UI
         {
             this.propertyGrid = propertyGrid;
 
-            // The selection code below reads Elements at Index + 3, which assumes these three
-            // entries sit at the front of the menu.
-            contextMenu = ElementFactory.CreateContextMenu(new float[] { 50, 50, 50 },
-                20, 1,
-                new string[]
-                {
-                "", "Up", "Down"
-                }, 0, true);
-            contextMenu.SharesContainer = false;
-            contextMenu.SetTween("Animate_Out", () =>
-            {
-                contextMenu.IsVisible = false;
-            });
-            contextMenu.Id = 134; // slightly higher priority than PageNavigationControl
-            contextMenu.IsClickOutsideEnabled = true;
-            contextMenu.IsClickOutsideDismissed = true;
-            contextMenu.Container = new Framework.UI.RectangleF(0, 0, 200, 300);
+            contextMenu = new ContextMenuEx();
             contextMenu.ItemClicked += contextMenu_ItemClicked;
             Clicked += EnumButton_Clicked;
         }
@@ -58,20 +43,17 @@ namespace Alvatec.InfiniteRunway.UI
             if (rel != null)
             {
                 selected = rel;
+                SetBoundValue(selected);
                 // For a Flags enum the selection is stored but the title is left unchanged.
                 if (boundEnum.IsDefined(typeof(FlagsAttribute), false))
                     return;
-                Title.Text = (item as ListBoxItem).Title;
+                Text = (item as ListBoxItem).Title;
             }
         }
 
         void EnumButton_Clicked(object sender, EventArgs e)
         {
-            contextMenu.Container = new Framework.UI.RectangleF(
-                AbsolutePosition.X / contextMenu.Size.Width + contextMenu.Size.Width / 2,
-                0,
-                this.Size.Width,
-                ApplicationViewController.FrameSize.Height);
+            var items = new List<ListBoxItem>();
             contextMenu.SelectedItem = null;
             // Lazy query; matches are ordered by Index.
             var selValues = from value in values where object.Equals(value.value, selected) orderby value.Index ascending select value;
@@ -79,13 +61,13 @@ namespace Alvatec.InfiniteRunway.UI
             {
                 foreach (var i in values)
                 {
-                    contextMenu.AddItem(new ListBoxItem(i.Index, true, i.value, true, ListBoxAlignment.Right, i.Name.Replace('_', ' ')), true);
+                    items.Add(new ListBoxItem(i.Index, true, i.value, true, ListBoxAlignment.Right, i.Name.Replace('_', ' ')));
                 }
                 foreach (var i in selValues)
                 {
-                    var items = contextMenu.Elements;
-                    ((ListBoxItem)items[i.Index + 3]).IgnoreSelection = true;
-                    ((ListBoxItem)items[i.Index + 3]).IsSelected = true;
+                    var item = items.First(x => x.Index == i.Index);
+                    item.IgnoreSelection = true;
+                    item.IsSelected = true;
                 }
             }
             else
@@ -99,26 +81,22 @@ namespace Alvatec.InfiniteRunway.UI
                 {
                     if ((gc != s && gc != -1) && s != 2)
                     {
-                        contextMenu.AddItem(new ListBoxItem(-1, true, this, true, ListBoxAlignment.Center, ""), true);
+                        items.Add(new ListBoxItem(-1, true, null, true, ListBoxAlignment.Center, ""));
                     }
                     gc = s;
-                    contextMenu.AddItem(new ListBoxItem(i.Index, true, i.value, true, ListBoxAlignment.Right, i.Name.Replace('_', ' ')), true);
+                    items.Add(new ListBoxItem(i.Index, true, i.value, true, ListBoxAlignment.Right, i.Name.Replace('_', ' ')));
                     if (object.Equals(i.value, selected))
                     {
-                        var items = contextMenu.Elements;
-                        ((ListBoxItem)items[i.Index + 3]).IgnoreSelection = true;
-                        ((ListBoxItem)items[i.Index + 3]).IsSelected = true;
+                        items.Last().IgnoreSelection = true;
+                        items.Last().IsSelected = true;
                     }
                     s = 2 - i.Index;
                 }
             }
 
-            contextMenu.IsVisible = true;
-            contextMenu.FitContentSize();
+            contextMenu.ItemsSource = items;
             // The menu opens to the left of the button, aligned with its top.
-            contextMenu.PositionX = (AbsolutePosition.X - contextMenu.Size.Width);
-            contextMenu.PositionY = (AbsolutePosition.Y);
-            contextMenu.Animate_In();
+            contextMenu.Open(new Vector2(ScreenBounds.X - contextMenu.Width, ScreenBounds.Y));
         }
 
         /// <summary>
@@ -128,7 +106,7 @@ namespace Alvatec.InfiniteRunway.UI
         public override void SetBinding(object parent, string propertyName)
         {
             base.SetBinding(parent, propertyName);
-            boundEnum = this.SourceObj.GetType().GetProperty(this.BoundProperty.Name).PropertyType;
+            boundEnum = this.boundInstance.GetType().GetProperty(this.boundProperty.Name).PropertyType;
             var values = new List<EnumValue>();
             var x = 0;
             foreach (var field in boundEnum.GetFields(BindingFlags.Public | BindingFlags.Static))
@@ -140,10 +118,10 @@ namespace Alvatec.InfiniteRunway.UI
                 var ee = new EnumValue();
                 ee.Name = name;
                 ee.value = d;
-                var sortAttributes = field.GetCustomAttributes(typeof(SortPropertyName), false);
+                var sortAttributes = field.GetCustomAttributes(typeof(PropertyNameAttribute), false);
                 if (sortAttributes.Length > 0)
                 {
-                    var sortAttribute = (SortPropertyName)sortAttributes[0];
+                    var sortAttribute = (PropertyNameAttribute)sortAttributes[sortAttributes.Length - 1];
                     ee.Index = sortAttribute.Index;
                 }
                 else
@@ -159,28 +137,28 @@ namespace Alvatec.InfiniteRunway.UI
             // OrderBy is stable, so members with equal indexes keep declaration order.
             this.values = values.OrderBy(c => c.Index).ToArray();
 
-            var da = this.BoundProperty.GetValue(parent);
+            var da = this.boundProperty.GetValue(parent);
             selected = da;
 
             if (boundEnum.IsDefined(typeof(FlagsAttribute), false))
             {
                 if (selected == null)
                 {
-                    Title.Text = "";
+                    Text = "";
                 }
                 else
                 {
                     var me = from value in values where object.Equals(value.value, selected) select value.Name.Replace('_', ' ');
-                    Title.Text = string.Join(", ", me.ToArray());
+                    Text = string.Join(", ", me.ToArray());
                 }
             }
             else
             {
-                if (selected == null) Title.Text = "";
-                else Title.Text = this.values.FirstOrDefault(c => object.Equals(c.value, selected)).Name.Replace('_', ' ');
+                if (selected == null) Text = "";
+                else Text = this.values.FirstOrDefault(c => object.Equals(c.value, selected)).Name.Replace('_', ' ');
             }
 
-            this.Update();
+            this.Update(0);
         }
 
         public override void Dispose()

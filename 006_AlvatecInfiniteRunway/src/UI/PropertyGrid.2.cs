@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Alvatec.Framework;
+using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway.UI
 {
@@ -62,11 +63,18 @@ namespace Alvatec.InfiniteRunway.UI
                 return;
 
             var hideE = new PropertyGridItemEventArgs(selectedObject);
-            // Subscribers return, through Item, the property names to hide. Without a handler
-            // hideItem is whatever the event args default to, and the Contains call below depends
-            // on that.
+            // Subscribers are asked once per property (PropertyInfo) and hide it by clearing
+            // AllowAdd or by naming it in Item. Without a handler hideItem is whatever the event
+            // args default to, and the Contains call below depends on that.
             if(AddingItem != null)
-                AddingItem(selectedObject, hideE);
+                foreach (var info in selectedObject.GetType().GetProperties())
+                {
+                    hideE.PropertyInfo = info;
+                    hideE.AllowAdd = true;
+                    AddingItem(selectedObject, hideE);
+                    if (!hideE.AllowAdd)
+                        hideE.Item.Add(info.Name);
+                }
             var hideItem = hideE.Item;
 
             var canAddE = new PropertyGridItemEventArgs(this);
@@ -107,8 +115,8 @@ namespace Alvatec.InfiniteRunway.UI
                 controls.Clear();
                 grid = new Grid();
                 canvas = new Canvas();
-                grid.ColumnWidth = new String[] { "*" };
-                grid.RowHeight = new string[properties.Count()];
+                grid.ColumnSizes = new double[] { -1 };
+                grid.RowSizes = properties.Select(x => (double)ItemHeight).ToArray();
 
                 int i = 0;
                 foreach (var item in properties)
@@ -127,27 +135,31 @@ namespace Alvatec.InfiniteRunway.UI
                         var separator = new Grid()
                         {
                             Height = hideSeparatorLines ? 0 : 1,
-                            ControlVAlignment = VAlignment.Bottom,
-                            Background = Colors.GHOSTWHITE
-                        }.Place(0, i);
-                        canvas.Children.Add(separator);
+                            VerticalAlignment = VerticalAlignment.Bottom,
+                            Background = Color.GhostWhite
+                        };
+                        grid.AddChild(0, i, separator);
                     }
                     i++;
                 }
 
                 // The bottom margin of one row height leaves room so the last item can scroll
                 // clear.
-                grid.Margin = new Thickness(0, 0, 0, ItemHeight);
-                Control = new Grid() { ControlHAlignment = HAlignment.Stretch }.AddProperty(Grid.MarginProperty, new Thickness(0, 10, 0, 0)).Add(grid).Add(canvas);
+                grid.Margin = new Margin(0, 0, 0, ItemHeight);
+                var content = new Grid() { HorizontalAlignment = HorizontalAlignment.Stretch, Margin = new Margin(0, 10, 0, 0) };
+                content.AddChild(0, 0, grid);
+                content.AddChild(0, 0, canvas);
+                Children.Clear();
+                AddChild(content);
+                TotalHeight = 10 + ItemHeight * (properties.Count + 1);
             }
         }
 
         public PropertyGrid()
         {
-            ControlVAlignment = VAlignment.Stretch;
-            ControlHAlignment = HAlignment.Stretch;
-            Background = Colors.PINK_LIGHT;
-            ScrollMode = ScrollingMode.VerticalOnly;
+            VerticalAlignment = VerticalAlignment.Stretch;
+            HorizontalAlignment = HorizontalAlignment.Stretch;
+            Background = Color.LightPink;
         }
 
         /// <summary>
@@ -170,7 +182,7 @@ namespace Alvatec.InfiniteRunway.UI
                 },
                 Height = ItemHeight
             };
-            grid.Children.Add(control);
+            grid.AddChild(0, controls.Count, control);
             controls.Add(control);
         }
 

@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.ATC;
 using Microsoft.Xna.Framework;
+using Alvatec.InfiniteRunway.Resources;
 
 namespace Alvatec.InfiniteRunway.UI
 {
@@ -33,7 +34,7 @@ namespace Alvatec.InfiniteRunway.UI
         {
             contextMenu = new ContextMenuEx();
             contextMenu.ItemClicked += ContextMenu_ItemClicked;
-            Height = Settings.Current.ItemHeight;
+            Height = new PropertyGrid().ItemHeight;
         }
 
         /// <summary>
@@ -42,64 +43,62 @@ namespace Alvatec.InfiniteRunway.UI
         /// </summary>
         void ContextMenu_ItemClicked(object sender, EventArgs e)
         {
-            var item = (sender as ListBoxItem);
+            var item = ((sender as ContextMenuEx).SelectedItem as ListBoxItem);
 
-            var alert = new ModalAlert();
-            alert.Title = "Warning";
-            alert.AddButton(ModalAlert.ModalAlertButton.Yes, "Yes");
-            alert.AddButton(ModalAlert.ModalAlertButton.No, "No");
+            string description = null;
+            Action<ModalAlert.ModalAlertResult> resultCallback = null;
             if(lastSetting == false)
             {
                 if (!string.IsNullOrWhiteSpace(dataModel.EnableWarning))
                 {
-                    alert.Description = dataModel.EnableWarning;
-                    alert.ResultCallback = (res) =>
+                    description = dataModel.EnableWarning;
+                    resultCallback = (res) =>
                     {
-                        if (res == ModalAlert.ModalAlertResult.Yes)
+                        if (res == ModalAlert.ModalAlertResult.MainAction)
                         {
                             lastSetting = true;
-                            dataModel.Property.SetValue(dataModel.Instance, item.Text == "Auto");
+                            dataModel.Property.SetValue(dataModel.Instance, item.Title == "Auto");
                             lastSetting = false;
                         }
                         else
                         {
                             lastSetting = true;
-                            dataModel.Property.SetValue(dataModel.Instance, item.Text != "Auto");
+                            dataModel.Property.SetValue(dataModel.Instance, item.Title != "Auto");
                             lastSetting = false;
                         }
                     };
                 }
                 else
-                    dataModel.Property.SetValue(dataModel.Instance, item.Text == "Auto");
+                    dataModel.Property.SetValue(dataModel.Instance, item.Title == "Auto");
             }
             else
             {
                 if (!string.IsNullOrWhiteSpace(dataModel.DisableWarning))
                 {
-                    alert.Description = dataModel.DisableWarning;
-                    alert.ResultCallback = (res) =>
+                    description = dataModel.DisableWarning;
+                    resultCallback = (res) =>
                     {
-                        if (res == ModalAlert.ModalAlertResult.Yes)
+                        if (res == ModalAlert.ModalAlertResult.MainAction)
                         {
                             lastSetting = false;
-                            dataModel.Property.SetValue(dataModel.Instance, item.Text == "Off");
+                            dataModel.Property.SetValue(dataModel.Instance, item.Title == "Off");
                             lastSetting = true;
                         }
                         else
                         {
                             lastSetting = false;
-                            dataModel.Property.SetValue(dataModel.Instance, item.Text != "Off");
+                            dataModel.Property.SetValue(dataModel.Instance, item.Title != "Off");
                             lastSetting = true;
                         }
                     };
                 }
                 else
-                    dataModel.Property.SetValue(dataModel.Instance, item.Text == "Auto");
+                    dataModel.Property.SetValue(dataModel.Instance, item.Title == "Auto");
             }
 
             // Shown only when a warning exists. Otherwise the value was already written above.
             if(!string.IsNullOrWhiteSpace(dataModel.EnableWarning) || !string.IsNullOrWhiteSpace(dataModel.DisableWarning))
-                alert.Show();
+                ModalAlert.Show("Warning", description, "Yes", "No", resultCallback);
         }
 
 
@@ -111,18 +110,14 @@ namespace Alvatec.InfiniteRunway.UI
         {
             if (dataModel.Name == "ATC Voice")
             {
-                Alvatec.InfiniteRunway.APIClient.Client.GetAircraftVoices().ContinueWith(res =>
+                // The voices offered are the ones the settings know of.
+                System.Threading.Tasks.Task.FromResult(new[] { ApplicationSettings.Instance.CurrentVoice, ApplicationSettings.Instance.DefaultVoice }).ContinueWith(res =>
                 {
-                    var voices = new System.Collections.Generic.List<VoiceInfo>();
+                    var voices = new System.Collections.Generic.List<string>();
 
                     voices.AddRange(res.Result);
 
-                    var tmpAlert = new ModalAlert();
-                    tmpAlert.Title = "Select a Voice";
-                    tmpAlert.Description = "Select a voice from the following.";
-                    tmpAlert.AddButtons(voices.Select(x => x.Name).ToList());
-                    tmpAlert.AddButton(ModalAlert.ModalAlertButton.Cancel, "Cancel");
-                    tmpAlert.Show();
+                    ModalAlert.Show("Select a Voice", "Select a voice from the following.\n" + string.Join("\n", voices), "Cancel", string.Empty, r => { });
                 });
             }
         }
@@ -134,94 +129,74 @@ namespace Alvatec.InfiniteRunway.UI
         void UpdateBindings()
         {
             var dark = new Color(25, 25, 25, 64);
-            // The background goes blue while the callsign page is the main state and otherwise
-            // follows the parent.
-            valueTextBlock = new Alvatec.Framework.TextBlock(" ").SetStyle("ButtonText").Add<TextBlock>("Background", x => Engine.Current.GameStateManager.MainState is CallSignSelectionPage ? Colors.PRIMARY_BLUE : x.Parent.Background);
-            RowHeight = new String[] { "*" };
-            ColumnWidth = new String[] { "*", "*", "Auto", "Auto" };
-            Children.Add(NameTextBlock = new Alvatec.Framework.TextBlock(dataModel.Name).SetStyle("ButtonText").Place(0, 0, colspan: 3).PerformLayout());
-            NameTextBlock.Margin = new Thickness(20, 20, 0, 0);
+            // The value cell is blue, or white on the GA callsign row.
+            valueTextBlock = new TextBlock(" ") { Background = Theme.LightBlueColor };
+            RowSizes = new double[] { -1 };
+            ColumnSizes = new double[] { -1, -1, 0, 200 };
+            AddChild(0, 0, 3, 1, NameTextBlock = new TextBlock(AppResources.ResourceManager.GetString(dataModel.Name) ?? dataModel.Name));
+            NameTextBlock.Margin = new Margin(20, 20, 0, 0);
             var previousBackground = Background;
-            NameTextBlock.MouseDown += (a, b) => Background = dark;
-            NameTextBlock.MouseUp += (a, b) => Background = previousBackground;
-            NameTextBlock.MouseLeave += (a, b) => Background = previousBackground;
+            NameTextBlock.FingerPressed += (a, b) => Background = dark;
+            NameTextBlock.FingerReleased += (a, b) => Background = previousBackground;
 
-            DescriptionTextBlock = new Alvatec.Framework.TextBlock(dataModel.Description).SetStyle("DescriptionBlack").Place(0, 0, colspan: 3).PerformLayout();
+            DescriptionTextBlock = new TextBlock(AppResources.ResourceManager.GetString(dataModel.Description) ?? dataModel.Description);
 			var previousTextColor = DescriptionTextBlock.Foreground;
-            DescriptionTextBlock.Margin = new Thickness(20, 50, 0, 0);
-            DescriptionTextBlock.MouseDown += (a, b) => DescriptionTextBlock.Foreground = dark;
-            DescriptionTextBlock.MouseUp += (a, b) => DescriptionTextBlock.Foreground = previousTextColor;
-            DescriptionTextBlock.MouseLeave += (a, b) => DescriptionTextBlock.Foreground = previousTextColor;
-            Children.Add(DescriptionTextBlock);
-            if (dataModel.ValueConverter != null && dataModel.ValueConverter.IsEnum)
+            DescriptionTextBlock.Margin = new Margin(20, 50, 0, 0);
+            DescriptionTextBlock.FingerPressed += (a, b) => DescriptionTextBlock.Foreground = dark;
+            DescriptionTextBlock.FingerReleased += (a, b) => DescriptionTextBlock.Foreground = previousTextColor;
+            AddChild(0, 0, 3, 1, DescriptionTextBlock);
+            if (dataModel.Property.PropertyType.IsEnum)
             {
-                Children.Add(new Grid()
-                {
-                    PanelContent = valueTextBlock,
-                    Background = ((PropertyNameAttribute)dataModel.Property.GetCustomAttributes(typeof(PropertyNameAttribute), true)[0]).Name == "GA Callsign Selection" ? Colors.WHITE : Colors.PRIMARY_BLUE
-                }.Place(column: 2));
+                valueTextBlock.Background = ((PropertyNameAttribute)dataModel.Property.GetCustomAttributes(typeof(PropertyNameAttribute), true)[0]).Name == "GA Callsign Selection" ? Color.White : Theme.LightBlueColor;
+                AddChild(2, 0, valueTextBlock);
                 enumButton = new Alvatec.InfiniteRunway.UI.EnumButton(propertyGrid)
                 {
-                    Background = Colors.PRIMARY_BLUE,
-					SpriteFont = Engine.Current.AssetManager.GetAsset<DynamicSpriteFont>("SSEuler.xnb"),
-                    OnValueChangedBindingPath = dataModel.Property.Name
-                }.Place(column: 3);
+                    Background = Theme.LightBlueColor,
+                    HorizontalAlignment = HorizontalAlignment.Stretch,
+                    VerticalAlignment = VerticalAlignment.Stretch
+                };
                 enumButton.SetBinding(dataModel.Instance, dataModel.Property.Name);
-                enumButton.SetStyle("ButtonText");
-                enumButton.PerformLayout();
                 var separatorLine = new Grid()
                 {
                     Height = 1,
-                    ControlVAlignment = VAlignment.Bottom,
-                    Background = Colors.WHITE,
-                    Margin = new Thickness(20, 0, 20, 0)
+                    VerticalAlignment = VerticalAlignment.Bottom,
+                    Background = Color.White,
+                    Margin = new Margin(20, 0, 20, 0)
                 };
-                Children.Add(separatorLine);
-                separatorLine.Place(0, row: 0, colspan: 4);
-                Children.Add(enumButton);
+                AddChild(0, 0, 4, 1, separatorLine);
+                AddChild(3, 0, enumButton);
             }
-            else if (dataModel.ValueConverter != null && dataModel.ValueConverter == typeof(InfiniteRunway.UI.PropertyValueConverters.AsyncGridCallSignToString))
+            else if (dataModel.ValueConverter != null && dataModel.ValueConverter.Name == "AsyncGridCallSignToString")
             {
-                customSelectionButton = new SettingsButton()
+                customSelectionButton = new Button()
                 {
-                    MouseDownTextColor = new Color(25, 25, 25, 64),
-                    Background = ((PropertyNameAttribute)dataModel.Property.GetCustomAttributes(typeof(PropertyNameAttribute), true)[0]).Name == "GA Callsign Selection" ? Colors.WHITE : Colors.PRIMARY_BLUE,
-					SpriteFont = Engine.Current.AssetManager.GetAsset<DynamicSpriteFont>("SSEuler.xnb")
+                    Background = ((PropertyNameAttribute)dataModel.Property.GetCustomAttributes(typeof(PropertyNameAttribute), true)[0]).Name == "GA Callsign Selection" ? Color.White : Theme.LightBlueColor,
                 };
                 customSelectionButton.SetBinding(dataModel.Instance, dataModel.Property.Name);
-                customSelectionButton.SetStyle("ButtonText");
-                customSelectionButton.PerformLayout();
-                Children.Add(customSelectionButton);
-                customSelectionButton.Place(row: 0, column: 3);
+                AddChild(3, 0, customSelectionButton);
                 // Opens a new callsign page on every click.
-                customSelectionButton.ButtonClicked += (ss, tt) => Engine.Current.GameStateManager.PushState(new CallSignSelectionPage());
+                customSelectionButton.ButtonClicked += (ss, tt) => WindowContainer.Instance.Navigate(new CallSignSelectionPage());
             }
             else
             {
-                Children.Add(new Grid()
+                valueTextBlock.Background = Theme.LightBlueColor;
+                AddChild(2, 0, valueTextBlock);
+                checkBox = new CheckBox()
                 {
-                    PanelContent = valueTextBlock,
-                    Background = Colors.PRIMARY_BLUE
-                }.Place(column: 2));
-                checkBox = new Alvatec.InfiniteRunway.UI.CheckBox(propertyGrid)
-                {
-                    Background = Colors.PRIMARY_BLUE,
-					SpriteFont = Engine.Current.AssetManager.GetAsset<DynamicSpriteFont>("SSEuler.xnb"),
-					OnValueChangedBindingPath = dataModel.Property.Name
-                }.Place(column: 3);
+                    Background = Theme.LightBlueColor,
+                    HorizontalAlignment = HorizontalAlignment.Stretch,
+                    VerticalAlignment = VerticalAlignment.Stretch
+                };
                 checkBox.SetBinding(dataModel.Instance, dataModel.Property.Name);
-                checkBox.SetStyle("ButtonText");
-                checkBox.PerformLayout();
                 var separatorLine = new Grid()
                 {
                     Height = 1,
-                    ControlVAlignment = VAlignment.Bottom,
-                    Background = Colors.WHITE,
-                    Margin = new Thickness(20, 0, 20, 0)
+                    VerticalAlignment = VerticalAlignment.Bottom,
+                    Background = Color.White,
+                    Margin = new Margin(20, 0, 20, 0)
                 };
-                Children.Add(separatorLine);
-                separatorLine.Place(0, row: 0, colspan: 4);
-                Children.Add(checkBox);
+                AddChild(0, 0, 4, 1, separatorLine);
+                AddChild(3, 0, checkBox);
 
 
             }
@@ -235,12 +210,12 @@ namespace Alvatec.InfiniteRunway.UI
             this.propertyGrid = propertyGrid;
             contextMenu = new ContextMenuEx();
             contextMenu.ItemClicked += ContextMenu_ItemClicked;
-            Height = Settings.Current.ItemHeight;
+            Height = propertyGrid.ItemHeight;
         }
 
         void CheckBox_ButtonClicked(object sender, EventArgs e)
         {
-            if ((bool)checkBox.GetBindingValue())
+            if (checkBox.Checked)
             {
                 dataModel.Property.SetValue(dataModel.Instance, true);
             }
@@ -252,15 +227,15 @@ namespace Alvatec.InfiniteRunway.UI
 
         override public void Render(Alvatec.Framework.RenderingContext context)
         {
-            var isMouseDown = context.IsMouseDown;
+            var isMouseDown = FingerDown;
 
             // Resets the highlight colours on every frame when the mouse is not pressed.
             if (!isMouseDown)
             {
-                Background = null;
-                NameTextBlock.Background = null;
-                if (checkBox != null) checkBox.Background = Colors.PRIMARY_BLUE;
-                if (enumButton != null) enumButton.Background = Colors.WHITE;
+                Background = Color.Transparent;
+                NameTextBlock.Background = Color.Transparent;
+                if (checkBox != null) checkBox.Background = Theme.LightBlueColor;
+                if (enumButton != null) enumButton.Background = Color.White;
             }
             base.Render(context);
         }

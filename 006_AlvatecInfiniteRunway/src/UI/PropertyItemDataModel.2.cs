@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using Alvatec.Framework;
-using Alvatec.InfiniteRunway.UI.PropertyValueConverters;
 using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway.UI

@@ -8,6 +8,12 @@ namespace Alvatec.Framework.AviationData {
 	public class Procedure {
 		public string RunwayIdentifier;
 
+		/// <summary>
+		/// The procedure's track (x longitude, y latitude) and the runway end it belongs to.
+		/// </summary>
+		public Microsoft.Xna.Framework.Vector2[] points;
+		public Microsoft.Xna.Framework.Vector2 location;
+
 		[IgnoreDataMember]
 		[ProtoIgnore]
 		public bool Loaded { get; set; }

@@ -44,7 +44,7 @@ namespace Alvatec.Framework
 
         public bool dayLight;
 
-        public void Update(IAtmosphere atmosphere)
+        public void Update(Alvatec.InfiniteRunway.Core.IAtmosphere atmosphere)
         {
             var camera = InfiniteRunwayCore.Instance.CurrentCamera;
 

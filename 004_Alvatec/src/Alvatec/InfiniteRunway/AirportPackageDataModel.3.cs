@@ -70,7 +70,7 @@ namespace Alvatec.InfiniteRunway
                                     // to 0.5, the mid position of the animation range.
                                     if (animation.AnimationType == AnimationType.Elevator)
                                         a.DefaultState = 0.5f;
-                                    if (animation.AnimationType == AnimationType.Flaps)
+                                    if (animation.AnimationType == AnimationType.LeftFlap || animation.AnimationType == AnimationType.RightFlap)
                                         a.DefaultState = 0.5f;
                                     if (animation.AnimationType == AnimationType.RightAileron)
                                         a.DefaultState = 0.5f;

@@ -612,7 +612,7 @@ namespace Alvatec.InfiniteRunway
                 {
                     Directory.CreateDirectory(folder);
                 }
-                var stream = await ApiCall.DownloadAirportPackage(serverManifest.Url);
+                var stream = await ApiCall.DownloadAirportPackage(serverManifest.Url.OriginalString);
                 using (var fileStream = File.OpenWrite(filename))
                 {
                     await stream.CopyToAsync(fileStream);

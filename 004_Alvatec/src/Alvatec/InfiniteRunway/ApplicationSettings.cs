@@ -240,7 +240,7 @@ namespace Alvatec.InfiniteRunway
 						AppResources.Global_Confirm,
 						(ModalAlert.ModalAlertResult res) =>
 						{
-							if (res != ModalAlert.ModalAlertResult.CANCEL)
+							if (res != ModalAlert.ModalAlertResult.MainAction)
 							{
 								this.liveAirplaneDensity = value;
 							}
@@ -339,7 +339,7 @@ namespace Alvatec.InfiniteRunway
 						AppResources.Global_Confirm,
 						(ModalAlert.ModalAlertResult res) =>
 						{
-							if (res != ModalAlert.ModalAlertResult.CANCEL)
+							if (res != ModalAlert.ModalAlertResult.MainAction)
 							{
 								this.frameRateLimit = value;
 							}
@@ -512,7 +512,7 @@ namespace Alvatec.InfiniteRunway
 			set
 			{
 				// The labels are passed in the reverse order of the other prompts, and the change
-				// is applied only on the CANCEL result. Applying it sets the culture without the
+				// is applied only on the main action result. Applying it sets the culture without the
 				// flag passed elsewhere and saves at once.
 				if (WindowContainer.Instance != null && WindowContainer.Instance.CurrentPage != null && WindowContainer.Instance.CurrentPage.GetType() == typeof(SettingsPage) &&
 					this.currentLocale != value)
@@ -524,7 +524,7 @@ namespace Alvatec.InfiniteRunway
 						AppResources.Global_Cancel,
 						(ModalAlert.ModalAlertResult res) =>
 						{
-							if (res == ModalAlert.ModalAlertResult.CANCEL)
+							if (res == ModalAlert.ModalAlertResult.MainAction)
 							{
 								// The culture is switched before the field is set and saved, so
 								// the saved settings already carry the new locale.

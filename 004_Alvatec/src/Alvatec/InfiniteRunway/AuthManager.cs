@@ -165,7 +165,7 @@ namespace Alvatec.InfiniteRunway
       if (!success)
       {
         // Only when no receipt works is the player sent to the sign-in page.
-        WindowContainer.Instance.Navigate(new LoginAuthPage("The credentials for your account have expired. Please sign in again", isUpgradeOptional: false, isUpgrading: true));
+        WindowContainer.Instance.Navigate(new LoginAuthPage("The credentials for your account have expired. Please sign in again", isLinking: false, isRefreshingSession: true));
       }
     }
 

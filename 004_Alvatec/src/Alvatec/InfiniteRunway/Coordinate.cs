@@ -75,6 +75,11 @@ namespace Alvatec.InfiniteRunway
 
 		public double LongitudeRad { get { return Alvatec.Framework.MathHelperD.ToRadians(Longitude); } }
 
+		/// <summary>
+		/// x the longitude, y the latitude.
+		/// </summary>
+		public Vector2 AsVector2 { get { return new Vector2((float)Longitude, (float)Latitude); } }
+
 		public static Coordinate FromRad(double latitudeRad, double longitudeRad)
 		{
 			return new Coordinate(Alvatec.Framework.MathHelperD.ToDegrees(longitudeRad), Alvatec.Framework.MathHelperD.ToDegrees(latitudeRad));

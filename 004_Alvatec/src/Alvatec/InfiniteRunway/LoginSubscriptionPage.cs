@@ -214,7 +214,7 @@ namespace Alvatec.InfiniteRunway
             // The alert is queued through the dispatcher because this event may be raised outside
             // the UI thread.
             Dispatcher.BeginInvoke(() =>
-                ModalAlert.Show(AppResources.Error_Error, $"{e.ErrorMessage}"));
+                ModalAlert.Show(AppResources.Error_Error, $"{e.Message}"));
         }
 
         private void CloudService_GameItemPurchaseCompleted(object sender, GameItemPurchaseEventArgs e)

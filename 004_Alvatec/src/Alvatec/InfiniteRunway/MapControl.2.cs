@@ -224,7 +224,7 @@ namespace Alvatec.InfiniteRunway
                      LiveStatusData != null && LiveStatusData.Flights != null &&
                      Camera.Altitude < START_LOCATIONS_VISIBLE_ALTITUDE)
             {
-                foreach (FlightEntryLight flight in LiveStatusData.Flights)
+                foreach (Cloud.FlightEntryLight flight in LiveStatusData.Flights)
                 {
                     // An aircraft ID unknown to AircraftManager falls back to a fixed glyph.
                     var aircraft = AircraftManager.GetAircraftDataModelByID(flight.AircraftId);

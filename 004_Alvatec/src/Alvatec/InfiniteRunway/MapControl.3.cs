@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.ATC;
@@ -14,6 +15,20 @@ namespace Alvatec.InfiniteRunway
 {
     public sealed partial class MapControl : Canvas
     {
+        /// <summary>
+        /// The controller's taxi route editing: the editor of the route items, the points asked
+        /// for, the routes found between them, the aircraft they are for, the point being dragged
+        /// and the editor item pressed.
+        /// </summary>
+        private TaxiPathEditor taxiwayPathEditor;
+        private List<Coordinate> taxiPathRequestedPoints;
+        private AStarPath[] currentTaxiAStarPaths;
+        private NetworkedAircraft taxiGraphCurrentAircraft;
+        private bool taxiPathUpdatePending;
+        private int movingPointIndex = -1;
+        private TaxiwayPathItem pressedTaxiwayPathItem;
+        private StringBuilder taxiwayPathString = new StringBuilder();
+
         private void RenderReplayFlightTrack(LineGeometryContext lineGeometryContext, NetworkedAircraft aircraft)
         {
             if (FilteredUsers != null && FilteredUsers.Contains(aircraft.ID))

@@ -11,7 +11,12 @@ namespace Alvatec.InfiniteRunway
         public enum ModalAlertResult
         {
             MainAction,
-            SecondaryAction
+            SecondaryAction,
+            // Callers name the main button by what it does; a settings prompt whose main button
+            // is Cancel applies its change on any other answer.
+            Confirm = MainAction,
+            CANCEL = MainAction,
+            Left = MainAction
         }
 
         /// <summary>

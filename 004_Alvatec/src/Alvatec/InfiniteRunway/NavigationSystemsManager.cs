@@ -248,19 +248,19 @@ namespace Alvatec.InfiniteRunway
                     var location = aircraftBase.State.Location;
 
                     double distance = 0f;
-                    Coordinate.Distance(ref this.Location[i], ref location, ref distance);
+                    distance = Coordinate.Distance(this.Location[i], location);
 
                     this.Distance[i] = (float)distance;
 
                     double bearing = 0f;
                     // Bearing from aircraft to station; the reverse call below gives the radial
                     // the aircraft is on.
-                    Coordinate.Bearing(ref location, ref this.Location[i], ref bearing);
+                    Coordinate.Bearing(ref location, ref this.Location[i], out bearing);
 
                     this.Bearing[i] = (float)MathHelperD.ToRadians(bearing);
 
                     bearing = 0f;
-                    Coordinate.Bearing(ref this.Location[i], ref location, ref bearing);
+                    Coordinate.Bearing(ref this.Location[i], ref location, out bearing);
 
                     double radial = MathHelperD.ToRadians(bearing);
 

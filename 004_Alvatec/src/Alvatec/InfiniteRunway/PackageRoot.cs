@@ -36,6 +36,19 @@ namespace Alvatec.InfiniteRunway
 			get;
 			set;
 		}
+		public string Description
+		{
+			get;
+			set;
+		}
+		/// <summary>
+		/// Whether the player owns the package; the manifest says so.
+		/// </summary>
+		public bool Purchased
+		{
+			get;
+			set;
+		}
 		public int Size
 		{
 			get;
@@ -213,6 +226,21 @@ namespace Alvatec.InfiniteRunway
 			set;
 		}
 		public bool AerialRefuelingTanker
+		{
+			get;
+			set;
+		}
+		public bool IsDefault
+		{
+			get;
+			set;
+		}
+		public string TexturePrefix
+		{
+			get;
+			set;
+		}
+		public string VariationPrefix
 		{
 			get;
 			set;

@@ -1,7 +1,5 @@
 using System;
-using Alvatec.InfiniteRunway.Services.Json;
 using Microsoft.Xna.Framework;
-using OpenTK.Platform.Android;
 
 namespace Alvatec.InfiniteRunway
 {

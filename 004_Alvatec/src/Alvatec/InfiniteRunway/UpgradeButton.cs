@@ -79,7 +79,7 @@ namespace Alvatec.InfiniteRunway
             // changing the text or font size needs the 63 px offset adjusted.
             context.DrawString(Theme.Glyphs.ProBadge,
                 textBounds.X + UIUtils.ScaleForCurrentDPI(63),
-                textBounds.Y + UIUtils.ScaleForCurrentDPI(2.5f),
+                textBounds.Y + (float)UIUtils.ScaleForCurrentDPI(2.5f),
                 glyphFont, curForegroundColor);
 
         }

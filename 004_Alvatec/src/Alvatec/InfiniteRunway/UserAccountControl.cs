@@ -4,7 +4,6 @@ using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.InfiniteRunway.Resources;
 using Alvatec.InfiniteRunway.UI;
-using Alvatec.InfiniteRunway.Util;
 using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway
@@ -275,7 +274,7 @@ namespace Alvatec.InfiniteRunway
                 {
                     subscriptionDescription = string.Format(AppResources.Settings_Account_Subscription_InGracePeriod, InfiniteRunwayGame.Instance.AuthManager.Status.Subscription.ExpirationTime.ToString(dateFormat));
                 }
-                else if (InfiniteRunwayGame.Instance.AuthManager.Status.Subscription.Status == PurchaseStatus.Active)
+                else if (InfiniteRunwayGame.Instance.AuthManager.Status.Subscription.Status == PurchaseStatus.ActiveWithAutoRenew)
                 {
                     subscriptionDescription = string.Format(AppResources.Settings_Account_Subscription_ActiveWithAutoRenew, title, InfiniteRunwayGame.Instance.AuthManager.Status.Subscription.ExpirationTime.ToString(dateFormat));
                 }
@@ -303,7 +302,7 @@ namespace Alvatec.InfiniteRunway
                 // and a 300 px field, gives ceil(530 / 300) = 2 lines, so 65 + 15 * 2 = 95 before
                 // DPI scaling. If descriptionFieldWidth is still 0 the division runs on floats and
                 // gives infinity, so Update must set the width before this runs.
-                itemHeights[i] = UIUtils.ScaleValue(ScalingType.Dpi, 65 + 15 * (int)Math.Ceiling((desciptionSize.X + UIUtils.ScaleForCurrentDPI(30)) / descriptionFieldWidth));
+                itemHeights[i] = UIUtils.ScaleForCurrentDPI(65 + 15 * (int)Math.Ceiling((desciptionSize.X + UIUtils.ScaleForCurrentDPI(30)) / descriptionFieldWidth));
             }
 
             ItemsSource = itemsSource;

@@ -76,7 +76,7 @@ namespace Alvatec.InfiniteRunway
 		{
 			ModalAlert.Show(AppResources.Error_Error, ErrorManager.GetErrorMessage(error), canRetry ? AppResources.Global_Retry : AppResources.Global_Ok, null, delegate(ModalAlert.ModalAlertResult result)
 			{
-				if (result == ModalAlert.ModalAlertResult.PositiveButton && callback != null)
+				if (result == ModalAlert.ModalAlertResult.MainAction && callback != null)
 				{
 					callback();
 				}

@@ -509,44 +509,44 @@ namespace Alvatec.InfiniteRunway
 
                                         //Severe
                                         if (weather.Precipitation == "TS")
-                                            layer.Precipitation = Precipitation.Thunderstorms;
+                                            layer.Precipitation = ATC.Precipitation.Thunderstorms;
                                         if (weather.Precipitation == "RA")
-                                            layer.Precipitation = Precipitation.Rain;
+                                            layer.Precipitation = ATC.Precipitation.Rain;
                                         if (weather.Precipitation == "DZ")
-                                            layer.Precipitation = Precipitation.Rain;
+                                            layer.Precipitation = ATC.Precipitation.Rain;
                                         if (weather.Precipitation == "SN")
-                                            layer.Precipitation = Precipitation.Snow;
+                                            layer.Precipitation = ATC.Precipitation.Snow;
                                         if (weather.Precipitation == "SG")
-                                            layer.Precipitation = Precipitation.Snow;
+                                            layer.Precipitation = ATC.Precipitation.Snow;
                                         if (weather.Precipitation == "GR")
-                                            layer.Precipitation = Precipitation.Hail;
+                                            layer.Precipitation = ATC.Precipitation.Hail;
                                         if (weather.Precipitation == "GS")
-                                            layer.Precipitation = Precipitation.Hail;
+                                            layer.Precipitation = ATC.Precipitation.Hail;
                                         if (weather.Precipitation == "PE")
-                                            layer.Precipitation = Precipitation.Hail;
+                                            layer.Precipitation = ATC.Precipitation.Hail;
                                         if (weather.Precipitation == "IC")
-                                            layer.Precipitation = Precipitation.Hail;
+                                            layer.Precipitation = ATC.Precipitation.Hail;
                                         if (weather.Precipitation == "BR")
-                                            layer.Precipitation = Precipitation.Fog;
+                                            layer.Precipitation = ATC.Precipitation.Fog;
                                         if (weather.Precipitation == "FG")
-                                            layer.Precipitation = Precipitation.Fog;
+                                            layer.Precipitation = ATC.Precipitation.Fog;
 
                                         if (weather.Descriptor == "MI")
-                                            layer.Descriptor = PrecipitationDescriptor.Shallow;
+                                            layer.Descriptor = ATC.PrecipitationDescriptor.Shallow;
                                         else if(weather.Descriptor == "PR")
-                                            layer.Descriptor = PrecipitationDescriptor.Shallow;
+                                            layer.Descriptor = ATC.PrecipitationDescriptor.Shallow;
                                         else if (weather.Descriptor == "BC")
-                                            layer.Descriptor = PrecipitationDescriptor.Shallow;
+                                            layer.Descriptor = ATC.PrecipitationDescriptor.Shallow;
                                         else if (weather.Descriptor == "DR")
-                                            layer.Descriptor = PrecipitationDescriptor.Shallow;
+                                            layer.Descriptor = ATC.PrecipitationDescriptor.Shallow;
                                         else if (weather.Descriptor == "BL")
-                                            layer.Descriptor = PrecipitationDescriptor.Shallow;
+                                            layer.Descriptor = ATC.PrecipitationDescriptor.Shallow;
                                         else if (weather.Descriptor == "SH")
-                                            layer.Descriptor = PrecipitationDescriptor.Shallow;
+                                            layer.Descriptor = ATC.PrecipitationDescriptor.Shallow;
                                         else if (weather.Descriptor == "TS")
-                                            layer.Descriptor = PrecipitationDescriptor.Shallow;
+                                            layer.Descriptor = ATC.PrecipitationDescriptor.Shallow;
                                         else if (weather.Descriptor == "FZ")
-                                            layer.Descriptor = PrecipitationDescriptor.Shallow;
+                                            layer.Descriptor = ATC.PrecipitationDescriptor.Shallow;
 
                                         report.WeatherLayers[i++] = layer;
                                     }
@@ -903,7 +903,7 @@ namespace Alvatec.InfiniteRunway
                 }
                 else
                 {
-                    InfiniteRunwayCore.Instance.AtmosphereModel.SetGroundElevationAtDewpointSampling(FlightSimUtils.ConvertFeetToMeters(InfiniteRunwayCore.Instance.CurrentSituation.StartLocation.AirportDefinition.ElevationInFeet), false);
+                    InfiniteRunwayCore.Instance.AtmosphereModel.SetGroundElevationAtDewpointSampling((float)FlightSimUtils.ConvertFeetToMeters(InfiniteRunwayCore.Instance.CurrentSituation.StartLocation.AirportDefinition.ElevationInFeet), false);
                 }
             }
 
@@ -993,7 +993,7 @@ namespace Alvatec.InfiniteRunway
                 }
                 else if (situation != null && situation.StartLocation != null && situation.StartLocation.AirportDefinition != null)
                 {
-                    aptElevation = FlightSimUtils.ConvertFeetToMeters(situation.StartLocation.AirportDefinition.ElevationInFeet);
+                    aptElevation = (float)FlightSimUtils.ConvertFeetToMeters(situation.StartLocation.AirportDefinition.ElevationInFeet);
                 }
 
                 //No cloude layers, attempt to guess by surface temperature and difference, as a rough estimate.
@@ -1130,7 +1130,7 @@ namespace Alvatec.InfiniteRunway
                                     // matches GetHeading.
                                     Vector3D windDir = new Vector3D(-pt.DataPoints[i].WindU, 0, pt.DataPoints[i].WindV);
                                     pt.DataPoints[i].WindVelocity = windDir.Length();
-                                    pt.DataPoints[i].WindHeading = FlightSimUtils.GetHeading(windDir);
+                                    pt.DataPoints[i].WindHeading = global::RenleLix.Cloud.Multiplayer.Shared.Utils.MultiplayerServerUtils.GetHeading(windDir);
                                 }
                             });
 

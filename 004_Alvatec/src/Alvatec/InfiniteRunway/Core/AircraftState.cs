@@ -56,6 +56,11 @@ namespace Alvatec.InfiniteRunway.Core
         /// </summary>
         public float MagneticDeviation { get; set; }
 
+        /// <summary>
+        /// The airport nearest the aircraft, kept by the AirportManager.
+        /// </summary>
+        public Airport NearestAirport { get; set; }
+
         public float Pitch { get; set; }
 
         public float Bank { get; set; }

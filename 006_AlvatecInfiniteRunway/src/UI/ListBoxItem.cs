@@ -1,0 +1,34 @@
+namespace Alvatec.InfiniteRunway.UI
+{
+    public enum ListBoxAlignment
+    {
+        Left,
+        Center,
+        Right
+    }
+
+    /// <summary>
+    /// One entry of a menu list: its title, the object it stands for and its order. The menu
+    /// lays every entry out alike, so the enabled, selectable and alignment arguments are not kept.
+    /// </summary>
+    public class ListBoxItem
+    {
+        public ListBoxItem(int index, bool enabled, object relativeObject, bool selectable, ListBoxAlignment alignment, string title)
+        {
+            Index = index;
+            RelativeObject = relativeObject;
+            Title = title;
+        }
+
+        public int Index { get; }
+        public object RelativeObject { get; }
+        public string Title { get; }
+        public bool IsSelected { get; set; }
+        public bool IgnoreSelection { get; set; }
+
+        public override string ToString()
+        {
+            return Title;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Stands in for the platform speech synthesizer (SpeechSystem of the Android and iOS builds): the desktop speaks nothing.
+using System;
+
+namespace Alvatec.InfiniteRunway.ATC
+{
+    public class SpeechSystem
+    {
+        /// <summary>
+        /// The user whose message is being spoken: nobody, as nothing is spoken.
+        /// </summary>
+        public Guid CurrentPlayingUserID { get; private set; }
+
+        public void CancelCurrent(Guid currentUserID)
+        {
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System.IO;
+using Alvatec.Framework;
+using Alvatec.InfiniteRunway;
+using Xunit;
+
+namespace InfiniteRunway.Tests
+{
+    public class AviationDatabaseTests
+    {
+        [Fact]
+        public void AirportRecordIsReadByItsIdFromTheRecordSectionOfItsTopBits()
+        {
+            var record = new MemoryStream();
+            ProtoBuf.Serializer.Serialize(record, new AirportDefinition { ICAO = "LSZH", Name = "Zurich" });
+            byte[] bytes = record.ToArray();
+
+            // Header: 11 sections (only section 10, the airports, is used), then the array area.
+            var file = new MemoryStream();
+            var writer = new BinaryWriter(file);
+            long table = 4 + 11 * 8 + 8;
+            writer.Write(11);
+            for (int i = 0; i < 11; i++)
+                writer.Write(table);
+            writer.Write(table + 64);
+            // The section: two records, the first empty, the second the airport.
+            writer.Write(2);
+            writer.Write(4L + 16);
+            writer.Write(4L + 16 + 4);
+            writer.Write(0);
+            writer.Write(bytes.Length);
+            writer.Write(bytes);
+            writer.Flush();
+
+            var database = new DatabaseFilesystem(file);
+            AirportDefinition airport = AirportDefinition.GetById(database, 0xA0000001);
+
+            Assert.Equal("LSZH", airport.ICAO);
+            Assert.Equal(0xA0000001u, airport.Id);
+            Assert.Null(AirportDefinition.GetById(database, 0xA0000002));
+        }
+    }
+}
