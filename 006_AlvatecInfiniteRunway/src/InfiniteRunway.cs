@@ -85,6 +85,10 @@ namespace Alvatec.InfiniteRunway
 
 		public static UIControl ModalControl
 		{
+			get
+			{
+				return currentModalControl;
+			}
 			set
 			{
 				currentModalControl = value;

@@ -16,13 +16,22 @@ namespace Alvatec.InfiniteRunway
 
         public Matrix identityF;
 
+        public MatrixD viewD;
+        public Vector3D cameraPositionD;
+        public Vector3 cameraPositionF;
+        public Vector3D cameraForwardD;
+        /// <summary>
+        /// The camera position in kilometres, the unit of the shaders' planet radius (6371).
+        /// </summary>
+        public Vector3 shadingCameraPositionF;
+
         public Matrix viewF;
         public Matrix viewInverseF;
 
         public Matrix cameraSpaceViewF;
         public Matrix cameraSpaceViewInverseF;
 
-        public double projectionScale;
+        public double projectionScale = 1;
         public double projectionOffsetX;
         public double projectionOffsetY;
 
@@ -38,6 +47,7 @@ namespace Alvatec.InfiniteRunway
         
         BlendState alphaBlendState;
         BlendState lightsalphaBlendState;
+        BlendState additiveBlendState;
 
         /// <summary>
         /// The depth-stencil states are public fields rather than getters, so any caller can
@@ -56,12 +66,18 @@ namespace Alvatec.InfiniteRunway
         public DepthStencilState MarkStencil_InnerAirports;
         public DepthStencilState MarkStencil_Markings;
 
+        public DepthStencilState MarkStencilOutsideAircraft;
+        public DepthStencilState ReadStencilAirportPavementsInside;
+        public DepthStencilState ReadStencilAirportMarkingsInside;
+        public DepthStencilState TerrainDepthStencilState;
+
         public DepthStencilState TestStencil;
         public DepthStencilState TestStencilNone;
         public DepthStencilState TestStencilRead;
         public DepthStencilState TestStencilReadOnboard;
 
-        ShadingProjection proj;
+        ShadingProjection proj = new ShadingProjection();
+        float aspectRatio = 1;
 
         /// <summary>
         /// NoInlining keeps each of these getters a real call, so the JIT never folds it into the
@@ -163,8 +179,17 @@ namespace Alvatec.InfiniteRunway
                 return this.lightsalphaBlendState;
             }
         }        
+
+        public BlendState AdditiveBlendState
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return this.additiveBlendState;
+            }
+        }
         
-        public ShadingProjection Proj
+        public ShadingProjection RenderProj
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
@@ -176,16 +201,46 @@ namespace Alvatec.InfiniteRunway
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ShadingData()
         {
+            alphaBlendState = BlendState.AlphaBlend;
+            additiveBlendState = BlendState.Additive;
+
+            // Opaques and terrain test and write depth; the passes drawn over them only test it.
+            MarkStencilOutsideAircraft = DepthStencilState.Default;
+            TerrainDepthStencilState = DepthStencilState.Default;
+            ReadStencilAirportPavementsInside = new DepthStencilState { DepthBufferWriteEnable = false };
+            ReadStencilAirportMarkingsInside = new DepthStencilState { DepthBufferWriteEnable = false };
+            TestStencilNone = new DepthStencilState { DepthBufferWriteEnable = false };
+            TestStencilRead = new DepthStencilState { DepthBufferWriteEnable = false };
         }
 
+        /// <summary>
+        /// Keeps the aspect ratio the last four-argument call gave (1 until then).
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Update(CameraBase camera, double near, double far)
         {
+            Update(camera, near, far, aspectRatio);
         }
 
+        /// <summary>
+        /// The camera's view, position and forward, and the projections: the camera-space view is
+        /// the view with the camera at the origin, as the renderer draws relative to the camera.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Update(CameraBase camera, double near, double far, float aspectRatio)
         {
+            this.camera = camera;
+            this.aspectRatio = aspectRatio;
+
+            viewD = camera.View;
+            cameraPositionD = camera.Position;
+            cameraPositionF = cameraPositionD.ToVector3();
+            cameraForwardD = camera.Transform.Forward;
+            shadingCameraPositionF = (cameraPositionD * 0.001).ToVector3();
+
+            MatrixD cameraSpaceViewD = viewD;
+            cameraSpaceViewD.Translation = Vector3D.Zero;
+            proj.Update(MathHelperD.ToRadians(camera.Fov), aspectRatio, near, far, projectionScale, projectionOffsetX, projectionOffsetY, ref viewD, ref cameraSpaceViewD, true);
         }
 
         /// <summary>

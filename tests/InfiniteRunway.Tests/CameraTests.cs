@@ -69,6 +69,28 @@ namespace InfiniteRunway.Tests
             camera.Update(0.1);
             AssertNear(new Vector3D(0, 0, -50), Vector3D.Transform(aircraft.TransformationD.Translation, camera.View));
         }
+
+        // The renderer draws relative to the camera: the aircraft the camera looks at, less the
+        // camera's position, lands in the middle of the screen, 30 m in front, through the
+        // camera-space view-projection of the shading data.
+        [Fact]
+        public void ShadingDataProjectsCameraRelativePositions()
+        {
+            MatrixD frame = AircraftFrame();
+            FixedCamera1 camera = new FixedCamera1("Flyby", new Vector3D(0, 0, 30));
+            camera.Create();
+            camera.TargetAircraft = new AircraftBase { TransformationD = frame };
+            camera.Activate();
+            camera.Update(0.1);
+
+            var shading = InfiniteRunwayCore.Instance.ShadingData;
+            shading.Update(camera, 0.1, 100000, 1.5f);
+            Vector4 clip = Vector4.Transform((frame.Translation - shading.cameraPositionD).ToVector3(), shading.RenderProj.cameraSpaceViewProjectionF);
+
+            Assert.InRange(clip.X / clip.W, -1e-3f, 1e-3f);
+            Assert.InRange(clip.Y / clip.W, -1e-3f, 1e-3f);
+            Assert.InRange(clip.W, 29.9f, 30.1f);
+        }
     }
 
     // The core's ground cameras are the follow camera, then the flyby camera: the next-camera

@@ -45,8 +45,8 @@ namespace Alvatec.Framework
         {
             Linear,
 
-            Logarithmic,
-            LogarithmicPixel,
+            Vertex,
+            Pixel,
             LogarithmicPixelOffset,
         }
 

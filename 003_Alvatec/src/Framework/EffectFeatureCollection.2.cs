@@ -81,7 +81,7 @@ namespace Alvatec.Framework
             albedo = Declaration.AddFeature<UberEffectFeature.Albedo>("x_Albedo", "ALBEDO_OFF", "ALBEDO_UNI", "ALBEDO_MAP");
             emissive = Declaration.AddFeature<UberEffectFeature.Emissive>("x_Emissive", "EMISS_OFF", "EMISS_UNI", "EMISS_MAP", "EMISS_MAP_VERTEX");
             up = Declaration.AddFeature<UberEffectFeature.Up>("x_Up", "UP_OFF", "UP_UNIFORM", "UP_PIXEL");
-            normal = Declaration.AddFeature<UberEffectFeature.Normal>("x_Normal", "NORMAL_OFF", "NORMAL_VERTEX", "NORMAL_PIXEL", "NORMAL_MAP");
+            normal = Declaration.AddFeature<UberEffectFeature.Normal>("x_Normal", "NORMAL_OFF", "NORMAL_VERTEX", "NORMAL_PIXEL", "NORMAL_MAP", "NORMAL_NORMAL_MAP", "NORMAL_NORMAL_MAP_ROAD");
             metal = Declaration.AddFeature<UberEffectFeature.Metal>("x_Metal", "METAL_OFF", "METAL_UNI", "METAL_MAP");
             gloss = Declaration.AddFeature<UberEffectFeature.Gloss>("x_Gloss", "GLOSS_OFF", "GLOSS_UNI", "GLOSS_MAP");
             occlusion = Declaration.AddFeature<UberEffectFeature.Occlusion>("x_Occlusion", "OCCLU_OFF", "OCCLU_MAP");

@@ -1,90 +1,92 @@
 namespace Alvatec.Framework
 {
     /// <summary>
-    /// Each nested enum selects how one shading input is supplied. Every one starts with Off at
-    /// zero, so a default-initialized field turns that input off.
+    /// Each nested enum selects how one shading input is supplied. Every one starts with its off
+    /// choice at zero, so a default-initialized field turns that input off.
     /// </summary>
     public static class UberEffectFeature
     {
         public enum Albedo
         {
-            Off,
-            Uniform,
+            None,
+            Color,
             Map
         }
 
         public enum AmbientDiffuse
         {
             Off,
-            Uniform,
-            UniformHackTerrainPavements
+            Sh,
+            Direct
         }
 
         public enum AmbientSpecular
         {
-            Off,
+            None,
             Uniform,
-            Map
+            Reflection
         }
 
         public enum DirectDiffuse
         {
             Off,
-            Uniform,
+            Yes,
             Map
         }
 
         public enum DirectSpecular
         {
-            Off,
-            Uniform
+            No,
+            Yes
         }
 
         public enum Emissive
         {
-            Off,
+            None,
             Uniform,
-            Map,
+            Manual,
             // emissive color with maps uses the RGB channels.
-            Map_VertexColor // emissive color is taken at the alpha channel of the tex coord map and combined with the vertex color
+            Light // emissive color is taken at the alpha channel of the tex coord map and combined with the vertex color
         }
 
         public enum Gloss
         {
-            Off,
-            Uniform,
-            Map
+            None,
+            Input,
+            Texture
         }
 
         public enum Metal
         {
-            Off,
-            Uniform,
-            Map
+            None,
+            Input,
+            Texture
         }
 
         public enum Normal
         {
-            Off,
+            None,
             Vertex,
             Pixel,
-            Map
+            Map,
+            NormalMap,
+            NormalMapRoad
         }
 
         /// <summary>
-        /// Occlusion has no Uniform choice, only Off or Map.
+        /// Occlusion has no Uniform choice, only None or Yes.
         /// </summary>
         public enum Occlusion
         {
-            Off,
-            Map
+            None,
+            Yes
         }
 
         public enum Up
         {
             Off,
-            Uniform,
-            Pixel
+            Plane,
+            Sphere
         }
     };
 }

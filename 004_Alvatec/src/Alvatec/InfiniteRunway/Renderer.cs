@@ -574,7 +574,7 @@ namespace Alvatec.InfiniteRunway
                 {
                     var key = pavementCalls.sortedKeys[count];
                     features.SetKey(key.features);
-                    if (features.Output >= OutputTechnique.Color)
+                    if (features.Output >= EffectFeature.Output.ColorPBR)
                     {
                         break;
                     }

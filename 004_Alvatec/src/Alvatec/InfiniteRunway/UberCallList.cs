@@ -1031,7 +1031,7 @@ namespace Alvatec.InfiniteRunway
 
         effect.Apply(graphicsDevice);
 
-        if (call.BufferType == BufferType.RAMBuffer)
+        if (call.BufferType == BufferType.DriverBuffer)
         {
           if (call.VertexBufferHandle.IsValidResourceHandle() && call.IndexBufferHandle.IsValidResourceHandle())
           {
