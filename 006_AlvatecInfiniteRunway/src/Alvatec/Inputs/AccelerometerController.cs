@@ -28,6 +28,7 @@ namespace Alvatec.Inputs
         /// Name
         /// </summary>
         public string Name { get; }
+        public System.Guid DeviceID { get; }
         /// <summary>
         /// Axes
         /// </summary>

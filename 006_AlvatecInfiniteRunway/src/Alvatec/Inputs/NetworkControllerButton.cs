@@ -15,16 +15,14 @@ namespace Alvatec.Inputs
         public event EventHandler ButtonRepeat = delegate { };
         public event EventHandler ButtonPressed = delegate { };
 
-        public IController Controller { private get; set; }
-        public int Index { private get; set; }
-        public string Name { private get; set; }
-        public bool Pressed { private get; set; }
+        public IController Controller { get; set; }
+        public int Index { get; set; }
+        public string Name { get; set; }
+        public bool Pressed { get; set; }
 
-        /// <summary>
-        /// Write-only; the stored state is not read anywhere in this class.
-        /// </summary>
         public eButtonState State
         {
+            get => state;
             set => state = value;
         }
 

@@ -9,19 +9,18 @@ namespace Alvatec.Inputs
 	/// </summary>
 	public class NetworkJoystickAxis : IControllerAxis
 	{
-		public int Index { private get; set; }
-        public IController Controller { private get; set; }
-        public string Name { private get; set; }
+		public int Index { get; set; }
+        public IController Controller { get; set; }
+        public string Name { get; set; }
 
         private int _value;
-        public JoystickAxisType Axis { private get; set; }
-        /// <summary>
-        /// Incoming values are dropped, so _value never changes from zero.
-        /// </summary>
+        public JoystickAxisType Axis { get; set; }
         public int Value
         {
+            get => _value;
             set
             {
+                _value = value;
             }
         }
 

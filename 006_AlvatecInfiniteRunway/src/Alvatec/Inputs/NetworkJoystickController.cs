@@ -24,6 +24,7 @@ namespace Alvatec.Inputs
 
         public InputDeviceType DeviceType { get; }
         public string Name { get; }
+        public System.Guid DeviceID { get; }
         /// <summary>
         /// Explicit implementation keeps IController read access separate from the public
         /// write-only setters.

@@ -9,16 +9,13 @@ namespace Alvatec.Inputs
     /// </summary>
     public class NetworkPOVController : IControllerPOV
     {
-        public int Index { private get; set; }
-        public IController Controller { private get; set; }
+        public int Index { get; set; }
+        public IController Controller { get; set; }
         public string Name { get; }
 
         public Vector2 Value
         {
-            // Assigned vectors are discarded; nothing stores the hat position.
-            set
-            {
-            }
+            get; set;
         }
 
         public NetworkPOVController(IController controller)

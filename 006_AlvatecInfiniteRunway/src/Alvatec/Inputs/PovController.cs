@@ -29,6 +29,8 @@ namespace Alvatec.Inputs
         /// Name
         /// </summary>
         public string Name { get; }
+
+        public Microsoft.Xna.Framework.Vector2 Value { get; }
         #endregion
         #region Methods
 

@@ -69,8 +69,7 @@ namespace Alvatec.Inputs
         }
 
         /// <summary>
-        /// Returns the two-dimensional hat position held in _Value. Unlike the other fields, _Value
-        /// is declared outside this file.
+        /// Returns the two-dimensional hat position held in _Value.
         /// </summary>
         public Vector2 Value
         {
@@ -96,6 +95,7 @@ namespace Alvatec.Inputs
 		private int index;
 		private IController controller;
 		private string name;
+		private Vector2 _Value;
         #pragma warning restore
         #endregion
         #region Constructor
