@@ -116,7 +116,7 @@ namespace Alvatec.InfiniteRunway
         public float DistanceToNext { set { distanceToNext = value; } }
 
         float distanceToDestination;
-        public float DistanceToDestination { set { distanceToDestination = value; } }
+        public float DistanceToDestination { get { return distanceToDestination; } set { distanceToDestination = value; } }
 
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace Alvatec.InfiniteRunway
         public DateTimeOffset ETADestination { set { etaDest = value; } }
 
         float eteToDestination;
-        public float ETEToDestination { set { eteToDestination = value; } }
+        public float ETEToDestination { get { return eteToDestination; } set { eteToDestination = value; } }
 
         /// <summary>
         /// This is a struct, so reading it yields a copy, and changing that copy leaves the plan's
@@ -470,10 +470,10 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// Sets the destination waypoint.
+        /// Gets or sets the destination waypoint.
         /// </summary>
         /// <value>The destination waypoint.</value>
-        public Waypoint DestinationWaypoint { set { destinationWpt = value; } }
+        public Waypoint DestinationWaypoint { get { return destinationWpt; } set { destinationWpt = value; } }
         Waypoint destinationWpt;
 
         /// <summary>

@@ -51,6 +51,7 @@ namespace Alvatec.InfiniteRunway
 		public event EventHandler CurrentKeyFrameChanged;
         public PlayState PlayState
         {
+            get { return playState; }
             set
             {
                 playState = value;

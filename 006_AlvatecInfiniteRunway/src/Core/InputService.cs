@@ -6,6 +6,7 @@ using System.Runtime.Serialization.Json;
 using Alvatec.Framework;
 using Alvatec.Input;
 using Alvatec.Inputs;
+using Alvatec.InfiniteRunway.Inputs;
 
 
 namespace Alvatec.InfiniteRunway.Core

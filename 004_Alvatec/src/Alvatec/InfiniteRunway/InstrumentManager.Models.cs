@@ -23,6 +23,7 @@ namespace Alvatec.InfiniteRunway
             Register("light_controller", LightController.Create, LightController.Destroy, LightController.Update, null);
             Register("a320_backup_attitude", A320BackupAtittude.Create, A320BackupAtittude.Destroy, A320BackupAtittude.Update, null, width: 256, height: 256);
             Register("a320_dcdu", A320DCDU.Create, A320DCDU.Destroy, A320DCDU.Update, A320DCDU.Render, width: 320, height: 192);
+            Register("a350_maintenance_panel", A350MaintenancePanel.Create, A350MaintenancePanel.Destroy, A350MaintenancePanel.Update, null, width: 256, height: 256);
             Register("a350_ois", A350OIS.Create, A350OIS.Destroy, A350OIS.Update, A350OIS.Render, width: 256, height: 192);
             Register("a350_rmp", A350RMP.Create, A350RMP.Destroy, A350RMP.Update, A350RMP.Render, width: 256, height: 160);
             Register("bendix_kap140", Bendix_KAP140.Create, Bendix_KAP140.Destroy, Bendix_KAP140.Update, null, width: 320, height: 72);
@@ -42,7 +43,9 @@ namespace Alvatec.InfiniteRunway
             Register("boeing_777_autopilot_display", Boeing777AutopilotDisplay.Create, Boeing777AutopilotDisplay.Destroy, Boeing777AutopilotDisplay.Update, null, width: 128, height: 48);
             Register("boeing_button_light", BoeingButtonLight.Create, BoeingButtonLight.Destroy, BoeingButtonLight.Update, null, width: 48, height: 32);
             Register("boeing_com_radio_display", BoeingComRadioDisplay.Create, BoeingComRadioDisplay.Destroy, BoeingComRadioDisplay.Update, BoeingComRadioDisplay.Render, width: 96, height: 32);
+            Register("boeing_757_eicas", Boeing757EICAS.Create, Boeing757EICAS.Destroy, Boeing757EICAS.Update, Boeing757EICAS.Render, width: 768, height: 768);
             Register("boeing_efb", BoeingEFB.Create, BoeingEFB.Destroy, BoeingEFB.Update, null, width: 256, height: 320);
+            Register("boeing_eicas", BoeingEICAS.Create, BoeingEICAS.Destroy, BoeingEICAS.Update, BoeingEICAS.Render, width: 768, height: 768);
             Register("boeing_engine_standby_indicator", BoeingEngineStandbyIndicator.Create, BoeingEngineStandbyIndicator.Destroy, BoeingEngineStandbyIndicator.Update, null, width: 280, height: 224);
             Register("boeing_fms", BoeingFMS.Create, BoeingFMS.Destroy, BoeingFMS.Update, BoeingFMS.Render, width: 320, height: 232);
             Register("boeing_fuel_status_display", BoeingFuelStatusDisplay.Create, BoeingFuelStatusDisplay.Destroy, BoeingFuelStatusDisplay.Update, null, width: 128, height: 112);
