@@ -21,59 +21,52 @@ namespace Alvatec.InfiniteRunway
 		public GradeControl()
 		{
 			// Content sits centred inside this control's 50-pixel margin and its black background.
-			var container = new Grid(new GridLayout(GridLayout.Mode.Relative, GridLayout.Mode.Relative))
-			{ HorizontalAlignment = HorizontalAlignment.Center };
+			var container = new Grid()
+			{ HorizontalAlignment = HorizontalAlignment.Stretch, VerticalAlignment = VerticalAlignment.Stretch, RowSizes = new double[] { -1, 50 } };
 
-			var actionsGrid = new Grid(new GridLayout(GridLayout.Mode.AutoSize, GridLayout.Mode.AutoSize));
-			actionsGrid.AddColumnDefinition(new ColumnDefinition(GridUnit.Auto));
+			var actionsGrid = new Grid();
+			actionsGrid.AddColumnDefinition(100, UnitType.Percent, 0);
 			// A fixed 25-pixel spacer column keeps Switch (column 0) and Close (column 2) apart.
-			actionsGrid.AddColumnDefinition(new ColumnDefinition(GridUnit.Pixel, 25));
-			actionsGrid.AddColumnDefinition(new ColumnDefinition(GridUnit.Auto));
+			actionsGrid.AddColumnDefinition(25, UnitType.Pixel, 25);
+			actionsGrid.AddColumnDefinition(100, UnitType.Percent, 0);
 
 			// Switch starts disabled.
 			switchButton = new Button()
 			{
-				Text = Strings.SWITCH,
-				Enabled = false,
-				GridPosition = new GridLocation(0, 0)
+				Text = "SWITCH",
+				Enabled = false
 			};
 			switchButton.ButtonClicked += SwitchButton_ButtonClicked;
-			actionsGrid.Add(switchButton);
+			actionsGrid.AddChild(0, 0, switchButton);
 
 			closeButton = new Button()
 			{
-				Text = Strings.CLOSE,
-				GridPosition = new GridLocation(2, 0)
+				Text = "CLOSE"
 			};
 			closeButton.ButtonClicked += CloseButton_ButtonClicked;
-			actionsGrid.Add(closeButton);
+			actionsGrid.AddChild(2, 0, closeButton);
 
 			var dataGridGrid = new Grid();
-			dataGridGrid.AddColumnDefinition(new ColumnDefinition(GridUnit.Relative, 1.0f));
-			dataGridGrid.AddRowDefinition(new RowDefinition(GridUnit.Auto));
-			dataGridGrid.AddRowDefinition(new RowDefinition(GridUnit.Relative, 1.0f));
+			dataGridGrid.AddColumnDefinition(100, UnitType.Percent, 0);
+			dataGridGrid.RowSizes = new double[] { 1, -1, -1 };
 
 			// The reports grid and reportsRectangle both sit in cell (0, 1).
 			reportsGrid = new DataGrid()
 			{
-				Margin = new Margin(10),
-				GridPosition = new GridLocation(0, 1)
+				Margin = new Margin(10)
 			};
 
 			// All four columns route through ReportsGrid_CellRendering. It custom-draws column 0
 			// and hands the others to the default renderer.
-			var nameColumn = new DataGridTextColumn(GridUnit.Pixel, 200);
-			nameColumn.CellRendering += ReportsGrid_CellRendering;
-			var valueColumn = new DataGridTextColumn(GridUnit.Pixel, 100);
-			valueColumn.CellRendering += ReportsGrid_CellRendering;
-			var requiredValueColumn = new DataGridTextColumn(GridUnit.Pixel, 100);
-			requiredValueColumn.CellRendering += ReportsGrid_CellRendering;
-			var levelColumn = new DataGridTextColumn(GridUnit.Pixel, 100);
-			levelColumn.CellRendering += ReportsGrid_CellRendering;
-			reportsGrid.Columns.Add(nameColumn);
-			reportsGrid.Columns.Add(valueColumn);
-			reportsGrid.Columns.Add(requiredValueColumn);
-			reportsGrid.Columns.Add(levelColumn);
+			var nameColumn = new DataGridColumnDefinition() { Width = 200 };
+			reportsGrid.CellRendering += ReportsGrid_CellRendering;
+			var valueColumn = new DataGridColumnDefinition() { Width = 100 };
+			var requiredValueColumn = new DataGridColumnDefinition() { Width = 100 };
+			var levelColumn = new DataGridColumnDefinition() { Width = 100 };
+			reportsGrid.AddColumn(nameColumn);
+			reportsGrid.AddColumn(valueColumn);
+			reportsGrid.AddColumn(requiredValueColumn);
+			reportsGrid.AddColumn(levelColumn);
 
 			var reportsRectangle = new RectangleShape()
 			{
