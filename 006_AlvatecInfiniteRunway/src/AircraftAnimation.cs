@@ -1,5 +1,6 @@
 using System;
 using Alvatec.Graphics;
+using Alvatec.InfiniteRunway.Core;
 
 namespace Alvatec.InfiniteRunway {
     /// <summary>

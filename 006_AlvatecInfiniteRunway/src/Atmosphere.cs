@@ -430,6 +430,7 @@ namespace Alvatec.InfiniteRunway
         
         public float WindDirection
         {
+            get { return windDirection; }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set { windDirection = value; }
         }
@@ -454,6 +455,7 @@ namespace Alvatec.InfiniteRunway
 
         public Vector3 Wind
         {
+            get { return wind; }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set { wind = value; }
         }

@@ -249,7 +249,8 @@ namespace Alvatec.InfiniteRunway
 
         #region Indices
 
-        short[] sunIndices;
+        short[] sunIndices = { 0, 1, 2, 0, 2, 3 };
+        VertexPositionTexture[] sunVertices = new VertexPositionTexture[4];
 
         int moonVertexCount;
         int moonPrimitiveCount;
@@ -291,6 +292,9 @@ namespace Alvatec.InfiniteRunway
         double cameraHeightTexcoord;
 
         bool dayLight = true;
+
+        Vector3D sunDirectionD = Vector3D.UnitZ;
+        Vector3D lightDirectionD = Vector3D.UnitZ;
         #endregion
 
         #region Sun parameters
@@ -365,8 +369,19 @@ namespace Alvatec.InfiniteRunway
         {}
         #endregion
 
-        public bool InsideAtmosphere { [MethodImpl(MethodImplOptions.NoInlining)] get; }
-        public bool DayLight { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+        public bool InsideAtmosphere { [MethodImpl(MethodImplOptions.NoInlining)] get { return insideAtmosphere; } }
+        public bool DayLight { [MethodImpl(MethodImplOptions.NoInlining)] get { return dayLight; } }
+
+        /// <summary>
+        /// The strength of the light that lights the scene: the sun's by day, the moon's by night.
+        /// </summary>
+        public double LightIntensity => lightIntensityD;
+
+        /// <summary>
+        /// Scales the ambient light: 1 with the sun 15 degrees or more above the horizon, falling to
+        /// 0 as it sets.
+        /// </summary>
+        public double DaylightAmbientAttenuation => Math.Min(Math.Max(dotSunZenith * 4.0, 0.0), 1.0);
         public Coordinate Origin { [MethodImpl(MethodImplOptions.NoInlining)] set {} }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -397,19 +412,77 @@ namespace Alvatec.InfiniteRunway
         private void LoadConfiguration()
         {}
 
+        /// <summary>
+        /// Places the sun for the time of day and season in the planet's frame (x through
+        /// Greenwich, z through the north pole) and derives the light from its height above the
+        /// camera's horizon.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Update(double dt, DateTime time, Atmosphere model)
-        {}
+        {
+            DateTime utc = time.ToUniversalTime();
+            double hours = utc.TimeOfDay.TotalHours;
+            double declination = -23.44 * Math.PI / 180.0 * Math.Cos(c2PI * (utc.DayOfYear + 9 + hours / 24.0) / 365.0);
+            double longitude = -c2PI * (hours - 12.0) / 24.0;
+            sunDirectionD = new Vector3D(Math.Cos(declination) * Math.Cos(longitude), Math.Cos(declination) * Math.Sin(longitude), Math.Sin(declination));
+
+            Vector3D cameraPosition = Core.InfiniteRunwayCore.Instance.ShadingData.cameraPositionD;
+            double cameraDistance = cameraPosition.Length();
+            dotSunZenith = cameraDistance > 0 ? Vector3D.Dot(sunDirectionD, cameraPosition) / cameraDistance : 1.0;
+            insideAtmosphere = cameraDistance < cScatteringAtmosphereRadius;
+
+            // Twilight: the sun fades out between 6 degrees above and 6 degrees below the horizon.
+            sunIntensityD = Math.Min(Math.Max((dotSunZenith + 0.1) / 0.2, 0.0), 1.0);
+            moonIntensityD = 0.02;
+            dayLight = sunIntensityD > 0.0;
+            moonLight = !dayLight;
+            lightIntensityD = dayLight ? Math.Max(sunIntensityD, moonIntensityD) : moonIntensityD;
+            lightDirectionD = dayLight ? sunDirectionD : -sunDirectionD;
+
+            model.SunDirection = sunDirectionD.ToVector3();
+        }
 
         #region IAtmosphere Methods
 
         public EffectFeature.Fog FogFeature { [MethodImpl(MethodImplOptions.NoInlining)] get; }
-        public EffectFeature.Atmosphere AtmosphereFeature { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+        public EffectFeature.Atmosphere AtmosphereFeature { [MethodImpl(MethodImplOptions.NoInlining)] get { return insideAtmosphere ? EffectFeature.Atmosphere.HighInside : EffectFeature.Atmosphere.HighOutside; } }
+        public EffectFeature.Clouds CloudsFeature { [MethodImpl(MethodImplOptions.NoInlining)] get; }
         public EffectFeature.Atmosphere NewAtmosphereFeature { [MethodImpl(MethodImplOptions.NoInlining)] get; }
 
+        /// <summary>
+        /// Draws the sun's disc (0.53 degrees across) halfway to the far plane in its direction,
+        /// around the camera, after the scene so that the terrain in front of it hides it.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Draw()
-        {}
+        {
+            SunEffect effect = Renderer.SunEffect;
+            GraphicsDevice device = effect.GraphicsDevice;
+            ShadingProjection proj = Core.InfiniteRunwayCore.Instance.ShadingData.RenderProj;
+
+            sunDistance = proj.nearFarFov.Y * 0.5;
+            sunRadius = sunDistance * Math.Tan(0.00465);
+            ComputeBasis(ref sunDirectionD, out Vector3D up, out Vector3D right);
+            Vector3D center = sunDirectionD * sunDistance;
+            up *= sunRadius;
+            right *= sunRadius;
+            sunVertices[0] = new VertexPositionTexture((center - right - up).ToVector3(), new Vector2(0, 1));
+            sunVertices[1] = new VertexPositionTexture((center - right + up).ToVector3(), new Vector2(0, 0));
+            sunVertices[2] = new VertexPositionTexture((center + right + up).ToVector3(), new Vector2(1, 0));
+            sunVertices[3] = new VertexPositionTexture((center + right - up).ToVector3(), new Vector2(1, 1));
+
+            effect.Features.Atmosphere = AtmosphereFeature;
+            effect.viewProjection.SetF(ref proj.cameraSpaceViewProjectionF);
+            effect.logDepth.SetF(ref proj.logDepthF);
+            effect.sunDirection.SetD(ref sunDirectionD);
+            effect.lightColor.Set3F((float)sunIntensityD);
+
+            device.BlendState = BlendState.Additive;
+            device.DepthStencilState = DepthStencilState.DepthRead;
+            device.RasterizerState = RasterizerState.CullNone;
+            effect.Apply(device);
+            device.DrawUserIndexedPrimitives(PrimitiveType.TriangleList, sunVertices, 0, 4, sunIndices, 0, 2);
+        }
 
         // Used to render the base map into a texture//////
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -425,6 +498,24 @@ namespace Alvatec.InfiniteRunway
             EffectFeature.Atmosphere atmosphereFeature,
             EffectFeature.Fog fogFeature)
         {}
+
+        /// <summary>
+        /// Sets the sun, light and planet uniforms of the scene effects; the per-call haze comes
+        /// from ComputeAerial.
+        /// </summary>
+        public void Apply(ShadingProjection shadingProj, UberEffect effect, long features)
+        {
+            ShadingData shading = Core.InfiniteRunwayCore.Instance.ShadingData;
+            effect.logDepth.SetF(ref shadingProj.logDepthF);
+            effect.nearFarFov.SetF(ref shadingProj.nearFarFovF);
+            effect.cameraPosition.SetF(ref shading.shadingCameraPositionF);
+            effect.sunDirection.SetD(ref sunDirectionD);
+            effect.lightDirection.SetD(ref lightDirectionD);
+            effect.lightColor.Set3F((float)lightIntensityD);
+            effect.radius_squareRadius.SetD(cShadingPlanetRadius, cShadingPlanetRadius * cShadingPlanetRadius);
+            effect.transmittanceTexture.Set(transmittanceTextures?[0], Renderer.BilinearClamp);
+            effect.scatteringTexture.Set(singleScatteringTexture, Renderer.TrilinearClamp);
+        }
 
         public bool DrawTerrain { [MethodImpl(MethodImplOptions.NoInlining)] get; } = false;
 
@@ -486,13 +577,17 @@ namespace Alvatec.InfiniteRunway
         private void ToVector3(Vector3D[] input, int count, Vector3[] output)
         {}
 
+        /// <summary>
+        /// Two unit vectors square to at and to each other.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void ComputeBasis(ref Vector3D at,
                                          out Vector3D up,
                                          out Vector3D right)
         {
-            up = default(Vector3D);
-            right = default(Vector3D);
+            Vector3D axis = Math.Abs(at.Z) < 0.99 ? Vector3D.UnitZ : Vector3D.UnitX;
+            right = Vector3D.Normalize(Vector3D.Cross(axis, at));
+            up = Vector3D.Cross(at, right);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -516,6 +611,24 @@ namespace Alvatec.InfiniteRunway
         public void ComputeAerial(ref Vector3D position, Vector3D[] aerial)
         {}
 
+        /// <summary>
+        /// The haze between the camera and a point: attenuation is the Rayleigh transmittance along
+        /// the path at the camera's air density, aerial the light scattered into it.
+        /// </summary>
+        public void ComputeAerial(ref Vector3 position, Vector3D[] aerial, Vector3D[] attenuation)
+        {
+            Vector3D cameraPosition = Core.InfiniteRunwayCore.Instance.ShadingData.cameraPositionD;
+            Vector3D point = new Vector3D(position.X, position.Y, position.Z);
+            double height = Math.Max(cameraPosition.Length() - cScatteringPlanetRadius, 0.0);
+            double depth = Vector3D.Distance(point, cameraPosition) * Math.Exp(-height / 8000.0);
+
+            attenuation[0] = new Vector3D(
+                Math.Exp(-cRayleighScatteringCoefficient_X * depth),
+                Math.Exp(-cRayleighScatteringCoefficient_Y * depth),
+                Math.Exp(-cRayleighScatteringCoefficient_Z * depth));
+            aerial[0] = (new Vector3D(1.0) - attenuation[0]) * lightIntensityD;
+        }
+
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ComputeAerial(
@@ -532,10 +645,15 @@ namespace Alvatec.InfiniteRunway
         private void hdr(Vector3D[] input, double[] intensities, int count, Vector3D[] output)
         {}
 
+        /// <summary>
+        /// Exposure tone mapping of a radiance into [0, 1).
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void hdr(ref Vector3D input, double intensity, out Vector3D output)
+        internal static void hdr(ref Vector3D input, double intensity, out Vector3D output)
         {
-            output = default(Vector3D);
+            output.X = 1.0 - Math.Exp(-input.X * intensity);
+            output.Y = 1.0 - Math.Exp(-input.Y * intensity);
+            output.Z = 1.0 - Math.Exp(-input.Z * intensity);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,5 +1,6 @@
 namespace Alvatec.InfiniteRunway
 {
+    using System;
     using Alvatec.Framework;
     using Alvatec.InfiniteRunway.UI;
     using System.Collections.Generic;
@@ -51,6 +52,64 @@ namespace Alvatec.InfiniteRunway
         public int Count
         {
             get { return controls.Count; }
+        }
+
+        public event EventHandler ItemAdded;
+
+        /// <summary>
+        /// Raised when a row is tapped while selection is enabled; the row is then selected.
+        /// </summary>
+        public event EventHandler ItemClicked;
+
+        public bool SelectionEnabled { get; set; }
+
+        public int SelectedIndex { get; private set; } = -1;
+
+        public object SelectedItem { get { return SelectedIndex >= 0 ? controls[SelectedIndex].DataContext : null; } }
+
+        public ScrollViewer ListScroll { get { return this; } }
+
+        /// <summary>
+        /// The row controls the items are shown in, one an item, taken in order.
+        /// </summary>
+        public UIControl[] ComponentPool { get; set; }
+
+        /// <summary>
+        /// Shows the items, each in the next row of the pool.
+        /// </summary>
+        public List<object> ItemSource
+        {
+            set
+            {
+                Clear();
+                for (int i = 0; i < value.Count; i++)
+                {
+                    var row = ComponentPool[i];
+                    row.DataContext = value[i];
+                    row.Clicked -= Row_Clicked;
+                    row.Clicked += Row_Clicked;
+                    AddControl(row);
+                    ItemAdded?.Invoke(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        private void Row_Clicked(object sender, EventArgs e)
+        {
+            // A pooled row answers only the list that shows it.
+            var row = (UIControl)sender;
+            if (!SelectionEnabled || row.Parent != grid)
+                return;
+            SelectedIndex = controls.IndexOf(row);
+            ItemClicked?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The width of the widest row.
+        /// </summary>
+        public int CalculateMinimumWidth()
+        {
+            return controls.Count == 0 ? 0 : controls.Max(c => c.Bounds.Width);
         }
         /// <summary>
         /// Scrolls so that the given row is visible.

@@ -17,9 +17,13 @@ namespace Alvatec.InfiniteRunway
 		private Button switchButton;
 		private Button closeButton;
 		private DataGrid reportsGrid;
+		private int normalFont, smallFont, glyphFont;
 
 		public GradeControl()
 		{
+			normalFont = UIUtils.GetFontForCurrentResolution("SegoeWP", Theme.TextSizes.Medium);
+			smallFont = UIUtils.GetFontForCurrentResolution("SegoeWP", Theme.TextSizes.Small);
+			glyphFont = UIUtils.GetFontForCurrentResolution(Theme.DefaultGlyphFontFamily, Theme.TextSizes.Large);
 			// Content sits centred inside this control's 50-pixel margin and its black background.
 			var container = new Grid()
 			{ HorizontalAlignment = HorizontalAlignment.Stretch, VerticalAlignment = VerticalAlignment.Stretch, RowSizes = new double[] { -1, 50 } };
@@ -70,42 +74,35 @@ namespace Alvatec.InfiniteRunway
 
 			var reportsRectangle = new RectangleShape()
 			{
-				BorderColor = Color.White,
-				BorderWidth = 1f,
-				FillColor = new Color(32, 32, 32, 255),
-				Style = RoundedRectanglePolygon.Style.Bottom,
-				GridPosition = new GridLocation(0, 1),
-				BoxAlpha = 128
+				Stroke = Color.White,
+				StrokeThickness = 1,
+				Fill = new Color(32, 32, 32, 128)
 			};
 
-			controlsList = new ControlsListBox(ControlsListBox.Style.SingleColumn);
+			controlsList = new ControlsListBox();
 			controlsList.Margin = new Margin(10);
-			controlsList.GridPosition = new GridLocation(0, 2);
-			controlsList.SelectedBackgroundStyle = RoundedRectanglePolygon.Style.Normal;
-			controlsList.UnselectedForegroundColor = Color.White;
 			controlsList.ItemHeight = 50;
 
-			dataGridGrid.Add(reportsGrid);
-			dataGridGrid.Add(reportsRectangle);
-			dataGridGrid.Add(controlsList);
+			dataGridGrid.AddChild(0, 1, reportsGrid);
+			dataGridGrid.AddChild(0, 1, reportsRectangle);
+			dataGridGrid.AddChild(0, 2, controlsList);
 
-			container.Add(dataGridGrid);
-			container.Add(actionsGrid);
+			container.AddChild(0, 0, dataGridGrid);
+			container.AddChild(0, 1, actionsGrid);
 
 			// This background is added to the control before the content container.
 			var contentBackground = new RectangleShape()
 			{
-				FillColor = Color.Black,
-				BorderColor = Color.White,
-				BorderWidth = 4f,
-				BoxAlpha = 200
+				Fill = new Color(0, 0, 0, 200),
+				Stroke = Color.White,
+				StrokeThickness = 4
 			};
 
-			Add(contentBackground);
+			AddChild(0, 0, contentBackground);
 
 			Margin = new Margin(50);
 
-			Add(container);
+			AddChild(0, 0, container);
 
 			Load();
 		}
@@ -141,25 +138,24 @@ namespace Alvatec.InfiniteRunway
 
 		void CloseButton_ButtonClicked(object sender, EventArgs e)
 		{
-			// The panel is hidden, not removed, so setting IsVisible shows it again.
-			IsVisible = false;
+			// The panel is hidden, not removed, so setting Visibility shows it again.
+			Visibility = false;
 		}
 
 		/// <summary>
-		/// The glyph is looked up as "Events_" + Type. Enum.Parse throws ArgumentException when no
-		/// Glyphs member has that name, so every Type needs a matching glyph.
+		/// The glyph is looked up as "Events_" + Type. The lookup throws when no Glyphs member has
+		/// that name, so every Type needs a matching glyph.
 		/// </summary>
 		void ListBox_RenderingItem(ListBox list, RenderingContext context, object item, Rectangle bounds, Color foreground, int rowIndex)
 		{
 			Entry entry = (Entry)item;
 
-			context.DrawString(entry.Type, new Vector2(bounds.X + 36, bounds.Y),
-				bounds, foreground, Assets.Fonts.NORMAL);
+			context.DrawString(entry.Type, bounds.X + 36, bounds.Y,
+				normalFont, foreground);
 
 			// Draw event type glyph
-			context.SetFont(Fonts.GLPYHS_LARGE);
-			context.DrawText(((Glyphs)Enum.Parse(typeof(Glyphs), "Events_" + entry.Type)).ToString(),
-				new Vector2(bounds.X + 8, bounds.Y + 4), foreground);
+			context.DrawString((string)typeof(Theme.Glyphs).GetField("Events_" + entry.Type).GetValue(null),
+				bounds.X + 8, bounds.Y + 4, glyphFont, foreground);
 		}
 
 		void SwitchButton_ButtonClicked(object sender, EventArgs e)
@@ -177,37 +173,36 @@ namespace Alvatec.InfiniteRunway
 				// The text box is inset 14 px and the text starts 34 px further in, so 48 px from
 				// the cell edge. That leaves room for the glyph drawn at cell X + 8.
 				Rectangle dataBounds = new Rectangle(cellBounds.X + 14, cellBounds.Y, cellBounds.Width - 14, cellBounds.Height);
-				context.DrawString(entry.Type, new Vector2(dataBounds.X + 34, dataBounds.Y),
-					dataBounds, foreground, Assets.Fonts.NORMAL);
+				context.DrawString(entry.Type, dataBounds.X + 34, dataBounds.Y,
+					normalFont, foreground);
 				// The value goes on a second line 18 px lower, in red small font, and only when it
 				// is non-empty.
 				if (!String.IsNullOrEmpty(value))
 				{
-					context.DrawString(value, new Vector2(dataBounds.X + 34, dataBounds.Y + 18),
-						dataBounds, new Color(204, 44, 30, 255), Assets.Fonts.GRADEDIT_SMALL);
+					context.DrawString(value, dataBounds.X + 34, dataBounds.Y + 18,
+						smallFont, new Color(204, 44, 30, 255));
 				}
 
 				// Draw event type glyph
 
 				String key = "Events_";
-				// Any type starting with Strings.VIOLATION shares the single Events_Violation
-				// glyph. Other types need an Events_<Type> member or Enum.Parse throws.
-				if (entry.Type.StartsWith (Strings.VIOLATION)) {
+				// Any type starting with the violation text shares the single Events_Violation
+				// glyph. Other types need an Events_<Type> member or the lookup throws.
+				if (entry.Type.StartsWith (Resources.AppResources.Global_Violation)) {
 					key += "Violation";
 				} else {
 					key += entry.Type;
 				}
 
 
-				context.SetFont(Fonts.GLPYHS_LARGE);
-				context.DrawText(((Glyphs)Enum.Parse(typeof(Glyphs), key)).ToString(),
-					new Vector2(cellBounds.X + 8, cellBounds.Y + 4), foreground);
+				context.DrawString((string)typeof(Theme.Glyphs).GetField(key).GetValue(null),
+					cellBounds.X + 8, cellBounds.Y + 4, glyphFont, foreground);
 
 			}
 			else
 			{
 				// Columns 1 to 3 use default text rendering.
-				base.OnCellRendering(grid, context, item, value, column, rowBounds, columnIndex, cellBounds, foreground);
+				context.DrawString(value, cellBounds.X, cellBounds.Y, normalFont, foreground);
 			}
 		}
 	}

@@ -30,6 +30,8 @@ namespace Alvatec.InfiniteRunway
 			set { color = value; }
 		}
 
+		public SpriteEffect SpriteEffect { get; set; }
+
         public string Source
         {
             // Setting the same path again does nothing, so a repeated value never reloads or
@@ -73,13 +75,18 @@ namespace Alvatec.InfiniteRunway
 
 			// The whole source texture is scaled into Bounds, so the aspect ratio and the Stretch
 			// value are not applied when drawing.
-			context.DrawImage(Bitmap, new Rectangle((int)(currentX), Bounds.Y, Bounds.Width, Bounds.Height), new Rectangle(0, 0, Bitmap.Width, Bitmap.Height), color * opacity);
+			context.DrawImage(Bitmap, new Rectangle((int)(currentX), Bounds.Y, Bounds.Width, Bounds.Height), new Rectangle(0, 0, Bitmap.Width, Bitmap.Height), color * opacity, (SpriteEffects)SpriteEffect);
         }
         #endregion
 
         #region Image
         public Image()
         {
+        }
+
+        public object Clone()
+        {
+            return MemberwiseClone();
         }
         #endregion
 

@@ -42,7 +42,9 @@ namespace Alvatec.InfiniteRunway.Core
 
         partial void DrawScenery()
         {
+            Renderer.Clear(graphicsDevice, ShadingData);
             Earth.Draw();
+            Renderer.DrawTerrain();
             Atmosphere.Draw();
         }
     }

@@ -98,9 +98,9 @@ namespace Alvatec.InfiniteRunway.Core
             initialization = Task.Run(() =>
             {
                 InitializeSituation();
-                InitializeScenery();
                 InitializeAircraft();
                 InitializeCameras();
+                InitializeScenery();
                 InitializeATC();
                 InitializeReplay();
                 InitializeInstruments();

@@ -98,6 +98,12 @@ namespace Alvatec.InfiniteRunway
         private int mainRenderTargetHeight = 0;
         public int MainRenderTargetWidth { get => mainRenderTargetWidth; set => mainRenderTargetWidth = value; }
 
+        /// <summary>
+        /// The scene's depth and environment map for the frame being drawn; null while none is made.
+        /// </summary>
+        public Texture2D CurrentDepthTexture { get; set; }
+        public TextureCube CurrentEnvironment { get; set; }
+
         private static bool installerChecked = false;
         private static bool isOfficial = false;
 
@@ -149,6 +155,7 @@ namespace Alvatec.InfiniteRunway
             Window.ClientSizeChanged += OnResize;
             Activated += InfiniteRunwayGame_Activated;
             Deactivated += InfiniteRunwayGame_Deactivated;
+            Content = new Microsoft.Xna.Framework.Content.StandInEffectContentManager(Services);
             Content.RootDirectory = "Content";
         }
 
@@ -347,7 +354,8 @@ namespace Alvatec.InfiniteRunway
             authManager = new AuthManager();
             packageManager = new PackageManager();
             weatherManagerService = new WeatherManagerService(this);
-            Task.Run(async () => globalConfiguration = await ApiCall.GetGlobalConfig());
+            // The core's planet reads its tile sets from the global configuration, so it is there before the core starts.
+            globalConfiguration = ApiCall.GetGlobalConfig().GetAwaiter().GetResult();
 
             base.Initialize();
             InitializeTargetElapsedTime();

@@ -185,7 +185,7 @@ namespace Alvatec.InfiniteRunway
 
         private void settings_ButtonClicked(object sender, EventArgs e)
         {
-            NavigateToPage(new SettingsPage());
+            NavigateToPage(new SettingsPage(0));
         }
 
         /// <summary>

@@ -24,6 +24,8 @@ namespace Alvatec.InfiniteRunway
 			this.Bottom = bottom;
 		}
 
+		public static implicit operator Margin(double uniformLength) => new Margin(uniformLength);
+
 		public double Bottom
 		{
 			get { return this.bottom; }

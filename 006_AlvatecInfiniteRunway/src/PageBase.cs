@@ -11,7 +11,7 @@ namespace Alvatec.InfiniteRunway
     /// navigation hooks.
     /// </summary>
     [Preserve( AllMembers = true)]
-    public class PageBase
+    public partial class PageBase
     {
         protected static Texture2D MainBackgroundImage;
 

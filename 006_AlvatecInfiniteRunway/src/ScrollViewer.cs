@@ -31,6 +31,7 @@ namespace Alvatec.InfiniteRunway
 
         public event EventHandler Scrolling = delegate { };
         public bool OverrideToTop;
+        public UI.StyleSheet.NamedBrushAssociation BorderBrush { get; set; }
         float lastOffset;
         float scrollingSpeed = 0;
         float lastScrollOffset = 0;

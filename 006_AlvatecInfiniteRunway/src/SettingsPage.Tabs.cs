@@ -15,7 +15,7 @@ namespace Alvatec.InfiniteRunway
         {
             var settings = ApplicationSettings.Instance;
             userAccountControl = new UserAccountControl() { HorizontalAlignment = HorizontalAlignment.Stretch, VerticalAlignment = VerticalAlignment.Stretch };
-            generalOptionsPropertyGrid = new PropertyGrid() { Category = null, SelectedObject = settings };
+            generalOptionsPropertyGrid = new PropertyGrid() { Category = "General", SelectedObject = settings };
             generalOptionsPropertyGrid.CanAddEnumItem += propertyGrid_CanAddEnumItem;
             // Each slider writes its value to the setting named by its Label.
             airplaneSoundsSlider = new Slider() { DataContext = settings, Label = "GeneralVolume", Minimum = 0, Maximum = 1, Value = settings.GeneralVolume };

@@ -170,8 +170,16 @@ namespace Alvatec.InfiniteRunway
             // Each new column's size is 200 divided by the new tab count, e.g. the third tab's
             // column gets 66. Columns added earlier keep their sizes.
             column.Size = 200/ tabs.Count;
-            buttonsGrid.AddChild(tabItem);
-            containerGrid.AddChild(control);
+            buttonsGrid.AddChild(tabItem.Index, 0, tabItem);
+            containerGrid.AddChild(0, 0, control);
+        }
+
+        /// <summary>
+        /// Adds the item's control as a new tab headed by the item's text.
+        /// </summary>
+        public void AddPage(TabItem tabItem)
+        {
+            AddTab(tabItem.Text, tabItem.Control);
         }
 
         public void RefreshTabs()
@@ -224,6 +232,7 @@ namespace Alvatec.InfiniteRunway
 
         public int SelectedTabIndex
         {
+            get { return selectedTabIndex; }
             set
             {
                 SetSelectedTab(value);

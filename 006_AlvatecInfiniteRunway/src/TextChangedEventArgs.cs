@@ -9,5 +9,6 @@ namespace Alvatec.InfiniteRunway
     {
         public string OldValue { get; set; }
         public string NewValue { get; set; }
+        public bool Cancel { get; set; }
     }
 }

@@ -58,7 +58,7 @@ namespace Alvatec.InfiniteRunway
         public object DataContext
         {
             get { return this._dataContext; }
-            set { this._dataContext = value; }
+            set { this._dataContext = value; this.UpdateDataContext(); }
         }
     
         public int Depth
@@ -148,6 +148,7 @@ namespace Alvatec.InfiniteRunway
 		public bool IsVisible
         {
             get { return this.visibility; }
+            set { this.Visibility = value; }
         }
     
         private bool isDirty;

@@ -12,6 +12,25 @@ namespace Alvatec.InfiniteRunway
     {
         private readonly Dictionary<string, SoundEffect> sounds = new Dictionary<string, SoundEffect>();
 
+        /// <summary>
+        /// The sound of that name, to play when wanted.
+        /// </summary>
+        public OneShot this[string name] => new OneShot(this, name);
+
+        public class OneShot
+        {
+            private readonly UISound owner;
+            private readonly string name;
+
+            public OneShot(UISound owner, string name)
+            {
+                this.owner = owner;
+                this.name = name;
+            }
+
+            public void Play() => owner.Play(name);
+        }
+
         public void Play(string name)
         {
             if (!sounds.TryGetValue(name, out SoundEffect sound))

@@ -38,6 +38,9 @@ namespace Alvatec.InfiniteRunway
 			{"ScrollViewer", typeof(ScrollViewer)},
 			{"ListViewItemContainer", typeof(ContainerControl)},
 			{"NavigationBar", typeof(Grid)},
+			{"RectangleShape", typeof(RectangleShape)},
+			{"Spinner", typeof(Spinner)},
+			{"CarouselControl", typeof(CarouselControl)},
 		};
 
 		private const float defaultWidth = 800f;

@@ -1,4 +1,4 @@
-// Stand-in for the customised MonoGame's flat model layout: all mesh parts in one array, meshes as part ranges, bones with their mesh index.
+// Stand-in for the customised MonoGame's flat model layout: all mesh parts in one array, meshes as part ranges, bones with their mesh index, parts with their bounds, bone and material slot.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
@@ -20,9 +20,16 @@ namespace Microsoft.Xna.Framework.Graphics
             public int End;
         }
 
+        private sealed class PartInfo
+        {
+            public ModelMesh Mesh;
+            public int MaterialIndex = -1;
+        }
+
         private static readonly ConditionalWeakTable<Model, Layout> layouts = new ConditionalWeakTable<Model, Layout>();
         private static readonly ConditionalWeakTable<ModelMesh, Range> meshRanges = new ConditionalWeakTable<ModelMesh, Range>();
         private static readonly ConditionalWeakTable<ModelBone, object> boneMeshes = new ConditionalWeakTable<ModelBone, object>();
+        private static readonly ConditionalWeakTable<ModelMeshPart, PartInfo> partInfos = new ConditionalWeakTable<ModelMeshPart, PartInfo>();
 
         /// <summary>
         /// Parts are numbered mesh by mesh in the order of Model.Meshes; a bone's mesh is the first
@@ -40,6 +47,10 @@ namespace Microsoft.Xna.Framework.Graphics
                     names[i] = mesh.Name ?? string.Empty;
                     var range = new Range { Start = parts.Count };
                     parts.AddRange(mesh.MeshParts);
+                    foreach (ModelMeshPart part in mesh.MeshParts)
+                    {
+                        partInfos.AddOrUpdate(part, new PartInfo { Mesh = mesh });
+                    }
                     range.End = parts.Count;
                     meshRanges.AddOrUpdate(mesh, range);
                     if (mesh.ParentBone != null && !boneMeshes.TryGetValue(mesh.ParentBone, out _))
@@ -56,6 +67,11 @@ namespace Microsoft.Xna.Framework.Graphics
             });
         }
 
+        private static PartInfo Info(ModelMeshPart part)
+        {
+            return partInfos.TryGetValue(part, out PartInfo info) ? info : null;
+        }
+
         extension(Model model)
         {
             public ModelMeshPart[] Parts => GetLayout(model).Parts;
@@ -69,6 +85,16 @@ namespace Microsoft.Xna.Framework.Graphics
             public string[] MeshNames => GetLayout(model).MeshNames;
 
             public object PartTags => GetLayout(model).PartTags;
+
+            public string[] BoneNames => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(model.Bones, b => b.Name));
+
+            /// <summary>
+            /// The stock layout's parts already hold their own index buffers: there is nothing to rebuild.
+            /// </summary>
+            public void RebuildIndexBuffers()
+            {
+                GetLayout(model);
+            }
 
             /// <summary>
             /// Each bone's transform relative to its parent, read afresh from the bones on every access.
@@ -109,6 +135,26 @@ namespace Microsoft.Xna.Framework.Graphics
             public GraphicsResourceHandle IndexBufferHandle => part.IndexBuffer?.Handle ?? default(GraphicsResourceHandle);
 
             public GraphicsResourceHandle BasicEffectHandle => part.Effect?.Handle ?? default(GraphicsResourceHandle);
+
+            public int VertexCount => part.NumVertices;
+
+            /// <summary>
+            /// The part's bounds in its bone's space, taken from its mesh's bounding sphere (extents are half sizes).
+            /// </summary>
+            public Vector3 Center => Info(part)?.Mesh?.BoundingSphere.Center ?? Vector3.Zero;
+
+            public Vector3 Extents => new Vector3(Info(part)?.Mesh?.BoundingSphere.Radius ?? 0f);
+
+            public int BoneIndex => Info(part)?.Mesh?.ParentBone?.Index ?? 0;
+
+            /// <summary>
+            /// -1 until a user gives the part a slot in its material array.
+            /// </summary>
+            public int MaterialIndex
+            {
+                get => Info(part)?.MaterialIndex ?? -1;
+                set => partInfos.GetValue(part, p => new PartInfo()).MaterialIndex = value;
+            }
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the customised MonoGame's array forms of Matrix.Multiply and Vector3.Length, Divide, Multiply and Subtract.
+// Stand-in for the customised MonoGame's array forms of Matrix.Multiply and Vector3.Length, Divide, Multiply, Transform and Subtract.
 namespace Microsoft.Xna.Framework
 {
     public static class VectorArrays
@@ -31,6 +31,13 @@ namespace Microsoft.Xna.Framework
             {
                 for (int i = 0; i < count; i++)
                     result[i] = vectors[i] * (float)scale;
+            }
+
+            /// <summary>result[i] = vectors[i] transformed by matrices[i] for the first count entries.</summary>
+            public static void Transform(Vector3[] vectors, Matrix[] matrices, Vector3[] result, int count)
+            {
+                for (int i = 0; i < count; i++)
+                    result[i] = Vector3.Transform(vectors[i], matrices[i]);
             }
 
             public static void Subtract(Vector3[] vectors, ref Vector3 value, Vector3[] result, int count)

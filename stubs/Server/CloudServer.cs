@@ -101,7 +101,7 @@ namespace InfiniteRunway.Server
                         Discourse(context);
                         return;
                     case "GlobalConfiguration.aspx":
-                        reply = new { Configuration = new[] { new { Key = "AppReviewEnabled", Value = "false" } } };
+                        reply = new { Configuration = new[] { new { Key = "AppReviewEnabled", Value = "false" }, new { Key = "ElevationTileSet", Value = "elevation" }, new { Key = "ImageryTileSet", Value = "imagery" } } };
                         break;
                     case "API" when path == "API/GetLogbook":
                         reply = new { TotalCount = 0, PageIndex = 0, TotalPages = 0, Flights = new object[0] };
@@ -114,6 +114,12 @@ namespace InfiniteRunway.Server
                         break;
                     case "API" when path == "API/GetNotams":
                         reply = new object[0];
+                        break;
+                    case "API" when path == "API/GetCallSignManifest":
+                        reply = new { airline = new object[0], ga = new object[0], data = new object[0] };
+                        break;
+                    case "API" when path == "API/GetLastCallSignSuffix":
+                        reply = -1;
                         break;
                     case "API" when path == "API/GetPackageManifest":
                         WritePackageManifest(context.Response);

@@ -100,6 +100,13 @@ namespace InfiniteRunway.Tests
             airport.StartLocations.Add(parking);
             airport.Runways.Add(new RunwayDefinition { RunwayEnds = new[] { low, high } });
 
+            // The map's camera tells the core when it shows the aircraft and starts over the
+            // simulation's aircraft (none here); the search asks the core's aviation data (not
+            // loaded here) for airports.
+            ApplicationSettings.Instance ??= new ApplicationSettings();
+            SimInterface.Instance ??= new SimInterface();
+            var core = new InfiniteRunwayCore(null);
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => core.AviationDataManager != null, 5000));
             var page = new WorldMapPage();
             var map = (MapControl)typeof(WorldMapPage).GetField("mapControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
 

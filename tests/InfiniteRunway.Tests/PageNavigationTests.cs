@@ -73,6 +73,7 @@ namespace InfiniteRunway.Tests
         public void SettingsOnIntroPageOpensTheSettingsAndBackReturns()
         {
             using var graphics = new UIGraphics();
+            ApplicationSettings.Instance = new ApplicationSettings();
             var container = new WindowContainer(1280, 720, new WindowContainer.PaddingRectangle());
             var intro = new IntroPage();
             container.Pages = new Stack<PageBase>(new PageBase[] { intro });

@@ -218,7 +218,7 @@ namespace Alvatec.Framework
             pushStack.Push(PushType.Transform);
         }
 
-        public void DrawImage(Texture2D image, Rectangle rectangle, Rectangle? sourceRectangle, Color color)
+        public void DrawImage(Texture2D image, Rectangle rectangle, Rectangle? sourceRectangle, Color color, SpriteEffects effects = SpriteEffects.None)
         {
             UpdateCachedPositionRotationScale();
             UpdateClip();
@@ -230,7 +230,7 @@ namespace Alvatec.Framework
             rectangle.Width = (int)(rectangle.Width * cachedScale.X);
             rectangle.Height = (int)(rectangle.Height * cachedScale.Y);
 
-            spriteBatch.Draw(image, rectangle, sourceRectangle, color * cachedOpacity, cachedRotation, Vector2.Zero, SpriteEffects.None, 0);
+            spriteBatch.Draw(image, rectangle, sourceRectangle, color * cachedOpacity, cachedRotation, Vector2.Zero, effects, 0);
         }
 
         public void DrawImage(Texture2D image, Rectangle rectangle, Color color)

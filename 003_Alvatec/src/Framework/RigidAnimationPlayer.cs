@@ -15,6 +15,36 @@ namespace Alvatec.Framework
     {
         public float AnimationPercent { get; set; }
 
+        /// <summary>
+        /// When set, the player poses this skeleton's bones instead of its own transforms.
+        /// </summary>
+        public Skeleton skeleton;
+
+        /// <summary>
+        /// Interpolated clips carry packed keyframes that the skeleton blends by time.
+        /// </summary>
+        private bool interpolated;
+
+        public Model Model
+        {
+            get { return this.model; }
+        }
+
+        public RigidAnimationPlayer(Model model, Skeleton skeleton, bool interpolated)
+            : this(model.Bones.Count, model)
+        {
+            this.skeleton = skeleton;
+            this.interpolated = interpolated;
+        }
+
+        /// <summary>
+        /// The player is driven by percentages, so the rate and start time leave the clip as StartClip sets it.
+        /// </summary>
+        public void StartClip(ModelAnimationClip clip, float playbackRate, TimeSpan startTime)
+        {
+            StartClip(clip);
+        }
+
         public RigidAnimationPlayer(int count, Model model)
             : base(model)
         {
@@ -57,6 +87,10 @@ namespace Alvatec.Framework
         protected override void SetKeyframe(ModelKeyframe keyframe)
         {
             boneTransforms[keyframe.Bone] = keyframe.Transform;
+            if (skeleton != null && !interpolated)
+            {
+                skeleton.SetTransform(keyframe);
+            }
         }
 
         public override void SetAnimationPercent(int bone, float percent)
@@ -84,6 +118,18 @@ namespace Alvatec.Framework
 
 
             var keyFrame = animation.KeyFrames[newframe];
+            if (skeleton != null)
+            {
+                if (interpolated)
+                {
+                    skeleton.SetAnimationTime(animation, percent * (float)animation.Duration.TotalSeconds);
+                }
+                else
+                {
+                    skeleton.SetTransform(keyFrame);
+                }
+                return;
+            }
             // At zero the keyframe isn't applied. Its bone is marked so the next UpdateTransforms
             // uses the rest pose instead.
             if (percent == 0f )

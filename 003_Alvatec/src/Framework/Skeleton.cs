@@ -18,7 +18,12 @@ namespace Alvatec.Framework
 		public enum Flags {
 			None = 0x00,
 			Seek = 0x01,
-			Cached = 0x02
+			Cached = 0x02,
+			Transparent = 0x04,
+			Visible = 0x08,
+			KeepFrameTransforms = 0x10,
+			Default = None,
+			DefaultFlags = Default
 		}
 		#endregion
 

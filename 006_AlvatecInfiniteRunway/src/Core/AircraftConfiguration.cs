@@ -101,50 +101,56 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(1)]
     public string FullName
     {
+      get => fullName;
       // NoInlining keeps each accessor as a real method call, so the JIT never folds it into the
       // caller.
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => fullName = value;
     }
 
     [DataMember]
     [ProtoMember(2)]
     public string Make
     {
+      get => make;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => make = value;
     }
 
     [DataMember]
     [ProtoMember(3)]
     public string Model
     {
+      get => model;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => model = value;
     }
 
     [DataMember]
     [ProtoMember(4)]
     public int Year
     {
+      get => year;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => year = value;
     }
 
     [DataMember]
     [ProtoMember(5)]
     public string Author
     {
+      get => author;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => author = value;
     }
 
     [DataMember]
     [ProtoMember(6)]
     public string Copyright
     {
+      get => copyright;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => copyright = value;
     }
 
     [DataMember]
@@ -164,32 +170,36 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(8)]
     public Guid ID
     {
+      get;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set;
     }
 
     [DataMember]
     [ProtoMember(9)]
     public float FinalApproachResetSpeed
     {
+      get => finalApproachResetSpeed;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => finalApproachResetSpeed = value;
     }
 
     [DataMember]
     [ProtoMember(10)]
     public float CruiseResetSpeed
     {
+      get => cruiseResetSpeed;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => cruiseResetSpeed = value;
     }
 
     [DataMember]
     [ProtoMember(11)]
     public float ForceIgnorePoint
     {
+      get => forceIgnorePoint;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => forceIgnorePoint = value;
     }
 
     [DataMember]
@@ -232,16 +242,18 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(16)]
     public float[] FlapsStates
     {
+      get => flapsStates;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => flapsStates = value;
     }
 
     [DataMember]
     [ProtoMember(17)]
     public int FinalApproachFlapsIndex
     {
+      get => finalApproachFlapsIndex;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => finalApproachFlapsIndex = value;
     }
 
     [DataMember]
@@ -257,8 +269,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(19)]
     public AutopilotDefinition AutopilotDefinition
     {
+      get => autopilotDefinition;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => autopilotDefinition = value;
     }
 
     [DataMember]
@@ -287,16 +300,18 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(22)]
     public float ResetAltitudeOffset
     {
+      get => resetAltitudeOffset;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => resetAltitudeOffset = value;
     }
 
     [DataMember]
     [ProtoMember(23)]
     public float CrashForce
     {
+      get => crashForce;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => crashForce = value;
     }
 
     /// <summary>
@@ -306,64 +321,72 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(24)]
     public Vector3 PhysicsModelOffset
     {
+      get;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set;
     }
 
     [DataMember]
     [ProtoMember(25)]
     public bool HasAnimatedLandingGear
     {
+      get => hasAnimatedLandingGear;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => hasAnimatedLandingGear = value;
     }
 
     [DataMember]
     [ProtoMember(26)]
     public float ShadowZOffset
     {
+      get => shadowZOffset;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => shadowZOffset = value;
     }
 
     [DataMember]
     [ProtoMember(27)]
     public float ShadowSizeX
     {
+      get => shadowSizeX;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => shadowSizeX = value;
     }
 
     [DataMember]
     [ProtoMember(28)]
     public float ShadowSizeZ
     {
+      get => shadowSizeZ;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => shadowSizeZ = value;
     }
 
     [DataMember]
     [ProtoMember(29)]
     public bool HasVirtualCockpit
     {
+      get => hasVirtualCockpit;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => hasVirtualCockpit = value;
     }
 
     [DataMember]
     [ProtoMember(30)]
     public bool HasAutopilot
     {
+      get => hasAutopilot;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => hasAutopilot = value;
     }
 
     [DataMember]
     [ProtoMember(31)]
     public DefaultSoundSet SoundSet
     {
+      get => soundSet;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => soundSet = value;
     }
 
     [DataMember]
@@ -388,72 +411,81 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(34)]
     public float LightsScale
     {
+      get => lightsScale;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => lightsScale = value;
     }
 
     [DataMember]
     [ProtoMember(35)]
     public AnimationDefinitions[] AnimationDefinitions
     {
+      get => animationDefinitions;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => animationDefinitions = value;
     }
 
     [DataMember]
     [ProtoMember(36)]
     public AircraftCameraDefinition[] AircraftCameras
     {
+      get => aircraftCameras;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => aircraftCameras = value;
     }
 
     [DataMember]
     [ProtoMember(37)]
     public float MaxTakeoffWeight
     {
+      get => maxTakeoffWeight;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => maxTakeoffWeight = value;
     }
 
     [DataMember]
     [ProtoMember(38)]
     public float MaxLandingWeight
     {
+      get => maxLandingWeight;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => maxLandingWeight = value;
     }
 
     [DataMember]
     [ProtoMember(39)]
     public float ResetPitchOffset
     {
+      get => resetPitchOffset;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => resetPitchOffset = value;
     }
 
     [DataMember]
     [ProtoMember(40)]
     public float ResetTrimSetting
     {
+      get => resetTrimSetting;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => resetTrimSetting = value;
     }
 
     [DataMember]
     [ProtoMember(41)]
     public float LandingGearDragCoeficient
     {
+      get => landingGearDragCoeficient;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => landingGearDragCoeficient = value;
     }
 
     [DataMember]
     [ProtoMember(42)]
     public float WaveDragCoefficient
     {
+      get => waveDragCoefficient;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => waveDragCoefficient = value;
     }
 
     /// <summary>
@@ -473,8 +505,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(44)]
     public SpoilerType SpoilerType
     {
+      get => spoilerType;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => spoilerType = value;
     }
 
     /// <summary>
@@ -484,8 +517,9 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(45, IsRequired = true)]
     public bool HasStartupShutdownSequence
     {
+      get => hasStartupShutdownSequence;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => hasStartupShutdownSequence = value;
     }
 
     /// <summary>
@@ -570,72 +604,81 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(58)]
     public SpecialActionGroup[] SpecialActions
     {
+      get => specialActions;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => specialActions = value;
     }
 
     [DataMember]
     [ProtoMember(46)]
     public SpecialActionAnimation[] SpecialActionsAnimations
     {
+      get => specialActionsAnimations;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => specialActionsAnimations = value;
     }
 
     [DataMember]
     [ProtoMember(47)]
     public bool UnifiedModel
     {
+      get => unifiedModel;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => unifiedModel = value;
     }
 
     [DataMember]
     [ProtoMember(48)]
     public string[] ModelFiles
     {
+      get => modelFiles;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => modelFiles = value;
     }
 
     [DataMember]
     [ProtoMember(49)]
     public bool UnifiedWheelModel
     {
+      get => unifiedWheelModel;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => unifiedWheelModel = value;
     }
 
     [DataMember]
     [ProtoMember(50)]
     public LightDefinition[] Lights
     {
+      get => lights;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => lights = value;
     }
 
     [DataMember]
     [ProtoMember(51)]
     public CockpitUIItem[] CockpitUIItems
     {
+      get => cockpitUIItems;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => cockpitUIItems = value;
     }
 
     [DataMember]
     [ProtoMember(52)]
     public InstrumentConfiguration[] Instruments
     {
+      get => instruments;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => instruments = value;
     }
 
     [DataMember]
     [ProtoMember(53)]
     public StateConfiguration[] StartupSequence
     {
+      get => startupSequence;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => startupSequence = value;
     }
 
     /// <summary>
@@ -661,16 +704,18 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(60)]
     public float SteeringDamperReferenceSpeed
     {
+      get => steeringDamperReferenceSpeed;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => steeringDamperReferenceSpeed = value;
     }
 
     [DataMember]
     [ProtoMember(54)]
     public bool IsSingleSided
     {
+      get => isSingleSided;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => isSingleSided = value;
     }
 
     /// <summary>
@@ -681,24 +726,27 @@ namespace Alvatec.InfiniteRunway.Core
     [ProtoMember(57)]
     public bool IsInterpolated
     {
+      get => isInterpolated;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => isInterpolated = value;
     }
 
     [DataMember]
     [ProtoMember(55)]
     public float MMO
     {
+      get => mmo;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => mmo = value;
     }
 
     [DataMember]
     [ProtoMember(56)]
     public float VMO
     {
+      get => vmo;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => vmo = value;
     }
 
     /// <summary>
@@ -709,50 +757,57 @@ namespace Alvatec.InfiniteRunway.Core
     [DataMember()]
     public float VS
     {
+      get => vs;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => vs = value;
     }
 
     [DataMember()]
     public float VS0
     {
+      get => vs0;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => vs0 = value;
     }
 
     [DataMember()]
     public float VNO
     {
+      get => vno;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => vno = value;
     }
 
     [DataMember()]
     public float BestGlide
     {
+      get => bestGlide;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => bestGlide = value;
     }
 
     [DataMember()]
     public float VFE
     {
+      get => vfe;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => vfe = value;
     }
 
     [DataMember()]
     public float VX
     {
+      get => vx;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => vx = value;
     }
 
     [DataMember()]
     public float VY
     {
+      get => vy;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => vy = value;
     }
 
     /// <summary>
@@ -762,8 +817,9 @@ namespace Alvatec.InfiniteRunway.Core
     [DataMember()]
     public bool IgnoreAlbedoColor
     {
+      get => ignoreAlbedoColor;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => ignoreAlbedoColor = value;
     }
 
     /// <summary>
@@ -773,8 +829,9 @@ namespace Alvatec.InfiniteRunway.Core
     [DataMember()]
     public string[] LOD0ManualHiddenObjects
     {
+      get => lod0ManualHiddenObjects;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => lod0ManualHiddenObjects = value;
     }
 
     /// <summary>
@@ -783,8 +840,9 @@ namespace Alvatec.InfiniteRunway.Core
     [DataMember()]
     public float GPWSOffset
     {
+      get => gpwsOffset;
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set => gpwsOffset = value;
     }
   }
 }

@@ -19,15 +19,15 @@ namespace Alvatec.InfiniteRunway.Core
 
         [DataMember]
         [ProtoMember(1)]
-        public AnimationType AnimationType { set => animationType = value; }
+        public AnimationType AnimationType { get => animationType; set => animationType = value; }
 
         [DataMember]
         [ProtoMember(2)]
-        public string[] Nodes { set => nodes = value; }
+        public string[] Nodes { get => nodes; set => nodes = value; }
 
         [DataMember]
         [ProtoMember(3)]
-        public float TimeMultiplier { set => timeMultiplier = value; }
+        public float TimeMultiplier { get => timeMultiplier; set => timeMultiplier = value; }
 
         #endregion
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Alvatec.Framework;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Device = Alvatec.Framework.Device;
 
 namespace Alvatec.InfiniteRunway.UI
 {
@@ -28,31 +29,50 @@ namespace Alvatec.InfiniteRunway.UI
         public ContextMenuItemEx()
         {
             infoTextBlock = new TextBlock();
-            infoTextBlock.Foreground = Color.White;
+            infoTextBlock.Color = Color.White;
+            infoTextBlock.Texts = null;
             infoTextBlock.Text = null;
-            infoTextBlock.VerticalTextAlignment = VerticalAlignment.Center;
+            infoTextBlock.Alignment = TextAlignment.MiddleLeft;
             infoTextBlock.FontSize = Theme.TextSizes.Medium;
             infoTextBlock.HorizontalAlignment = HorizontalAlignment.Left;
             infoTextBlock.VerticalAlignment = VerticalAlignment.Stretch;
 
             this.Width = 256;
 
-            this.AddChild(0, 0, infoTextBlock);
+            this.Add(infoTextBlock);
 
         }
         /// <summary>
-        /// The row shows DataContext.ToString(), or nothing for a null context. Any exception is
+        /// With a styled DataTemplate and an existing Fill, the fill is dropped before binding and
+        /// the template style is applied after, so the style decides the fill. Any exception is
         /// swallowed and leaves the row partly bound.
         /// </summary>
         protected override void UpdateDataContext()
         {
             try
             {
+                bool isFill = (Fill != null);
+
+                if (isFill == true && DataTemplate != null && DataTemplate.Style != null)
+                    Fill = null;
+
+                base.UpdateDataContext();
+
+                if (isFill == true && DataTemplate != null && DataTemplate.Style != null)
+                    ApplyStyle(DataTemplate.Style);
+
                 if (infoTextBlock != null)
                     infoTextBlock.HorizontalAlignment = HorizontalAlignment.Left;
 
-                if (infoTextBlock != null)
-                    infoTextBlock.Text = (DataContext != null) ? DataContext.ToString() : "";
+                // A template renders the DataContext through ItemRenderFunction into Texts.
+                // Without one, Text gets DataContext.ToString(), or null for a null context.
+                if (DataTemplate != null)
+                {
+                    if (infoTextBlock != null)
+                        infoTextBlock.Texts = (DataTemplate.ItemRenderFunction != null) ? new string[] { DataTemplate.ItemRenderFunction(DataContext) } : null;
+                }
+                else if (infoTextBlock != null)
+                    infoTextBlock.Text = (DataContext != null) ? DataContext.ToString() : null;
 
             }
             catch (Exception ex)
@@ -67,19 +87,25 @@ namespace Alvatec.InfiniteRunway.UI
             // in" shows as "SIGN IN".
             infoTextBlock.Text = infoTextBlock.Text.ToUpper();
 
-            // The 32 px strip is drawn only for a selected row with a non-string DataContext. Its
-            // color comes from an ImageColor property found by reflection; it is skipped when
-            // hideSelectedIconColor is set or the property is missing.
-            if (DataContext is string == false && DataContext != null && IsSelected == true)
+            if (DataTemplate != null)
             {
-                if (hideSelectedIconColor == false)
+                // The 32 px icon strip is drawn only for a selected row with a styled template and
+                // a non-string DataContext. Its color comes from an ImageColor property found by
+                // reflection; it is skipped when hideSelectedIconColor is set or the property is
+                // missing.
+                if (DataTemplate.Style != null && DataContext is string == false && DataContext != null && IsSelected == true)
                 {
-                    var mi = DataContext.GetType().GetProperty("ImageColor");
-
-                    if (mi != null)
+                    if (hideSelectedIconColor == false)
                     {
-                        context.DrawRectangle(new Rectangle(Bounds.X, Bounds.Y, 32, Bounds.Height), (Color)mi.GetValue(DataContext, null));
+                        var mi = DataContext.GetType().GetProperty("ImageColor");
+
+                        if (mi != null)
+                        {
+                            context.DrawRectangle(0, 0, 32, Bounds.Height, (Color)Utilities.GetClone(mi.GetValue(DataContext, null)));
+                        }
                     }
+
+                    context.DrawGlyph(DataTemplate.Style.IconFont, (IsSelected == true) ? selectedGlyph : unselectedGlyph, new StyleSheet.StyleRule() { Font = new Rectangle(0, 0, 32, Bounds.Height), Scale = 1 });
                 }
             }
 
@@ -90,7 +116,7 @@ namespace Alvatec.InfiniteRunway.UI
     /// <summary>
     /// Styled popup list; hidden at construction and shown by Open or by setting Visible.
     /// </summary>
-    public class ContextMenuEx : Grid
+    public partial class ContextMenuEx : Grid
     {
         public event EventHandler ItemClicked;
         public event EventHandler ItemAdded;
@@ -105,16 +131,7 @@ namespace Alvatec.InfiniteRunway.UI
         public IEnumerable<object> ItemsSource {
             set {
                 itemsSource = value;
-                itemsListBox.Clear();
-                var items = new List<object>(value);
-                for (int i = 0; i < items.Count; i++)
-                {
-                    ContextMenuItemCache[i].DataContext = items[i];
-                    ContextMenuItemCache[i].Tag = i;
-                    itemsListBox.AddControl(ContextMenuItemCache[i]);
-                }
-                if (ItemAdded != null)
-                    ItemAdded(this, EventArgs.Empty);
+                itemsListBox.ItemSource = new List<object>(value);
             }
         }
 
@@ -133,7 +150,7 @@ namespace Alvatec.InfiniteRunway.UI
                 if(value == true)
                 {
                     justClosed = true;
-                    System.Threading.Tasks.Task.Delay(100).ContinueWith(t => { justClosed = false; });
+                    Timeout.Set(100, () => { justClosed = false; });
                 }
             }
         }
@@ -166,7 +183,7 @@ namespace Alvatec.InfiniteRunway.UI
         {
             // Subscribed here and removed in Dispose.
             if (Instance != null)
-                Instance.Deactivated += Instance_Paused;
+                Instance.Paused += Instance_Paused;
 
             this.VerticalAlignment = VerticalAlignment.Stretch;
             this.HorizontalAlignment = HorizontalAlignment.Stretch;
@@ -174,7 +191,15 @@ namespace Alvatec.InfiniteRunway.UI
             itemsListBox = new ControlsListBox();
             itemsListBox.VerticalAlignment = VerticalAlignment.Top;
             itemsListBox.HorizontalAlignment = HorizontalAlignment.Left;
-            itemsListBox.Background = Theme.ModalBlueColor;
+            itemsListBox.SelectionEnabled = true;
+            itemsListBox.ListScroll.BorderBrush = new StyleSheet.NamedBrushAssociation() { BrushName = "HighlightMediumTransparencyBrush" };
+
+            itemsListBox.ItemClicked += control_Clicked;
+            itemsListBox.ItemAdded += delegate
+            {
+                if (ItemAdded != null)
+                    ItemAdded(this, EventArgs.Empty);
+            };
 
             if(ContextMenuItemCache[0] == null)
             {
@@ -184,40 +209,45 @@ namespace Alvatec.InfiniteRunway.UI
                 }
             }
 
-            this.AddChild(0, 0, itemsListBox);
+            itemsListBox.ComponentPool = ContextMenuItemCache;
 
-            this.Visibility = false;
+            this.Add(itemsListBox);
+
+            this.ApplyStyle("ContextMenuExStyle");
+
+            this.Visible = false;
 
         }
         
         /// <summary>
-        /// Runs when the game window loses focus, and hides the menu then. It fits the width to
-        /// the rows, except within 100 ms of a close.
+        /// Runs on each Paused event. It hides the menu when the device is paused or the current
+        /// game is not ATCViz. It fits the width to the list, except within 100 ms of a close, on
+        /// mobile devices that are not phones, or in portrait.
         /// </summary>
         void Instance_Paused(object sender, EventArgs e)
         {
-            if (!Instance.IsActive)
-                this.Visibility = false;
+            if (Device.Instance.IsPaused == true || Instance.CurrentGame as ATCViz == null)
+                this.Visible = false;
 
-            if (justClosed == false && IsVisible == true)
+            if (justClosed == false && Visible == true && !((!Device.Instance.IsPhone && Device.Instance.IsMobile == true) || Instance.IsPortraitOrientation))
             {
-                Width = ContextMenuItemCache[0].Width;
+                Width = itemsListBox.CalculateMinimumWidth();
             }
 
             // A scheduled close time that has been reached hides the menu and clears the schedule;
             // a null time never matches.
-            if (!contextCloseGameTime.Equals(null) && contextCloseGameTime <= Instance.TotalGameTime)
+            if (!contextCloseGameTime.Equals(null) && contextCloseGameTime <= Instance.GameTime)
             {
-                this.Visibility = false;
+                this.Visible = false;
                 contextCloseGameTime = null;
             }
         }
 
-        static InfiniteRunwayGame Instance { get { return InfiniteRunwayGame.Instance; } }
+        static Core.InfiniteRunwayCore Instance { get { return Core.InfiniteRunwayCore.Instance; } }
 
         void UIManager_ModalDialogChanged(object sender, EventArgs e)
         {
-            this.Visibility = false;
+            this.Visible = false;
         }
 
         public void Close()
@@ -232,11 +262,10 @@ namespace Alvatec.InfiniteRunway.UI
         public void Close(bool clicked)
         {
             justClosed = true;
-            this.Visibility = false;
-            if (WindowContainer.Instance != null && WindowContainer.Instance.CurrentPage != null)
-                WindowContainer.Instance.CurrentPage.UIManager.RemoveChild(this);
+            this.Visible = false;
+            WindowContainer.Instance.CurrentPage.UIManager.RemoveChild(this);
 
-            System.Threading.Tasks.Task.Delay(100).ContinueWith(t => {
+            Timeout.Set(100 , () => {
                 justClosed = false;
             });
         }
@@ -246,14 +275,8 @@ namespace Alvatec.InfiniteRunway.UI
             for(int i = 0; i < ContextMenuItemCache.Length; i++)
             {
                 ContextMenuItemCache[i] = new ContextMenuItemEx();
-                ContextMenuItemCache[i].Clicked += (sender, e) => Opened?.control_Clicked(sender, e);
             }
         }
-
-        /// <summary>
-        /// The open menu, which the shared rows report their clicks to.
-        /// </summary>
-        static ContextMenuEx Opened;
 
         internal void Open(Vector2 position)
         {
@@ -263,16 +286,16 @@ namespace Alvatec.InfiniteRunway.UI
         internal void Open(Vector2 position, Rectangle maxBounds)
         {
             this.JustClosed = false;
-            this.Bounds = new Rectangle((int)position.X, (int)position.Y, (int)ContextMenuItemCache[0].Width, itemsListBox.ItemHeight * itemsListBox.Count);
+            this.Position = position;
 
             // Extra padding applies only when no bounds limit is given.
             this.ShowAdditionalPadding = (maxBounds == Rectangle.Empty);
-            Opened = this;
+            itemsListBox.ComponentPool = ContextMenuItemCache;
 
             // Set to -1 before showing and to 0 after, so each opening starts from the first item.
             SelectedIndex = -1;
 
-            this.Visibility = true;
+            this.Visible = true;
             WindowContainer.Instance.CurrentPage.UIManager.AddChild(this);
 
             SelectedIndex = 0;
@@ -280,9 +303,10 @@ namespace Alvatec.InfiniteRunway.UI
 
         private void control_Clicked(object sender, EventArgs e)
         {
-            this.SelectedIndex = (int)((UIControl)sender).Tag;
-            this.selectedItem = ((UIControl)sender).DataContext;
+            this.SelectedIndex = itemsListBox.SelectedIndex;
+            this.selectedItem = itemsListBox.SelectedItem;
             Close(true);
+                        
 
             if (ItemClicked != null)
                 ItemClicked(this, EventArgs.Empty);
@@ -296,7 +320,7 @@ namespace Alvatec.InfiniteRunway.UI
         public override void Dispose()
         {
             if (Instance != null)
-                Instance.Deactivated -= Instance_Paused;
+                Instance.Paused -= Instance_Paused;
 
             base.Dispose();
         }

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway.UI
 {
@@ -30,7 +29,23 @@ namespace Alvatec.InfiniteRunway.UI
         {
             this.propertyGrid = propertyGrid;
 
-            contextMenu = new ContextMenuEx();
+            // The selection code below reads Elements at Index + 3, which assumes these three
+            // entries sit at the front of the menu.
+            contextMenu = ElementFactory.CreateContextMenu(new float[] { 50, 50, 50 },
+                20, 1,
+                new string[]
+                {
+                "", "Up", "Down"
+                }, 0, true);
+            contextMenu.SharesContainer = false;
+            contextMenu.SetTween("Animate_Out", () =>
+            {
+                contextMenu.IsVisible = false;
+            });
+            contextMenu.Id = 134; // slightly higher priority than PageNavigationControl
+            contextMenu.IsClickOutsideEnabled = true;
+            contextMenu.IsClickOutsideDismissed = true;
+            contextMenu.Container = new RectangleF(0, 0, 200, 300);
             contextMenu.ItemClicked += contextMenu_ItemClicked;
             Clicked += EnumButton_Clicked;
         }
@@ -47,13 +62,17 @@ namespace Alvatec.InfiniteRunway.UI
                 // For a Flags enum the selection is stored but the title is left unchanged.
                 if (boundEnum.IsDefined(typeof(FlagsAttribute), false))
                     return;
-                Text = (item as ListBoxItem).Title;
+                Title.Text = (item as ListBoxItem).Title;
             }
         }
 
         void EnumButton_Clicked(object sender, EventArgs e)
         {
-            var items = new List<ListBoxItem>();
+            contextMenu.Container = new RectangleF(
+                AbsolutePosition.X / contextMenu.Size.Width + contextMenu.Size.Width / 2,
+                0,
+                this.Size.Width,
+                ApplicationViewController.FrameSize.Height);
             contextMenu.SelectedItem = null;
             // Lazy query; matches are ordered by Index.
             var selValues = from value in values where object.Equals(value.value, selected) orderby value.Index ascending select value;
@@ -61,13 +80,13 @@ namespace Alvatec.InfiniteRunway.UI
             {
                 foreach (var i in values)
                 {
-                    items.Add(new ListBoxItem(i.Index, true, i.value, true, ListBoxAlignment.Right, i.Name.Replace('_', ' ')));
+                    contextMenu.AddItem(new ListBoxItem(i.Index, true, i.value, true, ListBoxAlignment.Right, i.Name.Replace('_', ' ')), true);
                 }
                 foreach (var i in selValues)
                 {
-                    var item = items.First(x => x.Index == i.Index);
-                    item.IgnoreSelection = true;
-                    item.IsSelected = true;
+                    var items = contextMenu.Elements;
+                    ((ListBoxItem)items[i.Index + 3]).IgnoreSelection = true;
+                    ((ListBoxItem)items[i.Index + 3]).IsSelected = true;
                 }
             }
             else
@@ -81,22 +100,26 @@ namespace Alvatec.InfiniteRunway.UI
                 {
                     if ((gc != s && gc != -1) && s != 2)
                     {
-                        items.Add(new ListBoxItem(-1, true, null, true, ListBoxAlignment.Center, ""));
+                        contextMenu.AddItem(new ListBoxItem(-1, true, this, true, ListBoxAlignment.Center, ""), true);
                     }
                     gc = s;
-                    items.Add(new ListBoxItem(i.Index, true, i.value, true, ListBoxAlignment.Right, i.Name.Replace('_', ' ')));
+                    contextMenu.AddItem(new ListBoxItem(i.Index, true, i.value, true, ListBoxAlignment.Right, i.Name.Replace('_', ' ')), true);
                     if (object.Equals(i.value, selected))
                     {
-                        items.Last().IgnoreSelection = true;
-                        items.Last().IsSelected = true;
+                        var items = contextMenu.Elements;
+                        ((ListBoxItem)items[i.Index + 3]).IgnoreSelection = true;
+                        ((ListBoxItem)items[i.Index + 3]).IsSelected = true;
                     }
                     s = 2 - i.Index;
                 }
             }
 
-            contextMenu.ItemsSource = items;
+            contextMenu.IsVisible = true;
+            contextMenu.FitContentSize();
             // The menu opens to the left of the button, aligned with its top.
-            contextMenu.Open(new Vector2(ScreenBounds.X - contextMenu.Width, ScreenBounds.Y));
+            contextMenu.PositionX = (AbsolutePosition.X - contextMenu.Size.Width);
+            contextMenu.PositionY = (AbsolutePosition.Y);
+            contextMenu.Animate_In();
         }
 
         /// <summary>
@@ -106,7 +129,7 @@ namespace Alvatec.InfiniteRunway.UI
         public override void SetBinding(object parent, string propertyName)
         {
             base.SetBinding(parent, propertyName);
-            boundEnum = this.boundInstance.GetType().GetProperty(this.boundProperty.Name).PropertyType;
+            boundEnum = this.SourceObj.GetType().GetProperty(this.BoundProperty.Name).PropertyType;
             var values = new List<EnumValue>();
             var x = 0;
             foreach (var field in boundEnum.GetFields(BindingFlags.Public | BindingFlags.Static))
@@ -121,7 +144,7 @@ namespace Alvatec.InfiniteRunway.UI
                 var sortAttributes = field.GetCustomAttributes(typeof(PropertyNameAttribute), false);
                 if (sortAttributes.Length > 0)
                 {
-                    var sortAttribute = (PropertyNameAttribute)sortAttributes[sortAttributes.Length - 1];
+                    var sortAttribute = (PropertyNameAttribute)sortAttributes[0];
                     ee.Index = sortAttribute.Index;
                 }
                 else
@@ -137,28 +160,28 @@ namespace Alvatec.InfiniteRunway.UI
             // OrderBy is stable, so members with equal indexes keep declaration order.
             this.values = values.OrderBy(c => c.Index).ToArray();
 
-            var da = this.boundProperty.GetValue(parent);
+            var da = this.BoundProperty.GetValue(parent);
             selected = da;
 
             if (boundEnum.IsDefined(typeof(FlagsAttribute), false))
             {
                 if (selected == null)
                 {
-                    Text = "";
+                    Title.Text = "";
                 }
                 else
                 {
                     var me = from value in values where object.Equals(value.value, selected) select value.Name.Replace('_', ' ');
-                    Text = string.Join(", ", me.ToArray());
+                    Title.Text = string.Join(", ", me.ToArray());
                 }
             }
             else
             {
-                if (selected == null) Text = "";
-                else Text = this.values.FirstOrDefault(c => object.Equals(c.value, selected)).Name.Replace('_', ' ');
+                if (selected == null) Title.Text = "";
+                else Title.Text = this.values.FirstOrDefault(c => object.Equals(c.value, selected)).Name.Replace('_', ' ');
             }
 
-            this.Update(0);
+            this.Update();
         }
 
         public override void Dispose()

@@ -20,9 +20,15 @@ namespace Alvatec.InfiniteRunway.UI
             Title = title;
         }
 
+        public ListBoxItem()
+        {
+        }
+
         public int Index { get; }
-        public object RelativeObject { get; }
-        public string Title { get; }
+        public object RelativeObject { get; set; }
+        public string Title { get; set; }
+        public object Object { get { return RelativeObject; } set { RelativeObject = value; } }
+        public string Text { get { return Title; } set { Title = value; } }
         public bool IsSelected { get; set; }
         public bool IgnoreSelection { get; set; }
 

@@ -10,7 +10,7 @@ namespace Alvatec.InfiniteRunway.UI
 {
     /// <summary>
     /// Scrolling list built by reflection from the properties of SelectedObject that carry a
-    /// PropertyNameAttribute in the current Category.
+    /// Alvatec.Framework.Utils.PropertyNameAttribute in the current Category.
     /// </summary>
     public class PropertyGrid : ScrollViewer
     {
@@ -85,17 +85,17 @@ namespace Alvatec.InfiniteRunway.UI
             var list = new List<SortableItem>();
             var propertyList = selectedObject.GetType().GetProperties()
                 .Where(x => !hideItem.Contains(x.Name))
-                .Where(x => x.GetCustomAttributes(typeof(PropertyNameAttribute), true).Length > 0 && ((PropertyNameAttribute)x.GetCustomAttributes(typeof(PropertyNameAttribute), true)[0]).Category == category)
+                .Where(x => x.GetCustomAttributes(typeof(Alvatec.Framework.Utils.PropertyNameAttribute), true).Length > 0 && ((Alvatec.Framework.Utils.PropertyNameAttribute)x.GetCustomAttributes(typeof(Alvatec.Framework.Utils.PropertyNameAttribute), true)[0]).Category == category)
                 .ToList();
 
-            propertyList = propertyList.Where(x => ((PropertyNameAttribute)x.GetCustomAttributes(typeof(PropertyNameAttribute), true)[0]).CanShow).ToList();
+            propertyList = propertyList.Where(x => ((Alvatec.Framework.Utils.PropertyNameAttribute)x.GetCustomAttributes(typeof(Alvatec.Framework.Utils.PropertyNameAttribute), true)[0]).CanShow).ToList();
 
             foreach (var x in propertyList)
             {
                 var item = new SortableItem();
                 item.Property = x;
-                item.NameAttribute = (PropertyNameAttribute)x.GetCustomAttributes(typeof(PropertyNameAttribute), true)[0];
-                item.ConverterAttribute = ((ValueConverterAttribute[])x.GetCustomAttributes(typeof(ValueConverterAttribute), true)).FirstOrDefault();
+                item.NameAttribute = (Alvatec.Framework.Utils.PropertyNameAttribute)x.GetCustomAttributes(typeof(Alvatec.Framework.Utils.PropertyNameAttribute), true)[0];
+                item.ConverterAttribute = ((Alvatec.Framework.Utils.ValueConverterAttribute[])x.GetCustomAttributes(typeof(Alvatec.Framework.Utils.ValueConverterAttribute), true)).FirstOrDefault();
 
                 list.Add(item);
             }
@@ -152,7 +152,18 @@ namespace Alvatec.InfiniteRunway.UI
                 Children.Clear();
                 AddChild(content);
                 TotalHeight = 10 + ItemHeight * (properties.Count + 1);
+                OnBoundsChanged();
             }
+        }
+
+        /// <summary>
+        /// The rows take the grid's whole width and the height of all of them.
+        /// </summary>
+        protected override void OnBoundsChanged()
+        {
+            base.OnBoundsChanged();
+            if (Child != null)
+                Child.Bounds = new Rectangle(Bounds.X, Bounds.Y, Bounds.Width, (int)TotalHeight);
         }
 
         public PropertyGrid()
@@ -203,12 +214,12 @@ namespace Alvatec.InfiniteRunway.UI
         class SortableItem
         {
             PropertyInfo property;
-            PropertyNameAttribute nameAttribute;
-            ValueConverterAttribute converterAttribute;
+            Alvatec.Framework.Utils.PropertyNameAttribute nameAttribute;
+            Alvatec.Framework.Utils.ValueConverterAttribute converterAttribute;
 
             public PropertyInfo Property{ get{ return property; } set{ property = value; } }
-            public PropertyNameAttribute NameAttribute{ get{ return nameAttribute; } set{ nameAttribute = value; } }
-            public ValueConverterAttribute ConverterAttribute{ get{ return converterAttribute; } set{ converterAttribute = value; } }
+            public Alvatec.Framework.Utils.PropertyNameAttribute NameAttribute{ get{ return nameAttribute; } set{ nameAttribute = value; } }
+            public Alvatec.Framework.Utils.ValueConverterAttribute ConverterAttribute{ get{ return converterAttribute; } set{ converterAttribute = value; } }
         }
     }
 

@@ -10,8 +10,8 @@ using Alvatec.InfiniteRunway.Resources;
 namespace Alvatec.InfiniteRunway.UI
 {
     /// <summary>
-    /// One settings row with a name, a description and an editor. The editor is an enum button, a
-    /// callsign button or a checkbox, chosen by the ValueConverter type.
+    /// One settings row with a name, a description and an editor: an enum button for an enum, a
+    /// callsign button for the callsign converter, a checkbox for a bool; other values have none.
     /// </summary>
     public class PropertyItemControl : Grid
     {
@@ -147,7 +147,7 @@ namespace Alvatec.InfiniteRunway.UI
             AddChild(0, 0, 3, 1, DescriptionTextBlock);
             if (dataModel.Property.PropertyType.IsEnum)
             {
-                valueTextBlock.Background = ((PropertyNameAttribute)dataModel.Property.GetCustomAttributes(typeof(PropertyNameAttribute), true)[0]).Name == "GA Callsign Selection" ? Color.White : Theme.LightBlueColor;
+                valueTextBlock.Background = ((Alvatec.Framework.Utils.PropertyNameAttribute)dataModel.Property.GetCustomAttributes(typeof(Alvatec.Framework.Utils.PropertyNameAttribute), true)[0]).Name == "GA Callsign Selection" ? Color.White : Theme.LightBlueColor;
                 AddChild(2, 0, valueTextBlock);
                 enumButton = new Alvatec.InfiniteRunway.UI.EnumButton(propertyGrid)
                 {
@@ -170,14 +170,14 @@ namespace Alvatec.InfiniteRunway.UI
             {
                 customSelectionButton = new Button()
                 {
-                    Background = ((PropertyNameAttribute)dataModel.Property.GetCustomAttributes(typeof(PropertyNameAttribute), true)[0]).Name == "GA Callsign Selection" ? Color.White : Theme.LightBlueColor,
+                    Background = ((Alvatec.Framework.Utils.PropertyNameAttribute)dataModel.Property.GetCustomAttributes(typeof(Alvatec.Framework.Utils.PropertyNameAttribute), true)[0]).Name == "GA Callsign Selection" ? Color.White : Theme.LightBlueColor,
                 };
                 customSelectionButton.SetBinding(dataModel.Instance, dataModel.Property.Name);
                 AddChild(3, 0, customSelectionButton);
                 // Opens a new callsign page on every click.
                 customSelectionButton.ButtonClicked += (ss, tt) => WindowContainer.Instance.Navigate(new CallSignSelectionPage());
             }
-            else
+            else if (dataModel.Property.PropertyType == typeof(bool))
             {
                 valueTextBlock.Background = Theme.LightBlueColor;
                 AddChild(2, 0, valueTextBlock);

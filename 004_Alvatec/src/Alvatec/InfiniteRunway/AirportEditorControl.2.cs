@@ -34,7 +34,7 @@ namespace Alvatec.InfiniteRunway
 			// The loaded page is not added itself; only its last child is moved into this grid at
 			// row 0, column 0. The page is still used afterwards to look up named controls with
 			// FindControl.
-			var page = (Alvatec.InfiniteRunway.UI.Canvas)XamlLoader.LoadPage("UI/Pages/AirportEditorControl.xaml", false);
+			var page = (Canvas)XamlLoader.LoadPage("UI/Pages/AirportEditorControl.xaml", false);
 
 			AddChild(0, 0, page.Children.Last());
 
@@ -101,21 +101,21 @@ namespace Alvatec.InfiniteRunway
 			itemsListFlowControl.DisableScrolling = true;
 
 			//Cursor Mode
-			selectObjectButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Select", Margin = buttonMargin };
+			selectObjectButton = new Button { Text = "Select", Margin = buttonMargin };
 
 			selectObjectButton.ButtonClicked += (a, b) =>
 			{
 				cursorAction = CursorAction.Select;
 			};
 
-			translateObjectButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Move", Margin = buttonMargin };
+			translateObjectButton = new Button { Text = "Move", Margin = buttonMargin };
 
 			translateObjectButton.ButtonClicked += (a, b) =>
 			{
 				cursorAction = CursorAction.Manipulate;
 			};
 			
-			addObjectButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Add Object", Margin = buttonMargin };
+			addObjectButton = new Button { Text = "Add Object", Margin = buttonMargin };
 			addObjectButton.ButtonClicked += (a, b) =>
 			{
 				// The action captures the selected library item and the cursor location at the
@@ -134,7 +134,7 @@ namespace Alvatec.InfiniteRunway
 			};
 			libraryFlowControl.AddControl(addObjectButton);
 
-			deleteBundleButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Delete Bundle", Margin = buttonMargin };
+			deleteBundleButton = new Button { Text = "Delete Bundle", Margin = buttonMargin };
 			deleteBundleButton.ButtonClicked += (a, b) =>
 			{
 				DeleteBundle();
@@ -145,7 +145,7 @@ namespace Alvatec.InfiniteRunway
 			itemsListFilterMenu = new Alvatec.InfiniteRunway.UI.ContextMenuEx();
 			itemsListFilterMenu.ItemClicked += ItemsListFilterMenu_ItemClicked;
 
-			itemsListFilterButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Filter", Margin = buttonMargin };
+			itemsListFilterButton = new Button { Text = "Filter", Margin = buttonMargin };
 			itemsListFilterButton.ButtonClicked += (a, b) =>
 			{
 				// The filter list is rebuilt on every open. The first entry is the "Frozen" flag
@@ -174,7 +174,7 @@ namespace Alvatec.InfiniteRunway
 
 			itemsListFlowControl.AddControl(itemsListFilterButton);
 
-			deleteObjectButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Delete Selection", Margin = buttonMargin };
+			deleteObjectButton = new Button { Text = "Delete Selection", Margin = buttonMargin };
 			deleteObjectButton.ButtonClicked += (a, b) =>
 			{
 				Delete();
@@ -185,8 +185,8 @@ namespace Alvatec.InfiniteRunway
 			// Edit popup that shows them is only built on its first open. The delete button is
 			// also placed in the modifiers toolbar, so the same control instance ends up in two
 			// containers.
-			copyButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Copy", Margin = buttonMargin };
-			pasteButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Paste", Margin = buttonMargin };
+			copyButton = new Button { Text = "Copy", Margin = buttonMargin };
+			pasteButton = new Button { Text = "Paste", Margin = buttonMargin };
 
 			copyButton.ButtonClicked += (a, b) =>
 			{
@@ -216,12 +216,12 @@ namespace Alvatec.InfiniteRunway
 
 					var currentPath = "./file";
 
-					var fileManagerButton = new Alvatec.InfiniteRunway.UI.Button { Text = "File Manager" };
-					saveFileButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Save" };
-					saveBundleButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Save Selected as Bundle" };
-					var sceneryStatsButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Scenery Stats" };
-					var airportPropertiesButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Airport Properties" };
-					var checkSceneryButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Check Scenery" };
+					var fileManagerButton = new Button { Text = "File Manager" };
+					saveFileButton = new Button { Text = "Save" };
+					saveBundleButton = new Button { Text = "Save Selected as Bundle" };
+					var sceneryStatsButton = new Button { Text = "Scenery Stats" };
+					var airportPropertiesButton = new Button { Text = "Airport Properties" };
+					var checkSceneryButton = new Button { Text = "Check Scenery" };
 
 					fileManagerButton.ButtonClicked += (c, d) =>
 					{
@@ -260,17 +260,17 @@ namespace Alvatec.InfiniteRunway
 						CheckScenery();
 					};
 
-					shareSelectedBundleButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Share Selected Bundle", Margin = buttonMargin };
+					shareSelectedBundleButton = new Button { Text = "Share Selected Bundle", Margin = buttonMargin };
 					shareSelectedBundleButton.ButtonClicked += (c, d) =>
 					{
 						ShareSelectedBundle();
 					};
 
-					var loadOSMButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Download OSM" };
+					var loadOSMButton = new Button { Text = "Download OSM" };
 					// The taxiway download button is created but never given a handler or added to
 					// the menu. The GeoJson import buttons are also created without being added.
-					var loadOSMWayButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Download OSM Taxiways" };
-					var loadOSMButtonAtCursor = new Alvatec.InfiniteRunway.UI.Button { Text = "Download OSM at Cursor" };
+					var loadOSMWayButton = new Button { Text = "Download OSM Taxiways" };
+					var loadOSMButtonAtCursor = new Button { Text = "Download OSM at Cursor" };
 
 					
 					loadOSMButton.ButtonClicked += (c, d) =>
@@ -285,7 +285,7 @@ namespace Alvatec.InfiniteRunway
 						TogglePage(fileMenuPage);
 					};
 
-					var importGeoJsonButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Import GeoJson [Buildings]" };
+					var importGeoJsonButton = new Button { Text = "Import GeoJson [Buildings]" };
 
 					importGeoJsonButton.ButtonClicked += (c, d) =>
 					{
@@ -293,7 +293,7 @@ namespace Alvatec.InfiniteRunway
 						TogglePage(fileMenuPage);
 					};
 
-					var importGeoJsonLineButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Import GeoJson [Lines]" };
+					var importGeoJsonLineButton = new Button { Text = "Import GeoJson [Lines]" };
 
 					importGeoJsonLineButton.ButtonClicked += (c, d) =>
 					{
@@ -306,13 +306,13 @@ namespace Alvatec.InfiniteRunway
 					fileMenuPage.AddControl(shareSelectedBundleButton, currentPath);
 					// The invisible buttons take up grid cells as spacers, so the visible entries
 					// fall into groups; changing how many there are moves every entry after them.
-					fileMenuPage.AddControl(new Alvatec.InfiniteRunway.UI.Button { Visibility = false }, currentPath);
+					fileMenuPage.AddControl(new Button { Visibility = false }, currentPath);
 					fileMenuPage.AddControl(loadOSMButton, currentPath);
 					fileMenuPage.AddControl(loadOSMButtonAtCursor, currentPath);
-					fileMenuPage.AddControl(new Alvatec.InfiniteRunway.UI.Button { Visibility = false }, currentPath);
+					fileMenuPage.AddControl(new Button { Visibility = false }, currentPath);
 					fileMenuPage.AddControl(sceneryStatsButton, currentPath);
-					fileMenuPage.AddControl(new Alvatec.InfiniteRunway.UI.Button { Visibility = false }, currentPath);
-					fileMenuPage.AddControl(new Alvatec.InfiniteRunway.UI.Button { Visibility = false }, currentPath);
+					fileMenuPage.AddControl(new Button { Visibility = false }, currentPath);
+					fileMenuPage.AddControl(new Button { Visibility = false }, currentPath);
 					fileMenuPage.AddControl(saveFileButton, currentPath);
 					fileMenuPage.AddControl(fileManagerButton, currentPath);
 					fileMenuPage.AddControl(airportPropertiesButton, currentPath);
@@ -332,8 +332,8 @@ namespace Alvatec.InfiniteRunway
 					var currentPath = "./edit";
 					editMenuPage = CreatePopupPage(currentPath, "Edit", editButton);
 
-					var undoButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Undo" };
-					var redoButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Redo" };
+					var undoButton = new Button { Text = "Undo" };
+					var redoButton = new Button { Text = "Redo" };
 
 					undoButton.ButtonClicked += (c, d) =>
 					{
@@ -346,8 +346,8 @@ namespace Alvatec.InfiniteRunway
 					};
 
 					//EditMode
-					addToSelectionButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Selection (Add)" };
-					removeToSelectionButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Selection (Remove)" };
+					addToSelectionButton = new Button { Text = "Selection (Add)" };
+					removeToSelectionButton = new Button { Text = "Selection (Remove)" };
 
 					addToSelectionButton.ButtonClicked += (k, m) =>
 					{
@@ -368,7 +368,7 @@ namespace Alvatec.InfiniteRunway
 							addToSelectionButton.Checked = false;
 					};
 
-					lockSelectedButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Freeze Selected", Margin = buttonMargin };
+					lockSelectedButton = new Button { Text = "Freeze Selected", Margin = buttonMargin };
 					lockSelectedButton.ButtonClicked += (p, q) =>
 					{
 						// Freezing sets the Frozen flag on every selected object and then empties
@@ -387,7 +387,7 @@ namespace Alvatec.InfiniteRunway
 
 					// This button is wired but never added to the Edit menu; only "Unlock All" is
 					// shown there.
-					unlockSelectedButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Unfreeze Selected", Margin = buttonMargin };
+					unlockSelectedButton = new Button { Text = "Unfreeze Selected", Margin = buttonMargin };
 
 					unlockSelectedButton.ButtonClicked += (u, v) =>
 					{
@@ -400,7 +400,7 @@ namespace Alvatec.InfiniteRunway
 						}
 					};
 
-					var unlockAllButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Unlock All", Margin = buttonMargin };
+					var unlockAllButton = new Button { Text = "Unlock All", Margin = buttonMargin };
 
 					unlockAllButton.ButtonClicked += (z, c) =>
 					{
@@ -417,18 +417,18 @@ namespace Alvatec.InfiniteRunway
 									
 					editMenuPage.AddControl(undoButton, currentPath);
 					editMenuPage.AddControl(redoButton, currentPath);
-					editMenuPage.AddControl(new Alvatec.InfiniteRunway.UI.Button { Visibility = false }, currentPath);
+					editMenuPage.AddControl(new Button { Visibility = false }, currentPath);
 
 					editMenuPage.AddControl(copyButton, currentPath);
 					editMenuPage.AddControl(pasteButton, currentPath);
 
-					editMenuPage.AddControl(new Alvatec.InfiniteRunway.UI.Button { Visibility = false }, currentPath);
+					editMenuPage.AddControl(new Button { Visibility = false }, currentPath);
 					editMenuPage.AddControl(deleteObjectButton, currentPath);
-					editMenuPage.AddControl(new Alvatec.InfiniteRunway.UI.Button { Visibility = false }, currentPath);
-					editMenuPage.AddControl(new Alvatec.InfiniteRunway.UI.Button { Visibility = false }, currentPath);
+					editMenuPage.AddControl(new Button { Visibility = false }, currentPath);
+					editMenuPage.AddControl(new Button { Visibility = false }, currentPath);
 					editMenuPage.AddControl(addToSelectionButton, currentPath);
 					editMenuPage.AddControl(removeToSelectionButton, currentPath);
-					editMenuPage.AddControl(new Alvatec.InfiniteRunway.UI.Button { Visibility = false }, currentPath);
+					editMenuPage.AddControl(new Button { Visibility = false }, currentPath);
 					editMenuPage.AddControl(lockSelectedButton, currentPath);
 					editMenuPage.AddControl(unlockAllButton, currentPath);
 
@@ -446,49 +446,49 @@ namespace Alvatec.InfiniteRunway
 					var currentPath = "./developer";
 					developerMenuPage = CreatePopupPage(currentPath, "Developer", developerButton);
 
-					var loadApt = new Alvatec.InfiniteRunway.UI.Button { Text = "Load Apt" };
+					var loadApt = new Button { Text = "Load Apt" };
 					loadApt.ButtonClicked += (c, o) =>
 					{
 						OpenAPTFile();
 					};
 
-					var loadGeojson = new Alvatec.InfiniteRunway.UI.Button { Text = "Load Geojson" };
+					var loadGeojson = new Button { Text = "Load Geojson" };
 					loadGeojson.ButtonClicked += (p, q) =>
 					{
 						LoadGeojson();
 					};
 
-					var importStartLocations = new Alvatec.InfiniteRunway.UI.Button { Text = "Import Start Locations" };
+					var importStartLocations = new Button { Text = "Import Start Locations" };
 					importStartLocations.ButtonClicked += (r, s) =>
 					{
 						ImportStartLocations();
 					};
 
-					var orientTexture = new Alvatec.InfiniteRunway.UI.Button { Text = "Auto Roof Orientation" };
+					var orientTexture = new Button { Text = "Auto Roof Orientation" };
 					orientTexture.ButtonClicked += (t, u) =>
 					{
 						AutoOrientTexture();
 					};
 
-					var selectAllTaxiLinesButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Select all Taxi Lines" };
+					var selectAllTaxiLinesButton = new Button { Text = "Select all Taxi Lines" };
 					selectAllTaxiLinesButton.ButtonClicked += (v, w) =>
 					{
 						SelectAllTaxiLines(false);
 					};
 
-					var selectAllThickLinesButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Select Taxi/Pavements" };
+					var selectAllThickLinesButton = new Button { Text = "Select Taxi/Pavements" };
 					selectAllThickLinesButton.ButtonClicked += (x, y) =>
 					{
 						SelectAllTaxiLines(true);
 					};
 
-					var selectAllPavementsButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Select All Pavements" };
+					var selectAllPavementsButton = new Button { Text = "Select All Pavements" };
 					selectAllPavementsButton.ButtonClicked += (z, ac) =>
 					{
 						SelectAllPavements();
 					};
 
-					var tmpButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Fast Invalidate" };
+					var tmpButton = new Button { Text = "Fast Invalidate" };
 
 					// The button starts checked, which assumes DisableFastInvalidate starts false.
 					// After each click the checked state is read back from the flag itself rather
@@ -502,7 +502,7 @@ namespace Alvatec.InfiniteRunway
 						tmpButton.Checked = !SceneryDataModel.DisableFastInvalidate;
 					};
 
-					var xmlSplit = new Alvatec.InfiniteRunway.UI.Button { Text = "Assign None to Small Lines" };
+					var xmlSplit = new Button { Text = "Assign None to Small Lines" };
 					xmlSplit.ButtonClicked += (@as, at) =>
 					{
 						for (int i = 0; i < SceneryDataModel.TaxiwayLines.Count; i++)
@@ -527,7 +527,7 @@ namespace Alvatec.InfiniteRunway
 					};
 
 
-					var screenshotButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Build Screenshots" };
+					var screenshotButton = new Button { Text = "Build Screenshots" };
 					screenshotButton.ButtonClicked += (bp, br) =>
 					{
 						TakeScreenshots();
@@ -558,7 +558,7 @@ namespace Alvatec.InfiniteRunway
 					var currentPath = "./satellite";
 					satelliteMenuPage = CreatePopupPage(currentPath, "Satellite", satelliteButton);
 
-					var importImagery = new Alvatec.InfiniteRunway.UI.Button { Text = "Import Imagery" };
+					var importImagery = new Button { Text = "Import Imagery" };
 					importImagery.ButtonClicked += (c, d) =>
 					{
 						LoadImageryPackage();
@@ -626,7 +626,7 @@ namespace Alvatec.InfiniteRunway
 				{
 					var currentPath = "./taxiroutes";
 					taxiwayMenuPage = CreatePopupPage(currentPath, "Taxiways", taxiwayButton);
-					createTaxiwayButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Create Taxiway Line" };
+					createTaxiwayButton = new Button { Text = "Create Taxiway Line" };
 
 					createTaxiwayButton.ButtonClicked += (h, i) =>
 					{
@@ -635,39 +635,39 @@ namespace Alvatec.InfiniteRunway
 						EnterTaxiCreationMode(LineType.Taxiway, Usage.Aircraft);
 					};
 
-					createRoadwayButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Create Roadway Line" };
+					createRoadwayButton = new Button { Text = "Create Roadway Line" };
 
 					createRoadwayButton.ButtonClicked += (j, k) =>
 					{
 						EnterTaxiCreationMode(LineType.Roadway, Usage.Unknown);
 					};
 
-					createTaxiwayGraphConnectionButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Create Taxiway Connection" };
+					createTaxiwayGraphConnectionButton = new Button { Text = "Create Taxiway Connection" };
 
 					createTaxiwayGraphConnectionButton.ButtonClicked += (m, n) =>
 					{
 						EnterTaxiCreationMode(LineType.GraphConnectionTaxiway, Usage.Aircraft);
 					};
 
-					var checkTaxiwayGraphButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Check Taxiway Layout" };
+					var checkTaxiwayGraphButton = new Button { Text = "Check Taxiway Layout" };
 					checkTaxiwayGraphButton.ButtonClicked += (o, p) =>
 					{
 						CheckTaxiwayGraphAsync();
 					};
 
-					var buildTaxiwayGraphButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Build Taxiway Layout" };
+					var buildTaxiwayGraphButton = new Button { Text = "Build Taxiway Layout" };
 					buildTaxiwayGraphButton.ButtonClicked += (q, r) =>
 					{
 						BuildTaxiwayGraphAsync();
 					};
 
-					var markAsApronButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Set as Apron" };
+					var markAsApronButton = new Button { Text = "Set as Apron" };
 					markAsApronButton.ButtonClicked += (s, t) =>
 					{
 						SetAsApron();
 					};
 
-					var selectLinesNear = new Alvatec.InfiniteRunway.UI.Button { Text = "Select Lines Near Start" };
+					var selectLinesNear = new Button { Text = "Select Lines Near Start" };
 					selectLinesNear.ButtonClicked += (u, v) =>
 					{
 						var taxiwayLines = new List<int>();
@@ -706,7 +706,7 @@ namespace Alvatec.InfiniteRunway
 					taxiwayMenuPage.AddControl(checkTaxiwayGraphButton, currentPath);
 					taxiwayMenuPage.AddControl(markAsApronButton, currentPath);
 					taxiwayMenuPage.AddControl(selectLinesNear, currentPath);
-					taxiwayMenuPage.AddControl(new Alvatec.InfiniteRunway.UI.Button { Visibility = false }, currentPath);
+					taxiwayMenuPage.AddControl(new Button { Visibility = false }, currentPath);
 
 					taxiwayMenuPage.ShowPath(currentPath);
 					taxiwayMenuPage.Tag = taxiwayButton;
@@ -723,14 +723,14 @@ namespace Alvatec.InfiniteRunway
 					var currentPath = "./view";
 					viewMenuPage = CreatePopupPage(currentPath, "View", viewMenuButton);
 
-					showBuildingsButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Buildings" };
+					showBuildingsButton = new Button { Text = "Buildings" };
 					showBuildingsButton.ButtonClicked += (d, o) =>
 					{
 						SceneryEditor.ShowBuildings = !SceneryEditor.ShowBuildings;
 						showBuildingsButton.Checked = SceneryEditor.ShowBuildings;
 					};
 
-					showSatelliteButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Satellite Background" };
+					showSatelliteButton = new Button { Text = "Satellite Background" };
 					showSatelliteButton.ButtonClicked += (d, o) =>
 					{
 						SceneryEditor.ShowSatelliteBackground = !SceneryEditor.ShowSatelliteBackground;
@@ -743,21 +743,21 @@ namespace Alvatec.InfiniteRunway
 						SceneryDataModel.Invalidate(false);
 					};
 
-					showStartLocationsButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Start Locations" };
+					showStartLocationsButton = new Button { Text = "Start Locations" };
 					showStartLocationsButton.ButtonClicked += (d, o) =>
 					{
 						SceneryEditor.ShowStartLocations = !SceneryEditor.ShowStartLocations;
 						showStartLocationsButton.Checked = SceneryEditor.ShowStartLocations;
 					};
 
-					showModelsButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Models" };
+					showModelsButton = new Button { Text = "Models" };
 					showModelsButton.ButtonClicked += (d, o) =>
 					{
 						SceneryEditor.ShowModels = !SceneryEditor.ShowModels;
 						showModelsButton.Checked = SceneryEditor.ShowModels;
 					};
 
-					showTaxiwaysButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Taxiway Lines" };
+					showTaxiwaysButton = new Button { Text = "Taxiway Lines" };
 					showTaxiwaysButton.ButtonClicked += (d, e) =>
 					{
 						SceneryEditor.ShowTaxiwayLines = !SceneryEditor.ShowTaxiwayLines;
@@ -766,7 +766,7 @@ namespace Alvatec.InfiniteRunway
 						SceneryDataModel.Invalidate(false);
 					};
 					
-					showRunwaysButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Runways" };
+					showRunwaysButton = new Button { Text = "Runways" };
 					showRunwaysButton.ButtonClicked += (d, e) =>
 					{
 						SceneryEditor.ShowRunways = !SceneryEditor.ShowRunways;
@@ -775,7 +775,7 @@ namespace Alvatec.InfiniteRunway
 						SceneryDataModel.Invalidate(false);
 					};
 
-					showPavementsButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Pavements" };
+					showPavementsButton = new Button { Text = "Pavements" };
 					showPavementsButton.ButtonClicked += (d, e) =>
 					{
 						// The pavement view cycles through three ShowMode values by adding 1 to
@@ -804,14 +804,14 @@ namespace Alvatec.InfiniteRunway
 						SceneryDataModel.Invalidate(false);
 					};
 
-					showTaxiwayNetworkButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Taxiway Network" };
+					showTaxiwayNetworkButton = new Button { Text = "Taxiway Network" };
 					showTaxiwayNetworkButton.ButtonClicked += (d, e) =>
 					{
 						SceneryEditor.ShowTaxiwayGraph = !SceneryEditor.ShowTaxiwayGraph;
 						showTaxiwayNetworkButton.Checked = SceneryEditor.ShowTaxiwayGraph;
 					};
 
-					var facadeEditorButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Facade Editor" };
+					var facadeEditorButton = new Button { Text = "Facade Editor" };
 					facadeEditorButton.ButtonClicked += (d, e) =>
 					{
 						OpenFacadeEditor();
@@ -828,7 +828,7 @@ namespace Alvatec.InfiniteRunway
 					// The facade editor entry is added only for users who have the Developer role.
 					// That check runs once, when the View menu is first built, so it is never
 					// re-evaluated afterwards.
-					if (InfiniteRunwayGame.Instance.AuthManager.Status.User.HasRole(RenleLix.Cloud.Models.DataTransfer.Role.Developer))
+					if (InfiniteRunwayGame.Instance.AuthManager.Status.User.HasRole(global::RenleLix.Cloud.Models.DataTransfer.Role.Developer))
 					{
 						viewMenuPage.AddControl(facadeEditorButton, currentPath);
 					}
@@ -839,13 +839,13 @@ namespace Alvatec.InfiniteRunway
 				TogglePage(viewMenuPage);
 			};
 
-			editorModeButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Modify Shape" };
+			editorModeButton = new Button { Text = "Modify Shape" };
 			editorModeButton.ButtonClicked += (a, b) =>
 			{
 				ToggleEditorMode();
 			};
 
-			shapeEditingModeButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Add Points" };
+			shapeEditingModeButton = new Button { Text = "Add Points" };
 			shapeEditingModeButton.ButtonClicked += (a, b) =>
 			{
 				// This toggles between Add and Selection. Any other modifier mode also switches to
@@ -856,18 +856,18 @@ namespace Alvatec.InfiniteRunway
 					SceneryEditor.ShapeModifierMode = ShapeModifierMode.Add;
 			};
 
-			createPavementHoleButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Create Hole" };
+			createPavementHoleButton = new Button { Text = "Create Hole" };
 			createPavementHoleButton.ButtonClicked += (a, b) =>
 			{
 				EnterPavementHoleMode();
 			};
 
-			insertPointButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Insert Point", Margin = buttonMargin };
+			insertPointButton = new Button { Text = "Insert Point", Margin = buttonMargin };
 			insertPointButton.ButtonClicked += InsertPointButton_ButtonClicked;
 			// Insert Point starts disabled. Something outside this method has to enable it.
 			insertPointButton.Enabled = false;
 
-			snapPointsButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Snap Points" };
+			snapPointsButton = new Button { Text = "Snap Points" };
 			snapPointsButton.ButtonClicked += (a, b) =>
 			{
 				if (SceneryEditor.SnappingMode == SnappingMode.Snap)
@@ -876,19 +876,19 @@ namespace Alvatec.InfiniteRunway
 					SceneryEditor.SnappingMode = SnappingMode.Snap;
 			};
 
-			splitLineButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Split Line" };
+			splitLineButton = new Button { Text = "Split Line" };
 			splitLineButton.ButtonClicked += (a, b) =>
 			{
 				SplitSelectedLine();
 			};
 
-			reversePointsButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Reverse Points" };
+			reversePointsButton = new Button { Text = "Reverse Points" };
 			reversePointsButton.ButtonClicked += (a, b) =>
 			{
 				ReversePointsOrder();
 			};
 
-			straightenLineButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Straighten Line Points" };
+			straightenLineButton = new Button { Text = "Straighten Line Points" };
 			straightenLineButton.ButtonClicked += (a, b) =>
 			{
 				StraightenLine();
@@ -921,17 +921,17 @@ namespace Alvatec.InfiniteRunway
 				{
 					var currentPath = "./pavement";
 					pavementMenuPage = CreatePopupPage(currentPath, "Pavements", pavementsMenuButton);
-					createPavementButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Create Pavement" };
+					createPavementButton = new Button { Text = "Create Pavement" };
 					createPavementButton.ButtonClicked += (d, e) =>
 					{
 						EnterPavementCreationMode();
 					};
 
 					pavementMenuPage.AddControl(createPavementButton, currentPath);
-					pavementMenuPage.AddControl(new Alvatec.InfiniteRunway.UI.Button { Visibility = false }, currentPath);
-					pavementMenuPage.AddControl(new Alvatec.InfiniteRunway.UI.Button { Visibility = false }, currentPath);
+					pavementMenuPage.AddControl(new Button { Visibility = false }, currentPath);
+					pavementMenuPage.AddControl(new Button { Visibility = false }, currentPath);
 
-					moveTopButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Move to Top" };
+					moveTopButton = new Button { Text = "Move to Top" };
 					moveTopButton.ButtonClicked += (f, g) =>
 					{
 						// Every ordering command acts only on the first selected object and does
@@ -944,7 +944,7 @@ namespace Alvatec.InfiniteRunway
 					pavementMenuPage.AddControl(moveTopButton, currentPath);
 
 
-					moveUpButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Move Up" };
+					moveUpButton = new Button { Text = "Move Up" };
 					moveUpButton.ButtonClicked += (h, i) =>
 					{
 						if (CurrentSelectionInfo != null && CurrentSelectionInfo.ObjectIDs.Length > 0)
@@ -954,7 +954,7 @@ namespace Alvatec.InfiniteRunway
 					};
 					pavementMenuPage.AddControl(moveUpButton, currentPath);
 
-					moveDownButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Move Down" };
+					moveDownButton = new Button { Text = "Move Down" };
 					moveDownButton.ButtonClicked += (j, k) =>
 					{
 						if (CurrentSelectionInfo != null && CurrentSelectionInfo.ObjectIDs.Length > 0)
@@ -964,7 +964,7 @@ namespace Alvatec.InfiniteRunway
 					};
 					pavementMenuPage.AddControl(moveDownButton, currentPath);
 
-					moveToBottomButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Move Bottom" };
+					moveToBottomButton = new Button { Text = "Move Bottom" };
 					moveToBottomButton.ButtonClicked += (m, n) =>
 					{
 						if (CurrentSelectionInfo != null && CurrentSelectionInfo.ObjectIDs.Length > 0)
@@ -987,19 +987,19 @@ namespace Alvatec.InfiniteRunway
 				{
 					var currentPath = "./building";
 					buildingMenuPage = CreatePopupPage(currentPath, "Building", buildingMenuButton);
-					createBuildingButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Create Building" };
+					createBuildingButton = new Button { Text = "Create Building" };
 					createBuildingButton.ButtonClicked += (d, e) =>
 					{
 						EnterBuildingCreationMode();
 					};
 
-					texturingButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Set Texture & Facades" };
+					texturingButton = new Button { Text = "Set Texture & Facades" };
 					texturingButton.ButtonClicked += (f, g) =>
 					{
 						ToggleTexturingMode();
 					};
 
-					autoTextureOrientationButton = new Alvatec.InfiniteRunway.UI.Button { Text = "Auto Texture Orientation" };
+					autoTextureOrientationButton = new Button { Text = "Auto Texture Orientation" };
 					autoTextureOrientationButton.ButtonClicked += (h, i) =>
 					{
 						AutoOrientTexture();
@@ -1069,7 +1069,7 @@ namespace Alvatec.InfiniteRunway
 			objectPropertyGrid.EnumContextMenuRenderingItem += ObjectPropertyGrid_EnumContextMenuRenderingItem;
 			objectPropertyGrid.ItemHeight = UIUtils.ScaleForCurrentDPI(45);
 
-			propertiesTabControl = page.FindControl("propertiesTabControl") as Alvatec.InfiniteRunway.UI.TabControl;
+			propertiesTabControl = page.FindControl("propertiesTabControl") as TabControl;
 			propertiesTabControl.TabHeaderSize = 50;
 			propertiesTabControl.TabStripPlacement = Dock.Top;
 

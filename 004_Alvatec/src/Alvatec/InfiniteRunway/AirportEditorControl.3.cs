@@ -91,8 +91,8 @@ namespace Alvatec.InfiniteRunway
                     // intermediate point is snapped onto the straight chord between the two
                     // endpoints in world space. Endpoints and points outside the range are left
                     // untouched.
-                    Geodesy.LatLonToWorld(Ellipsoid.Default, firstNode.Location.LatitudeRad, firstNode.Location.LongitudeRad, (double)SceneryDataModel.AirportProperties.Elevation, ref firstWorld, ref normal);
-                    Geodesy.LatLonToWorld(Ellipsoid.Default, secondNode.Location.LatitudeRad, secondNode.Location.LongitudeRad, (double)SceneryDataModel.AirportProperties.Elevation, ref secondWorld, ref normal);
+                    Geodesy.LatLonToWorld(Ellipsoid.Default, firstNode.Location.LatitudeRad, firstNode.Location.LongitudeRad, (double)SceneryDataModel.AirportProperties.Elevation, out firstWorld, out normal);
+                    Geodesy.LatLonToWorld(Ellipsoid.Default, secondNode.Location.LatitudeRad, secondNode.Location.LongitudeRad, (double)SceneryDataModel.AirportProperties.Elevation, out secondWorld, out normal);
 
                     // When the two indices are adjacent or equal, the loop body never runs and
                     // only the shape rebuild happens.
@@ -101,11 +101,11 @@ namespace Alvatec.InfiniteRunway
                         var currentNode = pathBasedItem.Coordinates[i];
                         Vector3D currentWorld = default(Vector3D), translatedWorld;
 
-                        Geodesy.LatLonToWorld(Ellipsoid.Default, currentNode.Location.LatitudeRad, currentNode.Location.LongitudeRad, (double)SceneryDataModel.AirportProperties.Elevation, ref currentWorld, ref normal);
+                        Geodesy.LatLonToWorld(Ellipsoid.Default, currentNode.Location.LatitudeRad, currentNode.Location.LongitudeRad, (double)SceneryDataModel.AirportProperties.Elevation, out currentWorld, out normal);
                         translatedWorld = MathUtils.ClosestPointOnLine(ref firstWorld, ref secondWorld, ref currentWorld);
 
                         double lat = 0, lon = 0, elev = 0;
-                        Geodesy.WorldToLatLon(Ellipsoid.Default, ref translatedWorld, ref lat, ref lon, ref elev);
+                        Geodesy.WorldToLatLon(Ellipsoid.Default, ref translatedWorld, out lat, out lon, out elev);
                         pathBasedItem.Coordinates[i].Location = Coordinate.FromRad(lat, lon);
                     }
 
@@ -494,7 +494,7 @@ namespace Alvatec.InfiniteRunway
             {
                 var startLocation = airport.Definition.StartLocations[i];
                 SceneryDataModel.AddStartLocation(startLocation.Location.Latitude, startLocation.Location.Longitude, startLocation.Name, string.Empty, startLocation.OperationType,
-                    startLocation.Orientation, startLocation.Size, startLocation.StartType, startLocation.EquipmentTypes);
+                    startLocation.Orientation, startLocation.Size, startLocation.StartType, startLocation.EquipmentTypes, null);
             }                       
         }
 
@@ -506,15 +506,6 @@ namespace Alvatec.InfiniteRunway
         private async void ImportKMLFile(SceneryObjectType forceObjectType)
         {
             Platform.OpenFilePickerAsync(new string[] { "application/*" }, "Select a .geojson file");
-        }
-
-        internal static void SetDirty()
-        {
-            if (SceneryDataModel != null)
-            {
-                SceneryDataModel.AutoSaveModified = true;
-                SceneryDataModel.Modified = true;
-            }
         }
 
         private void DeleteBundle()

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.Input;
 using Alvatec.InfiniteRunway.UI;
-using PropertyItem = Alvatec.InfiniteRunway.UI.PropertyItem;
 
 
 namespace Alvatec.InfiniteRunway

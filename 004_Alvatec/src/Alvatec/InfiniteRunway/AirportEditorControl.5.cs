@@ -225,7 +225,7 @@ namespace Alvatec.InfiniteRunway
 			EnableAutoSave = !fileManager.Visibility;
 
 			// Are we in the correct state and have a loaded model for updates?
-			if (Alvatec.InfiniteRunway.Core.InfiniteRunwayCore.Instance.GameState == GameState.Playing && SceneryEditor.CurrentAirport != null && this.SceneryDataModel != null)
+			if (Alvatec.InfiniteRunway.Core.InfiniteRunwayCore.Instance.GameState == GameState.Playing && SceneryEditor.CurrentAirport != null && SceneryDataModel != null)
 			{
 				CheckElevationQuery();
 
@@ -244,7 +244,7 @@ namespace Alvatec.InfiniteRunway
 				}
 
 				// Update the items list when the object count changes
-				if (this.SceneryDataModel != null && SceneryDataModel.Objects != null && lastItemsCount != SceneryDataModel.Objects.Count)
+				if (SceneryDataModel != null && SceneryDataModel.Objects != null && lastItemsCount != SceneryDataModel.Objects.Count)
 				{
 					// The list rebuild is dispatched with a 500 delay. lastItemsCount is only
 					// updated inside UpdateItemsList, so every frame until it runs queues another
@@ -857,7 +857,7 @@ namespace Alvatec.InfiniteRunway
 			// The pending hole flag is used by exactly one added point and then cleared. The
 			// action is executed before it is pushed, so undo receives an action that has already
 			// been applied.
-			currentAction = new AddPointAction(objectInfo.ID, coordinate, afterIndex)
+			currentAction = new AddPointAction(objectInfo.ID, coordinate, afterIndex, (objectInfo as SceneryManagerProceduralBuildingItem)?.FacadeAssignmemts)
 			{
 				NewInnerShape = holeStart
 			};

@@ -33,7 +33,7 @@ namespace Alvatec.InfiniteRunway
             container.Visibility = false;
             popupControls.Add(container);
             container.HeaderText.Append(uiName);
-            container.MaxBounds = new Rectangle(parentButton.TransformedBounds.Right + (int)buttonMargin.Right, 0, WindowContainer.Instance.CurrentPage.Bounds.Width, transformedBounds.Bottom);
+            container.MaxBounds = new Rectangle(parentButton.TransformedBounds.Right + (int)buttonMargin.Right, 0, WindowContainer.Instance.CurrentPage.Bounds.Width, TransformedBounds.Bottom);
             container.RootPath = group;
             container.ShowPath(group);
             container.PopoutAlignment = ContainerPopupControl.PopoutAlignmentType.Right;

@@ -18,6 +18,7 @@ namespace Alvatec.InfiniteRunway
     private CursorAction cursorAction = CursorAction.Manipulate;
     public AirportDefinition CurrentAirport {get; private set;}
     private Vector2 previousPosition = Vector2.Zero;
+    private Vector2 pressedFingerPosition;
     private List<int> elevationQueryObjectIDs = new List<int>();
     private List<string> filterList = new List<string>();
     private bool selectionRectanglePending;
@@ -50,10 +51,6 @@ namespace Alvatec.InfiniteRunway
     private Margin buttonMargin;
     private int controlsWidth;
     private int controlsHeight;
-    /// <summary>
-    /// Static, so the scenery data model is shared across editor instances.
-    /// </summary>
-    public static AirportPackageDataModel SceneryDataModel;
     private RectangleShape backgroundRect;
     private int glyphFont;
     private GroupFlowLayoutControl modelsFlowControl;

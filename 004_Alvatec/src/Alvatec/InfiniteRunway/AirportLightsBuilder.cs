@@ -580,7 +580,7 @@ namespace Alvatec.InfiniteRunway
             worldD.Translation -= shading.cameraPositionD;
 
             // Transform camera position to local frame of airport
-            Vector3D.Transform(ref shading.cameraPositionD, ref inverted, ref cameraPositionD);
+            Vector3D.Transform(ref shading.cameraPositionD, ref inverted, out cameraPositionD);
 
             // Needed for rendering - as floats
             cameraPositionD.ToVector3(ref CameraPositionF);

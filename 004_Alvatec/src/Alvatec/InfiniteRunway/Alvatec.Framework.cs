@@ -37,6 +37,7 @@ namespace Alvatec.InfiniteRunway {
         Normal = 0,
         BuildingTexturing = 1,
         ShapeEditing = 2,
+        BuildingPlacement = 3,
     }
     
     

@@ -571,6 +571,17 @@ namespace Alvatec.InfiniteRunway
 		public bool VerticleSync { get; set; }
 
 		/// <summary>
+		/// The callsigns chosen on the callsign page, e.g. "BAW042" and "N0A011".
+		/// </summary>
+		[DataMember]
+		[ProtoBuf.ProtoMember(84)]
+		public string CallSignForAirline { get; set; }
+
+		[DataMember]
+		[ProtoBuf.ProtoMember(85)]
+		public string CallSignForGA { get; set; }
+
+		/// <summary>
 		/// Frames a second at most; 0 lets the game run without a fixed time step.
 		/// </summary>
 		[DataMember]

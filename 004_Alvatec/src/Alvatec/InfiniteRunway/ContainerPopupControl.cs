@@ -6,14 +6,11 @@ using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using ALVATEC.Alvatec.Framework;
 using Alvatec.Framework;
 using System.IO;
 using Microsoft.Xna.Framework.Input.Touch;
-using Alvatec.Framework.ServerIntegration;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -145,8 +142,8 @@ namespace Alvatec.InfiniteRunway
             context.PushOpacity(this.Opacity);
             // The header strip is 25 scaled pixels tall and drawn above the popup's own bounds, so
             // the layout in Update leaves that gap when popping out below.
-            context.DrawRectangle(transformedBounds.X, transformedBounds.Y - UIUtils.ScaleForCurrentDPI(25), transformedBounds.Width, UIUtils.ScaleForCurrentDPI(25), new Microsoft.Xna.Framework.Color(Microsoft.Xna.Framework.Color.Black,0.33f), Microsoft.Xna.Framework.Color.Transparent, 0, Theme.CornerRadius / 2, Theme.CornerRadius / 2, Theme.CornerRadius / 2, Theme.CornerRadius / 2);
-            context.DrawString(HeaderText, transformedBounds.X, transformedBounds.Y - UIUtils.ScaleForCurrentDPI(25), transformedBounds.Width, UIUtils.ScaleForCurrentDPI(25), UIUtils.GetFont("SegoeWP",Theme.TextSizes.Normal), Microsoft.Xna.Framework.Color.White, TextFormatFlags.Middle | TextFormatFlags.Right);
+            context.DrawRectangle(TransformedBounds.X, TransformedBounds.Y - UIUtils.ScaleForCurrentDPI(25), TransformedBounds.Width, UIUtils.ScaleForCurrentDPI(25), new Microsoft.Xna.Framework.Color(Microsoft.Xna.Framework.Color.Black,0.33f), Microsoft.Xna.Framework.Color.Transparent, 0, Theme.CornerRadius / 2, Theme.CornerRadius / 2, Theme.CornerRadius / 2, Theme.CornerRadius / 2);
+            context.DrawString(HeaderText, TransformedBounds.X, TransformedBounds.Y - UIUtils.ScaleForCurrentDPI(25), TransformedBounds.Width, UIUtils.ScaleForCurrentDPI(25), UIUtils.GetFont("SegoeWP",Theme.TextSizes.Normal), Microsoft.Xna.Framework.Color.White, TextFormatFlags.Middle | TextFormatFlags.Right);
             base.Render(context);
             context.Pop();
         }

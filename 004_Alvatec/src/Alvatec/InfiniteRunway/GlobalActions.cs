@@ -94,7 +94,7 @@ namespace Alvatec.InfiniteRunway
                                 double lat = 0, lon = 0, h = 0;
                                 // WorldToLatLon returns radians, which are converted to degrees
                                 // before building the Coordinate with longitude first.
-                                Geodesy.WorldToLatLon(Ellipsoid.Default, ref position, ref lat, ref lon, ref h);
+                                Geodesy.WorldToLatLon(Ellipsoid.Default, ref position, out lat, out lon, out h);
                                 pathBasedSceneryItem.Coordinates[pointIndex].Location = new Coordinate(MathHelperD.ToDegrees(lon), MathHelperD.ToDegrees(lat), h);
                             }
 

@@ -88,7 +88,7 @@ namespace Alvatec.InfiniteRunway
            
             // Rebuilt every frame so taps can only hit items drawn in the latest layout.
             renderedItemBounds.Clear();
-            context.DrawRectangle(transformedBounds, Color.Black, Color.Transparent, 1.0f);
+            context.DrawRectangle(TransformedBounds, Color.Black, Color.Transparent, 1.0f);
 
             context.PushClip(TransformedBounds);
             // ScrollOffset is folded into the translation, so everything below is laid out in

@@ -6,7 +6,7 @@ using Alvatec.Framework;
 
 namespace Alvatec.InfiniteRunway
 {
-    class ModalAlert
+    partial class ModalAlert
     {
         public enum ModalAlertResult
         {
@@ -16,7 +16,8 @@ namespace Alvatec.InfiniteRunway
             // is Cancel applies its change on any other answer.
             Confirm = MainAction,
             CANCEL = MainAction,
-            Left = MainAction
+            Left = MainAction,
+            Yes = MainAction
         }
 
         /// <summary>

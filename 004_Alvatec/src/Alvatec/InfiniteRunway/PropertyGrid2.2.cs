@@ -11,6 +11,8 @@ using Alvatec.InfiniteRunway.UI;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.Input;
 using System.ComponentModel;
+using PropertyNameAttribute = Alvatec.Framework.Utils.PropertyNameAttribute;
+using ValueConverterAttribute = Alvatec.Framework.Utils.ValueConverterAttribute;
 
 namespace Alvatec.InfiniteRunway
 {

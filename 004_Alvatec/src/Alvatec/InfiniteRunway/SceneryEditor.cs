@@ -887,14 +887,14 @@ namespace Alvatec.InfiniteRunway
                 CurrentGizmo.InitialPointsPositions = new Dictionary<int, Alvatec.Framework.Vector3D[]>();
             }
 
-            GetItemStates(CurrentGizmo.IDs, ref CurrentGizmo.InitialPositions, ref CurrentGizmo.InitialOrientations, ref CurrentGizmo.InitialLocations, ref CurrentGizmo.InitialAltitudes, ref CurrentGizmo.InitialScales, CurrentGizmo.InitialPointsPositions, ref CurrentGizmo.InitialRoofOrientations);
+            GetItemStates(CurrentGizmo.IDs, out CurrentGizmo.InitialPositions, out CurrentGizmo.InitialOrientations, out CurrentGizmo.InitialLocations, out CurrentGizmo.InitialAltitudes, out CurrentGizmo.InitialScales, CurrentGizmo.InitialPointsPositions, out CurrentGizmo.InitialRoofOrientations);
         }
 
         /// <summary>
         /// The arrays are sized from CurrentGizmo.IDs, not from ids, so ids must not be longer than
         /// the gizmo's ID list.
         /// </summary>
-        public static void GetItemStates(int[] ids, ref Vector3D[] positions, ref float[] orientations, ref Coordinate[] locations, ref float[] altitudes, ref float[] scales, Dictionary<int, Vector3D[]> initialPointsPositionsDictionary, ref float[] roofOrientation)
+        public static void GetItemStates(int[] ids, out Vector3D[] positions, out float[] orientations, out Coordinate[] locations, out float[] altitudes, out float[] scales, Dictionary<int, Vector3D[]> initialPointsPositionsDictionary, out float[] roofOrientation)
         {
             positions = new Vector3D[CurrentGizmo.IDs.Length];
             orientations = new float[CurrentGizmo.IDs.Length];

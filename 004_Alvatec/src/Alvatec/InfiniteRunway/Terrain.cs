@@ -122,7 +122,7 @@ namespace Alvatec.InfiniteRunway
         /// Format for the imagery textures. It must match the layout of the uint data that the
         /// imagery sampler fills, because UploadImagery calls SetData on the raw array.
         /// </summary>
-        private const SurfaceFormat ImageryTextureFormat = (SurfaceFormat)61;
+        private const SurfaceFormat ImageryTextureFormat = SurfaceFormat.Dxt1;
 
         /// <summary>
         /// Reusable buffer passed between the main thread and a fetch task. Once it is queued, only

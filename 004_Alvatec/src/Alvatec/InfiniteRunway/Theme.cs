@@ -26,6 +26,7 @@ namespace Alvatec.InfiniteRunway
         public static Color OrangeColor = new Color(250.0f / 255, 152.0f / 255, 34.0f / 255);
         public static Color ModalBlueColor = new Color(25f / 255, 41f / 255, 53f / 255, 1f);
         public static Color SecondaryButtonColor = new Color(60f / 255, 65f / 255, 69f / 255, 1f);
+        public static Color PRIMARY_BLUE = new Color(0f, 105f / 255, 205f / 255, 1f);
 
         /// <summary>
         /// Integer overloads take 0..255 per channel with alpha defaulting to opaque, unlike the

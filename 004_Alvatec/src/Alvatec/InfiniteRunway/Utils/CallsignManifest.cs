@@ -13,6 +13,11 @@ namespace Alvatec.InfiniteRunway.Utils
 
         [DataMember(Name = "ga")]
         public GeneralAviationCallsignManifest[] GeneralAviationCallsigns { get; set; }
+
+        [DataMember(Name = "data")]
+        public System.Collections.Generic.List<UI.Datum> Data { get; set; }
+
+        public AirlineCallsignManifest[] Airlines => AirlineCallsigns;
     }
 
     [DataContract]
@@ -26,6 +31,11 @@ namespace Alvatec.InfiniteRunway.Utils
 
         [DataMember(Name = "synthesizedCallsign")]
         public string SynthesizedCallsign { get; set; }
+
+        [DataMember(Name = "airlineIcao")]
+        public string AirlineIcao { get; set; }
+
+        public string CallSign => Callsign;
 
         public override string ToString()
         {
