@@ -21,6 +21,15 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
+        /// The voices the ATC can speak in.
+        /// </summary>
+        public async Task<ATC.VoiceInfo[]> GetAircraftVoices()
+        {
+            string response = await SendWebRequest(ApiServer, "API/GetAircraftVoices", null);
+            return JsonConvert.DeserializeObject<ATC.VoiceInfo[]>(response);
+        }
+
+        /// <summary>
         /// The last suffix issued with the callsign, -1 when none was.
         /// </summary>
         public async Task<int> GetLastCallSignSuffix(string callsign)

@@ -9,7 +9,7 @@ namespace Alvatec.InfiniteRunway
     /// Page with social, legal and support links, and a long press on the privacy button that
     /// resets privacy consent.
     /// </summary>
-    public class AboutPage : PageBase
+    public partial class AboutPage : PageBase
     {
         public AboutPage()
         {
@@ -39,10 +39,10 @@ namespace Alvatec.InfiniteRunway
             ScrollViewer.Z = 2;
 
             VersionTextBlock.LongPress += VersionTextBlock_LongPress;
-            facebookButton.ButtonClicked += (s, e) => { InfiniteRunway.Instance.PlayClick(); InfiniteRunway.Instance.ApgCode.OpenSocials(Alvatec.RenleLix.Atc.ApgCodeService.Link.Facebook); };
-            twitterButton.ButtonClicked += (s, e) => { InfiniteRunway.Instance.PlayClick(); InfiniteRunway.Instance.ApgCode.OpenSocials(Alvatec.RenleLix.Atc.ApgCodeService.Link.Twitter); };
-            instagramButton.ButtonClicked += (s, e) => { InfiniteRunway.Instance.PlayClick(); InfiniteRunway.Instance.ApgCode.OpenSocials(Alvatec.RenleLix.Atc.ApgCodeService.Link.Instagram); };
-            youtubeButton.ButtonClicked += (s, e) => { InfiniteRunway.Instance.PlayClick(); InfiniteRunway.Instance.ApgCode.OpenSocials(Alvatec.RenleLix.Atc.ApgCodeService.Link.YouTube); };
+            facebookButton.ButtonClicked += (s, e) => { InfiniteRunway.Instance.PlayClick(); InfiniteRunway.Instance.ApgCode.OpenSocials(ApgCodeService.Link.Facebook); };
+            twitterButton.ButtonClicked += (s, e) => { InfiniteRunway.Instance.PlayClick(); InfiniteRunway.Instance.ApgCode.OpenSocials(ApgCodeService.Link.Twitter); };
+            instagramButton.ButtonClicked += (s, e) => { InfiniteRunway.Instance.PlayClick(); InfiniteRunway.Instance.ApgCode.OpenSocials(ApgCodeService.Link.Instagram); };
+            youtubeButton.ButtonClicked += (s, e) => { InfiniteRunway.Instance.PlayClick(); InfiniteRunway.Instance.ApgCode.OpenSocials(ApgCodeService.Link.YouTube); };
 
             crashReportButton.ButtonClicked += (s, e) =>
             {

@@ -26,12 +26,22 @@ namespace Alvatec.InfiniteRunway
             if (!assets.TryGetValue(name, out ArrayElement asset))
             {
                 Texture2D texture;
-                using (Stream stream = TitleContainer.OpenStream(Path.Combine(file, name + ".png")))
+                using (Stream stream = TitleContainer.OpenStream(Path.Combine(file, Path.HasExtension(name) ? name : name + ".png")))
                     texture = Texture2D.FromStream(RenderingContext.Instance.GraphicsDevice, stream);
                 asset = new ArrayElement { Name = name, File = file, Type = ApplicationInfo.AssetTypes.Texture, Asset = texture };
                 assets.Add(name, asset);
             }
             return (Texture2D)asset.Asset;
+        }
+
+        public Stream SourceOpenStream(string name)
+        {
+            return TitleContainer.OpenStream(Path.Combine(ApplicationInfo.AssetFile, name));
+        }
+
+        public Texture2D LoadTexture2D(Stream stream)
+        {
+            return Texture2D.FromStream(RenderingContext.Instance.GraphicsDevice, stream);
         }
 
         /// <summary>

@@ -16,6 +16,14 @@ namespace Alvatec.InfiniteRunway
         protected object boundInstance;
         protected string bindingExpression;
         protected IAlvatecValueConverter converter;
+
+        protected object SourceObj { get { return boundInstance; } }
+        protected PropertyInfo BoundProperty { get { return boundProperty; } }
+
+        public object GetBindingValue()
+        {
+            return boundProperty?.GetValue(boundInstance);
+        }
     
         public StateHandle StateBindingHandle
         {

@@ -22,6 +22,21 @@ namespace Alvatec.InfiniteRunway
         int width;
         int actualWidth;
 
+        public ColumnDefinition()
+        {
+        }
+
+        /// <summary>
+        /// Auto and Relative columns share the free width (Relative by its weight), Pixel ones
+        /// are that wide.
+        /// </summary>
+        public ColumnDefinition(GridUnit unit, float size = 0)
+        {
+            HasStar = unit != GridUnit.Pixel;
+            Percentage = unit == GridUnit.Relative ? size : 0;
+            width = unit == GridUnit.Pixel ? (int)size : 0;
+        }
+
         public int Start { get { return start; } set { start = value; } }
         public int Width { get { return width; } set { width = value; } }
         public int ActualWidth { get { return actualWidth; } set { actualWidth = value; } }

@@ -41,6 +41,16 @@ namespace Alvatec.InfiniteRunway
             }
         }
         
+        public enum Style { SingleColumn }
+
+        public ControlsListBox(Style style) : this()
+        {
+        }
+
+        public RoundedRectanglePolygon.Style SelectedBackgroundStyle { get; set; }
+
+        public Color UnselectedForegroundColor { get; set; }
+
         public ControlsListBox()
         {
             ItemHeight = 40;

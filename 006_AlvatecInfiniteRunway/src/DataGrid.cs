@@ -30,6 +30,7 @@ namespace Alvatec.InfiniteRunway
 
 		public List<DataGridColumnDefinition> Columns
 		{
+			get { return columns; }
 			set { columns = value; }
 		}
 
@@ -200,6 +201,9 @@ namespace Alvatec.InfiniteRunway
 		{
 			if (this._itemsSource != null)
 				this.listBox.ItemsSource = this._itemsSource;
+			// Columns added to the list directly are shown too.
+			foreach (var column in columns)
+				this.listBox.AddColumn(column, this);
 
 			base.Render(context);
 		}

@@ -2,6 +2,7 @@ using System;
 using Alvatec.Framework;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Alvatec.Assets;
 using Alvatec.Input;
 using Alvatec.InfiniteRunway.Cloud;
 
@@ -17,92 +18,102 @@ namespace Alvatec.InfiniteRunway
 		private Button switchButton;
 		private Button closeButton;
 		private DataGrid reportsGrid;
-		private int normalFont, smallFont, glyphFont;
 
 		public GradeControl()
 		{
-			normalFont = UIUtils.GetFontForCurrentResolution("SegoeWP", Theme.TextSizes.Medium);
-			smallFont = UIUtils.GetFontForCurrentResolution("SegoeWP", Theme.TextSizes.Small);
-			glyphFont = UIUtils.GetFontForCurrentResolution(Theme.DefaultGlyphFontFamily, Theme.TextSizes.Large);
 			// Content sits centred inside this control's 50-pixel margin and its black background.
-			var container = new Grid()
-			{ HorizontalAlignment = HorizontalAlignment.Stretch, VerticalAlignment = VerticalAlignment.Stretch, RowSizes = new double[] { -1, 50 } };
+			var container = new Grid(new GridLayout(GridLayout.Mode.Relative, GridLayout.Mode.Relative))
+			{ HorizontalAlignment = HorizontalAlignment.Center };
 
-			var actionsGrid = new Grid();
-			actionsGrid.AddColumnDefinition(100, UnitType.Percent, 0);
+			var actionsGrid = new Grid(new GridLayout(GridLayout.Mode.AutoSize, GridLayout.Mode.AutoSize));
+			actionsGrid.AddColumnDefinition(new ColumnDefinition(GridUnit.Auto));
 			// A fixed 25-pixel spacer column keeps Switch (column 0) and Close (column 2) apart.
-			actionsGrid.AddColumnDefinition(25, UnitType.Pixel, 25);
-			actionsGrid.AddColumnDefinition(100, UnitType.Percent, 0);
+			actionsGrid.AddColumnDefinition(new ColumnDefinition(GridUnit.Pixel, 25));
+			actionsGrid.AddColumnDefinition(new ColumnDefinition(GridUnit.Auto));
 
 			// Switch starts disabled.
 			switchButton = new Button()
 			{
-				Text = "SWITCH",
-				Enabled = false
+				Text = Strings.SWITCH,
+				Enabled = false,
+				GridPosition = new GridLocation(0, 0)
 			};
 			switchButton.ButtonClicked += SwitchButton_ButtonClicked;
-			actionsGrid.AddChild(0, 0, switchButton);
+			actionsGrid.Add(switchButton);
 
 			closeButton = new Button()
 			{
-				Text = "CLOSE"
+				Text = Strings.CLOSE,
+				GridPosition = new GridLocation(2, 0)
 			};
 			closeButton.ButtonClicked += CloseButton_ButtonClicked;
-			actionsGrid.AddChild(2, 0, closeButton);
+			actionsGrid.Add(closeButton);
 
 			var dataGridGrid = new Grid();
-			dataGridGrid.AddColumnDefinition(100, UnitType.Percent, 0);
-			dataGridGrid.RowSizes = new double[] { 1, -1, -1 };
+			dataGridGrid.AddColumnDefinition(new ColumnDefinition(GridUnit.Relative, 1.0f));
+			dataGridGrid.AddRowDefinition(new RowDefinition(GridUnit.Auto));
+			dataGridGrid.AddRowDefinition(new RowDefinition(GridUnit.Relative, 1.0f));
 
 			// The reports grid and reportsRectangle both sit in cell (0, 1).
 			reportsGrid = new DataGrid()
 			{
-				Margin = new Margin(10)
+				Margin = new Margin(10),
+				GridPosition = new GridLocation(0, 1)
 			};
 
 			// All four columns route through ReportsGrid_CellRendering. It custom-draws column 0
 			// and hands the others to the default renderer.
-			var nameColumn = new DataGridColumnDefinition() { Width = 200 };
-			reportsGrid.CellRendering += ReportsGrid_CellRendering;
-			var valueColumn = new DataGridColumnDefinition() { Width = 100 };
-			var requiredValueColumn = new DataGridColumnDefinition() { Width = 100 };
-			var levelColumn = new DataGridColumnDefinition() { Width = 100 };
-			reportsGrid.AddColumn(nameColumn);
-			reportsGrid.AddColumn(valueColumn);
-			reportsGrid.AddColumn(requiredValueColumn);
-			reportsGrid.AddColumn(levelColumn);
+			var nameColumn = new DataGridTextColumn(GridUnit.Pixel, 200);
+			nameColumn.CellRendering += ReportsGrid_CellRendering;
+			var valueColumn = new DataGridTextColumn(GridUnit.Pixel, 100);
+			valueColumn.CellRendering += ReportsGrid_CellRendering;
+			var requiredValueColumn = new DataGridTextColumn(GridUnit.Pixel, 100);
+			requiredValueColumn.CellRendering += ReportsGrid_CellRendering;
+			var levelColumn = new DataGridTextColumn(GridUnit.Pixel, 100);
+			levelColumn.CellRendering += ReportsGrid_CellRendering;
+			reportsGrid.Columns.Add(nameColumn);
+			reportsGrid.Columns.Add(valueColumn);
+			reportsGrid.Columns.Add(requiredValueColumn);
+			reportsGrid.Columns.Add(levelColumn);
 
 			var reportsRectangle = new RectangleShape()
 			{
-				Stroke = Color.White,
-				StrokeThickness = 1,
-				Fill = new Color(32, 32, 32, 128)
+				BorderColor = Color.White,
+				BorderWidth = 1f,
+				FillColor = new Color(32, 32, 32, 255),
+				Style = RoundedRectanglePolygon.Style.Bottom,
+				GridPosition = new GridLocation(0, 1),
+				BoxAlpha = 128
 			};
 
-			controlsList = new ControlsListBox();
+			controlsList = new ControlsListBox(ControlsListBox.Style.SingleColumn);
 			controlsList.Margin = new Margin(10);
+			controlsList.GridPosition = new GridLocation(0, 2);
+			controlsList.SelectedBackgroundStyle = RoundedRectanglePolygon.Style.Normal;
+			controlsList.UnselectedForegroundColor = Color.White;
 			controlsList.ItemHeight = 50;
 
-			dataGridGrid.AddChild(0, 1, reportsGrid);
-			dataGridGrid.AddChild(0, 1, reportsRectangle);
-			dataGridGrid.AddChild(0, 2, controlsList);
+			dataGridGrid.Add(reportsGrid);
+			dataGridGrid.Add(reportsRectangle);
+			dataGridGrid.Add(controlsList);
 
-			container.AddChild(0, 0, dataGridGrid);
-			container.AddChild(0, 1, actionsGrid);
+			container.Add(dataGridGrid);
+			container.Add(actionsGrid);
 
 			// This background is added to the control before the content container.
 			var contentBackground = new RectangleShape()
 			{
-				Fill = new Color(0, 0, 0, 200),
-				Stroke = Color.White,
-				StrokeThickness = 4
+				FillColor = Color.Black,
+				BorderColor = Color.White,
+				BorderWidth = 4f,
+				BoxAlpha = 200
 			};
 
-			AddChild(0, 0, contentBackground);
+			Add(contentBackground);
 
 			Margin = new Margin(50);
 
-			AddChild(0, 0, container);
+			Add(container);
 
 			Load();
 		}
@@ -138,24 +149,25 @@ namespace Alvatec.InfiniteRunway
 
 		void CloseButton_ButtonClicked(object sender, EventArgs e)
 		{
-			// The panel is hidden, not removed, so setting Visibility shows it again.
-			Visibility = false;
+			// The panel is hidden, not removed, so setting IsVisible shows it again.
+			IsVisible = false;
 		}
 
 		/// <summary>
-		/// The glyph is looked up as "Events_" + Type. The lookup throws when no Glyphs member has
-		/// that name, so every Type needs a matching glyph.
+		/// The glyph is looked up as "Events_" + Type. Enum.Parse throws ArgumentException when no
+		/// Glyphs member has that name, so every Type needs a matching glyph.
 		/// </summary>
 		void ListBox_RenderingItem(ListBox list, RenderingContext context, object item, Rectangle bounds, Color foreground, int rowIndex)
 		{
 			Entry entry = (Entry)item;
 
-			context.DrawString(entry.Type, bounds.X + 36, bounds.Y,
-				normalFont, foreground);
+			context.DrawString(entry.Type, new Vector2(bounds.X + 36, bounds.Y),
+				bounds, foreground, Assets.Fonts.NORMAL);
 
 			// Draw event type glyph
-			context.DrawString((string)typeof(Theme.Glyphs).GetField("Events_" + entry.Type).GetValue(null),
-				bounds.X + 8, bounds.Y + 4, glyphFont, foreground);
+			context.SetFont(Fonts.GLPYHS_LARGE);
+			context.DrawText(((Glyphs)Enum.Parse(typeof(Glyphs), "Events_" + entry.Type)).ToString(),
+				new Vector2(bounds.X + 8, bounds.Y + 4), foreground);
 		}
 
 		void SwitchButton_ButtonClicked(object sender, EventArgs e)
@@ -173,36 +185,37 @@ namespace Alvatec.InfiniteRunway
 				// The text box is inset 14 px and the text starts 34 px further in, so 48 px from
 				// the cell edge. That leaves room for the glyph drawn at cell X + 8.
 				Rectangle dataBounds = new Rectangle(cellBounds.X + 14, cellBounds.Y, cellBounds.Width - 14, cellBounds.Height);
-				context.DrawString(entry.Type, dataBounds.X + 34, dataBounds.Y,
-					normalFont, foreground);
+				context.DrawString(entry.Type, new Vector2(dataBounds.X + 34, dataBounds.Y),
+					dataBounds, foreground, Assets.Fonts.NORMAL);
 				// The value goes on a second line 18 px lower, in red small font, and only when it
 				// is non-empty.
 				if (!String.IsNullOrEmpty(value))
 				{
-					context.DrawString(value, dataBounds.X + 34, dataBounds.Y + 18,
-						smallFont, new Color(204, 44, 30, 255));
+					context.DrawString(value, new Vector2(dataBounds.X + 34, dataBounds.Y + 18),
+						dataBounds, new Color(204, 44, 30, 255), Assets.Fonts.GRADEDIT_SMALL);
 				}
 
 				// Draw event type glyph
 
 				String key = "Events_";
-				// Any type starting with the violation text shares the single Events_Violation
-				// glyph. Other types need an Events_<Type> member or the lookup throws.
-				if (entry.Type.StartsWith (Resources.AppResources.Global_Violation)) {
+				// Any type starting with Strings.VIOLATION shares the single Events_Violation
+				// glyph. Other types need an Events_<Type> member or Enum.Parse throws.
+				if (entry.Type.StartsWith (Strings.VIOLATION)) {
 					key += "Violation";
 				} else {
 					key += entry.Type;
 				}
 
 
-				context.DrawString((string)typeof(Theme.Glyphs).GetField(key).GetValue(null),
-					cellBounds.X + 8, cellBounds.Y + 4, glyphFont, foreground);
+				context.SetFont(Fonts.GLPYHS_LARGE);
+				context.DrawText(((Glyphs)Enum.Parse(typeof(Glyphs), key)).ToString(),
+					new Vector2(cellBounds.X + 8, cellBounds.Y + 4), foreground);
 
 			}
 			else
 			{
 				// Columns 1 to 3 use default text rendering.
-				context.DrawString(value, cellBounds.X, cellBounds.Y, normalFont, foreground);
+				base.OnCellRendering(grid, context, item, value, column, rowBounds, columnIndex, cellBounds, foreground);
 			}
 		}
 	}

@@ -66,6 +66,14 @@ namespace Alvatec.InfiniteRunway
                 int bottom = y[Math.Min(row + Math.Max(item.RowSpan, 1), y.Length - 1)];
                 item.Control.Bounds = Place(item.Control, new Rectangle(x[column], y[row], right - x[column], bottom - y[row]));
             }
+            // Children added straight to Children (not through AddChild) take their cell: (0, 0)
+            // unless Place gave another.
+            foreach (var child in Children.Where(c => (c.HasCell || c.Parent != this) && !items.Any(i => i.Control == c)))
+            {
+                int column = Math.Min(child.Cell.Column, x.Length - 2), row = Math.Min(child.Cell.Row, y.Length - 2);
+                int right = x[Math.Min(column + child.Cell.ColumnSpan, x.Length - 1)], bottom = y[Math.Min(row + child.Cell.RowSpan, y.Length - 1)];
+                child.Bounds = Place(child, new Rectangle(x[column], y[row], right - x[column], bottom - y[row]));
+            }
         }
 
         /// <summary>

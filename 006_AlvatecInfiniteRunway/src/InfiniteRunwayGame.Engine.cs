@@ -38,15 +38,74 @@ namespace Alvatec.InfiniteRunway
 
         extension(WindowContainer container)
         {
+            public PageBase MainState => container.CurrentPage;
+
+            public void PushState(PageBase page) => container.Navigate(page);
+
             public void PopState() => container.GoBack();
+
+            public void Navigate<T>(LaunchData data) where T : PageBase, new() => container.Navigate(new T());
+
+            public void Back(LaunchData data) => container.GoBack();
         }
 
         extension(AssetManager assets)
         {
             /// <summary>
-            /// An image control showing the picture of that name, e.g. "SettingsPattern.png".
+            /// An image control showing the picture of that name, e.g. "SettingsPattern.png", or a
+            /// font, e.g. "SSEuler.xnb".
             /// </summary>
-            public T GetAsset<T>(string name) where T : Image, new() => new T { Bitmap = assets.LoadTexture(ApplicationInfo.AssetFile, Path.ChangeExtension(name, null)) };
+            public T GetAsset<T>(string name) where T : class => typeof(T) == typeof(DynamicSpriteFont)
+                ? (T)(object)new DynamicSpriteFont(Path.GetFileNameWithoutExtension(name))
+                : (T)(object)new Image { Bitmap = assets.LoadTexture(ApplicationInfo.AssetFile, Path.ChangeExtension(name, null)) };
+        }
+
+        extension(Alvatec.Framework.RenderingContext context)
+        {
+            /// <summary>
+            /// Whether the mouse button is held down.
+            /// </summary>
+            public bool IsMouseDown => Microsoft.Xna.Framework.Input.Mouse.GetState().LeftButton == Microsoft.Xna.Framework.Input.ButtonState.Pressed;
+        }
+    }
+}
+
+namespace Alvatec.InfiniteRunway
+{
+    public enum LaunchType { Push, Pop }
+
+    /// <summary>
+    /// How a page is opened or left, and what it is given.
+    /// </summary>
+    public class LaunchData
+    {
+        public LaunchData(LaunchType type, string data)
+        {
+            Type = type;
+            Data = data;
+        }
+
+        public LaunchType Type { get; }
+
+        public string Data { get; }
+    }
+
+    /// <summary>
+    /// The app's links: their pages are not opened from here (nothing leaves this computer); the
+    /// address is shown.
+    /// </summary>
+    public class ApgCodeService
+    {
+        public enum Link { Facebook, Twitter, Instagram, YouTube }
+
+        public void OpenSocials(Link link)
+        {
+            ModalAlert.Show(link.ToString(), link.ToString());
+        }
+
+        public void OpenWebUrl(string title, string caption, string url)
+        {
+            ModalAlert.Show(caption, url);
         }
     }
 }

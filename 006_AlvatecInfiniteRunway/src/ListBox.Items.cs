@@ -86,7 +86,15 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public void AddColumn(DataGridColumnDefinition column)
         {
-            columns.Add(column);
+            if (!columns.Contains(column))
+                columns.Add(column);
+        }
+
+        internal void AddColumn(DataGridColumnDefinition column, DataGrid grid)
+        {
+            AddColumn(column);
+            if (column is DataGridTextColumn textColumn)
+                textColumn.Owner = grid;
         }
 
         private void RenderCells(RenderingContext context, object item, Rectangle itemBounds)
@@ -99,10 +107,14 @@ namespace Alvatec.InfiniteRunway
             }
             int x = itemBounds.X;
             int font = UIUtils.GetFontForCurrentDpi(Theme.DefaultFontFamily, Theme.TextSizes.Normal);
-            foreach (var column in columns)
+            for (int i = 0; i < columns.Count; i++)
             {
+                var column = columns[i];
                 int width = column.HasStar ? (itemBounds.Width - fixedWidth) / shared : column.Width;
-                context.DrawString(column.GetText(item), x, itemBounds.Y, width, itemBounds.Height, font, Color.White, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
+                string text = column.GetText(item);
+                var cell = new Rectangle(x, itemBounds.Y, width, itemBounds.Height);
+                if (!(column is DataGridTextColumn textColumn && textColumn.RenderCell(context, item, text, itemBounds, i, cell, Color.White)))
+                    context.DrawString(text, x, itemBounds.Y, width, itemBounds.Height, font, Color.White, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
                 x += width;
             }
         }

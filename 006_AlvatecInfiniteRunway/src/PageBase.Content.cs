@@ -1,5 +1,6 @@
 using System;
 using Alvatec.Framework;
+using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -87,6 +88,54 @@ namespace Alvatec.InfiniteRunway
         protected virtual void OnBackClicked()
         {
             WindowContainer.Instance.GoBack();
+        }
+
+        /// <summary>
+        /// The pages' texts by key, from the app's resources; a key without one shows as itself.
+        /// </summary>
+        public class Localizer
+        {
+            public static Localizer Instance { get; } = new Localizer();
+
+            public string GetString(string key)
+            {
+                return Resources.AppResources.ResourceManager.GetString(key) ?? key;
+            }
+        }
+
+        /// <summary>
+        /// The running app as pages reach it: its assets, its page stack, its links and its click.
+        /// </summary>
+        public class InfiniteRunway
+        {
+            public static InfiniteRunway Instance { get; } = new InfiniteRunway();
+
+            public AssetManager ContentManager => AssetManager.Manager;
+
+            public WindowContainer UIManager => WindowContainer.Instance;
+
+            public ApgCodeService ApgCode { get; } = new ApgCodeService();
+
+            /// <summary>
+            /// A desktop may keep its files.
+            /// </summary>
+            public bool DeviceStoragePerissionGranted => true;
+
+            public Color RedColor => new Color(204, 44, 30);
+
+            public Color GrayColor => Theme.SecondaryButtonColor;
+
+            public void PlayClick()
+            {
+                ThemeManager.Shared.Sound.Play("Click");
+            }
+
+            /// <summary>
+            /// The desktop keeps no privacy consent, so there is none to reset.
+            /// </summary>
+            public void ResetPrivacyPolicy()
+            {
+            }
         }
     }
 }

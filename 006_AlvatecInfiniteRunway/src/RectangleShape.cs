@@ -15,6 +15,21 @@ namespace Alvatec.InfiniteRunway
 
         public int CornerRadius { get; set; }
 
+        Color fillColor;
+
+        public Color BorderColor { set { Stroke = value; } }
+
+        public float BorderWidth { set { StrokeThickness = (int)value; } }
+
+        public Color FillColor { set { fillColor = value; Fill = value; } }
+
+        public RoundedRectanglePolygon.Style Style { get; set; }
+
+        /// <summary>
+        /// The fill colour's alpha.
+        /// </summary>
+        public int BoxAlpha { set { Fill = new Color(fillColor.R, fillColor.G, fillColor.B, value); } }
+
         /// <summary>
         /// Draws nothing; stroke and fill set on it have no visible effect.
         /// </summary>

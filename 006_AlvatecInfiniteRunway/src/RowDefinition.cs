@@ -11,6 +11,17 @@ namespace Alvatec.InfiniteRunway
     /// </summary>
     public class RowDefinition : GridDefinitionBase
     {
+        public RowDefinition()
+        {
+        }
+
+        public RowDefinition(GridUnit unit, float size = 0)
+        {
+            HasStar = unit != GridUnit.Pixel;
+            Percentage = unit == GridUnit.Relative ? size : 0;
+            Height = unit == GridUnit.Pixel ? (int)size : 0;
+        }
+
         public int Start { set; get; }
         public int Height { set; get; }
         public int ActualHeight { set; get; }

@@ -34,6 +34,9 @@ namespace Alvatec.InfiniteRunway
         {
             this.AllowsModalInteraction = true;
             Controls.Add(new TabControl());
+            aboutButton = new Button() { Name = "aboutButton", ImageGlyph = Theme.Glyphs.InfoCircle, HorizontalAlignment = HorizontalAlignment.Right, VerticalAlignment = VerticalAlignment.Top };
+            aboutButton.ButtonClicked += about_ButtonClicked;
+            Controls.Add(aboutButton);
         }
 
         public SettingsPage(int tabIndex) : this()
@@ -102,7 +105,7 @@ namespace Alvatec.InfiniteRunway
 
         private void about_ButtonClicked(object sender, EventArgs e)
         {
-            // Opens the about page once 006 AboutPage.cs is built (it is written for another app).
+            WindowContainer.Instance.Navigate(new AboutPage());
         }
 
         private void propertyGrid_CanAddEnumItem(object sender, PropertyGridItemEventArgs e)

@@ -13,6 +13,8 @@ namespace Alvatec.InfiniteRunway
         public static readonly Dictionary<string, Style> Named = new Dictionary<string, Style>
         {
             { "TextBlack", new Style().Add<TextBlock>("Foreground", Color.Black) },
+            { "ButtonText", new Style().Add<TextBlock>("Foreground", Color.White) },
+            { "DescriptionBlack", new Style().Add<TextBlock>("Foreground", Color.Black) },
             { "ContextMenuExStyle", new Style().Add<UIControl>("Background", Theme.ModalBlueColor) }
         };
 

@@ -25,6 +25,8 @@ namespace Alvatec.InfiniteRunway
 
         public bool IsEnabled { get { return Enabled; } set { Enabled = value; } }
 
+        public int Z { get { return Depth; } set { Depth = value; } }
+
         public bool Visible { get { return IsVisible; } set { Visibility = value; } }
 
         public float PositionX { set { Position = new Vector2(value, Bounds.Y); } }
@@ -64,11 +66,48 @@ namespace Alvatec.InfiniteRunway
         /// The grid cell Place gave: column, row and their spans.
         /// </summary>
         internal (int Column, int Row, int ColumnSpan, int RowSpan) Cell = (0, 0, 1, 1);
+
+        /// <summary>
+        /// Whether Place gave the control its cell; the grid it is a child of then keeps it there.
+        /// </summary>
+        internal bool HasCell;
+
+        public event EventHandler<TouchActionEventArgs> MouseDown { add { FingerPressed += value; } remove { FingerPressed -= value; } }
+
+        public event EventHandler<TouchActionEventArgs> MouseUp { add { FingerReleased += value; } remove { FingerReleased -= value; } }
+
+        /// <summary>
+        /// A finger that leaves ends as its release.
+        /// </summary>
+        public event EventHandler<TouchActionEventArgs> MouseLeave { add { FingerReleased += value; } remove { FingerReleased -= value; } }
+
+        private System.Collections.Generic.List<Action> propertyBindings;
+
+        /// <summary>
+        /// Sets the property to the value's result on every update, e.g. a colour that follows
+        /// the parent's.
+        /// </summary>
+        internal void BindProperty(Action apply)
+        {
+            (propertyBindings ??= new System.Collections.Generic.List<Action>()).Add(apply);
+        }
+
+        private void ApplyPropertyBindings()
+        {
+            if (propertyBindings != null)
+                foreach (var apply in propertyBindings)
+                    apply();
+        }
     }
 
     public partial class Grid
     {
         public const string MarginProperty = "Margin";
+
+        /// <summary>
+        /// The grid's one control.
+        /// </summary>
+        public UIControl PanelContent { set { AddChild(0, 0, value); } }
 
         /// <summary>
         /// Column widths: "*" shares the rest, "Auto" and a number of pixels are fixed widths
@@ -104,6 +143,24 @@ namespace Alvatec.InfiniteRunway
         }
     }
 
+    public partial class Button
+    {
+        /// <summary>
+        /// The font the label is drawn in.
+        /// </summary>
+        public DynamicSpriteFont SpriteFont { set { FontFamily = value.Family; } }
+
+        /// <summary>
+        /// The path of the bound value the button shows.
+        /// </summary>
+        public string OnValueChangedBindingPath { get; set; }
+
+        /// <summary>
+        /// The button as its title: setting Title.Text sets its text.
+        /// </summary>
+        public Button Title { get { return this; } }
+    }
+
     public partial class TextBlock
     {
         public const string FontSizeProperty = "FontSize";
@@ -111,6 +168,11 @@ namespace Alvatec.InfiniteRunway
         public const string AlignmentProperty = "Alignment";
 
         public Color Color { set { Foreground = value; } }
+
+        /// <summary>
+        /// Whether the text is a key of the app's texts.
+        /// </summary>
+        public bool TextLocalized { get; set; }
 
         /// <summary>
         /// The text as lines.
@@ -152,6 +214,7 @@ namespace Alvatec.InfiniteRunway
         public static T Place<T>(this T control, int column = 0, int row = 0, int colspan = 1, int rowspan = 1) where T : UIControl
         {
             control.Cell = (column, row, colspan, rowspan);
+            control.HasCell = true;
             return control;
         }
 
@@ -181,6 +244,19 @@ namespace Alvatec.InfiniteRunway
         /// <summary>
         /// Does the action on the control and its property of that name, e.g. its image.
         /// </summary>
+        /// <summary>
+        /// Keeps the property at the value's result for the control, e.g. its parent's colour.
+        /// </summary>
+        public static T Add<T>(this T control, string property, Func<T, object> value) where T : UIControl
+        {
+            control.BindProperty(() =>
+            {
+                if (control.Parent != null)
+                    control.AddProperty(property, value(control));
+            });
+            return control;
+        }
+
         public static T Add<T, TValue>(this T control, string property, Action<T, TValue> action) where T : UIControl
         {
             var info = typeof(T).GetProperties().First(p => p.Name == property && typeof(TValue).IsAssignableFrom(p.PropertyType));

@@ -408,6 +408,7 @@ namespace Alvatec.InfiniteRunway
     
         public virtual void Update(float p)
         {
+            this.ApplyPropertyBindings();
             // After a long press fires, further checks are skipped until the next press resets the
             // flag.
             if (this.longPressCalled)

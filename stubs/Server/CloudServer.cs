@@ -121,6 +121,9 @@ namespace InfiniteRunway.Server
                     case "API" when path == "API/GetLastCallSignSuffix":
                         reply = -1;
                         break;
+                    case "API" when path == "API/GetAircraftVoices":
+                        reply = new[] { new { Name = "Default", Language = "en" } };
+                        break;
                     case "API" when path == "API/GetPackageManifest":
                         WritePackageManifest(context.Response);
                         return;

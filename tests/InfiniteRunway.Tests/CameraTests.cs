@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using Alvatec.Framework;
+using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
 using Xunit;
@@ -102,6 +103,8 @@ namespace InfiniteRunway.Tests
         [Fact]
         public void NextCameraCommandCyclesThroughTheCameras()
         {
+            // The game reads its settings before it makes the core; the core keeps its situation in them.
+            ApplicationSettings.Instance ??= new ApplicationSettings();
             InfiniteRunwayCore core = new InfiniteRunwayCore(null);
             Assert.True(SpinWait.SpinUntil(() => core.CurrentCameraContainer != null, TimeSpan.FromSeconds(30)));
             CommandsManager commands = new CommandsManager();

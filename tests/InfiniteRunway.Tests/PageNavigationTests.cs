@@ -84,5 +84,58 @@ namespace InfiniteRunway.Tests
             container.GoBack();
             Assert.Same(intro, container.CurrentPage);
         }
+
+        [Fact]
+        public void AboutOnSettingsOpensTheAboutPageItsCreditsAndBack()
+        {
+            using var graphics = new UIGraphics();
+            ApplicationSettings.Instance = new ApplicationSettings();
+            var container = new WindowContainer(1280, 720, new WindowContainer.PaddingRectangle());
+            var settings = new SettingsPage(0);
+            container.Pages = new Stack<PageBase>(new PageBase[] { settings });
+
+            Tap(settings.UIManager.FindControl("aboutButton"));
+            var about = Assert.IsType<AboutPage>(container.CurrentPage);
+
+            Tap(about.UIManager.FindControl("creditsButton"));
+            Assert.IsType<CreditsPage>(container.CurrentPage);
+            Tap(container.CurrentPage.UIManager.FindControl("backButton"));
+            Assert.Same(about, container.CurrentPage);
+
+            Tap(about.UIManager.FindControl("backButton"));
+            Assert.Same(settings, container.CurrentPage);
+        }
+
+        // The callsign page reads the callsigns on offer from the cloud server when it opens; its
+        // footer's back button returns to the page that opened it.
+        [Fact]
+        public void CallSignPageLoadsTheManifestAndBackReturns()
+        {
+            using var graphics = new UIGraphics();
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var server = new InfiniteRunway.Server.CloudServer(port);
+            server.Start();
+            try
+            {
+                ApplicationSettings.Instance = new ApplicationSettings() { CloudServer = server.Address };
+                var container = new WindowContainer(1280, 720, new WindowContainer.PaddingRectangle());
+                var settings = new SettingsPage(0);
+                container.Pages = new Stack<PageBase>(new PageBase[] { settings });
+
+                var page = new Alvatec.InfiniteRunway.UI.CallSignSelectionPage();
+                container.Navigate(page);
+                Assert.NotNull(page.database.Data);
+
+                Tap(page.Footer.Control.Children[2]);
+                Assert.Same(settings, container.CurrentPage);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
     }
 }

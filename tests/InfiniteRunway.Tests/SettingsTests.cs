@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Alvatec.InfiniteRunway;
+using Alvatec.InfiniteRunway.UI;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
 
@@ -37,7 +38,7 @@ namespace InfiniteRunway.Tests
             var page = new SettingsPage(0);
             container.Pages = new Stack<PageBase>(new PageBase[] { page });
 
-            var box = page.UIManager.Children.SelectMany(Below).OfType<CheckBox>().First();
+            var box = page.UIManager.Children.SelectMany(Below).OfType<Alvatec.InfiniteRunway.CheckBox>().First();
             var before = BoolSettings();
 
             var touch = new TouchActionEventArgs(0, TouchLocationState.Pressed, box.Bounds.Center.ToVector2(), box.Bounds.Center.ToVector2());
@@ -49,6 +50,47 @@ namespace InfiniteRunway.Tests
 
             var after = BoolSettings();
             Assert.Single(before.Keys, k => before[k] != after[k]);
+        }
+
+        private static Dictionary<string, object> AllSettings()
+        {
+            return typeof(ApplicationSettings).GetProperties()
+                .Where(p => p.CanRead && p.GetIndexParameters().Length == 0)
+                .ToDictionary(p => p.Name, p => p.GetValue(ApplicationSettings.Instance));
+        }
+
+        private static void Tap(UIControl control)
+        {
+            var touch = new TouchActionEventArgs(0, TouchLocationState.Pressed, control.Bounds.Center.ToVector2(), control.Bounds.Center.ToVector2());
+            var touches = new List<TouchActionEventArgs> { touch };
+            control.SetState(new List<int> { 0 }, 1, touches);
+            control.SendMessages(touches);
+            touch.State = TouchLocationState.Released;
+            control.SendMessages(touches);
+        }
+
+        // An enum row's button opens the menu of the enum's values; tapping another value writes
+        // it to that setting and closes the menu.
+        [Fact]
+        public void ChoosingAValueInAnEnumMenuWritesItsSetting()
+        {
+            using var graphics = new UIGraphics();
+            ApplicationSettings.Instance = new ApplicationSettings();
+            var container = new WindowContainer(1280, 720, new WindowContainer.PaddingRectangle());
+            var page = new SettingsPage(0);
+            container.Pages = new Stack<PageBase>(new PageBase[] { page });
+
+            // The first row, the language, asks before it changes; the second changes at once.
+            Tap(page.UIManager.Children.SelectMany(Below).OfType<EnumButton>().ElementAt(1));
+            var menu = page.UIManager.Children.OfType<ContextMenuEx>().Single();
+            var before = AllSettings();
+            var row = Below(menu).OfType<ContextMenuItemEx>().Last(r => r.DataContext is ListBoxItem item && item.RelativeObject is System.Enum && !before.ContainsValue(item.RelativeObject));
+            Tap(row);
+
+            var after = AllSettings();
+            var changed = Assert.Single(before.Keys, k => !Equals(before[k], after[k]));
+            Assert.Equal(((ListBoxItem)row.DataContext).RelativeObject, after[changed]);
+            Assert.DoesNotContain(menu, page.UIManager.Children);
         }
     }
 }

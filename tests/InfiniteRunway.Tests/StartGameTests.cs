@@ -14,13 +14,14 @@ using Xunit;
 namespace InfiniteRunway.Tests
 {
     // The program as it starts: the cloud stand-in on a free port, Settings.json pointing at it, the game run
-    // until the main menu has shown for three frames. Needs a display (xvfb-run). MonoGame runs one game loop
-    // a process: the tests that need the game share this one, apart from the other GL tests.
+    // until the main menu has shown for three frames. Needs a display (xvfb-run). The tests that need the game
+    // share this one, apart from the other GL tests.
     public class GameStart : IDisposable
     {
         public class TestGame : InfiniteRunwayGame
         {
             public Type FirstPage;
+            public bool Done;
             public int IntroFrames, Completions, CompletionThread;
             public readonly int RunThread = Environment.CurrentManagedThreadId;
 
@@ -36,8 +37,7 @@ namespace InfiniteRunway.Tests
                 FirstPage ??= WindowContainer.Instance.CurrentPage.GetType();
                 if (WindowContainer.Instance.CurrentPage is IntroPage)
                     IntroFrames++;
-                if (IntroFrames == 3 || gameTime.TotalGameTime.TotalSeconds > 120)
-                    Exit();
+                Done = IntroFrames == 3 || UptimeInSeconds > 120;
             }
         }
 
@@ -56,10 +56,18 @@ namespace InfiniteRunway.Tests
             Directory.CreateDirectory(FileSystem.AppDataRoot);
             File.WriteAllText(Path.Combine(FileSystem.AppDataRoot, "Settings.json"), "{\"CloudServer\":\"" + Server.Address + "\"}");
 
-            // MonoGame takes the first thread that used it for its UI thread: this one runs the game.
-            typeof(Microsoft.Xna.Framework.Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetField("_mainThreadId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Environment.CurrentManagedThreadId);
+            // MonoGame takes the first thread that used it for its UI thread: this one runs the game. Its window
+            // loop (Run) crashes once another test's graphics device was disposed, so the frames are run here,
+            // with the work other threads hand to the UI thread, as the window loop does.
+            Type threading = typeof(Microsoft.Xna.Framework.Game).Assembly.GetType("Microsoft.Xna.Framework.Threading");
+            threading.GetField("_mainThreadId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Environment.CurrentManagedThreadId);
+            MethodInfo runUIThreadWork = threading.GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
             Game = new TestGame();
-            Game.Run();
+            while (!Game.Done)
+            {
+                Game.RunOneFrame();
+                runUIThreadWork.Invoke(null, null);
+            }
         }
 
         public void Dispose()

@@ -5,13 +5,12 @@ using System.Runtime.CompilerServices;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.ATC;
 using Microsoft.Xna.Framework;
-using Alvatec.InfiniteRunway.Resources;
 
 namespace Alvatec.InfiniteRunway.UI
 {
     /// <summary>
-    /// One settings row with a name, a description and an editor: an enum button for an enum, a
-    /// callsign button for the callsign converter, a checkbox for a bool; other values have none.
+    /// One settings row with a name, a description and an editor. The editor is an enum button, a
+    /// callsign button or a checkbox, chosen by the ValueConverter type.
     /// </summary>
     public class PropertyItemControl : Grid
     {
@@ -34,7 +33,7 @@ namespace Alvatec.InfiniteRunway.UI
         {
             contextMenu = new ContextMenuEx();
             contextMenu.ItemClicked += ContextMenu_ItemClicked;
-            Height = new PropertyGrid().ItemHeight;
+            Height = Settings.Current.ItemHeight;
         }
 
         /// <summary>
@@ -43,62 +42,64 @@ namespace Alvatec.InfiniteRunway.UI
         /// </summary>
         void ContextMenu_ItemClicked(object sender, EventArgs e)
         {
-            var item = ((sender as ContextMenuEx).SelectedItem as ListBoxItem);
+            var item = (sender as ListBoxItem);
 
-            string description = null;
-            Action<ModalAlert.ModalAlertResult> resultCallback = null;
+            var alert = new ModalAlert();
+            alert.Title = "Warning";
+            alert.AddButton(ModalAlert.ModalAlertButton.Yes, "Yes");
+            alert.AddButton(ModalAlert.ModalAlertButton.No, "No");
             if(lastSetting == false)
             {
                 if (!string.IsNullOrWhiteSpace(dataModel.EnableWarning))
                 {
-                    description = dataModel.EnableWarning;
-                    resultCallback = (res) =>
+                    alert.Description = dataModel.EnableWarning;
+                    alert.ResultCallback = (res) =>
                     {
-                        if (res == ModalAlert.ModalAlertResult.MainAction)
+                        if (res == ModalAlert.ModalAlertResult.Yes)
                         {
                             lastSetting = true;
-                            dataModel.Property.SetValue(dataModel.Instance, item.Title == "Auto");
+                            dataModel.Property.SetValue(dataModel.Instance, item.Text == "Auto");
                             lastSetting = false;
                         }
                         else
                         {
                             lastSetting = true;
-                            dataModel.Property.SetValue(dataModel.Instance, item.Title != "Auto");
+                            dataModel.Property.SetValue(dataModel.Instance, item.Text != "Auto");
                             lastSetting = false;
                         }
                     };
                 }
                 else
-                    dataModel.Property.SetValue(dataModel.Instance, item.Title == "Auto");
+                    dataModel.Property.SetValue(dataModel.Instance, item.Text == "Auto");
             }
             else
             {
                 if (!string.IsNullOrWhiteSpace(dataModel.DisableWarning))
                 {
-                    description = dataModel.DisableWarning;
-                    resultCallback = (res) =>
+                    alert.Description = dataModel.DisableWarning;
+                    alert.ResultCallback = (res) =>
                     {
-                        if (res == ModalAlert.ModalAlertResult.MainAction)
+                        if (res == ModalAlert.ModalAlertResult.Yes)
                         {
                             lastSetting = false;
-                            dataModel.Property.SetValue(dataModel.Instance, item.Title == "Off");
+                            dataModel.Property.SetValue(dataModel.Instance, item.Text == "Off");
                             lastSetting = true;
                         }
                         else
                         {
                             lastSetting = false;
-                            dataModel.Property.SetValue(dataModel.Instance, item.Title != "Off");
+                            dataModel.Property.SetValue(dataModel.Instance, item.Text != "Off");
                             lastSetting = true;
                         }
                     };
                 }
                 else
-                    dataModel.Property.SetValue(dataModel.Instance, item.Title == "Auto");
+                    dataModel.Property.SetValue(dataModel.Instance, item.Text == "Auto");
             }
 
             // Shown only when a warning exists. Otherwise the value was already written above.
             if(!string.IsNullOrWhiteSpace(dataModel.EnableWarning) || !string.IsNullOrWhiteSpace(dataModel.DisableWarning))
-                ModalAlert.Show("Warning", description, "Yes", "No", resultCallback);
+                alert.Show();
         }
 
 
@@ -110,14 +111,18 @@ namespace Alvatec.InfiniteRunway.UI
         {
             if (dataModel.Name == "ATC Voice")
             {
-                // The voices offered are the ones the settings know of.
-                System.Threading.Tasks.Task.FromResult(new[] { ApplicationSettings.Instance.CurrentVoice, ApplicationSettings.Instance.DefaultVoice }).ContinueWith(res =>
+                Alvatec.InfiniteRunway.APIClient.Client.GetAircraftVoices().ContinueWith(res =>
                 {
-                    var voices = new System.Collections.Generic.List<string>();
+                    var voices = new System.Collections.Generic.List<VoiceInfo>();
 
                     voices.AddRange(res.Result);
 
-                    ModalAlert.Show("Select a Voice", "Select a voice from the following.\n" + string.Join("\n", voices), "Cancel", string.Empty, r => { });
+                    var tmpAlert = new ModalAlert();
+                    tmpAlert.Title = "Select a Voice";
+                    tmpAlert.Description = "Select a voice from the following.";
+                    tmpAlert.AddButtons(voices.Select(x => x.Name).ToList());
+                    tmpAlert.AddButton(ModalAlert.ModalAlertButton.Cancel, "Cancel");
+                    tmpAlert.Show();
                 });
             }
         }
@@ -129,74 +134,94 @@ namespace Alvatec.InfiniteRunway.UI
         void UpdateBindings()
         {
             var dark = new Color(25, 25, 25, 64);
-            // The value cell is blue, or white on the GA callsign row.
-            valueTextBlock = new TextBlock(" ") { Background = Theme.LightBlueColor };
-            RowSizes = new double[] { -1 };
-            ColumnSizes = new double[] { -1, -1, 0, 200 };
-            AddChild(0, 0, 3, 1, NameTextBlock = new TextBlock(AppResources.ResourceManager.GetString(dataModel.Name) ?? dataModel.Name));
-            NameTextBlock.Margin = new Margin(20, 20, 0, 0);
+            // The background goes blue while the callsign page is the main state and otherwise
+            // follows the parent.
+            valueTextBlock = new TextBlock(" ").SetStyle("ButtonText").Add<TextBlock>("Background", x => Engine.Current.GameStateManager.MainState is CallSignSelectionPage ? Colors.PRIMARY_BLUE : x.Parent.Background);
+            RowHeight = new String[] { "*" };
+            ColumnWidth = new String[] { "*", "*", "Auto", "Auto" };
+            Children.Add(NameTextBlock = new TextBlock(dataModel.Name).SetStyle("ButtonText").Place(0, 0, colspan: 3).PerformLayout());
+            NameTextBlock.Margin = new Thickness(20, 20, 0, 0);
             var previousBackground = Background;
-            NameTextBlock.FingerPressed += (a, b) => Background = dark;
-            NameTextBlock.FingerReleased += (a, b) => Background = previousBackground;
+            NameTextBlock.MouseDown += (a, b) => Background = dark;
+            NameTextBlock.MouseUp += (a, b) => Background = previousBackground;
+            NameTextBlock.MouseLeave += (a, b) => Background = previousBackground;
 
-            DescriptionTextBlock = new TextBlock(AppResources.ResourceManager.GetString(dataModel.Description) ?? dataModel.Description);
+            DescriptionTextBlock = new TextBlock(dataModel.Description).SetStyle("DescriptionBlack").Place(0, 0, colspan: 3).PerformLayout();
 			var previousTextColor = DescriptionTextBlock.Foreground;
-            DescriptionTextBlock.Margin = new Margin(20, 50, 0, 0);
-            DescriptionTextBlock.FingerPressed += (a, b) => DescriptionTextBlock.Foreground = dark;
-            DescriptionTextBlock.FingerReleased += (a, b) => DescriptionTextBlock.Foreground = previousTextColor;
-            AddChild(0, 0, 3, 1, DescriptionTextBlock);
+            DescriptionTextBlock.Margin = new Thickness(20, 50, 0, 0);
+            DescriptionTextBlock.MouseDown += (a, b) => DescriptionTextBlock.Foreground = dark;
+            DescriptionTextBlock.MouseUp += (a, b) => DescriptionTextBlock.Foreground = previousTextColor;
+            DescriptionTextBlock.MouseLeave += (a, b) => DescriptionTextBlock.Foreground = previousTextColor;
+            Children.Add(DescriptionTextBlock);
             if (dataModel.Property.PropertyType.IsEnum)
             {
-                valueTextBlock.Background = ((Alvatec.Framework.Utils.PropertyNameAttribute)dataModel.Property.GetCustomAttributes(typeof(Alvatec.Framework.Utils.PropertyNameAttribute), true)[0]).Name == "GA Callsign Selection" ? Color.White : Theme.LightBlueColor;
-                AddChild(2, 0, valueTextBlock);
+                Children.Add(new Grid()
+                {
+                    PanelContent = valueTextBlock,
+                    Background = ((Alvatec.Framework.Utils.PropertyNameAttribute)dataModel.Property.GetCustomAttributes(typeof(Alvatec.Framework.Utils.PropertyNameAttribute), true)[0]).Name == "GA Callsign Selection" ? Colors.WHITE : Colors.PRIMARY_BLUE
+                }.Place(column: 2));
                 enumButton = new Alvatec.InfiniteRunway.UI.EnumButton(propertyGrid)
                 {
-                    Background = Theme.LightBlueColor,
-                    HorizontalAlignment = HorizontalAlignment.Stretch,
-                    VerticalAlignment = VerticalAlignment.Stretch
-                };
+                    Background = Colors.PRIMARY_BLUE,
+					SpriteFont = Engine.Current.AssetManager.GetAsset<DynamicSpriteFont>("SSEuler.xnb"),
+                    OnValueChangedBindingPath = dataModel.Property.Name
+                }.Place(column: 3);
                 enumButton.SetBinding(dataModel.Instance, dataModel.Property.Name);
+                enumButton.SetStyle("ButtonText");
+                enumButton.PerformLayout();
                 var separatorLine = new Grid()
                 {
                     Height = 1,
-                    VerticalAlignment = VerticalAlignment.Bottom,
-                    Background = Color.White,
-                    Margin = new Margin(20, 0, 20, 0)
+                    ControlVAlignment = VAlignment.Bottom,
+                    Background = Colors.WHITE,
+                    Margin = new Thickness(20, 0, 20, 0)
                 };
-                AddChild(0, 0, 4, 1, separatorLine);
-                AddChild(3, 0, enumButton);
+                Children.Add(separatorLine);
+                separatorLine.Place(0, row: 0, colspan: 4);
+                Children.Add(enumButton);
             }
-            else if (dataModel.ValueConverter != null && dataModel.ValueConverter.Name == "AsyncGridCallSignToString")
+            else if (dataModel.ValueConverter != null && dataModel.ValueConverter == typeof(InfiniteRunway.UI.PropertyValueConverters.AsyncGridCallSignToString))
             {
-                customSelectionButton = new Button()
+                customSelectionButton = new SettingsButton()
                 {
-                    Background = ((Alvatec.Framework.Utils.PropertyNameAttribute)dataModel.Property.GetCustomAttributes(typeof(Alvatec.Framework.Utils.PropertyNameAttribute), true)[0]).Name == "GA Callsign Selection" ? Color.White : Theme.LightBlueColor,
+                    MouseDownTextColor = new Color(25, 25, 25, 64),
+                    Background = ((Alvatec.Framework.Utils.PropertyNameAttribute)dataModel.Property.GetCustomAttributes(typeof(Alvatec.Framework.Utils.PropertyNameAttribute), true)[0]).Name == "GA Callsign Selection" ? Colors.WHITE : Colors.PRIMARY_BLUE,
+					SpriteFont = Engine.Current.AssetManager.GetAsset<DynamicSpriteFont>("SSEuler.xnb")
                 };
                 customSelectionButton.SetBinding(dataModel.Instance, dataModel.Property.Name);
-                AddChild(3, 0, customSelectionButton);
+                customSelectionButton.SetStyle("ButtonText");
+                customSelectionButton.PerformLayout();
+                Children.Add(customSelectionButton);
+                customSelectionButton.Place(row: 0, column: 3);
                 // Opens a new callsign page on every click.
-                customSelectionButton.ButtonClicked += (ss, tt) => WindowContainer.Instance.Navigate(new CallSignSelectionPage());
+                customSelectionButton.ButtonClicked += (ss, tt) => Engine.Current.GameStateManager.PushState(new CallSignSelectionPage());
             }
             else if (dataModel.Property.PropertyType == typeof(bool))
             {
-                valueTextBlock.Background = Theme.LightBlueColor;
-                AddChild(2, 0, valueTextBlock);
-                checkBox = new CheckBox()
+                Children.Add(new Grid()
                 {
-                    Background = Theme.LightBlueColor,
-                    HorizontalAlignment = HorizontalAlignment.Stretch,
-                    VerticalAlignment = VerticalAlignment.Stretch
-                };
+                    PanelContent = valueTextBlock,
+                    Background = Colors.PRIMARY_BLUE
+                }.Place(column: 2));
+                checkBox = new Alvatec.InfiniteRunway.UI.CheckBox(propertyGrid)
+                {
+                    Background = Colors.PRIMARY_BLUE,
+					SpriteFont = Engine.Current.AssetManager.GetAsset<DynamicSpriteFont>("SSEuler.xnb"),
+					OnValueChangedBindingPath = dataModel.Property.Name
+                }.Place(column: 3);
                 checkBox.SetBinding(dataModel.Instance, dataModel.Property.Name);
+                checkBox.SetStyle("ButtonText");
+                checkBox.PerformLayout();
                 var separatorLine = new Grid()
                 {
                     Height = 1,
-                    VerticalAlignment = VerticalAlignment.Bottom,
-                    Background = Color.White,
-                    Margin = new Margin(20, 0, 20, 0)
+                    ControlVAlignment = VAlignment.Bottom,
+                    Background = Colors.WHITE,
+                    Margin = new Thickness(20, 0, 20, 0)
                 };
-                AddChild(0, 0, 4, 1, separatorLine);
-                AddChild(3, 0, checkBox);
+                Children.Add(separatorLine);
+                separatorLine.Place(0, row: 0, colspan: 4);
+                Children.Add(checkBox);
 
 
             }
@@ -210,12 +235,12 @@ namespace Alvatec.InfiniteRunway.UI
             this.propertyGrid = propertyGrid;
             contextMenu = new ContextMenuEx();
             contextMenu.ItemClicked += ContextMenu_ItemClicked;
-            Height = propertyGrid.ItemHeight;
+            Height = Settings.Current.ItemHeight;
         }
 
         void CheckBox_ButtonClicked(object sender, EventArgs e)
         {
-            if (checkBox.Checked)
+            if ((bool)checkBox.GetBindingValue())
             {
                 dataModel.Property.SetValue(dataModel.Instance, true);
             }
@@ -227,15 +252,15 @@ namespace Alvatec.InfiniteRunway.UI
 
         override public void Render(Alvatec.Framework.RenderingContext context)
         {
-            var isMouseDown = FingerDown;
+            var isMouseDown = context.IsMouseDown;
 
             // Resets the highlight colours on every frame when the mouse is not pressed.
             if (!isMouseDown)
             {
                 Background = Color.Transparent;
                 NameTextBlock.Background = Color.Transparent;
-                if (checkBox != null) checkBox.Background = Theme.LightBlueColor;
-                if (enumButton != null) enumButton.Background = Color.White;
+                if (checkBox != null) checkBox.Background = Colors.PRIMARY_BLUE;
+                if (enumButton != null) enumButton.Background = Colors.WHITE;
             }
             base.Render(context);
         }

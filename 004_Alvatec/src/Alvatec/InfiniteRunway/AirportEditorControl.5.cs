@@ -756,9 +756,9 @@ namespace Alvatec.InfiniteRunway
 			if (e == null || e.Data == null || e.Data.Length == 0 || e.Data[0] == null)
 				return;
 
-			if (e.Data[0].Instance is Models.ModelInfo)
+			if (e.Data[0].Instance is ModelInfo)
 			{
-				Models.ModelInfo model = e.Data[0].Instance as Models.ModelInfo;
+				ModelInfo model = e.Data[0].Instance as ModelInfo;
 				if (e.Data[0].Name.Contains("Shadow"))
 				{
 						SceneryModelManager.UpdateShadowValues(model);

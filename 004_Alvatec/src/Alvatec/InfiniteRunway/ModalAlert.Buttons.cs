@@ -11,7 +11,8 @@ namespace Alvatec.InfiniteRunway
         public enum ModalAlertButton
         {
             Yes,
-            No
+            No,
+            Cancel
         }
 
         private string yesText, noText;
@@ -21,6 +22,35 @@ namespace Alvatec.InfiniteRunway
         public string Description { get; set; }
 
         public Action<ModalAlertResult> ResultCallback { get; set; }
+
+        public string Instruction { get { return Title; } set { Title = value; } }
+
+        public string Message { get { return Description; } set { Description = value; } }
+
+        public string OKButtonText { set { yesText = value; } }
+
+        public string CancelButtonText { set { noText = value; } }
+
+        /// <summary>
+        /// The alert's layout colours its buttons itself.
+        /// </summary>
+        public Microsoft.Xna.Framework.Color OKButtonColor { get; set; }
+
+        public Microsoft.Xna.Framework.Color CancelButtonColor { get; set; }
+
+        public void Show(Action<ModalAlertResult> resultCallback)
+        {
+            ResultCallback = resultCallback;
+            Show();
+        }
+
+        /// <summary>
+        /// Choices listed under the text; the alert shows its Yes and No buttons.
+        /// </summary>
+        public void AddButtons(System.Collections.Generic.List<string> choices)
+        {
+            Description += "\n" + string.Join("\n", choices);
+        }
 
         public void AddButton(ModalAlertButton button, string text)
         {
@@ -32,7 +62,8 @@ namespace Alvatec.InfiniteRunway
 
         public void Show()
         {
-            Show(Title, Description, yesText, noText, ResultCallback);
+            // With one button it is the main one.
+            Show(Title, Description, yesText ?? noText, yesText == null ? null : noText, ResultCallback ?? (result => { }));
         }
     }
 }

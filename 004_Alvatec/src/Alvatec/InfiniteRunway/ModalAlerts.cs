@@ -17,7 +17,9 @@ namespace Alvatec.InfiniteRunway
             Confirm = MainAction,
             CANCEL = MainAction,
             Left = MainAction,
-            Yes = MainAction
+            Yes = MainAction,
+            Ok = MainAction,
+            Cancel = SecondaryAction
         }
 
         /// <summary>

@@ -27,6 +27,7 @@ namespace Alvatec.InfiniteRunway
         public static Color ModalBlueColor = new Color(25f / 255, 41f / 255, 53f / 255, 1f);
         public static Color SecondaryButtonColor = new Color(60f / 255, 65f / 255, 69f / 255, 1f);
         public static Color PRIMARY_BLUE = new Color(0f, 105f / 255, 205f / 255, 1f);
+        public static Color WHITE = Color.White;
 
         /// <summary>
         /// Integer overloads take 0..255 per channel with alpha defaulting to opaque, unlike the

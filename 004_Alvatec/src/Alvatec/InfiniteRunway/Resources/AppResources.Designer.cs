@@ -1094,6 +1094,18 @@ namespace Alvatec.InfiniteRunway.Resources {
             }
         }
         
+        internal static string Global_Switch {
+            get {
+                return ResourceManager.GetString("Global.Switch", resourceCulture);
+            }
+        }
+        
+        internal static string Global_Close {
+            get {
+                return ResourceManager.GetString("Global.Close", resourceCulture);
+            }
+        }
+        
         internal static string Global_Violations {
             get {
                 return ResourceManager.GetString("Global.Violations", resourceCulture);
