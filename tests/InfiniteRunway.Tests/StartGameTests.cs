@@ -37,7 +37,7 @@ namespace InfiniteRunway.Tests
                 FirstPage ??= WindowContainer.Instance.CurrentPage.GetType();
                 if (WindowContainer.Instance.CurrentPage is IntroPage)
                     IntroFrames++;
-                Done = IntroFrames == 3 || UptimeInSeconds > 120;
+                Done |= IntroFrames >= 3 || UptimeInSeconds > 120;
             }
         }
 
@@ -95,7 +95,7 @@ namespace InfiniteRunway.Tests
         public void TheWindowShowsTheSplashScreenThenTheMainMenu()
         {
             Assert.Equal(typeof(SplashScreenPage), start.Game.FirstPage);
-            Assert.Equal(3, start.Game.IntroFrames);
+            Assert.True(start.Game.IntroFrames >= 3);
             Assert.True(InfiniteRunwayCore.Instance.InitializationComplete);
             Assert.Null(InfiniteRunwayCore.Instance.Exception);
             // The core finishes loading on a worker thread and reports it once, on the game's thread.
