@@ -18,6 +18,8 @@ namespace Alvatec.InfiniteRunway.Core
         partial void DrawInstruments(GameTime gameTime, RenderingContext context)
         {
             InstrumentManager.Update(gameTime, context);
+            // The states written this frame (power, boot, amp draw) are read from the next one on.
+            StateManager.SubmitSets();
         }
     }
 }

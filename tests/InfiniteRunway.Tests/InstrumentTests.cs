@@ -23,8 +23,9 @@ namespace InfiniteRunway.Tests
             var rc = (RenderingContext)Activator.CreateInstance(typeof(RenderingContext), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { null, device, null }, null);
 
             InstrumentManager.Initialize(device, 512, 512);
-            // An instrument that fails while drawing is skipped without keeping the others from drawing.
-            InstrumentManager.Register("test_failing", (h, n, i) => { }, h => { }, (h, t, r, w, hh) => throw new InvalidOperationException(), null, width: 32, height: 32);
+            // An instrument that fails while drawing is skipped without keeping the others from drawing
+            // (nor its slot's clip from clipping theirs).
+            InstrumentManager.Register("test_failing", (h, n, i) => { }, h => { }, (h, t, r, w, hh) => { r.DrawRectangle(new Rectangle(0, 0, w, hh), Color.Red, Color.Red, 1); throw new InvalidOperationException(); }, null, width: 32, height: 32);
             InstrumentManager.Create("test_failing", "test/systems/test_failing/0", new string[0]);
             // The battery (24 V) powers the transponder, which is on above 23 V.
             InstrumentManager.Create("battery", "test/systems/battery/0", new string[0]);

@@ -989,19 +989,18 @@ namespace Alvatec.Framework
                 FlushPaths();
             }
 
-            // An empty clip stands for the whole viewport and is replaced by its bounds here.
-            if (cachedClip.IsEmpty)
-            {
-                cachedClip = (spriteBatch as GraphicsResource).GraphicsDevice.Viewport.Bounds;
-            }
+            // An empty clip stands for the whole viewport. Clips are in viewport coordinates and
+            // the scissor in render target ones, as for paths.
+            Viewport viewport = GraphicsDevice.Viewport;
+            Rectangle scissor = cachedClip.IsEmpty ? viewport.Bounds : Rectangle.Intersect(new Rectangle(cachedClip.X + viewport.X, cachedClip.Y + viewport.Y, cachedClip.Width, cachedClip.Height), viewport.Bounds);
 
             // Sprites queued in a Deferred batch are drawn at End with the scissor that is set
             // then. The batch is therefore flushed before the scissor changes, so earlier sprites
             // keep their own clip.
-            if (cachedClip != GraphicsDevice.ScissorRectangle)
+            if (scissor != GraphicsDevice.ScissorRectangle)
             {
                 spriteBatch.End();
-                GraphicsDevice.ScissorRectangle = cachedClip;
+                GraphicsDevice.ScissorRectangle = scissor;
                 spriteBatch.Begin(SpriteSortMode.Deferred, batchBlendState, SamplerState.LinearClamp, DepthStencilState.None, rasterizerState);
             }
         }

@@ -413,9 +413,10 @@ namespace Alvatec.InfiniteRunway
                         {
                             if (instrument.Viewport.Width != 0)
                             {
-                                // An instrument without a Render callback draws inside Update, so
-                                // its viewport and batch are opened around that call.
-                                bool begin = (instrumentDesc.Render == null);
+                                // Update draws too (an instrument without a Render callback draws
+                                // only there, some others their background under Render), so its
+                                // viewport and batch are opened around that call.
+                                bool begin = true;
 
                                 if (begin)
                                 {
