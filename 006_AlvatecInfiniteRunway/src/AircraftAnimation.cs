@@ -9,9 +9,7 @@ namespace Alvatec.InfiniteRunway {
     public class AircraftAnimation {
         private AnimationDefinitions definition;
 
-        public AnimationBundle Animation {
-            set { }
-        }
+        public AnimationBundle Animation { get; set; }
 
         public AnimationDefinitions Definition {
             set {

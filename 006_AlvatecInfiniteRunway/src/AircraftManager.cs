@@ -13,7 +13,7 @@ namespace Alvatec.InfiniteRunway {
     /// Instance has its own backing and is only settable inside this class; the instance field is
     /// separate.
     /// </summary>
-    public class AircraftManager {
+    public partial class AircraftManager {
         private static AircraftManager instance;
         private List<AircraftDataModel> airplanes;
         private WeightAndBalanceSettings weightAndBalance;

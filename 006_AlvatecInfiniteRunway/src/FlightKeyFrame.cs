@@ -74,6 +74,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public Dictionary<int, object> Properties
         {
+            get { return properties; }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {

@@ -62,6 +62,7 @@ namespace Alvatec.InfiniteRunway
 
         public FlightKeyFrame CurrentKeyFrame
         {
+            get { return previousKeyFrame; }
             set
             {
                 // Setting CurrentKeyFrame stores the value as the previous key frame. The
@@ -72,6 +73,7 @@ namespace Alvatec.InfiniteRunway
 
         public FlightKeyFrame NextKeyFrame
         {
+            get { return nextKeyFrame; }
             set
             {
                 nextKeyFrame = value;

@@ -82,6 +82,18 @@ namespace Alvatec.Framework
         {
         }
 
+        private int textureSlot;
+
+        /// <summary>
+        /// Draws the batch with its textures bound at that texture slot.
+        /// </summary>
+        public void End(int textureSlot)
+        {
+            this.textureSlot = textureSlot;
+            End();
+            this.textureSlot = 0;
+        }
+
         public void End()
         {
             // presort indices array
@@ -194,7 +206,7 @@ namespace Alvatec.Framework
             }
 
             // draw
-            this.graphicsDevice.Textures[0] = texture;
+            this.graphicsDevice.Textures[textureSlot] = texture;
             // The vertex offset moves to the start of the run, so the shared indices from 0 fit
             // every run.
             vIndex = startIndex * 4;

@@ -69,6 +69,37 @@ namespace Alvatec.Framework
 			UpdateBounds();
 		}
 
+		/// <summary>
+		/// A timer: from startTime it runs through the durations one after another, its value 1 in
+		/// the first, 0 in the second and so on.
+		/// </summary>
+		public TableInterpolator(double startTime, params double[] durations)
+		{
+			table1 = new double[durations.Length + 1];
+			table2 = new double[durations.Length + 1];
+			table1[0] = startTime;
+			for (int i = 0; i < durations.Length; i++)
+			{
+				table1[i + 1] = table1[i] + durations[i];
+				table2[i] = 1 - i % 2;
+			}
+			UpdateBounds();
+		}
+
+		private int completedDurations;
+
+		/// <summary>
+		/// True once the timer's next duration has run out by that time (each duration counts once),
+		/// and from then on once all have.
+		/// </summary>
+		public bool IsComplete(double time)
+		{
+			if (completedDurations + 1 < table1.Length && time < table1[completedDurations + 1])
+				return false;
+			completedDurations = Math.Min(completedDurations + 1, table1.Length - 1);
+			return true;
+		}
+
 		public virtual double GetValue(double valueInTable1)
 		{
 			// Outside the table the end values are held, not extrapolated. The >= also keeps

@@ -40,12 +40,81 @@ namespace Alvatec.InfiniteRunway.Core
             }
         }
 
+        /// <summary>
+        /// The configuration, which tells what aircraft this is.
+        /// </summary>
+        public AircraftConfiguration Definition => Configuration;
+
         private AircraftModel[] _models;
 
         public AircraftModel[] Models
         {
             get { return _models; }
             private set{ _models = value; }
+        }
+
+        /// <summary>
+        /// The ground under the aircraft, for its lights' effect: the up direction there, the
+        /// height above it (m) and the ground point, from the camera.
+        /// </summary>
+        public Vector3D aircraftUp;
+        public double aircraftHeight;
+        public Vector3D aircraftGround;
+
+        /// <summary>
+        /// A model for each of the configuration's model files (the levels of detail, the first
+        /// the closest), in the livery of that ID or else the first; the first is the one shown.
+        /// </summary>
+        partial void LoadModels(AircraftDataModel dataModel, Guid livery)
+        {
+            string[] files = Configuration.ModelFiles;
+            if (files == null || files.Length == 0)
+                return;
+            CurrentLivery = dataModel.Liveries?.FirstOrDefault(x => x.ID == livery) ?? dataModel.Liveries?.FirstOrDefault();
+            Models = files.Select(file => new AircraftModel(this, Configuration, file, dataModel, CurrentLivery)).ToArray();
+            for (int i = 0; i < Models.Length; i++)
+            {
+                Models[i].LODIndex = i;
+                Models[i].Load(this, files[i]);
+                Models[i].InitializeObjects();
+                Models[i].CreateCockpitAnimations();
+                Models[i].SetVisibility(i == 0);
+            }
+            CurrentModel = Models[0];
+        }
+
+        /// <summary>
+        /// The shown model follows the aircraft: its place and the ground under it, how far and
+        /// how large it is from the camera, its surfaces, gauges, propellers and lights.
+        /// </summary>
+        partial void UpdateModel(float dt)
+        {
+            if (CurrentModel == null)
+                return;
+            MatrixD world = State.Transformation;
+            ShadingData shading = InfiniteRunwayCore.Instance.ShadingData;
+            Vector3D fromCamera = world.Translation - shading.cameraPositionD;
+            State.DistanceFromCamera = (float)fromCamera.Length();
+            // Its bounding sphere's diameter on the screen: 2r/d of the screen's height over the
+            // projection's scale.
+            float pixels = Configuration.BoundingRadius / State.DistanceFromCamera * shading.RenderProj.projectionF.M22 * InfiniteRunwayGame.Instance.GraphicsDevice.Viewport.Height;
+            State.ScreenCoverageCm = pixels / PlatformManager.ScreenDpi * 2.54f;
+
+            aircraftUp = Vector3D.Normalize(world.Translation);
+            aircraftHeight = FlightSimUtils.ConvertFeetToMeters((double)State.AltitudeAGL);
+            aircraftGround = fromCamera - aircraftUp * aircraftHeight;
+            WorldF = Transformation;
+            WorldF.Translation = new Vector3((float)fromCamera.X, (float)fromCamera.Y, (float)fromCamera.Z);
+            WorldViewF = WorldF * shading.cameraSpaceViewF;
+            WorldViewProjectionF = WorldViewF * shading.RenderProj.projectionF;
+
+            CurrentModel.SetTransform(ref world);
+            CurrentModel.SetGroundElevation(FlightSimUtils.ConvertFeetToMeters((double)(State.AltitudeMSL - State.AltitudeAGL)));
+            CurrentModel.SetVisibility(true);
+            CurrentModel.Update(dt);
+            CurrentModel.UpdateGauges(dt);
+            CurrentModel.UpdatePropeller(dt, this);
+            CurrentModel.UpdateLights(dt);
         }
     }
 }

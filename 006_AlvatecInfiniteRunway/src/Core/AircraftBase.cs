@@ -508,7 +508,10 @@ namespace Alvatec.InfiniteRunway.Core
 
         protected virtual void LoadAircraftModel(AircraftDataModel dataModel, Guid livery)
         {
+            LoadModels(dataModel, livery);
         }
+
+        partial void LoadModels(AircraftDataModel dataModel, Guid livery);
 
 
         protected virtual void UpdateWheels(float dt) { }
@@ -536,7 +539,10 @@ namespace Alvatec.InfiniteRunway.Core
             ControlSurfaceManager.Update(dt);
             UpdateSystems(dt);
             UpdateVariable(dt);
+            UpdateModel(dt);
         }
+
+        partial void UpdateModel(float dt);
 
         public virtual void UpdateSystems(float dt)
         {

@@ -202,6 +202,7 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember]
         public string[] HideObjects
         {
+            get { return hide; }
             set
             {
                 // This is a reference comparison. Setting a new array with the same contents still

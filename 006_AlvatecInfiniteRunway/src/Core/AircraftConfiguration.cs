@@ -108,6 +108,12 @@ namespace Alvatec.InfiniteRunway.Core
       set => fullName = value;
     }
 
+    /// <summary>
+    /// The aircraft the full name names ("Boeing 737-800" is Boeing737_800), Unknown for others.
+    /// </summary>
+    public AircraftIdentifier Identifier =>
+      Enum.TryParse((fullName ?? "").Replace(" ", "").Replace('-', '_'), out AircraftIdentifier identifier) ? identifier : AircraftIdentifier.Unknown;
+
     [DataMember]
     [ProtoMember(2)]
     public string Make

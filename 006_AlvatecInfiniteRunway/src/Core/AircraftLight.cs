@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using Alvatec.Api;
 using ProtoBuf;
 using System.Runtime.CompilerServices;
 using Alvatec.Framework;
@@ -12,7 +11,7 @@ namespace Alvatec.InfiniteRunway.Core
     /// An exterior aircraft light whose on and off state is driven each frame by table timers. The
     /// flash pattern depends on the light type, the aircraft identifier and the electrical states.
     /// </summary>
-    public class AircraftLight
+    public partial class AircraftLight
     {
         protected float time;
 
@@ -20,7 +19,7 @@ namespace Alvatec.InfiniteRunway.Core
         public float Distance;
         public bool IsOn { get; private set; }
 
-        IElectricalSubSystemComponent electricalComponent;
+        LightSwitches electricalComponent;
         bool directional;
 
         /// <summary>
@@ -30,14 +29,14 @@ namespace Alvatec.InfiniteRunway.Core
 
         AircraftLightingType type;
 
-        StateHandle lightsSystemState;
+        LightSwitch lightsSystemState;
 
         Color color;
         Color hdrColor;
-        public bool Directional { set { if (directional != value) { directional = value; } } }
-        public AircraftLightingType Type { set { if (type != value) { type = value; } } }
+        public bool Directional { get { return directional; } set { if (directional != value) { directional = value; } } }
+        public AircraftLightingType Type { get { return type; } set { if (type != value) { type = value; } } }
         public Color Color { set { if (color != value) { color = value; } } }
-        public Color HdrColor { set { if (hdrColor != value) { hdrColor = value; } } }
+        public Color HdrColor { get { return hdrColor; } set { if (hdrColor != value) { hdrColor = value; } } }
 
         Alvatec.Framework.TableInterpolator distanceInterpolator;
         Alvatec.Framework.TableInterpolator fovInterpolator;
@@ -51,7 +50,7 @@ namespace Alvatec.InfiniteRunway.Core
         float flashingLightScale;
         float generalScale;
 
-        public float Scale { set { if (scale != value) scale = value; } }
+        public float Scale { get { return scale; } set { if (scale != value) scale = value; } }
         public float AmbientLightScale { set { if (ambientLightScale != value) ambientLightScale = value; } }
         public float FlashingLightScale { set { if (flashingLightScale != value) flashingLightScale = value; } }
         public float GeneralScale { set { if (generalScale != value) generalScale = value; } }
@@ -82,21 +81,21 @@ namespace Alvatec.InfiniteRunway.Core
 
         public bool ProjectsOnGround { set { if (projectsOnGround != value) { projectsOnGround = value; } } }
 
-        public float MinimumRenderSize { set { if (minimumRenderSize != value) { minimumRenderSize = value; } } }
+        public float MinimumRenderSize { get { return minimumRenderSize; } set { if (minimumRenderSize != value) { minimumRenderSize = value; } } }
 
         string name;
-        public string Name { set { if (name != value) { name = value; } } }
+        public string Name { get { return name; } set { if (name != value) { name = value; } } }
 
         #region Constructors
 
-        public AircraftLight(AircraftBase aircraft, AircraftLightingType type, Vector3 position, IElectricalSubSystemComponent electricalComponent)
+        public AircraftLight(AircraftBase aircraft, AircraftLightingType type, Vector3 position, LightSwitches electricalComponent)
         {
             this.aircraft = aircraft;
             this.type = type;
             this.electricalComponent = electricalComponent;            
         }
 
-        public AircraftLight(AircraftBase aircraft, AircraftLightingType type, IElectricalSubSystemComponent electricalComponent, ModelBone modelBone)
+        public AircraftLight(AircraftBase aircraft, AircraftLightingType type, LightSwitches electricalComponent, ModelBone modelBone)
         {
             this.modelBone = modelBone;
             this.aircraft = aircraft;
@@ -129,6 +128,10 @@ namespace Alvatec.InfiniteRunway.Core
             else if (type == AircraftLightingType.LogoLeft || type == AircraftLightingType.LogoRight)
             {
             }
+            else if (type == AircraftLightingType.LandingLight)
+            {
+                lightsSystemState = electricalComponent.LandingLightsState;
+            }
         }
 
         internal void Update(float dt)
@@ -137,10 +140,14 @@ namespace Alvatec.InfiniteRunway.Core
             // this running total.
             time += dt;
 
+            // Landing lights shine steadily while their switch has power.
+            if (type == AircraftLightingType.LandingLight)
+                IsOn = lightsSystemState.DependantStates[0].State == ElectricalSystemState.On;
+
             // Strobe types follow a gate-then-switch pattern. DependantStates[0] acts as a gate:
             // when it is off, the light is forced off. When it is on, the light turns on only
             // while StrobeLightsState itself is on.
-            if ((type == AircraftLightingTypeExtentions.LeftWingStrobe) || (type == AircraftLightingTypeExtentions.RightWingStrobe) || (type == AircraftLightingTypeExtentions.TailStrobe))
+            else if ((type == AircraftLightingTypeExtentions.LeftWingStrobe) || (type == AircraftLightingTypeExtentions.RightWingStrobe) || (type == AircraftLightingTypeExtentions.TailStrobe))
             {
                 // This requires at least one dependant state. An empty list throws here.
                 if (electricalComponent.StrobeLightsState.DependantStates[0].State == ElectricalSystemState.On)

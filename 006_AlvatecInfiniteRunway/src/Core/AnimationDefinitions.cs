@@ -29,6 +29,11 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(3)]
         public float TimeMultiplier { get => timeMultiplier; set => timeMultiplier = value; }
 
+        /// <summary>
+        /// The model animation made from this definition.
+        /// </summary>
+        public int ID { get; set; } = -1;
+
         #endregion
     }
 }

@@ -95,6 +95,7 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(15)]
         public string[] LowSpeedConeNodes
         {
+            get { return lowSpeedConeNodes; }
             set
             {
                 this.lowSpeedConeNodes = value;
@@ -106,6 +107,7 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(16)]
         public string[] HighSpeedConeNodes
         {
+            get { return highSpeedConeNodes; }
             set
             {
                 this.highSpeedConeNodes = value;

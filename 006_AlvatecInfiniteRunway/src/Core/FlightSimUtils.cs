@@ -53,6 +53,11 @@ namespace Alvatec.InfiniteRunway.Core
 			return meters / 1852.0f;
 		}
 
+		public static float ConvertMetersToMiles(float meters)
+		{
+			return meters / 1609.344f;
+		}
+
 		public static float ConvertMetersPerSecToKnots(float metersPerSecond)
 		{
 			return metersPerSecond * 1.94384449f;

@@ -238,7 +238,7 @@ namespace Alvatec.InfiniteRunway.Core {
         /// A working wing for each of the configuration's wing definitions.
         /// </summary>
         private void CreateWings() {
-            wings = (Configuration.WingDefinitions ?? new WingDefinition[0]).Select(d => new Wing(d, this) { Enabled = true }).ToArray();
+            wings = (Configuration.WingDefinitions ?? new WingDefinition[0]).Select(d => new Wing(d, this) { Enabled = true, WingDefinition = d }).ToArray();
         }
 
         /// <summary>
@@ -344,6 +344,7 @@ namespace Alvatec.InfiniteRunway.Core {
             state.TrueAirspeed = FlightSimUtils.ConvertMetersPerSecToKnots(trueAirspeed);
             state.IndicatedAirspeed = (float)(trueAirspeed * Math.Sqrt(density / 1.225));
             state.IndicatedAirspeedKts = FlightSimUtils.ConvertMetersPerSecToKnots(state.IndicatedAirspeed);
+            state.MaxIndicatedAirspeedKts = Math.Max(state.MaxIndicatedAirspeedKts, state.IndicatedAirspeedKts);
             state.MachNumber = (float)(trueAirspeed / Math.Sqrt(1.4 * 287.05 * temperature));
             state.AngleOfAttack = trueAirspeed > 1
                 ? ((float)MathHelper.ToDegrees((float)Math.Atan2(-bodyVelocity.Y, -bodyVelocity.Z)), (float)MathHelper.ToDegrees((float)Math.Atan2(bodyVelocity.X, -bodyVelocity.Z)))
@@ -354,6 +355,9 @@ namespace Alvatec.InfiniteRunway.Core {
                 Vector3 acceleration = (aircraftPhysics.LinearVelocity - lastVelocity) / lastDt - new Vector3(0, (float)Configuration.PhysicsDefinition.Gravity, 0);
                 state.Acceleration = Vector3.TransformNormal(acceleration, toBody);
                 state.GForce = state.Acceleration.Y / 9.81f;
+                state.SideForce = state.Acceleration.X / 9.81f;
+                state.MaxGForce = Math.Max(state.MaxGForce, state.GForce);
+                state.MinGForce = Math.Min(state.MinGForce, state.GForce);
                 float turn = state.HeadingTrue - lastHeading;
                 state.TurnRate = (turn > 180 ? turn - 360 : turn < -180 ? turn + 360 : turn) / lastDt;
             }

@@ -34,6 +34,7 @@ namespace Alvatec.InfiniteRunway.Core
 
         public WingDefinition WingDefinition
         {
+            get { return _wingDefinition; }
             set { _wingDefinition = value; }
         }
 

@@ -142,6 +142,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(12)]
         public float WingFlexMultiplier
         {
+            get { return _wingFlexMultiplier; }
             set
             {
                 _wingFlexMultiplier = value;

@@ -1091,10 +1091,10 @@ namespace Alvatec.InfiniteRunway
                         gauge.TargetValue = (float)aircraft.Systems.FuelTanks[(int)gauge.SystemIndex].Remaining;
                         break;
                     case AnimationBinding.Eng1N1:
-                        gauge.TargetValue = (float)((GenericAdvancedJetEngine)(aircraft.Systems.Engines[0])).N1;
+                        gauge.TargetValue = (float)((GenericJetEngine)(aircraft.Systems.Engines[0])).N1;
                         break;
                     case AnimationBinding.Eng2N1:
-                        gauge.TargetValue = (float)((GenericAdvancedJetEngine)(aircraft.Systems.Engines[1])).N1;
+                        gauge.TargetValue = (float)((GenericJetEngine)(aircraft.Systems.Engines[1])).N1;
                         break;
                     case AnimationBinding.GForces:
                         gauge.TargetValue = (float)aircraft.State.GForce;
@@ -2130,11 +2130,11 @@ namespace Alvatec.InfiniteRunway
 
 
                 var effect = Renderer.UberEffect;
-                effect.Features.Output = UberEffectFeature.Output.LDR_PCF;
+                effect.Features.Output = EffectFeature.Output.Alpha_DepthTest;
 
-                effect.Features.Depth = UberEffectFeature.Depth.Distance;
-                effect.Features.Emissive = UberEffectFeature.Emissive.ManualHDR;
-                effect.Features.Up = UberEffectFeature.Up.Enabled;
+                effect.Features.Depth = EffectFeature.Depth.Linear;
+                effect.Features.Emissive = UberEffectFeature.Emissive.Manual;
+                effect.Features.Up = UberEffectFeature.Up.Plane;
 
                 atmosphere.Apply(shadingProj, effect, effect.Features.Key.Data);
                 effect.emissiveColor.SetF(10, 10, 10, 1);

@@ -67,6 +67,10 @@ namespace Alvatec.InfiniteRunway
         /// RegionalJet
         /// </summary>
         RegionalJet,
+        /// <summary>
+        /// Unknown
+        /// </summary>
+        Unknown,
     }
 
     /// <summary>

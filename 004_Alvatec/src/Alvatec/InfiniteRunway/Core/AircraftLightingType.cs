@@ -36,5 +36,8 @@ namespace Alvatec.InfiniteRunway.Core
         A330Strobe,
         A330TailStrobe,
         A330Beacon,
+
+        LogoLeft,
+        LogoRight,
     }
 }

@@ -102,6 +102,27 @@ namespace Alvatec.InfiniteRunway.Core
         public float GForce { get; set; }
 
         /// <summary>
+        /// The most and least G felt since the aircraft was made (1 g in level flight).
+        /// </summary>
+        public float MaxGForce { get; set; } = 1;
+
+        public float MinGForce { get; set; } = 1;
+
+        /// <summary>
+        /// Sideways acceleration in g, positive to the right: what the slip ball shows.
+        /// </summary>
+        public float SideForce { get; set; }
+
+        public float MaxIndicatedAirspeedKts { get; set; }
+
+        /// <summary>
+        /// Metres from the camera to the aircraft, and the aircraft's size on the screen in cm.
+        /// </summary>
+        public float DistanceFromCamera { get; set; }
+
+        public float ScreenCoverageCm { get; set; }
+
+        /// <summary>
         /// Angle of attack (Pitch) and sideslip (Yaw) of the airflow on the body.
         /// </summary>
         public (float Pitch, float Yaw) AngleOfAttack { get; set; }
