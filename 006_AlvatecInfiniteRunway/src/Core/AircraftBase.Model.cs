@@ -84,6 +84,16 @@ namespace Alvatec.InfiniteRunway.Core
         }
 
         /// <summary>
+        /// Takes the aircraft's models out of the scene.
+        /// </summary>
+        partial void DestroyModels()
+        {
+            if (Models != null)
+                foreach (AircraftModel model in Models)
+                    model.Destroy();
+        }
+
+        /// <summary>
         /// The shown model follows the aircraft: its place and the ground under it, how far and
         /// how large it is from the camera, its surfaces, gauges, propellers and lights.
         /// </summary>

@@ -463,8 +463,11 @@ namespace Alvatec.InfiniteRunway.Core
         public virtual void Destroy()
         {
             IsDisposing = true;
+            DestroyModels();
             DestroyAsync();
         }
+
+        partial void DestroyModels();
 
         partial void DestroyAsync();
 
