@@ -463,8 +463,11 @@ namespace Alvatec.InfiniteRunway.Core
         public virtual void Destroy()
         {
             IsDisposing = true;
+            DestroyModels();
             DestroyAsync();
         }
+
+        partial void DestroyModels();
 
         partial void DestroyAsync();
 
@@ -508,7 +511,10 @@ namespace Alvatec.InfiniteRunway.Core
 
         protected virtual void LoadAircraftModel(AircraftDataModel dataModel, Guid livery)
         {
+            LoadModels(dataModel, livery);
         }
+
+        partial void LoadModels(AircraftDataModel dataModel, Guid livery);
 
 
         protected virtual void UpdateWheels(float dt) { }
@@ -536,7 +542,10 @@ namespace Alvatec.InfiniteRunway.Core
             ControlSurfaceManager.Update(dt);
             UpdateSystems(dt);
             UpdateVariable(dt);
+            UpdateModel(dt);
         }
+
+        partial void UpdateModel(float dt);
 
         public virtual void UpdateSystems(float dt)
         {
