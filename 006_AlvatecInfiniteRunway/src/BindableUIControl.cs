@@ -16,6 +16,9 @@ namespace Alvatec.InfiniteRunway
         protected object boundInstance;
         protected string bindingExpression;
         protected IAlvatecValueConverter converter;
+
+        protected object SourceObj { get { return boundInstance; } }
+        protected PropertyInfo BoundProperty { get { return boundProperty; } }
     
         public StateHandle StateBindingHandle
         {

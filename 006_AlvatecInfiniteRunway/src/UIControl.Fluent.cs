@@ -104,6 +104,14 @@ namespace Alvatec.InfiniteRunway
         }
     }
 
+    public partial class Button
+    {
+        /// <summary>
+        /// The button as its title: setting Title.Text sets its text.
+        /// </summary>
+        public Button Title { get { return this; } }
+    }
+
     public partial class TextBlock
     {
         public const string FontSizeProperty = "FontSize";
