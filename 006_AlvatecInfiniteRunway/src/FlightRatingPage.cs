@@ -2,12 +2,8 @@ using System;
 using Alvatec.Framework;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
-using Alvatec.Interfaces;
-using Alvatec.Framework.WebServices;
 using Microsoft.Xna.Framework.Input;
 using System.Threading.Tasks;
-using Alvatec.Flight;
-using System.Json;
 
 namespace Alvatec.InfiniteRunway
 {
