@@ -1,0 +1,25 @@
+using Alvatec.Framework;
+using Microsoft.Xna.Framework;
+
+namespace Alvatec.InfiniteRunway
+{
+    /// <summary>
+    /// The credits the about page's credits button opens: the page's title and a back button.
+    /// </summary>
+    public class CreditsPage : PageBase
+    {
+        public CreditsPage()
+        {
+            InitializeResizeGrid();
+
+            resizeGrid.AddChild(new TextBlock { Name = "titleTextBlock", Text = "Credits", HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Top, Margin = new Margin(UIUtils.ScaleForCurrentDPI(20)) });
+
+            var backButton = new OverlayButton { Name = "BackButton", Text = "Back", ShowBackground = true };
+            backButton.Bounds = new Rectangle(0, 0, UIUtils.ScaleForCurrentDPI(100), UIUtils.ScaleForCurrentDPI(44));
+            backButton.HorizontalAlignment = HorizontalAlignment.Left;
+            backButton.VerticalAlignment = VerticalAlignment.Top;
+            backButton.Margin = new Margin(UIUtils.ScaleForCurrentDPI(10));
+            resizeGrid.AddChild(backButton);
+        }
+    }
+}
