@@ -324,7 +324,7 @@ namespace Alvatec.InfiniteRunway
         public virtual int Font
         {
             get { return this._font; }
-            private set { this._font = value; }
+            set { this._font = value; }
         }
         private string _fontFamily;
         private float _fontSize;

@@ -92,13 +92,13 @@ namespace Alvatec.InfiniteRunway.Cloud
 
 		public double NightTime { set { nightTime = value; } }
 
-		public double TotalTime { set { totalTime = value; } }
+		public double TotalTime { get { return totalTime; } set { totalTime = value; } }
 
 		public string OriginAirport { set { originAirport = value; } }
 
 		public string DestinationAirport { set { destinationAirport = value; } }
 
-		public int LandingCount { set { landingCount = value; } }
+		public int LandingCount { get { return landingCount; } set { landingCount = value; } }
 
 		public int CrashCount { set { crashCount = value; } }
 
@@ -156,7 +156,7 @@ namespace Alvatec.InfiniteRunway.Cloud
 		public float Standing { set { standing = value; } }
 
 		[DataMember]
-		public int LandingCount { set { landingCount = value; } }
+		public int LandingCount { get { return landingCount; } set { landingCount = value; } }
 
 		[DataMember]
 		public float FlightTime { set { flightTime = value; } }

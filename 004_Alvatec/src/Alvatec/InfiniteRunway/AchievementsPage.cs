@@ -66,7 +66,7 @@ namespace Alvatec.InfiniteRunway
       }
     }
 
-    void entriesList_RenderingItem(ListBox list, RenderingContext context, object item, Rectangle itemBounds, Color foreground)
+    void entriesList_RenderingItem(ListBox list, RenderingContext context, object item, Rectangle itemBounds, Color foreground, int rowIndex)
     {
       Achievement achievement = item as Achievement;
 
@@ -81,8 +81,8 @@ namespace Alvatec.InfiniteRunway
       // Descriptions begin at a fixed scaled column, so long names can run into them.
       int descriptionOffset = UIUtils.ScaleForCurrentResolution(325);
 
-      context.DrawString(list.Font, new Vector2(itemBounds.X + imageRectangle.Width + 5, itemBounds.Y + 2), textForeground, achievement.Name);
-      context.DrawString(list.Font, new Vector2(itemBounds.X + descriptionOffset, itemBounds.Y + 2), textForeground, achievement.Description);
+      context.DrawString(achievement.Name, itemBounds.X + imageRectangle.Width + 5, itemBounds.Y + 2, descriptionOffset - imageRectangle.Width - 5, itemBounds.Height, list.Font, textForeground, TextFormatFlags.Left);
+      context.DrawString(achievement.Description, itemBounds.X + descriptionOffset, itemBounds.Y + 2, itemBounds.Width - descriptionOffset, itemBounds.Height, list.Font, textForeground, TextFormatFlags.Left);
     }
 
     public bool ShowAllAchievements { get; set; }
