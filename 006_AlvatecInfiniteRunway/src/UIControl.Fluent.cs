@@ -146,6 +146,7 @@ namespace Alvatec.InfiniteRunway
     public partial class Button
     {
         /// <summary>
+<<<<<<< HEAD
         /// The font the label is drawn in.
         /// </summary>
         public DynamicSpriteFont SpriteFont { set { FontFamily = value.Family; } }
@@ -156,6 +157,8 @@ namespace Alvatec.InfiniteRunway
         public string OnValueChangedBindingPath { get; set; }
 
         /// <summary>
+=======
+>>>>>>> pages
         /// The button as its title: setting Title.Text sets its text.
         /// </summary>
         public Button Title { get { return this; } }
