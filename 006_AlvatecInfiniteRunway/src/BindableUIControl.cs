@@ -19,14 +19,11 @@ namespace Alvatec.InfiniteRunway
 
         protected object SourceObj { get { return boundInstance; } }
         protected PropertyInfo BoundProperty { get { return boundProperty; } }
-<<<<<<< HEAD
 
         public object GetBindingValue()
         {
             return boundProperty?.GetValue(boundInstance);
         }
-=======
->>>>>>> pages
     
         public StateHandle StateBindingHandle
         {

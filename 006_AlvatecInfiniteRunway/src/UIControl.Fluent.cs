@@ -146,7 +146,6 @@ namespace Alvatec.InfiniteRunway
     public partial class Button
     {
         /// <summary>
-<<<<<<< HEAD
         /// The font the label is drawn in.
         /// </summary>
         public DynamicSpriteFont SpriteFont { set { FontFamily = value.Family; } }
@@ -157,8 +156,6 @@ namespace Alvatec.InfiniteRunway
         public string OnValueChangedBindingPath { get; set; }
 
         /// <summary>
-=======
->>>>>>> pages
         /// The button as its title: setting Title.Text sets its text.
         /// </summary>
         public Button Title { get { return this; } }
