@@ -56,6 +56,13 @@ namespace Alvatec.InfiniteRunway
         /// <value>The waypoints.</value>
         [DataMember]
         public List<Waypoint> Waypoints { get { return waypoints; } set { waypoints = value; } }
+
+        /// <summary>
+        /// The airport or spot the plan leaves from; without one, the first waypoint's ICAO.
+        /// </summary>
+        public IWaypoint Departure { get; set; }
+
+        public string DepartureICAO => Waypoints?.FirstOrDefault()?.ICAO ?? "";
         /// <summary>
         /// These setters keep the caller's list instance rather than a copy, so later changes to
         /// that list show up here.

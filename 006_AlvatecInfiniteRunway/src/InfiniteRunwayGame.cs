@@ -68,6 +68,13 @@ namespace Alvatec.InfiniteRunway
         private PackageManager packageManager;
 
         public RenleLixCloudService CloudService { get => cloudService; private set => cloudService = value; }
+
+        public Situation CurrentSituation => infiniteRunway.CurrentSituation;
+
+        /// <summary>
+        /// The session joined on the server; before one, an empty one.
+        /// </summary>
+        public Cloud.SessionInfo CurrentServerInfo => RenleLixCloudService.CurrentSession ?? new Cloud.SessionInfo();
         public AuthManager AuthManager { get => authManager; set => authManager = value; }
         public PackageManager PackageManager { get => packageManager; set => packageManager = value; }
 

@@ -169,14 +169,17 @@ namespace Alvatec.InfiniteRunway
 
         private void atcTextBlock_ButtonClicked(object sender, EventArgs e)
         {
+            NavigateToPage(new ATCMenuPage());
         }
 
         private void multiplayerTextBlock_ButtonClicked(object sender, EventArgs e)
         {
+            NavigateToPage(new MultiplayerMenuPage());
         }
 
         private void soloTextBlock_ButtonClicked(object sender, EventArgs e)
         {
+            NavigateToPage(new MenuPageBase("UI/Pages/MenuPage.xml", PlayMode.WorldMap));
         }
 
         private void logbook_ButtonClicked(object sender, EventArgs e)

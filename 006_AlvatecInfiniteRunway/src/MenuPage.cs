@@ -1,11 +1,8 @@
 using RenleLix.DataTypes;
 using Alvatec.InfiniteRunway.Cloud;
 using Alvatec.InfiniteRunway.UI;
-using Alvatec.InfiniteRunway.Social;
-using Alvatec.Framework.UI;
 using System;
 using System.Diagnostics;
-using Alvatec.Framework.Main;
 using System.Linq;
 using System.Runtime.CompilerServices;
 
@@ -61,6 +58,8 @@ namespace Alvatec.InfiniteRunway
             serverButton.Hide();
 
             backButton = FindElement<Button>("backButton");
+            okButton = FindElement<Button>("okButton");
+            okButton.ButtonClicked += okButton_ButtonClicked;
 
             connectedGrid = FindElement<Grid>("connectedGrid");
             connectingGrid = FindElement<Grid>("connectingGrid");
@@ -227,7 +226,7 @@ namespace Alvatec.InfiniteRunway
                 connectingGrid.Hide(Network.IsConnected);
             }
 
-            if (NetworkHelper.IsConnected == true)
+            if (Network.IsConnected == true)
             {
                 UpdateLiveModeStatus();
             }
@@ -248,53 +247,53 @@ namespace Alvatec.InfiniteRunway
                 return;
             }
 
-            var situation = Primitives.Simulator<Situation>.Instance;
+            var situation = currentSituation;
 
             // The loading grid and the position grid follow opposite values of Preloading.
-            FindElement<Grid>("loadingControlsGrid").Visible(situation.Preloading == true);
-            FindElement<Grid>("flightPositionGrid").Visible(situation.Preloading == false);
+            FindElement<Grid>("loadingControlsGrid").Visible = situation.Preloading == true;
+            FindElement<Grid>("flightPositionGrid").Visible = situation.Preloading == false;
 
             // The cast to long drops any fraction, so 1234.9 credits shows as "1234".
-            FindElement<TextBlock>("totalCreditsTextBlock").Text(((long)this.runway.CloudService.UserInfo.Credits).ToString());
-            FindElement<TextBlock>("atcRankTextBlock").Text(this.runway.CloudService.UserInfo.ATCRank.ToString());
+            FindElement<TextBlock>("totalCreditsTextBlock").Text = ((long)this.runway.CloudService.UserInfo.Credits).ToString();
+            FindElement<TextBlock>("atcRankTextBlock").Text = this.runway.CloudService.UserInfo.ATCRank.ToString();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void UpdateButtonText()
         {
-            RenleLixAirport departureAirport;
+            AirportDefinition departureAirport;
             // The location label tries, in order: the departure airport's name, any departure
             // name, the first stop on a tour's current leg, then the plan's DepartureICAO in upper
             // case.
             FlightPlan flightPlan = currentSituation.FlightSimulator.FlightPlanManager.GetFlightPlan(PlaneIndex.User);
             
-            departureAirport = flightPlan.Departure as RenleLixAirport;
+            departureAirport = flightPlan.Departure as AirportDefinition;
 
-            FindElement<Button>("aircraftButton").Text(Lang.GetWithFormat("mmplSelectedAircraftButton", " " + currentSituation.CurrentPlane.DisplayName));
-            FindElement<Button>("serverButton").Text(Lang.GetWithFormat("mmplSelectedServerButton", " " + this.runway.CurrentServerInfo.Name));
+            FindElement<Button>("aircraftButton").Text = Lang.GetWithFormat("mmplSelectedAircraftButton", " " + currentSituation.CurrentPlane.Name);
+            FindElement<Button>("serverButton").Text = Lang.GetWithFormat("mmplSelectedServerButton", " " + this.runway.CurrentServerInfo.Name);
 
             if (departureAirport != null)
             {
-                FindElement<Button>("locationButton").Text(Lang.GetWithFormat("mmplSelectedLocationButton", " " + departureAirport.Name));
+                FindElement<Button>("locationButton").Text = Lang.GetWithFormat("mmplSelectedLocationButton", " " + departureAirport.Name);
             }
             else
             {
                 if (flightPlan.Departure != null)
                 {
-                    FindElement<Button>("locationButton").Text(Lang.GetWithFormat("mmplSelectedLocationButton", " " + flightPlan.Departure.Name));
+                    FindElement<Button>("locationButton").Text = Lang.GetWithFormat("mmplSelectedLocationButton", " " + flightPlan.Departure.Name);
                 }
                 else if (currentSituation is TourSituation  stuation)
                 {
                     // The formatted prefix is upper-cased too. The flight path for the current
                     // TourStop must have at least one entry.
-                    FindElement<Button>("locationButton").Text(Lang.GetWithFormat("mmplSelectedLocationButton", " ").ToUpper() + stuation.GetFlightPath(currentSituation.SituationParameters.TourStop)[0].AirportICAO.ToUpper());
+                    FindElement<Button>("locationButton").Text = Lang.GetWithFormat("mmplSelectedLocationButton", " ").ToUpper() + stuation.GetFlightPath(currentSituation.SituationParameters.TourStop)[0].AirportICAO.ToUpper();
                 }
                 else
                 {
-                    FindElement<Button>("locationButton").Text(Lang.GetWithFormat("mmplSelectedLocationButton", " " + flightPlan.DepartureICAO.ToUpper()));
+                    FindElement<Button>("locationButton").Text = Lang.GetWithFormat("mmplSelectedLocationButton", " " + flightPlan.DepartureICAO.ToUpper());
                 }
             }
-            FindElement<Button>("okButton").Text(Lang.GetWithFormat("g_fly"));
+            FindElement<Button>("okButton").Text = Lang.GetWithFormat("g_fly");
         }
     }
 
@@ -304,13 +303,15 @@ namespace Alvatec.InfiniteRunway
     /// </summary>
     public class MultiplayerMenuPage : MenuPageBase
     {
+        public MultiplayerMenuPage() : base("UI/Pages/MenuPage.xml", PlayMode.Multiplayer) { }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void OnNavigatedTo()
         {
             base.OnNavigatedTo();
-            FindElement<Button>("aircraftButton").Text(Lang.GetWithFormat("mmplSelectedAircraftButton", " AS PER SERVER"));
-            FindElement<Button>("serverButton").Text(Lang.GetWithFormat("mmplSelectedServerButton", " " + this.runway.CurrentServerInfo.Name));
-            FindElement<Button>("locationButton").Text(Lang.GetWithFormat("mmplSelectedLocationButton", " AS PER SERVER"));
+            FindElement<Button>("aircraftButton").Text = Lang.GetWithFormat("mmplSelectedAircraftButton", " AS PER SERVER");
+            FindElement<Button>("serverButton").Text = Lang.GetWithFormat("mmplSelectedServerButton", " " + this.runway.CurrentServerInfo.Name);
+            FindElement<Button>("locationButton").Text = Lang.GetWithFormat("mmplSelectedLocationButton", " AS PER SERVER");
         }
     }
 
@@ -319,6 +320,8 @@ namespace Alvatec.InfiniteRunway
     /// </summary>
     public class ATCMenuPage : MenuPageBase
     {
+        public ATCMenuPage() : base("UI/Pages/ATCMenuPage.xml", PlayMode.ATC) { }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void OnNavigatedTo()
         {

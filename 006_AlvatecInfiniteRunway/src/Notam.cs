@@ -4,8 +4,8 @@ using System.Runtime.Serialization.Json;
 namespace Alvatec.InfiniteRunway
 {
     /// <summary>
-    /// Airspace notice read from JSON. Every property has a public setter and a private getter, so
-    /// outside code can write these values but only this class can read them.
+    /// Airspace notice read from JSON. Every property but Title and ShowModal has a public setter and
+    /// a private getter, so outside code can write these values but only this class can read them.
     /// </summary>
     public class Notam
     {
@@ -78,6 +78,17 @@ namespace Alvatec.InfiniteRunway
         public DateTime StartTime { set; private get; }
 
         [System.Runtime.Serialization.DataMember]
-        public string Title { set; private get; }
+        public string Title { set; get; }
+
+        /// <summary>
+        /// The notice is shown once in a popup when the menu opens.
+        /// </summary>
+        [System.Runtime.Serialization.DataMember]
+        public bool ShowModal { set; get; }
+
+        public string FormattedModalMessage()
+        {
+            return Message;
+        }
     }
 }

@@ -12,6 +12,8 @@ namespace Alvatec.InfiniteRunway
 	{
 		public static CurrentUserInfo CurrentUserInfo { get; set; }
 
+		public CurrentUserInfo UserInfo => CurrentUserInfo;
+
 		/// <summary>
 		/// Fetches the signed-in player's grade; on failure the last one known is kept.
 		/// </summary>

@@ -15,7 +15,7 @@ namespace Alvatec.InfiniteRunway
     /// </summary>
     [DataContract]
     [ProtoContract]
-    public class Situation
+    public partial class Situation
     {
         private string name;
 

@@ -42,7 +42,7 @@ namespace InfiniteRunway.Tests
     public class PageNavigationTests
     {
         // A tap: finger 0 goes down in the middle of the button and comes up at once.
-        private static void Tap(UIControl button)
+        internal static void Tap(UIControl button)
         {
             var touch = new TouchActionEventArgs(0, TouchLocationState.Pressed, button.Bounds.Center.ToVector2(), button.Bounds.Center.ToVector2());
             var touches = new List<TouchActionEventArgs> { touch };

@@ -27,6 +27,9 @@ namespace Alvatec.InfiniteRunway.Cloud
         [DataMember(Name = "atcRank")]
         public int? ATCRank { get; set; }
 
+        [DataMember(Name = "credits")]
+        public double Credits { get; set; }
+
         /// <summary>
         /// Not part of the contract, so these dates are never filled by deserialization and stay
         /// null unless set locally.

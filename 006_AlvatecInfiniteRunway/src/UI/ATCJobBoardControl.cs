@@ -19,7 +19,7 @@ namespace Alvatec.InfiniteRunway.UI
   /// Board of multiplayer sessions with one row per qualifying session. It refreshes on demand and
   /// automatically every 300 s. Tapping a row opens the shared ContextMenuEx below the cell.
   /// </summary>
-  public class ATCJobBoardControl : Grid
+  public partial class ATCJobBoardControl : Grid
     {
         /// <summary>
         /// Write-only properties feeding private fields; ATCRank is the only readable member.

@@ -1,0 +1,101 @@
+using System;
+using Alvatec.Framework;
+
+namespace Alvatec.InfiniteRunway
+{
+    /// <summary>
+    /// The pages a page opens by name.
+    /// </summary>
+    public enum ApplicationPage
+    {
+        MainPage,
+        WorldMapPage,
+        AircraftPage,
+        MultiplayerServerPage,
+        LoginIntroPage,
+        ATCGamePage,
+        MultiplayerGamePage
+    }
+
+    /// <summary>
+    /// A page as the menus write it: its layout loaded by file, its controls found by name, the
+    /// running game, and the pages it goes to.
+    /// </summary>
+    public partial class PageBase
+    {
+        protected InfiniteRunwayGame runway => InfiniteRunwayGame.Instance;
+
+        protected void Load(string file)
+        {
+            LoadFromXaml(file);
+        }
+
+        protected T FindElement<T>(string name) where T : UIControl
+        {
+            return resizeGrid.Get<T>(name);
+        }
+
+        /// <summary>
+        /// The main page is the main menu under the pages opened from it; the others open on top.
+        /// A page this build doesn't have (AircraftPage, the server page, the login and game pages)
+        /// opens nothing.
+        /// </summary>
+        protected void GoToPage(ApplicationPage page)
+        {
+            switch (page)
+            {
+                case ApplicationPage.MainPage:
+                    WindowContainer.Instance.GoBack(typeof(IntroPage));
+                    break;
+                case ApplicationPage.WorldMapPage:
+                    WindowContainer.Instance.Navigate(new WorldMapPage());
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Runs the action at once with whether the network is up.
+        /// </summary>
+        protected void ExecuteWhenConnectedToInternet(Action<bool> action)
+        {
+            action(Network.IsConnected);
+        }
+    }
+
+    /// <summary>
+    /// Texts by key from the app's resources, with the values put in.
+    /// </summary>
+    public static class Lang
+    {
+        public static string GetWithFormat(string key, params object[] values)
+        {
+            return string.Format(PageBase.Localizer.Instance.GetString(key), values);
+        }
+    }
+
+    public static class Network
+    {
+        public static bool IsConnected => System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
+    }
+
+    /// <summary>
+    /// The flight the menus set up: starting it puts the core in play.
+    /// </summary>
+    public static class Session
+    {
+        public static void Start()
+        {
+            Core.InfiniteRunwayCore.Instance.GameState = Core.GameState.Playing;
+        }
+    }
+
+    /// <summary>
+    /// The map's NOTAMs for the session flown; none until a session sends them.
+    /// </summary>
+    public class Map
+    {
+        public static Map Instance { get; } = new Map();
+
+        public Notam[] Notams { get; set; }
+    }
+}

@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Alvatec.InfiniteRunway;
+using Alvatec.InfiniteRunway.Core;
+using Xunit;
+
+namespace InfiniteRunway.Tests
+{
+    [Collection("Game")]
+    public class MenuTests
+    {
+        public MenuTests(GameStart start)
+        {
+        }
+
+        // Solo on the main menu opens the flight menu; its location button opens the world map, and
+        // the start picked there names the menu's location when it shows again.
+        [Fact]
+        public void SoloOpensTheFlightMenuWhoseLocationIsTheStartPickedOnTheWorldMap()
+        {
+            // No aircraft is chosen yet: the menu names the catalogue's first.
+            var catalogue = AircraftManager.AircraftDataModels;
+            AircraftManager.AircraftDataModels = new List<AircraftDataModel> { new AircraftDataModel { Name = "Cub" } };
+            var container = WindowContainer.Instance;
+            var intro = Assert.IsType<IntroPage>(container.CurrentPage);
+            PageNavigationTests.Tap(intro.UIManager.FindControl("soloButton"));
+            var menu = Assert.IsType<MenuPageBase>(container.CurrentPage);
+
+            Assert.Equal("Aircraft: Cub", ((Button)menu.UIManager.FindControl("aircraftButton")).Text);
+
+            PageNavigationTests.Tap(menu.UIManager.FindControl("locationButton"));
+            var worldMap = Assert.IsType<WorldMapPage>(container.CurrentPage);
+            var map = (MapControl)typeof(WorldMapPage).GetField("mapControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(worldMap);
+            var parking = new StartLocation { Name = "A12" };
+            var airport = new AirportDefinition { ICAO = "LSZH", Name = "Zurich" };
+            map.SelectedItem = new MapControl.StartLocation { Airport = airport, StartLoc = parking };
+
+            container.GoBack();
+            Assert.Same(menu, container.CurrentPage);
+            Assert.Same(airport, InfiniteRunwayCore.Instance.CurrentSituation.StartLocation.AirportDefinition);
+            Assert.Equal("Location: Zurich", ((Button)menu.UIManager.FindControl("locationButton")).Text);
+            container.GoBack();
+            AircraftManager.AircraftDataModels = catalogue;
+        }
+    }
+}
