@@ -101,8 +101,10 @@ namespace Alvatec.InfiniteRunway
         {
             if (control.Margin != null)
                 cell = new Rectangle(cell.X + (int)control.Margin.Left, cell.Y + (int)control.Margin.Top, cell.Width - (int)(control.Margin.Left + control.Margin.Right), cell.Height - (int)(control.Margin.Top + control.Margin.Bottom));
-            int width = control.HorizontalAlignment == HorizontalAlignment.Stretch ? cell.Width : Math.Min(control.Bounds.Width, cell.Width);
-            int height = control.VerticalAlignment == VerticalAlignment.Stretch ? cell.Height : Math.Min(control.Bounds.Height, cell.Height);
+            // A grid laid out relative to its cell takes the cell's length whatever its alignment.
+            var layout = (control as Grid)?.GridLayout;
+            int width = control.HorizontalAlignment == HorizontalAlignment.Stretch || layout?.Horizontal == GridLayout.Mode.Relative ? cell.Width : Math.Min(control.Bounds.Width, cell.Width);
+            int height = control.VerticalAlignment == VerticalAlignment.Stretch || layout?.Vertical == GridLayout.Mode.Relative ? cell.Height : Math.Min(control.Bounds.Height, cell.Height);
             int left = control.HorizontalAlignment == HorizontalAlignment.Center ? cell.X + (cell.Width - width) / 2 : control.HorizontalAlignment == HorizontalAlignment.Right ? cell.Right - width : cell.X;
             int top = control.VerticalAlignment == VerticalAlignment.Center ? cell.Y + (cell.Height - height) / 2 : control.VerticalAlignment == VerticalAlignment.Bottom ? cell.Bottom - height : cell.Y;
             return new Rectangle(left, top, width, height);

@@ -25,7 +25,8 @@ namespace Alvatec.InfiniteRunway
     }
 
     /// <summary>
-    /// How a grid sizes itself across and down.
+    /// How a grid sizes itself across and down: Relative takes the length of its cell, AutoSize
+    /// keeps its own.
     /// </summary>
     public class GridLayout
     {

@@ -28,7 +28,10 @@ namespace Alvatec.InfiniteRunway
                 set { control = value; page.AddContent(value, 1); }
             }
 
-            public HorizontalAlignment ControlHAlignment { get { return control.HorizontalAlignment; } set { control.HorizontalAlignment = value; } }
+            /// <summary>
+            /// The footer spans the page's width, so it sits centred whichever this is.
+            /// </summary>
+            public HorizontalAlignment ControlHAlignment { get; set; }
         }
 
         protected static Style GenericButtonStyle { get; } = new Style();
