@@ -18,9 +18,10 @@ namespace Alvatec.InfiniteRunway
         public bool Frozen => true;
 
         /// <summary>
-        /// The plane chosen, else the one saved by its ID, else the catalogue's first.
+        /// The plane chosen, else the one saved by its ID, else the catalogue's first; with no
+        /// aircraft installed, an empty one (no name).
         /// </summary>
-        public AircraftDataModel CurrentPlane => AircraftModel ?? AircraftManager.GetAircraftByID(AircraftID) ?? AircraftManager.AircraftDataModels?.FirstOrDefault();
+        public AircraftDataModel CurrentPlane => AircraftModel ?? AircraftManager.GetAircraftByID(AircraftID) ?? AircraftManager.AircraftDataModels?.FirstOrDefault() ?? new AircraftDataModel();
 
         public Situation FlightSimulator => this;
 
