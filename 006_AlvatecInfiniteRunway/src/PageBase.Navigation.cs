@@ -37,8 +37,8 @@ namespace Alvatec.InfiniteRunway
 
         /// <summary>
         /// The main page is the main menu under the pages opened from it; the others open on top.
-        /// A page this build doesn't have (AircraftPage, the server page, the login and game pages)
-        /// opens nothing.
+        /// A page this build doesn't have (AircraftPage, the server page, the login page, the ATC
+        /// game page) opens nothing; the game page opens from PageBase.GamePage.cs.
         /// </summary>
         protected void GoToPage(ApplicationPage page)
         {
@@ -50,8 +50,13 @@ namespace Alvatec.InfiniteRunway
                 case ApplicationPage.WorldMapPage:
                     WindowContainer.Instance.Navigate(new WorldMapPage());
                     break;
+                default:
+                    GoToGamePage(page);
+                    break;
             }
         }
+
+        partial void GoToGamePage(ApplicationPage page);
 
         /// <summary>
         /// Runs the action at once with whether the network is up.
