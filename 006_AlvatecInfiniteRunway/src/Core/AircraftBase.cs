@@ -205,6 +205,25 @@ namespace Alvatec.InfiniteRunway.Core
             }
         }
 
+        public float DumpValve { get; set; }
+
+        /// <summary>
+        /// The aircraft's part of an auto start: its engines run at once.
+        /// </summary>
+        public void AutoStart()
+        {
+            foreach (IAircraftEngine engine in Systems.Engines)
+                engine.AutoStart(true);
+        }
+
+        /// <summary>
+        /// The stabilizer's speed gauges read zero again.
+        /// </summary>
+        public void ResetStabilizerSpeedMeters()
+        {
+            Alvatec.RenleLix.Native.Core.UserAircraft.Instance.SetVariableValue("StabilizerSpeed", 0f);
+        }
+
         private AircraftConfiguration configuration;
 
         public AircraftConfiguration Configuration

@@ -511,6 +511,19 @@ namespace Alvatec.InfiniteRunway.Core
     public PhysicsDefinition PhysicsDefinition => physicsDefinition ??= new PhysicsDefinition(wheelDefinitions, weightPointDefinitions);
 
     /// <summary>
+    /// What kind of aircraft this is. Not stored.
+    /// </summary>
+    public AircraftInfo Info { get; set; } = new AircraftInfo();
+
+    /// <summary>
+    /// The weight points by kind; Filesystem holds those the package's files give, which here are
+    /// the same WeightPointDefinitions. Not stored.
+    /// </summary>
+    public WeightPointGroups WeightPoints => new WeightPointGroups(weightPointDefinitions);
+
+    public WeightPointGroups Filesystem => WeightPoints;
+
+    /// <summary>
     /// Total mass in kg that the weight points share by their PercentageLoad. Not stored.
     /// </summary>
     public float Weight

@@ -77,6 +77,16 @@ namespace Alvatec.InfiniteRunway.Core
         }
 
         /// <summary>
+        /// Writes the subsystem's value to the flight model's variable of that name and gives the
+        /// variable back.
+        /// </summary>
+        protected Alvatec.RenleLix.Native.Core.Variable UpdateVar(string name, float value)
+        {
+            Alvatec.RenleLix.Native.Core.UserAircraft.Instance.SetVariableValue(name, value);
+            return Alvatec.RenleLix.Native.Core.UserAircraft.Instance.GetVariable(name);
+        }
+
+        /// <summary>
         /// Empty by default. Subclasses that hold resources release them here.
         /// </summary>
         public virtual void Dispose()

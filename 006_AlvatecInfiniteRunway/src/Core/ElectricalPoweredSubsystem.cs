@@ -23,6 +23,27 @@ namespace Alvatec.InfiniteRunway.Core
         {
         }
 
+        public ElectricalPoweredSubSystem()
+        {
+        }
+
+        /// <summary>
+        /// The subsystem's settings; whoever makes it gives them.
+        /// </summary>
+        protected internal SubSystemConfiguration configuration = new SubSystemConfiguration();
+
+        /// <summary>
+        /// The least voltage the subsystem works on; a supply below it does not run it.
+        /// </summary>
+        public float VoltageLimit { get; set; }
+
+        public OverVoltageType OverVoltageType { get; set; }
+
+        public float GetVoltage()
+        {
+            return Voltage;
+        }
+
         public bool IsOn
         {
             get { return _isOn; }

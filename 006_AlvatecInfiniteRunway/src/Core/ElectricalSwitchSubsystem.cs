@@ -64,7 +64,7 @@ namespace Alvatec.InfiniteRunway.Core
         public float ElectricalLoad
         {
             get { return _electricalLoad; }
-            private set { _electricalLoad = value; }
+            set { _electricalLoad = value; }
         }
 
         public IElectricalSubSystemComponent PowerSource
@@ -74,11 +74,12 @@ namespace Alvatec.InfiniteRunway.Core
         }
 
         /// <summary>
-        /// Get-only auto-property with no initializer, so it always reads 0.
+        /// The voltage its power source gives it.
         /// </summary>
         public float Voltage
         {
             get;
+            set;
         }
 
         public float Amps

@@ -1,24 +1,19 @@
 using Alvatec.Framework.Vars;
-using Alvatec.InfiniteRunway.Physics;
 using Alvatec.Physics;
 using Newtonsoft.Json;
 #if IPHONE
-using NativeAircraftAttitude = Alvatec.InfiniteRunway.iOS.Core.AircraftAttitude;
 using NativeAircraftSystems = Alvatec.InfiniteRunway.iOS.Core.AircraftSystems;
 using NativeContactPad = Alvatec.InfiniteRunway.iOS.Core.ContactPad;
 using NativeControlInput = Alvatec.InfiniteRunway.iOS.Core.Input.ControlInput;
-using NativeGenericAircraftSystems = Alvatec.InfiniteRunway.iOS.Core.GenericAircraftSystems;
 using NativePhysicsUpdateFlags = Alvatec.InfiniteRunway.iOS.Core.Physics.PhysicsUpdateFlags;
 using NativeRegion = Alvatec.InfiniteRunway.iOS.Core.Geometry.Region;
 using NativeUserAircraft = Alvatec.InfiniteRunway.iOS.Core.UserAircraft;
 using NativeVector2 = Alvatec.InfiniteRunway.iOS.Core.Vector2;
 using NativeVector3 = Alvatec.InfiniteRunway.iOS.Core.Vector3;
 #else
-using NativeAircraftAttitude = Alvatec.RenleLix.Native.Core.AircraftAttitude;
 using NativeAircraftSystems = Alvatec.RenleLix.Native.Core.AircraftSystems;
 using NativeContactPad = Alvatec.RenleLix.Native.Core.ContactPad;
 using NativeControlInput = Alvatec.RenleLix.Native.Core.Input.ControlInput;
-using NativeGenericAircraftSystems = Alvatec.RenleLix.Native.Core.GenericAircraftSystems;
 using NativePhysicsUpdateFlags = Alvatec.RenleLix.Native.Core.Physics.PhysicsUpdateFlags;
 using NativeRegion = Alvatec.RenleLix.Native.Core.Geometry.Region;
 using NativeUserAircraft = Alvatec.RenleLix.Native.Core.UserAircraft;
@@ -55,6 +50,31 @@ namespace Alvatec.InfiniteRunway.Core
             {
                 tcas = value;
             }
+        }
+
+        public void AircraftVar(Action action)
+        {
+            NativeAircraftSystems.Instance.AircraftVar(action);
+        }
+
+        public void SetVariableValue(string name, object value, bool updateForGlass)
+        {
+            NativeUserAircraft.Instance.SetVariableValue(name, value, updateForGlass);
+        }
+
+        bool OnGround()
+        {
+            return aircraft != null && aircraft.State.IsOnGround;
+        }
+
+        /// <summary>
+        /// Every tank stops dumping.
+        /// </summary>
+        void StopFuelDumping()
+        {
+            NativeUserAircraft.Instance.ContactPad.FuelDumpState = FuelDumpState.None;
+            foreach (GenericFuelTank tank in allFuelTanks)
+                tank.StopDumping();
         }
 
         private void CreateFuelTanks(AircraftConfiguration configuration)

@@ -66,6 +66,7 @@ namespace Alvatec.InfiniteRunway.Core
         {
             this.configuration = configuration;
             this.aircraft = aircraft;
+            CreateFuelTanks(configuration);
         }
 
         /// <summary>

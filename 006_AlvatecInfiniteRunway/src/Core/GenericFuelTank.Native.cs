@@ -1,6 +1,5 @@
 using System;
 using Alvatec.InfiniteRunway;
-using Alvatec.InfiniteRunway.Simulator;
 using Alvatec.Physics;
 #if IPHONE
 using NativeUserAircraft = Alvatec.InfiniteRunway.iOS.Core.UserAircraft;

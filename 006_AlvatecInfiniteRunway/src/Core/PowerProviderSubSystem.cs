@@ -19,6 +19,7 @@ namespace Alvatec.InfiniteRunway.Core
 
 		public bool IsOn
 		{
+			get { return _isOn; }
 			set
 			{
 				_isOn = value;
@@ -27,6 +28,7 @@ namespace Alvatec.InfiniteRunway.Core
 
 		public float Voltage
 		{
+			get { return voltage; }
 			set
 			{
 				voltage = value;
@@ -35,6 +37,7 @@ namespace Alvatec.InfiniteRunway.Core
 
         public float Amps
 		{
+			get { return _amps; }
 			set
 			{ 
 				_amps = value;
@@ -110,6 +113,7 @@ namespace Alvatec.InfiniteRunway.Core
 
 		public float ElectricalLoad
 		{
+			get { return electricalLoad; }
 			set
 			{
 				electricalLoad = value;
@@ -118,6 +122,7 @@ namespace Alvatec.InfiniteRunway.Core
 
 		public IElectricalSubSystemComponent PowerSource
 		{
+			get { return powerSource; }
 			set
 			{
 				powerSource = value;

@@ -1,10 +1,8 @@
 using System;
 #if IPHONE
-using NativePanelInstrumentLabelInfo = Alvatec.InfiniteRunway.iOS.Core.PanelInstrumentLabelInfo;
 using NativeVariable = Alvatec.InfiniteRunway.iOS.Core.Variable;
 using NativeUserAircraft = Alvatec.InfiniteRunway.iOS.Core.UserAircraft;
 #else
-using NativePanelInstrumentLabelInfo = Alvatec.RenleLix.Native.Core.PanelInstrumentLabelInfo;
 using NativeVariable = Alvatec.RenleLix.Native.Core.Variable;
 using NativeUserAircraft = Alvatec.RenleLix.Native.Core.UserAircraft;
 #endif

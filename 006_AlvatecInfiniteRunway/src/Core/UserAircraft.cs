@@ -171,6 +171,16 @@ namespace Alvatec.InfiniteRunway.Core {
         public void UpdateWeightInfo() {
         }
 
+        /// <summary>
+        /// Height above the ground in feet.
+        /// </summary>
+        public float Altitude => State.AltitudeAGL;
+
+        /// <summary>
+        /// The aircraft around this one, which the TCAS shows.
+        /// </summary>
+        public AircraftTraffic Traffic { get; } = new AircraftTraffic();
+
         public override void Destroy() {
             aircraftPhysics.Destroy();
             Systems.Dispose();
@@ -251,7 +261,7 @@ namespace Alvatec.InfiniteRunway.Core {
                 return;
             float[] masses = points.Select(w => w.Mass).ToArray();
             if (Systems?.FuelTanks != null)
-                foreach (GenericFuelTank tank in Systems.FuelTanks)
+                foreach (GenericFuelTank tank in Systems.FuelTanks.Where(t => t.WeightPoint != null))
                     masses[Array.IndexOf(points, tank.WeightPoint)] = (float)tank.Remaining;
             float total = masses.Sum();
             for (int i = 0; i < points.Length; i++)

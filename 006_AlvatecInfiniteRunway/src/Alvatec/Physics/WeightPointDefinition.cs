@@ -116,6 +116,16 @@ namespace Alvatec.Physics
         [ProtoMember(8)]
         public WeightPointType WeightPointType { get; set; }
 
+        /// <summary>
+        /// A tank's capacity, its weight, its place and box on the aircraft, and the rate (kg/min)
+        /// it dumps fuel at. Not stored.
+        /// </summary>
+        public float Capacity => MaxMass;
+        public float Weight => Mass;
+        public Vector3 Position => LocalPosition;
+        public BoundingBox Region => new BoundingBox(LocalPosition - Dimensions / 2, LocalPosition + Dimensions / 2);
+        public float DumpRate { get; set; }
+
         public WeightPointDefinition(Vector3 localPosition, Vector3 dimensions, float mass)
         {
             LocalPosition = localPosition;

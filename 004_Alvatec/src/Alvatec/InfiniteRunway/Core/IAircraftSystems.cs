@@ -11,6 +11,7 @@ namespace Alvatec.InfiniteRunway.Core
 
 
         Autopilot Autopilot { get; }
+        Gyroscope Gyroscope { set; }
         IGPS GPS { get; }
 
         IUserAircraft Aircraft { get; }
@@ -23,6 +24,13 @@ namespace Alvatec.InfiniteRunway.Core
         void Update(float dt);
 
         void AutoStart(bool skipStartupSequence);
+
+        /// <summary>
+        /// Runs the work on the flight model's variables while no other thread changes them.
+        /// </summary>
+        void AircraftVar(System.Action action);
+
+        void SetVariableValue(string name, object value, bool updateForGlass);
 
         /// <summary>
         /// Dispose is declared without IDisposable, so this interface type cannot be used in a

@@ -14,5 +14,14 @@ namespace Alvatec.InfiniteRunway.Core
         AircraftConfiguration Configuration { get; }
         ControlSurfaceManager ControlSurfaceManager { get; }
         bool UserControlled { get; }
+
+        /// <summary>
+        /// How far the fuel dump valve is open, 0 to 1.
+        /// </summary>
+        float DumpValve { get; }
+
+        void AutoStart();
+
+        void ResetStabilizerSpeedMeters();
     }
 }

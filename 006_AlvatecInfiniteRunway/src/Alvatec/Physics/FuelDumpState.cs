@@ -1,0 +1,11 @@
+namespace Alvatec.Physics
+{
+    /// <summary>
+    /// Whether fuel is being dumped overboard.
+    /// </summary>
+    public enum FuelDumpState
+    {
+        None,
+        Dumping
+    }
+}
