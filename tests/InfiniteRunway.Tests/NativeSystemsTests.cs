@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using Alvatec.InfiniteRunway.Core;
+using Xunit;
+using NativeUserAircraft = Alvatec.RenleLix.Native.Core.UserAircraft;
+
+namespace InfiniteRunway.Tests
+{
+    /// <summary>
+    /// The aircraft's subsystems on the flight model's variables: a battery powering gyros, a fuel
+    /// tank under an engine's flow, the TCAS filling its display slots from the traffic.
+    /// </summary>
+    [Collection("Aircraft")]
+    public class NativeSystemsTests
+    {
+        [Fact]
+        public void BatteryPowersOnlySubsystemsItsVoltageRuns()
+        {
+            GenericAircraftSystems systems = new GenericAircraftSystems(new AircraftConfiguration(), null);
+            Battery battery = new Battery { AircraftSystems = systems, IsOn = true, Voltage = 115, AmpsHr = 10 };
+            Gyroscope gyro = new Gyroscope { AircraftSystems = systems, VoltageLimit = 100 };
+            Gyroscope gyro2 = new Gyroscope { AircraftSystems = systems, VoltageLimit = 200 };
+            foreach (Gyroscope g in new[] { gyro, gyro2 })
+            {
+                g.configuration.Voltage = 115;
+                g.configuration.StartRate = 5;
+                g.IsOn = true;
+                battery.AddPoweredSubSystem(g);
+            }
+            battery.Update(2f);
+            // 115 V runs the 100 V gyro, which spins up 5 a second for 2 s: 10 of its 55, 18.2% on the gauge.
+            Assert.Equal(115f, gyro.GetVoltage());
+            Assert.Equal(10f, gyro.RPM);
+            Assert.Equal(10f / 55f * 100f, NativeUserAircraft.Instance.GetVariable("VC_N1").Value, 3);
+            Assert.Equal(0f, gyro2.RPM);
+        }
+
+        [Fact]
+        public void FuelTankCountsTheEnginesFlow()
+        {
+            UserAircraft aircraft = new UserAircraft();
+            GenericAircraftSystems systems = new GenericAircraftSystems(new AircraftConfiguration(), aircraft);
+            systems.Engines = new IAircraftEngine[] { new GenericTurbineEngine(systems, new EngineDefinition()) { FuelFlow = 3600 } };
+            aircraft.Systems = systems;
+            GenericFuelTank tank = new GenericFuelTank { AircraftSystems = systems, Name = "Left", Capacity = 1000, Remaining = 500 };
+            tank.Update(2f);
+            // 3600 kg/h is 1 kg/s, over 2 s at 2.7248 kg a gallon: 0.734 gal.
+            Assert.Equal(2 / 2.7248, tank.Consumed, 4);
+            Assert.Equal(0.5f, NativeUserAircraft.Instance.GetVariable("Level").Value, 4);
+        }
+
+        [Fact]
+        public void TcasShowsTrafficInAltitudeBands()
+        {
+            UserAircraft aircraft = new UserAircraft();
+            aircraft.State.AltitudeMSL = 3000;
+            aircraft.Traffic.Traffic.Add(new Dictionary<string, double> { ["heading"] = 90, ["relative-position"] = 0.3, ["relative-vertical-speed"] = -500, ["relative-position2"] = 1, ["altitude"] = 3520 });
+            aircraft.Traffic.Traffic.Add(new Dictionary<string, double> { ["heading"] = 180 });
+            TCAS tcas = new TCAS { AircraftSystems = new GenericAircraftSystems(new AircraftConfiguration(), aircraft) };
+            tcas.Update(0.1f);
+            // 520 ft above rounds to 500: five 100 ft bands, -400 each.
+            Assert.Equal(1f, NativeUserAircraft.Instance.GetVariable("VC_TCAS[1].Active").Value);
+            Assert.Equal(90f, NativeUserAircraft.Instance.GetVariable("VC_TCAS[1].Hdg").Value);
+            Assert.Equal(-2000f, NativeUserAircraft.Instance.GetVariable("VC_TCAS[1].Vert").Value);
+            Assert.Equal(0f, NativeUserAircraft.Instance.GetVariable("VC_TCAS[2].Active").Value);
+            Assert.Equal(0f, NativeUserAircraft.Instance.GetVariable("VC_TCAS[9].Active").Value);
+        }
+    }
+}
