@@ -1,14 +1,10 @@
 using Alvatec.Framework.Vars;
 #if IPHONE
 using NativeBuzzer = Alvatec.InfiniteRunway.iOS.Core.Buzzer;
-using NativeGenericPanelInstrument = Alvatec.InfiniteRunway.iOS.Core.GenericPanelInstrument;
-using NativePanelInstrumentLabelInfo = Alvatec.InfiniteRunway.iOS.Core.PanelInstrumentLabelInfo;
 using NativeUserAircraft = Alvatec.InfiniteRunway.iOS.Core.UserAircraft;
 using NativeVariable = Alvatec.InfiniteRunway.iOS.Core.Variable;
 #else
 using NativeBuzzer = Alvatec.RenleLix.Native.Core.Buzzer;
-using NativeGenericPanelInstrument = Alvatec.RenleLix.Native.Core.GenericPanelInstrument;
-using NativePanelInstrumentLabelInfo = Alvatec.RenleLix.Native.Core.PanelInstrumentLabelInfo;
 using NativeUserAircraft = Alvatec.RenleLix.Native.Core.UserAircraft;
 using NativeVariable = Alvatec.RenleLix.Native.Core.Variable;
 #endif
