@@ -510,10 +510,12 @@ namespace Alvatec.InfiniteRunway.Core
     /// </summary>
     public PhysicsDefinition PhysicsDefinition => physicsDefinition ??= new PhysicsDefinition(wheelDefinitions, weightPointDefinitions);
 
+    AircraftInfo info;
+
     /// <summary>
     /// What kind of aircraft this is. Not stored.
     /// </summary>
-    public AircraftInfo Info { get; set; } = new AircraftInfo();
+    public AircraftInfo Info => info ??= new AircraftInfo();
 
     /// <summary>
     /// The weight points by kind; Filesystem holds those the package's files give, which here are
