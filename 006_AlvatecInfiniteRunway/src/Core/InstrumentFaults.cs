@@ -1,9 +1,7 @@
-using System.Collections.Generic;
-
 namespace Alvatec.InfiniteRunway.Core
 {
     /// <summary>
-    /// Instrument faults in force; an instrument asks whether its fault is set.
+    /// Instrument faults in force, on the flight model's variables ("Fault." and the fault's name).
     /// </summary>
     public static class InstrumentFaults
     {
@@ -12,23 +10,9 @@ namespace Alvatec.InfiniteRunway.Core
             GyroSpinning
         }
 
-        static readonly HashSet<InstrumentFault> faults = new HashSet<InstrumentFault>();
-
         public static bool Get(InstrumentFault fault)
         {
-            lock (faults)
-                return faults.Contains(fault);
-        }
-
-        public static void Set(InstrumentFault fault, bool value)
-        {
-            lock (faults)
-            {
-                if (value)
-                    faults.Add(fault);
-                else
-                    faults.Remove(fault);
-            }
+            return Alvatec.RenleLix.Native.Core.UserAircraft.Instance.GetVariable("Fault." + fault)?.Value > 0;
         }
     }
 }

@@ -20,11 +20,6 @@ namespace Alvatec.RenleLix.Native.Core
 
         public ContactPad ContactPad { get; } = new ContactPad();
 
-        /// <summary>
-        /// Fuel dumped so far, as the aircraft's systems report it each frame.
-        /// </summary>
-        public float FuelDumped { get; private set; }
-
         public bool HasBeenOnGround { get; private set; }
 
         public bool OnGround
@@ -71,18 +66,18 @@ namespace Alvatec.RenleLix.Native.Core
             {
                 Variable variable;
                 if (!Variables.TryGetValue(name, out variable))
-                    Variables[name] = variable = new Variable(name);
+                    Variables[name] = variable = new Variable();
                 variable.Value = Convert.ToSingle(value);
             }
         }
 
         /// <summary>
-        /// The frame's fuel dumped is handed in at the end of the systems' update; the ground
+        /// The fuel dumped so far is handed in at the end of the systems' update; the ground
         /// contact of the frame is kept with it.
         /// </summary>
         public void SetFuelDumped(float fuelDumped)
         {
-            FuelDumped = fuelDumped;
+            SetVariableValue("FuelDumped", fuelDumped);
             HasBeenOnGround = OnGround;
         }
 
