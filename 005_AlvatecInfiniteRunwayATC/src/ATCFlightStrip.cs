@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ProtoBuf;
+using RenleLix.Cloud.Multiplayer.Shared;
 
 namespace Alvatec.InfiniteRunway.ATC
 {
@@ -151,6 +152,13 @@ namespace Alvatec.InfiniteRunway.ATC
         public string AssignedHeading { get; set; }
 
         public DateTime LastFlightPlanReceived { get; internal set; }
+
+        /// <summary>
+        /// The taxi route last cleared, drawn on the map; and the flight's state as its strip shows it.
+        /// </summary>
+        public TaxiwayPathItem[] CurrentTaxiPathItems { get; set; }
+
+        public NetworkedAircraftFlightState FlightState { get; set; }
 
         /// <summary>
         /// A mirrored property is cleared to an empty string, not null, and Updated fires even when

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ProtoBuf;
+using RenleLix.Cloud.Multiplayer.Shared;
 
 namespace Alvatec.InfiniteRunway.ATC
 {
@@ -14,6 +15,12 @@ namespace Alvatec.InfiniteRunway.ATC
         {
             Label = "Taxi to...";
         }
+
+        /// <summary>
+        /// The route the controller drew on the map, from the aircraft to the runway or parking.
+        /// </summary>
+        [ProtoMember(1)]
+        public TaxiwayPathItem[] PathItems { get; set; }
 
         public override MessageVisibilitySelection Visibility
         {
@@ -30,6 +37,7 @@ namespace Alvatec.InfiniteRunway.ATC
             flightStrip.RemoveState(EntityState.AssignedAirspeed);
             flightStrip.RemoveState(EntityState.AssignedAltitude);
             flightStrip.RemoveState(EntityState.AssignedHeading);
+            flightStrip.CurrentTaxiPathItems = PathItems;
             base.UpdateFlightStrip(flightStrip);
 
             

@@ -115,6 +115,8 @@ namespace Alvatec.InfiniteRunway.ATC
         /// </summary>
         public DateTime ReminderTime { get; set; }
 
+        public TimeSpan TimeRemaining { get { return ReminderTime - DateTime.Now; } }
+
         /// <summary>
         /// Gets reminder type
         /// </summary>

@@ -24,6 +24,29 @@ namespace Alvatec.InfiniteRunway.ATC
         /// </summary>
         public IList<AirportDefinition> NearestAirports { get; set; }
 
+        /// <summary>
+        /// The other aircraft of the session, filled from its entity infos and position reports.
+        /// </summary>
+        public List<NetworkedAircraft> Airplanes { get; } = new List<NetworkedAircraft>();
+
+        /// <summary>
+        /// Indices into Airplanes, nearest to the user's entity first.
+        /// </summary>
+        public List<int> CameraSortedAirplaneIndices { get; } = new List<int>();
+
+        /// <summary>
+        /// The flight strip the session keeps for the user's own entity.
+        /// </summary>
+        public ATCFlightStrip AircraftFlightStrip
+        {
+            get { return World.Entity == null ? null : ATCFlightStripsManager.GetFlightStrip(World.Entity.ID); }
+        }
+
+        /// <summary>
+        /// Packets arrive on the network thread; they change Airplanes in Update, on the game's.
+        /// </summary>
+        private readonly ConcurrentQueue<Action> pendingUpdates = new ConcurrentQueue<Action>();
+
         private readonly ConcurrentDictionary<string, WeatherReport> weatherReports = new ConcurrentDictionary<string, WeatherReport>();
 
         public ATCManager()
@@ -33,6 +56,25 @@ namespace Alvatec.InfiniteRunway.ATC
             World = new NetworkedATCWorld();
             World.MessageReceived += (sender, e) => MessageReceived?.Invoke(this, e);
             World.MessageSent += (sender, e) => MessageSent?.Invoke(this, e);
+            ATCFlightStripsManager.World = World;
+            World.EntityInfoUpdateListReceived += (sender, e) => pendingUpdates.Enqueue(() =>
+            {
+                foreach (var entity in e.Entities)
+                {
+                    if (entity is AirplaneEntity && (World.Entity == null || entity.ID != World.Entity.ID))
+                        (GetAircraftByEntityID(entity.ID) ?? AddAircraft(entity.ID)).Entity = (AirplaneEntity)entity;
+                }
+            });
+            World.PositionReportListReceived += (sender, e) => pendingUpdates.Enqueue(() =>
+            {
+                foreach (var report in e.Reports)
+                {
+                    if (World.Entity == null || report.EmitterID != World.Entity.ID)
+                        (GetAircraftByEntityID(report.EmitterID) ?? AddAircraft(report.EmitterID)).UpdatePosition(report);
+                }
+            });
+            World.DisconnectedEntitiesListReceived += (sender, e) => pendingUpdates.Enqueue(() =>
+                Airplanes.RemoveAll(x => Array.IndexOf(e.IDs ?? new Guid[0], x.ID) >= 0));
             World.WeatherUpdateReceived += (sender, e) =>
             {
                 foreach (var report in e.WeatherReports ?? new WeatherReport[0])
@@ -78,9 +120,35 @@ namespace Alvatec.InfiniteRunway.ATC
             World.SendPacketAsync(new WeatherUpdateRequest { ICAO = icaos });
         }
 
+        public NetworkedAircraft GetAircraftByEntityID(Guid id)
+        {
+            return Airplanes.Find(x => x.ID == id);
+        }
+
+        private NetworkedAircraft AddAircraft(Guid id)
+        {
+            var aircraft = new NetworkedAircraft { ID = id };
+            Airplanes.Add(aircraft);
+            return aircraft;
+        }
+
         public void Update(float dt)
         {
             World.UpdateCounters(dt);
+            Action update;
+            while (pendingUpdates.TryDequeue(out update))
+                update();
+
+            foreach (var aircraft in Airplanes)
+            {
+                aircraft.FlightPlan = ATCFlightStripsManager.GetFlightStrip(aircraft.ID)?.FlightPlan;
+                aircraft.DistanceFromUser = World.Entity == null || aircraft.CurrentPosition == null ? float.MaxValue :
+                    (float)Coordinate.Distance(World.Entity.Location, aircraft.Location);
+            }
+            CameraSortedAirplaneIndices.Clear();
+            for (int i = 0; i < Airplanes.Count; i++)
+                CameraSortedAirplaneIndices.Add(i);
+            CameraSortedAirplaneIndices.Sort((a, b) => Airplanes[a].DistanceFromUser.CompareTo(Airplanes[b].DistanceFromUser));
         }
     }
 }

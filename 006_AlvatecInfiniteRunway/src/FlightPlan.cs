@@ -76,6 +76,7 @@ namespace Alvatec.InfiniteRunway
         Waypoint nextWaypoint;
         public Waypoint NextWaypoint
         {
+            get { return nextWaypoint; }
             set
             {
                 nextWaypoint = value;
@@ -94,6 +95,7 @@ namespace Alvatec.InfiniteRunway
         Waypoint previousWaypoint;
         public Waypoint PreviousWaypoint
         {
+            get { return previousWaypoint; }
             set
             {
                 previousWaypoint = value;

@@ -36,7 +36,7 @@ namespace Alvatec.InfiniteRunway
 		    var aircraftType = aircraft.Type;
 		    if (!string.IsNullOrEmpty(aircraftType))
 		        this.aircraftType = aircraftType.ToUpperInvariant();
-            else if (airport != null && (entity == null || entity.ID.Contains("APP")))
+            else if (airport != null && (entity == null || entity.Name.Contains("APP")))
                 this.aircraftType = airport.Name.ToUpperInvariant();
 		    else
 		        this.aircraftType = "GA/MIL";
@@ -62,7 +62,7 @@ namespace Alvatec.InfiniteRunway
 				color = new Color(173, 67, 68);
 				
 			// Update flight states for ATC Entity, but not when it's the ground frequency!
-		    if ((entity == null || entity.Type != ATCEntityType.Ground || entity.ID.Contains("APR")) &&
+		    if ((entity == null || entity.Type != ATCEntityType.Ground || entity.Name.Contains("APR")) &&
 		        entity != null) {
 				bool isHolding = CheckIsHolding (aircraft);
 				bool isArriving = CheckIsArriving (aircraft, entity);
@@ -94,7 +94,7 @@ namespace Alvatec.InfiniteRunway
 				}
 
 				if (atcFlightStrip != null)
-					atcFlightStrip.State = isClearedToLand ? NetworkedAircraftFlightState.LinedUpAndReady : state;
+					atcFlightStrip.FlightState = isClearedToLand ? NetworkedAircraftFlightState.LinedUpAndReady : state;
 			}
 		}
 
@@ -129,7 +129,7 @@ namespace Alvatec.InfiniteRunway
 				if (atcFlightStrip != null) {
 					if (FlightStateChanged != null) {
 						FlightStateChanged (this, new EventArgs ());
-						previousState = atcFlightStrip.State;
+						previousState = atcFlightStrip.FlightState;
 					}
 				}
 	        }

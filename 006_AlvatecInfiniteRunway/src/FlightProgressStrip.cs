@@ -106,6 +106,21 @@ namespace Alvatec.InfiniteRunway
 
 		ATCFlightStrip atcFlightStrip;
 
+		/// <summary>
+		/// Holding: the aircraft's strip carries a hold. Arriving: its flight plan ends at the
+		/// controller's airport.
+		/// </summary>
+		bool CheckIsHolding(NetworkedAircraft aircraft)
+		{
+			return atcFlightStrip != null && atcFlightStrip.State != null && atcFlightStrip.State.ContainsKey(EntityState.Hold);
+		}
+
+		bool CheckIsArriving(NetworkedAircraft aircraft, ATCEntity entity)
+		{
+			return aircraft.FlightPlan != null && entity.AirportDefinition != null &&
+				string.Equals(aircraft.FlightPlan.DestinationAirportCode, entity.AirportDefinition.ICAO, StringComparison.OrdinalIgnoreCase);
+		}
+
 	    void UpdateStateFromATCFlightStrip()
 	    {
             
@@ -122,6 +137,10 @@ namespace Alvatec.InfiniteRunway
         }
 
 		float lastReminderUpdate;
+		/// <summary>
+		/// A reminder is pending in its last minute.
+		/// </summary>
+		const float floorPendingTime = 60;
         ReminderMessage reminder;
 
 		public ReminderMessage Reminder

@@ -14,23 +14,25 @@ namespace Alvatec.InfiniteRunway
 
         public static List<ATCFlightProgressStripControl> Controls
         {
+            get { return controls; }
             set
             {
+                controls = value;
             }
         }
         public static void RemoveAll()
         {
-
+            controls.Clear();
         }
 
         public static void AddFlightProgressStripControl(ATCFlightProgressStripControl stripControl)
         {
-
+            controls.Add(stripControl);
         }
 
         public static void RemoveFlightProgressStripControl(ATCFlightProgressStripControl stripControl)
         {
-
+            controls.Remove(stripControl);
         }
     }
 }

@@ -22,14 +22,13 @@ namespace Alvatec.InfiniteRunway.ATC
 		public Guid EmitterID { get; set; }
 
 		/// <summary>
-		/// Never assigned in this class, so Location returns whatever default Coordinate holds
-		/// unless a base or serializer sets the field.
+		/// The place given by Latitude, Longitude and Altitude.
 		/// </summary>
 		private Coordinate location;
 
 		public Coordinate Location
 		{
-			get { return location; }
+			get { return location = new Coordinate(longitude, latitude, altitude); }
 		}
 
 		/// <summary>

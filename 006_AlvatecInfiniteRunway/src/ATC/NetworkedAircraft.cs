@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Text;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
@@ -10,6 +11,7 @@ using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.InfiniteRunway.Cloud;
 using System.Net.Http;
+using RenleLix.Cloud.Models.DataTransfer;
 namespace Alvatec.InfiniteRunway.ATC
 {
 	/// <summary>
@@ -31,7 +33,7 @@ namespace Alvatec.InfiniteRunway.ATC
 		public string SituationString { get; private set; }
 		public string SituationStringATC { get; private set; }
 		public string SituationStringShort { get; private set; }
-		public Alvatec.Framework.Vector3D CurrentVelocity { get; set; }
+		public Microsoft.Xna.Framework.Vector3 CurrentVelocity { get; set; }
 		public float Distance { private get; set; }
 		public float Bearing { private get; set; }
 		public Alvatec.InfiniteRunway.AircraftDataModel AircraftDataModel { get; set; }
@@ -55,7 +57,7 @@ namespace Alvatec.InfiniteRunway.ATC
 		public int RenderIndex { private get; set; }
 		public int LoadIndex { private get; set; }
 		public TCASState TrafficState { get; set; }
-		public float DistanceFromUser { private get; set; }
+		public float DistanceFromUser { get; set; }
 		public bool IsAdmin { private get; set; }
 		public bool IsModerator { private get; set; }
 		private NetworkedAircraftFlightState state;
@@ -68,10 +70,9 @@ namespace Alvatec.InfiniteRunway.ATC
 		/// </summary>
 		public double currentDeadReckoningTime { get; private set; }
 		/// <summary>
-		/// Get-only with no setter, so it can only be set by a constructor or initializer, never
-		/// after construction.
+		/// Complete once the session has told who the aircraft is and where it is.
 		/// </summary>
-		public bool IsDataComplete { get; }
+		public bool IsDataComplete { get { return Entity != null && CurrentPosition != null; } }
 		public System.DateTime EntityInfoUpdateTime { get; internal set; }
 		protected int airplaneNameFont;
 		private float distance;
@@ -153,6 +154,88 @@ namespace Alvatec.InfiniteRunway.ATC
 		public PilotState PilotState { get; private set; }
 		public Alvatec.InfiniteRunway.Cloud.UserStats UserDetails { get; }
 		public FlightProgressStrip FlightProgressStrip { get; set; }
+
+		/// <summary>
+		/// The call sign the session knows the aircraft by.
+		/// </summary>
+		public string Callsign { get { return Entity != null ? Entity.Name : Name; } }
+		/// <summary>
+		/// The aircraft type (ICAO designator) the pilot flies, when the session said.
+		/// </summary>
+		public string Type { get; set; }
+		/// <summary>
+		/// The filed flight plan (from the aircraft's flight strip) and its legs.
+		/// </summary>
+		public FlightPlanInfo FlightPlan { get; set; }
+		public List<RouteLeg> Route
+		{
+			get
+			{
+				if (FlightPlan == null || FlightPlan.FlightPlanItems == null)
+					return null;
+				return FlightPlan.FlightPlanItems.Select(x => new RouteLeg { Waypoint = new RouteWaypoint { Name = x.Identifier ?? x.Name, Latitude = x.Location.Latitude, Longitude = x.Location.Longitude }, Alt = x.Altitude }).ToList();
+			}
+		}
+		/// <summary>
+		/// The leg after the route's waypoint nearest to the aircraft, or the last leg.
+		/// </summary>
+		public RouteLeg NextLeg
+		{
+			get
+			{
+				var route = Route;
+				if (route == null || route.Count == 0 || CurrentPosition == null)
+					return null;
+				var location = Location;
+				int nearest = 0;
+				for (int i = 1; i < route.Count; i++)
+					if (Coordinate.Distance(location.Latitude, location.Longitude, route[i].Waypoint.Latitude, route[i].Waypoint.Longitude) <
+						Coordinate.Distance(location.Latitude, location.Longitude, route[nearest].Waypoint.Latitude, route[nearest].Waypoint.Longitude))
+						nearest = i;
+				return route[Math.Min(nearest + 1, route.Count - 1)];
+			}
+		}
+		public string To { get { var leg = NextLeg; return leg != null ? leg.Waypoint.Name : FlightPlan != null ? FlightPlan.DestinationAirportCode : null; } }
+		public string Sid { get { return ProcedureName(ATCProcedureType.SID); } }
+		public string Star { get { return ProcedureName(ATCProcedureType.STAR); } }
+		/// <summary>
+		/// The filed cruise altitude, in feet.
+		/// </summary>
+		public int Altitude { get { return FlightPlan != null ? FlightPlan.Altitude : 0; } }
+		/// <summary>
+		/// Vertical and ground speed of the last report, in metres per second.
+		/// </summary>
+		public float VSpeed { get; private set; }
+		public float GroundSpeed { get; private set; }
+		/// <summary>
+		/// The same in the units a controller reads: feet, knots and feet per minute. The airspeed is
+		/// the indicated one the aircraft reports, else its ground speed.
+		/// </summary>
+		public float CalculatedAltitudeAGL { get { return CurrentPosition == null ? 0 : FlightSimUtils.ConvertMetersToFeet((float)CurrentPosition.Altitude); } }
+		public float CalculatedAirSpeed { get { return CurrentPosition != null && CurrentPosition.IndicatedAirspeed > 0 ? CurrentPosition.IndicatedAirspeed : FlightSimUtils.ConvertMetersPerSecToKnots(GroundSpeed); } }
+		public float CalculatedVSpeed { get { return FlightSimUtils.ConvertMetersPerSecToFeetPerMinutes(VSpeed); } }
+
+		string ProcedureName(ATCProcedureType type)
+		{
+			var item = FlightPlan == null || FlightPlan.FlightPlanItems == null ? null : FlightPlan.FlightPlanItems.FirstOrDefault(x => x.Type == type);
+			return item != null ? item.Name : null;
+		}
+
+		/// <summary>
+		/// One leg of the filed route: the waypoint it leads to and the altitude filed for it.
+		/// </summary>
+		public class RouteLeg
+		{
+			public RouteWaypoint Waypoint { get; set; }
+			public int Alt { get; set; }
+		}
+
+		public class RouteWaypoint
+		{
+			public string Name { get; set; }
+			public double Latitude { get; set; }
+			public double Longitude { get; set; }
+		}
 		/// <summary>
 		/// Runs once before the first use of the type and sets the shared snap distance, lock and
 		/// role label colours.
@@ -184,8 +267,29 @@ namespace Alvatec.InfiniteRunway.ATC
 		private void ApplyStateChange(AircraftStateInfo item, bool force, bool addToLastAppliedState = true)
 		{
 		}
+		/// <summary>
+		/// Takes a report of the session: the world position (earth-centred metres) gives latitude,
+		/// longitude and altitude; the world velocity gives ground and vertical speed.
+		/// </summary>
 		internal void UpdatePosition(PositionReport airplanePosition)
 		{
+			var world = new Vector3D(airplanePosition.XPosition, airplanePosition.YPosition, airplanePosition.ZPosition);
+			Geodesy.WorldToLatLon(Ellipsoid.Default, ref world, out double latitude, out double longitude, out double altitude);
+			airplanePosition.Latitude = MathHelperD.ToDegrees(latitude);
+			airplanePosition.Longitude = MathHelperD.ToDegrees(longitude);
+			airplanePosition.Altitude = altitude;
+			CurrentVelocity = new Vector3(airplanePosition.XVelocity, airplanePosition.YVelocity, airplanePosition.ZVelocity);
+			var up = Vector3.Normalize(new Vector3((float)world.X, (float)world.Y, (float)world.Z));
+			VSpeed = Vector3.Dot(CurrentVelocity, up);
+			GroundSpeed = (CurrentVelocity - VSpeed * up).Length();
+			airplanePosition.VerticalSpeed = VSpeed;
+			FlightState = airplanePosition.IsOnGround ? NetworkedAircraftFlightState.Ground : NetworkedAircraftFlightState.Airborne;
+			CurrentPosition = airplanePosition;
+			if (LastPositions == null)
+				LastPositions = new Queue<Coordinate>();
+			LastPositions.Enqueue(airplanePosition.Location);
+			while (LastPositions.Count > 100)
+				LastPositions.Dequeue();
 		}
 		/// <summary>
 		/// The out parameter must be assigned on every return path, so it starts as the zero

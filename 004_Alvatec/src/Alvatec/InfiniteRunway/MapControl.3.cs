@@ -173,12 +173,12 @@ namespace Alvatec.InfiniteRunway
                             draw = true;
                         }
 
-                        if (startLocation.Size >= UserAircraft.Instance.AircraftDataModel.ConfigurationPackage.Category)
+                        if ((Category)startLocation.Size >= UserAircraft.Instance.AircraftDataModel.ConfigurationPackage.Category)
                         {
                             draw = true;
                         }
 
-                        if (startLocation.Size >= UserAircraft.Instance.AircraftDataModel.ConfigurationPackage.Category)
+                        if ((Category)startLocation.Size >= UserAircraft.Instance.AircraftDataModel.ConfigurationPackage.Category)
                         {
                             draw = true;
                         }
@@ -491,12 +491,30 @@ namespace Alvatec.InfiniteRunway
                                 context.DrawRectangle(bounds2, Theme.TransparentBackground, Color.Transparent, UIUtils.ScaleForCurrentDPI(2), UIUtils.ScaleForCurrentDPI(5));
                                 context.DrawRectangle(bounds2, Theme.TransparentBackground, Color.Transparent, UIUtils.ScaleForCurrentDPI(2), UIUtils.ScaleForCurrentDPI(5));
                                 context.DrawRectangle(bounds2, Theme.TransparentBackground, Color.Gray, UIUtils.ScaleForCurrentDPI(2), UIUtils.ScaleForCurrentDPI(5));
-                                context.DrawString(stringBuilder, ref bounds2, taxiPathFontID, Color.White, VerticalAlignment.Bottom, HorizontalAlignment.Center, true, true);
+                                context.DrawString(stringBuilder, ref bounds2, taxiPathFontID, Color.White, VerticalAlignment.Bottom, HorizontalAlignment.Center);
                             }
                         }
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// The airport of the controller's entity, from the aviation data.
+        /// </summary>
+        private AirportDefinition GetEntityAirport()
+        {
+            if (Entity == null || Entity.AirportDefinition == null)
+                return null;
+            return InfiniteRunwayCore.Instance.AviationDataManager.GetAirportDefinition(Entity.AirportDefinition.ICAO);
+        }
+
+        /// <summary>
+        /// The controller's strip control of the aircraft, or null.
+        /// </summary>
+        private ATCFlightProgressStripControl GetFlightProgressStripControl(NetworkedAircraft aircraft)
+        {
+            return aircraft == null ? null : FlightProgressStripControlsManager.Controls.Find(x => x.FlightProgressStrip != null && x.FlightProgressStrip == aircraft.FlightProgressStrip);
         }
 
         private void SendTaxiMessage()

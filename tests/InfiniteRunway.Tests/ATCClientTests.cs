@@ -1,0 +1,83 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Alvatec.InfiniteRunway.ATC;
+using K4os.Compression.LZ4;
+using Lidgren.Network;
+using RenleLix.Cloud.Multiplayer.Shared;
+using Xunit;
+
+namespace InfiniteRunway.Tests
+{
+    [Collection("ATC")]
+    public class ATCClientTests
+    {
+        static void Send(NetServer server, NetConnection connection, PacketBase packet)
+        {
+            var stream = new MemoryStream();
+            Serializer.Serialize<PacketBase>(stream, packet);
+            var block = new byte[LZ4Codec.MaximumOutputSize((int)stream.Length)];
+            var length = LZ4Codec.Encode(stream.ToArray(), 0, (int)stream.Length, block, 0, block.Length);
+            var msg = server.CreateMessage();
+            msg.Write(block.AsSpan(0, length).ToArray());
+            server.SendMessage(msg, connection, NetDeliveryMethod.ReliableOrdered, 0);
+        }
+
+        static void UpdateUntil(ATCManager manager, Func<bool> done)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < 5000)
+            {
+                Thread.Sleep(5);
+                manager.Update(0.005f);
+            }
+        }
+
+        [Fact]
+        public void PositionReportsOfTheLiveSessionMoveTheAircraftTheMapLists()
+        {
+            var server = new NetServer(new NetPeerConfiguration("RenleLix"));
+            server.Start();
+            var manager = new ATCManager();
+            manager.World.Entity = new AirplaneEntity { ID = Guid.NewGuid(), Name = "N123AB", Type = ATCEntityType.Aircraft };
+            manager.World.Connect("127.0.0.1", server.Port, ConnectionProtocol.UDP, 5, true);
+            NetIncomingMessage first = null;
+            var watch = Stopwatch.StartNew();
+            while (first == null && watch.ElapsedMilliseconds < 5000)
+            {
+                var msg = server.ReadMessage();
+                if (msg != null && msg.MessageType == NetIncomingMessageType.Data)
+                    first = msg;
+                Thread.Sleep(5);
+            }
+            Send(server, first.SenderConnection, new WelcomePacket { ProtocolVersion = "1.0", ConnectedUserCount = 2 });
+
+            var other = Guid.NewGuid();
+            Send(server, first.SenderConnection, new EntityInfoUpdateList { Entities = new WorldEntity[] { new AirplaneEntity { ID = other, Name = "DAL42", Type = ATCEntityType.Aircraft } } });
+            // On the equator at the prime meridian, 1000 m up, flying east at 100 m/s.
+            Send(server, first.SenderConnection, new PositionReportList { Reports = new[] { new PositionReport { EmitterID = other, XPosition = 6378137 + 1000, YVelocity = 100 } } });
+            UpdateUntil(manager, () => manager.Airplanes.Count == 1 && manager.Airplanes[0].IsDataComplete);
+
+            var aircraft = manager.Airplanes[manager.CameraSortedAirplaneIndices[0]];
+            Assert.Equal("DAL42", aircraft.Callsign);
+            Assert.Equal(0, aircraft.Location.Latitude, 6);
+            Assert.Equal(0, aircraft.Location.Longitude, 6);
+            Assert.Equal(1000, aircraft.CurrentPosition.Altitude, 3);
+            Assert.Equal(100, aircraft.GroundSpeed, 3);
+            Assert.Equal(0, aircraft.VSpeed, 3);
+
+            // A quarter turn east, 2000 m up and climbing at 5 m/s (about 984 ft/min).
+            Send(server, first.SenderConnection, new PositionReportList { Reports = new[] { new PositionReport { EmitterID = other, YPosition = 6378137 + 2000, YVelocity = 5 } } });
+            UpdateUntil(manager, () => aircraft.Location.Longitude > 1);
+
+            Assert.Single(manager.Airplanes);
+            Assert.Equal(90, aircraft.Location.Longitude, 6);
+            Assert.Equal(2000, aircraft.CurrentPosition.Altitude, 3);
+            Assert.InRange(aircraft.CalculatedVSpeed, 984.2f, 984.3f);
+
+            manager.World.Disconnect(ConnectionClosedReason.UserDisconnected);
+            server.Shutdown("done");
+        }
+    }
+}
