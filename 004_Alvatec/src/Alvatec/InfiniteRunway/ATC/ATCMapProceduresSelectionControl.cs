@@ -54,9 +54,9 @@ namespace Alvatec.InfiniteRunway.ATC
             // Always show departure and arrival procedures. Do not show approaches by default.
             this.parentMapControl.ProcedureFilter = new ProcedureType[]
             {
-                ProcedureType.ARR,
-                ProcedureType.CUSTOM,
-                ProcedureType.DEP,
+                ProcedureType.STAR,
+                ProcedureType.Track,
+                ProcedureType.SID,
             };
 
             this.listbox = c.FindControl("proceduresListbox") as ListBox;
@@ -299,7 +299,7 @@ namespace Alvatec.InfiniteRunway.ATC
             // 8, index 10 uses colour 2.
             Color procedureColor = UIUtils.ProcedureColors[p.Procedure.Index % UIUtils.ProcedureColors.Length];
 
-            context.DrawString(mainText, ref bounds, list.Font, procedureColor);
+            context.DrawString(mainText, ref bounds, list.Font, procedureColor, VerticalAlignment.Top, HorizontalAlignment.Left);
             // The runway text stops one row height short of the right edge, leaving room for the
             // toggle glyph.
             context.DrawString(sb, bounds.X, bounds.Y, bounds.Width - bounds.Height, bounds.Height, list.Font, foreground);
@@ -319,7 +319,7 @@ namespace Alvatec.InfiniteRunway.ATC
         public override void Update(float p)
         {
             // Always take up the entire dialog.
-            Measure(new Size(Bounds.Width, Bounds.Height));
+            UpdateLayout();
             base.Update(p);
         }
     }
