@@ -53,7 +53,7 @@ namespace Alvatec.InfiniteRunway.ATC
         {
             Instance = this;
             new ATCMessageManager().Initialize();
-            World = new NetworkedATCWorld();
+            World = new NetworkedATCWorld(true);
             World.MessageReceived += (sender, e) => MessageReceived?.Invoke(this, e);
             World.MessageSent += (sender, e) => MessageSent?.Invoke(this, e);
             ATCFlightStripsManager.World = World;

@@ -40,7 +40,7 @@ namespace Alvatec.InfiniteRunway
 
 		public static string AuthenticationServer => ApplicationSettings.Instance.CloudServer;
 
-		public static string LiveServer => ApplicationSettings.Instance.CloudServer;
+		public static string LiveServer => ApplicationSettings.Instance.LiveServer;
 
 		public static string SessionConfigurationServer => ApplicationSettings.Instance.CloudServer;
 

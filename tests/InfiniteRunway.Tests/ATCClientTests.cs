@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.ATC;
 using K4os.Compression.LZ4;
 using Lidgren.Network;
@@ -78,6 +79,37 @@ namespace InfiniteRunway.Tests
 
             manager.World.Disconnect(ConnectionClosedReason.UserDisconnected);
             server.Shutdown("done");
+        }
+
+        [Fact]
+        public void StartingTheLiveSessionConnectsToTheLiveServerAndRecordsIt()
+        {
+            var live = new InfiniteRunway.Server.LiveServer(0);
+            live.Start();
+            ApplicationSettings.Instance = new ApplicationSettings { LiveServer = "udp://127.0.0.1:" + live.Port, Situation = new Situation { StartLocation = new SituationStartLocation { Location = new Coordinate(-122.4, 37.6) } } };
+            var manager = new ATCManager();
+            var welcomed = new ManualResetEventSlim();
+            manager.World.WelcomePacketReceived += (sender, e) => welcomed.Set();
+
+            Session.Start();
+
+            Assert.True(welcomed.Wait(5000));
+            Assert.Equal(ConnectionState.Online, manager.World.ConnectionState);
+            Assert.Equal(37.6, manager.World.Entity.Location.Latitude, 6);
+            var trk = Path.Combine(LiveReplaySystem.ReplayStorageDirectory, LiveReplaySystem.Manifest.FlightID + ".trk");
+            var watch = Stopwatch.StartNew();
+            // The welcome received goes into the recording: record header (16 bytes) and packet.
+            while (new FileInfo(trk).Length <= 16 && watch.ElapsedMilliseconds < 5000)
+                Thread.Sleep(20);
+            Assert.True(new FileInfo(trk).Length > 16);
+            Assert.Equal(37.6, LiveReplaySystem.Manifest.StartLatitude, 6);
+
+            LiveReplaySystem.StopRecording(37.6, -122.4);
+            manager.World.Disconnect(ConnectionClosedReason.UserDisconnected);
+            live.Stop();
+            Thread.Sleep(600);
+            File.Delete(trk);
+            File.Delete(trk.Replace("trk", "json"));
         }
     }
 }

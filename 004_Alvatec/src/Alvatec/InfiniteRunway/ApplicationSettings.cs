@@ -562,6 +562,13 @@ namespace Alvatec.InfiniteRunway
 		[ProtoBuf.ProtoMember(76)]
 		public string CloudServer { get; set; }
 
+		/// <summary>
+		/// Address of the live multiplayer server (udp://host:port) a live session connects to.
+		/// </summary>
+		[DataMember]
+		[ProtoBuf.ProtoMember(86)]
+		public string LiveServer { get; set; }
+
 		[DataMember]
 		[ProtoBuf.ProtoMember(77)]
 		public bool fullscreenMode { get; set; }
@@ -659,6 +666,7 @@ namespace Alvatec.InfiniteRunway
 			ShowPerformanceMetrics = PerformanceMetricsVerbosity.Off;
 			VoicePitch = VoicePitchSteps.Normal;
 			CloudServer = "http://127.0.0.1:5080/";
+			LiveServer = "udp://127.0.0.1:10100";
 			TileServer = "http://127.0.0.1:5080/tiles/";
 			VerticleSync = true;
 			MaxRefreshRate = 60;
