@@ -425,9 +425,9 @@ namespace Alvatec.InfiniteRunway
         #region ANNOUNCEMENTS/NOTIFICATIONS/NOTAMS
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static async Task<Notam[]> GetNotams()
+        public static async Task<Notam[]> GetNotams(Guid sessionId)
         {
-            string response = await ApiCall.SendWebRequest(ApiCall.ApiServer, "API/GetNotams", "{}");
+            string response = await ApiCall.SendWebRequest(ApiCall.ApiServer, "API/GetNotams", "{ \"sessionId\":\"" + sessionId + "\" }");
             return Newtonsoft.Json.JsonConvert.DeserializeObject<Notam[]>(response, NewtonsoftEnumConverter.ConverterOptions);
         }
 

@@ -514,6 +514,8 @@ namespace Alvatec.InfiniteRunway {
         Intro = 4,
         [ProtoBuf.ProtoEnum()]
         SceneryEditor = 5,
+        [ProtoBuf.ProtoEnum()]
+        None = 6,
     }
 
 	public enum PlayState {

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using RenleLix.Cloud.Services;
 using RenleLix.Cloud.Multiplayer.Shared;
 using Alvatec.InfiniteRunway.Cloud;
 using Alvatec.InfiniteRunway.Core;
