@@ -590,8 +590,8 @@ namespace Alvatec.InfiniteRunway
 
         #region Render
         /// <summary>
-        /// Called by the Engine to Render: the tiles, the selected item, the aircraft, the start
-        /// locations (or the runway numbers), then the buttons
+        /// Called by the Engine to Render: the tiles, the selected item, the session's NOTAMs, the
+        /// aircraft, the start locations (or the runway numbers), then the buttons
         /// </summary>
         /// <param name="context"></param>
         public override void Render(RenderingContext context)
@@ -605,6 +605,7 @@ namespace Alvatec.InfiniteRunway
             context.PushClip(Bounds);
             mapTilesManager.StartRender(context, Bounds, Camera, 1, out LineGeometryContext lineGeometryContext);
             RenderItems(context, lineGeometryContext, selectedItem);
+            RenderNotams(context, lineGeometryContext);
             RenderAircraft(context, lineGeometryContext);
             RenderStartLocations(context, selectedItem);
             RenderSelectedStartLocation(context, selectedItem);
