@@ -111,5 +111,21 @@ namespace InfiniteRunway.Tests
             File.Delete(trk);
             File.Delete(trk.Replace("trk", "json"));
         }
+
+        // An approach controller's strip of an aircraft bound for the controller's airport: 2000 m
+        // up (6562 ft), 200 kt indicated and sinking 3 m/s (591 ft/min) is descending inbound.
+        [Fact]
+        public void TheStripOfAnAircraftDescendingToTheControllersAirportShowsItInbound()
+        {
+            var aircraft = new NetworkedAircraft { ID = Guid.NewGuid(), Entity = new AirplaneEntity { Name = "SWR12" }, FlightPlan = new FlightPlanInfo { DestinationAirportCode = "LSZH" } };
+            aircraft.UpdatePosition(new PositionReport { XPosition = 6378137 + 2000, XVelocity = -3, IndicatedAirspeed = 200 });
+            var atcStrip = new ATCFlightStrip();
+            var strip = new FlightProgressStrip { Aircraft = aircraft, Entity = new ATCEntity { Name = "LSZH APP", Type = ATCEntityType.Approach, AirportDefinition = new ATCAirportDefinition { ICAO = "LSZH" } }, ATCFlightStrip = atcStrip };
+
+            strip.Update();
+
+            Assert.Equal(NetworkedAircraftFlightState.InDescentInbound, atcStrip.FlightState);
+            Assert.Equal("SWR12", strip.CallSign);
+        }
     }
 }
