@@ -73,6 +73,8 @@ namespace Alvatec.InfiniteRunway.ATC
                         (GetAircraftByEntityID(report.EmitterID) ?? AddAircraft(report.EmitterID)).UpdatePosition(report);
                 }
             });
+            World.MessageReceived += (sender, e) => pendingUpdates.Enqueue(() => UpdateFlightStrip(e.Message));
+            World.MessageSent += (sender, e) => pendingUpdates.Enqueue(() => UpdateFlightStrip(e.Message));
             World.DisconnectedEntitiesListReceived += (sender, e) => pendingUpdates.Enqueue(() =>
                 Airplanes.RemoveAll(x => Array.IndexOf(e.IDs ?? new Guid[0], x.ID) >= 0));
             World.WeatherUpdateReceived += (sender, e) =>
@@ -123,6 +125,16 @@ namespace Alvatec.InfiniteRunway.ATC
         public NetworkedAircraft GetAircraftByEntityID(Guid id)
         {
             return Airplanes.Find(x => x.ID == id);
+        }
+
+        /// <summary>
+        /// A message to or from an aircraft goes onto that aircraft's flight strip.
+        /// </summary>
+        private void UpdateFlightStrip(MessageBase message)
+        {
+            var aircraft = message.Emitter as AirplaneEntity ?? message.Receiver as AirplaneEntity;
+            if (aircraft != null)
+                ATCFlightStripsManager.UpdateStrip(message, aircraft.ID);
         }
 
         private NetworkedAircraft AddAircraft(Guid id)

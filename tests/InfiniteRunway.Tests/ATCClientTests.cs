@@ -35,12 +35,10 @@ namespace InfiniteRunway.Tests
             }
         }
 
-        [Fact]
-        public void PositionReportsOfTheLiveSessionMoveTheAircraftTheMapLists()
+        // The session's first packet from the player's world; the server welcomes it.
+        static NetIncomingMessage Connect(NetServer server, ATCManager manager)
         {
-            var server = new NetServer(new NetPeerConfiguration("RenleLix"));
             server.Start();
-            var manager = new ATCManager();
             manager.World.Entity = new AirplaneEntity { ID = Guid.NewGuid(), Name = "N123AB", Type = ATCEntityType.Aircraft };
             manager.World.Connect("127.0.0.1", server.Port, ConnectionProtocol.UDP, 5, true);
             NetIncomingMessage first = null;
@@ -53,6 +51,15 @@ namespace InfiniteRunway.Tests
                 Thread.Sleep(5);
             }
             Send(server, first.SenderConnection, new WelcomePacket { ProtocolVersion = "1.0", ConnectedUserCount = 2 });
+            return first;
+        }
+
+        [Fact]
+        public void PositionReportsOfTheLiveSessionMoveTheAircraftTheMapLists()
+        {
+            var server = new NetServer(new NetPeerConfiguration("RenleLix"));
+            var manager = new ATCManager();
+            var first = Connect(server, manager);
 
             var other = Guid.NewGuid();
             Send(server, first.SenderConnection, new EntityInfoUpdateList { Entities = new WorldEntity[] { new AirplaneEntity { ID = other, Name = "DAL42", Type = ATCEntityType.Aircraft } } });
@@ -126,6 +133,32 @@ namespace InfiniteRunway.Tests
 
             Assert.Equal(NetworkedAircraftFlightState.InDescentInbound, atcStrip.FlightState);
             Assert.Equal("SWR12", strip.CallSign);
+        }
+
+        // The session keeps the player's strip; a taxi clearance from ground puts its route on it,
+        // where the map draws it.
+        [Fact]
+        public void ATaxiClearanceOfTheSessionPutsItsRouteOnThePlayersStrip()
+        {
+            var server = new NetServer(new NetPeerConfiguration("RenleLix"));
+            var manager = new ATCManager();
+            var first = Connect(server, manager);
+            var player = (AirplaneEntity)manager.World.Entity;
+            Send(server, first.SenderConnection, new FlightStripsUpdate { FlightStrips = new[] { new ATCFlightStrip { EntityID = player.ID } } });
+            Send(server, first.SenderConnection, new GroundTaxiResponse
+            {
+                Emitter = new GroundEntity { ID = Guid.NewGuid(), Name = "LSZH GND", Type = ATCEntityType.Ground },
+                Receiver = player,
+                State = new System.Collections.Generic.Dictionary<int, string> { { EntityState.CurrentRunway, "28" } },
+                PathItems = new[] { new TaxiwayPathItem { Name = "B" }, new TaxiwayPathItem { Name = "28", Type = TaxiwayPathItemType.DestinationRunway } }
+            });
+            UpdateUntil(manager, () => manager.AircraftFlightStrip != null && manager.AircraftFlightStrip.CurrentTaxiPathItems != null);
+
+            Assert.Equal(new[] { "B", "28" }, Array.ConvertAll(manager.AircraftFlightStrip.CurrentTaxiPathItems, x => x.Name));
+            Assert.Equal("28", manager.AircraftFlightStrip.State[EntityState.CurrentRunway]);
+
+            manager.World.Disconnect(ConnectionClosedReason.UserDisconnected);
+            server.Shutdown("done");
         }
     }
 }
