@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Alvatec.Framework;
+using Alvatec.InfiniteRunway.ATC;
 using RenleLix.Cloud.Multiplayer.Shared;
 using Microsoft.Xna.Framework;
 using Alvatec.InfiniteRunway.Core;
@@ -139,7 +140,7 @@ namespace Alvatec.InfiniteRunway
 					// The row counts as tuned if any current frequency has this ID; the button is
 					// then disabled and shows COM 1.
 					for (int i = 0; i < InfiniteRunwayCore.Instance.ATCManager.World.CurrentFrequencies.Length; i++) {
-						RenleLix.Cloud.Multiplayer.Shared.FrequencyInfo frequency = InfiniteRunwayCore.Instance.ATCManager.World.CurrentFrequencies [i];
+						FrequencyInfo frequency = InfiniteRunwayCore.Instance.ATCManager.World.CurrentFrequencies [i];
 						if (frequency != null) {
 							if (frequency.FrequencyID == frequencyID) {
 								isTuned = true;
@@ -170,7 +171,7 @@ namespace Alvatec.InfiniteRunway
 
 		private void Button_ButtonClicked (object sender, EventArgs e)
 		{
-			InfiniteRunwayGame.Instance.CommandManager.SetCOMFrequenciesCommand.Execute (new CommandParameter (){ Value = frequencyID.ToString ()});
+			InfiniteRunwayGame.Instance.CommandManager.SetCOMFrequenciesCommand.Execute (new[] { new CommandParameter (){ Value = frequencyID.ToString ()} });
 		}
 	}
 }
