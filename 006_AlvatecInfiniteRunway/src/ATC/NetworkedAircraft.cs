@@ -160,9 +160,16 @@ namespace Alvatec.InfiniteRunway.ATC
 		/// </summary>
 		public string Callsign { get { return Entity != null ? Entity.Name : Name; } }
 		/// <summary>
-		/// The aircraft type (ICAO designator) the pilot flies, when the session said.
+		/// The type designator of the aircraft the pilot flies, when the game knows it.
 		/// </summary>
-		public string Type { get; set; }
+		public string Type
+		{
+			get
+			{
+				var model = Entity != null ? AircraftManager.GetAircraftDataModelByID(Entity.AircraftID) : null;
+				return model != null ? model.AircraftTypeDesignator : null;
+			}
+		}
 		/// <summary>
 		/// The filed flight plan (from the aircraft's flight strip) and its legs.
 		/// </summary>
