@@ -74,6 +74,7 @@ namespace InfiniteRunway.Tests
             Assert.Equal(1000, aircraft.CurrentPosition.Altitude, 3);
             Assert.Equal(100, aircraft.GroundSpeed, 3);
             Assert.Equal(0, aircraft.VSpeed, 3);
+            Assert.Equal(Math.PI / 2, aircraft.CurrentPosition.Yaw, 4);
 
             // A quarter turn east, 2000 m up and climbing at 5 m/s (about 984 ft/min).
             Send(server, first.SenderConnection, new PositionReportList { Reports = new[] { new PositionReport { EmitterID = other, YPosition = 6378137 + 2000, YVelocity = 5 } } });

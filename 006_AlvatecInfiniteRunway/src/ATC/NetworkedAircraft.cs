@@ -276,7 +276,8 @@ namespace Alvatec.InfiniteRunway.ATC
 		}
 		/// <summary>
 		/// Takes a report of the session: the world position (earth-centred metres) gives latitude,
-		/// longitude and altitude; the world velocity gives ground and vertical speed.
+		/// longitude and altitude; the world velocity gives ground and vertical speed, and the track
+		/// (radians from north, east positive), which the map also takes for the heading.
 		/// </summary>
 		internal void UpdatePosition(PositionReport airplanePosition)
 		{
@@ -290,6 +291,9 @@ namespace Alvatec.InfiniteRunway.ATC
 			VSpeed = Vector3.Dot(CurrentVelocity, up);
 			GroundSpeed = (CurrentVelocity - VSpeed * up).Length();
 			airplanePosition.VerticalSpeed = VSpeed;
+			var east = Vector3.Normalize(Vector3.Cross(Vector3.UnitZ, up));
+			if (GroundSpeed > 0)
+				airplanePosition.Track = airplanePosition.Yaw = (float)Math.Atan2(Vector3.Dot(CurrentVelocity, east), Vector3.Dot(CurrentVelocity, Vector3.Cross(up, east)));
 			FlightState = airplanePosition.IsOnGround ? NetworkedAircraftFlightState.Ground : NetworkedAircraftFlightState.Airborne;
 			CurrentPosition = airplanePosition;
 			if (LastPositions == null)
