@@ -24,6 +24,7 @@ namespace Alvatec.InfiniteRunway
             Register("a320_backup_attitude", A320BackupAtittude.Create, A320BackupAtittude.Destroy, A320BackupAtittude.Update, null, width: 256, height: 256);
             Register("a320_dcdu", A320DCDU.Create, A320DCDU.Destroy, A320DCDU.Update, A320DCDU.Render, width: 320, height: 192);
             Register("a350_maintenance_panel", A350MaintenancePanel.Create, A350MaintenancePanel.Destroy, A350MaintenancePanel.Update, null, width: 256, height: 256);
+            Register("a350_pfd", A350PFD.Create, A350PFD.Destroy, A350PFD.Update, A350PFD.Render, width: 1536, height: 1024);
             Register("a350_ois", A350OIS.Create, A350OIS.Destroy, A350OIS.Update, A350OIS.Render, width: 256, height: 192);
             Register("a350_rmp", A350RMP.Create, A350RMP.Destroy, A350RMP.Update, A350RMP.Render, width: 256, height: 160);
             Register("bendix_kap140", Bendix_KAP140.Create, Bendix_KAP140.Destroy, Bendix_KAP140.Update, null, width: 320, height: 72);
@@ -51,6 +52,8 @@ namespace Alvatec.InfiniteRunway
             Register("boeing_fuel_status_display", BoeingFuelStatusDisplay.Create, BoeingFuelStatusDisplay.Destroy, BoeingFuelStatusDisplay.Update, null, width: 128, height: 112);
             Register("boeing_irs_display", BoeingIRSDisplay.Create, BoeingIRSDisplay.Destroy, BoeingIRSDisplay.Update, null, width: 192, height: 32);
             Register("boeing_landing_altitude_display", BoeingLandingAltitudeDisplay.Create, BoeingLandingAltitudeDisplay.Destroy, BoeingLandingAltitudeDisplay.Update, null, width: 96, height: 32);
+            Register("boeing_pfd", BoeingPFD.Create, BoeingPFD.Destroy, BoeingPFD.Update, BoeingPFD.Render, width: 768, height: 768);
+            Register("boeing_pfd_vertical", BoeingPFD_Vertical.Create, BoeingPFD_Vertical.Destroy, BoeingPFD_Vertical.Update, BoeingPFD_Vertical.Render, width: 768, height: 1064);
             Register("boeing_standby", BoeingStandby.Create, BoeingStandby.Destroy, BoeingStandby.Update, BoeingStandby.Render, width: 472, height: 480);
             Register("boeing_transponder_display", BoeingTransponderDisplay.Create, BoeingTransponderDisplay.Destroy, BoeingTransponderDisplay.Update, null, width: 160, height: 72);
             Register("boeing_trim_display", BoeingTrimDisplay.Create, BoeingTrimDisplay.Destroy, BoeingTrimDisplay.Update, BoeingTrimDisplay.Render, width: 256, height: 232);
