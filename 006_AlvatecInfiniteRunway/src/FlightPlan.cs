@@ -83,6 +83,7 @@ namespace Alvatec.InfiniteRunway
         Waypoint nextWaypoint;
         public Waypoint NextWaypoint
         {
+            get { return nextWaypoint; }
             set
             {
                 nextWaypoint = value;
@@ -101,6 +102,7 @@ namespace Alvatec.InfiniteRunway
         Waypoint previousWaypoint;
         public Waypoint PreviousWaypoint
         {
+            get { return previousWaypoint; }
             set
             {
                 previousWaypoint = value;

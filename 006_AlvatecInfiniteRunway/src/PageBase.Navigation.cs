@@ -84,23 +84,12 @@ namespace Alvatec.InfiniteRunway
     }
 
     /// <summary>
-    /// The flight the menus set up: starting it puts the core in play.
-    /// </summary>
-    public static class Session
-    {
-        public static void Start()
-        {
-            Core.InfiniteRunwayCore.Instance.GameState = Core.GameState.Playing;
-        }
-    }
-
-    /// <summary>
-    /// The map's NOTAMs for the session flown; none until a session sends them.
+    /// The map's NOTAMs: those the NOTAM manager has downloaded, none before.
     /// </summary>
     public class Map
     {
         public static Map Instance { get; } = new Map();
 
-        public Notam[] Notams { get; set; }
+        public Cloud.Notam[] Notams => (InfiniteRunwayGame.Instance?.Services.GetService(typeof(ATC.NotamsManager)) as ATC.NotamsManager)?.Notams;
     }
 }

@@ -61,6 +61,17 @@ namespace Alvatec.InfiniteRunway.Cloud
         [JsonProperty("message")]
         public string Message { get; set; }
 
+        /// <summary>
+        /// The notice is shown once in a popup when the flight menu opens.
+        /// </summary>
+        [JsonProperty("showModal")]
+        public bool ShowModal { get; set; }
+
+        public string FormattedModalMessage()
+        {
+            return Message;
+        }
+
         [JsonProperty("longitude")]
         public double Longitude { get; set; }
 

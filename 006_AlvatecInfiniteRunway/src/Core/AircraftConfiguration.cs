@@ -550,6 +550,21 @@ namespace Alvatec.InfiniteRunway.Core
     /// </summary>
     public PhysicsDefinition PhysicsDefinition => physicsDefinition ??= new PhysicsDefinition(wheelDefinitions, weightPointDefinitions);
 
+    AircraftInfo info;
+
+    /// <summary>
+    /// What kind of aircraft this is. Not stored.
+    /// </summary>
+    public AircraftInfo Info => info ??= new AircraftInfo();
+
+    /// <summary>
+    /// The weight points by kind; Filesystem holds those the package's files give, which here are
+    /// the same WeightPointDefinitions. Not stored.
+    /// </summary>
+    public WeightPointGroups WeightPoints => new WeightPointGroups(weightPointDefinitions);
+
+    public WeightPointGroups Filesystem => WeightPoints;
+
     /// <summary>
     /// Total mass in kg that the weight points share by their PercentageLoad. Not stored.
     /// </summary>

@@ -515,7 +515,9 @@ namespace Alvatec.InfiniteRunway {
         [ProtoBuf.ProtoEnum()]
         SceneryEditor = 5,
         [ProtoBuf.ProtoEnum()]
-        WorldMap = 6,
+        None = 6,
+        [ProtoBuf.ProtoEnum()]
+        WorldMap = 7,
     }
 
 	public enum PlayState {
