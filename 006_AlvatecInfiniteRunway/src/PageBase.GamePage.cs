@@ -5,7 +5,7 @@ namespace Alvatec.InfiniteRunway
         /// <summary>
         /// The flight menu's Fly opens the game page.
         /// </summary>
-        partial void GoToGamePage(ApplicationPage page)
+        partial void OpenGamePage(ApplicationPage page)
         {
             if (page == ApplicationPage.MultiplayerGamePage)
                 WindowContainer.Instance.Navigate(new GamePage());

@@ -51,12 +51,12 @@ namespace Alvatec.InfiniteRunway
                     WindowContainer.Instance.Navigate(new WorldMapPage());
                     break;
                 default:
-                    GoToGamePage(page);
+                    OpenGamePage(page);
                     break;
             }
         }
 
-        partial void GoToGamePage(ApplicationPage page);
+        partial void OpenGamePage(ApplicationPage page);
 
         /// <summary>
         /// Runs the action at once with whether the network is up.
