@@ -42,5 +42,19 @@ namespace InfiniteRunway.Tests
             container.GoBack();
             AircraftManager.AircraftDataModels = catalogue;
         }
+
+        // In multiplayer the server dictates the aircraft and the location, whatever the situation holds.
+        [Fact]
+        public void MultiplayerOpensTheMenuWhoseAircraftAndLocationAreTheServers()
+        {
+            var container = WindowContainer.Instance;
+            var intro = Assert.IsType<IntroPage>(container.CurrentPage);
+            PageNavigationTests.Tap(intro.UIManager.FindControl("multiplayerButton"));
+            var menu = Assert.IsType<MultiplayerMenuPage>(container.CurrentPage);
+
+            Assert.Equal("Aircraft: AS PER SERVER", ((Button)menu.UIManager.FindControl("aircraftButton")).Text);
+            Assert.Equal("Location: AS PER SERVER", ((Button)menu.UIManager.FindControl("locationButton")).Text);
+            container.GoBack();
+        }
     }
 }
