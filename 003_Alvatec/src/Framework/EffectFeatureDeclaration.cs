@@ -87,7 +87,7 @@ namespace Alvatec.Framework {
 			// The highest value this feature takes is data.count, narrowed to short because
 			// CreateSection only accepts a short.
 			BitVector32.Section section = AddFeature((short)feature.data.count);
-			feature.section = section;
+			feature.section = new BitVector64.Section { Mask = section.Mask, Offset = section.Offset };
 			feature.feature = true;
 
 			RegFeature(feature);

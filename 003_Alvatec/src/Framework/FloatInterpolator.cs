@@ -33,5 +33,33 @@ namespace Alvatec.Framework
         {
             value = Target = v;
         }
+
+        float from;
+        int startTime;
+        int duration;
+
+        /// <summary>
+        /// A timed transition from one value to another over duration seconds, read by GetValue.
+        /// </summary>
+        public void Start(float duration, float from, float to)
+        {
+            this.from = value = from;
+            Target = to;
+            this.duration = (int)(duration * 1000.0f);
+            startTime = Environment.TickCount;
+        }
+
+        /// <summary>
+        /// Linear in time: halfway through the duration gives the midpoint.
+        /// </summary>
+        public float GetValue()
+        {
+            return IsComplete() ? Target : from + (Target - from) * (Environment.TickCount - startTime) / duration;
+        }
+
+        public bool IsComplete()
+        {
+            return Environment.TickCount - startTime >= duration;
+        }
     }
 }

@@ -43,5 +43,14 @@ namespace Alvatec.Framework
         /// </summary>
         bool HasCrashedInLastSession();
 
+        // AnalyticsService's calls, answered by the members above.
+        bool Enabled { get { return IsEnabled(); } set { SetEnabled(value); } }
+
+        void Identify(string userId, IDictionary<string, string> traits = null) { SetUserId(userId); }
+
+        void TrackEvent(string category, string action, string label, long value, IDictionary<string, string> properties = null) { TrackEvent(action, properties); }
+
+        void TrackScreen(string screenName) { TrackEvent(screenName); }
+
     }
 }

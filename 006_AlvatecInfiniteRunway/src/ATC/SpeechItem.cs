@@ -1,5 +1,4 @@
 using System;
-using Alvatec.InfiniteRunway.Contracts;
 namespace Alvatec.InfiniteRunway.ATC
 {
 	/// <summary>

@@ -6,6 +6,11 @@ namespace Alvatec.InfiniteRunway
     public class TimeUtils
     {
         /// <summary>
+        /// Milliseconds of a running clock, the time base of the timed interpolators.
+        /// </summary>
+        public static int CurrentTicks { get { return Environment.TickCount; } }
+
+        /// <summary>
         /// time is in minutes; fractions are dropped. Example: 125.7 → 2 hours, 5 minutes. Anything
         /// below 1 minute returns "-".
         /// </summary>

@@ -1,5 +1,4 @@
 using Alvatec.Framework;
-using OpenTK;
 
 namespace Alvatec.InfiniteRunway.ATC
 {
@@ -67,7 +66,7 @@ namespace Alvatec.InfiniteRunway.ATC
                     Vector4D previousPoint = hermitePoints[i - 1];
                     // Maps the ratio linearly within one segment. For example, with W values 0.4
                     // and 0.5 and a ratio of 0.45, the lerp amount is 0.5.
-                    Vector4D.Lerp(ref previousPoint, ref point, (ratio - previousPoint.W) / (point.W - previousPoint.W), ref result);
+                    Vector4D.Lerp(ref previousPoint, ref point, (ratio - previousPoint.W) / (point.W - previousPoint.W), out result);
                     break;
                 }
             }

@@ -1,0 +1,9 @@
+namespace Alvatec.Framework
+{
+    /// <summary>
+    /// Generic base of the resource pools; Texture2DPool fixes it to Texture2D.
+    /// </summary>
+    public class BufferPool<T>
+    {
+    }
+}
