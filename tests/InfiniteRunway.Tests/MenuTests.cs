@@ -9,8 +9,11 @@ namespace InfiniteRunway.Tests
     [Collection("Game")]
     public class MenuTests
     {
+        readonly GameStart start;
+
         public MenuTests(GameStart start)
         {
+            this.start = start;
         }
 
         // Solo on the main menu opens the flight menu; its location button opens the world map, and
@@ -18,43 +21,49 @@ namespace InfiniteRunway.Tests
         [Fact]
         public void SoloOpensTheFlightMenuWhoseLocationIsTheStartPickedOnTheWorldMap()
         {
-            // No aircraft is chosen yet: the menu names the catalogue's first.
-            var catalogue = AircraftManager.AircraftDataModels;
-            AircraftManager.AircraftDataModels = new List<AircraftDataModel> { new AircraftDataModel { Name = "Cub" } };
-            var container = WindowContainer.Instance;
-            var intro = Assert.IsType<IntroPage>(container.CurrentPage);
-            PageNavigationTests.Tap(intro.UIManager.FindControl("soloButton"));
-            var menu = Assert.IsType<MenuPageBase>(container.CurrentPage);
+            start.OnGameThread(() =>
+            {
+                // No aircraft is chosen yet: the menu names the catalogue's first.
+                var catalogue = AircraftManager.AircraftDataModels;
+                AircraftManager.AircraftDataModels = new List<AircraftDataModel> { new AircraftDataModel { Name = "Cub" } };
+                var container = WindowContainer.Instance;
+                var intro = Assert.IsType<IntroPage>(container.CurrentPage);
+                PageNavigationTests.Tap(intro.UIManager.FindControl("soloButton"));
+                var menu = Assert.IsType<MenuPageBase>(container.CurrentPage);
 
-            Assert.Equal("Aircraft: Cub", ((Button)menu.UIManager.FindControl("aircraftButton")).Text);
+                Assert.Equal("Aircraft: Cub", ((Button)menu.UIManager.FindControl("aircraftButton")).Text);
 
-            PageNavigationTests.Tap(menu.UIManager.FindControl("locationButton"));
-            var worldMap = Assert.IsType<WorldMapPage>(container.CurrentPage);
-            var map = (MapControl)typeof(WorldMapPage).GetField("mapControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(worldMap);
-            var parking = new StartLocation { Name = "A12" };
-            var airport = new AirportDefinition { ICAO = "LSZH", Name = "Zurich" };
-            map.SelectedItem = new MapControl.StartLocation { Airport = airport, StartLoc = parking };
+                PageNavigationTests.Tap(menu.UIManager.FindControl("locationButton"));
+                var worldMap = Assert.IsType<WorldMapPage>(container.CurrentPage);
+                var map = (MapControl)typeof(WorldMapPage).GetField("mapControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(worldMap);
+                var parking = new StartLocation { Name = "A12" };
+                var airport = new AirportDefinition { ICAO = "LSZH", Name = "Zurich" };
+                map.SelectedItem = new MapControl.StartLocation { Airport = airport, StartLoc = parking };
 
-            container.GoBack();
-            Assert.Same(menu, container.CurrentPage);
-            Assert.Same(airport, InfiniteRunwayCore.Instance.CurrentSituation.StartLocation.AirportDefinition);
-            Assert.Equal("Location: Zurich", ((Button)menu.UIManager.FindControl("locationButton")).Text);
-            container.GoBack();
-            AircraftManager.AircraftDataModels = catalogue;
+                container.GoBack();
+                Assert.Same(menu, container.CurrentPage);
+                Assert.Same(airport, InfiniteRunwayCore.Instance.CurrentSituation.StartLocation.AirportDefinition);
+                Assert.Equal("Location: Zurich", ((Button)menu.UIManager.FindControl("locationButton")).Text);
+                container.GoBack();
+                AircraftManager.AircraftDataModels = catalogue;
+            });
         }
 
         // In multiplayer the server dictates the aircraft and the location, whatever the situation holds.
         [Fact]
         public void MultiplayerOpensTheMenuWhoseAircraftAndLocationAreTheServers()
         {
-            var container = WindowContainer.Instance;
-            var intro = Assert.IsType<IntroPage>(container.CurrentPage);
-            PageNavigationTests.Tap(intro.UIManager.FindControl("multiplayerButton"));
-            var menu = Assert.IsType<MultiplayerMenuPage>(container.CurrentPage);
+            start.OnGameThread(() =>
+            {
+                var container = WindowContainer.Instance;
+                var intro = Assert.IsType<IntroPage>(container.CurrentPage);
+                PageNavigationTests.Tap(intro.UIManager.FindControl("multiplayerButton"));
+                var menu = Assert.IsType<MultiplayerMenuPage>(container.CurrentPage);
 
-            Assert.Equal("Aircraft: AS PER SERVER", ((Button)menu.UIManager.FindControl("aircraftButton")).Text);
-            Assert.Equal("Location: AS PER SERVER", ((Button)menu.UIManager.FindControl("locationButton")).Text);
-            container.GoBack();
+                Assert.Equal("Aircraft: AS PER SERVER", ((Button)menu.UIManager.FindControl("aircraftButton")).Text);
+                Assert.Equal("Location: AS PER SERVER", ((Button)menu.UIManager.FindControl("locationButton")).Text);
+                container.GoBack();
+            });
         }
     }
 }

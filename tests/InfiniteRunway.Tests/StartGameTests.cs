@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Collections.Concurrent;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
@@ -42,7 +44,7 @@ namespace InfiniteRunway.Tests
         }
 
         public readonly CloudServer Server;
-        public readonly TestGame Game;
+        public TestGame Game;
 
         public GameStart()
         {
@@ -56,18 +58,47 @@ namespace InfiniteRunway.Tests
             Directory.CreateDirectory(FileSystem.AppDataRoot);
             File.WriteAllText(Path.Combine(FileSystem.AppDataRoot, "Settings.json"), "{\"CloudServer\":\"" + Server.Address + "\"}");
 
-            // MonoGame takes the first thread that used it for its UI thread: this one runs the game. Its window
-            // loop (Run) crashes once another test's graphics device was disposed, so the frames are run here,
-            // with the work other threads hand to the UI thread, as the window loop does.
+            // MonoGame takes the first thread that used it for its UI thread, and the GL context is that thread's: one
+            // thread of its own runs the game and then the tests' actions on it (OnGameThread). Its window loop (Run)
+            // crashes once another test's graphics device was disposed, so the frames are run here, with the work
+            // other threads hand to the UI thread, as the window loop does.
             Type threading = typeof(Microsoft.Xna.Framework.Game).Assembly.GetType("Microsoft.Xna.Framework.Threading");
-            threading.GetField("_mainThreadId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Environment.CurrentManagedThreadId);
-            MethodInfo runUIThreadWork = threading.GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
-            Game = new TestGame();
-            while (!Game.Done)
+            runUIThreadWork = threading.GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
+            var thread = new Thread(() =>
             {
-                Game.RunOneFrame();
-                runUIThreadWork.Invoke(null, null);
-            }
+                threading.GetField("_mainThreadId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Environment.CurrentManagedThreadId);
+                Game = new TestGame();
+                while (!Game.Done)
+                {
+                    Game.RunOneFrame();
+                    runUIThreadWork.Invoke(null, null);
+                }
+                foreach (var action in actions.GetConsumingEnumerable())
+                {
+                    action();
+                    runUIThreadWork.Invoke(null, null);
+                }
+            }) { IsBackground = true };
+            thread.Start();
+            OnGameThread(() => { });
+        }
+
+        readonly MethodInfo runUIThreadWork;
+        readonly BlockingCollection<Action> actions = new BlockingCollection<Action>();
+
+        // Runs a test's steps on the game's thread and hands back what they threw.
+        public void OnGameThread(Action steps)
+        {
+            ExceptionDispatchInfo failure = null;
+            using var done = new ManualResetEventSlim();
+            actions.Add(() =>
+            {
+                try { steps(); }
+                catch (Exception e) { failure = ExceptionDispatchInfo.Capture(e); }
+                done.Set();
+            });
+            done.Wait();
+            failure?.Throw();
         }
 
         public void Dispose()
