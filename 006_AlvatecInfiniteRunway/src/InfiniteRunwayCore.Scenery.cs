@@ -40,11 +40,23 @@ namespace Alvatec.InfiniteRunway.Core
             Earth.Update();
         }
 
-        partial void DrawScenery()
+        partial void DrawScenery(float dt)
         {
             Renderer.Clear(graphicsDevice, ShadingData);
+            SceneryModelManager.UpdateAnimations();
+            SceneryModelManager.ResetUpdatedAnimationsList();
+            AirportManager.RenderOpaque(dt, false);
+            AircraftManager.Render();
+            SceneryModelManager.Update(ShadingData.RenderProj);
+            Renderer.DrawOpaques();
             Earth.Draw();
             Renderer.DrawTerrain();
+            Renderer.DrawPavements();
+            Renderer.DrawDecals();
+            Renderer.DrawTransparents();
+            AirportManager.RenderAlpha(dt);
+            UserAircraft.Instance?.CurrentModel?.RenderLights(UserAircraft.Instance, ShadingData.RenderProj);
+            Renderer.DrawLights();
             Atmosphere.Draw();
         }
     }

@@ -119,7 +119,7 @@ namespace Alvatec.InfiniteRunway.Core
         partial void UpdateCameras(float dt);
         partial void UpdateATC(float dt);
         partial void UpdateReplay(float dt);
-        partial void DrawScenery();
+        partial void DrawScenery(float dt);
         partial void DrawInstruments(GameTime gameTime, RenderingContext context);
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace Alvatec.InfiniteRunway.Core
         {
             if (!InitializationComplete)
                 return;
-            DrawScenery();
+            DrawScenery((float)gameTime.ElapsedGameTime.TotalSeconds);
             DrawInstruments(gameTime, context);
         }
 
