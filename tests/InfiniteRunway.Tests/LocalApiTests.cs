@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
 using Alvatec.InfiniteRunway;
@@ -9,24 +7,22 @@ using Xunit;
 
 namespace InfiniteRunway.Tests
 {
-    // An outside program reads and writes the simulator's states over TCP port 10112.
+    // An outside program reads and writes the simulator's states over TCP port 10112, where the started game listens.
+    [Collection("Game")]
     public class LocalApiTests
     {
+        public LocalApiTests(GameStart start)
+        {
+        }
+
         [Fact]
         public void AnswersAGetAndAppliesASetOnTheNextFrame()
         {
             double altitude = 1500.0;
             var handle = StateManager.Register("tests/localapi/altitude", () => altitude, v => altitude = v);
 
-            // The port is the machine's: a simulator in another process (another test run) that
-            // holds it would answer instead, from its own states, so wait for it to go.
-            var deadline = DateTime.UtcNow.AddSeconds(60);
-            while (IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == 10112) && DateTime.UtcNow < deadline)
-                System.Threading.Thread.Sleep(250);
-            new APIConnectionManager().Start();
-
             using var client = new TcpClient();
-            deadline = DateTime.UtcNow.AddSeconds(10);
+            var deadline = DateTime.UtcNow.AddSeconds(10);
             while (!client.Connected)
             {
                 try { client.Connect("127.0.0.1", 10112); }
