@@ -3,12 +3,8 @@ namespace Alvatec.InfiniteRunway
     using System.Runtime.CompilerServices;
     using Alvatec.Framework;
     using Alvatec.RenleLix;
-    using Alvatec.RenleLix.Aircraft;
-    using Alvatec.RenleLix.UI;
     using Alvatec.InfiniteRunway;
     using Alvatec.InfiniteRunway.Core;
-    using Alvatec.InfiniteRunway.Gfx;
-    using Alvatec.Terrain;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Content;
     using Microsoft.Xna.Framework.Graphics;

@@ -1,5 +1,4 @@
 using Alvatec.Framework;
-using Alvatec.Framework.WidgetFramework;
 using Alvatec.InfiniteRunway.Core;
 
 using Microsoft.Xna.Framework;

@@ -1,6 +1,4 @@
 #define UI_ENABLED
-using Alvatec.Atc;
-using Alvatec.Base;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.InfiniteRunway.UI;
@@ -19,8 +17,6 @@ public class GamePage : PageBase
 	private Hud2 hud2;
 	private Button calibrationButton;
 	private Button traceButton;
-	private AirTrafficControllerPage atcPage;
-	private LiveReplayPage liveReplayPage;
 	private bool flightUnloading = false;
 	private Canvas pausedGamePanel;
 	private Canvas crashGamePanel;

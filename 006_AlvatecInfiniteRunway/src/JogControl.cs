@@ -6,8 +6,6 @@ using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Alvatec.Framework;
-using Alvatec.RenleLix.Framework;
-using Alvatec.Atc.Framework;
 
 namespace Alvatec.InfiniteRunway
 {

@@ -1,4 +1,3 @@
-using Alvatec.Content;
 using Alvatec.Framework;
 using Alvatec.Graphics;
 using Alvatec.Inputs;

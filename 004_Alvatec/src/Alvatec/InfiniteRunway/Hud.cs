@@ -2,18 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Alvatec.EventService;
-using Alvatec.Core;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.Scripting;
-using Alvatec.Xaml;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Alvatec.InfiniteRunway
 {
-    public class Hud
+    public class Hud2
     {
         #region API
         private const string AutopilotOffString = "\r\nAUTOPILOT: OFF";
@@ -26,7 +23,7 @@ namespace Alvatec.InfiniteRunway
         protected bool showFlightParametersChanged;
         private ValueScaleControl airspeedIndicator;
         private ValueScaleControl altimeter;
-        private HudCompass compass;
+        private FlatHudCompass compass;
         private MapControl map;
         private TextBlock verticalSpeedLabel;
         private TextBlock groundSpeedLabel;
@@ -213,7 +210,7 @@ namespace Alvatec.InfiniteRunway
             }
         }
 
-        public static Hud Instance { get; private set; }
+        public static Hud2 Instance { get; private set; }
 
         /// <summary>
         /// Unhooks the camera handler and clears both the singleton and the ToggleHUD command so
@@ -236,7 +233,7 @@ namespace Alvatec.InfiniteRunway
         /// property setters, for example UpdateHudStatus needs insetMapButton and
         /// nextSubCameraButton.
         /// </summary>
-        public Hud()
+        public Hud2()
         {
             Instance = this;
 
@@ -297,7 +294,7 @@ namespace Alvatec.InfiniteRunway
             groundSpeedLabel.ShowOutline = false;
             groundSpeedLabel.Shadow = true;
 
-            compass = hudPanel.FindControl("hudCompass") as HudCompass;
+            compass = hudPanel.FindControl("hudCompass") as FlatHudCompass;
 
             attitudeIndicator = new AttitudeIndicator();
             // The attitude indicator goes in at index 0 so it sits beneath the HUD page controls
@@ -738,7 +735,7 @@ namespace Alvatec.InfiniteRunway
             Button insetGridBackButton = this.CreateBackButton();
             insetGrid.AddChild(0, 0, insetGridBackButton);
 
-            insetMap = hudPanel.FindControl("insetMap") as MiniMapControl;
+            insetMap = hudPanel.FindControl("insetMap") as MapControl;
             insetMap.RangeMultiplier = 0.1f;
             insetMap.ShowNavaids = false;
 
@@ -1827,7 +1824,7 @@ namespace Alvatec.InfiniteRunway
         private bool canShowControls = true;
         private Grid insetUiGrid;
         private Button insetMapDirectToButton;
-        private MiniMapControl insetMap;
+        private MapControl insetMap;
         private Button insetMapButton;
         private Button navaidsButton;
         private Button showInsetButton;

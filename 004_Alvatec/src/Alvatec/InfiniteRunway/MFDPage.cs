@@ -3,16 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 
 using Alvatec.Framework;
-using Alvatec.Framework.Terrain;
-using Alvatec.GamePlay.AircraftModel;
-using Alvatec.Graphics.Models;
-using Alvatec.Graphics.Camera;
-using Alvatec.Config;
-using Alvatec.Framework.Util.Generic;
-using Alvatec.Util;
-using Alvatec.UI;
-using Alvatec.UI.Screens;
-using Alvatec.Infrastructure;
 
 namespace Alvatec.InfiniteRunway
 {

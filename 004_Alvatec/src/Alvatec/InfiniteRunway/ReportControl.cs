@@ -3,8 +3,6 @@ using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework;
 using Alvatec.InfiniteRunway.Resources;
-using Alvatec.InfiniteRunway.Network;
-using Alvatec.InfiniteRunway.Network.Messages;
 using System;
 using Alvatec.InfiniteRunway;
 namespace Alvatec.InfiniteRunway
