@@ -1,3 +1,4 @@
+using System;
 using Alvatec.Physics.BEPU;
 
 namespace Alvatec.InfiniteRunway.Core
@@ -25,6 +26,21 @@ namespace Alvatec.InfiniteRunway.Core
         {
             PhysicsEngine = new BEPUPhysicsEngine { TimeStep = PhysicsTimeStep };
             PhysicsEngine.Initialize();
+        }
+
+        /// <summary>
+        /// Starts the flight of the run situation: the aircraft of its model, placed at its start
+        /// location heading down the runway, then the world plays.
+        /// </summary>
+        public void StartGame()
+        {
+            Situation situation = RunSituation;
+            UserAircraft aircraft = new UserAircraft { AircraftPhysics = PhysicsEngine.CreateAircraft() };
+            aircraft.Initialize(situation.AircraftModel ?? AircraftManager.GetAircraftDataModelByID(situation.AircraftID), Guid.Empty, ApplicationSettings.Instance.TextureQuality, false);
+            SituationStartLocation start = situation.StartLocation;
+            aircraft.SetAircraftPosition(start.Location, (float)start.Location.Altitude, start.RunwayDefinition == null ? 0 : (start.RunwayEnd == RunwayEnd.High ? start.RunwayDefinition.HighEnd : start.RunwayDefinition.LowEnd).Heading, 0, 0);
+            Aircraft = aircraft;
+            GameState = GameState.Playing;
         }
 
         partial void UpdateAircraft(float dt)

@@ -43,6 +43,7 @@ namespace InfiniteRunway.Tests
 
         public readonly CloudServer Server;
         public readonly TestGame Game;
+        readonly MethodInfo runUIThreadWork;
 
         public GameStart()
         {
@@ -61,13 +62,19 @@ namespace InfiniteRunway.Tests
             // with the work other threads hand to the UI thread, as the window loop does.
             Type threading = typeof(Microsoft.Xna.Framework.Game).Assembly.GetType("Microsoft.Xna.Framework.Threading");
             threading.GetField("_mainThreadId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Environment.CurrentManagedThreadId);
-            MethodInfo runUIThreadWork = threading.GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
+            runUIThreadWork = threading.GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
             Game = new TestGame();
             while (!Game.Done)
-            {
-                Game.RunOneFrame();
-                runUIThreadWork.Invoke(null, null);
-            }
+                Step();
+        }
+
+        /// <summary>
+        /// One frame of the game, then the work handed to its thread.
+        /// </summary>
+        public void Step()
+        {
+            Game.RunOneFrame();
+            runUIThreadWork.Invoke(null, null);
         }
 
         public void Dispose()

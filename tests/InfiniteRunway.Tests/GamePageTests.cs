@@ -1,0 +1,44 @@
+using System;
+using Alvatec.Framework;
+using Alvatec.InfiniteRunway;
+using Alvatec.InfiniteRunway.Core;
+using Alvatec.Physics;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace InfiniteRunway.Tests
+{
+    [Collection("Game")]
+    public class GamePageTests
+    {
+        readonly GameStart start;
+
+        public GamePageTests(GameStart start)
+        {
+            this.start = start;
+        }
+
+        [Fact]
+        public void AFlightStartedInTheGamePageMovesTheAircraftFrameByFrame()
+        {
+            var core = InfiniteRunwayCore.Instance;
+            core.RunSituation.AircraftModel = new AircraftDataModel
+            {
+                Configuration = new AircraftConfiguration
+                {
+                    WeightPointDefinitions = new[] { new WeightPointDefinition(Vector3.Zero, new Vector3(2, 1, 6), 1000) },
+                    WheelDefinitions = new WheelDefinition[0],
+                    EngineDefinitions = new EngineDefinition[0]
+                }
+            };
+            core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(0, 0) };
+            core.StartGame();
+            Vector3 before = core.Aircraft.State.Position;
+            for (int i = 0; i < 5; i++)
+                start.Step();
+            Assert.Equal(GameState.Playing, core.GameState);
+            Assert.NotEqual(before, core.Aircraft.State.Position);
+            Assert.Null(core.Exception);
+        }
+    }
+}
