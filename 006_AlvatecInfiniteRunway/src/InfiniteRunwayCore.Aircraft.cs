@@ -40,6 +40,7 @@ namespace Alvatec.InfiniteRunway.Core
             SituationStartLocation start = situation.StartLocation;
             aircraft.SetAircraftPosition(start.Location, (float)start.Location.Altitude, start.RunwayDefinition == null ? 0 : (start.RunwayEnd == RunwayEnd.High ? start.RunwayDefinition.HighEnd : start.RunwayDefinition.LowEnd).Heading, 0, 0);
             Aircraft = aircraft;
+            SimInterface.Instance = new SimInterface { Aircraft = aircraft };
             GameState = GameState.Playing;
         }
 

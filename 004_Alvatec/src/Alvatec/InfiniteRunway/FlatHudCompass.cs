@@ -21,7 +21,7 @@ namespace Alvatec.InfiniteRunway
 			
 			// Laid out on an 800-wide reference screen and then scaled: it is centred at x = (800
 			// - 346) / 2 = 227.
-			Bounds = UIUtils.ScaleForCurrentResolution(new Rectangle((800 - width)/2, 45, width, height));
+			Bounds = new Rectangle(UIUtils.ScaleForCurrentResolution((800 - width)/2), UIUtils.ScaleForCurrentResolution(45), UIUtils.ScaleForCurrentResolution(width), UIUtils.ScaleForCurrentResolution(height));
 			
 		}
 		
