@@ -30,7 +30,7 @@ namespace Alvatec.InfiniteRunway.Core
 
         /// <summary>
         /// Starts the flight of the run situation: the aircraft of its model, placed at its start
-        /// location heading down the runway, then the world plays.
+        /// location heading down the runway, the cameras following it, then the world plays.
         /// </summary>
         public void StartGame()
         {
@@ -41,6 +41,10 @@ namespace Alvatec.InfiniteRunway.Core
             aircraft.SetAircraftPosition(start.Location, (float)start.Location.Altitude, start.RunwayDefinition == null ? 0 : (start.RunwayEnd == RunwayEnd.High ? start.RunwayDefinition.HighEnd : start.RunwayDefinition.LowEnd).Heading, 0, 0);
             Aircraft = aircraft;
             SimInterface.Instance = new SimInterface { Aircraft = aircraft };
+            foreach (CameraContainer container in CameraContainers)
+                foreach (CameraBase camera in container.Cameras)
+                    camera.TargetAircraft = aircraft;
+            CurrentCamera?.Activate();
             GameState = GameState.Playing;
         }
 

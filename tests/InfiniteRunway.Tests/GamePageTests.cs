@@ -38,6 +38,8 @@ namespace InfiniteRunway.Tests
                 start.Step();
             Assert.Equal(GameState.Playing, core.GameState);
             Assert.NotEqual(before, core.Aircraft.State.Position);
+            // The cockpit camera rides with the aircraft.
+            Assert.Equal(core.Aircraft.TransformationD.Translation, core.CurrentCamera.Transform.Translation);
             Assert.Null(core.Exception);
         }
     }
