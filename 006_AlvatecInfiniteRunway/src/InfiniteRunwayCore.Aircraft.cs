@@ -38,9 +38,11 @@ namespace Alvatec.InfiniteRunway.Core
             UserAircraft aircraft = new UserAircraft { AircraftPhysics = PhysicsEngine.CreateAircraft() };
             aircraft.Initialize(situation.AircraftModel ?? AircraftManager.GetAircraftDataModelByID(situation.AircraftID), Guid.Empty, ApplicationSettings.Instance.TextureQuality, false);
             SituationStartLocation start = situation.StartLocation;
+            // The physics works in single precision about an origin at the start location.
+            PhysicsEngine.OriginLocation = start.Location;
             aircraft.SetAircraftPosition(start.Location, (float)start.Location.Altitude, start.RunwayDefinition == null ? 0 : (start.RunwayEnd == RunwayEnd.High ? start.RunwayDefinition.HighEnd : start.RunwayDefinition.LowEnd).Heading, 0, 0);
             Aircraft = aircraft;
-            SimInterface.Instance = new SimInterface { Aircraft = aircraft };
+            SimInterface.Instance.Aircraft = aircraft;
             foreach (CameraContainer container in CameraContainers)
                 foreach (CameraBase camera in container.Cameras)
                     camera.TargetAircraft = aircraft;

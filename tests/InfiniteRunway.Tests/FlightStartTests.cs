@@ -9,17 +9,17 @@ using Xunit;
 namespace InfiniteRunway.Tests
 {
     [Collection("Game")]
-    public class GamePageTests
+    public class FlightStartTests
     {
         readonly GameStart start;
 
-        public GamePageTests(GameStart start)
+        public FlightStartTests(GameStart start)
         {
             this.start = start;
         }
 
         [Fact]
-        public void AFlightStartedInTheGamePageMovesTheAircraftFrameByFrame()
+        public void AStartedFlightMovesTheAircraftAndItsCameraFrameByFrame()
         {
             var core = InfiniteRunwayCore.Instance;
             core.RunSituation.AircraftModel = new AircraftDataModel
@@ -31,13 +31,15 @@ namespace InfiniteRunway.Tests
                     EngineDefinitions = new EngineDefinition[0]
                 }
             };
-            core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(0, 0) };
+            core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
             core.StartGame();
             Vector3 before = core.Aircraft.State.Position;
             for (int i = 0; i < 5; i++)
                 start.Step();
             Assert.Equal(GameState.Playing, core.GameState);
             Assert.NotEqual(before, core.Aircraft.State.Position);
+            // The physics works about the start location.
+            Assert.True(core.Aircraft.AircraftPhysics.Transform.Translation.Length() < 10);
             // The cockpit camera rides with the aircraft.
             Assert.Equal(core.Aircraft.TransformationD.Translation, core.CurrentCamera.Transform.Translation);
             Assert.Null(core.Exception);
