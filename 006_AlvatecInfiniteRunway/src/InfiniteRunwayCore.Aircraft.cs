@@ -43,11 +43,29 @@ namespace Alvatec.InfiniteRunway.Core
             aircraft.SetAircraftPosition(start.Location, (float)start.Location.Altitude, start.RunwayDefinition == null ? 0 : (start.RunwayEnd == RunwayEnd.High ? start.RunwayDefinition.HighEnd : start.RunwayDefinition.LowEnd).Heading, 0, 0);
             Aircraft = aircraft;
             SimInterface.Instance.Aircraft = aircraft;
+            SetCamerasTarget(aircraft);
+            CurrentCamera?.Activate();
+            GameState = GameState.Playing;
+        }
+
+        /// <summary>
+        /// The flight's aircraft goes, with its body, and the cameras stop following it.
+        /// </summary>
+        private void DestroyAircraft()
+        {
+            if (Aircraft == null)
+                return;
+            SetCamerasTarget(null);
+            Aircraft.Destroy();
+            Aircraft = null;
+            SimInterface.Instance.Aircraft = null;
+        }
+
+        private void SetCamerasTarget(AircraftBase aircraft)
+        {
             foreach (CameraContainer container in CameraContainers)
                 foreach (CameraBase camera in container.Cameras)
                     camera.TargetAircraft = aircraft;
-            CurrentCamera?.Activate();
-            GameState = GameState.Playing;
         }
 
         partial void UpdateAircraft(float dt)

@@ -32,10 +32,11 @@ namespace Alvatec.InfiniteRunway.Core
         }
 
         /// <summary>
-        /// Ends the flight and goes back to the main menu; ended runs after.
+        /// Ends the flight, its aircraft gone, and goes back to the main menu; ended runs after.
         /// </summary>
         public void EndGame(Action ended)
         {
+            DestroyAircraft();
             GameState = GameState.MainMenu;
             IsPaused = false;
             ended?.Invoke();

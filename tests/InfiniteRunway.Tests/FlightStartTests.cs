@@ -19,7 +19,7 @@ namespace InfiniteRunway.Tests
         }
 
         [Fact]
-        public void AStartedFlightMovesTheAircraftAndItsCameraFrameByFrame()
+        public void AFlightMovesTheAircraftAndItsCameraFrameByFrameUntilItEnds()
         {
             var core = InfiniteRunwayCore.Instance;
             core.RunSituation.AircraftModel = new AircraftDataModel
@@ -42,6 +42,14 @@ namespace InfiniteRunway.Tests
             Assert.True(core.Aircraft.AircraftPhysics.Transform.Translation.Length() < 10);
             // The cockpit camera rides with the aircraft.
             Assert.Equal(core.Aircraft.TransformationD.Translation, core.CurrentCamera.Transform.Translation);
+            Assert.Null(core.Exception);
+
+            // Ending the flight takes the aircraft away; the menu frames run on without it.
+            core.EndGame(null);
+            start.Step();
+            Assert.Null(core.Aircraft);
+            Assert.Null(core.CurrentCamera.TargetAircraft);
+            Assert.Equal(GameState.MainMenu, core.GameState);
             Assert.Null(core.Exception);
         }
     }
