@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
@@ -42,8 +44,10 @@ namespace InfiniteRunway.Tests
         }
 
         public readonly CloudServer Server;
-        public readonly TestGame Game;
-        readonly MethodInfo runUIThreadWork;
+        public TestGame Game { get; private set; }
+        readonly BlockingCollection<Action> gameThreadWork = new BlockingCollection<Action>();
+        FieldInfo mainThreadId;
+        MethodInfo runUIThreadWork;
 
         public GameStart()
         {
@@ -57,24 +61,59 @@ namespace InfiniteRunway.Tests
             Directory.CreateDirectory(FileSystem.AppDataRoot);
             File.WriteAllText(Path.Combine(FileSystem.AppDataRoot, "Settings.json"), "{\"CloudServer\":\"" + Server.Address + "\"}");
 
-            // MonoGame takes the first thread that used it for its UI thread: this one runs the game. Its window
-            // loop (Run) crashes once another test's graphics device was disposed, so the frames are run here,
-            // with the work other threads hand to the UI thread, as the window loop does.
-            Type threading = typeof(Microsoft.Xna.Framework.Game).Assembly.GetType("Microsoft.Xna.Framework.Threading");
-            threading.GetField("_mainThreadId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Environment.CurrentManagedThreadId);
-            runUIThreadWork = threading.GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
-            Game = new TestGame();
-            while (!Game.Done)
-                Step();
+            // The game runs on a thread of its own, which holds its GL context; the tests hand it their frames. Its
+            // window loop (Run) crashes once another test's graphics device was disposed, so the frames are run
+            // one by one, with the work other threads hand to the UI thread, as the window loop does.
+            new Thread(() =>
+            {
+                foreach (Action work in gameThreadWork.GetConsumingEnumerable())
+                    work();
+            }) { IsBackground = true }.Start();
+            OnGameThread(() =>
+            {
+                Type threading = typeof(Microsoft.Xna.Framework.Game).Assembly.GetType("Microsoft.Xna.Framework.Threading");
+                mainThreadId = threading.GetField("_mainThreadId", BindingFlags.NonPublic | BindingFlags.Static);
+                runUIThreadWork = threading.GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
+                Game = new TestGame();
+                while (!Game.Done)
+                    Frame();
+            });
         }
 
         /// <summary>
-        /// One frame of the game, then the work handed to its thread.
+        /// One frame of the game on its thread.
         /// </summary>
         public void Step()
         {
+            OnGameThread(Frame);
+        }
+
+        // MonoGame takes the thread that used it last for its UI thread (other tests' devices take theirs).
+        void Frame()
+        {
+            mainThreadId.SetValue(null, Environment.CurrentManagedThreadId);
             Game.RunOneFrame();
             runUIThreadWork.Invoke(null, null);
+        }
+
+        void OnGameThread(Action action)
+        {
+            ExceptionDispatchInfo error = null;
+            using ManualResetEventSlim done = new ManualResetEventSlim();
+            gameThreadWork.Add(() =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    error = ExceptionDispatchInfo.Capture(e);
+                }
+                done.Set();
+            });
+            done.Wait();
+            error?.Throw();
         }
 
         public void Dispose()
