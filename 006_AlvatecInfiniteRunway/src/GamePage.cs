@@ -178,13 +178,15 @@ public class GamePage : PageBase
     }
 
     /// <summary>
-    /// Network must not be null here; the handlers added here are removed in Destroy, so each
-    /// navigation in needs a matching Destroy to avoid adding them twice.
+    /// The run situation's flight starts here. Network must not be null here; the handlers added
+    /// here are removed in Destroy, so each navigation in needs a matching Destroy to avoid adding
+    /// them twice.
     /// </summary>
     public override void OnNavigatedTo()
 	{
 		base.OnNavigatedTo();
         var instance = InfiniteRunwayCore.Instance;
+        instance.StartGame();
         Program.Instance.Network.SystemMessaging.NewMessage += SystemMessaging_NewMessage;
         Program.Instance.Network.SystemMessaging.MessageDeleted += SystemMessaging_MessageDeleted;
     }
@@ -457,7 +459,7 @@ public class GamePage : PageBase
 
 		// Once a flight is ending, exit waits until the flight loader stops saving; the selected
 		// situation becomes the run situation, and if several are selected the last one found is
-		// used.
+		// used. Then the page goes back to the menu that opened it.
 		if (RenleLixAPI.Instance != null && InfiniteRunwayCore.Instance != null
 			&& InfiniteRunwayCore.Instance.RunSituation != null && this.flightUnloading)
 		{
@@ -471,6 +473,7 @@ public class GamePage : PageBase
 				}
 				flightUnloading = false;
 				InfiniteRunwayCore.Instance.ExitGame();
+				AlvatecNavigator.NavigateBackwards();
 			}
 		}
 
