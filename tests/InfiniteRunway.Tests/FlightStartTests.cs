@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;
@@ -18,6 +19,13 @@ namespace InfiniteRunway.Tests
             this.start = start;
         }
 
+        // A frame of the core as the game ticks it (the drawing stays on the game's thread).
+        static void Frame(InfiniteRunwayCore core)
+        {
+            Thread.Sleep(16);
+            core.BeginTick();
+        }
+
         [Fact]
         public void AFlightMovesTheAircraftAndItsCameraFrameByFrameUntilItEnds()
         {
@@ -35,7 +43,7 @@ namespace InfiniteRunway.Tests
             core.StartGame();
             Vector3 before = core.Aircraft.State.Position;
             for (int i = 0; i < 5; i++)
-                start.Step();
+                Frame(core);
             Assert.Equal(GameState.Playing, core.GameState);
             Assert.NotEqual(before, core.Aircraft.State.Position);
             // The physics works about the start location.
@@ -46,7 +54,7 @@ namespace InfiniteRunway.Tests
 
             // Ending the flight takes the aircraft away; the menu frames run on without it.
             core.EndGame(null);
-            start.Step();
+            Frame(core);
             Assert.Null(core.Aircraft);
             Assert.Null(core.CurrentCamera.TargetAircraft);
             Assert.Equal(GameState.MainMenu, core.GameState);
