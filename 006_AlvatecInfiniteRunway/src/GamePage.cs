@@ -17,6 +17,8 @@ public class GamePage : PageBase
 	private Hud2 hud2;
 	private Button calibrationButton;
 	private Button traceButton;
+	private AirTrafficControllerPage atcPage;
+	private LiveReplayPage liveReplayPage;
 	private bool flightUnloading = false;
 	private Canvas pausedGamePanel;
 	private Canvas crashGamePanel;
