@@ -1,3 +1,4 @@
+using System;
 using Alvatec.Physics.BEPU;
 
 namespace Alvatec.InfiniteRunway.Core
@@ -25,6 +26,46 @@ namespace Alvatec.InfiniteRunway.Core
         {
             PhysicsEngine = new BEPUPhysicsEngine { TimeStep = PhysicsTimeStep };
             PhysicsEngine.Initialize();
+        }
+
+        /// <summary>
+        /// Starts the flight of the run situation: the aircraft of its model, placed at its start
+        /// location heading down the runway, the cameras following it, then the world plays.
+        /// </summary>
+        public void StartGame()
+        {
+            Situation situation = RunSituation;
+            UserAircraft aircraft = new UserAircraft { AircraftPhysics = PhysicsEngine.CreateAircraft() };
+            aircraft.Initialize(situation.AircraftModel ?? AircraftManager.GetAircraftDataModelByID(situation.AircraftID), Guid.Empty, ApplicationSettings.Instance.TextureQuality, false);
+            SituationStartLocation start = situation.StartLocation;
+            // The physics works in single precision about an origin at the start location.
+            PhysicsEngine.OriginLocation = start.Location;
+            aircraft.SetAircraftPosition(start.Location, (float)start.Location.Altitude, start.RunwayDefinition == null ? 0 : (start.RunwayEnd == RunwayEnd.High ? start.RunwayDefinition.HighEnd : start.RunwayDefinition.LowEnd).Heading, 0, 0);
+            Aircraft = aircraft;
+            SimInterface.Instance.Aircraft = aircraft;
+            SetCamerasTarget(aircraft);
+            CurrentCamera?.Activate();
+            GameState = GameState.Playing;
+        }
+
+        /// <summary>
+        /// The flight's aircraft goes, with its body, and the cameras stop following it.
+        /// </summary>
+        private void DestroyAircraft()
+        {
+            if (Aircraft == null)
+                return;
+            SetCamerasTarget(null);
+            Aircraft.Destroy();
+            Aircraft = null;
+            SimInterface.Instance.Aircraft = null;
+        }
+
+        private void SetCamerasTarget(AircraftBase aircraft)
+        {
+            foreach (CameraContainer container in CameraContainers)
+                foreach (CameraBase camera in container.Cameras)
+                    camera.TargetAircraft = aircraft;
         }
 
         partial void UpdateAircraft(float dt)

@@ -21,7 +21,7 @@ namespace InfiniteRunway.Tests
         [Fact]
         public void SoloOpensTheFlightMenuWhoseLocationIsTheStartPickedOnTheWorldMap()
         {
-            start.OnGameThread(() =>
+            start.AsUIThread(() =>
             {
                 // No aircraft is chosen yet: the menu names the catalogue's first.
                 var catalogue = AircraftManager.AircraftDataModels;
@@ -53,7 +53,7 @@ namespace InfiniteRunway.Tests
         [Fact]
         public void MultiplayerOpensTheMenuWhoseAircraftAndLocationAreTheServers()
         {
-            start.OnGameThread(() =>
+            start.AsUIThread(() =>
             {
                 var container = WindowContainer.Instance;
                 var intro = Assert.IsType<IntroPage>(container.CurrentPage);

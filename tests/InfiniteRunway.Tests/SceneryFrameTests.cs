@@ -22,7 +22,7 @@ namespace InfiniteRunway.Tests
             FieldInfo submitted = typeof(SceneryModelManager).GetField("submittedInstanceCount", BindingFlags.NonPublic | BindingFlags.Static);
             SceneryModelManager.Submit(new[] { 0 }, new[] { MatrixD.Identity }, new[] { 0.0 }, 1);
             Assert.Equal(1, (int)submitted.GetValue(null));
-            start.OnGameThread(start.Game.RunOneFrame);
+            start.AsUIThread(start.Game.RunOneFrame);
             Assert.Equal(0, (int)submitted.GetValue(null));
         }
     }
