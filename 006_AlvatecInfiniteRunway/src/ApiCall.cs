@@ -44,7 +44,7 @@ namespace Alvatec.InfiniteRunway
 
 		public static string SessionConfigurationServer => ApplicationSettings.Instance.CloudServer;
 
-		public static LoginResponse CurrentLoginResponse;
+		public static LoginResponse CurrentLoginResponse = new LoginResponse();
 
 		public static ConcurrentDictionary<string, APICallStats> APIStatistics = new ConcurrentDictionary<string, APICallStats>();
 		private static Dictionary<string, HttpClient> httpClients = new Dictionary<string, HttpClient>();

@@ -12,6 +12,14 @@ namespace Alvatec.InfiniteRunway
 	{
 		public static CurrentUserInfo CurrentUserInfo { get; set; }
 
+		/// <summary>
+		/// Sends the device's purchases to the purchase server, which answers the account they belong to.
+		/// </summary>
+		public Task<CheckSubscriptionExLoginResponse> RegisterPurchaseEx(PurchaseInfo[] purchases)
+		{
+			return ApiCall.CheckSubscriptionExLogin(purchases);
+		}
+
 		public CurrentUserInfo UserInfo => CurrentUserInfo;
 
 		/// <summary>

@@ -24,6 +24,8 @@ namespace InfiniteRunway.Server
         // ErrorCode values of the client
         const int Ok = 0, UserNotFound = 1, MissingRequestParameters = 2, InvalidToken = 3;
         const int NoSubscription = -1;
+        // PurchaseRegistrationResponseCode of the client: no purchase is on record here
+        const int NoSubscriptionsFound = 4;
 
         class UserRecord
         {
@@ -111,6 +113,9 @@ namespace InfiniteRunway.Server
                         break;
                     case "API" when path == "API/Sessions":
                         reply = new[] { new { Id = "live", Name = "Live", Server = "127.0.0.1", ServerRegion = "local", MaxUsers = 100, Description = "Live server stand-in" } };
+                        break;
+                    case "PurchaseAPI" when path == "PurchaseAPI/CheckSubscriptionExLogin":
+                        reply = new { Code = NoSubscriptionsFound };
                         break;
                     case "API" when path == "API/GetNotams":
                         reply = new object[0];

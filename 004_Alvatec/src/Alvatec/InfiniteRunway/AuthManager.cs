@@ -19,7 +19,7 @@ namespace Alvatec.InfiniteRunway
   /// <summary>
   /// Keeps the sign-in state and the stored refresh token in step with the auth server's responses.
   /// </summary>
-  public class AuthManager
+  public partial class AuthManager
   {
     public AuthStatus Status;
 

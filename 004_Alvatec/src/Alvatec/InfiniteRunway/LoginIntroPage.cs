@@ -7,8 +7,6 @@ using Alvatec.InfiniteRunway.Cloud;
 using Alvatec.InfiniteRunway.Utils;
 using Alvatec.InfiniteRunway.Core;
 using System.Threading.Tasks;
-using Alvatec.InfiniteRunway.Overlay;
-using Alvatec.Framework.Input;
 using HorizontalAlignment = Alvatec.Framework.HorizontalAlignment;
 
 namespace Alvatec.InfiniteRunway
@@ -164,10 +162,10 @@ namespace Alvatec.InfiniteRunway
 
         void AlreadyHaveASubButton_ButtonClicked(object sender, EventArgs e)
         {
-            var gameInstance = InfiniteRunway.InfiniteRunwayGame.Instance;
+            var gameInstance = InfiniteRunwayGame.Instance;
             // Logging out first clears any current user before another provider is chosen.
             gameInstance.AuthManager.Logout();
-            WindowContainer.Instance.Navigate(new LoginAuthPage("Select a provider below to login"), false);
+            WindowContainer.Instance.Navigate(new LoginAuthPage("Select a provider below to login", false, false), false);
         }
 
         void IntroAutoLoginButton_ButtonClicked(object sender, EventArgs e)
@@ -185,7 +183,7 @@ namespace Alvatec.InfiniteRunway
             // stays null.
             if (currentUser != null)
             {
-                var gameInstance = InfiniteRunway.InfiniteRunwayGame.Instance;
+                var gameInstance = InfiniteRunwayGame.Instance;
                 // The found user is set as current and saved before Authenticate runs, so
                 // Authenticate works with this account's token.
                 gameInstance.AuthManager.CurrentUser = currentUser;
@@ -243,7 +241,7 @@ namespace Alvatec.InfiniteRunway
             await Task.Delay(500);
 
             // Update purchase list
-            var purchaseManager = Core.InfiniteRunwayCore.Instance.InAppPurchaseManager as XamarinInAppPurchaseManagerAndroid;
+            var purchaseManager = Core.InfiniteRunwayCore.Instance.InAppPurchaseManager as PlayStoreManager;
             // Purchases are restored from the store before they are read, so GetAllPurchases sees
             // the device's current purchases and not an earlier cached list.
             await purchaseManager.RestorePurchasedProducts();

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Alvatec.InfiniteRunway.Cloud;
 using System.Threading.Tasks;
 
 namespace Alvatec.InfiniteRunway.Utils
@@ -15,6 +17,11 @@ namespace Alvatec.InfiniteRunway.Utils
         public Task<bool> RestorePurchasedProducts()
         {
             return Task.FromResult(false);
+        }
+
+        public PurchaseInfo[] GetAllPurchases(string userID)
+        {
+            return purchasedSubscriptions.Select(p => new PurchaseInfo { UserID = userID, Receipt = p.TransactionId }).ToArray();
         }
 
         public override void PurchaseProduct(Guid ID)

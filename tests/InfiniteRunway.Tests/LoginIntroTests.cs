@@ -1,0 +1,41 @@
+using System.Reflection;
+using System.Threading;
+using Alvatec.Framework;
+using Alvatec.InfiniteRunway;
+using Xunit;
+
+namespace InfiniteRunway.Tests
+{
+    [Collection("Game")]
+    public class LoginIntroTests
+    {
+        public LoginIntroTests(GameStart start)
+        {
+        }
+
+        // A page's GoToPage(LoginIntroPage) opens the sign-in intro; the store stand-in has no purchase,
+        // so the cloud finds no account and the page offers the subscription. Back with
+        // nobody signed in returns to the intro page.
+        [Fact]
+        public void TheLoginIntroFindsNoAccountForAnUnpaidDeviceAndOffersTheSubscription()
+        {
+            var container = WindowContainer.Instance;
+            var intro = Assert.IsType<IntroPage>(container.CurrentPage);
+            typeof(PageBase).GetMethod("GoToPage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(intro, new object[] { ApplicationPage.LoginIntroPage });
+            var page = Assert.IsType<LoginIntroPage>(container.CurrentPage);
+
+            var waitGrid = page.UIManager.FindControl("waitGrid");
+            var otherAccountButton = (Button)page.UIManager.FindControl("alreadyHaveASubButton");
+            for (int i = 0; i < 200 && string.IsNullOrEmpty(otherAccountButton.Text); i++)
+            {
+                Thread.Sleep(50);
+            }
+
+            Assert.False(waitGrid.Visibility);
+            Assert.Equal("I already have an account", otherAccountButton.Text);
+
+            PageNavigationTests.Tap(page.UIManager.FindControl("backButton"));
+            Assert.Same(intro, container.CurrentPage);
+        }
+    }
+}
