@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Alvatec.InfiniteRunway;
-using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
 
 namespace InfiniteRunway.Tests
@@ -24,12 +23,7 @@ namespace InfiniteRunway.Tests
             Assert.NotNull(button);
             Assert.Equal(2, intro.UIManager.Children.Count);
 
-            var touch = new TouchActionEventArgs(0, TouchLocationState.Pressed, button.Bounds.Center.ToVector2(), button.Bounds.Center.ToVector2());
-            var touches = new List<TouchActionEventArgs> { touch };
-            button.SetState(new List<int> { 0 }, 1, touches);
-            button.SendMessages(touches);
-            touch.State = TouchLocationState.Released;
-            button.SendMessages(touches);
+            PageNavigationTests.Tap(button);
 
             Assert.Equal(new[] { ModalAlert.ModalAlertResult.SecondaryAction }, answers);
             Assert.Single(intro.UIManager.Children);

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.UI;
-using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
 
 namespace InfiniteRunway.Tests
@@ -41,12 +40,7 @@ namespace InfiniteRunway.Tests
             var box = page.UIManager.Children.SelectMany(Below).OfType<Alvatec.InfiniteRunway.CheckBox>().First();
             var before = BoolSettings();
 
-            var touch = new TouchActionEventArgs(0, TouchLocationState.Pressed, box.Bounds.Center.ToVector2(), box.Bounds.Center.ToVector2());
-            var touches = new List<TouchActionEventArgs> { touch };
-            box.SetState(new List<int> { 0 }, 1, touches);
-            box.SendMessages(touches);
-            touch.State = TouchLocationState.Released;
-            box.SendMessages(touches);
+            PageNavigationTests.Tap(box);
 
             var after = BoolSettings();
             Assert.Single(before.Keys, k => before[k] != after[k]);
@@ -57,16 +51,6 @@ namespace InfiniteRunway.Tests
             return typeof(ApplicationSettings).GetProperties()
                 .Where(p => p.CanRead && p.GetIndexParameters().Length == 0)
                 .ToDictionary(p => p.Name, p => p.GetValue(ApplicationSettings.Instance));
-        }
-
-        private static void Tap(UIControl control)
-        {
-            var touch = new TouchActionEventArgs(0, TouchLocationState.Pressed, control.Bounds.Center.ToVector2(), control.Bounds.Center.ToVector2());
-            var touches = new List<TouchActionEventArgs> { touch };
-            control.SetState(new List<int> { 0 }, 1, touches);
-            control.SendMessages(touches);
-            touch.State = TouchLocationState.Released;
-            control.SendMessages(touches);
         }
 
         // An enum row's button opens the menu of the enum's values; tapping another value writes
@@ -81,11 +65,11 @@ namespace InfiniteRunway.Tests
             container.Pages = new Stack<PageBase>(new PageBase[] { page });
 
             // The first row, the language, asks before it changes; the second changes at once.
-            Tap(page.UIManager.Children.SelectMany(Below).OfType<EnumButton>().ElementAt(1));
+            PageNavigationTests.Tap(page.UIManager.Children.SelectMany(Below).OfType<EnumButton>().ElementAt(1));
             var menu = page.UIManager.Children.OfType<ContextMenuEx>().Single();
             var before = AllSettings();
             var row = Below(menu).OfType<ContextMenuItemEx>().Last(r => r.DataContext is ListBoxItem item && item.RelativeObject is System.Enum && !before.ContainsValue(item.RelativeObject));
-            Tap(row);
+            PageNavigationTests.Tap(row);
 
             var after = AllSettings();
             var changed = Assert.Single(before.Keys, k => !Equals(before[k], after[k]));
