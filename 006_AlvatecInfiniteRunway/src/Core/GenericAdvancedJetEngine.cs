@@ -63,6 +63,10 @@ namespace Alvatec.InfiniteRunway.Core
             }
 		}
 
+        public GenericAdvancedJetEngine(IAircraftSystems aircraftSystems, EngineDefinition definition) : base(aircraftSystems, definition)
+        {
+        }
+
         public override void AutoStart(bool skipStartupSequence = false)
         {
             // On the ground, the engine starts only when the parking brake is set, the throttle is
@@ -162,6 +166,10 @@ namespace Alvatec.InfiniteRunway.Core
 
                 shutDownSequenceStopwatch.Stop();
             }
+
+            // A start request begins the start sequence; a stop (but an aborted start's grace) runs the engine down.
+            if (engineState == EngineState.Starting || (engineState == EngineState.Off && !shutDownSequenceStopwatch.IsRunning))
+                _state = engineState == EngineState.Off ? EngineState.Stopping : engineState;
         }
 
         public override void AutoStop()

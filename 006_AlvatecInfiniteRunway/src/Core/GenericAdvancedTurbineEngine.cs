@@ -21,6 +21,10 @@ namespace Alvatec.InfiniteRunway.Core
 		TableInterpolator interpolator;
         float updateTime;
 
+        public GenericAdvancedTurbineEngine(IAircraftSystems aircraftSystems, EngineDefinition definition) : base(aircraftSystems, definition)
+        {
+        }
+
         public override void AutoStart(bool skipStartupSequence)
         {
             if (Aircraft.IsOnGround)
@@ -96,6 +100,10 @@ namespace Alvatec.InfiniteRunway.Core
 
                 shutDownSequenceStopwatch.Stop();
             }
+
+            // A start request begins the start sequence; a stop (but an aborted start's grace) runs the engine down.
+            if (engineState == EngineState.Starting || (engineState == EngineState.Off && !shutDownSequenceStopwatch.IsRunning))
+                _state = engineState == EngineState.Off ? EngineState.Stopping : engineState;
         }
 
         public override void AutoStop()
@@ -125,11 +133,11 @@ namespace Alvatec.InfiniteRunway.Core
             {
                 // On the ground, half the gap between the given throttle and the aircraft throttle
                 // is added. Example: table 0.4, throttlePosition 0.8, Throttle 0.6 gives 0.5.
-                thrustRatio = interpolator.GetInterpolatedValueFor(n1Value) + (throttlePosition - Aircraft.Throttle) / 2;
+                thrustRatio = interpolator.GetValue(n1Value) + (throttlePosition - Aircraft.Throttle) / 2;
             }
             else
             {
-                thrustRatio = interpolator.GetInterpolatedValueFor(n1Value);
+                thrustRatio = interpolator.GetValue(n1Value);
             }
 
             // Force scales linearly with the ratio. A ratio above 1 gives more than MaximumThrust.

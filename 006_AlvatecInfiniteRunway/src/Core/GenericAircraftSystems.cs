@@ -76,6 +76,7 @@ namespace Alvatec.InfiniteRunway.Core
         {
             foreach (IAircraftEngine engine in engines)
                 engine.Update(dt);
+            StarterSystem.Update(dt);
             UpdateFuelAndContacts(dt);
         }
 

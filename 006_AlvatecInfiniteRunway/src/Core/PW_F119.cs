@@ -9,6 +9,11 @@ namespace Alvatec.InfiniteRunway.Core
     public class PW_F119 : GenericAdvancedJetEngine
     {
         private bool isLeft = false;
+
+        public PW_F119(IAircraftSystems aircraftSystems, EngineDefinition definition) : base(aircraftSystems, definition)
+        {
+        }
+
         public override void Update(float dt)
         {
             base.Update(dt);

@@ -18,5 +18,8 @@ namespace Alvatec.InfiniteRunway.Core
         Unknown,
         [EnumMember]
         Stopping,
+        // The names the 006 engines use for the same states.
+        Off = Stopped,
+        Running = Runnning,
     }
 }

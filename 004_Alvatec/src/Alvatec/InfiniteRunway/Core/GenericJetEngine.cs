@@ -42,7 +42,15 @@ namespace Alvatec.InfiniteRunway.Core
         /// </summary>
         public float MaxThrust { get; set; }
 
-        public float N1 { get; set; }
+        protected float _n1;
+        public float N1 { get { return _n1; } set { _n1 = value; } }
+
+        /// <summary>
+        /// N1 at full throttle.
+        /// </summary>
+        public float MaximumN1 => (float)Definition.N1ByThrottle.GetValue(1);
+
+        public float MaximumThrust => MaxThrust;
 
         public float N2 { get; set; }
 
@@ -83,7 +91,22 @@ namespace Alvatec.InfiniteRunway.Core
         public float WashVelocity { get; set; }
         public bool HasReverseThrust { get; set; }
 
-        public EngineState EngineState { get; set; }
+        protected EngineState _state;
+        public EngineState EngineState { get { return _state; } set { _state = value; } }
+        public EngineState State => _state;
+
+        /// <summary>
+        /// The aircraft whose levers and brakes the engine's start reads.
+        /// </summary>
+        protected UserAircraft Aircraft => AircraftSystems?.Aircraft as UserAircraft;
+
+        /// <summary>
+        /// The air the engine breathes: the situation's weather.
+        /// </summary>
+        protected static class Scenery
+        {
+            public static float AirTemperature => InfiniteRunwayCore.Instance?.CurrentSituation?.Weather?.Temperature ?? 15;
+        }
 
         public float PropellerAngle { get; set; }
 
@@ -112,8 +135,6 @@ namespace Alvatec.InfiniteRunway.Core
         /// </summary>
         public virtual void SetState(EngineState engineState, bool forceImmediate = false)
         {
-            if (engineState == EngineState.Starting)
-                startTime = 0;
             if (forceImmediate && engineState == EngineState.Runnning)
                 SetSpools((float)Definition.N1ByThrottle.GetValue(0));
             else if (forceImmediate && engineState == EngineState.Stopped)
@@ -134,7 +155,9 @@ namespace Alvatec.InfiniteRunway.Core
             float idle = (float)Definition.N1ByThrottle.GetValue(0);
 
             // A start turns the spools up to idle in StartupDuration (default 30 s) with the
-            // starter, then the engine runs on its own.
+            // starter, then the engine runs on its own; each start counts from its beginning.
+            if (EngineState != EngineState.Starting)
+                startTime = 0;
             if (EngineState == EngineState.Starting)
             {
                 startTime += dt;

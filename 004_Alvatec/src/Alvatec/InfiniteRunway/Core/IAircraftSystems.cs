@@ -16,6 +16,11 @@ namespace Alvatec.InfiniteRunway.Core
 
         IUserAircraft Aircraft { get; }
 
+        StarterSystem StarterSystem { get; }
+        FuelSystem FuelSystems { get; }
+        ReceptacleSystem ReceptacleSystem { get; }
+        bool RunningOnBattery { get; }
+
         bool HasReverseThrust { get; set; }
         ReverseThrustRestrictions ReverseRestrictions { get; set; }
 
