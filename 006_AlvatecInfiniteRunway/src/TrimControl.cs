@@ -1,6 +1,6 @@
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
-using Alvatec.Logging;
+using Alvatec.Framework;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Reflection;
-using Alvatec.Logging;
+using Alvatec.Framework;
 namespace Alvatec.InfiniteRunway.Core
 {
     public class PropertyPath

@@ -1,5 +1,5 @@
-using Alvatec.Framework.Sim;
-using Alvatec.Logging;
+using Alvatec.Framework.Vars;
+using Alvatec.Framework;
 
 namespace Alvatec.InfiniteRunway.Core
 {
