@@ -1,5 +1,4 @@
 using Alvatec.Framework;
-using Alvatec.Mathematics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
