@@ -2,6 +2,7 @@ using Alvatec.Framework;
 using Alvatec.Graphics;
 using Alvatec.Inputs;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
 using System;
 
 namespace Alvatec.InfiniteRunway
@@ -102,10 +103,8 @@ namespace Alvatec.InfiniteRunway
         internal override void OnFingerPressed(TouchActionEventArgs e)
         {
             base.OnFingerPressed(e);
-            // A press is tracked only when it is not on the strip control or the top-left HUD
-            // panel, inputs are enabled, and the control is enabled.
-            if (!inputsDisabled && !StripControl.Instance.ContainsFinger(ref e.Point) &&
-                !HUD.Instance.DoesPanelContainPoint(HUDPanelPosition.TopLeftBottom, e.Point) && Enabled)
+            // A press is tracked only when inputs are enabled and the control is enabled.
+            if (!inputsDisabled && Enabled)
             {
                 pressedFingerID = e.ID;
                 updated = false;
@@ -140,30 +139,23 @@ namespace Alvatec.InfiniteRunway
                 index0Found = false;
                 // Touch states are polled directly here, so the tracked finger gets move and
                 // release calls even if no touch events are delivered.
-                foreach (var s in ScreenTouchPanel.Instance.States)
+                foreach (var s in TouchLayer.Instance.ListTouchEvents())
                 {
-                    if (s.Id == pressedFingerID)
+                    if (s.ID == pressedFingerID)
                     {
-                        if (s.State == TouchState.Down)
-                            OnFingerMoved(new TouchActionEventArgs() { Point = s.RawPosition, ID = s.Id });
+                        if (s.State == TouchLocationState.Moved)
+                            OnFingerMoved(new TouchActionEventArgs() { Position = s.Position, ID = s.ID });
                         else
-                            OnFingerReleased(new TouchActionEventArgs() { Point = s.RawPosition, ID = s.Id });
+                            OnFingerReleased(new TouchActionEventArgs() { Position = s.Position, ID = s.ID });
                     }
                     else
                     {
                         // Only a Pressed state starts tracking. A finger that is already down and
                         // untracked is ignored until its next press.
-                        if (s.State == TouchState.Pressed)
-                            OnFingerPressed(new TouchActionEventArgs() { Point = s.RawPosition, ID = s.Id });
+                        if (s.State == TouchLocationState.Pressed)
+                            OnFingerPressed(new TouchActionEventArgs() { Position = s.Position, ID = s.ID });
                     }
                 }
-
-                var hotas = Aircraft.Current?.InputDevice as Hotas;
-
-                // A pinching Hotas can only turn IsPinching on. It is turned off only when a
-                // finger is released.
-                if (hotas != null && hotas.IsPinching)
-                    IsPinching = true;
             }
         }
 

@@ -29,6 +29,14 @@ namespace Alvatec.InfiniteRunway
 		public bool IsHitTestVisible { get; set; } = true;
 
 		/// <summary>
+		/// The UI manager hands the control the fingers that land on it; one that reads the
+		/// screen's fingers itself says false.
+		/// </summary>
+		public bool InterpretsFinger { get; set; } = true;
+
+		public bool HasPriority { get; set; }
+
+		/// <summary>
 		/// A hidden or disabled control, and everything below it, takes no touches.
 		/// </summary>
 		public bool IsAbsoluteInputEnabled
@@ -193,7 +201,7 @@ namespace Alvatec.InfiniteRunway
 		{
 			Depth = depth;
 			foreach (var e in events)
-				if (activeIDs.Contains(e.ID) && e.State == TouchLocationState.Pressed && !ownedTouches.Contains(e.ID) && IsAbsoluteInputEnabled && HitTest(e.Position))
+				if (activeIDs.Contains(e.ID) && e.State == TouchLocationState.Pressed && !ownedTouches.Contains(e.ID) && IsAbsoluteInputEnabled && InterpretsFinger && HitTest(e.Position))
 					ownedTouches.Add(e.ID);
 		}
 
