@@ -361,6 +361,7 @@ namespace Alvatec.InfiniteRunway
             authManager = new AuthManager();
             packageManager = new PackageManager();
             weatherManagerService = new WeatherManagerService(this);
+            new SystemStatusService(this);
             new ATC.NotamsManager(this);
             // The core's planet reads its tile sets from the global configuration, so it is there before the core starts.
             globalConfiguration = ApiCall.GetGlobalConfig().GetAwaiter().GetResult();

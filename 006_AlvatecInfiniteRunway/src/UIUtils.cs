@@ -189,6 +189,14 @@ namespace Alvatec.InfiniteRunway
             return value * PlatformManager.ScreenDpi / 96f;
         }
 
+        /// <summary>
+        /// This screen's pixels in points of a 96 dpi screen: at 144 dpi 15 gives 10.
+        /// </summary>
+        public static int ScaleToReferenceDPI(float value)
+        {
+            return (int)Math.Round(value * 96f / PlatformManager.ScreenDpi);
+        }
+
         public static float ScaleForCurrentDPI(float value)
         {
             return value * PlatformManager.ScreenDpi / 96f;

@@ -109,6 +109,8 @@ namespace InfiniteRunway.Tests
             Assert.True(SpinWait.SpinUntil(() => core.CurrentCameraContainer != null, TimeSpan.FromSeconds(30)));
             CommandsManager commands = new CommandsManager();
             commands.Initialize();
+            // The spotting camera takes its fingers from the HUD's panning area.
+            new JoystickPanningArea();
             core.SetCurrentCameraContainer(typeof(GroundCameras));
             Assert.Equal("Follow", core.CurrentCamera.ToString());
 
@@ -116,8 +118,12 @@ namespace InfiniteRunway.Tests
             Assert.Equal("Flyby", core.CurrentCamera.ToString());
             Assert.True(core.CurrentCamera.IsActive);
 
-            commands.NextCameraCommand.Execute();
-            Assert.Equal("Follow", core.CurrentCamera.ToString());
+            foreach (string camera in new[] { "Spotting Camera", "Top", "Top", "Follow" })
+            {
+                commands.NextCameraCommand.Execute();
+                Assert.Equal(camera, core.CurrentCamera.ToString());
+                Assert.True(core.CurrentCamera.IsActive);
+            }
         }
     }
 }
