@@ -4,12 +4,6 @@ using Microsoft.Xna.Framework;
 using Alvatec.Physics;
 using Alvatec.Framework;
 using System.ComponentModel;
-using Alvatec.Physics.Articulation;
-using Alvatec.Physics.Wings;
-using Alvatec.InfiniteRunway.Models;
-using Alvatec.Physics.Readers;
-using Alvatec.Core;
-using Alvatec.RenleLix.Core;
 
 namespace Alvatec.InfiniteRunway.Core
 {
