@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using RenleLix.Cloud.Multiplayer.Shared;
 
 namespace Alvatec.InfiniteRunway.ATC
 {
@@ -38,10 +39,12 @@ namespace Alvatec.InfiniteRunway.ATC
 		}
 
 		/// <summary>
-		/// Currently a no-op; the report is ignored.
+		/// Sends the aircraft's report to the live session; it is the aircraft's last position.
 		/// </summary>
 		public void SendPositionReport (PacketBase report)
 		{
+			LastPosition = report as PositionReport;
+			NetworkedATCWorld.Instance.SendPacketAsync (report);
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the game's live multiplayer server: greets each session that announces its entity.
+// Stand-in for the game's live multiplayer server: greets each session that announces its entity and relays it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,8 +13,9 @@ namespace InfiniteRunway.Server
 {
     /// <summary>
     /// A live session (NetworkedATCWorld) first sends its entity in an EntityInfoUpdateList; the
-    /// answer is a WelcomePacket with the number of sessions greeted so far. Packets to the client are
-    /// LZ4 blocks, as the game connects with compression on.
+    /// answer is a WelcomePacket with the number of sessions greeted so far. The entities and position
+    /// reports a session sends reach the other sessions. Packets to the client are LZ4 blocks, as the
+    /// game connects with compression on.
     /// </summary>
     public class LiveServer
     {
@@ -57,17 +58,28 @@ namespace InfiniteRunway.Server
         void Answer(NetIncomingMessage msg)
         {
             var packet = Serializer.Deserialize<PacketBase>(new MemoryStream(msg.Data));
-            if (!(packet is EntityInfoUpdateList))
+            if (packet is EntityInfoUpdateList && sessions.Add(msg.SenderConnection))
+            {
+                var welcome = new MemoryStream();
+                Serializer.Serialize<PacketBase>(welcome, new WelcomePacket { ProtocolVersion = ProtocolVersion, ConnectedUserCount = sessions.Count });
+                Send(welcome.ToArray(), msg.SenderConnection, NetDeliveryMethod.ReliableOrdered);
+            }
+            if (!(packet is EntityInfoUpdateList || packet is PositionReport) || !sessions.Contains(msg.SenderConnection))
                 return;
+            foreach (var other in sessions)
+            {
+                if (other != msg.SenderConnection)
+                    Send(msg.Data, other, packet is PositionReport ? NetDeliveryMethod.UnreliableSequenced : NetDeliveryMethod.ReliableOrdered);
+            }
+        }
 
-            sessions.Add(msg.SenderConnection);
-            var welcome = new MemoryStream();
-            Serializer.Serialize<PacketBase>(welcome, new WelcomePacket { ProtocolVersion = ProtocolVersion, ConnectedUserCount = sessions.Count });
-            var block = new byte[LZ4Codec.MaximumOutputSize((int)welcome.Length)];
-            int length = LZ4Codec.Encode(welcome.ToArray(), 0, (int)welcome.Length, block, 0, block.Length);
+        void Send(byte[] packet, NetConnection connection, NetDeliveryMethod method)
+        {
+            var block = new byte[LZ4Codec.MaximumOutputSize(packet.Length)];
+            int length = LZ4Codec.Encode(packet, 0, packet.Length, block, 0, block.Length);
             var reply = server.CreateMessage();
             reply.Write(block.AsSpan(0, length).ToArray());
-            server.SendMessage(reply, msg.SenderConnection, NetDeliveryMethod.ReliableOrdered, 0);
+            server.SendMessage(reply, connection, method, 0);
         }
     }
 }
