@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
-using Alvatec.InfiniteRunway.Framework.Logging;
 
 namespace Alvatec.PRIRETRO
 {

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using Alvatec.InfiniteRunway;
-using Alvatec.InfiniteRunway.Framework.Logging;
 
 namespace Alvatec.PRIRETRO
 {
