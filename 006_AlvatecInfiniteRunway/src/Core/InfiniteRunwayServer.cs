@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
-using Alvatec.Logging;
-using Alvatec.IO;
-using Alvatec.Networking.WebSocket;
 
 namespace Alvatec.InfiniteRunway.Core
 {
