@@ -41,10 +41,10 @@ namespace Alvatec.InfiniteRunway.Cloud
             {
                 // The lookup runs twice on a hit; a null result means the GUID is not a known
                 // aircraft type, and a placeholder name is returned instead.
-                if (FlightLogger.GetAircraftTypeByGUID(entryAircraftId) == null)
+                if (AircraftManager.GetAircraftDataModelByID(entryAircraftId) == null)
                     return "Unkown";
                 else
-                    return FlightLogger.GetAircraftTypeByGUID(entryAircraftId).Name;
+                    return AircraftManager.GetAircraftDataModelByID(entryAircraftId).Name;
             }
         }
 

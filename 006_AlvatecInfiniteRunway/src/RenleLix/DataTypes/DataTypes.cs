@@ -1,3 +1,5 @@
+using Alvatec.InfiniteRunway.Cloud;
+
 namespace RenleLix.DataTypes
 {
 

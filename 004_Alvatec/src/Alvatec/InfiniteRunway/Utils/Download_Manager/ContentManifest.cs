@@ -1,4 +1,5 @@
 using RenleLix.Cloud.Multiplayer.Shared;
+using Alvatec.InfiniteRunway.ATC;
 
 using System.Collections.Generic;
 using System.Runtime.Serialization;
