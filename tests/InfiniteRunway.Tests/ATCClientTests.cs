@@ -121,12 +121,12 @@ namespace InfiniteRunway.Tests
         }
 
         // An approach controller's strip of an aircraft bound for the controller's airport: 2000 m
-        // up (6562 ft), 200 kt indicated and sinking 3 m/s (591 ft/min) is descending inbound.
+        // up (6562 ft), 200 kt indicated (reported in hundredths of m/s) and sinking 3 m/s (591 ft/min) is descending inbound.
         [Fact]
         public void TheStripOfAnAircraftDescendingToTheControllersAirportShowsItInbound()
         {
             var aircraft = new NetworkedAircraft { ID = Guid.NewGuid(), Entity = new AirplaneEntity { Name = "SWR12" }, FlightPlan = new FlightPlanInfo { DestinationAirportCode = "LSZH" } };
-            aircraft.UpdatePosition(new PositionReport { XPosition = 6378137 + 2000, XVelocity = -3, IndicatedAirspeed = 200 });
+            aircraft.UpdatePosition(new PositionReport { XPosition = 6378137 + 2000, XVelocity = -3, IndicatedAirspeed = 10289 });
             var atcStrip = new ATCFlightStrip();
             var strip = new FlightProgressStrip { Aircraft = aircraft, Entity = new ATCEntity { Name = "LSZH APP", Type = ATCEntityType.Approach, AirportDefinition = new ATCAirportDefinition { ICAO = "LSZH" } }, ATCFlightStrip = atcStrip };
 

@@ -216,10 +216,10 @@ namespace Alvatec.InfiniteRunway.ATC
 		public float GroundSpeed { get; private set; }
 		/// <summary>
 		/// The same in the units a controller reads: feet, knots and feet per minute. The airspeed is
-		/// the indicated one the aircraft reports, else its ground speed.
+		/// the indicated one the aircraft reports (in hundredths of m/s, as the ATC messages read it), else its ground speed.
 		/// </summary>
 		public float CalculatedAltitudeAGL { get { return CurrentPosition == null ? 0 : FlightSimUtils.ConvertMetersToFeet((float)CurrentPosition.Altitude); } }
-		public float CalculatedAirSpeed { get { return CurrentPosition != null && CurrentPosition.IndicatedAirspeed > 0 ? CurrentPosition.IndicatedAirspeed : FlightSimUtils.ConvertMetersPerSecToKnots(GroundSpeed); } }
+		public float CalculatedAirSpeed { get { return CurrentPosition != null && CurrentPosition.IndicatedAirspeed > 0 ? FlightSimUtils.ConvertMetersPerSecToKnots(CurrentPosition.IndicatedAirspeed / 100f) : FlightSimUtils.ConvertMetersPerSecToKnots(GroundSpeed); } }
 		public float CalculatedVSpeed { get { return FlightSimUtils.ConvertMetersPerSecToFeetPerMinutes(VSpeed); } }
 
 		string ProcedureName(ATCProcedureType type)
