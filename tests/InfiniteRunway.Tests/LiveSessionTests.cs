@@ -36,6 +36,7 @@ namespace InfiniteRunway.Tests
         {
             var live = new InfiniteRunway.Server.LiveServer(0);
             live.Start();
+            string liveServer = ApplicationSettings.Instance.LiveServer;
             ApplicationSettings.Instance.LiveServer = "udp://127.0.0.1:" + live.Port;
             var other = new ATCManager();
             other.World.Entity = new AirplaneEntity { ID = Guid.NewGuid(), Name = "DAL42", Type = ATCEntityType.Aircraft };
@@ -72,6 +73,7 @@ namespace InfiniteRunway.Tests
             player.World.Disconnect(ConnectionClosedReason.UserDisconnected);
             other.World.Disconnect(ConnectionClosedReason.UserDisconnected);
             live.Stop();
+            ApplicationSettings.Instance.LiveServer = liveServer;
             Thread.Sleep(600);
             File.Delete(trk);
             File.Delete(trk.Replace("trk", "json"));
