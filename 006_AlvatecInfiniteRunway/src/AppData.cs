@@ -12,6 +12,15 @@ namespace Alvatec.InfiniteRunway
 
         public static AppData CurrentAppData { get; } = new AppData();
 
+        /// <summary>
+        /// The flights logged on this device, kept with the settings' statistics.
+        /// </summary>
+        public List<Cloud.LogbookEntry> LogbookEntries
+        {
+            get { return ApplicationSettings.Instance.Statistics.LogbookEntries; }
+            set { ApplicationSettings.Instance.Statistics.LogbookEntries = value; }
+        }
+
         public List<Product> GetRestoredProducts()
         {
             return restoredProducts;

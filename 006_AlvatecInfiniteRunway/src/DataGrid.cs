@@ -36,6 +36,7 @@ namespace Alvatec.InfiniteRunway
 
 		public ListBox ListBox
 		{
+			get { return listBox; }
 			set { listBox = value; }
 		}
 
@@ -89,6 +90,8 @@ namespace Alvatec.InfiniteRunway
 					new RowDefinition() { Height = 25 }
 				};
 				headerGrid.ColumnDefinitions = new List<ColumnDefinition>(columns);
+				for (int i = 0; i < columns.Count; i++)
+					headerGrid.AddChild(i, 0, new TextBlock());
 
 				skeletonGrid.AddChild(0, 0, headerGrid);
 				skeletonGrid.AddChild(0, 1, listBox);
@@ -209,12 +212,13 @@ namespace Alvatec.InfiniteRunway
 		}
 
 
-		public int SelectedIndex
+		public int? SelectedIndex
 		{
+			get { return listBox.SelectedIndex < 0 ? (int?)null : listBox.SelectedIndex; }
 			set
 			{
 				if (listBox != null)
-					listBox.SelectedIndex = value;
+					listBox.SelectedIndex = value ?? -1;
 			}
 		}
 

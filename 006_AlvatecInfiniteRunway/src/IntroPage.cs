@@ -184,6 +184,7 @@ namespace Alvatec.InfiniteRunway
 
         private void logbook_ButtonClicked(object sender, EventArgs e)
         {
+            NavigateToPage(new LogbookPage());
         }
 
         private void settings_ButtonClicked(object sender, EventArgs e)

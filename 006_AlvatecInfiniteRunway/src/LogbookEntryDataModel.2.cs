@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -8,13 +9,13 @@ namespace Alvatec.InfiniteRunway
     /// </summary>
     public class LogbookEntryDataModel
     {
-        private LogBookEntry entry;
+        private Cloud.LogbookEntry entry;
         private List<Cloud.LogbookViolation> violations;
 
         /// <summary>
         /// Only stores the entry; none of the display properties are recomputed from it here.
         /// </summary>
-        public LogBookEntry Entry { set { entry = value; } }
+        public Cloud.LogbookEntry Entry { set { entry = value; } }
         public string Date { get; private set; }
         public string Airplane { get; private set; }
         public string From { get; private set; }
@@ -32,7 +33,31 @@ namespace Alvatec.InfiniteRunway
 
         public int ATCReportsCount { get; private set; }
 
-        public List<Cloud.LogbookViolation> Violations { set { violations = value; } }
+        public List<Cloud.LogbookViolation> Violations { get { return violations; } set { violations = value; } }
         public string Notes {get; private set; }
+
+        /// <summary>
+        /// A row of the online logbook: the flight's date, callsign, airports and hours; rule
+        /// violations (level 1) and controllers' reports counted apart.
+        /// </summary>
+        public LogbookEntryDataModel(Cloud.OnlineLogbookEntry item)
+        {
+            Date = item.Created.ToString("yyyy/MM/dd");
+            Airplane = item.Callsign;
+            From = item.OriginAirport;
+            To = item.DestinationAirport;
+            DayTime = item.DayTime.ToString("0.0");
+            NightTime = item.NightTime.ToString("0.0");
+            TotalTime = item.TotalTime.ToString("0.0");
+            violations = item.Violations ?? new List<Cloud.LogbookViolation>();
+            ViolationsCount = item.ViolationCount;
+            ATCReportsCount = violations.Count(v => v.Level != Cloud.ViolationLevel.Level1);
+            entry = new Cloud.LogbookEntry { Id = item.Id.ToString(), Date = item.Created, AircraftID = item.AircraftId, DayTime = item.DayTime, NightTime = item.NightTime, TotalTime = item.TotalTime, OriginAirport = item.OriginAirport, DestinationAirport = item.DestinationAirport, LandingCount = item.LandingCount, UserID = item.UserId.ToString() };
+        }
+
+        public Cloud.LogbookEntry ToLogbookEntry()
+        {
+            return entry;
+        }
     }
 }

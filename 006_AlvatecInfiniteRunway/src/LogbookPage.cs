@@ -5,6 +5,7 @@ using Alvatec.InfiniteRunway.Core.States;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using static Alvatec.InfiniteRunway.Core.States.StateManager;
 
 namespace Alvatec.InfiniteRunway
@@ -53,7 +54,7 @@ namespace Alvatec.InfiniteRunway
             var liveFlightsGrid = new Grid();
             // Any modal dialog change stops grid scrolling, so a fling does not keep moving the
             // list under a dialog; the handler is removed in Destroy.
-            AppData.CurrentAppData.UIManager.ModalDialogChanged += UIManager_ModalDialogChanged;
+            UIManager.ModalDialogChanged += UIManager_ModalDialogChanged;
 
             var titleTextBlock = new TextBlock();
             titleTextBlock.SetRelativeBounds(0f, 0.02f, 1f, 0.1f);
@@ -85,8 +86,8 @@ namespace Alvatec.InfiniteRunway
 
             pageIndexTextBlock = new TextBlock();
             pageIndexTextBlock.SetRelativeBounds(0.25f, 0.06f, 0.48f, 0.04f);
-            pageIndexTextBlock.Font = FontManager.Instance.GetFont(FontType.TitilliumWeb, pageIndexFontSize, FontStyle.Regular);
-            pageIndexTextBlock.Foreground = ColorUtils.RGB(108, 108, 108);
+            pageIndexTextBlock.Font = UIUtils.GetFont(Theme.DefaultFontFamily, pageIndexFontSize);
+            pageIndexTextBlock.Foreground = new Color(108, 108, 108);
             pageIndexTextBlock.Alignment = TextAlignment.Center;
             liveFlightsGrid.Controls.Add(pageIndexTextBlock);
 
@@ -94,7 +95,7 @@ namespace Alvatec.InfiniteRunway
             detailsButton.SetRelativeBounds(0.52f, 0.185f, 0.23f, 0.03f);
             detailsButton.Font = this.detailsFont;
             detailsButton.StringID = "Btn.FlightDetails";
-            detailsButton.CornerRadius = UIUtilities.FromPoints(2);
+            detailsButton.CornerRadius = UIUtils.ScaleForCurrentDPI(2);
             detailsButton.HorizontalAlignment = HorizontalAlignment.Center;
             detailsButton.InternalStringID = "detailButton";
             detailsButton.ButtonClicked += DetailsButton_ButtonClicked;
@@ -103,9 +104,9 @@ namespace Alvatec.InfiniteRunway
             detailsTextBlock = new TextBlock();
             detailsTextBlock.SetRelativeBounds(0.53f, 0.165f, 0.04f, 0.014f);
             detailsTextBlock.Font = this.detailsFont;
-            detailsTextBlock.Background = ColorUtils.BLACK;
-            detailsTextBlock.Foreground = ColorUtils.WHITE;
-            detailsTextBlock.CornerRadius = UIUtilities.FromPoints(2);
+            detailsTextBlock.Background = Color.Black;
+            detailsTextBlock.Foreground = Color.White;
+            detailsTextBlock.CornerRadius = UIUtils.ScaleForCurrentDPI(2);
             detailsTextBlock.HorizontalAlignment = HorizontalAlignment.Center;
             detailsTextBlock.StringID = "Lbl.New";
             detailsTextBlock.Clicked += DetailsTextBlock_Clicked;
@@ -120,23 +121,23 @@ namespace Alvatec.InfiniteRunway
             previousPageButton = new Button();
             previousPageButton.SetRelativeBounds(0.015f, 0.8f, 0.05f, 0.1f);
             previousPageButton.Icon = App.Assets.BackIcon;
-            previousPageButton.IconColor = ColorUtils.WHITE;
+            previousPageButton.IconColor = Color.White;
             // Both paging buttons start disabled; GetFlightData only sets their Tag, and the
             // details handler enables a button when its Tag is non-null.
             previousPageButton.IsEnabled = false;
             previousPageButton.StringID = "Btn.Previous";
             previousPageButton.Pressed += PreviousPageButton_ButtonClicked;
-            previousPageButton.Background = ColorUtils.RGB("449bd8");
+            previousPageButton.Background = new Color(0x44, 0x9b, 0xd8);
             liveFlightsGrid.Controls.Add(previousPageButton);
 
             nextPageButton = new Button();
             nextPageButton.SetRelativeBounds(0.94f, 0.8f, 0.05f, 0.1f);
             nextPageButton.Icon = App.Assets.ForwardIcon;
-            nextPageButton.EnabledForegroundColor = ColorUtils.WHITE;
+            nextPageButton.EnabledForegroundColor = Color.White;
             nextPageButton.IsEnabled = false;
             nextPageButton.StringID = "Btn.Next";
             nextPageButton.Pressed += NextPageButton_ButtonClicked;
-            nextPageButton.Background = ColorUtils.RGB("449bd8");
+            nextPageButton.Background = new Color(0x44, 0x9b, 0xd8);
             liveFlightsGrid.Controls.Add(nextPageButton);
 
             var liveFlightsTab = new TabItem();
@@ -175,7 +176,7 @@ namespace Alvatec.InfiniteRunway
         public override void Destroy()
         {
             base.Destroy();
-            AppData.CurrentAppData.UIManager.ModalDialogChanged -= UIManager_ModalDialogChanged;
+            UIManager.ModalDialogChanged -= UIManager_ModalDialogChanged;
             liveFlightsDataGrid.ItemSelected -= LiveFlightsDataGrid_SelectedIndexChanged;
         }
 
@@ -286,7 +287,7 @@ namespace Alvatec.InfiniteRunway
                     Flight = logEntry,
                     IsInteractingWithUserOwnedFlight = false
                 };
-                this.App.StateManager.RequestStateChange(StateManager.State.Details, this, arguments);
+                this.App.StateManager.RequestStateChange(State.Details, this, arguments);
             }
             else
             {
@@ -303,7 +304,7 @@ namespace Alvatec.InfiniteRunway
         private void LiveFlightsDataGrid_CellRendering(DataGrid grid, RenderingContext context, object item, string value, DataGridColumnDefinition column, Microsoft.Xna.Framework.Rectangle rowBounds, int columnIndex, Microsoft.Xna.Framework.Rectangle cellBounds, Microsoft.Xna.Framework.Color foreground)
         {
             {
-                context.DrawString(grid.Font, value, cellBounds, foreground, false, true, 0f, 0f, TextAlignment.Center, VerticalAlignment.Middle, null, true);
+                context.DrawString(value, ref cellBounds, grid.Font, foreground, VerticalAlignment.Middle, HorizontalAlignment.Center, false);
             }
         }
 
@@ -334,9 +335,9 @@ namespace Alvatec.InfiniteRunway
             {
                 var data = await LogbookEntryToolbox.GetLogbookEntriesAsync(page);
 
-                var entries = data.Items;
+                var entries = data.Data;
 
-                liveFlightsDataGrid.Children = entries.Select(item => new LogbookEntryDataModel(item)).Cast<object>().ToList();
+                liveFlightsDataGrid.ItemsSource = entries.Select(item => new LogbookEntryDataModel(item)).Cast<object>().ToList();
                 // Stored only after the fetch succeeds, so the paging handlers always step from
                 // the last page that actually loaded.
                 currentFlightData = data;

@@ -44,6 +44,11 @@ namespace InfiniteRunway.Server
 
         public string Address { get; }
 
+        /// <summary>
+        /// The flights the online logbook holds (in its JSON shape), answered on one page.
+        /// </summary>
+        public List<object> LogbookFlights { get; } = new List<object>();
+
         public CloudServer(int port)
         {
             Address = "http://127.0.0.1:" + port + "/";
@@ -106,7 +111,7 @@ namespace InfiniteRunway.Server
                         reply = new { Configuration = new[] { new { Key = "AppReviewEnabled", Value = "false" }, new { Key = "ElevationTileSet", Value = "elevation" }, new { Key = "ImageryTileSet", Value = "imagery" } } };
                         break;
                     case "API" when path == "API/GetLogbook":
-                        reply = new { TotalCount = 0, PageIndex = 0, TotalPages = 0, Flights = new object[0] };
+                        reply = new { TotalCount = LogbookFlights.Count, PageIndex = 0, TotalPages = LogbookFlights.Count > 0 ? 1 : 0, Flights = new object[0], data = LogbookFlights };
                         break;
                     case "users" when path.EndsWith("/grade"):
                         reply = new { gradeDetails = (object)null, totalXP = 0, atcOperations = 0, atcRank = (int?)null };

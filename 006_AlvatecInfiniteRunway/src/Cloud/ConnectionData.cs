@@ -103,6 +103,13 @@ namespace Alvatec.InfiniteRunway.Cloud
 		public int CrashCount { set { crashCount = value; } }
 
 		public string UserID { set { userId = value; } }
+
+		/// <summary>
+		/// The flight as the online logbook has it; null for a flight only logged here.
+		/// </summary>
+		public object ApiFlightInfo { get; set; }
+
+		public DateTime ActualArrivalDateTime { get { return date; } }
 	}
 
 	[DataContract]

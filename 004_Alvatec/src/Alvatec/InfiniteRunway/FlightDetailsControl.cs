@@ -5,13 +5,13 @@ using Alvatec.InfiniteRunway.Cloud;
 
 namespace Alvatec.InfiniteRunway
 {
-	public class FlightDetailsControl : Grid
+	public partial class FlightDetailsControl : Grid
 	{
 		DataGrid eventDataGrid;
 		/// <summary>
 		/// Turns the logbook entry's violations into dated rows for the event grid.
 		/// </summary>
-		public FlightDetailsControl (LogbookEntryDataModel entry)
+		private void Show (LogbookEntryDataModel entry)
 		{
 			// DPI scaling applies while the XAML and grid are built, and resolution scaling is
 			// restored at the end.
