@@ -212,13 +212,13 @@ namespace Alvatec.InfiniteRunway
 		}
 
 
-		public int? SelectedIndex
+		public int SelectedIndex
 		{
-			get { return listBox.SelectedIndex < 0 ? (int?)null : listBox.SelectedIndex; }
+			get { return listBox.SelectedIndex; }
 			set
 			{
 				if (listBox != null)
-					listBox.SelectedIndex = value ?? -1;
+					listBox.SelectedIndex = value;
 			}
 		}
 

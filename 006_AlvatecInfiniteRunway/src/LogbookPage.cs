@@ -270,7 +270,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         private void LiveFlightsDataGrid_SelectedIndexChanged(object sender, EventArgs e)
         {
-            var index = liveFlightsDataGrid.SelectedIndex;
+            int? index = liveFlightsDataGrid.SelectedIndex < 0 ? (int?)null : liveFlightsDataGrid.SelectedIndex;
             // A null SelectedIndex means the selection was cleared, and there is nothing to open.
             if (index == null)
                 return;
