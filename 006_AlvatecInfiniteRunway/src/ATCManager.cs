@@ -122,6 +122,11 @@ namespace Alvatec.InfiniteRunway.ATC
             World.SendPacketAsync(new WeatherUpdateRequest { ICAO = icaos });
         }
 
+        public void RemoveAircraft(NetworkedAircraft aircraft)
+        {
+            Airplanes.Remove(aircraft);
+        }
+
         public NetworkedAircraft GetAircraftByEntityID(Guid id)
         {
             return Airplanes.Find(x => x.ID == id);

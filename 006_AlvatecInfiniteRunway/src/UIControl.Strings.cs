@@ -8,6 +8,22 @@ namespace Alvatec.InfiniteRunway
     /// Controls as pages written in code name them: texts given by their key, an internal name,
     /// corner radii, the pressed event, a grid's list of controls.
     /// </summary>
+    public partial class UIControl
+    {
+        /// <summary>
+        /// The bounds as drawn: controls are drawn untransformed, so these are the bounds.
+        /// </summary>
+        protected ref Rectangle transformedBounds => ref bounds;
+    }
+
+    public partial class UIManager
+    {
+        public static bool IsInputCapturedByFingerID(int id)
+        {
+            return capturedControls != null && capturedControls.ContainsKey(id);
+        }
+    }
+
     public partial class Button
     {
         public string StringID { set { Text = PageBase.Localizer.Instance.GetString(value); } }

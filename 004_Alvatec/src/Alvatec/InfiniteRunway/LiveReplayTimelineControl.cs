@@ -4,7 +4,6 @@ using RenleLix.Cloud.Multiplayer.Shared;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using Alvatec.InfiniteRunway.Warnings;
 using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.Resources;
 using Alvatec.InfiniteRunway.Core;
@@ -12,7 +11,6 @@ using System.Threading.Tasks;
 #if ANDROID
 using Android.OS;
 #endif
-using static Alvatec.InfiniteRunway.ModalHelper;
 
 namespace Alvatec.InfiniteRunway
 {
