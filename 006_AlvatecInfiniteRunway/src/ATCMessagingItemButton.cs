@@ -3,6 +3,7 @@ namespace Alvatec.InfiniteRunway
     using Alvatec.Framework;
     using Alvatec.InfiniteRunway.ATC;
     using System;
+    using global::RenleLix.Cloud.Multiplayer.Shared;
 
     /// <summary>
     /// One quick-reply button, drawn either as a square tile or as a flat row, with an optional

@@ -10,7 +10,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Alvatec.InfiniteRunway
 {
-	class AirTrafficControllerPage : Grid
+	partial class AirTrafficControllerPage : Grid
 	{
 	    private TabControl atcTabControl;
 	    private WorldEntity entity;
