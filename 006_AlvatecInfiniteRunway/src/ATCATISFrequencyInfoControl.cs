@@ -28,7 +28,7 @@ namespace Alvatec.InfiniteRunway
             {
                 _north = value;
                 if (northCheckbox != null)
-                    northCheckbox.IsChecked = value;
+                    northCheckbox.Checked = value;
             }
         }
 
@@ -38,7 +38,7 @@ namespace Alvatec.InfiniteRunway
             {
                 _south = value;
                 if (southCheckbox != null)
-                    southCheckbox.IsChecked = value;
+                    southCheckbox.Checked = value;
             }
         }
 
@@ -48,7 +48,7 @@ namespace Alvatec.InfiniteRunway
             {
                 _east = value;
                 if (eastCheckbox != null)
-                    eastCheckbox.IsChecked = value;
+                    eastCheckbox.Checked = value;
             }
         }
 
@@ -58,7 +58,7 @@ namespace Alvatec.InfiniteRunway
             {
                 _west = value;
                 if (westCheckbox != null)
-                    westCheckbox.IsChecked = value;
+                    westCheckbox.Checked = value;
             }
         }
 
