@@ -25,6 +25,8 @@ namespace Alvatec.InfiniteRunway
             return boundProperty?.GetValue(boundInstance);
         }
     
+        public bool IsDropdownFlyout { get; set; }
+
         public StateHandle StateBindingHandle
         {
             set { this._stateBindingHandle = value; }

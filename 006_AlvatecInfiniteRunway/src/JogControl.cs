@@ -48,7 +48,7 @@ namespace Alvatec.InfiniteRunway
         }
     }
 
-    public class JogControl : BindableUIControl
+    public partial class JogControl : BindableUIControl
     {
         public event EventHandler<JogControlItemChangedEventArgs> SelectedItemChanged = delegate { };
         public event EventHandler<JogControlItemChangedEventArgs> HoveredItemChanged = delegate { };

@@ -10,6 +10,7 @@ namespace Alvatec.InfiniteRunway
         public int Right;
         public int Top;
         public int Bottom;
+        public static readonly Padding Empty = new Padding(0);
 
         public Padding(int all)
         {

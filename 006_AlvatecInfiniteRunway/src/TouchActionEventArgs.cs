@@ -8,7 +8,7 @@ namespace Alvatec.InfiniteRunway
     /// One finger's event as the controls receive it: which finger, its state, where it is and
     /// where it was.
     /// </summary>
-    public class TouchActionEventArgs : EventArgs
+    public partial class TouchActionEventArgs : EventArgs
     {
         public int ID { get; set; }
         public int Index { get; set; }

@@ -3,7 +3,7 @@ namespace Alvatec.InfiniteRunway
     /// <summary>
     /// One finger in one frame: which finger and what it did.
     /// </summary>
-    public struct TouchInput
+    public partial struct TouchInput
     {
         public int ID;
         public TouchInputState State;

@@ -7,6 +7,14 @@ namespace Alvatec.Framework
         public const double ToDeg = 180.0 / Math.PI;
 
         /// <summary>
+        /// The value moved toward target by amount of the way (0 stays, 1 arrives).
+        /// </summary>
+        public static float Lerp(this float value, float target, float amount)
+        {
+            return value + (target - value) * amount;
+        }
+
+        /// <summary>
         /// The point of the segment from start to end nearest to point.
         /// </summary>
         public static Vector3D ClosestPointOnLine(ref Vector3D start, ref Vector3D end, ref Vector3D point)

@@ -31,6 +31,7 @@ namespace Alvatec.InfiniteRunway {
         Top = 2,
         Bottom = 3,
         Center = 4,
+        None = 5,
     }
 	
 	public enum EditorMode {
@@ -273,6 +274,7 @@ namespace Alvatec.InfiniteRunway {
 	public enum HeaderPosition {
         Top = 0,
         Bottom = 1,
+        Right = 2,
     }
 
 	public enum HoldTurnDirection {
@@ -316,11 +318,21 @@ namespace Alvatec.InfiniteRunway {
         Top = 0,
         Left = 1,
         Right = 2,
+        From_Center_Down = 3,
+        From_Mouse_Down = 4,
+        From_Center_Down_Above = 5,
+        From_Mouse_Down_Above = 6,
+        From_Center_Up = 7,
+        From_Mouse_Up = 8,
+        From_Center_Up_Above = 9,
+        From_Mouse_Up_Above = 10,
     }
 
 	public enum JogItemsAlignment {
         Horizontal = 0,
         Vertical = 1,
+        Top = 2,
+        Bottom = 3,
     }
 	
 	/// <summary>
@@ -732,6 +744,9 @@ namespace Alvatec.InfiniteRunway {
 	public enum SelectionMethod {
         Direct = 0,
         Jog = 1,
+        Dropdown = 2,
+        MouseOver = 3,
+        Swipe = 4,
     }
 
 	public enum SelectionType {
