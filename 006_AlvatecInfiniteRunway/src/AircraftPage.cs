@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.UI;
-using Alvatec.RenleLix.Atc;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -54,6 +53,14 @@ namespace Alvatec.InfiniteRunway
         private bool spinnerBoundsLoaded;
         private CheckBox showLegacyAircraftButton;
         private CheckBox showProAircraftButton;
+        private Grid featurePanel1;
+        private Dictionary<UIControl, int> listItemControls = new Dictionary<UIControl, int>();
+        private string liveryThumbnail;
+        private string liveryThumbnailName;
+        private ResourceType liveryThumbnailType;
+        private string currentLivory;
+        private string liveryName;
+        private LiveryDefinition currentFile;
 
         public override void Destroy()
         {
@@ -73,9 +80,29 @@ namespace Alvatec.InfiniteRunway
 
         }
 
+        /// <summary>
+        /// The list shows the aircraft of the tier picked; tapping one makes it the situation's
+        /// aircraft.
+        /// </summary>
         public AircraftPage()
         {
+            Load("UI/Pages/AircraftPage.xml");
+
+            aircraftsListbox = FindElement<GroupedListBox>("aircraftsListbox");
+            aircraftPreviewImage = FindElement<Image>("aircraftPreviewImage");
+            aircraftNameTextBlock = FindElement<TextBlock>("aircraftNameTextBlock");
+            descriptionTextBlock = FindElement<TextBlock>("descriptionTextBlock");
+            showLegacyAircraftButton = FindElement<CheckBox>("showLegacyAircraftButton");
+            showProAircraftButton = FindElement<CheckBox>("showProAircraftButton");
+            backButton = FindElement<Button>("backButton");
+
+            showLegacyAircraftButton.ButtonClicked += ShowLegacyAircraftButton_ButtonClicked;
+            showProAircraftButton.ButtonClicked += ShowProAircraftButton_ButtonClicked;
+            aircraftsListbox.ItemTapped += (s, e) => ValidateAircraftSelection();
+            backButton.ButtonClicked += (s, e) => OnBackClicked();
+
 			upgradeButton = new UpgradeButton();
+            ShowAircraftList(null);
 		}
 		
 		async void RefreshReceipt()
@@ -93,10 +120,10 @@ namespace Alvatec.InfiniteRunway
 			var aircraftsToDisplay = allAircraft;
 
 			// Each call adds another spinner to the preview image.
-			spinner = new Spinner(new Rectangle(32, -26, 80, 80));
+			spinner = new Spinner { Bounds = new Rectangle(32, -26, 80, 80) };
 			spinner.Z = 5;
 
-			aircraftPreviewImage.AddChild(spinner);
+			Controls.Add(spinner);
 
 			if (selectedItem != null)
 			{
@@ -117,9 +144,9 @@ namespace Alvatec.InfiniteRunway
 					aircraftsToDisplay = allAircraft.Where(x => x.GroupName != "Legacy" && x.GroupName != "Third Party (Basic)" && x.GroupName != "Third Party (Pro)" && x.GroupName != "First Party (Pro)" && x.GroupName != "Experimental").ToList();
 
 					// Filter now based on filterbutton
-					if (showLegacyAircraftButton.ViewModel.IsChecked)
+					if (showLegacyAircraftButton.Checked)
 						aircraftsToDisplay = aircraftsToDisplay.Where(x => x.Level == "Legacy").ToList();
-					else if (showProAircraftButton.ViewModel.IsChecked)
+					else if (showProAircraftButton.Checked)
 						aircraftsToDisplay = aircraftsToDisplay.Where(x => x.Level == "Pro").ToList();
 					else
 						aircraftsToDisplay = aircraftsToDisplay.Where(x => x.Level == "Basic").ToList();
@@ -128,19 +155,18 @@ namespace Alvatec.InfiniteRunway
 			else
 			{
 				// Legacy takes precedence over Pro, and Basic is used when neither box is checked.
-				if (showLegacyAircraftButton.ViewModel.IsChecked)
+				if (showLegacyAircraftButton.Checked)
 					aircraftsToDisplay = aircraftsToDisplay.Where(x => x.Level == "Legacy").ToList();
-				else if (showProAircraftButton.ViewModel.IsChecked)
+				else if (showProAircraftButton.Checked)
 					aircraftsToDisplay = aircraftsToDisplay.Where(x => x.Level == "Pro").ToList();
 				else
 					aircraftsToDisplay = aircraftsToDisplay.Where(x => x.Level == "Basic").ToList();
 			}
 
-			hasSub = InfiniteRunway.Instance.IAPManager.GetSubscriptionState() == ItemState.Valid;
+			hasSub = runway.AuthManager.Status.IsSubscriptionValid;
 
 			var aircrafts = aircraftsToDisplay.Select(x => x.Name).ToArray();
-			aircraftsListbox.ItemsSource = aircrafts;
-			aircraftsListbox.RowDefinition.GroupRows.Clear();
+			aircraftsListbox.ItemsSource = aircrafts.Select(x => new GroupedListBox.ListItem { Item = x }).ToList();
 
 			// Without a selection, index 5 is requested; on a shorter list the ListBox ignores it.
 			if (selectedItem != null)
@@ -170,15 +196,21 @@ namespace Alvatec.InfiniteRunway
 
         void ValidateAircraftSelection()
         {
+            var selected = InfiniteRunway.Instance.Airplanes.FirstOrDefault(x => x.Name == (string)aircraftsListbox.SelectedItem);
+            if (selected == null)
+                return;
 
+            previousSelectedAirplane = selected;
+            runway.CurrentSituation.AircraftModel = selected;
+            descriptionTextBlock.Text = selected.Description;
         }
 
         void LiverySelectContext_ItemAdded(object sender, EventArgs e)
         {
-            Rectangle bounds = ((ContextMenuItem)sender).Bounds;
+            Rectangle bounds = ((ContextMenuItemEx)sender).Bounds;
             bounds.X = InfiniteRunway.Instance.ScreenBounds.Width - bounds.Width - 10;
 
-            ((ContextMenuItem)sender).Bounds = bounds;
+            ((ContextMenuItemEx)sender).Bounds = bounds;
         }
 
         void HandleProductsSynchronizationComplete(object sender, EventArgs e)
@@ -204,7 +236,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public override void OnNavigatedTo()
         {
-			InfiniteRunway.Instance.IAPManager.ProductsSynchronizationComplete += HandleProductsSynchronizationComplete;
+			InfiniteRunway.Instance.IAPManager.ProductsSychronizationComplete += HandleProductsSynchronizationComplete;
         }
 
         private void CycleAircraft(bool previous)
@@ -214,7 +246,7 @@ namespace Alvatec.InfiniteRunway
 
         public override void OnNavigatedFrom(PageBase nextPage)
         {
-			InfiniteRunway.Instance.IAPManager.ProductsSynchronizationComplete -= HandleProductsSynchronizationComplete;
+			InfiniteRunway.Instance.IAPManager.ProductsSychronizationComplete -= HandleProductsSynchronizationComplete;
         }
 
         private void UpdateCurrentLivery(object sender, EventArgs e)
@@ -231,9 +263,9 @@ namespace Alvatec.InfiniteRunway
 		/// </summary>
 		void DownloadThumbnail(AircraftDataModel dm, LiveryDefinition livery)
 		{
-            string filePath = Path.Combine(RenleLix.Atc.FilePath.Local.LiveriesDirectoryPath, livery.ThumbnailFilename);
+            string filePath = Path.Combine(FileSystem.AppDataRoot, "Liveries", livery.ThumbnailFilename);
             
-            if (RenleLix.Atc.FileSystem.Instance.FileExists(filePath))
+            if (File.Exists(filePath))
 			{
                 LoadThumbnail(filePath);
 			}
@@ -248,13 +280,13 @@ namespace Alvatec.InfiniteRunway
 				}
 				else
 				{
-					var dlTask = new DownloadTask(dm.Archive, livery, true);
+					var dlTask = new DownloadTask { Package = dm.PackageManifest };
 
 					// Only the most recent download may set the preview, so a slower older
 					// download cannot replace a newer thumbnail.
 					currentDownloadTask = dlTask;
 
-					dlTask.Completed += (fail) =>
+					Action<bool> completed = (fail) =>
 					{
 						// The spinner hides on every completion, whether the task failed or was
 						// replaced.
@@ -266,7 +298,7 @@ namespace Alvatec.InfiniteRunway
 						}
 					};
 
-					dlTask.Start();
+					InfiniteRunwayGame.Instance.PackageManager.RequestThumbnail(dlTask.Package, livery.TexturePrefix, filePath, completed);
 				}
 			}
 		}
@@ -329,10 +361,10 @@ namespace Alvatec.InfiniteRunway
                 spinner.Position = new Vector2((bounds.Center.X - spinner.Bounds.Width / 2), spinner.Bounds.Y - difference - 5);
             }
 
-            if (IsFocused)
+            if (list.IsFocused)
             {
                 // Group header rows are not aircraft and cause no switch.
-                if (list.HasRowGroups && list.RowDefinition.GroupRows.ContainsRow(rowIndex))
+                if (((List<GroupedListBox.ListItem>)list.ItemsSource)[rowIndex].IsGroupHeader)
                     return;
 
                 string selectedAircraft = item.ToString();
@@ -353,13 +385,13 @@ namespace Alvatec.InfiniteRunway
 
 						InfiniteRunway.Instance.DisplayList.Remove(aircraftPreviewImage.Bitmap);
 						aircraftPreviewImage.Bitmap = null;
-						InfiniteRunway.Instance.ContentManager.UnloadSound($"Common/Audio/{previousSelectedAirplane.Name}");
+						InfiniteRunway.Instance.ContentManager.UnloadFile($"Common/Audio/{previousSelectedAirplane.Name}");
 					}
 				}
 
-				if (showLegacyAircraftButton.ViewModel.IsChecked)
+				if (showLegacyAircraftButton.Checked)
 					availableAircrafts = InfiniteRunway.Instance.Airplanes.Where(x => x.GroupName == "Legacy").ToArray();
-				else if (showProAircraftButton.ViewModel.IsChecked)
+				else if (showProAircraftButton.Checked)
 					availableAircrafts = InfiniteRunway.Instance.Airplanes.Where(x => x.Level == "Pro").ToArray();
 				else
 					availableAircrafts = InfiniteRunway.Instance.Airplanes.Where(x => x.Level == "Basic").ToArray();
@@ -394,7 +426,7 @@ namespace Alvatec.InfiniteRunway
 
 					foreach (var ctrl in listItemControls)
 					{
-						ctrl.Key.Visibility = ControlVisibility.Visible;
+						ctrl.Key.Show();
 					}
 
 					aircraftPreviewImage.Position = new Vector2((InfiniteRunway.Instance.ScreenBounds.Width / 2) - (aircraftPreviewImage.Bounds.Width / 2), -(aircraftPreviewImage.Bounds.Height - aircraftPreviewImage.Bounds.Y) / 2);
@@ -416,14 +448,14 @@ namespace Alvatec.InfiniteRunway
                 // Only liveries with a module file on disk are kept, either as named or with a
                 // trailing underscore.
                 currentLiveries = selectedItem.Liveries.Where((livery) => {
-                    string file = Path.Combine(RenleLix.Atc.FilePath.Local.LiveriesDirectoryPath, selectedItem.Path, livery.Component + "s", livery.Component + "-" + livery.LongName + ".mod").ToLowerInvariant();
+                    string file = Path.Combine(FileSystem.AppDataRoot, "Liveries", selectedItem.Path, livery.Component + "s", livery.Component + "-" + livery.LongName + ".mod").ToLowerInvariant();
 
-                    if (RenleLix.Atc.FileSystem.Instance.FileExists(file))
+                    if (File.Exists(file))
                     {
                         return true;
                     }
 
-                    if (RenleLix.Atc.FileSystem.Instance.FileExists(file + "_"))
+                    if (File.Exists(file + "_"))
                     {
                         return true;
                     }

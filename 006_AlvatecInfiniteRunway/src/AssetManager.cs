@@ -45,6 +45,17 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
+        /// A picture file on disk; null when there is none.
+        /// </summary>
+        public Texture2D LoadTexture2D(string file)
+        {
+            if (!File.Exists(file))
+                return null;
+            using (var stream = File.OpenRead(file))
+                return LoadTexture2D(stream);
+        }
+
+        /// <summary>
         /// A reader over the JSON file of that name in the asset folder.
         /// </summary>
         public JsonTextReader LoadJsonFile(string file, string name)

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using Alvatec.Framework;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -127,6 +129,41 @@ namespace Alvatec.InfiniteRunway
             public Color RedColor => new Color(204, 44, 30);
 
             public Color GrayColor => Theme.SecondaryButtonColor;
+
+            public int Scaled13SmallFont => UIUtils.GetFontForCurrentDpi("SegoeWP", 13);
+
+            public int Scaled13NormalFont => UIUtils.GetFontForCurrentDpi("SegoeWP", 13);
+
+            public int Scaled17NormalFont => UIUtils.GetFontForCurrentDpi("SegoeWP", 17);
+
+            public int Scaled19NormalFont => UIUtils.GetFontForCurrentDpi("SegoeWP", 19);
+
+            public int Scaled23NormalFont => UIUtils.GetFontForCurrentDpi("SegoeWP", 23);
+
+            public Rectangle ScreenBounds => new Rectangle(0, 0, PlatformManager.ScreenWidth, PlatformManager.ScreenHeight);
+
+            public GraphicsDevice GraphicsDevice => InfiniteRunwayGame.Instance.GraphicsDevice;
+
+            public RenderingContext RenderingContext => InfiniteRunwayGame.Instance.RenderingContext;
+
+            /// <summary>
+            /// The textures the pages keep on screen; a page drops one it lets go.
+            /// </summary>
+            public List<Texture2D> DisplayList { get; } = new List<Texture2D>();
+
+            public Utils.InAppPurchaseManager IAPManager => Core.InfiniteRunwayCore.Instance.InAppPurchaseManager;
+
+            /// <summary>
+            /// The installed aircraft, and the one the situation flies.
+            /// </summary>
+            public List<AircraftDataModel> Airplanes => AircraftManager.AircraftDataModels;
+
+            public AircraftDataModel CurrentAircraft => Core.InfiniteRunwayCore.Instance.RunSituation.CurrentPlane;
+
+            public void DispatchOnMainThread(Action action)
+            {
+                InfiniteRunwayGame.Instance.RunOnMainThread(action);
+            }
 
             public void PlayClick()
             {

@@ -173,14 +173,15 @@ namespace Alvatec.InfiniteRunway
                     ScrollOffset = 0;
                     scrollingSpeed = 0;
                 }
-                Child.TransformX = 0;
-                Child.TransformY = -ScrollOffset;
+                // A list that draws its rows itself (GroupedListBox) has no child to move.
+                Child?.TransformX = 0;
+                Child?.TransformY = -ScrollOffset;
                 RequestUpdateForPresentation();
                 // Scrolling is raised only when the clamped offset actually changed.
                 if(lastOffset != this.ScrollOffset)
                 {
                     lastOffset = this.ScrollOffset;
-                    this.OnScrollingChanged((int)(-this.Child.TransformY));
+                    this.OnScrollingChanged((int)this.ScrollOffset);
                 }
                 scrollDirty = false;
             }

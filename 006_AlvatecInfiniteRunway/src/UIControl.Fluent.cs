@@ -29,6 +29,13 @@ namespace Alvatec.InfiniteRunway
 
         public bool Visible { get { return IsVisible; } set { Visibility = value; } }
 
+        public bool IsHidden { get { return !IsVisible; } set { Visibility = !value; } }
+
+        /// <summary>
+        /// The controls have no animations of their own: the control takes the fade's last opacity.
+        /// </summary>
+        public FloatRange OpacityAnimation { set { Opacity = value.To; } }
+
         public float PositionX { set { Position = new Vector2(value, Bounds.Y); } }
 
         public float PositionY { set { Position = new Vector2(Bounds.X, value); } }
@@ -168,6 +175,13 @@ namespace Alvatec.InfiniteRunway
         public const string AlignmentProperty = "Alignment";
 
         public Color Color { set { Foreground = value; } }
+
+        /// <summary>
+        /// The text is laid out whole; a page keeps the length it would trim it to.
+        /// </summary>
+        public int TrimmingLength { get; set; }
+
+        public bool SmallText { set { FontSize = value ? Theme.TextSizes.Medium : Theme.TextSizes.Normal; } }
 
         /// <summary>
         /// Whether the text is a key of the app's texts.

@@ -40,6 +40,7 @@ namespace Alvatec.InfiniteRunway
 			{"NavigationBar", typeof(Grid)},
 			{"RectangleShape", typeof(RectangleShape)},
 			{"Spinner", typeof(Spinner)},
+			{"GroupedListBox", typeof(GroupedListBox)},
 			{"CarouselControl", typeof(CarouselControl)},
 		};
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace InfiniteRunway.Tests
@@ -46,6 +47,39 @@ namespace InfiniteRunway.Tests
                 Assert.Equal("Location: Zurich", ((Button)menu.UIManager.FindControl("locationButton")).Text);
                 container.GoBack();
                 AircraftManager.AircraftDataModels = catalogue;
+            });
+        }
+
+        // The menu's aircraft button opens the aircraft page; the aircraft tapped there is the situation's, and the
+        // menu names it when it shows again.
+        [Fact]
+        public void TheAircraftTappedOnTheAircraftPageIsTheOneTheMenuNames()
+        {
+            start.AsUIThread(() =>
+            {
+                var catalogue = AircraftManager.AircraftDataModels;
+                var situation = InfiniteRunwayCore.Instance.RunSituation;
+                InfiniteRunwayCore.Instance.RunSituation = new Situation();
+                var beaver = new AircraftDataModel { Name = "Beaver" };
+                AircraftManager.AircraftDataModels = new List<AircraftDataModel> { new AircraftDataModel { Name = "Cub" }, beaver };
+                var container = WindowContainer.Instance;
+                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
+                var menu = Assert.IsType<MenuPageBase>(container.CurrentPage);
+
+                PageNavigationTests.Tap(menu.UIManager.FindControl("aircraftButton"));
+                var page = Assert.IsType<AircraftPage>(container.CurrentPage);
+                var list = (GroupedListBox)page.UIManager.FindControl("aircraftsListbox");
+                page.AlignPageToWindow();
+                list.Update(0);
+                PageNavigationTests.Tap(list, new Vector2(list.Bounds.Center.X, list.Bounds.Top + list.ListItemHeight * 3 / 2));
+                Assert.Same(beaver, InfiniteRunwayCore.Instance.CurrentSituation.AircraftModel);
+
+                PageNavigationTests.Tap(page.UIManager.FindControl("backButton"));
+                Assert.Same(menu, container.CurrentPage);
+                Assert.Equal("Aircraft: Beaver", ((Button)menu.UIManager.FindControl("aircraftButton")).Text);
+                container.GoBack();
+                AircraftManager.AircraftDataModels = catalogue;
+                InfiniteRunwayCore.Instance.RunSituation = situation;
             });
         }
 

@@ -44,7 +44,12 @@ namespace InfiniteRunway.Tests
         // A tap: finger 0 goes down in the middle of the button and comes up at once.
         internal static void Tap(UIControl button)
         {
-            var touch = new TouchActionEventArgs(0, TouchLocationState.Pressed, button.Bounds.Center.ToVector2(), button.Bounds.Center.ToVector2());
+            Tap(button, button.Bounds.Center.ToVector2());
+        }
+
+        internal static void Tap(UIControl button, Vector2 at)
+        {
+            var touch = new TouchActionEventArgs(0, TouchLocationState.Pressed, at, at);
             var touches = new List<TouchActionEventArgs> { touch };
             button.SetState(new List<int> { 0 }, 1, touches);
             button.SendMessages(touches);

@@ -51,6 +51,21 @@ namespace Alvatec.InfiniteRunway.UI
                 ItemsSource = Elements.Skip(headerCount);
         }
 
+        /// <summary>
+        /// An entry shown by its label; the value it stands for is not kept.
+        /// </summary>
+        public void AddItem(string label, string value)
+        {
+            AddItem(label, true);
+        }
+
+        public void ClearItems()
+        {
+            Elements.Clear();
+            headerCount = -1;
+            ItemsSource = Elements;
+        }
+
         public void FitContentSize()
         {
             Width = 256;
