@@ -20,6 +20,9 @@ namespace Alvatec.InfiniteRunway.Core
         {
             if (RunSituation == null)
                 RunSituation = new Situation();
+            // A situation without weather (a new one) starts in the default weather.
+            if (RunSituation.Weather == null)
+                ResetWeatherAndTimeConditions();
         }
 
         /// <summary>

@@ -56,6 +56,14 @@ namespace Alvatec.InfiniteRunway
 			return AssetManager.Manager.LoadTexture(ApplicationInfo.AssetFile, name);
 		}
 
+		/// <summary>
+		/// The page opens over the current one; PopCurrentPage closes it.
+		/// </summary>
+		public void AddPage(PageBase page)
+		{
+			WindowContainer.Instance.Navigate(page);
+		}
+
 		public void PopCurrentPage()
 		{
 			WindowContainer.Instance.GoBack();

@@ -1,10 +1,9 @@
 #define UI_ENABLED
-using Alvatec.Base;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.InfiniteRunway.UI;
+using Alvatec.InfiniteRunway.Weather;
 using Microsoft.Xna.Framework;
-using OpenTK.Graphics.ES20;
 using System;
 
 namespace Alvatec.InfiniteRunway
@@ -16,7 +15,7 @@ namespace Alvatec.InfiniteRunway
     [Preserve(AllMembers = true)]
     public class WeatherPage : PageBase
     {
-        private Situation situation;
+        private Situation situation = InfiniteRunwayCore.Instance.RunSituation;
         private Slider visibilitySlider;
         private bool shouldUpdateAtmosphere;
 
@@ -26,7 +25,7 @@ namespace Alvatec.InfiniteRunway
         {
             LoadFromXaml("Xaml/WeatherPage.xaml");
 
-            var scrollView = resizeGrid.Get<ScrollView>("ScrollView");
+            var scrollView = resizeGrid.Get<ScrollViewer>("ScrollView");
             scrollView.OverlayButton = resizeGrid.Get<OverlayButton>("BackButton");
 
             // Gives the scroll view a new content grid using the same layout and moves ButtonsGrid
@@ -35,12 +34,12 @@ namespace Alvatec.InfiniteRunway
             grid.Layout = scrollView.Content.Layout;
             scrollView.Content = grid;
             grid.Add(resizeGrid.Get<Grid>("ButtonsGrid"));
-            resizeGrid.Children.Remove("ButtonsGrid");
+            resizeGrid.Children.RemoveAll(x => x.Name == "ButtonsGrid");
         }
 
         private void InitializeUI()
         {
-            var stack = resizeGrid.Get<StackContainer>("PanelStack");
+            var stack = resizeGrid.Get<Grid>("PanelStack");
             var visibilityTextBlock = stack.Get<TextBlock>("VisibilityTextBlock");
             visibilitySlider = stack.Get<Slider>("VisibilitySlider");
             visibilitySlider.SliderPositionChanged += visibilitySlider_SliderPositionChanged;
@@ -51,15 +50,12 @@ namespace Alvatec.InfiniteRunway
             var visibility = InfiniteRunwayCore.Instance.RunSituation.Weather.Visibility;
             var minVis = maxVisibility / Distance.MeterPerStatuteMile;
             var maxVis = visibility / Distance.MeterPerStatuteMile;
-            visibilitySlider.MinimumValue = 0;
+            visibilitySlider.Minimum = 0;
             // The slider works in meters from 0 to the weather's maximum visibility; the label
             // converts to statute miles.
-            visibilitySlider.MaximumValue = (float)maxVisibility;
+            visibilitySlider.Maximum = (float)maxVisibility;
             visibilitySlider.Value = (float)visibility;
             visibilityTextBlock.Text = string.Format("Visibility: {0:0.##} mi", visibility / Distance.MeterPerStatuteMile);
-
-            var manager = PlatformManager.Instance;
-            var media = manager.Media;
 
             stack.Get<OverlayButton>("ATISDataButton").ButtonClicked += delegate {
                 UIManager.AddPage(new AtisPage());
@@ -68,7 +64,7 @@ namespace Alvatec.InfiniteRunway
 
         private void UpdateData()
         {
-            // The Situation property must be set before the first update, or this throws.
+            // The run situation's weather, unless the Situation property names another.
             var weather = situation.Weather;
 
             var runSituation = InfiniteRunwayCore.Instance.RunSituation;
@@ -82,7 +78,7 @@ namespace Alvatec.InfiniteRunway
             resizeGrid.Get<TextBlock>("VisibilityValueTextBlock").Text = visText;
 
 			var imageName = GetImageNameFromType(weather.VisibilityType);
-            resizeGrid.Get<UIControl>("VisibilityImage").BackgroundImage = PlatformManager.Instance.UIManager.GetImage ("Images/Weather/" + imageName);
+            resizeGrid.Get<UIControl>("VisibilityImage").BackgroundImage = UIManager.GetImage ("Images/Weather/" + imageName);
 
             var rainIntensity = weather.RainIntensity;
             // Intensities within 0.1 of zero show as Dry; otherwise e.g. 0.35 shows as 35%.
@@ -94,7 +90,7 @@ namespace Alvatec.InfiniteRunway
 
             TemperatureUnit unitType = (TemperatureUnit)Settings.Instance.TemperatureUnit;
             resizeGrid.Get<TextBlock>("TemperatureValueTextBlock").Text
-                = Math.Round(Temperature.ConvertCelsius(weather.TemperatureV, unitType)) + "° " + Temperature.GetUnitName(unitType);
+                = Math.Round(Temperature.ConvertCelsius(weather.Temperature, unitType)) + "° " + Temperature.GetUnitName(unitType);
         }
 
 		/// <summary>
@@ -136,7 +132,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         void visibilitySlider_SliderPositionChanged(object sender, SliderPositionChangedEventArgs e)
         {
-            var stack = resizeGrid.Get<StackContainer>("PanelStack");
+            var stack = resizeGrid.Get<Grid>("PanelStack");
             var visibilityTextBlock = stack.Get<TextBlock>("VisibilityTextBlock");
             var runSituation = InfiniteRunwayCore.Instance.RunSituation;
 

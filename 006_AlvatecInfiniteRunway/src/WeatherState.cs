@@ -12,7 +12,7 @@ namespace Alvatec.InfiniteRunway
     /// </summary>
     [DataContract]
     [ProtoContract]
-    public class WeatherState
+    public partial class WeatherState
     {
         private float visibility;
 

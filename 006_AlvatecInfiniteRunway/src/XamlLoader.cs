@@ -41,6 +41,7 @@ namespace Alvatec.InfiniteRunway
 			{"RectangleShape", typeof(RectangleShape)},
 			{"Spinner", typeof(Spinner)},
 			{"GroupedListBox", typeof(GroupedListBox)},
+			{"OverlayButton", typeof(OverlayButton)},
 			{"CarouselControl", typeof(CarouselControl)},
 		};
 

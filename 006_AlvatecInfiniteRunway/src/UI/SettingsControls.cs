@@ -28,6 +28,13 @@ namespace Alvatec.InfiniteRunway.UI
     {
         public static Settings Current { get; } = new Settings();
 
+        public static Settings Instance => Current;
+
+        /// <summary>
+        /// The unit temperatures show in (0 Celsius, 1 Fahrenheit); the settings offer no choice.
+        /// </summary>
+        public int TemperatureUnit { get; set; }
+
         public int ItemHeight { get; set; } = 85;
     }
 

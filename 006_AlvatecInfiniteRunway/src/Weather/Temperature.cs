@@ -3,7 +3,7 @@ using System;
 namespace Alvatec.InfiniteRunway.Weather
 {
     [Serializable]	// Need for xml serialization
-    public class Temperature : WxBase
+    public partial class Temperature : WxBase
     {
         private static string[] unitStr = { " degree Fahrenheit", " degree Celcius" };
         /// <summary>
