@@ -14,6 +14,33 @@ namespace InfiniteRunway.Tests
             this.start = start;
         }
 
+        // The time page opens as the flight's time button opens it, on the game's time; the hour slid there and
+        // applied is the core's game time.
+        [Fact]
+        public void TheHourSlidOnTheTimePageIsTheCoresGameTime()
+        {
+            start.AsUIThread(() =>
+            {
+                var core = InfiniteRunwayCore.Instance;
+                var container = WindowContainer.Instance;
+                var before = container.CurrentPage;
+                var select = new SelectGameTime();
+                select.DateTime = core.TimeController.LocalGameTime;
+                select.AppliedHandler = (gameTime) =>
+                {
+                    core.TimeController.BeginGameTimeSet(gameTime);
+                    before.UIManager.PopCurrentPage();
+                };
+                before.UIManager.AddPage(select);
+
+                // The slider's middle is noon.
+                PageNavigationTests.Tap(select.UIManager.FindControl("timeSlider"));
+                PageNavigationTests.Tap(select.UIManager.FindControl("okButton"));
+                Assert.Equal(12, core.TimeController.LocalGameTime.TimeOfDay.TotalHours, 3);
+                Assert.Same(before, container.CurrentPage);
+            });
+        }
+
         // The weather page opens as the flight's weather button opens it; the visibility slid there is the weather
         // the core flies in, and its ATIS page reads it.
         [Fact]
