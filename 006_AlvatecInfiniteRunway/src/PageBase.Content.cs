@@ -154,9 +154,10 @@ namespace Alvatec.InfiniteRunway
             public Utils.InAppPurchaseManager IAPManager => Core.InfiniteRunwayCore.Instance.InAppPurchaseManager;
 
             /// <summary>
-            /// The installed aircraft, and the one the situation flies.
+            /// The installed aircraft (none before the catalogue is read), and the one the
+            /// situation flies.
             /// </summary>
-            public List<AircraftDataModel> Airplanes => AircraftManager.AircraftDataModels;
+            public List<AircraftDataModel> Airplanes => AircraftManager.AircraftDataModels ?? new List<AircraftDataModel>();
 
             public AircraftDataModel CurrentAircraft => Core.InfiniteRunwayCore.Instance.RunSituation.CurrentPlane;
 

@@ -262,6 +262,8 @@ namespace Alvatec.InfiniteRunway
 				previousPage = pages.Pop().GetType();
 
 			pages.Push(page);
+			// The new page is laid out in the window, as the first page is.
+			page.AlignPageToWindow();
 			page.OnNavigatedTo();
 			CurrentPageChanged?.Invoke(this, new PageChangedEventArgs(previousPage, page.GetType(), removeCurrentPageFromStack));
 

@@ -69,7 +69,7 @@ namespace InfiniteRunway.Tests
                 PageNavigationTests.Tap(menu.UIManager.FindControl("aircraftButton"));
                 var page = Assert.IsType<AircraftPage>(container.CurrentPage);
                 var list = (GroupedListBox)page.UIManager.FindControl("aircraftsListbox");
-                page.AlignPageToWindow();
+                start.Game.RunOneFrame();
                 list.Update(0);
                 PageNavigationTests.Tap(list, new Vector2(list.Bounds.Center.X, list.Bounds.Top + list.ListItemHeight * 3 / 2));
                 Assert.Same(beaver, InfiniteRunwayCore.Instance.CurrentSituation.AircraftModel);
