@@ -40,6 +40,8 @@ namespace Alvatec.InfiniteRunway
 			{"NavigationBar", typeof(Grid)},
 			{"RectangleShape", typeof(RectangleShape)},
 			{"Spinner", typeof(Spinner)},
+			{"GroupedListBox", typeof(GroupedListBox)},
+			{"OverlayButton", typeof(OverlayButton)},
 			{"CarouselControl", typeof(CarouselControl)},
 		};
 
