@@ -8,7 +8,7 @@ namespace Alvatec.InfiniteRunway
 	/// Control that owns a list of children and passes visibility, enabled state, updates,
 	/// rendering, layout and disposal down to them.
 	/// </summary>
-	public class ContainerControl : UIControl
+	public partial class ContainerControl : UIControl
 	{
         protected List<UIControl> children = new List<UIControl>();
 

@@ -28,11 +28,11 @@ namespace Alvatec.InfiniteRunway
 		/// </summary>
 		public FlowLayoutVerticalDirection VerticalFlowDirection { set { verticalDirection = value; RefreshItems(); } }
 		public FlowLayoutHorizontalDirection HorizontalFlowDirection { set { horizontalDirection = value; RefreshItems(); } }
-		public List<UIControl> Controls { set { controls = value; RefreshItems(); } }
+		public List<UIControl> Controls { get { return controls; } set { controls = value; RefreshItems(); } }
 		public Boolean HideSeparatorLines { set { hide = value; RefreshItems(); } }
 		public Int32 FixedColumnCount { set { fixedColumns = value; RefreshItems(); } }
 		public bool UseSquareItems { set { squareItems = value; RefreshItems(); } }
-		public Boolean DisableScrolling { internal set { disableScrolling = value; } }
+		public Boolean DisableScrolling { get { return disableScrolling; } internal set { disableScrolling = value; } }
 
 		public FlowLayoutControl()
 		{
@@ -53,7 +53,7 @@ namespace Alvatec.InfiniteRunway
 		{
 			if (AutoHide)
 			{
-				var area = new Rectangle(0, control.Bounds.Y - ScrollVector.Y, Bounds.Width, Bounds.Height);
+				var area = new Rectangle(0, (int)(control.Bounds.Y - ScrollVector.Y), Bounds.Width, Bounds.Height);
 				if (area.Contains(new Point(0, control.Bounds.Top)) == false)
 				{
 					// Scrolls so the item's centre sits in the middle of the view; square items

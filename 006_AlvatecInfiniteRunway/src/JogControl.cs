@@ -29,7 +29,7 @@ namespace Alvatec.InfiniteRunway
         }
         public List<JogControlItem> Children
         {
-            get { return this.children; }
+            get { return this.children ?? (this.children = new List<JogControlItem>()); }
             set { this.children = value; }
         }
         public object Tag
@@ -39,8 +39,10 @@ namespace Alvatec.InfiniteRunway
         }
         public JogControlItem Parent
         {
+            get { return this.parent; }
             set { this.parent = value; }
         }
+        public object ID { get; set; }
         public string ShortText
         {
             get { return this.shortText; }
@@ -125,7 +127,7 @@ namespace Alvatec.InfiniteRunway
         #region Button drawing
         private int defaultIndex = Theme.Current.JogControl.DefaultIndex;
         private Texture2D image = null;
-        private bool showBackground = Theme.Current.JogControl.ShowBackground;
+        protected bool showBackground = Theme.Current.JogControl.ShowBackground;
         private bool alwaysShowOutline = Theme.Current.JogControl.ShowOutline;
         private bool alwaysShowItemFlyout;
         private bool autoSquareItemSize = false;
@@ -153,7 +155,7 @@ namespace Alvatec.InfiniteRunway
         public bool EnableVerticalSlideRollover { set { enableVertSlideRollover = value; } }
         public bool EnableSwipeRollover { set { enableSwipeRollover = value; } }
         public bool ShowText { set { showText = value; } }
-        public List<JogControlItem> Items { set { items = value; } }
+        public List<JogControlItem> Items { get { return items ?? (items = new List<JogControlItem>()); } set { items = value; } }
 
         public object SelectedValue
         {
@@ -180,7 +182,7 @@ namespace Alvatec.InfiniteRunway
             }
         }
 
-        public JogControlItem SelectedItem { set { selectedItem = value; } }
+        public JogControlItem SelectedItem { get { return selectedItem; } set { selectedItem = value; } }
         public int SelectedIndex { set { selectedIndex = value; } }
         public Vector2 PopupOrigin { set { } }
         public SelectionMethod SelectionMethod { set { selectionMethod = value; } }

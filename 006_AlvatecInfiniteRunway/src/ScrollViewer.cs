@@ -12,7 +12,7 @@ namespace Alvatec.InfiniteRunway
     /// Vertically scrolls one child control. The offset is clamped to [0, TotalHeight -
     /// Bounds.Height] in Update, and touch flings coast with a speed that decays slowly.
     /// </summary>
-    public class ScrollViewer : Canvas
+    public partial class ScrollViewer : Canvas
     {
         private int itemHeight;
 

@@ -60,5 +60,13 @@ namespace Alvatec.InfiniteRunway
         {
             Render(context);
         }
+
+        /// <summary>
+        /// A one pixel line in the context the UI draws with.
+        /// </summary>
+        public static void DrawLine(Point start, Point end, Color color)
+        {
+            RenderingContext.Instance.DrawLine(start.ToVector2(), end.ToVector2(), color);
+        }
     }
 }

@@ -31,6 +31,7 @@ namespace Alvatec.InfiniteRunway
 
         public JogControlItem CurrentItem
         {
+            get { return currentItem; }
             set
             {
                 currentItem = value;
@@ -96,6 +97,7 @@ namespace Alvatec.InfiniteRunway
 
         public float Value
         {
+            get { return currentValue; }
             set
             {
                 if (currentValue != value)

@@ -102,6 +102,34 @@ namespace Alvatec.Framework
             return new Rectangle(mouse.X, mouse.Y, 1, 1);
         }
 
+        public void FillRectangle(Rectangle rectangle, Color color)
+        {
+            FillRectangle(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height, color);
+        }
+
+        public void DrawLine(ref Vector2 start, ref Vector2 end, Color color)
+        {
+            DrawLine(ref start, ref end, color, 1);
+        }
+
+        /// <summary>
+        /// An arc of the circle of that radius round the center, angle degrees long from
+        /// startAngle (degrees clockwise from the top); 360 draws the whole ring.
+        /// </summary>
+        public void DrawRing(Point center, int thickness, int radius, Color color, int angle, int startAngle)
+        {
+            int segments = Math.Max(1, Math.Abs(angle) / 10);
+            Vector2 previous = Vector2.Zero;
+            for (int i = 0; i <= segments; i++)
+            {
+                double a = MathHelper.ToRadians(startAngle + angle * i / (float)segments);
+                var point = new Vector2(center.X + radius * (float)Math.Sin(a), center.Y - radius * (float)Math.Cos(a));
+                if (i > 0)
+                    DrawLine(ref previous, ref point, color, Math.Max(1, thickness));
+                previous = point;
+            }
+        }
+
         public void AddClippingRectangle(Rectangle rectangle)
         {
             PushClip(rectangle);

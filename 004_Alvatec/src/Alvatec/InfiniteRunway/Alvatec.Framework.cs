@@ -193,11 +193,16 @@ namespace Alvatec.InfiniteRunway {
 	public enum FlowLayoutHorizontalDirection {
         Left = 0,
         Right = 1,
+        RightToLeft = Left,
+        LeftToRight = Right,
+        AnchoredCenter = 2,
+        Flow = 3,
     }
 
 	public enum FlowLayoutVerticalDirection {
         Down = 0,
         Up = 1,
+        TopToBottom = Down,
     }
 	
 	/// <summary>

@@ -35,5 +35,14 @@ namespace Alvatec.InfiniteRunway
             lock (messages)
                 messages.RemoveAll(x => x.ID == id);
         }
+
+        /// <summary>
+        /// The oldest message of that type still showing, or null.
+        /// </summary>
+        public static SystemMessage GetFirstMessageByType(MessageType type)
+        {
+            lock (messages)
+                return messages.Find(x => x.Type == type && x.Expires > DateTime.UtcNow);
+        }
     }
 }

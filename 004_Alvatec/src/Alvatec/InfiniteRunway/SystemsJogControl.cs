@@ -1,12 +1,9 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using ALVATEC.Alvatec.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
-using Alvatec.Framework.ServerIntegration;
 
 namespace Alvatec.InfiniteRunway
 {

@@ -1,3 +1,5 @@
+using Microsoft.Xna.Framework;
+
 namespace Alvatec.InfiniteRunway
 {
     /// <summary>
@@ -7,6 +9,9 @@ namespace Alvatec.InfiniteRunway
     public partial class Theme
     {
         public static Theme Current => ThemeManager.Shared.Theme;
+
+        public static Color Black = Color.Black;
+        public static Color White = Color.White;
 
         public JogControlSettings JogControl { get; } = new JogControlSettings();
 
