@@ -29,6 +29,7 @@ namespace Alvatec.InfiniteRunway
 
         public StateHandle StateBindingHandle
         {
+            get { return this._stateBindingHandle; }
             set { this._stateBindingHandle = value; }
         }
     

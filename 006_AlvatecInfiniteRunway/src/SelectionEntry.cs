@@ -32,7 +32,7 @@ namespace Alvatec.InfiniteRunway
 		/// <summary>
 		/// Hides the base setter so this entry always reports sending.
 		/// </summary>
-		public override Boolean IsSending { get => true; }
+		public override Boolean IsSending => true;
 
 		public ResendLastMessageEntry() : base()
 		{

@@ -1,7 +1,5 @@
 using System;
 using Alvatec.Framework;
-using Alvatec.InfiniteRunway.Graphics;
-using Alvatec.InfiniteRunway.Graphics.Buttons;
 
 namespace Alvatec.InfiniteRunway
 {
