@@ -319,6 +319,44 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
+        /// The uploaded airport packages, newest version of each.
+        /// </summary>
+        public static async Task<AirportFileManifest[]> GetSceneryManifest()
+        {
+            string response = await SendWebRequest(ApiServer, "API/GetSceneryManifest", null);
+            return JsonConvert.DeserializeObject<AirportFileManifest[]>(response);
+        }
+
+        /// <summary>
+        /// The OpenStreetMap data (OSM XML) within the box, by the map call of the OSM API.
+        /// </summary>
+        public static async Task<Stream> DownloadOSM(double minLongitude, double minLatitude, double maxLongitude, double maxLatitude)
+        {
+            return await callClient.GetStreamAsync(ApiServer + string.Format(System.Globalization.CultureInfo.InvariantCulture, "api/0.6/map?bbox={0},{1},{2},{3}", minLongitude, minLatitude, maxLongitude, maxLatitude));
+        }
+
+        /// <summary>
+        /// Every uploaded version of the airport's package.
+        /// </summary>
+        public static async Task<AirportFileManifest[]> GetAirportPackageVersions(string icao)
+        {
+            string response = await SendWebRequest(ApiServer, "API/GetAirportPackageVersions", JsonConvert.SerializeObject(new { icao }));
+            return JsonConvert.DeserializeObject<AirportFileManifest[]>(response);
+        }
+
+        /// <summary>
+        /// Sends the zipped airport package; the server answers the manifest of the new version.
+        /// </summary>
+        public static async Task<AirportFileManifest> UploadAirport(string icao, Stream package, string changelog, bool is3D)
+        {
+            var content = new StreamContent(package);
+            content.Headers.Add("X-Airport-Upload", JsonConvert.SerializeObject(new { changelog, is3D }));
+            var response = await callClient.PostAsync(ApiServer + "API/UploadAirport?icao=" + Uri.EscapeDataString(icao), content);
+            var upload = Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync());
+            return upload["sceneryEdit"].ToObject<AirportFileManifest>();
+        }
+
+        /// <summary>
         /// The user's profile picture at the avatar template's path, 128 pixels wide; null when
         /// there is none.
         /// </summary>

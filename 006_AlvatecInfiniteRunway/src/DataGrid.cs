@@ -36,11 +36,13 @@ namespace Alvatec.InfiniteRunway
 
 		public ListBox ListBox
 		{
+			get { return listBox; }
 			set { listBox = value; }
 		}
 
 		public object SelectedItem
 		{
+			get { return listBox.SelectedItem; }
 			set
 			{
 				listBox.SelectedIndex = internalList.IndexOf(value);
@@ -211,6 +213,7 @@ namespace Alvatec.InfiniteRunway
 
 		public int SelectedIndex
 		{
+			get { return listBox != null ? listBox.SelectedIndex : -1; }
 			set
 			{
 				if (listBox != null)

@@ -141,7 +141,7 @@ namespace Alvatec.InfiniteRunway
         private float fadeInSpeed = Theme.Current.JogControl.FadeInSpeed;
         private float fadeOutSpeed = Theme.Current.JogControl.FadeOutSpeed;
 
-        public bool Checked { set { buttonChecked = value; } }
+        public bool Checked { get { return buttonChecked; } set { buttonChecked = value; } }
         public int SquareSizeX { set { squareSizeX = value; } }
         public int SquareSizeY { set { squareSizeY = value; } }
         public int HeaderSize { set { headerSize = value; } }

@@ -58,6 +58,10 @@ namespace Alvatec.InfiniteRunway
 
         public bool IsPinching { set; get; }
 
+        public int LongPressTimeout { get; set; }
+
+        public int LongPressDistance { get; set; }
+
         public Microsoft.Xna.Framework.Vector2 Pinch1 { set; get; }
 
         public Microsoft.Xna.Framework.Vector2 Pinch2 { set; get; }

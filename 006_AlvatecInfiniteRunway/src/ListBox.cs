@@ -79,6 +79,11 @@ namespace Alvatec.InfiniteRunway
             }
         }
 
+        /// <summary>
+        /// While false, a new selection does not scroll the list to it.
+        /// </summary>
+        public bool TrackSelectedItem { get; set; } = true;
+
         public int ItemHeight
         {
             get { return itemHeight; }
@@ -104,7 +109,7 @@ namespace Alvatec.InfiniteRunway
                 _selectedIndex = value;
                 oldSelectedIndex = _selectedIndex;
 
-                if (_selectedIndex != -1)
+                if (_selectedIndex != -1 && TrackSelectedItem)
                 {
                     BringSelectedItemIntoView();
                 }

@@ -18,6 +18,10 @@ namespace Alvatec.InfiniteRunway
         public TouchAction Action { get; set; }
         public bool Handled { get; set; }
         public int Order { get; set; }
+        /// <summary>
+        /// The fingers on the screen when the event was raised.
+        /// </summary>
+        public int FingersDown { get; set; } = 1;
 
         public Vector2 Location { get { return Position; } }
 

@@ -43,6 +43,11 @@ namespace Alvatec.InfiniteRunway
 				capturedControls.Remove(id);
 		}
 
+		public static UIControl GetControlCapturedByFingerID(int id)
+		{
+			return capturedControls != null && capturedControls.TryGetValue(id, out UIControl holder) ? holder : null;
+		}
+
 		public static bool IsInputCaptured()
 		{
 			return capturedControls != null && capturedControls.Count > 0;

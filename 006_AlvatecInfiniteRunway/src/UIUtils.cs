@@ -184,6 +184,14 @@ namespace Alvatec.InfiniteRunway
             return (int)Math.Round(value * PlatformManager.ScreenDpi / 96f);
         }
 
+        /// <summary>
+        /// Screen pixels back to pixels at 96 dpi.
+        /// </summary>
+        public static int ScaleToReferenceDPI(float value)
+        {
+            return (int)Math.Round(value * 96f / PlatformManager.ScreenDpi);
+        }
+
         public static double ScaleForCurrentDPI(double value)
         {
             return value * PlatformManager.ScreenDpi / 96f;

@@ -78,7 +78,9 @@ namespace InfiniteRunway.Server
 
         void Answer(HttpListenerContext context)
         {
-            string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+            var raw = new MemoryStream();
+            context.Request.InputStream.CopyTo(raw);
+            string body = Encoding.UTF8.GetString(raw.ToArray());
             string path = context.Request.Url.AbsolutePath.Trim('/');
             int status = 200;
             object reply;
@@ -131,6 +133,27 @@ namespace InfiniteRunway.Server
                         break;
                     case "API" when path == "API/GetPackageManifest":
                         WritePackageManifest(context.Response);
+                        return;
+                    case "API" when path == "API/UploadAirport":
+                        reply = UploadAirport(context.Request.QueryString["icao"], Parse(context.Request.Headers["X-Airport-Upload"]), raw.ToArray());
+                        break;
+                    case "API" when path == "API/GetAirportPackageVersions":
+                        reply = airports.Where(a => a.name == Text(Parse(body), "icao")).Select(a => a.Manifest()).ToArray();
+                        break;
+                    case "API" when path == "API/GetSceneryManifest":
+                        reply = airports.GroupBy(a => a.name).Select(g => g.Last().Manifest()).ToArray();
+                        break;
+                    case "api" when path == "api/0.6/map":
+                        byte[] osm = Encoding.UTF8.GetBytes("<osm version=\"0.6\"/>");
+                        context.Response.OutputStream.Write(osm, 0, osm.Length);
+                        context.Response.Close();
+                        return;
+                    case "Airports":
+                        var package = airports.FirstOrDefault(a => a.url == path);
+                        context.Response.StatusCode = package == null ? 404 : 200;
+                        if (package != null)
+                            context.Response.OutputStream.Write(package.package, 0, package.package.Length);
+                        context.Response.Close();
                         return;
                     case "Weather" when path == "Weather/GetMetars":
                         WriteMetars(context.Response);
@@ -297,6 +320,36 @@ namespace InfiniteRunway.Server
         /// <summary>
         /// The client reads the package manifest gzip-compressed; no packages are served.
         /// </summary>
+        /// <summary>
+        /// An uploaded airport package: the first of an airport is its original, later ones are published.
+        /// </summary>
+        class AirportVersion
+        {
+            public Guid id = Guid.NewGuid();
+            public string name, url, changelog;
+            public DateTime uploaded = DateTime.UtcNow;
+            public int status;
+            public byte[] package;
+
+            public object Manifest()
+            {
+                return new { id, name, url, changelog, uploaded, status };
+            }
+        }
+
+        // AirportPackageStatus of the client
+        const int Original = 6, Published = 7;
+        readonly List<AirportVersion> airports = new List<AirportVersion>();
+
+        object UploadAirport(string icao, JsonElement request, byte[] package)
+        {
+            var version = new AirportVersion { name = icao, changelog = Text(request, "changelog"), package = package };
+            version.url = "Airports/" + version.id;
+            version.status = airports.Any(a => a.name == icao) ? Published : Original;
+            airports.Add(version);
+            return new { sceneryEdit = version.Manifest(), errorCode = Ok };
+        }
+
         static void WritePackageManifest(HttpListenerResponse response)
         {
             var manifest = new

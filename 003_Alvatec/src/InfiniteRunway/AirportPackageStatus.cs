@@ -13,6 +13,11 @@ namespace Alvatec.InfiniteRunway
         ThreeDimensionalCoverage,
         TwoDimensionalCoverage,
         LegacyWed,
-        Removed
+        Removed,
+        /// <summary>
+        /// An uploaded version: the first of an airport, and a later one that was published.
+        /// </summary>
+        Original,
+        Published
     }
 }

@@ -29,7 +29,10 @@ namespace Alvatec.InfiniteRunway {
         [ProtoEnum]
         Heliport, 
         [ProtoEnum]
-        MilitaryAirport 
+        MilitaryAirport,
+        /// <summary>The scenery editor's name for a new airport beacon.</summary>
+        [ProtoEnum]
+        AirportBeacon = CivilianAirport
     }
     /// <summary>
     /// Values are implicit from 0 to 3, so only append new members.

@@ -50,6 +50,11 @@ namespace Alvatec.InfiniteRunway
 		StopCurve = BezierImplicitLoopCloseNode,
 		[ProtoEnum]
 		OpenLineEnd = TerminatingNode,
+		/// <summary>A path's plain point, and the point that closes a pavement's shape or hole.</summary>
+		[ProtoEnum]
+		End = Node,
+		[ProtoEnum]
+		Last = ImplicitLoopCloseNode,
 		[ProtoEnum]
 		Start = 200,
 		[ProtoEnum]

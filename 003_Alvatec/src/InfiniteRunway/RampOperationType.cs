@@ -20,6 +20,9 @@ namespace Alvatec.InfiniteRunway
         [ProtoEnum]
         Cargo = 0x3,
         [ProtoEnum]
-        Military = 0x4
+        Military = 0x4,
+        /// <summary>The scenery editor's name for a new start location's operations: none set yet.</summary>
+        [ProtoEnum]
+        PilotReportBlastPushback = None
     }
 }

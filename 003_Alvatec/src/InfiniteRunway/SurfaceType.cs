@@ -15,6 +15,9 @@ namespace Alvatec.InfiniteRunway
 		/// <summary>Concrete.</summary>
 		[ProtoEnum]
 		Concrete = 2,
+		/// <summary>The scenery editor's name for a new pavement's hard surface.</summary>
+		[ProtoEnum]
+		Hard = Asphalt,
 		/// <summary>Grass.</summary>
 		[ProtoEnum]
         Grass = 3,

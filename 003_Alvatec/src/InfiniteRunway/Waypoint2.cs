@@ -39,6 +39,8 @@ namespace Alvatec.InfiniteRunway
         [ProtoEnum] Gate = 1,
         [ProtoEnum] Tie_Down = 2,
         [ProtoEnum] Hangar = 3 ,
+        /// <summary>The scenery editor's name for a new start location's kind.</summary>
+        [ProtoEnum] OtherActive = Misc,
     }
 
     /// <summary>

@@ -345,6 +345,13 @@ namespace Alvatec.InfiniteRunway.Core
             set { cameraReset = value; }
         }
 
+        /// <summary>
+        /// The scenery editor's commands; the open editor sets what they run.
+        /// </summary>
+        public SimulatorCommand EditorSelectMode { get; } = new SimulatorCommand("EditorSelectMode", list => { });
+        public SimulatorCommand EditorTranslateMode { get; } = new SimulatorCommand("EditorTranslateMode", list => { });
+        public SimulatorCommand EditorDeleteSelection { get; } = new SimulatorCommand("EditorDeleteSelection", list => { });
+
         public SimulatorCommand SetCOMFrequenciesCommand
         {
             get { return setCOMFrequenciesCommand; }

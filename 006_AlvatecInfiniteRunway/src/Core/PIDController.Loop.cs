@@ -38,6 +38,21 @@ namespace Alvatec.InfiniteRunway.Core
 
         public double Target { get; set; }
 
+        public float TargetValue { get => (float)Target; set => Target = value; }
+
+        /// <summary>
+        /// The gains of a controller definition.
+        /// </summary>
+        public PIDControllerDefinition Parameters
+        {
+            set
+            {
+                Kp = value.Kp;
+                Ki = value.Ki;
+                Kd = value.Kd;
+            }
+        }
+
         public double Update(float measurement, float dt)
         {
             double error = Target - measurement;

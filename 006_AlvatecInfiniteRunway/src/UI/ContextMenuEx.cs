@@ -21,10 +21,10 @@ namespace Alvatec.InfiniteRunway.UI
         bool hideSelectedIconColor = false;
 
         string selectedGlyph;
-        public string SelectedGlyph { set { selectedGlyph = value; } }
+        public string SelectedGlyph { get { return selectedGlyph; } set { selectedGlyph = value; } }
 
         string unselectedGlyph;
-        public string UnselectedGlyph { set { unselectedGlyph = value; } }
+        public string UnselectedGlyph { get { return unselectedGlyph; } set { unselectedGlyph = value; } }
 
         public ContextMenuItemEx()
         {
@@ -120,6 +120,9 @@ namespace Alvatec.InfiniteRunway.UI
     {
         public event EventHandler ItemClicked;
         public event EventHandler ItemAdded;
+        public event RenderingItemDelegate RenderingItem;
+
+        public int ItemHeight { get { return itemsListBox.ItemHeight; } set { itemsListBox.ItemHeight = value; } }
 
         ControlsListBox itemsListBox;
 
@@ -136,7 +139,7 @@ namespace Alvatec.InfiniteRunway.UI
         }
 
         List<object> selectedItems = new List<object>();
-        public List<object> SelectedItems { set {                
+        public List<object> SelectedItems { get { return selectedItems; } set {                
                 selectedItems = value;
             } }
 

@@ -20,5 +20,6 @@ namespace Alvatec.InfiniteRunway.UI
         public PropertyInfo PropertyInfo { get; set; }
         public string PropertyName { get { return PropertyInfo?.Name; } }
         public bool AllowAdd { get; set; } = true;
+        public bool Validated { get; set; }
     }
 }

@@ -5,7 +5,7 @@ namespace Alvatec.InfiniteRunway
     /// <summary>
     /// Describes one saved airport backup, either local or cloud.
     /// </summary>
-    public struct AirportBackupFile
+    public class AirportBackupFile
     {
         public bool IsCloudBackup { get; set; }
         public DateTime LastModified { get; set; }

@@ -202,7 +202,7 @@ namespace Alvatec.InfiniteRunway
                     double lon = SceneryEditor.CursorLocation.Longitude;
                     var h = SceneryEditor.CursorLocation;
 
-                    var id = SceneryEditor.CurrentAirport.sceneryDataModel.AddStartLocation(lat, lon, "Start Location", string.Empty, RampOperationType.PilotReportBlastPushback, 0, RampSize.HeavyAirliner, RampStartType.OtherActive, 0);
+                    var id = SceneryEditor.CurrentAirport.sceneryDataModel.AddStartLocation(lat, lon, "Start Location", string.Empty, RampOperationType.PilotReportBlastPushback, 0, RampSize.HeavyAirliner, RampStartType.OtherActive, 0, null);
                     this.objectIDs = new int[] { id };
                 }
                 else if (assetName == "View Point")

@@ -19,6 +19,8 @@ namespace Alvatec.InfiniteRunway
             Left = MainAction,
             Yes = MainAction,
             Ok = MainAction,
+            OK = MainAction,
+            Button1 = MainAction,
             Cancel = SecondaryAction
         }
 

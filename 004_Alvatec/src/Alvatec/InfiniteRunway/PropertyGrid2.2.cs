@@ -321,8 +321,8 @@ namespace Alvatec.InfiniteRunway
                         if (nameAttribute == null)
                             nameAttribute = new PropertyNameAttribute(property.Name, string.Empty);
 
-                        var eventArgs = new PropertyGridItemEventArgs();
-                        eventArgs.PropertyName = property.Name;
+                        var eventArgs = new PropertyGridItemEventArgs(this);
+                        eventArgs.PropertyInfo = property;
                         eventArgs.Validated = true;
 
                         if (eventArgs.Validated)
@@ -580,7 +580,7 @@ namespace Alvatec.InfiniteRunway
                 // This runs while a row is being drawn. The rebuild and the change event are
                 // deferred to the dispatcher so the item list is not replaced during the render
                 // pass.
-                this.Dispatcher.BeginInvoke(new Action(() =>
+                Dispatcher.BeginInvoke(new Action(() =>
                 {
                     this.CreateProperties();
 
@@ -618,7 +618,7 @@ namespace Alvatec.InfiniteRunway
             // listeners see the new tree.
             this.CreateProperties();
 
-            this.Dispatcher.BeginInvoke(new Action(() =>
+            Dispatcher.BeginInvoke(new Action(() =>
             {
                 this.PropertyValueChanged(this, new PropertyGrid2ValueChangedEventArgs() { Data = new[] { dataModel[0] } });
 
@@ -1360,7 +1360,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         private void ToggleItem(PropertyItemBase item)
         {
-            this.Dispatcher.BeginInvoke(new Action(() =>
+            Dispatcher.BeginInvoke(new Action(() =>
             {
                 item.Expanded = !item.Expanded;
                 this.RefreshExpandedItems();

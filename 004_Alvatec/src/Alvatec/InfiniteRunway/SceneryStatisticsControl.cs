@@ -114,7 +114,7 @@ namespace Alvatec.InfiniteRunway
 
                     var items = SceneryCheck.Check(airport);
 
-                    this.Dispatcher.BeginInvoke(new Action(() =>
+                    Dispatcher.BeginInvoke(new Action(() =>
                     {
                         // Issues are shown sorted by ascending Severity value; the sequence is
                         // lazy, so it is sorted when the grid enumerates it.

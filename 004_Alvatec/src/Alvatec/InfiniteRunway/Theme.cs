@@ -323,5 +323,13 @@ namespace Alvatec.InfiniteRunway
             public const string B612 = "B612-Regular";
             public const string Lcd = "alarm clock.ttf";
         }
+
+        /// <summary>
+        /// Font families by weight, as the editor controls name them.
+        /// </summary>
+        public struct FontTypes
+        {
+            public const string Medium = DefaultFontFamily;
+        }
     }
 }
