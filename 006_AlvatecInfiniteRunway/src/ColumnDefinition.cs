@@ -11,6 +11,7 @@ namespace Alvatec.InfiniteRunway
 
         public bool HasStar { get { return hasStar; } set { hasStar = value; } }
         public double Percentage { get { return percentage; } set { percentage = value; } }
+        public bool IsAbsolute { get; set; }
     }
 
     /// <summary>

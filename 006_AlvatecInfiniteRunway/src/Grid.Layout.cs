@@ -45,6 +45,14 @@ namespace Alvatec.InfiniteRunway
             columns.Add(unit == UnitType.Percent ? new ColumnDefinition { HasStar = true, Percentage = size } : new ColumnDefinition { Width = System.Math.Max(minimum, (int)size) });
         }
 
+        /// <summary>
+        /// Lays the cells out in the grid's bounds now.
+        /// </summary>
+        public void Measure(Size size)
+        {
+            UpdateLayout();
+        }
+
         public override void Update(float p)
         {
             if (IsDirty)
@@ -57,8 +65,8 @@ namespace Alvatec.InfiniteRunway
 
         private void ArrangeCells()
         {
-            int[] x = Split(Bounds.X, Bounds.Width, columns.Select(c => (c.HasStar || c.Width == 0, c.Width, c.Percentage)).ToList());
-            int[] y = Split(Bounds.Y, Bounds.Height, rows.Select(r => (r.HasStar || r.Height == 0, r.Height, r.Percentage)).ToList());
+            int[] x = Split(Bounds.X, Bounds.Width, columns.Select(c => (c.HasStar || c.Width == 0 && !c.IsAbsolute, c.Width, c.Percentage)).ToList());
+            int[] y = Split(Bounds.Y, Bounds.Height, rows.Select(r => (r.HasStar || r.Height == 0 && !r.IsAbsolute, r.Height, r.Percentage)).ToList());
             foreach (var item in items)
             {
                 int column = Math.Min(item.Column, x.Length - 2), row = Math.Min(item.Row, y.Length - 2);
