@@ -14,6 +14,7 @@ namespace Alvatec.InfiniteRunway
 		public int Index { set => index = value; }
 		public virtual Boolean IsSending { get => isSending; private set => isSending = value; }
 		public Boolean Enabled { set { enabled = value; } }
+		public string Text { get; set; }
 
 		public SelectionEntry()
 		{

@@ -76,6 +76,8 @@ namespace Alvatec.InfiniteRunway.ATC
             get { return _type; }
             set { _type = value; }
         }
+        public string AtcType => _type.ToString().ToUpperInvariant();
+        public string Name => _entity?.Name;
         public double Longitude
         {
             get { return _longitude; }

@@ -71,6 +71,11 @@ namespace Alvatec.InfiniteRunway
              return string.Format("{0:#0.00} ({1})", ConvertFrequencyToText(_IntegerFrequency), _Name);
          }
 
+         public string ToFreqString()
+         {
+             return ConvertFrequencyToText(_IntegerFrequency);
+         }
+
          public string ToShortString()
          {
              return string.Format("{0}", ConvertFrequencyToText(_IntegerFrequency), _Name);
