@@ -1205,6 +1205,8 @@ namespace Alvatec.InfiniteRunway
 
         protected void DrawItemText(RenderingContext context, Rectangle rectangle, JogControlItem item, int index, int count)
         {
+            if (item == null)
+                return;
             // setup the label
             text.Length = 0;
 

@@ -5,14 +5,17 @@ using Microsoft.Xna.Framework;
 namespace Alvatec.InfiniteRunway
 {
     /// <summary>
-    /// The scrolled content by its other names: the content control, the scroll as a vector (down
-    /// is negative) and clipping to the viewer's bounds.
+    /// The scrolled content by its other names: the content control (an empty one until content
+    /// is given, as while the viewer is built), the scroll as a vector (down is negative) and
+    /// clipping to the viewer's bounds.
     /// </summary>
     public partial class ScrollViewer
     {
+        private ContainerControl emptyContent;
+
         public ContainerControl ContentControl
         {
-            get { return Child as ContainerControl; }
+            get { return Child as ContainerControl ?? (emptyContent ??= new ContainerControl()); }
             set { AddChild(value); }
         }
 

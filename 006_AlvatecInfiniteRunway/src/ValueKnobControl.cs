@@ -221,7 +221,7 @@ namespace Alvatec.InfiniteRunway
             if (!isHolding)
             {
                 // Items must be non-empty here or indexing throws.
-                if (currentItem.ID == null)
+                if (currentItem?.ID == null)
                     currentItem = Items[0];
 
                 var currentIndex = Items.IndexOf(currentItem);
@@ -240,7 +240,7 @@ namespace Alvatec.InfiniteRunway
         {
             if (!isHolding)
             {
-                if (currentItem.ID == null)
+                if (currentItem?.ID == null)
                     currentItem = Items[0];
 
                 var currentIndex = Items.IndexOf(currentItem);
@@ -437,7 +437,7 @@ namespace Alvatec.InfiniteRunway
                 }
                 else
                 {
-                    if (currentItem.ID != null)
+                    if (currentItem?.ID != null)
                         EfficientDraw(context, PopoutText);
                 }
             }
