@@ -91,6 +91,8 @@ namespace Alvatec.InfiniteRunway
 					new RowDefinition() { Height = 25 }
 				};
 				headerGrid.ColumnDefinitions = new List<ColumnDefinition>(columns);
+				for (int i = 0; i < columns.Count; i++)
+					headerGrid.AddChild(i, 0, new TextBlock());
 
 				skeletonGrid.AddChild(0, 0, headerGrid);
 				skeletonGrid.AddChild(0, 1, listBox);
