@@ -347,6 +347,7 @@ namespace Alvatec.InfiniteRunway
 					RenderManager.Manager.SetRenderer(previousRenderer.GetType());
 				}
 			}
+			RenderOverlay?.Invoke(this, new OverlayRenderEventArgs());
 		}
 
 		internal void AddChild(UIControl control)

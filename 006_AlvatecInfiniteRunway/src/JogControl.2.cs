@@ -120,10 +120,13 @@ namespace Alvatec.InfiniteRunway
             return IndexOf(hoveredItem);
         }
 
+        /// <summary>
+        /// The item's place among the items counted from 1 (the last is GetCount()), or null.
+        /// </summary>
         private int? IndexOf(JogControlItem item)
         {
             int index = items == null ? -1 : items.IndexOf(item);
-            return index < 0 ? (int?)null : index;
+            return index < 0 ? (int?)null : index + 1;
         }
 
         /// <summary>

@@ -589,7 +589,7 @@ namespace Alvatec.InfiniteRunway
                                 jogStyle = JogStyle.SingleButtonPress;
                             else
                             {
-                                while (++index <= count && hoveredItem.Children != null)
+                                while (++index <= count && hoveredItem?.Children != null)
                                 {
                                     HoveredItem = GetItem(2, index.Value);
                                     eventArgs.Set(e);
@@ -613,7 +613,7 @@ namespace Alvatec.InfiniteRunway
                             }
                             else
                             {
-                                while (--index >= 1 && hoveredItem.Children != null)
+                                while (--index >= 1 && hoveredItem?.Children != null)
                                 {
                                     HoveredItem = GetItem(2, index.Value);
                                     eventArgs.Set(e);
