@@ -53,6 +53,7 @@ namespace Alvatec.InfiniteRunway.ATC
         {
             Instance = this;
             new ATCMessageManager().Initialize();
+            ATCAviationDataManager.AviationDataManger = new IFATCAviationDataManager();
             World = new NetworkedATCWorld(true);
             World.MessageReceived += (sender, e) => MessageReceived?.Invoke(this, e);
             World.MessageSent += (sender, e) => MessageSent?.Invoke(this, e);

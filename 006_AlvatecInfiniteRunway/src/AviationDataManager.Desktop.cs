@@ -169,8 +169,32 @@ namespace Alvatec.InfiniteRunway
             var frequencies = new Dictionary<Guid, Frequency>();
             foreach (AirportDefinition airport in GetAirportsInRange(coordinate, range))
                 foreach (Frequency frequency in airport.Frequencies)
-                    frequencies[new Guid((int)airport.Id, 0, 0, BitConverter.GetBytes((long)frequency.IntegerFrequency))] = frequency;
+                    frequencies[Identify(airport, frequency)] = frequency;
             return frequencies;
+        }
+
+        /// <summary>
+        /// The frequency of that id: the id holds its airport's id and the frequency. Every id
+        /// names its airport, so there is nothing more to search.
+        /// </summary>
+        public Frequency GetFrequencyById(Guid id, bool searchAll = false)
+        {
+            if (!Ready)
+                return null;
+            byte[] bytes = id.ToByteArray();
+            var airport = AirportDefinitions.GetAirportFromId(BitConverter.ToInt32(bytes, 0) & 0x0FFFFFFF);
+            long integerFrequency = BitConverter.ToInt64(bytes, 8);
+            var frequency = airport?.Frequencies?.Find(f => f.IntegerFrequency == integerFrequency);
+            if (frequency != null)
+                Identify(airport, frequency);
+            return frequency;
+        }
+
+        private static Guid Identify(AirportDefinition airport, Frequency frequency)
+        {
+            frequency.Airport = airport;
+            frequency.FrequencyID = new Guid((int)airport.Id, 0, 0, BitConverter.GetBytes((long)frequency.IntegerFrequency));
+            return frequency.FrequencyID;
         }
 
         public Airspace[] GetAirspacesInRange(Coordinate coord, int range)

@@ -2,7 +2,7 @@ using System;
 
 namespace Alvatec.InfiniteRunway
 {
-    public static class SystemMessaging
+    public static partial class SystemMessaging
 	{
 		/// <summary>
 		/// Listeners are static and survive across screens, so subscribers must unsubscribe

@@ -43,6 +43,14 @@ namespace Alvatec.InfiniteRunway
                 _Frequency = value;
             }
         }
+        /// <summary>
+        /// The frequency's id in the aviation data, the airport it belongs to, and the ids of the
+        /// airports it serves when it has none of its own; set by the aviation data's searches.
+        /// </summary>
+        public System.Guid FrequencyID { get; set; }
+        public AirportDefinition Airport { get; set; }
+        public int[] Airports { get; set; }
+        public string FriendlyName => Name;
         public static event MessageReceivedEventHandler MessageReceived_Global;
         public event MessageReceivedEventHandler MessageReceived;
          private FrequencyType _FrequencyType = FrequencyType.Unknown;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.Cloud;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.InfiniteRunway.Utils;

@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Threading;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -7,33 +7,13 @@ namespace Alvatec.InfiniteRunway
     /// The messages the game shows the player for a while (alerts of the systems, the session's
     /// notices): each gets an id, by which it can be taken down before its time ends.
     /// </summary>
-    public static class SystemMessaging
+    public static partial class SystemMessaging
     {
-        public class SystemMessage
-        {
-            public int ID { get; set; }
-            public string Text { get; set; }
-            public DateTime Expires { get; set; }
-            public MessageType Type { get; set; }
-        }
-
-        private static int lastID;
-
-        private static readonly List<SystemMessage> messages = new List<SystemMessage>();
-
         public static int Send(string text, TimeSpan duration, MessageType type)
         {
-            lock (messages)
-            {
-                messages.Add(new SystemMessage { ID = ++lastID, Text = text, Expires = DateTime.UtcNow + duration, Type = type });
-                return lastID;
-            }
-        }
-
-        public static void DeleteMessage(int id)
-        {
-            lock (messages)
-                messages.RemoveAll(x => x.ID == id);
+            int id = Interlocked.Increment(ref messageID);
+            NewMessage?.Invoke(null, new MessageEventArgs { MessageID = id, Message = text, Severity = type, Timeout = duration });
+            return id;
         }
     }
 }
