@@ -221,8 +221,9 @@ namespace Alvatec.InfiniteRunway
 
 		protected override void OnBoundsChanged()
 		{
-
-			RefreshItems();
+			// The base constructor sets the first bounds before this control has its content.
+			if (ContentControl != null)
+				RefreshItems();
 
 		}
 

@@ -173,14 +173,18 @@ namespace Alvatec.InfiniteRunway
                     ScrollOffset = 0;
                     scrollingSpeed = 0;
                 }
-                Child.TransformX = 0;
-                Child.TransformY = -ScrollOffset;
+                // A viewer that draws its own content (GroupFlowLayoutControl) has no child to move.
+                if (Child != null)
+                {
+                    Child.TransformX = 0;
+                    Child.TransformY = -ScrollOffset;
+                }
                 RequestUpdateForPresentation();
                 // Scrolling is raised only when the clamped offset actually changed.
                 if(lastOffset != this.ScrollOffset)
                 {
                     lastOffset = this.ScrollOffset;
-                    this.OnScrollingChanged((int)(-this.Child.TransformY));
+                    this.OnScrollingChanged((int)this.ScrollOffset);
                 }
                 scrollDirty = false;
             }

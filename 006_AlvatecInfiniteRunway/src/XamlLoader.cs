@@ -41,6 +41,12 @@ namespace Alvatec.InfiniteRunway
 			{"RectangleShape", typeof(RectangleShape)},
 			{"Spinner", typeof(Spinner)},
 			{"CarouselControl", typeof(CarouselControl)},
+			{"ListBox", typeof(ListBox)},
+			{"GroupFlowLayoutControl", typeof(GroupFlowLayoutControl)},
+			{"PropertyGrid2", typeof(PropertyGrid2)},
+			{"FlowLayoutControl", typeof(FlowLayoutControl)},
+			{"ValueKnobControl", typeof(ValueKnobControl)},
+			{"AirportEditorControl", typeof(AirportEditorControl)},
 		};
 
 		private const float defaultWidth = 800f;

@@ -43,6 +43,7 @@ namespace Alvatec.InfiniteRunway
 			// The airport being edited is the one the current situation's start location points
 			// at.
 			CurrentAirport = InfiniteRunwayCore.Instance.CurrentSituation.StartLocation.AirportDefinition;
+			OpenAirport();
 
 			rightSection = page.FindControl("rightSection") as Grid;
 

@@ -228,6 +228,7 @@ namespace Alvatec.InfiniteRunway
 			if (Alvatec.InfiniteRunway.Core.InfiniteRunwayCore.Instance.GameState == GameState.Playing && SceneryEditor.CurrentAirport != null && SceneryDataModel != null)
 			{
 				CheckElevationQuery();
+				SceneryEditor.Update(p);
 
 				if (lockSelectedButton != null)
 				{
