@@ -57,6 +57,7 @@ namespace Alvatec.InfiniteRunway.Core
             AirportManager.RenderAlpha(dt);
             UserAircraft.Instance?.CurrentModel?.RenderLights(UserAircraft.Instance, ShadingData.RenderProj);
             Renderer.DrawLights();
+            SceneryEditor.Render(dt, ShadingData.RenderProj);
             Atmosphere.Draw();
         }
     }

@@ -362,6 +362,10 @@ namespace Alvatec.InfiniteRunway
             packageManager = new PackageManager();
             weatherManagerService = new WeatherManagerService(this);
             new ATC.NotamsManager(this);
+            // The scenery editor's and the builders' lines and markers are queued here and drawn after the frame.
+            var debugRenderer = new DebugRenderer(this, SamplerState.LinearClamp);
+            Services.AddService(debugRenderer);
+            Components.Add(debugRenderer);
             // The core's planet reads its tile sets from the global configuration, so it is there before the core starts.
             globalConfiguration = ApiCall.GetGlobalConfig().GetAwaiter().GetResult();
 

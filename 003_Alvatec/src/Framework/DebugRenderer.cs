@@ -49,7 +49,7 @@ namespace Alvatec.Framework
 
             textRenderer = new TextRenderer(GraphicsDevice, 96, 32, 128, 256);
 
-            int fontData = textRenderer.CreateTypeFace(@"Content/UI/Fonts/Consolas.ttf");
+            int fontData = textRenderer.CreateTypeFace(System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Select(RenderingContext.FontDirectories, d => d + "Consolas.ttf"), System.IO.File.Exists) ?? RenderingContext.FallbackFont);
             debugFont = textRenderer.CreateFont(fontData, 36.0f);
         }
 
