@@ -173,9 +173,12 @@ namespace Alvatec.InfiniteRunway
                     ScrollOffset = 0;
                     scrollingSpeed = 0;
                 }
-                // A list that draws its rows itself (GroupedListBox) has no child to move.
-                Child?.TransformX = 0;
-                Child?.TransformY = -ScrollOffset;
+                // A viewer that draws its own content (GroupedListBox, GroupFlowLayoutControl) has no child to move.
+                if (Child != null)
+                {
+                    Child.TransformX = 0;
+                    Child.TransformY = -ScrollOffset;
+                }
                 RequestUpdateForPresentation();
                 // Scrolling is raised only when the clamped offset actually changed.
                 if(lastOffset != this.ScrollOffset)

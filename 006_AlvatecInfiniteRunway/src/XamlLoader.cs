@@ -43,6 +43,12 @@ namespace Alvatec.InfiniteRunway
 			{"GroupedListBox", typeof(GroupedListBox)},
 			{"OverlayButton", typeof(OverlayButton)},
 			{"CarouselControl", typeof(CarouselControl)},
+			{"ListBox", typeof(ListBox)},
+			{"GroupFlowLayoutControl", typeof(GroupFlowLayoutControl)},
+			{"PropertyGrid2", typeof(PropertyGrid2)},
+			{"FlowLayoutControl", typeof(FlowLayoutControl)},
+			{"ValueKnobControl", typeof(ValueKnobControl)},
+			{"AirportEditorControl", typeof(AirportEditorControl)},
 		};
 
 		private const float defaultWidth = 800f;
