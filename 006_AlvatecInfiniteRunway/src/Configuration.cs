@@ -6,5 +6,10 @@ namespace Alvatec.InfiniteRunway
     public static class Configuration
     {
         public static bool IsReForJ;
+
+        /// <summary>
+        /// The flight opens with the log (the splash page) first.
+        /// </summary>
+        public static bool ShowLogOnStartup;
     }
 }

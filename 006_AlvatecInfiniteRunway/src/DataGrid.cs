@@ -41,6 +41,10 @@ namespace Alvatec.InfiniteRunway
 
 		public object SelectedItem
 		{
+			get
+			{
+				return listBox.SelectedItem;
+			}
 			set
 			{
 				listBox.SelectedIndex = internalList.IndexOf(value);

@@ -18,7 +18,7 @@ public class GamePage : PageBase
 	private Button calibrationButton;
 	private Button traceButton;
 	private AirTrafficControllerPage atcPage;
-	private LiveReplayPage liveReplayPage;
+	//TMP private LiveReplayPage liveReplayPage;
 	private bool flightUnloading = false;
 	private Canvas pausedGamePanel;
 	private Canvas crashGamePanel;
@@ -91,11 +91,13 @@ public class GamePage : PageBase
 
 	public GamePage()
 	{
-		// InitializePageUI reads hud2, pausedGamePanel and the other panels, so they must be set
-		// before this constructor body reaches that call.
+		// InitializePageUI reads hud2, pausedGamePanel and the other panels: the HUD is made, with
+		// the flight's aircraft, when the page shows (OnNavigatedTo), which then calls it. The
+		// page's own UI manager takes the HUD's panels.
 		var instance = InfiniteRunwayCore.Instance;
+		UIManager = new UIManager() { Children = new System.Collections.Generic.List<UIControl>() };
 
-		if (PlatformManager.Instance.Game.ShowLogOnStartup)
+		if (Configuration.ShowLogOnStartup)
 		{
 			SplashScreenPage page = new SplashScreenPage();
 			showSplashScreen = true;
@@ -104,9 +106,6 @@ public class GamePage : PageBase
 		else {
 			RemoveSplashScreen ();
 		}
-
-
-		InitializePageUI();
 
 		// If core initialization already finished, the event has fired, so the handler is called
 		// directly instead of being subscribed.
@@ -157,40 +156,48 @@ public class GamePage : PageBase
 		foreach (var child in warningControl.Children)
 			child.ZIndex = 1001;
 		warningControl.Visible = true;
-        Program.Instance.LastMessageTime = Program.Instance.TotalSeconds;
-        if (Program.Instance.Network != null) {
+        InfiniteRunwayCore.Instance.LastMessageTime = InfiniteRunwayCore.Instance.TotalSeconds;
+        if (InfiniteRunwayCore.Instance.Network != null) {
             // Messages that arrived before the warning opened are copied in here; later ones come
             // through SystemMessaging_NewMessage.
-            foreach (var msg in Program.Instance.Network.SystemMessaging.Messages) {
-                warningControl.SystemMessageView.AddSystemMessage (msg);
+            foreach (var msg in InfiniteRunwayCore.Instance.Network.SystemMessaging.Messages) {
+                warningControl.Show (msg);
             }
         }
 		warningControl.BringToFront ();
-		warningControl.SystemMessageView.BringToFront ();
+		warningControl.BringToFront ();
     }
 
     private void SystemMessaging_MessageDeleted (object sender, DeleteMessageEventArgs e)
     {
-        warningControl.SystemMessageView.DeleteSystemMessage (e.Id);
+        warningControl.RemoveItem (e.MessageID);
     }
 
     private void SystemMessaging_NewMessage (object sender, MessageEventArgs e)
     {
-        warningControl.SystemMessageView.AddSystemMessage (e.Message);
+        warningControl.Show (e);
     }
 
     /// <summary>
-    /// The run situation's flight starts here. Network must not be null here; the handlers added
-    /// here are removed in Destroy, so each navigation in needs a matching Destroy to avoid adding
-    /// them twice.
+    /// The run situation's flight starts here when the page first shows, with its HUD. Network
+    /// must not be null here; the handlers added here are removed in Destroy, so each navigation
+    /// in needs a matching Destroy to avoid adding them twice.
     /// </summary>
     public override void OnNavigatedTo()
 	{
 		base.OnNavigatedTo();
         var instance = InfiniteRunwayCore.Instance;
-        instance.StartGame();
-        Program.Instance.Network.SystemMessaging.NewMessage += SystemMessaging_NewMessage;
-        Program.Instance.Network.SystemMessaging.MessageDeleted += SystemMessaging_MessageDeleted;
+        if (hud2 == null)
+        {
+            instance.StartGame();
+            hud2 = new Hud2();
+            pausedGamePanel = hud2.getControl<Canvas>("PausedGamePanel");
+            crashGamePanel = hud2.getControl<Canvas>("CrashGamePanel");
+            centerMessageTextBlock = hud2.getControl<TextBlock>("CenterMessageTextBlock");
+            InitializePageUI();
+        }
+        InfiniteRunwayCore.Instance.Network.SystemMessaging.NewMessage += SystemMessaging_NewMessage;
+        InfiniteRunwayCore.Instance.Network.SystemMessaging.MessageDeleted += SystemMessaging_MessageDeleted;
     }
 
     public override void OnNavigatedFrom(PageBase nextPage)
@@ -202,8 +209,8 @@ public class GamePage : PageBase
 	{
 		base.Destroy();
         var instance = InfiniteRunwayCore.Instance;
-        Program.Instance.Network.SystemMessaging.NewMessage -= SystemMessaging_NewMessage;
-        Program.Instance.Network.SystemMessaging.MessageDeleted -= SystemMessaging_MessageDeleted;
+        InfiniteRunwayCore.Instance.Network.SystemMessaging.NewMessage -= SystemMessaging_NewMessage;
+        InfiniteRunwayCore.Instance.Network.SystemMessaging.MessageDeleted -= SystemMessaging_MessageDeleted;
     }
 
     public void CreateWaitDialog()
@@ -227,7 +234,7 @@ public class GamePage : PageBase
 		if (waitDialogDismissed)
 			return;
 		this.waitDialogDismissed = true;
-		this.UIManager.RemovePage(this.UIManager.CurrentPage);
+		this.UIManager.RemovePage(this.waitCanvas);
 	}
 
 	public override void Resize(int width, int height)
@@ -272,8 +279,8 @@ public class GamePage : PageBase
 		traceButton = hud2.getControl<Button>("TraceButton");
 		traceButton.ButtonClicked += delegate
 		{
-			Device.calls.toggleProfileButtonPressed();
-			var profilingEnabled = Device.calls.isProfilingEnabled();
+			RenderStats.ShowPerfStats = !RenderStats.ShowPerfStats;
+			var profilingEnabled = RenderStats.ShowPerfStats;
 		};
 
 		UiButtonsPanel buttonsPanel = (UiButtonsPanel)hud2.getControl("RootPanel");
@@ -302,8 +309,8 @@ public class GamePage : PageBase
 		{
 			this.UIManager.AddPage(InfiniteRunwayCore.Instance.SettingsPage);
 		};
-		// Settings can only be opened once the device reports it is in a game.
-		settingsButton.IsEnabled = Device.calls.InGame;
+		// Settings can only be opened once the flight plays.
+		settingsButton.IsEnabled = InfiniteRunwayCore.Instance.GameState == GameState.Playing;
 		timeButton = hud2.getControl<Button>("TimeButton");
 
 		SetupTimeButton(timeButton, instance);
@@ -465,7 +472,7 @@ public class GamePage : PageBase
 		if (RenleLixAPI.Instance != null && InfiniteRunwayCore.Instance != null
 			&& InfiniteRunwayCore.Instance.RunSituation != null && this.flightUnloading)
 		{
-			var manager = PlatformManager.Instance.FlightLoader;
+			var manager = InfiniteRunwayCore.Instance.FlightLoader;
 			if (!manager.IsSaving)
 			{
 				foreach (var kvp in manager.Situations)
@@ -492,8 +499,8 @@ public class GamePage : PageBase
 					"The application has encountered the following error:\n\n" + InfiniteRunwayCore.Instance.Exception.ToString(),
 					ModalAlert.ModalButtons.Ok, (ModalAlert.ModalAlertResult res) =>
 					{
-						UnhandledExceptionEventManager.ReportUnhandledException("Jordan's pcap", InfiniteRunwayCore.Instance.Exception);
-						PlatformManager.Instance.CloseApplication();
+						InfiniteRunwayGame.SendLog(InfiniteRunwayCore.Instance.Exception, false, "Jordan's pcap");
+						InfiniteRunwayGame.Instance.Exit();
 					}));
 				// The exception is cleared at once so the alert is added only once; the report and
 				// close happen when the user taps Ok.
@@ -559,7 +566,7 @@ public class GamePage : PageBase
 			if (InfiniteRunwayCore.Instance == null)
 				throw new Exception("Instance is null", ex);
 
-			InfiniteRunwayCore.Instance.ShowLoginDialog(PlatformManager.Instance.UIManager, delegate
+			InfiniteRunwayCore.Instance.ShowLoginDialog(UIManager, delegate
 			{
 				DoEndFlight();
 			}, delegate ()
@@ -602,7 +609,7 @@ public class GamePage : PageBase
 	private void PausedStateChanged(object sender, EventArgs e)
 	{
 		pausedGamePanel.Visible = InfiniteRunwayCore.Instance.PausedState;
-		if (InfiniteRunwayCore.Instance.PausedState && !InfiniteRunwayCore.Instance.Aircraft.IsCrashing)
+		if (InfiniteRunwayCore.Instance.PausedState && !InfiniteRunwayCore.Instance.Aircraft.State.IsCrashed)
 			pausedGamePanel.BringToFront();
 	}
 

@@ -28,7 +28,7 @@ namespace Alvatec.InfiniteRunway.Core
             Atmosphere.Initialize();
             Earth = new Planet(graphicsDevice, Ellipsoid.Default);
             InfiniteRunwayGame.Instance.Services.AddService(Earth);
-            SimInterface.Instance = new SimInterface { AviationData = AviationDataManager, Atmosphere = AtmosphereModel };
+            SimInterface.Instance = new SimInterface { AviationData = AviationDataManager, Atmosphere = AtmosphereModel, InputService = InputService.Instance };
         }
 
         partial void UpdateScenery(float dt)

@@ -84,14 +84,18 @@ namespace Alvatec.InfiniteRunway
 
         public bool IsPaused
         {
+            get
+            {
+                return isPaused;
+            }
             set
             {
                 isPaused = value;
             }
         }
 
-        public float SeekSpeed {set => seekSpeed = value; }
-		public float PlaySpeed { set => playSpeed = value; }
+        public float SeekSpeed { get => seekSpeed; set => seekSpeed = value; }
+		public float PlaySpeed { get => playSpeed; set => playSpeed = value; }
 		/// <summary>
 		/// While seeking, the seek speed is used instead of the play speed.
 		/// </summary>
@@ -148,7 +152,7 @@ namespace Alvatec.InfiniteRunway
         {
         }
 
-		public float ProgressPercentage { set => progressPercentage = value; }
+		public float ProgressPercentage { get => progressPercentage; set => progressPercentage = value; }
 
 		public float KeyFrameRatio { set => keyFrameRatio = value; }
 

@@ -25,6 +25,21 @@ namespace Alvatec.InfiniteRunway
             text.Append(value);
         }
 
+        /// <summary>
+        /// The text is drawn in one colour, the default one.
+        /// </summary>
+        public void Append(string value, Color color)
+        {
+            text.Append(value);
+        }
+
+        public void AppendLine()
+        {
+            text.AppendLine();
+        }
+
+        public string Text => text.ToString();
+
         public override string ToString()
         {
             return text.ToString();

@@ -20,6 +20,8 @@ namespace Alvatec.InfiniteRunway
 			}
 		}
 
+		public Microsoft.Xna.Framework.Graphics.Texture2D SliderThumb { get; set; }
+
 		#region Methods
 
 		protected override void RenderTrack(Alvatec.Framework.RenderingContext context)

@@ -18,6 +18,16 @@ namespace Alvatec.InfiniteRunway
         public bool Frozen => true;
 
         /// <summary>
+        /// The script a scripted situation runs; none for a free flight.
+        /// </summary>
+        public Alvatec.Scripting.Script Script { get; set; }
+
+        /// <summary>
+        /// Whether the flight loader's list has this situation picked.
+        /// </summary>
+        public bool IsSelected { get; set; }
+
+        /// <summary>
         /// The plane chosen, else the one saved by its ID, else the catalogue's first; with no
         /// aircraft installed, an empty one (no name).
         /// </summary>

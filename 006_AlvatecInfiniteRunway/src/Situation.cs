@@ -21,7 +21,7 @@ namespace Alvatec.InfiniteRunway
 
         private WeatherState weather;
 
-        private FlightPlan flightPlan;
+        private FlightPlan flightPlan = new FlightPlan();
 
         private AircraftDataModel aircraftModel;
 

@@ -27,6 +27,7 @@ namespace Alvatec.InfiniteRunway
         private Rectangle currentBounds;
         private Point oldContainerScreenPosition;
         private Func<string> contentDelegate;
+        private RichText richText;
 
         public TextBlock(string text)
             : this()
@@ -52,8 +53,10 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public RichText RichText
         {
+            get { return richText; }
             set
             {
+                richText = value;
                 Text = value.ToString();
                 FontFamily = value.DefaultFont;
                 FontSize = value.DefaultFontSize;

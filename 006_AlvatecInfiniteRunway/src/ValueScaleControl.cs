@@ -6,6 +6,7 @@ using System;
 
 using System.Diagnostics;
 using System.Text;
+using XnaRectangle = Microsoft.Xna.Framework.Rectangle;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -79,14 +80,14 @@ namespace Alvatec.InfiniteRunway
             showBackground = true;
 
             inactiveItemTextColor = new Color(76, 83, 96, 256);
-            transparentBackground = new Color(255, 255, 255, 0) { Cascade = foreground.Cascade };
+            transparentBackground = new Color(255, 255, 255, 0);
         }
 
         public override void Update(float p)
         {
             // Tick thickness comes from the visible extent and the major step of six intervals,
             // e.g. extent 31 and interval 1 gives 9/6 = 1.5.
-            regionStyle.ItemHeight = 1f*((((float)visibleExtends-1f) / 3f)-1f)/(interval*6f);
+            regionStyle.ItemHeight = (float)(1f*((((float)visibleExtends-1f) / 3f)-1f)/(interval*6f));
 
             // The window low edge snaps down to a multiple of six intervals and only ever widens
             // downward.
@@ -138,7 +139,7 @@ namespace Alvatec.InfiniteRunway
         {
             background = transparentBackground;
 
-            context.brightnessTransform.Parameters["Brightness"].SetValue(context.UITransparency);
+            context.PushOpacity(Opacity);
 
             var size = context.Resources.CalendarFont.MeasureString("000000");
 
@@ -246,10 +247,9 @@ namespace Alvatec.InfiniteRunway
 
             context.Translate(-(GetRenderableBounds().Height + size.X + 2), 0);
 
-            // Brightness is reset to 1 for later draws.
-            context.brightnessTransform.Parameters["Brightness"].SetValue(1);
-
-            background = context.ColorDinamic;
+            // The opacity and the four moves of the origin are taken back for later draws.
+            for (int i = 0; i < 5; i++)
+                context.Pop();
         }
 
         public double ProjectedValueRefreshThreshold

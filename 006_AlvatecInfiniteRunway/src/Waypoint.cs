@@ -45,6 +45,15 @@ namespace Alvatec.InfiniteRunway
         ProcedureType procedureType;
         #endregion
 
+        /// <summary>
+        /// A flight plan waypoint at a map item (an airport, navaid or fix).
+        /// </summary>
+        public static Waypoint Create(object item)
+        {
+            var info = (IWaypoint)item;
+            return new Waypoint { ICAO = info.ICAO, Name = info.Name, Location = info.Location, WaypointInfo = info };
+        }
+
         #region Properties
 
         // Core properties

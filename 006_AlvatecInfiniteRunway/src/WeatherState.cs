@@ -38,6 +38,11 @@ namespace Alvatec.InfiniteRunway
 
         private WeatherLayer[] weatherLayers = new WeatherLayer[0];
 
+        /// <summary>
+        /// The flight shows its debug information with this weather.
+        /// </summary>
+        public bool Debug { get; set; }
+
         [DataMember]
         [ProtoMember(1)]
         public float Visibility

@@ -42,6 +42,12 @@ namespace Alvatec.InfiniteRunway
 			{"Spinner", typeof(Spinner)},
 			{"GroupedListBox", typeof(GroupedListBox)},
 			{"CarouselControl", typeof(CarouselControl)},
+			{"ValueScaleControl", typeof(ValueScaleControl)},
+			{"FlatHudCompass", typeof(FlatHudCompass)},
+			{"MapControl", typeof(MapControl)},
+			{"SimpleSlider", typeof(SimpleSlider)},
+			{"MiddleSnapSlider", typeof(MiddleSnapSlider)},
+			{"UiButtonsPanel", typeof(UiButtonsPanel)},
 		};
 
 		private const float defaultWidth = 800f;

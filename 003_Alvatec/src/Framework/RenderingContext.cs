@@ -1453,6 +1453,11 @@ namespace Alvatec.Framework
             DrawString(textBuilder.Clear().Append(text), x, y, 0, 0, font, color, TextFormatFlags.NoClipping);
         }
 
+        public void DrawString(int font, Vector2 position, Color color, string text)
+        {
+            DrawString(text, position.X, position.Y, font, color);
+        }
+
         public void DrawString(StringBuilder text, float x, float y, int font, Color color)
         {
             DrawString(text, x, y, 0, 0, font, color, TextFormatFlags.NoClipping);

@@ -473,6 +473,42 @@ namespace Alvatec.InfiniteRunway.Core {
 
         public void SetAircraftPositionAtNearestRunway() { }
 
+        public bool HasSpoilers => Configuration.SpoilerType > SpoilerType.None;
+
+        /// <summary>
+        /// The aircraft's model is the data model it was initialized from.
+        /// </summary>
+        public bool ModelInitialized => AircraftDataModel != null;
+
+        /// <summary>
+        /// While calibrating, the flight waits; the pointer's place when it stops is the controls'
+        /// centre.
+        /// </summary>
+        public bool IsCalibrating { get; private set; }
+
+        public bool Paused => InfiniteRunwayCore.Instance.IsPaused;
+
+        public void StartCalibration() {
+            IsCalibrating = true;
+        }
+
+        public void StopCalibrationRestore() {
+            IsCalibrating = false;
+            InputService.Instance.MotionHelper.SetCursorOrigin(InputService.Instance.MousePosition);
+        }
+
+        public void AdjustPauseCalibrationState(bool paused) {
+            InfiniteRunwayCore.Instance.IsPaused = paused;
+        }
+
+        /// <summary>
+        /// Paints the aircraft in the data model's livery of that ID.
+        /// </summary>
+        public void ApplyLivery(AircraftDataModel dataModel, Guid liveryID) {
+            CurrentLiveryID = liveryID;
+            LoadAircraftModel(dataModel, liveryID);
+        }
+
         /// <summary>
         /// Places the aircraft at the coordinates and altitude (metres above sea level), its nose
         /// on the true heading and pitched up by pitch (degrees), moving along it at velocity (m/s).

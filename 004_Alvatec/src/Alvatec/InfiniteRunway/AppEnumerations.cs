@@ -72,14 +72,4 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         Unknown,
     }
-
-    /// <summary>
-    /// All has the value zero and is the default.
-    /// </summary>
-    public enum DeclutterLevel {
-        All,
-        One,
-        Two,
-        Three
-    };
 }

@@ -10,7 +10,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Alvatec.InfiniteRunway
 {
-    public class Hud2
+    public partial class Hud2
     {
         #region API
         private const string AutopilotOffString = "\r\nAUTOPILOT: OFF";
@@ -330,7 +330,7 @@ namespace Alvatec.InfiniteRunway
             map = mapPanel.FindControl("mapControl") as MapControl;
             map.SelectedItemChanged += new EventHandler((object param0, EventArgs param1) =>
             {
-                CurrentWaypoint = map.SelectedItem;
+                CurrentWaypoint = map.SelectedItem as IWaypoint;
                 CurrentMFDPage = MFDPage.WayPointInfo;
             });
 
@@ -656,7 +656,7 @@ namespace Alvatec.InfiniteRunway
             Button earthButton = new Button() { Text = "Earth" };
             earthButton.ButtonClicked += new EventHandler((param0, param1) =>
             {
-                InfiniteRunwayCore.Instance.Earth.Visible = !InfiniteRunwayCore.Instance.Earth.Visible;
+                InfiniteRunwayCore.Instance.Earth.ShowTerrain = !InfiniteRunwayCore.Instance.Earth.ShowTerrain;
             });
             debugGrid1.AddChild(6, 0, earthButton);
 
@@ -779,9 +779,9 @@ namespace Alvatec.InfiniteRunway
                     {
                         string result = "Delete Current Flight Plan?";
                         string caption = "RenleLix";
-                        MessageBox.Show(result, caption, MessageBoxButton.Yes, (MessageBoxResult res) => 
+                        ModalAlert.ShowModal(ModalAlert.Types.OkCancelButtons, caption, result, (ModalAlert.ModalAlertResult res) => 
                             {
-                                if (res == MessageBoxResult.Yes)
+                                if (res == ModalAlert.ModalAlertResult.Ok)
                                 {
                                     InfiniteRunwayCore.Instance.CurrentSituation.FlightPlan.DirectTo(Waypoint.Create(insetMap.SelectedItem));
                                 }
@@ -1183,12 +1183,12 @@ namespace Alvatec.InfiniteRunway
                 if (SimInterface.Instance.Aircraft.Systems.Autopilot.Enabled)
                 {
                     SimInterface.Instance.Aircraft.Systems.Autopilot.Deactivate();
-                    SystemMessaging.Send("AUTOPILOT DISENGAGED", TimeSpan.FromSeconds(3), MessageSeverity.Warning);
+                    SystemMessaging.Send("AUTOPILOT DISENGAGED", TimeSpan.FromSeconds(3), MessageType.Warning);
                 }
                 else
                 {
                     SimInterface.Instance.Aircraft.Systems.Autopilot.Activate();
-                    SystemMessaging.Send(string.Format("AUTOPILOT ON - VS: {0:#0} ft/min", SimInterface.Instance.Aircraft.Systems.Autopilot.TargetClimbRate), TimeSpan.FromSeconds(3), MessageSeverity.Information);
+                    SystemMessaging.Send(string.Format("AUTOPILOT ON - VS: {0:#0} ft/min", SimInterface.Instance.Aircraft.Systems.Autopilot.TargetClimbRate), TimeSpan.FromSeconds(3), MessageType.Information);
                 }
                 autopilotButton.Checked = SimInterface.Instance.Aircraft.Systems.Autopilot.Enabled;
             });
@@ -1240,7 +1240,7 @@ namespace Alvatec.InfiniteRunway
 
             // The command calls the same toggle as the HUD button, so both stay on one declutter
             // cycle; Dispose clears this callback.
-            InfiniteRunwayGame.Instance.CommandManager.ToggleHUD.Executing = () => 
+            InfiniteRunwayGame.Instance.CommandManager.ToggleHUD.Executing = (parameters) => 
                 {
                     ToggleHUD();
                 };
@@ -1274,7 +1274,7 @@ namespace Alvatec.InfiniteRunway
                 buttonsCanvas.Visibility = false;
                 cameraButtonGrid.Visibility = true;
             }
-            else if (InfiniteRunwayCore.Instance.ReplayManager.PlayState == PlayState.Normal)
+            else if (InfiniteRunwayCore.Instance.ReplayManager.PlayState == PlayState.Record)
             {
                 replayPanel.Visibility = false;
             }
@@ -1986,7 +1986,7 @@ namespace Alvatec.InfiniteRunway
 
         #region Runways List
 
-        private void runwaysListbox_RenderingItem(ListBox list, RenderingContext context, object item, Rectangle bounds, Color foreground)
+        private void runwaysListbox_RenderingItem(ListBox list, RenderingContext context, object item, Rectangle bounds, Color foreground, int rowIndex)
         {
             RunwayDefinition runway = item as RunwayDefinition;
 
@@ -1997,7 +1997,7 @@ namespace Alvatec.InfiniteRunway
 
             if (runway != null)
             {
-                string font = UIUtils.GetFontForCurrentResolution("Consolas", 11);
+                int font = UIUtils.GetFontForCurrentResolution("Consolas", 11);
                 context.DrawString(font, new Vector2(bounds.X, bounds.Y), foreground, string.Format("{0} - {1}", runway.LowEnd.Identifier, runway.HighEnd.Identifier));
                 string data1 = string.Format("{0}", runway.Surface);
                 Vector2 data1Size = context.MeasureString(font, data1);

@@ -21,6 +21,12 @@ namespace Alvatec.InfiniteRunway
             OkCancelButtons
         }
 
+        public enum ModalButtons
+        {
+            Ok,
+            OkCancel
+        }
+
         public ModalAlert()
         {
         }
@@ -28,6 +34,14 @@ namespace Alvatec.InfiniteRunway
         public ModalAlert(AlertStyle style, string message, Action<ModalAlertResult> completed)
         {
             Show(AppResources.Global_Message, PageBase.Localizer.Instance.GetString(message), AppResources.Global_Ok, style == AlertStyle.OkCancel ? AppResources.Global_Cancel : null, completed);
+        }
+
+        /// <summary>
+        /// An alert under its own title (drawn in the theme's colours, whatever colour is asked).
+        /// </summary>
+        public ModalAlert(string title, Microsoft.Xna.Framework.Color color, string message, ModalButtons buttons = ModalButtons.Ok, Action<ModalAlertResult> completed = null)
+        {
+            Show(title, message, AppResources.Global_Ok, buttons == ModalButtons.OkCancel ? AppResources.Global_Cancel : null, completed ?? (result => { }));
         }
 
         public static void ShowModal(Types type, string titleText, string messageText, Action<ModalAlertResult> completed)

@@ -703,6 +703,16 @@ namespace Alvatec.InfiniteRunway
 
         public bool ShowTerrain { get; set; }
 
+        /// <summary>
+        /// Where the coordinate (at its altitude) lies in the physics' frame.
+        /// </summary>
+        public Vector3 GetPosition(Coordinate coordinate)
+        {
+            Geodesy.LatLonToTagentFrame(Ellipsoid, MathHelperD.ToRadians(coordinate.Latitude), MathHelperD.ToRadians(coordinate.Longitude), coordinate.Altitude, 0, 0, 0, out MatrixD world);
+            Vector3D local = Vector3D.Transform(world.Translation, InfiniteRunwayCore.Instance.PhysicsEngine.PhysicsOriginWorldToLocal);
+            return new Vector3((float)local.X, (float)local.Y, (float)local.Z);
+        }
+
         public bool ShowPhysics { get; set; }
 
         /// <summary>

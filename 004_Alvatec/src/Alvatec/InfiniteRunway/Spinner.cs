@@ -14,6 +14,11 @@ namespace Alvatec.InfiniteRunway
 		int fontSize;
 
         public Color Color { get; set; } 
+
+        /// <summary>
+        /// How far the glyph has turned, in radians.
+        /// </summary>
+        public float Angle { get { return spinnerRotation; } set { spinnerRotation = value; } }
         
         public void SetFontSize(int fontSize)
 		{

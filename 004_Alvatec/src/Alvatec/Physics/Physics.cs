@@ -77,6 +77,8 @@ namespace Alvatec.Physics
 
         void ResetPosition(Matrix matrix, Vector3 velocity, Vector3 angularVelocity);
 
+        void ResetPosition(Vector3 position, Vector3 at, float speed);
+
         void GearDown();
 
         void GearUp();

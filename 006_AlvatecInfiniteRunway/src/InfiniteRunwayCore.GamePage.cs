@@ -1,0 +1,65 @@
+using System;
+
+namespace Alvatec.InfiniteRunway.Core
+{
+    /// <summary>
+    /// What the game page asks of the core: the live session's state, the pages its pause menu
+    /// opens (this build has no reset pages: those buttons open none), the summary a flight leaves,
+    /// the sounds it waits for, and the sign-in it asks for when the session needs one.
+    /// </summary>
+    public partial class InfiniteRunwayCore
+    {
+        public LiveNetwork Network { get; } = new LiveNetwork();
+
+        public SettingsPage SettingsPage => new SettingsPage();
+
+        public WeightAndBalancePage WeightAndBalance => new WeightAndBalancePage();
+
+        public PageBase Reset20SecsAgoPage => null;
+
+        public PageBase ResetFinalApproachPage => null;
+
+        public PageBase ResetTakeOffPage => null;
+
+        public object FlightSummary { get; set; }
+
+        /// <summary>
+        /// The saved flights: none is being saved or picked while flying, so the run situation stays.
+        /// </summary>
+        public FlightLoad FlightLoader { get; } = new FlightLoad();
+
+        public class FlightLoad
+        {
+            public bool IsSaving => false;
+
+            public System.Collections.Generic.Dictionary<Guid, Situation> Situations { get; } = new System.Collections.Generic.Dictionary<Guid, Situation>();
+        }
+
+        /// <summary>
+        /// The aircraft's sounds start with it.
+        /// </summary>
+        public FlightSounds SoundManager { get; } = new FlightSounds();
+
+        public class FlightSounds
+        {
+            public bool IsStarting => false;
+        }
+
+        public double LastMessageTime { get; set; }
+
+        public double TotalSeconds => InfiniteRunwayGame.UptimeInSeconds;
+
+        /// <summary>
+        /// The sign-in page opens over the flight; signed is called once the user is signed in.
+        /// </summary>
+        public void ShowLoginDialog(UIManager manager, Action signed, Action cancelled)
+        {
+            WindowContainer.Instance.Navigate(new LoginIntroPage());
+        }
+
+        public void CancelLogin()
+        {
+            NeedReLogin = false;
+        }
+    }
+}

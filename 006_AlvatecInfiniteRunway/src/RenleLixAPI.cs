@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using Alvatec.InfiniteRunway.ATC;
+using Alvatec.InfiniteRunway.Core;
+using RenleLix.Cloud.Multiplayer.Shared;
+
+namespace Alvatec.InfiniteRunway
+{
+    /// <summary>
+    /// The flight as the game page follows it: a network login is a live session (Session.Start),
+    /// signed in once the ATC world is online; the flight's aircraft is the core's; ending the
+    /// flight leaves the live session.
+    /// </summary>
+    public class RenleLixAPI
+    {
+        public static RenleLixAPI Instance { get; } = new RenleLixAPI();
+
+        /// <summary>
+        /// The text the wait dialog shows while the flight loads.
+        /// </summary>
+        public RichText RichText { get; set; }
+
+        public bool IsNetworkLogin => CloudService.LiveMode;
+
+        public bool LoginStatus => ATCManager.Instance.World.ConnectionState == ConnectionState.Online;
+
+        public bool NeedReLogin { get; set; }
+
+        public UserAircraft Aircraft => InfiniteRunwayCore.Instance.Aircraft;
+
+        public void ResetValues()
+        {
+            NeedReLogin = false;
+            InfiniteRunwayCore.Instance.NeedReLogin = false;
+        }
+
+        /// <summary>
+        /// A live session ends: the world leaves the server and the session's recording stops
+        /// where the aircraft is.
+        /// </summary>
+        public void EndFlight()
+        {
+            if (!CloudService.LiveMode)
+                return;
+            CloudService.LiveMode = false;
+            ATCManager.Instance.World.Disconnect(ConnectionClosedReason.UserDisconnected);
+            LiveReplaySystem.StopRecording(Aircraft.State.Location.Latitude, Aircraft.State.Location.Longitude);
+        }
+    }
+
+    /// <summary>
+    /// The live session's state as the game page shows it: the system messages as they come and
+    /// go, a failure to report, and the server once connected (no reconnection is scheduled).
+    /// </summary>
+    public class LiveNetwork
+    {
+        public class Messaging
+        {
+            public event EventHandler<MessageEventArgs> NewMessage = delegate { };
+            public event EventHandler<DeleteMessageEventArgs> MessageDeleted = delegate { };
+
+            public List<MessageEventArgs> Messages { get; } = new List<MessageEventArgs>();
+        }
+
+        public class Session
+        {
+            public string Server => ATCManager.Instance.World.ConnectionState == ConnectionState.Online ? ATCManager.Instance.World.Hostname : null;
+        }
+
+        public Messaging SystemMessaging { get; } = new Messaging();
+
+        public Session NetworkSession { get; } = new Session();
+
+        public RichText RichText { get; set; }
+
+        public bool IsException { get; set; }
+
+        public string ExceptionMessage { get; set; }
+
+        public float SecondsUntilNextConnectionAttempt => 0;
+
+        /// <summary>
+        /// Guests fly unpaid ATC sessions; this build's store answers unpaid and offers none.
+        /// </summary>
+        public bool IsGuestAtc => false;
+    }
+}
