@@ -133,10 +133,9 @@ namespace Alvatec.InfiniteRunway
             return FindControl(name);
         }
 
-        public void AddPage(PageBase page, Action removed = null)
+        public void AddPage(PageBase page, Action removed)
         {
-            if (page != null)
-                WindowContainer.Instance.Navigate(page);
+            AddPage(page);
         }
 
         internal void AddPage(ModalAlert alert)
