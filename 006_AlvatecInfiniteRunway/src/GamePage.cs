@@ -18,7 +18,7 @@ public class GamePage : PageBase
 	private Button calibrationButton;
 	private Button traceButton;
 	private AirTrafficControllerPage atcPage;
-	//TMP private LiveReplayPage liveReplayPage;
+	private LiveReplayPage liveReplayPage;
 	private bool flightUnloading = false;
 	private Canvas pausedGamePanel;
 	private Canvas crashGamePanel;

@@ -8,6 +8,11 @@ namespace Alvatec.InfiniteRunway
     /// </summary>
     public partial class Hud2
     {
+        /// <summary>
+        /// The HUD's instruments as one control (a wait dialog fades them).
+        /// </summary>
+        public UIControl HudControl => hudPanelsContainer;
+
         private ContainerControl[] Panels => new ContainerControl[] { hudPanelsContainer, buttonsCanvas, replayPanel, controlsPanel };
 
         public UIControl getControl(string name)

@@ -1,8 +1,5 @@
 using Microsoft.Xna.Framework;
 using Alvatec.Framework;
-using Alvatec.Framework.Drawing;
-using Alvatec.Framework.Math;
-using Alvatec.InfiniteRunway.Common;
 using Color = Microsoft.Xna.Framework.Color;
 using Rectangle = Microsoft.Xna.Framework.Rectangle;
 

@@ -1,0 +1,66 @@
+using Alvatec.Framework;
+using Alvatec.InfiniteRunway;
+using Alvatec.InfiniteRunway.Core;
+using Alvatec.Physics;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace InfiniteRunway.Tests
+{
+    [Collection("Game")]
+    public class GamePageTests
+    {
+        readonly GameStart start;
+
+        public GamePageTests(GameStart start)
+        {
+            this.start = start;
+        }
+
+        // Fly on the solo flight menu opens the game page: the flight of the menu's situation plays with its HUD
+        // over it; ending the flight takes the aircraft away and the page goes back to the menu.
+        [Fact]
+        public void FlyOnTheSoloMenuOpensTheFlightWithItsHudAndEndingItReturnsToTheMenu()
+        {
+            start.AsUIThread(() =>
+            {
+                var core = InfiniteRunwayCore.Instance;
+                core.RunSituation.AircraftModel = new AircraftDataModel
+                {
+                    Configuration = new AircraftConfiguration
+                    {
+                        WeightPointDefinitions = new[] { new WeightPointDefinition(Vector3.Zero, new Vector3(2, 1, 6), 1000) },
+                        WheelDefinitions = new WheelDefinition[0],
+                        EngineDefinitions = new EngineDefinition[0],
+                        FlapsStates = new[] { 0f, 20f },
+                        ControlSurfacesDefinitions = new[]
+                        {
+                            new ControlSurfaceDefinition { ControlSurfaceType = ControlSurfaceType.Flaps },
+                            new ControlSurfaceDefinition { ControlSurfaceType = ControlSurfaceType.ElevatorTrim }
+                        }
+                    }
+                };
+                core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
+                var container = WindowContainer.Instance;
+                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
+                var menu = Assert.IsType<MenuPageBase>(container.CurrentPage);
+
+                PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
+                var game = Assert.IsType<GamePage>(container.CurrentPage);
+                Assert.Equal(GameState.Playing, core.GameState);
+                Assert.Same(core.Aircraft, game.Aircraft);
+                Assert.NotNull(Hud2.Instance);
+                Assert.IsType<ValueScaleControl>(game.UIManager.FindControl("airspeedIndicator"));
+                game.Update(0.016f);
+                Assert.Same(game, container.CurrentPage);
+
+                game.EndFlight();
+                game.Update(0.016f);
+                Assert.Same(menu, container.CurrentPage);
+                Assert.Null(core.Aircraft);
+                Assert.Equal(GameState.MainMenu, core.GameState);
+                container.GoBack();
+            });
+        }
+    }
+}
