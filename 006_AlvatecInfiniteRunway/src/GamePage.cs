@@ -420,6 +420,9 @@ public class GamePage : PageBase
     public override void Udpate(float dt)
     {
         this.totalTime += dt;
+        // The HUD follows the flight while it plays.
+        if (InfiniteRunwayCore.Instance.GameState == GameState.Playing)
+            hud2.Update(dt);
         if (RenleLixAPI.Instance != null && !this.waitDialogDismissed)
         {
             if (waitTextBlock != null && RenleLixAPI.Instance.RichText != null && waitTextBlock.RichText.Text != RenleLixAPI.Instance.RichText.Text)
@@ -595,6 +598,8 @@ public class GamePage : PageBase
 
 	public override void Render(RenderingContext context)
 	{
+		// The HUD's readings are taken before its panels draw.
+		hud2.Render(context);
 		base.Render(context);
 	}
 

@@ -1,3 +1,4 @@
+using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;
@@ -51,8 +52,15 @@ namespace InfiniteRunway.Tests
                 Assert.Same(core.Aircraft, game.Aircraft);
                 Assert.NotNull(Hud2.Instance);
                 Assert.IsType<ValueScaleControl>(game.UIManager.FindControl("airspeedIndicator"));
-                game.Update(0.016f);
+                Vector3 before = core.Aircraft.State.Position;
+                for (int i = 0; i < 3; i++)
+                {
+                    Thread.Sleep(16);
+                    start.Game.RunOneFrame();
+                }
                 Assert.Same(game, container.CurrentPage);
+                Assert.NotEqual(before, core.Aircraft.State.Position);
+                Assert.Null(core.Exception);
 
                 game.EndFlight();
                 game.Update(0.016f);
