@@ -194,6 +194,8 @@ public class GamePage : PageBase
             pausedGamePanel = hud2.getControl<Canvas>("PausedGamePanel");
             crashGamePanel = hud2.getControl<Canvas>("CrashGamePanel");
             centerMessageTextBlock = hud2.getControl<TextBlock>("CenterMessageTextBlock");
+            warningControl = new WarningMessageControl();
+            instance.Paused += PausedStateChanged;
             InitializePageUI();
         }
         InfiniteRunwayCore.Instance.Network.SystemMessaging.NewMessage += SystemMessaging_NewMessage;

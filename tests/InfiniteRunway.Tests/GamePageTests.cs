@@ -60,6 +60,19 @@ namespace InfiniteRunway.Tests
                 }
                 Assert.Same(game, container.CurrentPage);
                 Assert.NotEqual(before, core.Aircraft.State.Position);
+
+                // The in-game menu button pauses the flight under the pause panel, whose weather button opens the
+                // weather page over the flight.
+                var menuButton = ((ContainerControl)game.UIManager.FindControl("inGameMenuGrid")).FindControl("menuButton");
+                PageNavigationTests.Tap(menuButton);
+                Assert.True(core.IsPaused);
+                Assert.True(game.UIManager.FindControl("PausedGamePanel").IsVisible);
+                PageNavigationTests.Tap(game.UIManager.FindControl("WeatherButton"));
+                Assert.IsType<WeatherPage>(container.CurrentPage);
+                container.GoBack();
+                Assert.Same(game, container.CurrentPage);
+                PageNavigationTests.Tap(menuButton);
+                Assert.False(core.IsPaused);
                 Assert.Null(core.Exception);
 
                 game.EndFlight();
