@@ -49,6 +49,12 @@ namespace Alvatec.InfiniteRunway
 			{"FlowLayoutControl", typeof(FlowLayoutControl)},
 			{"ValueKnobControl", typeof(ValueKnobControl)},
 			{"AirportEditorControl", typeof(AirportEditorControl)},
+			{"ValueScaleControl", typeof(ValueScaleControl)},
+			{"FlatHudCompass", typeof(FlatHudCompass)},
+			{"MapControl", typeof(MapControl)},
+			{"SimpleSlider", typeof(SimpleSlider)},
+			{"MiddleSnapSlider", typeof(MiddleSnapSlider)},
+			{"UiButtonsPanel", typeof(UiButtonsPanel)},
 		};
 
 		private const float defaultWidth = 800f;
