@@ -12,7 +12,7 @@ namespace Alvatec.InfiniteRunway
     /// Scrolling log whose rows are value-type entries with precomputed heights, so layout and tap
     /// hit-testing only sum heights and never re-measure text.
     /// </summary>
-    public class MessageLogListBox : ScrollViewer
+    public partial class MessageLogListBox : ScrollViewer
     {
         /// <summary>
         /// A struct, so changing a field means writing back a whole new entry, as RefreshItemBounds
@@ -95,7 +95,7 @@ namespace Alvatec.InfiniteRunway
 
             // Ceiling on the origin and floor on the size keep the clip inside the control's
             // fractional bounds.
-            context.PushScissor((int)Math.Ceiling(TransformedBounds.X), (int)Math.Ceiling(TransformedBounds.Y), (int)Math.Floor(TransformedBounds.Width), (int)Math.Floor(TransformedBounds.Height));
+            context.PushClip(TransformedBounds);
 
             int itemYTarget = 0;
             int itemY = (int)offset;
@@ -211,12 +211,12 @@ namespace Alvatec.InfiniteRunway
                 itemY += (int)(entry.height * Zoom);
             }
 
-            context.PopScissor();
+            context.Pop();
 
             var upScroll = (int)(offset - OffsetRadius);
             if (upScroll > OffsetRadius)
             {
-                context.DrawLine(0, firstY, (int)w, firstY, Color.Red);
+                context.DrawLine(new Vector2(0, firstY), new Vector2(w, firstY), Color.Red);
             }
             // Bottom padding is the viewport height minus 4 zoomed pixels, so the last row can
             // scroll up near the top.
@@ -427,7 +427,7 @@ namespace Alvatec.InfiniteRunway
         {
             // Accumulates vertical finger travel so that a drag can be told apart from a tap on
             // release.
-            totalDistanceMoved += e.Delta.Y;
+            totalDistanceMoved += e.Position.Y - e.PreviousPosition.Y;
             base.OnFingerMoved(e);
         }
 
@@ -439,7 +439,7 @@ namespace Alvatec.InfiniteRunway
             {
                 // Converts the touch point to content space by adding the scroll offset, then
                 // subtracting a 2-dip nudge.
-                var offset = ((int)TouchPosition.Y) + ScrollOffset - (int)Utility.ConvertDipToPixel(2.0f) + (int)(totalDistanceMoved * Zoom);
+                var offset = ((int)(e.Position.Y - Bounds.Y)) + ScrollOffset - (int)Utility.ConvertDipToPixel(2.0f) + (int)(totalDistanceMoved * Zoom);
                 var current = 0;
                 foreach (var c in entries)
                 {
@@ -465,7 +465,7 @@ namespace Alvatec.InfiniteRunway
     /// Welcome dialog whose children are created only while it is the active modal dialog and
     /// removed when no modal is shown.
     /// </summary>
-    public class WelcomeMessageDialog : Canvas
+    public partial class WelcomeMessageDialog : Canvas
     {
         private Button welcomeMessageOKButton;
         private TextBlock welcomeMessageTextBlock;

@@ -37,6 +37,13 @@ namespace Alvatec.InfiniteRunway
         public Color IconColor { set { ForegroundColor = value; } }
 
         public Color EnabledForegroundColor { set { ForegroundColor = value; } }
+
+        /// <summary>
+        /// Whether Enter presses the button.
+        /// </summary>
+        public bool IsDefault { get; set; }
+
+        public event EventHandler Click { add { ButtonClicked += value; } remove { ButtonClicked -= value; } }
     }
 
     public partial class TextBlock
@@ -49,6 +56,13 @@ namespace Alvatec.InfiniteRunway
         /// When the text was last marked new; null when it is not.
         /// </summary>
         public DateTime? FrameTime { get; set; }
+
+        /// <summary>
+        /// Whether the text takes the room it needs, and where it is moved to when laid out.
+        /// </summary>
+        public bool ExpandSpace { get; set; }
+
+        public Matrix LayoutTransform { get; set; }
     }
 
     public partial class Grid

@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using Alvatec.InfiniteRunway;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using Xunit;
+
+namespace InfiniteRunway.Tests
+{
+    [Collection("Game")]
+    public class MessageLogTests
+    {
+        readonly GameStart start;
+
+        public MessageLogTests(GameStart start)
+        {
+            this.start = start;
+        }
+
+        static void Touch(UIControl control, TouchLocationState state, float y, float previousY)
+        {
+            var touches = new List<TouchActionEventArgs> { new TouchActionEventArgs(0, state, new Vector2(150, y), new Vector2(150, previousY)) };
+            control.SetState(new List<int> { 0 }, 1, touches);
+            control.SendMessages(touches);
+        }
+
+        // The live replay's message log: a tap hits the row under the finger (rows one line high,
+        // stacked from the top) and hands its message to ItemClicked; a drag taps nothing.
+        [Fact]
+        public void ATapOnARowOfTheMessageLogGivesItsMessageAndADragNone()
+        {
+            start.AsUIThread(() =>
+            {
+                var log = new MessageLogListBox { Bounds = new Rectangle(100, 100, 300, 200) };
+                object first = "Tower: cleared to land", second = "N123AB: cleared to land";
+                log.AddItem(first, null, Color.White, false);
+                log.AddItem(second, null, Color.White, false);
+                log.Update(0);
+                var clicked = new List<object>();
+                EventHandler handler = (sender, e) => clicked.Add(sender);
+                log.ItemClicked += handler;
+
+                Touch(log, TouchLocationState.Pressed, 122, 122);
+                Touch(log, TouchLocationState.Released, 122, 122);
+                Touch(log, TouchLocationState.Pressed, 105, 105);
+                Touch(log, TouchLocationState.Moved, 160, 105);
+                Touch(log, TouchLocationState.Released, 160, 160);
+                log.ItemClicked -= handler;
+
+                Assert.Equal(new[] { second }, clicked);
+            });
+        }
+    }
+}
