@@ -42,6 +42,7 @@ namespace Alvatec.InfiniteRunway
 
 		public object SelectedItem
 		{
+			get { return listBox.SelectedItem; }
 			set
 			{
 				listBox.SelectedIndex = internalList.IndexOf(value);
@@ -214,7 +215,7 @@ namespace Alvatec.InfiniteRunway
 
 		public int SelectedIndex
 		{
-			get { return listBox.SelectedIndex; }
+			get { return listBox != null ? listBox.SelectedIndex : -1; }
 			set
 			{
 				if (listBox != null)
