@@ -44,6 +44,7 @@ namespace InfiniteRunway.Tests
 
                 grid.SelectedIndex = 0;
                 Assert.Contains(logbook.UIManager.Children[0].Children, c => c is FlightDetailsControl);
+                start.Game.RunOneFrame();
                 container.GoBack();
                 start.Server.LogbookFlights.Clear();
             });
