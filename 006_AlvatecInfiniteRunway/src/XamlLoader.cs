@@ -267,6 +267,14 @@ namespace Alvatec.InfiniteRunway
 			}
 
 			((DataGrid)instance).ColumnWidths = columnWidth.ToArray();
+
+			// The columns show the rows' properties named in Bindings, in order.
+			if (element.Attribute("Bindings") != null)
+			{
+				var bindings = element.Attribute("Bindings").Value.Split(',');
+				for (int i = 0; i < bindings.Length && i < ((DataGrid)instance).Columns.Count; i++)
+					((DataGrid)instance).Columns[i].Binding = bindings[i].Trim();
+			}
 		}
 
 		/// <summary>

@@ -18,7 +18,7 @@ namespace InfiniteRunway.Tests
 
         // The logbook button opens the logbook, which lists the online logbook's flights as the cloud
         // server answers them; a controller's report counts apart from the rule violations, and
-        // picking a flight opens its details over the page.
+        // picking a flight opens its details over the page, the report dated in its row.
         [Fact]
         public void LogbookButtonListsTheServersFlightsAndARowOpensItsDetails()
         {
@@ -42,8 +42,11 @@ namespace InfiniteRunway.Tests
                 var row = Assert.IsType<LogbookEntryDataModel>(grid.GetItemAt(0));
                 Assert.Equal(("N123AB", "KSFO", "KLAX", "1.3", 1, 1), (row.Airplane, row.From, row.To, row.TotalTime, row.ViolationsCount, row.ATCReportsCount));
 
+                start.Game.RunOneFrame();
                 grid.SelectedIndex = 0;
-                Assert.Contains(logbook.UIManager.Children[0].Children, c => c is FlightDetailsControl);
+                var details = Assert.Single(logbook.UIManager.Children[0].Children, c => c is FlightDetailsControl && c.Visible);
+                var events = (DataGrid)typeof(FlightDetailsControl).GetField("eventDataGrid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(details);
+                Assert.Equal("2026/03/01 10:30 UTC", events.Columns[1].GetText(events.GetItemAt(0)));
                 start.Game.RunOneFrame();
                 container.GoBack();
                 start.Server.LogbookFlights.Clear();
