@@ -24,8 +24,8 @@ namespace InfiniteRunway.Tests
             control.SendMessages(touches);
         }
 
-        // The live replay's message log: a tap hits the row under the finger (rows one line high,
-        // stacked from the top) and hands its message to ItemClicked; a drag taps nothing.
+        // The live replay's message log: a tap hits the row under the finger (rows one line high at
+        // the log's width, stacked from the top) and hands its message to ItemClicked; a drag taps nothing.
         [Fact]
         public void ATapOnARowOfTheMessageLogGivesItsMessageAndADragNone()
         {
@@ -35,6 +35,7 @@ namespace InfiniteRunway.Tests
                 object first = "Tower: cleared to land", second = "N123AB: cleared to land";
                 log.AddItem(first, null, Color.White, false);
                 log.AddItem(second, null, Color.White, false);
+                log.RefreshItemBounds();
                 log.Update(0);
                 var clicked = new List<object>();
                 EventHandler handler = (sender, e) => clicked.Add(sender);
