@@ -24,6 +24,14 @@ namespace Alvatec.InfiniteRunway
 
         private float ScrollPosition { set { ScrollOffset = value; } }
 
+        /// <summary>
+        /// Moves the rows drawn next through the context's text host.
+        /// </summary>
+        private static void Translate(RenderingContext context, float x, float y)
+        {
+            context.Host.Translation += new Vector2(x, y);
+        }
+
         private void RequestLayout()
         {
             InvalidateLayout();
@@ -45,7 +53,7 @@ namespace Alvatec.InfiniteRunway
         private void Render(RenderingContext context, string text, float x, float y)
         {
             var flags = context.Host.Multiline ? TextFormatFlags.WordBreak : TextFormatFlags.Default;
-            context.DrawString(text, Bounds.X + x + context.Translation.X, Bounds.Y + y + context.Translation.Y, Width - x, Height, HostFont(context), context.Host.DefaultColor, flags | TextFormatFlags.Left | TextFormatFlags.Top);
+            context.DrawString(text, Bounds.X + x + context.Host.Translation.X, Bounds.Y + y + context.Host.Translation.Y, Width - x, Height, HostFont(context), context.Host.DefaultColor, flags | TextFormatFlags.Left | TextFormatFlags.Top);
         }
 
         /// <summary>
@@ -99,7 +107,7 @@ namespace Alvatec.InfiniteRunway
     {
         protected void FillRect(RenderingContext context, Rect rect, Color color)
         {
-            context.FillRectangle(Bounds.X + rect.X + context.Translation.X, Bounds.Y + rect.Y + context.Translation.Y, rect.Width, rect.Height, color);
+            context.FillRectangle(Bounds.X + rect.X + context.Host.Translation.X, Bounds.Y + rect.Y + context.Host.Translation.Y, rect.Width, rect.Height, color);
         }
 
         protected void FillRect(RenderingContext context, Rectangle rect, Color color, int alpha)

@@ -140,11 +140,11 @@ namespace Alvatec.InfiniteRunway
                     var offsetY = itemY;
                     if (entry.offset > 0)
                     {
-                        context.Translate(0.0f, MeasuredHeight - entry.offset);
+                        Translate(context, 0.0f, MeasuredHeight - entry.offset);
                     }
                     else
                     {
-                        context.Translate(0.0f, MeasuredHeight - ((totalDistanceMoved * Zoom)));
+                        Translate(context, 0.0f, MeasuredHeight - ((totalDistanceMoved * Zoom)));
                     }
 
                     offsetY = itemY + entry.offset;
@@ -198,11 +198,11 @@ namespace Alvatec.InfiniteRunway
 
                     if (offsetY != 0)
                     {
-                        context.Translate(0.0f, -(MeasuredHeight - offsetY));
+                        Translate(context, 0.0f, -(MeasuredHeight - offsetY));
                     }
                     else
                     {
-                        context.Translate(0.0f, -(MeasuredHeight - ((totalDistanceMoved * Zoom))));
+                        Translate(context, 0.0f, -(MeasuredHeight - ((totalDistanceMoved * Zoom))));
                     }
                 }
                 itemYTarget += entry.height;

@@ -12,7 +12,7 @@ namespace Alvatec.InfiniteRunway
     /// </summary>
     [DataContract]
     [ProtoContract]
-    public class WeatherState
+    public partial class WeatherState
     {
         private float visibility;
 
@@ -37,6 +37,11 @@ namespace Alvatec.InfiniteRunway
         private CloudLayer[] cloudLayers = new CloudLayer[0];
 
         private WeatherLayer[] weatherLayers = new WeatherLayer[0];
+
+        /// <summary>
+        /// The flight shows its debug information with this weather.
+        /// </summary>
+        public bool Debug { get; set; }
 
         [DataMember]
         [ProtoMember(1)]

@@ -40,7 +40,15 @@ namespace Alvatec.InfiniteRunway
 			{"NavigationBar", typeof(Grid)},
 			{"RectangleShape", typeof(RectangleShape)},
 			{"Spinner", typeof(Spinner)},
+			{"GroupedListBox", typeof(GroupedListBox)},
+			{"OverlayButton", typeof(OverlayButton)},
 			{"CarouselControl", typeof(CarouselControl)},
+			{"ValueScaleControl", typeof(ValueScaleControl)},
+			{"FlatHudCompass", typeof(FlatHudCompass)},
+			{"MapControl", typeof(MapControl)},
+			{"SimpleSlider", typeof(SimpleSlider)},
+			{"MiddleSnapSlider", typeof(MiddleSnapSlider)},
+			{"UiButtonsPanel", typeof(UiButtonsPanel)},
 		};
 
 		private const float defaultWidth = 800f;

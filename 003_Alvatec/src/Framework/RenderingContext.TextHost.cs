@@ -12,7 +12,7 @@ namespace Alvatec.Framework
 
     /// <summary>
     /// How the context lays out the texts drawn through it: wrapped at a width, at a scale of the
-    /// font, in a colour.
+    /// font, in a colour, moved by a translation.
     /// </summary>
     public class TextHost
     {
@@ -24,6 +24,11 @@ namespace Alvatec.Framework
         public Color DefaultColor = Color.White;
         public float FontScale = 1f;
         public bool Multiline;
+
+        /// <summary>
+        /// Where the texts drawn through the host are moved to.
+        /// </summary>
+        public Vector2 Translation;
     }
 
     public partial class RenderingContext
@@ -36,16 +41,6 @@ namespace Alvatec.Framework
         }
 
         public TextHost Host { get; } = new TextHost();
-
-        /// <summary>
-        /// Where the texts drawn through the Host are moved to.
-        /// </summary>
-        public Vector2 Translation { get; private set; }
-
-        public void Translate(float x, float y)
-        {
-            Translation += new Vector2(x, y);
-        }
 
         /// <summary>
         /// A context that only lays texts out has nothing to flush.
