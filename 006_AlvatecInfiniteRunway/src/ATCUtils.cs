@@ -24,7 +24,7 @@ namespace Alvatec.InfiniteRunway
 		public static ATCAirportDefinition ToATCAirportDefinition(AirportDefinition airport)
 		{
 			var definition = new ATCAirportDefinition { ICAO = airport.ICAO, Id = airport.Id, Location = airport.Location, CapitalizedName = airport.CapitalizedName, SynthesizedName = airport.Name, ElevationInFeet = airport.ElevationInFeet };
-			foreach (var runway in airport.Runways ?? new List<RunwayDefinition>())
+			foreach (var runway in airport.Runways)
 			{
 				definition.Runways.Add(new ATCRunway
 				{

@@ -184,7 +184,7 @@ namespace Alvatec.InfiniteRunway
             byte[] bytes = id.ToByteArray();
             var airport = AirportDefinitions.GetAirportFromId(BitConverter.ToInt32(bytes, 0) & 0x0FFFFFFF);
             long integerFrequency = BitConverter.ToInt64(bytes, 8);
-            var frequency = airport?.Frequencies?.Find(f => f.IntegerFrequency == integerFrequency);
+            var frequency = airport?.Frequencies.Find(f => f.IntegerFrequency == integerFrequency);
             if (frequency != null)
                 Identify(airport, frequency);
             return frequency;
