@@ -25,8 +25,11 @@ namespace Alvatec.InfiniteRunway
             return boundProperty?.GetValue(boundInstance);
         }
     
+        public bool IsDropdownFlyout { get; set; }
+
         public StateHandle StateBindingHandle
         {
+            get { return this._stateBindingHandle; }
             set { this._stateBindingHandle = value; }
         }
     

@@ -184,17 +184,17 @@ namespace Alvatec.InfiniteRunway
             return (int)Math.Round(value * PlatformManager.ScreenDpi / 96f);
         }
 
-        public static double ScaleForCurrentDPI(double value)
-        {
-            return value * PlatformManager.ScreenDpi / 96f;
-        }
-
         /// <summary>
-        /// This screen's pixels in points of a 96 dpi screen: at 144 dpi 15 gives 10.
+        /// Screen pixels back to pixels at 96 dpi.
         /// </summary>
         public static int ScaleToReferenceDPI(float value)
         {
             return (int)Math.Round(value * 96f / PlatformManager.ScreenDpi);
+        }
+
+        public static double ScaleForCurrentDPI(double value)
+        {
+            return value * PlatformManager.ScreenDpi / 96f;
         }
 
         public static float ScaleForCurrentDPI(float value)
