@@ -362,6 +362,7 @@ namespace Alvatec.InfiniteRunway
             packageManager = new PackageManager();
             weatherManagerService = new WeatherManagerService(this);
             new SystemStatusService(this);
+            Services.AddService(new AircraftSoundSystem());
             new ATC.NotamsManager(this);
             // The scenery editor's and the builders' lines and markers are queued here and drawn after the frame.
             var debugRenderer = new DebugRenderer(this, SamplerState.LinearClamp);
