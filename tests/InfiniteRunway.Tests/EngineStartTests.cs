@@ -21,7 +21,7 @@ namespace InfiniteRunway.Tests
         const float Dt = 1f / 60f;
 
         [Fact]
-        public void AdvancedJetStartsOnlyWithTheParkingBrakeSetThenIdlesAndBurnsFuel()
+        public void AdvancedJetStartsOnlyWithTheParkingBrakeSetIdlesAndBurnsFuelAndStops()
         {
             BEPUPhysicsEngine physics = new BEPUPhysicsEngine { TimeStep = Dt };
             physics.Initialize();
@@ -79,6 +79,12 @@ namespace InfiniteRunway.Tests
             // Idle thrust 300 x 0.2^2.5 = 5.37 kg burns 6.44 kg/h.
             Assert.True(jet.FuelFlow > 6.4f && jet.FuelFlow < 6.5f);
             Assert.True(aircraft.Systems.FuelTanks[0].Remaining < fuel);
+
+            // Stopped on the ground at idle throttle, its spools are let go at once and it burns nothing.
+            commands.StopEngine.Execute();
+            Run(physics, aircraft, 0.1f);
+            Assert.Equal(EngineState.Stopped, jet.EngineState);
+            Assert.Equal(0f, jet.FuelFlow);
         }
 
         static void Run(BEPUPhysicsEngine physics, UserAircraft aircraft, float seconds)

@@ -101,8 +101,8 @@ namespace Alvatec.InfiniteRunway.Core
                 shutDownSequenceStopwatch.Stop();
             }
 
-            // A start request begins the start sequence; a stop (but an aborted start's grace) runs the engine down.
-            if (engineState == EngineState.Starting || (engineState == EngineState.Off && !shutDownSequenceStopwatch.IsRunning))
+            // A start request begins the start sequence; a stop runs the engine down.
+            if (engineState == EngineState.Starting || engineState == EngineState.Off)
                 _state = engineState == EngineState.Off ? EngineState.Stopping : engineState;
         }
 
