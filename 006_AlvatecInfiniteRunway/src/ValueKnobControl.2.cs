@@ -43,7 +43,7 @@ namespace Alvatec.InfiniteRunway
         public string Text;
     }
 
-    public class GridItem
+    public class KnobGridItem
     {
         public object Item = new GridTextItem();
     }
@@ -65,7 +65,7 @@ namespace Alvatec.InfiniteRunway
         protected bool isHolding;
         protected bool showUpdates;
         protected Color foreground = Color.White;
-        protected GridItem gridItem = new GridItem();
+        protected KnobGridItem gridItem = new KnobGridItem();
 
         protected SwipeType Swipe { get; set; }
         protected bool IsMouseOver => FingerDown;

@@ -47,6 +47,7 @@ namespace Alvatec.InfiniteRunway
 			{"FlowLayoutControl", typeof(FlowLayoutControl)},
 			{"ValueKnobControl", typeof(ValueKnobControl)},
 			{"AirportEditorControl", typeof(AirportEditorControl)},
+			{"JogControl", typeof(JogControl)},
 		};
 
 		private const float defaultWidth = 800f;

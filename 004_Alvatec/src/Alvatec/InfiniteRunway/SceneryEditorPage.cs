@@ -310,6 +310,9 @@ namespace Alvatec.InfiniteRunway
 
         protected override void OnBoundsChanged()
         {            
+            // The base constructor sets the first bounds before the grid has its rows.
+            if (RowDefinitions == null)
+                return;
             // Outer grid cells take the touch-safe padding, keeping the layout out of unsafe
             // screen edges.
             var touchPadding = WindowContainer.Instance.TouchSafeZone;
