@@ -5,12 +5,29 @@ using Microsoft.Xna.Framework;
 namespace Alvatec.InfiniteRunway
 {
     /// <summary>
-    /// The scrolled content by its other names: the content control (an empty one until content
+    /// A scroll view as a page fills it: the grid that scrolls, and the button kept over it; the
+    /// scrolled content by its other names: the content control (an empty one until content
     /// is given, as while the viewer is built), the scroll as a vector (down is negative) and
     /// clipping to the viewer's bounds.
     /// </summary>
     public partial class ScrollViewer
     {
+        public OverlayButton OverlayButton { get; set; }
+
+        /// <summary>
+        /// A new grid takes the place of the one before.
+        /// </summary>
+        public Grid Content
+        {
+            get { return Child as Grid; }
+            set
+            {
+                if (Child != null)
+                    RemoveChild(Child);
+                AddChild(value);
+            }
+        }
+
         private ContainerControl emptyContent;
 
         public ContainerControl ContentControl

@@ -173,7 +173,7 @@ namespace Alvatec.InfiniteRunway
                     ScrollOffset = 0;
                     scrollingSpeed = 0;
                 }
-                // A viewer that draws its own content (GroupFlowLayoutControl) has no child to move.
+                // A viewer that draws its own content (GroupedListBox, GroupFlowLayoutControl) has no child to move.
                 if (Child != null)
                 {
                     Child.TransformX = 0;
