@@ -145,7 +145,7 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// The value follows the hovered item.
+        /// Each frame's update brings the control's value up to date (OnValueUpdated).
         /// </summary>
         protected virtual void UpdateValue()
         {
