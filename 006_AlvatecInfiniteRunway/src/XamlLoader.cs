@@ -49,6 +49,7 @@ namespace Alvatec.InfiniteRunway
 			{"FlowLayoutControl", typeof(FlowLayoutControl)},
 			{"ValueKnobControl", typeof(ValueKnobControl)},
 			{"AirportEditorControl", typeof(AirportEditorControl)},
+			{"JogControl", typeof(JogControl)},
 			{"ValueScaleControl", typeof(ValueScaleControl)},
 			{"FlatHudCompass", typeof(FlatHudCompass)},
 			{"MapControl", typeof(MapControl)},
