@@ -21,8 +21,8 @@ namespace Alvatec.InfiniteRunway
             Action action;
             int timeToCall;
 
-            public Action Action { set { action = value; } }
-            public int TimeToCall { set { timeToCall = value; } }
+            public Action Action { get { return action; } set { action = value; } }
+            public int TimeToCall { get { return timeToCall; } set { timeToCall = value; } }
         }
 
         /// <summary>
@@ -35,10 +35,12 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// The delay is an int and is stored in TimeToCall; its units are not fixed by this type.
+        /// The call runs on the game's thread at the first frame after the delay, in milliseconds.
         /// </summary>
         public static void BeginInvoke(Action call, int delay)
         {
+            lock (listLock)
+                _actions.Add(new DelayedAction { Action = call, TimeToCall = Environment.TickCount + delay });
         }
 
         /// <summary>
@@ -47,6 +49,7 @@ namespace Alvatec.InfiniteRunway
         /// <param name="call">The call.</param>
         public static void BeginInvoke(Action call)
         {
+            BeginInvoke(call, 0);
         }
 
         /// <summary>
@@ -54,6 +57,15 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public static void ExecuteInvokes()
         {
+            List<DelayedAction> due;
+            int now = Environment.TickCount;
+            lock (listLock)
+            {
+                due = _actions.FindAll(a => now - a.TimeToCall >= 0);
+                _actions.RemoveAll(a => now - a.TimeToCall >= 0);
+            }
+            foreach (var delayed in due)
+                delayed.Action();
         }
     }
 }

@@ -580,6 +580,7 @@ namespace Alvatec.InfiniteRunway
 
             while (mainThreadActions.TryDequeue(out Action action))
                 action();
+            Dispatcher.ExecuteInvokes();
 
             if (infiniteRunway.InitializationComplete && windowContainer.CurrentPage is SplashScreenPage)
                 windowContainer.Navigate(new IntroPage(), true);

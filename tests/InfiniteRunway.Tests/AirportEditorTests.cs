@@ -37,6 +37,13 @@ namespace InfiniteRunway.Tests
             PageNavigationTests.Tap((UIControl)typeof(AirportEditorControl).GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor));
         }
 
+        static void TapText(ContainerControl container, string text)
+        {
+            var buttons = new List<Button>();
+            container.FindControls(container.Children, buttons);
+            PageNavigationTests.Tap(buttons.First(b => b.Text == text));
+        }
+
         // The package as File > Save left it in the airport files cache.
         static AirportPackageDataModel Saved(string icao)
         {
@@ -101,6 +108,37 @@ namespace InfiniteRunway.Tests
                 var savedLine = (PathBasedSceneryItem)saved.GetObjectInfo(Assert.Single(saved.TaxiwayLines));
                 Assert.Equal(3, savedLine.Coordinates.Count);
                 Assert.Equal(8.551, savedLine.Coordinates[1].Location.Longitude, 6);
+                editor.Dispose();
+            });
+        }
+    
+        [Fact]
+        public void UploadInTheFileManagerSendsThePackageWithItsChangelogToTheCloud()
+        {
+            start.AsUIThread(() =>
+            {
+                string icao = "C" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant();
+                var editor = OpenEditor(icao);
+                TapField(editor, "fileButton");
+                TapText((ContainerControl)typeof(AirportEditorControl).GetField("fileMenuPage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor), "File Manager");
+                var page = WindowContainer.Instance.CurrentPage;
+                var manager = page.UIManager.Children.OfType<AirportEditorFileManager>().Single();
+                PageNavigationTests.Tap(manager.FindControl("uploadButton"));
+                // The question shows on the next frame; Yes asks for the changelog (the stand-in keyboard
+                // answers its default) and the upload runs on.
+                Dispatcher.ExecuteInvokes();
+                PageNavigationTests.Tap(page.UIManager.FindControl("mainActionButton"));
+                var manifest = AirportEditorControl.SceneryDataModel.Manifest;
+                for (int i = 0; i < 200 && manifest.Status != "Uploaded"; i++)
+                    System.Threading.Thread.Sleep(50);
+
+                Assert.Equal("Uploaded", manifest.Status);
+                var version = Assert.Single(ApiCall.GetAirportPackageVersions(icao).GetAwaiter().GetResult());
+                Assert.Equal("New Bundle", version.Changelog);
+                Assert.Equal(AirportPackageStatus.Original, version.PackageStatus);
+                PageNavigationTests.Tap(page.UIManager.FindControl("actionButton"));
+                manager.Visibility = false;
+                page.UIManager.RemoveChild(manager);
                 editor.Dispose();
             });
         }

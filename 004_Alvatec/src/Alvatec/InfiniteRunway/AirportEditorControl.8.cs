@@ -33,6 +33,8 @@ namespace Alvatec.InfiniteRunway
                         Longitude = CurrentAirport.Location.Longitude
                     };
                 }
+                // The package's manifest names it for the file manager's uploads.
+                model.Manifest = new AirportFileManifest { Name = CurrentAirport.ICAO, Status = "Local Only" };
                 airport.sceneryDataModel = model;
             }
             SceneryEditor.CurrentAirport = airport;

@@ -203,6 +203,9 @@ namespace Alvatec.InfiniteRunway
             {
                 var backupDirectory = Alvatec.Framework.FileSystem.FixPathForPlatform(Path.Combine(Alvatec.Framework.FileSystem.ContentRoot, "Content/Airport Autosaves/"));
                 var file = $"{SceneryDataModel.Airport.Definition.ICAO}_autosave*.geojson";
+                // Before the first autosave the folder is not there yet.
+                if (!Alvatec.Framework.FileSystem.DirectoryExists(backupDirectory))
+                    Alvatec.Framework.FileSystem.CreateDirectory(backupDirectory);
 
                 var files = Directory.GetFiles(backupDirectory, file);
 

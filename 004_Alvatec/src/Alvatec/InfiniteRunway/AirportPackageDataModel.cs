@@ -93,7 +93,7 @@ namespace Alvatec.InfiniteRunway
                 }
             }
         }
-        public AirportFileManifest Manifest { get; private set; }
+        public AirportFileManifest Manifest { get; internal set; }
         public bool Modified { get; internal set; }
         public bool AutoSaveModified { get; internal set; }
         public AirportProperties AirportProperties { get; internal set; }
