@@ -37,6 +37,15 @@ namespace InfiniteRunway.Tests
             PageNavigationTests.Tap((UIControl)typeof(AirportEditorControl).GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor));
         }
 
+        // A frame of the editor while its session plays: the toolbar follows the selection.
+        static void EditorFrame(AirportEditorControl editor)
+        {
+            var state = InfiniteRunwayCore.Instance.GameState;
+            InfiniteRunwayCore.Instance.GameState = GameState.Playing;
+            editor.Update(0.016f);
+            InfiniteRunwayCore.Instance.GameState = state;
+        }
+
         static void TapText(ContainerControl container, string text)
         {
             var buttons = new List<Button>();
@@ -95,11 +104,8 @@ namespace InfiniteRunway.Tests
                 editor.SelectItems(new SelectionInfo { ObjectIDs = new[] { line }, Type = SelectionType.Object });
                 editor.SelectItems(new SelectionInfo { ObjectIDs = new[] { line }, PointIndices = new[] { 0 }, Type = SelectionType.Point });
                 AirportEditorControl.CurrentSelectionInfo.Type = SelectionType.Point;
-                // A frame of the editor while the editor's session plays offers Insert Point for the selected node.
-                var state = InfiniteRunwayCore.Instance.GameState;
-                InfiniteRunwayCore.Instance.GameState = GameState.Playing;
-                editor.Update(0.016f);
-                InfiniteRunwayCore.Instance.GameState = state;
+                // A frame of the editor offers Insert Point for the selected node.
+                EditorFrame(editor);
                 TapField(editor, "insertPointButton");
                 TapField(editor, "fileButton");
                 TapField(editor, "saveFileButton");
@@ -139,6 +145,29 @@ namespace InfiniteRunway.Tests
                 PageNavigationTests.Tap(page.UIManager.FindControl("actionButton"));
                 manager.Visibility = false;
                 page.UIManager.RemoveChild(manager);
+                editor.Dispose();
+            });
+        }
+    
+        [Fact]
+        public void DeletingTheSelectionAfterYesTakesTheStartLocationOutOfThePackage()
+        {
+            start.AsUIThread(() =>
+            {
+                string icao = "D" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant();
+                var editor = OpenEditor(icao);
+                var model = AirportEditorControl.SceneryDataModel;
+                int gate = model.AddStartLocation(47.461, 8.552, "A1", string.Empty, RampOperationType.Airline, 90, RampSize.HeavyAirliner, RampStartType.Gate, 0, null);
+                editor.SelectItems(new SelectionInfo { ObjectIDs = new[] { gate }, Type = SelectionType.Object });
+                EditorFrame(editor);
+
+                TapField(editor, "deleteObjectButton");
+                // The question shows on the next frame.
+                Dispatcher.ExecuteInvokes();
+                PageNavigationTests.Tap(WindowContainer.Instance.CurrentPage.UIManager.FindControl("mainActionButton"));
+
+                Assert.Empty(model.StartLocations);
+                Assert.Null(model.GetObjectInfo(gate));
                 editor.Dispose();
             });
         }
