@@ -62,6 +62,7 @@ namespace Alvatec.InfiniteRunway
 
 		public object ItemsSource
 		{
+			get { return _itemsSource; }
 			set
 			{
 				this._itemsSource = value;

@@ -171,5 +171,30 @@ namespace InfiniteRunway.Tests
                 editor.Dispose();
             });
         }
+    
+        [Fact]
+        public void CheckSceneryInTheStatisticsListsAPackageWithoutBoundaryAsAnError()
+        {
+            start.AsUIThread(() =>
+            {
+                var editor = OpenEditor("E" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant());
+                TapField(editor, "fileButton");
+                TapText((ContainerControl)typeof(AirportEditorControl).GetField("fileMenuPage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor), "Scenery Stats");
+                var page = WindowContainer.Instance.CurrentPage;
+                var statistics = page.UIManager.Children.OfType<SceneryStatisticsControl>().Single();
+                var check = (Button)statistics.FindControl("checkSceneryButton");
+                PageNavigationTests.Tap(check);
+                // The check runs aside; its findings come into the list on the game's thread.
+                for (int i = 0; i < 200 && check.Text != "Check Scenery"; i++)
+                    System.Threading.Thread.Sleep(50);
+                Dispatcher.ExecuteInvokes();
+
+                var errors = ((IEnumerable<SceneryCheckItem>)((DataGrid)statistics.FindControl("errorsDataGrid")).ItemsSource).ToList();
+                var boundary = Assert.Single(errors, e => e.ErrorCode == SceneryCheckErrorCodes.NoBoundaryFound);
+                Assert.Equal(SceneryCheckSeverity.Error, boundary.Severity);
+                page.UIManager.RemoveChild(statistics);
+                editor.Dispose();
+            });
+        }
     }
 }
