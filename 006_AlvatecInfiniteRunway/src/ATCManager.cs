@@ -53,6 +53,7 @@ namespace Alvatec.InfiniteRunway.ATC
         {
             Instance = this;
             new ATCMessageManager().Initialize();
+            ATCAviationDataManager.AviationDataManger = new IFATCAviationDataManager();
             World = new NetworkedATCWorld(true);
             World.MessageReceived += (sender, e) => MessageReceived?.Invoke(this, e);
             World.MessageSent += (sender, e) => MessageSent?.Invoke(this, e);
@@ -120,6 +121,11 @@ namespace Alvatec.InfiniteRunway.ATC
         public void DownloadWeatherUpdates(string[] icaos)
         {
             World.SendPacketAsync(new WeatherUpdateRequest { ICAO = icaos });
+        }
+
+        public void RemoveAircraft(NetworkedAircraft aircraft)
+        {
+            Airplanes.Remove(aircraft);
         }
 
         public NetworkedAircraft GetAircraftByEntityID(Guid id)

@@ -589,7 +589,7 @@ namespace Alvatec.InfiniteRunway
                                 jogStyle = JogStyle.SingleButtonPress;
                             else
                             {
-                                while (++index <= count && hoveredItem.Children != null)
+                                while (++index <= count && hoveredItem?.Children != null)
                                 {
                                     HoveredItem = GetItem(2, index.Value);
                                     eventArgs.Set(e);
@@ -613,7 +613,7 @@ namespace Alvatec.InfiniteRunway
                             }
                             else
                             {
-                                while (--index >= 1 && hoveredItem.Children != null)
+                                while (--index >= 1 && hoveredItem?.Children != null)
                                 {
                                     HoveredItem = GetItem(2, index.Value);
                                     eventArgs.Set(e);
@@ -1205,6 +1205,8 @@ namespace Alvatec.InfiniteRunway
 
         protected void DrawItemText(RenderingContext context, Rectangle rectangle, JogControlItem item, int index, int count)
         {
+            if (item == null)
+                return;
             // setup the label
             text.Length = 0;
 

@@ -14,6 +14,7 @@ namespace Alvatec.InfiniteRunway
 		public int Index { set => index = value; }
 		public virtual Boolean IsSending { get => isSending; private set => isSending = value; }
 		public Boolean Enabled { set { enabled = value; } }
+		public string Text { get; set; }
 
 		public SelectionEntry()
 		{
@@ -32,7 +33,7 @@ namespace Alvatec.InfiniteRunway
 		/// <summary>
 		/// Hides the base setter so this entry always reports sending.
 		/// </summary>
-		public override Boolean IsSending { get => true; }
+		public override Boolean IsSending => true;
 
 		public ResendLastMessageEntry() : base()
 		{

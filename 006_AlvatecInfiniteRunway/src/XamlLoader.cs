@@ -40,6 +40,8 @@ namespace Alvatec.InfiniteRunway
 			{"NavigationBar", typeof(Grid)},
 			{"RectangleShape", typeof(RectangleShape)},
 			{"Spinner", typeof(Spinner)},
+			{"GroupedListBox", typeof(GroupedListBox)},
+			{"OverlayButton", typeof(OverlayButton)},
 			{"CarouselControl", typeof(CarouselControl)},
 			{"ListBox", typeof(ListBox)},
 			{"GroupFlowLayoutControl", typeof(GroupFlowLayoutControl)},
@@ -47,6 +49,12 @@ namespace Alvatec.InfiniteRunway
 			{"FlowLayoutControl", typeof(FlowLayoutControl)},
 			{"ValueKnobControl", typeof(ValueKnobControl)},
 			{"AirportEditorControl", typeof(AirportEditorControl)},
+			{"ValueScaleControl", typeof(ValueScaleControl)},
+			{"FlatHudCompass", typeof(FlatHudCompass)},
+			{"MapControl", typeof(MapControl)},
+			{"SimpleSlider", typeof(SimpleSlider)},
+			{"MiddleSnapSlider", typeof(MiddleSnapSlider)},
+			{"UiButtonsPanel", typeof(UiButtonsPanel)},
 		};
 
 		private const float defaultWidth = 800f;
@@ -273,6 +281,14 @@ namespace Alvatec.InfiniteRunway
 			}
 
 			((DataGrid)instance).ColumnWidths = columnWidth.ToArray();
+
+			// The columns show the rows' properties named in Bindings, in order.
+			if (element.Attribute("Bindings") != null)
+			{
+				var bindings = element.Attribute("Bindings").Value.Split(',');
+				for (int i = 0; i < bindings.Length && i < ((DataGrid)instance).Columns.Count; i++)
+					((DataGrid)instance).Columns[i].Binding = bindings[i].Trim();
+			}
 		}
 
 		/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -7,7 +8,7 @@ namespace Alvatec.InfiniteRunway
     /// The messages the game shows the player for a while (alerts of the systems, the session's
     /// notices): each gets an id, by which it can be taken down before its time ends.
     /// </summary>
-    public static class SystemMessaging
+    public static partial class SystemMessaging
     {
         public class SystemMessage
         {
@@ -17,23 +18,20 @@ namespace Alvatec.InfiniteRunway
             public MessageType Type { get; set; }
         }
 
-        private static int lastID;
-
         private static readonly List<SystemMessage> messages = new List<SystemMessage>();
+
+        static SystemMessaging()
+        {
+            MessageDeleted += (s, e) => { lock (messages) messages.RemoveAll(x => x.ID == e.MessageID); };
+        }
 
         public static int Send(string text, TimeSpan duration, MessageType type)
         {
+            int id = Interlocked.Increment(ref messageID);
             lock (messages)
-            {
-                messages.Add(new SystemMessage { ID = ++lastID, Text = text, Expires = DateTime.UtcNow + duration, Type = type });
-                return lastID;
-            }
-        }
-
-        public static void DeleteMessage(int id)
-        {
-            lock (messages)
-                messages.RemoveAll(x => x.ID == id);
+                messages.Add(new SystemMessage { ID = id, Text = text, Expires = DateTime.UtcNow + duration, Type = type });
+            NewMessage?.Invoke(null, new MessageEventArgs { MessageID = id, Message = text, Severity = type, Timeout = duration });
+            return id;
         }
 
         /// <summary>
