@@ -49,6 +49,11 @@ namespace InfiniteRunway.Server
         /// </summary>
         public List<object> LogbookFlights { get; } = new List<object>();
 
+        /// <summary>
+        /// The OpenStreetMap extract the map call answers: empty unless a test gives one.
+        /// </summary>
+        public string OsmMap { get; set; } = "<osm version=\"0.6\"/>";
+
         public CloudServer(int port)
         {
             Address = "http://127.0.0.1:" + port + "/";
@@ -149,7 +154,7 @@ namespace InfiniteRunway.Server
                         reply = airports.GroupBy(a => a.name).Select(g => g.Last().Manifest()).ToArray();
                         break;
                     case "api" when path == "api/0.6/map":
-                        byte[] osm = Encoding.UTF8.GetBytes("<osm version=\"0.6\"/>");
+                        byte[] osm = Encoding.UTF8.GetBytes(OsmMap);
                         context.Response.OutputStream.Write(osm, 0, osm.Length);
                         context.Response.Close();
                         return;

@@ -196,5 +196,31 @@ namespace InfiniteRunway.Tests
                 editor.Dispose();
             });
         }
+    
+        [Fact]
+        public void DownloadOsmBringsTheBuildingsAroundTheAirportIntoThePackage()
+        {
+            start.AsUIThread(() =>
+            {
+                start.Server.OsmMap = "<osm version=\"0.6\">" +
+                    "<node id=\"1\" lat=\"47.4600\" lon=\"8.5500\"/><node id=\"2\" lat=\"47.4604\" lon=\"8.5500\"/><node id=\"3\" lat=\"47.4604\" lon=\"8.5506\"/><node id=\"4\" lat=\"47.4600\" lon=\"8.5506\"/>" +
+                    "<way id=\"10\"><nd ref=\"1\"/><nd ref=\"2\"/><nd ref=\"3\"/><nd ref=\"4\"/><nd ref=\"1\"/><tag k=\"building\" v=\"hangar\"/><tag k=\"height\" v=\"12\"/></way></osm>";
+                var editor = OpenEditor("F" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant());
+                int before = AirportEditorControl.SceneryDataModel.ItemsCount;
+                TapField(editor, "fileButton");
+                TapText((ContainerControl)typeof(AirportEditorControl).GetField("fileMenuPage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor), "Download OSM");
+                // The extract is fetched aside and loaded on the game's thread.
+                for (int i = 0; i < 200 && editor.osmDownloadStringBuilder.ToString().StartsWith("Downloading"); i++)
+                {
+                    System.Threading.Thread.Sleep(50);
+                    Dispatcher.ExecuteInvokes();
+                }
+
+                Assert.Equal("OSM: 1 objects added", editor.osmDownloadStringBuilder.ToString());
+                Assert.Equal(before + 1, AirportEditorControl.SceneryDataModel.ItemsCount);
+                start.Server.OsmMap = "<osm version=\"0.6\"/>";
+                editor.Dispose();
+            });
+        }
     }
 }
