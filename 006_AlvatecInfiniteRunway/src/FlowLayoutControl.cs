@@ -221,9 +221,8 @@ namespace Alvatec.InfiniteRunway
 
 		protected override void OnBoundsChanged()
 		{
-			// The base constructor sets the first bounds before this control has its content.
-			if (ContentControl != null)
-				RefreshItems();
+
+			RefreshItems();
 
 		}
 
