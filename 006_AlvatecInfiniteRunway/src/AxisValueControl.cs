@@ -21,7 +21,7 @@ namespace Alvatec.InfiniteRunway
 
 		/// <summary>
 		/// Copies the axis background each frame, so color changes on the axis show without
-		/// rebinding. With no axis, the background becomes null.
+		/// rebinding. With no axis, or none set on it, the background is transparent.
 		/// </summary>
 		public override void Render(RenderingContext context)
 		{
@@ -35,7 +35,7 @@ namespace Alvatec.InfiniteRunway
 				Color? color = default(Color?);
 				backgroundColor = color;
 			}
-			this.BackgroundColor = backgroundColor;
+			this.BackgroundColor = backgroundColor ?? Color.Transparent;
 		}
 
 		public AxisValueControl()

@@ -1,4 +1,3 @@
-using Alvatec.UI;
 using Alvatec.Scripting;
 
 namespace Alvatec.InfiniteRunway

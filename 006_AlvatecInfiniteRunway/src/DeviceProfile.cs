@@ -1,5 +1,4 @@
 using Alvatec.Framework;
-using Alvatec.InfiniteRunway.DataStore;
 using System.Timers;
 
 namespace Alvatec.InfiniteRunway

@@ -56,7 +56,7 @@ namespace Alvatec.InfiniteRunway
 		private void Keyboard_ButtonPressed(object sender, EventArgs e)
         {
             // The cast gives null when the sender is not a Keyboard.
-            Alvatec.Input.Keyboard keyboard = sender as Alvatec.Input.Keyboard;
+            Alvatec.Inputs.KeyboardDevice keyboard = sender as Alvatec.Inputs.KeyboardDevice;
 
         }
 
@@ -74,7 +74,7 @@ namespace Alvatec.InfiniteRunway
 			// The parameterless constructor leaves axisCommand null, so slider changes are
 			// dropped. Otherwise the value is written straight to DeadZone.
 			if ( axisCommand != null ) {
-				axisCommand.DeadZone = e.Value;
+				axisCommand.DeadZone = (int)e.Value;
 			}
 
 		}

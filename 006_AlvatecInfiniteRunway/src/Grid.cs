@@ -113,12 +113,20 @@ namespace Alvatec.InfiniteRunway
             }
         }
 
+		/// <summary>
+		/// The background also covers the left and right margins.
+		/// </summary>
+		public bool BackgroundIgnoresHorizontalMargin { get; set; }
+
 		public override void Render(RenderingContext context)
 		{
 			if (!IsVisible)
 				return;
+			var backgroundBounds = Bounds;
+			if (BackgroundIgnoresHorizontalMargin && Margin != null)
+				backgroundBounds = new Rectangle(Bounds.X - (int)Margin.Left, Bounds.Y, Bounds.Width + (int)(Margin.Left + Margin.Right), Bounds.Height);
 			if (Background.A > 0)
-				context.DrawRectangle(Bounds, Background);
+				context.DrawRectangle(backgroundBounds, Background);
 			base.Render(context);
 		}
 

@@ -58,7 +58,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public override void UpdateFont()
         {
-            Textblock.Font = InfiniteRunway.Instance.Scaled13NormalFont;
+            Textblock.Font = PageBase.InfiniteRunway.Instance.Scaled13NormalFont;
             Textblock.TrimmingLength = 60;
             Textblock.VerticalAlignment = VerticalAlignment.Center;
             Textblock.ForceBold = true;
@@ -75,7 +75,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public InformationBubble(Rectangle bounds, string text)
         {
-            InfiniteRunway.Instance.Paused += new EventHandler(InfiniteRunwayPaused);
+            Core.InfiniteRunwayCore.Instance.Paused += new EventHandler(InfiniteRunwayPaused);
 
             Bounds = bounds;
             Textblock = new TextBlock();
@@ -100,7 +100,7 @@ namespace Alvatec.InfiniteRunway
 
         public override void Dispose()
         {
-            InfiniteRunway.Instance.Paused -= new EventHandler(InfiniteRunwayPaused);
+            Core.InfiniteRunwayCore.Instance.Paused -= new EventHandler(InfiniteRunwayPaused);
             base.Dispose();
         }
 

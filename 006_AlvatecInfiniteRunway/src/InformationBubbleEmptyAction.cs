@@ -1,4 +1,3 @@
-using Alvatec.UI;
 
 namespace Alvatec.InfiniteRunway
 {

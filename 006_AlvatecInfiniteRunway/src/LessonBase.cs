@@ -1,5 +1,3 @@
-using Alvatec.Scenario;
-using Alvatec.UI;
 using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway

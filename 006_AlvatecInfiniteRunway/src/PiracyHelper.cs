@@ -1,5 +1,4 @@
 using Alvatec.Framework;
-using Xamarin.Essentials;
 
 namespace Alvatec.InfiniteRunway
 {

@@ -1,13 +1,10 @@
 using System;
-using Alvatec.UI;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Alvatec.Scripting;
-using Alvatec.Scenario;
 using Microsoft.Xna.Framework.Input;
 using Alvatec.InfiniteRunway.ATC;
-using Alvatec.Framework.Geometry;
 
 namespace Alvatec.InfiniteRunway
 {

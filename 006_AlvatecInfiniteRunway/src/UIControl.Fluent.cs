@@ -209,6 +209,8 @@ namespace Alvatec.InfiniteRunway
         {
             set { FontFamily = value >= 700 ? "DejaVuSansCondensed-Bold" : null; }
         }
+
+        public bool ForceBold { set { FontWeight = value ? 700 : 400; } }
     }
 
     /// <summary>

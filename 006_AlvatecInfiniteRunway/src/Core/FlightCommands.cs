@@ -124,6 +124,10 @@ namespace Alvatec.InfiniteRunway.Core
     {
         int _deadZone;
         string _name;
+        /// <summary>
+        /// The colour an axis row shows behind its value; none by default.
+        /// </summary>
+        public Microsoft.Xna.Framework.Color? BackgroundColor { get; set; }
         public int DeadZone
         {
             set

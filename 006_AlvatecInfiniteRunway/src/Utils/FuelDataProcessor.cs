@@ -4,7 +4,6 @@ using System.IO.Compression;
 using System.Runtime.Serialization.Json;
 
 
-using Alvatec.InfiniteRunway.Data;
 using ProtoBuf;
 
 using Microsoft.Xna.Framework;

@@ -315,7 +315,7 @@ namespace Alvatec.InfiniteRunway
                 stringBuilder.Append("GND SPLRS ARMED");
                 DrawEcamMemoLine(rc, stringBuilder, ref lineBounds, font, InstrumentUtils.GarminGreen);
             }
-            else if (states.SpoilerState != SpoilerCommandState.Off)
+            else if (states.SpoilerState != SpoilerCommandState.Retracted)
             {
                 stringBuilder.Append("SPEED BRK");
                 DrawEcamMemoLine(rc, stringBuilder, ref lineBounds, font, InstrumentUtils.GarminGreen);

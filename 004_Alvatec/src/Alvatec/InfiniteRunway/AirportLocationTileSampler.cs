@@ -142,7 +142,7 @@ namespace Alvatec.InfiniteRunway
         private void LoadTileAndItsChildren(TileKey tileKey, AirportDefinition[] buffer, double lon, double lat, double radiusDegrees, SortedList<double, AirportDefinition> results, bool deepSearch)
         {
             object meta = null;
-            if (Fetch(tileKey, buffer, ref meta))
+            if (Fetch(tileKey, buffer, out meta))
             {
                 foreach (AirportDefinition ad in buffer)
                 {

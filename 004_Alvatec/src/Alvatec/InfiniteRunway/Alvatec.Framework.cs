@@ -611,6 +611,7 @@ namespace Alvatec.InfiniteRunway {
     }
 
 	public enum ProfileType {
+        Unknown = -1,
         Low = 0,
         Medium = 1,
         High = 2,

@@ -82,7 +82,7 @@ namespace Alvatec.InfiniteRunway
 					// while this one is unknown.
 					this.rawMetarTextBlock.Text = "Unavailable";
 					this.rawMetarTextBlock.Foreground = Microsoft.Xna.Framework.Color.White;
-					if (InfiniteRunwayCore.Instance.ATCManager != null && InfiniteRunwayCore.Instance.ATCManager.World.ConnectionState == ConnectionState.Connected)
+					if (InfiniteRunwayCore.Instance.ATCManager != null && InfiniteRunwayCore.Instance.ATCManager.World.ConnectionState == ConnectionState.Online)
 					{
 						this.weatherGrid.Visibility = true;
 						var weatherReport = InfiniteRunwayCore.Instance.ATCManager.GetWeatherReport(airport.ICAO);
@@ -200,7 +200,7 @@ namespace Alvatec.InfiniteRunway
 				foreground, value);
 		}
 
-		void runwaysListbox_RenderingItem (ListBox list, RenderingContext context, object item, Rectangle bounds, Color foreground)
+		void runwaysListbox_RenderingItem (ListBox list, RenderingContext context, object item, Rectangle bounds, Color foreground, int rowIndex)
         {
 			var runway = item as RunwayDefinition;
 			var isSelectedItem = list.SelectedItem != null && list.SelectedItem.Equals (item);
@@ -251,7 +251,7 @@ namespace Alvatec.InfiniteRunway
 			this.rawMetarTextBlock.Text = "Unavailable";
 			this.rawMetarTextBlock.Foreground = Microsoft.Xna.Framework.Color.White;
 
-			if (weatherReport.Available)
+			if (weatherReport.Status == WeatherReportStatus.Available)
 			{
 				this.rawMetarTextBlock.Text = weatherReport.RawData;
 

@@ -25,7 +25,7 @@ namespace Alvatec.InfiniteRunway
         public int MaxTileLevel { get { return tilesInfo.MaxTileLevel; } private set { } }
         public int TileLevelIncrement { get { return tilesInfo.TileLevelIncrement; } private set { } }
         public VectorDataTileSampler(DatabaseFilesystem dataSource, TileSource tileSource, string tileset, int cacheCapacity = 100)
-            : base(1, cacheCapacity)
+            : base(1, cacheCapacity, 0)
         {
             this.dataSource = dataSource;
             this.tileSource = tileSource;
@@ -73,7 +73,7 @@ namespace Alvatec.InfiniteRunway
                 compressedBuffer.SetLength(0);
                 // Any successful source load reports the tile server as OK, even when decoding
                 // then fails twice and false is returned.
-                if (tileSource.Load(tileset, tileKey, compressedBuffer, out nUncompressedByteSize, false))
+                if (tileSource.Load(tileset, tileKey, compressedBuffer, out nUncompressedByteSize, false) == TileSourceResponseCode.Ok)
                 {
                     // The first four bytes of the buffer give the uncompressed size. The LZ4
                     // payload follows at offset 4.
@@ -102,7 +102,7 @@ namespace Alvatec.InfiniteRunway
                             // retry. An exception in the retry itself is not caught here.
                             compressedBuffer.Seek(0, SeekOrigin.Begin);
                             compressedBuffer.SetLength(0);
-                            if (tileSource.Load(tileset, tileKey, compressedBuffer, out nUncompressedByteSize, true))
+                            if (tileSource.Load(tileset, tileKey, compressedBuffer, out nUncompressedByteSize, true) == TileSourceResponseCode.Ok)
                             {
                                 if (nUncompressedByteSize > 0)
                                 {
