@@ -11,6 +11,9 @@ using InfiniteRunway.Server;
 using Microsoft.Xna.Framework;
 using Xunit;
 
+// The GL tests' games share SDL, which is not to be disposed on one thread while another runs a game.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace InfiniteRunway.Tests
 {
     // The program as it starts: the cloud stand-in on a free port, Settings.json pointing at it, the game run
