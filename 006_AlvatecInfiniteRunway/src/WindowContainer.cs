@@ -262,9 +262,9 @@ namespace Alvatec.InfiniteRunway
 				previousPage = pages.Pop().GetType();
 
 			pages.Push(page);
+			page.OnNavigatedTo();
 			// The new page is laid out in the window, as the first page is.
 			page.AlignPageToWindow();
-			page.OnNavigatedTo();
 			CurrentPageChanged?.Invoke(this, new PageChangedEventArgs(previousPage, page.GetType(), removeCurrentPageFromStack));
 
 			// Touches that are not persistent are released, so the new page does not receive a
