@@ -61,6 +61,19 @@ namespace InfiniteRunway.Tests
             });
         }
 
+        // The flight's weight and balance button opens the weight and balance page over the flight.
+        [Fact]
+        public void TheFlightsWeightAndBalanceButtonOpensItsPage()
+        {
+            InPausedFlight(game =>
+            {
+                PageNavigationTests.Tap(game.UIManager.FindControl("WeightAndBalanceButton"));
+                Assert.IsType<WeightAndBalancePage>(WindowContainer.Instance.CurrentPage);
+                WindowContainer.Instance.GoBack();
+                Assert.Same(game, WindowContainer.Instance.CurrentPage);
+            });
+        }
+
         // Flies the solo menu's situation in a plain aircraft and pauses it, as GamePageTests does, for the steps
         // on the pause panel; then ends the flight and goes back to the main menu, the weather as it was.
         void InPausedFlight(Action<GamePage> steps)
