@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
@@ -71,6 +72,15 @@ namespace InfiniteRunway.Tests
                 Assert.IsType<WeatherPage>(container.CurrentPage);
                 container.GoBack();
                 Assert.Same(game, container.CurrentPage);
+
+                // Its time button picks the time of day the flight goes to: the slider's middle is noon.
+                PageNavigationTests.Tap(game.UIManager.FindControl("TimeButton"));
+                var time = Assert.IsType<SelectGameTime>(container.CurrentPage);
+                start.Game.RunOneFrame();
+                PageNavigationTests.Tap(time.Control);
+                PageNavigationTests.Tap(time.Footer.Control);
+                Assert.Same(game, container.CurrentPage);
+                Assert.Equal(new TimeSpan(12, 0, 0), core.TimeController.LocalGameTime.TimeOfDay);
                 PageNavigationTests.Tap(menuButton);
                 Assert.False(core.IsPaused);
                 Assert.Null(core.Exception);
