@@ -36,15 +36,13 @@ namespace Alvatec.InfiniteRunway
 
 		public ListBox ListBox
 		{
+			get { return listBox; }
 			set { listBox = value; }
 		}
 
 		public object SelectedItem
 		{
-			get
-			{
-				return listBox.SelectedItem;
-			}
+			get { return listBox.SelectedItem; }
 			set
 			{
 				listBox.SelectedIndex = internalList.IndexOf(value);
@@ -93,6 +91,8 @@ namespace Alvatec.InfiniteRunway
 					new RowDefinition() { Height = 25 }
 				};
 				headerGrid.ColumnDefinitions = new List<ColumnDefinition>(columns);
+				for (int i = 0; i < columns.Count; i++)
+					headerGrid.AddChild(i, 0, new TextBlock());
 
 				skeletonGrid.AddChild(0, 0, headerGrid);
 				skeletonGrid.AddChild(0, 1, listBox);
@@ -215,6 +215,7 @@ namespace Alvatec.InfiniteRunway
 
 		public int SelectedIndex
 		{
+			get { return listBox != null ? listBox.SelectedIndex : -1; }
 			set
 			{
 				if (listBox != null)

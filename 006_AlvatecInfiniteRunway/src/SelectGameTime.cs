@@ -3,30 +3,49 @@ using System;
 namespace Alvatec.InfiniteRunway
 {
     /// <summary>
-    /// The time of day the flight goes to: a slider over the hours of the day given (DateTime);
-    /// Apply hands the time chosen to AppliedHandler.
+    /// The flight's time page: the game time's hour of day on a slider from midnight to midnight;
+    /// OK hands the day at the hour picked to AppliedHandler, back leaves the time as it was.
     /// </summary>
     public class SelectGameTime : PageBase
     {
-        private readonly Slider hourSlider = new Slider { Minimum = 0, Maximum = 24 };
+        private readonly Slider timeSlider;
+        private readonly TextBlock timeTextBlock;
+        private DateTime dateTime;
 
-        public DateTime DateTime { get; set; }
+        public DateTime DateTime
+        {
+            get { return dateTime; }
+            set
+            {
+                dateTime = value;
+                timeSlider.Value = (float)value.TimeOfDay.TotalHours;
+                ShowTime();
+            }
+        }
 
         public Action<DateTime> AppliedHandler { get; set; }
 
         public SelectGameTime()
         {
-            Orientation = Orientation.Vertical;
-            Control = hourSlider;
-            var applyButton = new Button { Text = "Apply" };
-            applyButton.ButtonClicked += (s, e) => AppliedHandler(DateTime.Date.AddHours(hourSlider.Value));
-            Footer.Control = applyButton;
+            Load("UI/Pages/SelectGameTime.xml");
+
+            timeTextBlock = FindElement<TextBlock>("timeTextBlock");
+            timeSlider = FindElement<Slider>("timeSlider");
+            timeSlider.Minimum = 0;
+            timeSlider.Maximum = 24;
+            timeSlider.SliderPositionChanged += (s, e) =>
+            {
+                dateTime = dateTime.Date.AddHours(e.Value);
+                ShowTime();
+            };
+
+            FindElement<Button>("okButton").ButtonClicked += (s, e) => AppliedHandler?.Invoke(dateTime);
+            FindElement<Button>("backButton").ButtonClicked += (s, e) => OnBackClicked();
         }
 
-        public override void OnNavigatedTo()
+        private void ShowTime()
         {
-            base.OnNavigatedTo();
-            hourSlider.Value = (float)DateTime.TimeOfDay.TotalHours;
+            timeTextBlock.Text = dateTime.ToString("yyyy-MM-dd HH:mm");
         }
     }
 }

@@ -8,7 +8,7 @@ namespace Alvatec.InfiniteRunway
     /// One finger's event as the controls receive it: which finger, its state, where it is and
     /// where it was.
     /// </summary>
-    public class TouchActionEventArgs : EventArgs
+    public partial class TouchActionEventArgs : EventArgs
     {
         public int ID { get; set; }
         public int Index { get; set; }
@@ -18,6 +18,10 @@ namespace Alvatec.InfiniteRunway
         public TouchAction Action { get; set; }
         public bool Handled { get; set; }
         public int Order { get; set; }
+        /// <summary>
+        /// The fingers on the screen when the event was raised.
+        /// </summary>
+        public int FingersDown { get; set; } = 1;
 
         public Vector2 Location { get { return Position; } }
 

@@ -106,7 +106,6 @@ namespace Alvatec.InfiniteRunway
 
     public partial class Theme
     {
-        public static Color White = Color.White;
         public static Color DarkGray = Color.DarkGray;
     }
 

@@ -31,6 +31,7 @@ namespace Alvatec.InfiniteRunway
 
         public JogControlItem CurrentItem
         {
+            get { return currentItem; }
             set
             {
                 currentItem = value;
@@ -96,6 +97,7 @@ namespace Alvatec.InfiniteRunway
 
         public float Value
         {
+            get { return currentValue; }
             set
             {
                 if (currentValue != value)
@@ -219,7 +221,7 @@ namespace Alvatec.InfiniteRunway
             if (!isHolding)
             {
                 // Items must be non-empty here or indexing throws.
-                if (currentItem.ID == null)
+                if (currentItem?.ID == null)
                     currentItem = Items[0];
 
                 var currentIndex = Items.IndexOf(currentItem);
@@ -238,7 +240,7 @@ namespace Alvatec.InfiniteRunway
         {
             if (!isHolding)
             {
-                if (currentItem.ID == null)
+                if (currentItem?.ID == null)
                     currentItem = Items[0];
 
                 var currentIndex = Items.IndexOf(currentItem);
@@ -435,7 +437,7 @@ namespace Alvatec.InfiniteRunway
                 }
                 else
                 {
-                    if (currentItem.ID != null)
+                    if (currentItem?.ID != null)
                         EfficientDraw(context, PopoutText);
                 }
             }
