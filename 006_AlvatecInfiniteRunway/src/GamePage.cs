@@ -242,6 +242,9 @@ public class GamePage : PageBase
 	public override void Resize(int width, int height)
 	{
 		base.Resize(width, height);
+		// The panels are the HUD's, made when the page first shows.
+		if (hud2 == null)
+			return;
 
 		ResizePanel(pausedGamePanel);
 		ResizePanel(crashGamePanel);

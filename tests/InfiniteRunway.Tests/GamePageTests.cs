@@ -73,12 +73,13 @@ namespace InfiniteRunway.Tests
                 container.GoBack();
                 Assert.Same(game, container.CurrentPage);
 
-                // Its time button picks the time of day the flight goes to: the slider's middle is noon.
+                // Its time button opens the time page on the flight's time, whose OK sets it and returns.
                 PageNavigationTests.Tap(game.UIManager.FindControl("TimeButton"));
                 var time = Assert.IsType<SelectGameTime>(container.CurrentPage);
+                Assert.Equal(core.TimeController.LocalGameTime, time.DateTime);
+                time.DateTime = time.DateTime.Date.AddHours(12);
                 start.Game.RunOneFrame();
-                PageNavigationTests.Tap(time.Control);
-                PageNavigationTests.Tap(time.Footer.Control);
+                PageNavigationTests.Tap(time.UIManager.FindControl("okButton"));
                 Assert.Same(game, container.CurrentPage);
                 Assert.Equal(new TimeSpan(12, 0, 0), core.TimeController.LocalGameTime.TimeOfDay);
                 PageNavigationTests.Tap(menuButton);
