@@ -95,7 +95,7 @@ public class GamePage : PageBase
 		// the flight's aircraft, when the page shows (OnNavigatedTo), which then calls it. The
 		// page's own UI manager takes the HUD's panels.
 		var instance = InfiniteRunwayCore.Instance;
-		UIManager = new UIManager() { Children = new System.Collections.Generic.List<UIControl>() };
+		InitializeResizeGrid();
 
 		if (Configuration.ShowLogOnStartup)
 		{

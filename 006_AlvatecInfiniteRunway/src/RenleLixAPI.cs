@@ -50,7 +50,8 @@ namespace Alvatec.InfiniteRunway
 
     /// <summary>
     /// The live session's state as the game page shows it: the system messages as they come and
-    /// go, a failure to report, and the server once connected (no reconnection is scheduled).
+    /// go (SystemMessaging's), a failure to report, and the server once connected (no reconnection
+    /// is scheduled).
     /// </summary>
     public class LiveNetwork
     {
@@ -60,6 +61,22 @@ namespace Alvatec.InfiniteRunway
             public event EventHandler<DeleteMessageEventArgs> MessageDeleted = delegate { };
 
             public List<MessageEventArgs> Messages { get; } = new List<MessageEventArgs>();
+
+            public Messaging()
+            {
+                InfiniteRunway.SystemMessaging.NewMessage += (sender, e) =>
+                {
+                    lock (Messages)
+                        Messages.Add(e);
+                    NewMessage(sender, e);
+                };
+                InfiniteRunway.SystemMessaging.MessageDeleted += (sender, e) =>
+                {
+                    lock (Messages)
+                        Messages.RemoveAll(message => message.MessageID == e.MessageID);
+                    MessageDeleted(sender, e);
+                };
+            }
         }
 
         public class Session

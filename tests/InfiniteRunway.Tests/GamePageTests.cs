@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
@@ -61,6 +62,10 @@ namespace InfiniteRunway.Tests
                 }
                 Assert.Same(game, container.CurrentPage);
                 Assert.NotEqual(before, core.Aircraft.State.Position);
+
+                // A system message sent during the flight shows in the page's warning control.
+                SystemMessaging.Send("AUTOPILOT DISENGAGED", TimeSpan.FromSeconds(3), MessageType.MasterWarning);
+                Assert.True(Assert.Single(game.UIManager.Children.OfType<WarningMessageControl>()).IsVisible);
 
                 // The in-game menu button pauses the flight under the pause panel, whose weather button opens the
                 // weather page over the flight.
