@@ -4,8 +4,9 @@ namespace Alvatec.InfiniteRunway.Core
 {
     /// <summary>
     /// What the game page asks of the core: the live session's state, the pages its pause menu
-    /// opens (this build has no reset pages: those buttons open none), the summary a flight leaves,
-    /// the sounds it waits for, and the sign-in it asks for when the session needs one.
+    /// opens (this build has no reset pages: those buttons pause and open none), the summary a
+    /// flight leaves, the sounds it waits for, and the sign-in it asks for when the session needs
+    /// one.
     /// </summary>
     public partial class InfiniteRunwayCore
     {

@@ -62,11 +62,13 @@ namespace Alvatec.InfiniteRunway
 		}
 
 		/// <summary>
-		/// The page opens over the current one; PopCurrentPage closes it.
+		/// The page opens over the current one (a page this build doesn't have, none);
+		/// PopCurrentPage closes it.
 		/// </summary>
 		public void AddPage(PageBase page)
 		{
-			WindowContainer.Instance.Navigate(page);
+			if (page != null)
+				WindowContainer.Instance.Navigate(page);
 		}
 
 		public void PopCurrentPage()
