@@ -49,6 +49,12 @@ namespace InfiniteRunway.Tests
                 var menu = Assert.IsType<MenuPageBase>(container.CurrentPage);
 
                 PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
+                // Without a network the menu first asks (on the next frame) whether to fly unsaved; its OK flies.
+                if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
+                {
+                    start.Game.RunOneFrame();
+                    PageNavigationTests.Tap(menu.UIManager.FindControl("mainActionButton"));
+                }
                 var game = Assert.IsType<GamePage>(container.CurrentPage);
                 Assert.Equal(GameState.Playing, core.GameState);
                 Assert.Same(core.Aircraft, game.Aircraft);
