@@ -180,8 +180,8 @@ public class GamePage : PageBase
 
     /// <summary>
     /// The run situation's flight starts here when the page first shows, with its HUD. Network
-    /// must not be null here; the handlers added here are removed in Destroy, so each navigation
-    /// in needs a matching Destroy to avoid adding them twice.
+    /// must not be null here; the handlers added then are removed in Destroy, once the flight has
+    /// unloaded.
     /// </summary>
     public override void OnNavigatedTo()
 	{
@@ -197,9 +197,9 @@ public class GamePage : PageBase
             warningControl = new WarningMessageControl();
             instance.Paused += PausedStateChanged;
             InitializePageUI();
+            InfiniteRunwayCore.Instance.Network.SystemMessaging.NewMessage += SystemMessaging_NewMessage;
+            InfiniteRunwayCore.Instance.Network.SystemMessaging.MessageDeleted += SystemMessaging_MessageDeleted;
         }
-        InfiniteRunwayCore.Instance.Network.SystemMessaging.NewMessage += SystemMessaging_NewMessage;
-        InfiniteRunwayCore.Instance.Network.SystemMessaging.MessageDeleted += SystemMessaging_MessageDeleted;
     }
 
     public override void OnNavigatedFrom(PageBase nextPage)
@@ -213,6 +213,8 @@ public class GamePage : PageBase
         var instance = InfiniteRunwayCore.Instance;
         InfiniteRunwayCore.Instance.Network.SystemMessaging.NewMessage -= SystemMessaging_NewMessage;
         InfiniteRunwayCore.Instance.Network.SystemMessaging.MessageDeleted -= SystemMessaging_MessageDeleted;
+        instance.Paused -= PausedStateChanged;
+        hud2.Dispose();
     }
 
     public void CreateWaitDialog()
@@ -490,6 +492,7 @@ public class GamePage : PageBase
 				}
 				flightUnloading = false;
 				InfiniteRunwayCore.Instance.ExitGame();
+				Destroy();
 				AlvatecNavigator.NavigateBackwards();
 			}
 		}

@@ -101,6 +101,7 @@ namespace InfiniteRunway.Tests
                 game.Update(0.016f);
                 Assert.Same(menu, container.CurrentPage);
                 Assert.Null(core.Aircraft);
+                Assert.Null(Hud2.Instance);
                 Assert.Equal(GameState.MainMenu, core.GameState);
                 container.GoBack();
             });
