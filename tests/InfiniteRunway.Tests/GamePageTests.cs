@@ -102,6 +102,8 @@ namespace InfiniteRunway.Tests
                 Assert.Same(menu, container.CurrentPage);
                 Assert.Null(core.Aircraft);
                 Assert.Null(Hud2.Instance);
+                // The HUD key does nothing on the menu.
+                InfiniteRunwayGame.Instance.CommandManager.ToggleHUD.Execute();
                 Assert.Equal(GameState.MainMenu, core.GameState);
                 container.GoBack();
             });

@@ -221,7 +221,7 @@ namespace Alvatec.InfiniteRunway
         {
             InfiniteRunwayCore.Instance.CameraChanged -= new EventHandler(Instance_CameraChanged);
             Instance = null;
-            InfiniteRunwayGame.Instance.CommandManager.ToggleHUD.Executing = null;
+            InfiniteRunwayGame.Instance.CommandManager.ToggleHUD.Executing = parameters => { };
         }
         #endregion
         private JoystickPanningArea joystickPanningArea = new JoystickPanningArea();
