@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
@@ -47,6 +49,12 @@ namespace InfiniteRunway.Tests
                 var menu = Assert.IsType<MenuPageBase>(container.CurrentPage);
 
                 PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
+                // Without a network the menu first asks (on the next frame) whether to fly unsaved; its OK flies.
+                if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
+                {
+                    start.Game.RunOneFrame();
+                    PageNavigationTests.Tap(menu.UIManager.FindControl("mainActionButton"));
+                }
                 var game = Assert.IsType<GamePage>(container.CurrentPage);
                 Assert.Equal(GameState.Playing, core.GameState);
                 Assert.Same(core.Aircraft, game.Aircraft);
@@ -61,6 +69,10 @@ namespace InfiniteRunway.Tests
                 Assert.Same(game, container.CurrentPage);
                 Assert.NotEqual(before, core.Aircraft.State.Position);
 
+                // A system message sent during the flight shows in the page's warning control.
+                SystemMessaging.Send("AUTOPILOT DISENGAGED", TimeSpan.FromSeconds(3), MessageType.MasterWarning);
+                Assert.True(Assert.Single(game.UIManager.Children.OfType<WarningMessageControl>()).IsVisible);
+
                 // The in-game menu button pauses the flight under the pause panel, whose weather button opens the
                 // weather page over the flight.
                 var menuButton = ((ContainerControl)game.UIManager.FindControl("inGameMenuGrid")).FindControl("menuButton");
@@ -71,6 +83,16 @@ namespace InfiniteRunway.Tests
                 Assert.IsType<WeatherPage>(container.CurrentPage);
                 container.GoBack();
                 Assert.Same(game, container.CurrentPage);
+
+                // Its time button opens the time page on the flight's time, whose OK sets it and returns.
+                PageNavigationTests.Tap(game.UIManager.FindControl("TimeButton"));
+                var time = Assert.IsType<SelectGameTime>(container.CurrentPage);
+                Assert.Equal(core.TimeController.LocalGameTime, time.DateTime);
+                time.DateTime = time.DateTime.Date.AddHours(12);
+                start.Game.RunOneFrame();
+                PageNavigationTests.Tap(time.UIManager.FindControl("okButton"));
+                Assert.Same(game, container.CurrentPage);
+                Assert.Equal(new TimeSpan(12, 0, 0), core.TimeController.LocalGameTime.TimeOfDay);
                 PageNavigationTests.Tap(menuButton);
                 Assert.False(core.IsPaused);
                 Assert.Null(core.Exception);
@@ -79,6 +101,9 @@ namespace InfiniteRunway.Tests
                 game.Update(0.016f);
                 Assert.Same(menu, container.CurrentPage);
                 Assert.Null(core.Aircraft);
+                Assert.Null(Hud2.Instance);
+                // The HUD key does nothing on the menu.
+                InfiniteRunwayGame.Instance.CommandManager.ToggleHUD.Execute();
                 Assert.Equal(GameState.MainMenu, core.GameState);
                 container.GoBack();
             });
