@@ -9,6 +9,7 @@ namespace Alvatec.InfiniteRunway
         public struct CursorAlign
         {
             public float XOffset;
+            public float YOffset;
         }
 
         /// <summary>
@@ -17,6 +18,15 @@ namespace Alvatec.InfiniteRunway
         public static CursorAlign MeasureCursorAlign(int font, int position)
         {
             return new CursorAlign { XOffset = 0 };
+        }
+
+        /// <summary>
+        /// The size of a text in the font: its width and height.
+        /// </summary>
+        public static CursorAlign MeasureCursorAlign(int font, string text)
+        {
+            var size = InfiniteRunwayGame.Instance.RenderingContext.MeasureString(font, text);
+            return new CursorAlign { XOffset = size.X, YOffset = size.Y };
         }
 
         public static CharacterTypeCount MeasureCharType(string text)

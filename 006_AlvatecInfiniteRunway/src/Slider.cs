@@ -9,7 +9,7 @@ namespace Alvatec.InfiniteRunway
 	/// This is the slider for touch devices. It can either be a vertical or horizontal slider.
 	/// To get the value, either register an event handler for SliderPositionChanged or use DataContext.
 	/// </summary>
-	public class Slider : BindableUIControl
+	public partial class Slider : BindableUIControl
 	{
 		public event EventHandler<SliderPositionChangedEventArgs> SliderPositionChanged;
 

@@ -9,6 +9,7 @@ namespace Alvatec.InfiniteRunway
     {
         public float OldValue { get; private set; }
         public float Value { get; private set; }
+        public float NewValue => Value;
 
         public SliderPositionChangedEventArgs(float oldValue, float value)
         {

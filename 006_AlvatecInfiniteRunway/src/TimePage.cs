@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Alvatec.Framework;
-using Alvatec.RenleLix.Atc;
-using Alvatec.InfiniteRunway.UI.ViewModels;
 using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway
@@ -140,7 +138,7 @@ namespace Alvatec.InfiniteRunway
             // The presets act as a radio group. The tapped box is forced to stay checked, so
             // tapping it again never clears it, and the time is applied on every tap before the
             // other four boxes are cleared.
-            sunriseButton.FingerReleased += new EventHandler(delegate(object a, EventArgs b)
+            sunriseButton.FingerReleased += new EventHandler<TouchActionEventArgs>(delegate(object a, TouchActionEventArgs b)
             {
                 if (sunriseButton.Checked == false)
                     sunriseButton.Checked = true;
@@ -153,7 +151,7 @@ namespace Alvatec.InfiniteRunway
             FullPageGrid.RowDefinitions.Add(new RowDefinition { Height = 78 });
 
             noonButton.Text = "Noon";
-            noonButton.FingerReleased += new EventHandler(delegate(object a, EventArgs b)
+            noonButton.FingerReleased += new EventHandler<TouchActionEventArgs>(delegate(object a, TouchActionEventArgs b)
             {
                 if (noonButton.Checked == false)
                     noonButton.Checked = true;
@@ -167,7 +165,7 @@ namespace Alvatec.InfiniteRunway
 
 
             sunsetButton.Text = "Sunset";
-            sunsetButton.FingerReleased += new EventHandler(delegate(object a, EventArgs b)
+            sunsetButton.FingerReleased += new EventHandler<TouchActionEventArgs>(delegate(object a, TouchActionEventArgs b)
             {
                 if (sunsetButton.Checked == false)
                     sunsetButton.Checked = true;
@@ -180,7 +178,7 @@ namespace Alvatec.InfiniteRunway
             FullPageGrid.RowDefinitions.Add(new RowDefinition { Height = 78 });
 
             nightButton.Text = "Night";
-            nightButton.FingerReleased += new EventHandler(delegate(object a, EventArgs b)
+            nightButton.FingerReleased += new EventHandler<TouchActionEventArgs>(delegate(object a, TouchActionEventArgs b)
             {
                 if (nightButton.Checked == false)
                     nightButton.Checked = true;
@@ -194,7 +192,7 @@ namespace Alvatec.InfiniteRunway
 
             // The current time preset follows the same radio rule as the four time of day presets,
             // and clears them when chosen.
-            currentTimeButton.FingerReleased += new EventHandler(delegate(object a, EventArgs b)
+            currentTimeButton.FingerReleased += new EventHandler<TouchActionEventArgs>(delegate(object a, TouchActionEventArgs b)
             {
                 if (currentTimeButton.Checked == false)
                     currentTimeButton.Checked = true;
@@ -554,7 +552,7 @@ namespace Alvatec.InfiniteRunway
                     var y = button.ContentPosition.Y + button.ContentBounds.Height / 2 - giMonths.YOffset / 2;
                     var x = button.ContentPosition.X + button.ContentBounds.Width / 2 - giMonths.XOffset / 2;
                     ((TextBlock)text).Text = p;
-                    text.Position = new Point(x, y);
+                    text.Position = new Vector2(x, y);
                     text.Render(context);
                 }
             }
@@ -607,7 +605,7 @@ namespace Alvatec.InfiniteRunway
             // The slider follows the sim time of day as a fraction of 24 hours. For example, 06:00
             // gives 0.25. The sync is skipped on days of the month divisible by 7.
             if (Situation.Time.ZuluTime.Day % 7 != 0)
-                timeSlider.Value = Situation.Time.TimeOfDay / TimeSpan.FromHours(24);
+                timeSlider.Value = (float)(Situation.Time.TimeOfDay / TimeSpan.FromHours(24));
 
             // While time is paused or running in lockstep, no preset is shown as active.
             if (Situation.Time.Mode == TimeMode.Paused || Situation.Lockstep?.Mode == LockstepMode.Lockstep)

@@ -74,6 +74,39 @@ namespace InfiniteRunway.Tests
             });
         }
 
+        // The time page (which nothing opens) of the core's situation: its Sunrise box sets the situation to sunrise.
+        [Fact]
+        public void TheTimePagesSunriseBoxSetsTheCoresSituationToSunrise()
+        {
+            start.AsUIThread(() =>
+            {
+                var situation = InfiniteRunwayCore.Instance.RunSituation;
+                var (time, preset) = (situation.LocalTime, situation.TimePreset);
+                var page = new TimePage { Situation = situation };
+                WindowContainer.Instance.Navigate(page);
+                start.Game.RunOneFrame();
+
+                PageNavigationTests.Tap(FindCheckBox(page.UIManager.Children, "Sunrise"));
+                Assert.Equal(TimePreset.Sunrise, situation.TimePreset);
+                Assert.Equal(6, situation.LocalTime.Hour);
+
+                WindowContainer.Instance.GoBack();
+                situation.LocalTime = time;
+                situation.TimePreset = preset;
+            });
+        }
+
+        static CheckBox FindCheckBox(System.Collections.Generic.IEnumerable<UIControl> controls, string text)
+        {
+            foreach (var control in controls)
+            {
+                var found = (control as CheckBox)?.Text == text ? (CheckBox)control : FindCheckBox(control.Children, text);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
         // Flies the solo menu's situation in a plain aircraft and pauses it, as GamePageTests does, for the steps
         // on the pause panel; then ends the flight and goes back to the main menu, the weather as it was.
         void InPausedFlight(Action<GamePage> steps)
