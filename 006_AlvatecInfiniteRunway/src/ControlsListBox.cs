@@ -10,7 +10,7 @@ namespace Alvatec.InfiniteRunway
     /// <summary>
     /// Scrolling list of fixed-height rows with optional separator lines.
     /// </summary>
-    public class ControlsListBox : ScrollViewer
+    public partial class ControlsListBox : ScrollViewer
     {
         private List<UIControl> controls;
         private bool hideSeparatorLines;

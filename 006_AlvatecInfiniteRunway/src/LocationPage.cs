@@ -5,6 +5,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Alvatec.InfiniteRunway.UI;
 using System.Diagnostics;
 using Alvatec.InfiniteRunway.Core;
+using HorizontalTextAlign = Alvatec.Framework.HorizontalAlignment;
+using VerticalTextAlign = Alvatec.Framework.VerticalAlignment;
+using Sound = Alvatec.InfiniteRunway.UISound.OneShot;
 
 namespace Alvatec.InfiniteRunway
 {

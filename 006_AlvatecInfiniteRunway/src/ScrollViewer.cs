@@ -201,7 +201,7 @@ namespace Alvatec.InfiniteRunway
 
             // Positive when the finger moves up, which scrolls the content down. The drag delta
             // also becomes the fling speed on release.
-            var moved = lastPosition.Value - y;
+            var moved = IsScrollEnabled ? lastPosition.Value - y : 0;
             lastPosition = y;
             scrollingSpeed = MathHelper.Clamp(moved, -MaxScrollingSpeed, MaxScrollingSpeed);
             this.ScrollOffset = this.ScrollOffset + moved;

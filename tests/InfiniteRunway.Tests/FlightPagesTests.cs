@@ -96,6 +96,31 @@ namespace InfiniteRunway.Tests
             });
         }
 
+        // The location page (which nothing opens) for picking an ATC facility lists the frequencies of the
+        // situation's airport; its first row, selected, is that facility picked on the map.
+        [Fact]
+        public void TheLocationPagesFirstAtcFacilityIsPickedOnItsMap()
+        {
+            start.AsUIThread(() =>
+            {
+                var situation = InfiniteRunwayCore.Instance.RunSituation;
+                var tower = new Frequency(118300, FrequencyType.Tower, "Zurich Tower") { FrequencyID = Guid.NewGuid() };
+                situation.CurrentAirport = new AirportDefinition { ICAO = "LSZH", Location = new Coordinate(8.55, 47.46) };
+                situation.CurrentAirport.Frequencies.Add(tower);
+
+                var page = new LocationPage(situation, true);
+                WindowContainer.Instance.Navigate(page);
+                start.Game.RunOneFrame();
+
+                var map = (MapControl)page.UIManager.FindControl("LocationPageMapControl");
+                Assert.Same(tower, Assert.IsType<ATCItem>(map.SelectedItem).MapDataItem.Entry);
+                Assert.Single(((ControlsListBox)page.UIManager.FindControl("ATCFacilitiesListBox")).Children);
+
+                WindowContainer.Instance.GoBack();
+                situation.CurrentAirport = null;
+            });
+        }
+
         static CheckBox FindCheckBox(System.Collections.Generic.IEnumerable<UIControl> controls, string text)
         {
             foreach (var control in controls)

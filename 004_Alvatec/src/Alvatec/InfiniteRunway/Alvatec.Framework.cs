@@ -82,6 +82,8 @@ namespace Alvatec.InfiniteRunway {
         Available = 1,
         NotQualified = 2,
         Occupied = 3,
+        NotChecked = 4,
+        Checked = 5,
     }
 	
 	/// <summary>

@@ -11,7 +11,7 @@ using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway
 {
-	public class ItemSearchControl : Grid
+	public partial class ItemSearchControl : Grid
 	{
 		/// <summary>
 		/// Quiet period after the last keystroke before a search starts. Typing "KSFO" with gaps
