@@ -220,7 +220,7 @@ namespace Alvatec.InfiniteRunway
 
     public partial class UIControl
     {
-        public bool IsProcessingInput { get; set; } = true;
+        public bool IsProcessingInput { get { return IsHitTestVisible; } set { IsHitTestVisible = value; } }
 
         public float PercentHeight(float percent)
         {
