@@ -23,8 +23,8 @@ namespace Alvatec.InfiniteRunway
 		DataGrid resultsDataGrid;
 		System.Diagnostics.Stopwatch dataRefreshWatch;
 		TabControl mainTabControl;
-		Cloud.RankingType CurrentType = Cloud.RankingType.TotalTime;
-		Cloud.TimeScope CurrentTimeScope = Cloud.TimeScope.AllTime;
+		Cloud.RankingType CurrentType = Cloud.RankingType.FlightTime;
+		Cloud.TimeScope CurrentTimeScope = Cloud.TimeScope.Global;
 		DataGrid serversDataGrid;
 		Button useServerButton;
 		int imageGlyphFont;

@@ -12,7 +12,7 @@ namespace Alvatec.InfiniteRunway
     /// Grid with a strip of tab buttons and a container of tab contents. Both are indexed by
     /// TabItem.Index, which is the order the tabs were added.
     /// </summary>
-    public class TabControl : Grid
+    public partial class TabControl : Grid
     {
         private Grid containerGrid;
 

@@ -92,6 +92,8 @@ namespace Alvatec.InfiniteRunway
     {
         public event EventHandler ItemSelected { add { SelectedIndexChanged += value; } remove { SelectedIndexChanged -= value; } }
 
+        public bool IsTouching => FingerDown;
+
         /// <summary>
         /// The rows don't fling, so there is no scrolling to stop.
         /// </summary>

@@ -56,6 +56,8 @@ namespace Alvatec.Framework
 
         public int CurrentFont => currentFont >= 0 ? currentFont : currentFont = GetFont(FallbackFont, TextAttributes.DefaultUITextSize);
 
+        public int SecondaryFont => CurrentFont;
+
         public void SetFont(int font, float size = 0)
         {
             currentFont = font;

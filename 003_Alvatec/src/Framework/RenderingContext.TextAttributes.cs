@@ -30,5 +30,16 @@ namespace Alvatec.Framework
         {
             DrawString(text, attributes.Position.X, attributes.Position.Y, attributes.Font, attributes.Color);
         }
+
+        /// <summary>
+        /// The text placed by its alignments about the position (Left/Top: the position is its top left).
+        /// </summary>
+        public void DrawText(int font, string text, Vector2 position, Color color, HorizontalAlignment horizontal, VerticalAlignment vertical)
+        {
+            var size = MeasureString(font, text);
+            float x = horizontal == HorizontalAlignment.Center ? position.X - size.X / 2 : horizontal == HorizontalAlignment.Right ? position.X - size.X : position.X;
+            float y = vertical == VerticalAlignment.Center ? position.Y - size.Y / 2 : vertical == VerticalAlignment.Bottom ? position.Y - size.Y : position.Y;
+            DrawString(text, x, y, font, color);
+        }
     }
 }

@@ -1,10 +1,7 @@
 using System;
 using Alvatec.Framework;
-using Alvatec.Framework.ControlLibrary;
-using Alvatec.Framework.ControlLibrary.Extensions;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using StyleSheet = Alvatec.Framework.ControlLibrary.StyleSheet;
 
 namespace Alvatec.InfiniteRunway.UI
 {
@@ -24,12 +21,12 @@ namespace Alvatec.InfiniteRunway.UI
             iconFont = 3;
 
             // Close context menu when modal dialog is brought up.
-            Control.UIManager.ModalDialogChanged += UIManager_ModalDialogChanged;
+            UIManager.ModalDialogChanged += UIManager_ModalDialogChanged;
         }
 
         public override void Dispose()
         {
-            Control.UIManager.ModalDialogChanged -= UIManager_ModalDialogChanged;
+            UIManager.ModalDialogChanged -= UIManager_ModalDialogChanged;
 
             base.Dispose();
         }
