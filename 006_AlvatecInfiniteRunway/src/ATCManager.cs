@@ -20,6 +20,11 @@ namespace Alvatec.InfiniteRunway.ATC
         public NetworkedATCWorld World { get; private set; }
 
         /// <summary>
+        /// The entity that stood for the player in the last session.
+        /// </summary>
+        public static WorldEntity LastEntity => Instance?.World.Entity;
+
+        /// <summary>
         /// The airports around the user's aircraft, nearest first; kept by the AirportManager.
         /// </summary>
         public IList<AirportDefinition> NearestAirports { get; set; }

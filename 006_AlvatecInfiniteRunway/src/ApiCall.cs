@@ -458,6 +458,13 @@ namespace Alvatec.InfiniteRunway
 			return Newtonsoft.Json.JsonConvert.DeserializeObject<WorldStatus>(response);
 		}
 
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static async Task<LiveResponse<AtcSessionGroupSummary>> GetATCSessionGroupSummary(Guid sessionId)
+		{
+			string response = await SendWebRequest(ApiCall.ApiServer, "API/GetATCSessionGroupSummary", "{ \"sessionId\":\"" + sessionId + "\" }");
+			return Newtonsoft.Json.JsonConvert.DeserializeObject<LiveResponse<AtcSessionGroupSummary>>(response, NewtonsoftEnumConverter.ConverterOptions);
+		}
+
         #endregion
 
         #region ANNOUNCEMENTS/NOTIFICATIONS/NOTAMS

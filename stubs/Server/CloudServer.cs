@@ -49,6 +49,11 @@ namespace InfiniteRunway.Server
         /// </summary>
         public List<object> LogbookFlights { get; } = new List<object>();
 
+        /// <summary>
+        /// The summaries of the controllers' sessions (in their JSON shape) by session.
+        /// </summary>
+        public Dictionary<Guid, object> AtcSessionSummaries { get; } = new Dictionary<Guid, object>();
+
         public CloudServer(int port)
         {
             Address = "http://127.0.0.1:" + port + "/";
@@ -126,6 +131,10 @@ namespace InfiniteRunway.Server
                         break;
                     case "API" when path == "API/GetNotams":
                         reply = new object[0];
+                        break;
+                    case "API" when path == "API/GetATCSessionGroupSummary":
+                        reply = Guid.TryParse(Text(Parse(body), "sessionId"), out var session) && AtcSessionSummaries.TryGetValue(session, out var summary)
+                            ? new { errorCode = Ok, data = summary } : new { errorCode = MissingRequestParameters, data = (object)null };
                         break;
                     case "API" when path == "API/GetCallSignManifest":
                         reply = new { airline = new object[0], ga = new object[0], data = new object[0] };

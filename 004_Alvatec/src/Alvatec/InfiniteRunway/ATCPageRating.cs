@@ -1,9 +1,9 @@
 using System;
-using RenleLix.Simple.ATC;
-using RenleLix.Simple;
 using Alvatec.InfiniteRunway.Resources;
 using RenleLix.Cloud.Multiplayer.Shared;
 using Alvatec.InfiniteRunway.Cloud;
+using Alvatec.InfiniteRunway.ATC;
+using ApiErrorCode = Alvatec.InfiniteRunway.ErrorCode;
 
 namespace Alvatec.InfiniteRunway
 {

@@ -3,6 +3,8 @@ using System.Runtime.Serialization;
 
 namespace Alvatec.InfiniteRunway.Cloud
 {
+    // Repeats, built from their other copies in 006 Cloud/ (Data.cs, Logbook.cs, WorldStatus.cs, WorldStatus.2.cs, NotamCache.cs, FlightStatus.cs, GameItem.cs, WorldFlightArrival.cs)
+#if REPEATED_TYPES
     #region Cloud Defaults
     /// <summary>
     /// Envelope for service replies; Data carries the payload and ErrorCode reports the outcome.
@@ -350,6 +352,7 @@ namespace Alvatec.InfiniteRunway.Cloud
         public bool IsSubscription { get; set; }
     }
     #endregion
+#endif
 
     #region Airport Data
     public class AirportUploadRequest
