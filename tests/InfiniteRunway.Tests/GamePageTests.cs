@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
@@ -61,6 +63,10 @@ namespace InfiniteRunway.Tests
                 Assert.Same(game, container.CurrentPage);
                 Assert.NotEqual(before, core.Aircraft.State.Position);
 
+                // A system message sent during the flight shows in the page's warning control.
+                SystemMessaging.Send("AUTOPILOT DISENGAGED", TimeSpan.FromSeconds(3), MessageType.MasterWarning);
+                Assert.True(Assert.Single(game.UIManager.Children.OfType<WarningMessageControl>()).IsVisible);
+
                 // The in-game menu button pauses the flight under the pause panel, whose weather button opens the
                 // weather page over the flight.
                 var menuButton = ((ContainerControl)game.UIManager.FindControl("inGameMenuGrid")).FindControl("menuButton");
@@ -71,6 +77,16 @@ namespace InfiniteRunway.Tests
                 Assert.IsType<WeatherPage>(container.CurrentPage);
                 container.GoBack();
                 Assert.Same(game, container.CurrentPage);
+
+                // Its time button opens the time page on the flight's time, whose OK sets it and returns.
+                PageNavigationTests.Tap(game.UIManager.FindControl("TimeButton"));
+                var time = Assert.IsType<SelectGameTime>(container.CurrentPage);
+                Assert.Equal(core.TimeController.LocalGameTime, time.DateTime);
+                time.DateTime = time.DateTime.Date.AddHours(12);
+                start.Game.RunOneFrame();
+                PageNavigationTests.Tap(time.UIManager.FindControl("okButton"));
+                Assert.Same(game, container.CurrentPage);
+                Assert.Equal(new TimeSpan(12, 0, 0), core.TimeController.LocalGameTime.TimeOfDay);
                 PageNavigationTests.Tap(menuButton);
                 Assert.False(core.IsPaused);
                 Assert.Null(core.Exception);
