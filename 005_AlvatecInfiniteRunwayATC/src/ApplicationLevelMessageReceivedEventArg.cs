@@ -124,7 +124,7 @@ namespace Alvatec.InfiniteRunway.ATC
     /// <summary>
     /// Event that is fired off when a ATC message comes over the network
     /// </summary>
-    public class ATCMessageReceivedEventArgs : EventArgs
+    public partial class ATCMessageReceivedEventArgs : EventArgs
     {
         /// <summary>
         /// Message that comes over the network
@@ -249,7 +249,7 @@ namespace Alvatec.InfiniteRunway.ATC
     /// Event that is fired off when a list of frequencies is received from the server based off our request
     /// to tune these frequencies
     /// </summary>
-    public class ATCFrequencyTuningConfirmationEventArgs : EventArgs
+    public partial class ATCFrequencyTuningConfirmationEventArgs : EventArgs
     {
         /// <summary>
         /// The frequencies array is stored as assigned, with no copy and no null check.

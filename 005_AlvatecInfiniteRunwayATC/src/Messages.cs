@@ -367,7 +367,7 @@ namespace Alvatec.InfiniteRunway.ATC
     [DataContract]
     [ProtoContract]
     [ProtoInclude(1550, typeof(ATCMessage))]
-    public class MessageBase : PacketBase, ISynthesizable
+    public partial class MessageBase : PacketBase, ISynthesizable
     {
         /// <summary>
         /// Gets or sets the emitter of the message.

@@ -8,7 +8,7 @@ namespace Alvatec.InfiniteRunway
     /// silently left out.
     /// </summary>
     [DataContract]
-    public class ActiveATCFacility
+    public partial class ActiveATCFacility
     {
         [DataMember]
         public Guid FrequencyID { set; get; }

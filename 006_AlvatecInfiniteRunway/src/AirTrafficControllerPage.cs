@@ -5,6 +5,9 @@ using System.Linq;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.UI;
+using RenleLix.Cloud.Multiplayer.Shared;
+using Logger = Alvatec.InfiniteRunway.Core.SimLogger;
+using Navigator = Alvatec.InfiniteRunway.AlvatecNavigator;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -49,17 +52,17 @@ namespace Alvatec.InfiniteRunway
 		private void RefreshBounds() {
 		    // The flight list and job board share the 320-pixel left column; the job board stops
 		    // 53 pixels short of the bottom.
-		    incomingFlightsControl.Bounds = new Rectangle(0, 0, 320, Height);
-		    atcStatusControl.Bounds = new Rectangle(0, 0, 320, Height - 53);
+		    incomingFlightsControl.Bounds = new Rectangle(0, 0, 320, (int)Height);
+		    atcStatusControl.Bounds = new Rectangle(0, 0, 320, (int)Height - 53);
 
-		    towerViewGrid.Bounds = new Rectangle (320, 0, Width - 320, Height);
+		    towerViewGrid.Bounds = new Rectangle (320, 0, (int)Width - 320, (int)Height);
             // Tabs start at 535, so the tower view from 320 to 535 stays exposed to the left of
             // the tab strip.
-            atcTabControl.Bounds = new Rectangle (535, 0, Width - 535, Height);
+            atcTabControl.Bounds = new Rectangle (535, 0, (int)Width - 535, (int)Height);
 
 		    // Pins a 160x160 jog control to the right edge, 60 pixels down; on a 1024-wide page it
 		    // spans x 864 to 1024.
-		    cameraJog.Frame = new Rectangle (Width - 160, 60, 160, 160);
+		    cameraJog.Frame = new Rectangle ((int)Width - 160, 60, 160, 160);
 		}
 
 	    private void Initialize()
@@ -97,11 +100,11 @@ namespace Alvatec.InfiniteRunway
 
                     var type = frequency.Type;
 	                switch (type) {
-	                    case ATCEntityType.Delivery:
+	                    case ATCEntityType.Clearance:
 	                    case ATCEntityType.Ground:
 	                    case ATCEntityType.Tower:
                         case ATCEntityType.Departure:
-                    case ATCEntityType.Arrival:
+                    case ATCEntityType.Approach:
 	                        // For these five types the last matching job wins, so entity ends up
 	                        // as the entity of the last such job on the board.
 	                        entity = job.Entity;
@@ -155,7 +158,7 @@ namespace Alvatec.InfiniteRunway
 	        }
 	        else if (message == "Select") {
 	            if (entityJob != null) {
-	                var id = entityJob != null ? Alvatec.InfiniteRunway.ATC.Frequency.IDFromEntityZone(entityJob.Entity, entityJob.Zone) : "";
+	                var id = entityJob != null ? Frequency.IDFromEntityZone(entityJob.Entity, entityJob.Zone) : "";
 	                // Tabs are matched by the same entity/zone ID used when they were built; a job
 	                // without a tab changes nothing.
 	                var index = atcEntityControls.FindIndex(x => x.ID == id);

@@ -13,6 +13,11 @@ namespace Alvatec.InfiniteRunway
             WindowContainer.Instance.Navigate(page);
         }
 
+        public static void PushModalPage(PageBase page)
+        {
+            WindowContainer.Instance.Navigate(page);
+        }
+
         public static void NavigateBackwards()
         {
             WindowContainer.Instance.GoBack();

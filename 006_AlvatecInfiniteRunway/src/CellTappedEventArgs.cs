@@ -7,5 +7,8 @@ namespace Alvatec.InfiniteRunway
     /// </summary>
     public class CellTappedEventArgs : EventArgs
     {
+        public object Item { get; set; }
+        public int ColumnIndex { get; set; }
+        public Microsoft.Xna.Framework.Rectangle Bounds { get; set; }
     }
 }

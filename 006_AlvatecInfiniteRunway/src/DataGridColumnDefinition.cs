@@ -13,7 +13,7 @@ using System.Windows.Controls;
 
 namespace Alvatec.InfiniteRunway
 {
-	public class DataGridColumnDefinition : ColumnDefinition
+	public partial class DataGridColumnDefinition : ColumnDefinition
 	{
 		private PropertyInfo boundProperty;
 		private IAlvatecValueConverter converter;

@@ -9,7 +9,7 @@ using Alvatec.Framework;
 
 namespace Alvatec.InfiniteRunway
 {
-    public class JogControlItem
+    public partial class JogControlItem
     {
         private string text = null;
         private string flyoutText = null;

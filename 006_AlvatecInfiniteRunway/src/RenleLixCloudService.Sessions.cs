@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -23,6 +24,27 @@ namespace Alvatec.InfiniteRunway
 
         public void GetServersAsync()
         {
+        }
+
+        public bool IsAuthenticated => CurrentUserInfo != null;
+
+        /// <summary>
+        /// The boards' queries of the live service: its sessions, a session's facilities and the
+        /// arrivals; the cloud API has none of them, so they answer nothing.
+        /// </summary>
+        public Task<UI.ActiveSessions> GetSessions(string region, string airport, string user, int page)
+        {
+            return Task.FromResult<UI.ActiveSessions>(null);
+        }
+
+        public Task<List<ActiveATCFacility>> GetSessionFacilities(string sessionId)
+        {
+            return Task.FromResult<List<ActiveATCFacility>>(null);
+        }
+
+        public Task<Cloud.WorldFlightArrival[]> GetWorldFlightArrivals()
+        {
+            return Task.FromResult<Cloud.WorldFlightArrival[]>(null);
         }
     }
 }

@@ -14,5 +14,21 @@ namespace Alvatec.InfiniteRunway
             get { return selectedTabIndex < tabs.Count ? tabs[selectedTabIndex].Control.Name : null; }
             set { SetSelectedTab(tabs.FindIndex(t => t.Control.Name == value)); }
         }
+
+        public UIControl SelectedControl
+        {
+            get { return selectedTabIndex < tabs.Count ? tabs[selectedTabIndex].Control : null; }
+            set { SetSelectedTab(tabs.FindIndex(t => t.Control == value)); }
+        }
+
+        public int SelectedIndex { get { return selectedTabIndex; } set { SetSelectedTab(value); } }
+
+        /// <summary>
+        /// A tab headed by the control's name.
+        /// </summary>
+        public void Add(UIControl control)
+        {
+            AddTab(control.Name, control);
+        }
     }
 }

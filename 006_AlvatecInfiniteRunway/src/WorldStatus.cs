@@ -76,7 +76,7 @@ namespace Alvatec.InfiniteRunway
         public string Region { get; set; }
     }
 
-    public class FlightPlanEntry
+    public partial class FlightPlanEntry
     {
         public DateTime LastUpdate { get; set; }
         public string Callsign { get; set; }

@@ -21,7 +21,7 @@ namespace Alvatec.InfiniteRunway.ATC
 
     [DataContract]
     [ProtoContract]
-    public class FrequencyInfo
+    public partial class FrequencyInfo
     {
         Guid frequencyID;
         string facilityCode;

@@ -8,7 +8,7 @@ namespace Alvatec.InfiniteRunway.ATC
 	/// </summary>
 	[DataContract]
 	[ProtoContract]
-	public class TextMessage : PacketBase
+	public partial class TextMessage : PacketBase
 	{
 		string text;
 

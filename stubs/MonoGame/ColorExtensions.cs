@@ -1,4 +1,4 @@
-// Stand-in for the customised MonoGame's Color.TransparentBlack, Color.WithOpacity and Color.WithAlpha.
+// Stand-in for the customised MonoGame's Color.TransparentBlack, Color.WithOpacity, Color.WithAlpha and Color.MultiplyAlpha.
 namespace Microsoft.Xna.Framework
 {
     public static class ColorExtensions
@@ -16,6 +16,11 @@ namespace Microsoft.Xna.Framework
             /// The same colour with another alpha, e.g. for a translucent highlight.
             /// </summary>
             public Color WithAlpha(byte alpha) => new Color(color.R, color.G, color.B, alpha);
+
+            /// <summary>
+            /// The colour at the fraction of its opacity.
+            /// </summary>
+            public Color MultiplyAlpha(float scale) => color * scale;
         }
     }
 }

@@ -58,6 +58,15 @@ namespace Alvatec.Framework
 
         public int SecondaryFont => CurrentFont;
 
+        public int PrimaryFont => CurrentFont;
+
+        public int TimesNewRoman => GetFont("TimesNewRoman", TextAttributes.DefaultUITextSize);
+
+        public T LoadAsset<T>(string name)
+        {
+            return Content.Load<T>(name);
+        }
+
         public void SetFont(int font, float size = 0)
         {
             currentFont = font;

@@ -5,7 +5,7 @@ namespace Alvatec.InfiniteRunway
 {
     [ProtoContract]
     [DataContract]
-    public class Frequency
+    public partial class Frequency
     {
         [ProtoMember(1)]
         [DataMember]

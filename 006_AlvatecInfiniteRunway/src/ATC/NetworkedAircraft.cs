@@ -18,7 +18,7 @@ namespace Alvatec.InfiniteRunway.ATC
 	/// State for one other pilot's aircraft: position reports, smoothing, model loading, label
 	/// text, trail points and role flags.
 	/// </summary>
-	public class NetworkedAircraft
+	public partial class NetworkedAircraft
 	{
 		/// <summary>
 		/// Most properties below are write-only from outside, because their getters are private, so

@@ -7,7 +7,7 @@ namespace Alvatec.InfiniteRunway.Cloud
     /// <summary>
     /// Numeric and time fields arrive as preformatted strings and are shown as-is, without parsing.
     /// </summary>
-    public class WorldFlightArrival
+    public partial class WorldFlightArrival
     {
         private string entryCallsign;
         private Guid entryAircraftId;

@@ -1,9 +1,5 @@
 using System;
 using Alvatec.Framework;
-using Alvatec.Framework.ControlLibrary;
-using Alvatec.Framework.ControlLibrary.Extensions;
-using Alvatec.Framework.ControlLibrary.Graphics;
-using Alvatec.RenleLix.Atc;
 using Alvatec.InfiniteRunway.Cloud;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -14,7 +10,7 @@ namespace Alvatec.InfiniteRunway.UI
     /// Panel listing inbound flights under an "INCOMING AIRCRAFT" header. Row 0 is a fixed 48 px
     /// header and row 1 gives the grid the remaining height.
     /// </summary>
-    public class ATCIncomingFlightsControl : Grid
+    public partial class ATCIncomingFlightsControl : Grid
     {
         DataGrid incomingFlightsDataGrid;
         TextBlock incomingAirplanesTextBlock;

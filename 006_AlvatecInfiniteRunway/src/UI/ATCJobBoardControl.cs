@@ -4,10 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Alvatec.Framework;
-using Alvatec.Framework.ControlLibrary;
-using Alvatec.Framework.ControlLibrary.Extensions;
-using Alvatec.Framework.ControlLibrary.Graphics;
-using Alvatec.Framework.PlatformInterface;
 using Alvatec.InfiniteRunway.Cloud;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -127,11 +123,11 @@ namespace Alvatec.InfiniteRunway.UI
         bool awaitingAuthentication = false;
 
         public event EventHandler SelectedItemChanged;
-        FlightScheduleItem selectedItem;
+        object selectedItem;
         /// <summary>
         /// Raises SelectedItemChanged on every assignment, including null or the same item.
         /// </summary>
-        public FlightScheduleItem SelectedItem { set {
+        public object SelectedItem { get { return selectedItem; } set {
                 selectedItem = value;
                 if (SelectedItemChanged != null)
                     SelectedItemChanged(this, EventArgs.Empty);

@@ -36,7 +36,16 @@ namespace Alvatec.InfiniteRunway.UI
         public int TemperatureUnit { get; set; }
 
         public int ItemHeight { get; set; } = 85;
+
+        /// <summary>
+        /// The speed the instruments show (true airspeed) and the controls' opacity.
+        /// </summary>
+        public SpeedUnitType UnitSpeedType { get; set; } = SpeedUnitType.KTAS;
+
+        public float Opacity { get; set; } = 1;
     }
+
+    public enum SpeedUnitType { KTAS, KIAS }
 
     /// <summary>
     /// A settings row's button, its text dimmed while it is held down.

@@ -420,6 +420,9 @@ namespace Alvatec.InfiniteRunway {
         MasterWarning = 257,
         MasterError = 258,
         MasterInformation = 259,
+        // Kinds of the controller's messages, as its log names them.
+        Text = 1 << 9, RequestLanding, RequestTakeoff, RequestPushback, RequestHoldShort, RequestTaxi, VectorRequest, RequestDeparture,
+        UnableVectorDirection, RequestRerouteToStar, FlightFollowingRequest, SquawkReadback, NewDestination, RadarContact,
     }
 
 	public enum MouseDeviceButton {

@@ -35,12 +35,14 @@ namespace Alvatec.InfiniteRunway
             }), horizontalAlignment);
         }
 
-        public static void Show(string titleText, string messageText)
+        public static ShownAlert Show(string titleText, string messageText)
         {
+            var alert = new ShownAlert();
             Show(titleText, messageText, AppResources.Global_Ok, string.Empty, new Action<ModalAlertResult>((res) =>
             {
-
+                alert.Complete(res);
             }));
+            return alert;
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace RenleLix.Cloud.Multiplayer.Shared
     }
 
 
-    public class NetworkedATCWorld : IDisposable
+    public partial class NetworkedATCWorld : IDisposable
     {
         public int Index { get; set; }
         private int totalBytesSent = 0;

@@ -1,0 +1,17 @@
+namespace Alvatec.InfiniteRunway.ATC
+{
+    /// <summary>
+    /// A controller position's tab on the controller's page: its facility's id and entity, the
+    /// frequencies it works and the mistakes counted on it.
+    /// </summary>
+    public class ATCEntityControlBase : Grid
+    {
+        public string ID { get; protected set; }
+
+        public WorldEntity WorldEntity { get; protected set; }
+
+        public FrequencyInfo[] FrequencyInfos { get; protected set; } = new FrequencyInfo[0];
+
+        public int ErrorCount { get; set; }
+    }
+}
