@@ -223,7 +223,7 @@ namespace Alvatec.InfiniteRunway.ATC
     /// <summary>
     /// Event that is fired off when a list of currently connected ATC comes from the server
     /// </summary>
-    public class ActiveATCListEventArgs : EventArgs
+    public partial class ActiveATCListEventArgs : EventArgs
     {
         /// <summary>
         /// Active ATC List

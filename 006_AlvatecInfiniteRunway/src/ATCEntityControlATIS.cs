@@ -55,9 +55,9 @@ namespace Alvatec.InfiniteRunway
             if (e.ActiveATCCount > currentFacilities.Frequencies.Length)
             {
                 this.currentFacilities = (ATC.ActiveATCList2)e.List.Clone();
-                Core.RunOnUIThread(() =>
+                Dispatcher.BeginInvoke(() =>
                 {
-                    CreateFrequenciesList();
+                    AddFrequencies();
                 });
             }
         }

@@ -40,6 +40,8 @@ namespace Alvatec.InfiniteRunway
     public partial class Button
     {
         public int MinimumButtonWidth { get; set; }
+
+        public string OverlayText { get; set; }
     }
 
     public enum GridUnitType { Pixel, Star }

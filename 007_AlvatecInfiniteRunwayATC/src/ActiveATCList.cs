@@ -6,7 +6,7 @@ namespace Alvatec.InfiniteRunway.ATC
 {
 	[DataContract]
 	[ProtoContract]
-	public class ActiveATCList2 : PacketBase
+	public partial class ActiveATCList2 : PacketBase
 	{
 		/// <summary>
 		/// A separate packet type rather than a new member, so peers reading ActiveATCList are not

@@ -72,6 +72,21 @@ namespace Alvatec.InfiniteRunway.ATC
         public string MessageString => Label;
     }
 
+    public partial class ActiveATCListEventArgs
+    {
+        public int ActiveATCCount => List?.Frequencies?.Length ?? 0;
+    }
+
+    public partial class ActiveATCList2
+    {
+        public ActiveATCList2 Clone()
+        {
+            var list = (ActiveATCList2)MemberwiseClone();
+            list.Frequencies = (ATCFrequencyInfo[])Frequencies?.Clone();
+            return list;
+        }
+    }
+
     /// <summary>
     /// Radar contact: the distance and the VOR it is given from.
     /// </summary>
@@ -107,6 +122,11 @@ namespace RenleLix.Cloud.Multiplayer.Shared
     public partial class NetworkedATCWorld
     {
         public ATCJobBoard ATCJobBoard { get; } = new ATCJobBoard();
+
+        /// <summary>
+        /// The letter of the ATIS information the controller publishes.
+        /// </summary>
+        public string CurrentATISInfo { get; set; }
 
         public List<FrequencyInfo> TunedFrequencies { get; } = new List<FrequencyInfo>();
 

@@ -13,5 +13,26 @@ namespace Alvatec.InfiniteRunway.ATC
         public FrequencyInfo[] FrequencyInfos { get; protected set; } = new FrequencyInfo[0];
 
         public int ErrorCount { get; set; }
+
+        public ATCEntityControlBase()
+        {
+        }
+
+        /// <summary>
+        /// The tab of the facility on the frequency; its page is laid out by LoadPageUI.
+        /// </summary>
+        public ATCEntityControlBase(Frequency frequency)
+        {
+            ID = frequency.ID;
+            LoadPageUI();
+        }
+
+        protected virtual void LoadPageUI()
+        {
+        }
+
+        protected virtual void ShowWeatherReport()
+        {
+        }
     }
 }
