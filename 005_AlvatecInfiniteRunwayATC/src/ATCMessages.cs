@@ -203,7 +203,7 @@ namespace Alvatec.InfiniteRunway.ATC
                ATCEntityType.Departure,
                ATCEntityType.Clearance)]
     [ProtoContract]
-    public class AircraftContactOtherFrequencyResponse : ATCMessage
+    public partial class AircraftContactOtherFrequencyResponse : ATCMessage
     {
         public AircraftContactOtherFrequencyResponse()
         {

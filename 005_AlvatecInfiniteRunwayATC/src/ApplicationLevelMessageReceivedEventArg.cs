@@ -9,7 +9,7 @@ namespace Alvatec.InfiniteRunway.ATC
     /// <summary>
     /// Packet that is sent to the client by the server when the client successfully connects to the server
     /// </summary>
-    public class WelcomePacketReceivedEventArgs : EventArgs
+    public partial class WelcomePacketReceivedEventArgs : EventArgs
     {
         /// <summary>
         /// Welcome packet from the server
@@ -47,7 +47,7 @@ namespace Alvatec.InfiniteRunway.ATC
     /// <summary>
     /// Event that is fired off when a text message comes over the network
     /// </summary>
-    public class TextMessageReceivedEventArgs : EventArgs
+    public partial class TextMessageReceivedEventArgs : EventArgs
     {
         /// <summary>
         /// Text Message packet

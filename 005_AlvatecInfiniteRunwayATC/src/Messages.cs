@@ -705,7 +705,7 @@ namespace Alvatec.InfiniteRunway.ATC
     /// </summary>
     [DataContract]
     [ProtoContract]
-    public class MessageOption : ISynthesizable
+    public partial class MessageOption : ISynthesizable
     {
         /// <summary>
         /// Holds the synthetizable string.

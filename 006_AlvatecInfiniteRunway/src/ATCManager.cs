@@ -9,7 +9,7 @@ namespace Alvatec.InfiniteRunway.ATC
     /// The player's side of air traffic control: the live session's world (its connection and the
     /// entity that stands for the player), and the messages sent and received in it.
     /// </summary>
-    public class ATCManager
+    public partial class ATCManager
     {
         public static ATCManager Instance { get; private set; }
 
@@ -17,7 +17,7 @@ namespace Alvatec.InfiniteRunway.ATC
 
         public event EventHandler<ATCMessageReceivedEventArgs> MessageSent;
 
-        public NetworkedATCWorld World { get; private set; }
+        public NetworkedATCWorld World { get; set; }
 
         /// <summary>
         /// The entity that stood for the player in the last session.

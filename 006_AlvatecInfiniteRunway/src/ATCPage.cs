@@ -1,10 +1,12 @@
 using System;
 using Microsoft.Xna.Framework;
 using Alvatec.InfiniteRunway.ATC;
+using RenleLix.Cloud.Multiplayer.Shared;
+using StackPanel = Alvatec.InfiniteRunway.FlowLayoutControl;
+using StackOrientation = Alvatec.InfiniteRunway.Orientation;
 using Alvatec.Framework;
 using System.Collections.Generic;
 using System.Linq;
-using UIKit;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -125,7 +127,7 @@ namespace Alvatec.InfiniteRunway
 		{
 			// Does nothing while a connection is open or pending, so a second tap cannot start a
 			// second world.
-			if (ATCManager.Current.World!=null && (ATCManager.Current.World.ConnectionEstablished||ATCManager.Current.World.ConnectionPending)) return;
+			if (ATCManager.Current.World!=null && (ATCManager.Current.World.ConnectionState==ConnectionState.Online||ATCManager.Current.World.ConnectionPending)) return;
 			var inputBox = new ConnectInputAlert ();
 			EventHandler<UIButtonEventArgs> clickedHandler = null;
 			clickedHandler = (sender,e) => {
@@ -142,7 +144,7 @@ namespace Alvatec.InfiniteRunway
 						}
 						// Any old world is disconnected first. If reading or parsing the settings
 						// file fails, the world is cleared so the next tap can try again.
-						ATCManager.Current.World=World.Deserialize (ATCManager.DefaultWorldXmlSettingsCodec.Decompress (System.IO.File.ReadAllBytes (UIUtilities.BuildPath(RenleLix.SettingsPath,"DefaultWorldSettings.xml"))));
+						ATCManager.Current.World=World.Deserialize (ATCManager.DefaultWorldXmlSettingsCodec.Decompress (System.IO.File.ReadAllBytes (UIUtilities.BuildPath(UIUtilities.SettingsPath,"DefaultWorldSettings.xml"))));
 						Log ("Connecting to {0}:{1}", ATCManager.Current.World.Address, ATCManager.Current.World.Port);
 						World_MessageReceived (null, new ATCMessageReceivedEventArgs (new LogMessage("Welcome to the network. Please stand by as we try to connect you....",LogMessageType.Information)));
 						ATCManager.Current.World.ConnectionEstablished+=World_ConnectionEstablished;

@@ -6,7 +6,7 @@ namespace Alvatec.InfiniteRunway
     /// Holds one airport definition and the runways built from it. Runways stay null until the
     /// manager's content load assigns them, so every loop over them checks for null first.
     /// </summary>
-    public class Airport
+    public partial class Airport
     {
         private AirportDefinition definition;
         private Runway[] runways;

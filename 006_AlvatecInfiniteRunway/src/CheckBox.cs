@@ -7,7 +7,7 @@ namespace Alvatec.InfiniteRunway
     /// <summary>
     /// Button that toggles Checked on every click and writes the state to its binding.
     /// </summary>
-    public class CheckBox : Button
+    public partial class CheckBox : Button
     {
         private string checkedGlyph;
         private string uncheckedGlyph;

@@ -17,7 +17,7 @@ namespace Alvatec.InfiniteRunway
     /// <summary>
     /// A column's start, requested width and measured width.
     /// </summary>
-    public class ColumnDefinition : GridDefinitionBase
+    public partial class ColumnDefinition : GridDefinitionBase
     {
         int start;
         int width;

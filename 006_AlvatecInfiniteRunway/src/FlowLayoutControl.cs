@@ -11,7 +11,7 @@ namespace Alvatec.InfiniteRunway
 	/// Scrollable grid that places its controls in rows and columns according to the flow
 	/// directions, optionally drawing white separator lines.
 	/// </summary>
-	public class FlowLayoutControl : ScrollViewer
+	public partial class FlowLayoutControl : ScrollViewer
 	{
 		private FlowLayoutVerticalDirection verticalDirection;
 		private FlowLayoutHorizontalDirection horizontalDirection;

@@ -24,7 +24,7 @@ namespace Alvatec.InfiniteRunway
     /// A selectable radio frequency row. Each of Frequency, Airport, Name and FrequencyInfo
     /// overwrites Text, so the last one assigned sets the label.
     /// </summary>
-    public class FrequencySelectionEntry : SelectionEntry
+    public partial class FrequencySelectionEntry : SelectionEntry
     {
         private Frequency frequency;
         private AirportDefinition airport;

@@ -3,7 +3,7 @@ namespace Alvatec.InfiniteRunway
     /// <summary>
     /// Space around a control's four sides, stored as doubles.
     /// </summary>
-    public class Margin
+    public partial class Margin
     {
         double left;
         double top;

@@ -2,14 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Timers;
 using Alvatec.Framework;
-using Alvatec.Framework.UIControls;
 using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.Core;
+using RenleLix.Cloud.Multiplayer.Shared;
+using Control = Alvatec.InfiniteRunway.UIControl;
 using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway
 {
-    public class MessageEntriesListBox : FlowLayoutControl
+    public partial class MessageEntriesListBox : FlowLayoutControl
     {
         /// <summary>
         /// A comparer that never reports two keys as equal: equal keys compare as 1. This lets a
@@ -967,6 +968,8 @@ namespace Alvatec.InfiniteRunway
         }
     }
 
+    // A repeat, built from 004 ATCMessagingItemButtonCache.cs
+#if REPEATED_TYPES
     /// <summary>
     /// A pool of item buttons. Recycled buttons have their size set to zero before being stored,
     /// and disposing the pool disposes every button it holds.
@@ -1006,4 +1009,5 @@ namespace Alvatec.InfiniteRunway
             cache.Clear();
         }
     }
+#endif
 }

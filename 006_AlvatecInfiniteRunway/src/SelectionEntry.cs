@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway
 {
-	public class SelectionEntry
+	public partial class SelectionEntry
 	{
 		private Microsoft.Xna.Framework.Color color;
 		private int index;

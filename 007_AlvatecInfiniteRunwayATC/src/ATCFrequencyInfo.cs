@@ -11,7 +11,7 @@ namespace Alvatec.InfiniteRunway.ATC
     /// </summary>
     [DataContract]
     [ProtoContract()]
-    public class ATCFrequencyInfo
+    public partial class ATCFrequencyInfo
     {
         private Guid _frequencyId;
         private Guid _userId;
@@ -76,8 +76,8 @@ namespace Alvatec.InfiniteRunway.ATC
             get { return _type; }
             set { _type = value; }
         }
-        public string AtcType => _type.ToString().ToUpperInvariant();
-        public string Name => _entity?.Name;
+        public string AtcType { get => atcType ?? _type.ToString().ToUpperInvariant(); set => atcType = value; }
+        public string Name { get => name ?? _entity?.Name; set => name = value; }
         public double Longitude
         {
             get { return _longitude; }

@@ -19,7 +19,7 @@ namespace Alvatec.InfiniteRunway.ATC
     [ProtoContract()]
     [ProtoInclude(100, typeof(AirplaneEntity))]
     [ProtoInclude(300, typeof(ATCEntity))]
-    public class WorldEntity : ISynthesizable
+    public partial class WorldEntity : ISynthesizable
     {
         [DataMember(Order = 0)]
         [ProtoMember(1)]

@@ -31,6 +31,11 @@ namespace Alvatec.Framework
             DrawString(text, attributes.Position.X, attributes.Position.Y, attributes.Font, attributes.Color);
         }
 
+        public void DrawText(string text, float x, float y, HorizontalAlignment horizontal = HorizontalAlignment.Left)
+        {
+            DrawText(CurrentFont, text, new Vector2(x, y), Color.White, horizontal, VerticalAlignment.Top);
+        }
+
         /// <summary>
         /// The text placed by its alignments about the position (Left/Top: the position is its top left).
         /// </summary>

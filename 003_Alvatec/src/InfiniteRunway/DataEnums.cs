@@ -19,7 +19,8 @@ namespace Alvatec.InfiniteRunway
         [EnumMember][ProtoEnum] Nav = 7, 
         [EnumMember][ProtoEnum] Ndb = 8,
         [EnumMember][ProtoEnum] Unknown = 9,
-        [EnumMember][ProtoEnum] Unused = 10
+        [EnumMember][ProtoEnum] Unused = 10,
+        [EnumMember][ProtoEnum] CTR = 11
     }
     //////////////////////
     /// NOT DATACONTRACT \\

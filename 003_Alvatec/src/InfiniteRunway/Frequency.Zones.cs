@@ -20,6 +20,20 @@ namespace Alvatec.InfiniteRunway
 
         public string FrequencyFormatted => FrequencyValue.ToString("0.000");
 
+        public Frequency(string name)
+        {
+            Name = name;
+        }
+
+        public string CurrentRoute { get; set; }
+
+        public ATCFrequencyInfo[] CurrentFrequencies { get; private set; } = new ATCFrequencyInfo[0];
+
+        public void ConnectToFrequency(ATCFrequencyInfo[] frequencies)
+        {
+            CurrentFrequencies = frequencies;
+        }
+
         public static string IDFromEntityZone(WorldEntity entity, AtcZone zone)
         {
             return entity.ID + "/" + zone;

@@ -2,7 +2,7 @@ using System;
 
 namespace Alvatec.InfiniteRunway
 {
-    public enum ATCSelectionStage { Airplane, Frequency, Message, Options, Send }
+    public enum ATCSelectionStage { Airplane, Frequency, Message, Options, Send, None, AirportGroundInit, AirportArrival, AirportDeparture, Frequencies, Airlines, Aircraft }
     /// <summary>
     /// Error is its own terminal value, separate from Offline.
     /// </summary>
