@@ -90,9 +90,36 @@ namespace Alvatec.InfiniteRunway.ATC
         public string CallSign { get; set; }
     }
 
+    /// <summary>
+    /// A request in raw data from an entity (its first byte the request's code).
+    /// </summary>
+    public class ATCDataMessage : MessageBase
+    {
+        public byte[] Data { get; set; }
+        public WorldEntity Sender { get; set; }
+    }
+
+    /// <summary>
+    /// The answer to a request: the runway the entity is cleared to.
+    /// </summary>
+    public class ATCClearToMessage : MessageBase
+    {
+        public ATCClearToMessage(byte[] data, WorldEntity sender)
+        {
+            Receiver = sender;
+        }
+
+        public string ClearedTo { get; set; }
+    }
+
     public partial class ATCManager
     {
         public static ATCManager Current => Instance;
+
+        public static void SendATCMessage(MessageBase message)
+        {
+            Instance?.World.SendMessage(message);
+        }
 
         public static SettingsCodec DefaultWorldXmlSettingsCodec { get; } = new SettingsCodec();
 
@@ -137,6 +164,8 @@ namespace RenleLix.Cloud.Multiplayer.Shared
         public FlightManifest FlightManifest { get; set; } = new FlightManifest();
         public string FlightPlan { get; set; }
         public string DisconnectionMessage { get; set; }
+        public string CurrentAtcRunway { get; set; }
+        public string CurrentAtcTakeoffRunway { get; set; }
 
         /// <summary>
         /// A world made from its settings (the server it joins).
