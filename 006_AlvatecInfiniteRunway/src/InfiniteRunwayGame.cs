@@ -361,6 +361,8 @@ namespace Alvatec.InfiniteRunway
             authManager = new AuthManager();
             packageManager = new PackageManager();
             weatherManagerService = new WeatherManagerService(this);
+            new SystemStatusService(this);
+            Services.AddService(new AircraftSoundSystem());
             new ATC.NotamsManager(this);
             // The scenery editor's and the builders' lines and markers are queued here and drawn after the frame.
             var debugRenderer = new DebugRenderer(this, SamplerState.LinearClamp);
@@ -580,6 +582,7 @@ namespace Alvatec.InfiniteRunway
 
             while (mainThreadActions.TryDequeue(out Action action))
                 action();
+            Dispatcher.ExecuteInvokes();
 
             if (infiniteRunway.InitializationComplete && windowContainer.CurrentPage is SplashScreenPage)
                 windowContainer.Navigate(new IntroPage(), true);
