@@ -346,6 +346,11 @@ namespace Alvatec.InfiniteRunway
 
     public partial class MessageEntriesListBox
     {
+        /// <summary>
+        /// The list the controller's replies are added to.
+        /// </summary>
+        protected FlowLayoutControl entriesList = new FlowLayoutControl();
+
         void UpdateEntry()
         {
         }
@@ -369,5 +374,21 @@ namespace Alvatec.InfiniteRunway.ATC
     public static class Messages
     {
         public const string NOGPS = "NO GPS";
+    }
+}
+
+namespace Alvatec.InfiniteRunway
+{
+    public enum ChatSource { From, To }
+
+    /// <summary>
+    /// A reply of the controller in its list: the message, to or from the aircraft.
+    /// </summary>
+    public class ControllerMessageEntry : TextBlock
+    {
+        public ControllerMessageEntry(ATC.MessageBase message, ChatSource source)
+        {
+            Text = message.Label;
+        }
     }
 }

@@ -64,6 +64,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public NetworkedATCWorld World
         {
+            get { return world; }
             set
             {
                 if (world != null)
@@ -100,6 +101,7 @@ namespace Alvatec.InfiniteRunway
 
         public virtual WorldEntity CurrentEntity
         {
+            get { return currentEntity; }
             set
             {
                 currentEntity = value;

@@ -219,6 +219,14 @@ namespace RenleLix.Cloud.Multiplayer.Shared
             return null;
         }
 
+        /// <summary>
+        /// The messages a controller may answer the entity with.
+        /// </summary>
+        public List<MessageBase> GetPossibleReplies(WorldEntity entity)
+        {
+            return new List<MessageBase>();
+        }
+
         public void SendMessage(MessageBase message)
         {
             SendPacketAsync(message);
