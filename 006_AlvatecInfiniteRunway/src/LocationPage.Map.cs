@@ -34,7 +34,6 @@ namespace Alvatec.InfiniteRunway
     public partial class Frequency
     {
         public string FacilityName => Name;
-        public Guid ID => FrequencyID;
         public int StaffedFacility { get; set; }
         public int RequiredRatings { get; set; }
     }
@@ -190,11 +189,6 @@ namespace Alvatec.InfiniteRunway
         public event ControlSelectedDelegate ControlSelected;
 
         public int ChildCount => Children.Count;
-    }
-
-    public partial class TabControl
-    {
-        public UIControl SelectedPage => tabs[selectedTabIndex].Control;
     }
 
     /// <summary>

@@ -50,6 +50,11 @@ namespace InfiniteRunway.Server
         public List<object> LogbookFlights { get; } = new List<object>();
 
         /// <summary>
+        /// The summaries of the controllers' sessions (in their JSON shape) by session.
+        /// </summary>
+        public Dictionary<Guid, object> AtcSessionSummaries { get; } = new Dictionary<Guid, object>();
+
+        /// <summary>
         /// The OpenStreetMap extract the map call answers: empty unless a test gives one.
         /// </summary>
         public string OsmMap { get; set; } = "<osm version=\"0.6\"/>";
@@ -131,6 +136,10 @@ namespace InfiniteRunway.Server
                         break;
                     case "API" when path == "API/GetNotams":
                         reply = new object[0];
+                        break;
+                    case "API" when path == "API/GetATCSessionGroupSummary":
+                        reply = Guid.TryParse(Text(Parse(body), "sessionId"), out var session) && AtcSessionSummaries.TryGetValue(session, out var summary)
+                            ? new { errorCode = Ok, data = summary } : new { errorCode = MissingRequestParameters, data = (object)null };
                         break;
                     case "API" when path == "API/GetCallSignManifest":
                         reply = new { airline = new object[0], ga = new object[0], data = new object[0] };
