@@ -7,24 +7,6 @@ using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway
 {
-	/// <summary>
-	/// Holds per-aircraft filter settings; all members are write-only.
-	/// </summary>
-	class FilterItem
-	{
-		private string name;
-		private bool locateOnly;
-		private bool showInfo;
-		private NetworkedAircraft aircraft;
-		private Guid aircraftId;
-
-		public Guid AircraftID { internal set { aircraftId = value; } }
-		public string Name { internal set { name = value; } }
-		public bool LocateOnly { internal set { locateOnly = value; } }
-		public bool ShowInfo { internal set { showInfo = value; } }
-		public NetworkedAircraft Aircraft { set { aircraft = value; } }
-	}
-
 	public partial class LiveReplayPage : Grid
 	{
 		private JogControl cameraJog;

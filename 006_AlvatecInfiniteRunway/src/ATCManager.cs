@@ -128,6 +128,16 @@ namespace Alvatec.InfiniteRunway.ATC
             Airplanes.Remove(aircraft);
         }
 
+        /// <summary>
+        /// After a pause the aircraft take their last data as just received, so they go on from
+        /// where they stood.
+        /// </summary>
+        public void UnfreezePlanes()
+        {
+            foreach (var aircraft in Airplanes)
+                aircraft.ForceLastReceivedDataTime();
+        }
+
         public NetworkedAircraft GetAircraftByEntityID(Guid id)
         {
             return Airplanes.Find(x => x.ID == id);

@@ -769,6 +769,24 @@ namespace Alvatec.InfiniteRunway
         public void Screenshot() => Screenshot(null!, "screenshot.png", false);
 
         /// <summary>
+        /// A screenshot at a multiple of the screen's resolution (1, 2, 4, ...).
+        /// </summary>
+        public void Screenshot(int scale)
+        {
+            screenshotContext.Scale = scale;
+            Screenshot();
+        }
+
+        /// <summary>
+        /// Whether a screenshot is being captured, and how far it is (0 to 1).
+        /// </summary>
+        public bool IsCapturingScreenshot(out double amount)
+        {
+            amount = screenshotContext.TotalFrameCount == 0 ? 1 : (double)screenshotContext.FrameCount / screenshotContext.TotalFrameCount;
+            return screenshotContext.Capturing;
+        }
+
+        /// <summary>
         /// Sets whether the cursor should be shown when pointing at the app.
         /// </summary>
         public bool ShowCursor

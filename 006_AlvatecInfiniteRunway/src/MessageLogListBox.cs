@@ -82,8 +82,8 @@ namespace Alvatec.InfiniteRunway
         /// Replacing the list recomputes every row height right away, so entries set here need no
         /// heights of their own.
         /// </summary>
-        public List<LogEntry> Entries { set { entries = value; OnTransformedBoundsChanged(); } }
-        public object ClickedEntry { set { clickedEntry = value; } }
+        public List<LogEntry> Entries { get { return entries; } set { entries = value; OnTransformedBoundsChanged(); } }
+        public object ClickedEntry { get { return clickedEntry; } set { clickedEntry = value; } }
 
         public override void Render(RenderingContext context)
         {
@@ -305,7 +305,7 @@ namespace Alvatec.InfiniteRunway
             RefreshItemBounds();
         }
 
-        public long CurrentTime { protected get { return currentTime; } set { currentTime = value; } }
+        public long CurrentTime { get { return currentTime; } set { currentTime = value; } }
 
         public void AddItem(object obj, string overrideString, Color textColor, bool scrollToBottom = true, long time = 0)
         {

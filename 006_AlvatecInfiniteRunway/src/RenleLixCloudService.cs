@@ -44,6 +44,11 @@ namespace Alvatec.InfiniteRunway
 		/// </summary>
 		public List<RegionInfo> RegionsList { get; } = new List<RegionInfo>();
 
+		/// <summary>
+		/// The tips the loading screen shows; without any it shows the default tip.
+		/// </summary>
+		public string[] TipsList { get; set; }
+
 		public bool IsLocationAvailable(double latitude, double longitude)
 		{
 			if (HasAllRegions)

@@ -236,6 +236,11 @@ namespace Alvatec.InfiniteRunway
             return GetFont(name, ScaleForCurrentResolution(size));
         }
 
+        public static int ScaleValue(ScalingType scalingType, int value)
+        {
+            return scalingType == ScalingType.Resolution ? ScaleForCurrentResolution(value) : ScaleForCurrentDPI(value);
+        }
+
         public static int ScaleFont(ScalingType scalingType, string name, int size)
         {
             return scalingType == ScalingType.Resolution ? GetFontForCurrentResolution(name, size) : GetFontForCurrentDpi(name, size);

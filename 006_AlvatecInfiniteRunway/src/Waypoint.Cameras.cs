@@ -8,14 +8,6 @@ using Alvatec.InfiniteRunway.Core;
 
 namespace Alvatec.InfiniteRunway
 {
-    public class NoRenderCamera : CameraBase
-    {
-        public NoRenderCamera()
-            : base()
-        {
-        }
-    }
-
     public class ATCTowerCamera : FreeCamera
     {
         int altitudeOffset;

@@ -55,6 +55,9 @@ namespace Alvatec.InfiniteRunway
 			{"SimpleSlider", typeof(SimpleSlider)},
 			{"MiddleSnapSlider", typeof(MiddleSnapSlider)},
 			{"UiButtonsPanel", typeof(UiButtonsPanel)},
+			{"LiveReplayTimelineControl", typeof(LiveReplayTimelineControl)},
+			{"MessageLogListBox", typeof(MessageLogListBox)},
+			{"HudControl", typeof(HudControl)},
 		};
 
 		private const float defaultWidth = 800f;

@@ -10,8 +10,20 @@ namespace Alvatec.InfiniteRunway.ATC
         /// </summary>
         public Guid CurrentPlayingUserID { get; private set; }
 
+        /// <summary>
+        /// Raised before an item is spoken: never, as nothing is spoken.
+        /// </summary>
+        public event EventHandler<SpeechPlayingEventArgs> SoundPlaying = delegate { };
+
         public void CancelCurrent(Guid currentUserID)
         {
         }
+    }
+
+    public class SpeechPlayingEventArgs : EventArgs
+    {
+        public bool CanPlaySound { get; set; }
+
+        public SpeechItem SpeechItem { get; set; }
     }
 }

@@ -11,7 +11,7 @@ namespace Alvatec.InfiniteRunway.ATC
 		private string voice;
 		private bool force;
 		private float pitchMultiplier;
-		public MessageBase Message { private get; set; }
+		public MessageBase Message { get; set; }
 		public bool Priority { private get; set; }
 		public string Voice { private get; set; }
 		public Guid Frequency { private get; set; }

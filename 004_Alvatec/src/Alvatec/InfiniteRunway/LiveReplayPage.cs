@@ -4,10 +4,9 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using Alvatec.Framework;
-using Alvatec.Framework.Xaml;
+using HUDControl = Alvatec.InfiniteRunway.HudControl;
 using Alvatec.InfiniteRunway.Core;
 using RenleLix.Cloud.Multiplayer.Shared;
-using RenleLix.Cloud.REST;
 using System.Threading.Tasks;
 using Alvatec.InfiniteRunway.Resources;
 using Microsoft.Xna.Framework;
@@ -570,10 +569,10 @@ namespace Alvatec.InfiniteRunway
 			{
 				// Rows 0 and 2 and columns 0 and 2 take the safe-zone insets, so the controls stay
 				// out of notches and rounded corners.
-				resizableGrid.RowDefinitions[0].Height = (float)paddingRectangle.Top;
-				resizableGrid.RowDefinitions[2].Height = (float)paddingRectangle.Bottom;
-				resizableGrid.ColumnDefinitions[0].Width = (float)paddingRectangle.Left;
-				resizableGrid.ColumnDefinitions[2].Width = (float)paddingRectangle.Right;
+				resizableGrid.RowDefinitions[0].Height = paddingRectangle.Top;
+				resizableGrid.RowDefinitions[2].Height = paddingRectangle.Bottom;
+				resizableGrid.ColumnDefinitions[0].Width = paddingRectangle.Left;
+				resizableGrid.ColumnDefinitions[2].Width = paddingRectangle.Right;
 			}
 			base.OnBoundsChanged();
 		}
@@ -853,7 +852,7 @@ namespace Alvatec.InfiniteRunway
 		private BindingList<Guid> FilteredUsers;
 		bool ignoreLayoutChanges, disableSelectionChangeUpdates;
 		bool initialized;
-		private Framework.Xaml.UIControl layoutRoot;
+		private UIControl layoutRoot;
 
 		private bool IsFiltered(Guid id)
 		{
@@ -1262,7 +1261,7 @@ namespace Alvatec.InfiniteRunway
 											}
 											else
 											{
-												builder.AppendDecimal((long)Math.Round(FlightSimUtils.ConvertMetersPerSecToKnots((double)value)));
+												builder.AppendDecimal((long)Math.Round(FlightSimUtils.ConvertMetersPerSecToKnots((float)value)));
 												builder.Append("kts");
 											}
 										}

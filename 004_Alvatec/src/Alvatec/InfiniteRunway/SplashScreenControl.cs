@@ -2,9 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.GamerServices;
-using Microsoft.Xna.Framework.Storage;
 
 using System.Xml.Linq;
 using Alvatec.Framework;
@@ -154,9 +151,9 @@ namespace Alvatec.InfiniteRunway
             renderingContext.DrawRectangle(backgroundBounds, Theme.CanvasBackgroundColor, Color.Transparent);
 
             if (renderTip)
-                renderingContext.DrawString(currentTip, ref tipBounds, loadingTextFont, Color.White, VerticalAlignment.Middle);
+                renderingContext.DrawString(currentTip, ref tipBounds, loadingTextFont, Color.White, VerticalAlignment.Middle, HorizontalAlignment.Left);
 
-            renderingContext.DrawString(text, ref loadingTextBounds, loadingTextFontSmall, Color.White, VerticalAlignment.Top);
+            renderingContext.DrawString(text, ref loadingTextBounds, loadingTextFontSmall, Color.White, VerticalAlignment.Top, HorizontalAlignment.Left);
 
             loadingSpinner.Render(renderingContext);
         }
