@@ -362,6 +362,7 @@ namespace Alvatec.InfiniteRunway
             packageManager = new PackageManager();
             weatherManagerService = new WeatherManagerService(this);
             new ATC.NotamsManager(this);
+            new ATC.SpeechSystem(this);
             // The scenery editor's and the builders' lines and markers are queued here and drawn after the frame.
             var debugRenderer = new DebugRenderer(this, SamplerState.LinearClamp);
             Services.AddService(debugRenderer);

@@ -1,10 +1,16 @@
 // Stands in for the platform speech synthesizer (SpeechSystem of the Android and iOS builds): the desktop speaks nothing.
 using System;
+using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway.ATC
 {
     public class SpeechSystem
     {
+        public SpeechSystem(Game game)
+        {
+            game.Services.AddService(this);
+        }
+
         /// <summary>
         /// The user whose message is being spoken: nobody, as nothing is spoken.
         /// </summary>
