@@ -19,12 +19,12 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public double[] ColumnSizes
         {
-            set { columns = value.Select(w => new ColumnDefinition { Width = w < 0 ? 0 : (int)w, HasStar = w < 0 }).ToList(); IsDirty = true; }
+            set { columns = value.Select(w => new ColumnDefinition { Width = w < 0 ? 0 : (int)w, HasStar = w < 0, IsAbsolute = w == 0 }).ToList(); IsDirty = true; }
         }
 
         public double[] RowSizes
         {
-            set { rows = value.Select(h => new RowDefinition { Height = h < 0 ? 0 : (int)h, HasStar = h < 0 }).ToList(); IsDirty = true; }
+            set { rows = value.Select(h => new RowDefinition { Height = h < 0 ? 0 : (int)h, HasStar = h < 0, IsAbsolute = h == 0 }).ToList(); IsDirty = true; }
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace Alvatec.InfiniteRunway
 
         /// <summary>
         /// The edges of the parts of a length: fixed parts first, then the star parts share the
-        /// rest by weight.
+        /// rest by weight (a part of an infinite weight takes it all).
         /// </summary>
         private static int[] Split(int start, int length, List<(bool Star, int Size, double Weight)> parts)
         {
@@ -99,7 +99,8 @@ namespace Alvatec.InfiniteRunway
             edges[0] = start;
             for (int i = 0; i < parts.Count; i++)
             {
-                position += parts[i].Star ? free * (parts[i].Weight > 0 ? parts[i].Weight : 1) / weights : parts[i].Size;
+                double weight = parts[i].Weight > 0 ? parts[i].Weight : 1;
+                position += parts[i].Star ? free * (double.IsPositiveInfinity(weights) ? (double.IsPositiveInfinity(weight) ? 1 : 0) : weight / weights) : parts[i].Size;
                 edges[i + 1] = (int)Math.Round(position);
             }
             return edges;

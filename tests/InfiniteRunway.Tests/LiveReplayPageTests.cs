@@ -49,9 +49,10 @@ namespace InfiniteRunway.Tests
                 if (JoystickPanningArea.Instance == null)
                     new JoystickPanningArea();
                 var atc = InfiniteRunwayCore.Instance.ATCManager;
+                var entity = atc.World.Entity;
                 atc.World.Entity = new AirplaneEntity { ID = user, Type = ATCEntityType.Aircraft };
                 var host = WindowContainer.Instance.CurrentPage;
-                var page = new LiveReplayPage();
+                var page = new LiveReplayPage { Bounds = host.Bounds };
                 host.UIManager.AddChild(page);
                 atc.World.Connect("", 0, ConnectionProtocol.UDP, 60, false, 1408, path);
                 var text = (TextBlock)page.FindControl("currentTimeTextBlock");
@@ -62,13 +63,17 @@ namespace InfiniteRunway.Tests
                     start.Game.RunOneFrame();
                 }
                 start.Game.RunOneFrame();
+                DateTime played = LiveReplaySystem.CurrentTime;
+                string shown = text.Text;
+
                 atc.World.Disconnect(ConnectionClosedReason.UserDisconnected);
+                atc.World.Entity = entity;
                 host.UIManager.RemoveChild(page);
                 page.Dispose();
 
                 Assert.True(LiveReplaySystem.IsReady);
-                Assert.True(LiveReplaySystem.CurrentTime >= LiveReplaySystem.StartTime.AddSeconds(1));
-                Assert.Equal(LiveReplaySystem.CurrentTime.ToLongTimeString(), text.Text);
+                Assert.True(played >= LiveReplaySystem.StartTime.AddSeconds(1));
+                Assert.Equal(played.ToLongTimeString(), shown);
                 var aircraft = atc.GetAircraftByEntityID(other);
                 Assert.Equal("DAL42", aircraft.Callsign);
                 Assert.Equal(1000, aircraft.CurrentPosition.Altitude, 3);

@@ -429,14 +429,17 @@ namespace Alvatec.InfiniteRunway
 
 		private void MessagesListBox_ItemClicked(object sender, EventArgs e)
 		{
-			var item = (MessageLogListBox.LogEntry)sender;
+			// The logs hand a tapped row's tag to both handlers: the row is the one of this log holding it.
+			var item = messagesListBox.Entries.Find(x => x.tag == sender);
+			if (item.tag == null) return;
 			// The entry time is a FILETIME in UTC, so tapping a row seeks to that event.
 			SetCurrentTime(DateTime.FromFileTimeUtc(item.time));
 		}
 
 		private void FullMessagesListBox_ItemClicked(object sender, EventArgs e)
 		{
-			var item = (MessageLogListBox.LogEntry)sender;
+			var item = fullMessagesListBox.Entries.Find(x => x.tag == sender);
+			if (item.tag == null) return;
 			SetCurrentTime(DateTime.FromFileTimeUtc(item.time));
 		}
 
