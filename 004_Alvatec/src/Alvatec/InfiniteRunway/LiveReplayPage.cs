@@ -4,10 +4,9 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using Alvatec.Framework;
-using Alvatec.Framework.Xaml;
+using HUDControl = Alvatec.InfiniteRunway.HudControl;
 using Alvatec.InfiniteRunway.Core;
 using RenleLix.Cloud.Multiplayer.Shared;
-using RenleLix.Cloud.REST;
 using System.Threading.Tasks;
 using Alvatec.InfiniteRunway.Resources;
 using Microsoft.Xna.Framework;
@@ -430,14 +429,17 @@ namespace Alvatec.InfiniteRunway
 
 		private void MessagesListBox_ItemClicked(object sender, EventArgs e)
 		{
-			var item = (MessageLogListBox.LogEntry)sender;
+			// The logs hand a tapped row's tag to both handlers: the row is the one of this log holding it.
+			var item = messagesListBox.Entries.Find(x => x.tag == sender);
+			if (item.tag == null) return;
 			// The entry time is a FILETIME in UTC, so tapping a row seeks to that event.
 			SetCurrentTime(DateTime.FromFileTimeUtc(item.time));
 		}
 
 		private void FullMessagesListBox_ItemClicked(object sender, EventArgs e)
 		{
-			var item = (MessageLogListBox.LogEntry)sender;
+			var item = fullMessagesListBox.Entries.Find(x => x.tag == sender);
+			if (item.tag == null) return;
 			SetCurrentTime(DateTime.FromFileTimeUtc(item.time));
 		}
 
@@ -570,10 +572,10 @@ namespace Alvatec.InfiniteRunway
 			{
 				// Rows 0 and 2 and columns 0 and 2 take the safe-zone insets, so the controls stay
 				// out of notches and rounded corners.
-				resizableGrid.RowDefinitions[0].Height = (float)paddingRectangle.Top;
-				resizableGrid.RowDefinitions[2].Height = (float)paddingRectangle.Bottom;
-				resizableGrid.ColumnDefinitions[0].Width = (float)paddingRectangle.Left;
-				resizableGrid.ColumnDefinitions[2].Width = (float)paddingRectangle.Right;
+				resizableGrid.RowDefinitions[0].Height = paddingRectangle.Top;
+				resizableGrid.RowDefinitions[2].Height = paddingRectangle.Bottom;
+				resizableGrid.ColumnDefinitions[0].Width = paddingRectangle.Left;
+				resizableGrid.ColumnDefinitions[2].Width = paddingRectangle.Right;
 			}
 			base.OnBoundsChanged();
 		}
@@ -853,7 +855,7 @@ namespace Alvatec.InfiniteRunway
 		private BindingList<Guid> FilteredUsers;
 		bool ignoreLayoutChanges, disableSelectionChangeUpdates;
 		bool initialized;
-		private Framework.Xaml.UIControl layoutRoot;
+		private UIControl layoutRoot;
 
 		private bool IsFiltered(Guid id)
 		{
@@ -1262,7 +1264,7 @@ namespace Alvatec.InfiniteRunway
 											}
 											else
 											{
-												builder.AppendDecimal((long)Math.Round(FlightSimUtils.ConvertMetersPerSecToKnots((double)value)));
+												builder.AppendDecimal((long)Math.Round(FlightSimUtils.ConvertMetersPerSecToKnots((float)value)));
 												builder.Append("kts");
 											}
 										}
