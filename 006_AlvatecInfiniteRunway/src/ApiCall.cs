@@ -487,10 +487,10 @@ namespace Alvatec.InfiniteRunway
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static async Task<Cloud.User> CreateUser(Cloud.UserInfo user)
+		public static async Task<CreateUserResponse> CreateUser(Cloud.UserInfo user)
 		{
 			var response = await SendWebRequest(ApiCall.ApiServer, "API/CreateUser", JsonConvert.SerializeObject(user, NewtonsoftEnumConverter.ConverterOptions));
-			var created = JsonConvert.DeserializeObject<Cloud.User>(response);
+			var created = JsonConvert.DeserializeObject<CreateUserResponse>(response);
 
 			return created;
 		}

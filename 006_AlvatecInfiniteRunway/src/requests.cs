@@ -68,6 +68,7 @@ namespace Alvatec.InfiniteRunway
         [DataMember(Name = "callsign")]
         public string Callsign { get; set; }
         public bool? ShowUsernameInGame { get; set; }
+        public string Username { get; set; }
         public UserUpdateRequest()
         {
         }

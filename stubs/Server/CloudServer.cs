@@ -26,6 +26,8 @@ namespace InfiniteRunway.Server
         const int NoSubscription = -1;
         // PurchaseRegistrationResponseCode of the client: no purchase is on record here
         const int NoSubscriptionsFound = 4;
+        // ErrorCode.AuthProviderFailure: the password does not match; ResponseMessage codes of the older API
+        const int WrongPassword = 4, Created = 0, UsernameTaken = 2, EmailAlreadyInUse = 13;
 
         class UserRecord
         {
@@ -34,6 +36,7 @@ namespace InfiniteRunway.Server
             public string Username;
             public string Callsign;
             public string Refresh;
+            public string Password;
         }
 
         readonly HttpListener listener = new HttpListener();
@@ -109,6 +112,12 @@ namespace InfiniteRunway.Server
                         return;
                     case "GlobalConfiguration.aspx":
                         reply = new { Configuration = new[] { new { Key = "AppReviewEnabled", Value = "false" }, new { Key = "ElevationTileSet", Value = "elevation" }, new { Key = "ImageryTileSet", Value = "imagery" } } };
+                        break;
+                    case "API" when path == "API/CreateUser":
+                        reply = CreateUser(Parse(body));
+                        break;
+                    case "API" when path == "API/Login":
+                        reply = PasswordLogin(Parse(body));
                         break;
                     case "API" when path == "API/GetLogbook":
                         reply = new { TotalCount = LogbookFlights.Count, PageIndex = 0, TotalPages = LogbookFlights.Count > 0 ? 1 : 0, Flights = new object[0], data = LogbookFlights };
@@ -230,6 +239,36 @@ namespace InfiniteRunway.Server
             return Tokens(user);
         }
 
+        /// <summary>
+        /// The older API's e-mail accounts: the password is kept as the client signs in with it, the base64 of
+        /// the SHA-256 of its UTF-16 text.
+        /// </summary>
+        object CreateUser(JsonElement request)
+        {
+            string email = Text(request, "Email"), name = Text(request, "DisplayName");
+
+            if (usersByLogin.ContainsKey("email:" + email))
+                return new { Code = EmailAlreadyInUse };
+            if (usersById.Values.Any(u => u.Username == name))
+                return new { Code = UsernameTaken };
+
+            var user = new UserRecord { Id = Guid.NewGuid(), Provider = "DBLogin", Username = name, Callsign = (name ?? "").ToUpperInvariant() };
+            user.Password = Convert.ToBase64String(SHA256.HashData(Encoding.Unicode.GetBytes(Text(request, "Password"))));
+            usersByLogin["email:" + email] = user;
+            usersById[user.Id] = user;
+            return new { Code = Created, UserID = user.Id.ToString(), DisplayName = name, CallSign = user.Callsign };
+        }
+
+        object PasswordLogin(JsonElement request)
+        {
+            if (!usersByLogin.TryGetValue("email:" + Text(request, "login"), out var user))
+                return new { errorCode = UserNotFound };
+            if (user.Password != Text(request, "password"))
+                return new { errorCode = WrongPassword };
+
+            return Tokens(user);
+        }
+
         object Refresh(JsonElement request, ref int status)
         {
             string refresh = Text(request, "RefreshToken");
@@ -262,6 +301,9 @@ namespace InfiniteRunway.Server
             }
 
             user.Callsign = Text(request, "callsign") ?? user.Callsign;
+            string username = Text(request, "username");
+            if (!string.IsNullOrEmpty(username))
+                user.Username = username;
             return Tokens(user);
         }
 

@@ -569,6 +569,18 @@ namespace Alvatec.InfiniteRunway
 		[ProtoBuf.ProtoMember(86)]
 		public string LiveServer { get; set; }
 
+		/// <summary>
+		/// The account's e-mail ("Tap to Set" while none is set) and the hash of its password
+		/// (CryptoHelper.GetHash), kept by the e-mail sign-in page.
+		/// </summary>
+		[DataMember]
+		[ProtoBuf.ProtoMember(87)]
+		public string Email { get; set; }
+
+		[DataMember]
+		[ProtoBuf.ProtoMember(88)]
+		public byte[] Password { get; set; }
+
 		[DataMember]
 		[ProtoBuf.ProtoMember(77)]
 		public bool fullscreenMode { get; set; }
@@ -667,6 +679,7 @@ namespace Alvatec.InfiniteRunway
 			VoicePitch = VoicePitchSteps.Normal;
 			CloudServer = "http://127.0.0.1:5080/";
 			LiveServer = "udp://127.0.0.1:10100";
+			Email = "Tap to Set";
 			TileServer = "http://127.0.0.1:5080/tiles/";
 			VerticleSync = true;
 			MaxRefreshRate = 60;

@@ -9,6 +9,7 @@ using Alvatec.Framework;
 
 namespace Alvatec.InfiniteRunway
 {
+    using RenleLix = global::RenleLix;
     /// <summary>
     /// Account page with two states picked by the cloud connection status: online shows the
     /// logged-in controls and logout, otherwise the sign-in, register and recovery controls.

@@ -11,6 +11,7 @@ using LibNoise.Xna.Operator;
 
 namespace Alvatec.InfiniteRunway
 {
+    using RenleLix = global::RenleLix;
     /// <summary>
     /// Creates an account, then signs in with the same credentials and pops back past both this
     /// page and LoginPage.
@@ -158,7 +159,7 @@ namespace Alvatec.InfiniteRunway
             if (InfiniteRunwayGame.Instance.CloudService.ConnectionStatus != ConnectionStatus.Online)
             {
                 ApplicationSettings.Instance.Email = emailTextBlock.Text;
-                ApplicationSettings.Instance.Password = CryptoHelper.GetHash(passwordTextBlock.Text);
+                ApplicationSettings.Instance.Password = Alvatec.Utils.CryptoHelper.GetHash(passwordTextBlock.Text);
 
                 waitGrid.Visibility = true;
                 

@@ -1,0 +1,8 @@
+using System;
+
+namespace Alvatec.InfiniteRunway
+{
+    public class UsernameChangedEventArgs : EventArgs
+    {
+    }
+}
