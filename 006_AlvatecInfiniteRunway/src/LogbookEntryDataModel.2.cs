@@ -13,9 +13,21 @@ namespace Alvatec.InfiniteRunway
         private List<Cloud.LogbookViolation> violations;
 
         /// <summary>
-        /// Only stores the entry; none of the display properties are recomputed from it here.
+        /// A flight of the player's own logbook: its date, airports and hours.
         /// </summary>
-        public Cloud.LogbookEntry Entry { set { entry = value; } }
+        public Cloud.LogbookEntry Entry
+        {
+            set
+            {
+                entry = value;
+                Date = value.Date.ToString("yyyy/MM/dd");
+                From = value.OriginAirport;
+                To = value.DestinationAirport;
+                DayTime = value.DayTime.ToString("0.0");
+                NightTime = value.NightTime.ToString("0.0");
+                TotalTime = value.TotalTime.ToString("0.0");
+            }
+        }
         public string Date { get; private set; }
         public string Airplane { get; private set; }
         public string From { get; private set; }
@@ -35,6 +47,10 @@ namespace Alvatec.InfiniteRunway
 
         public List<Cloud.LogbookViolation> Violations { get { return violations; } set { violations = value; } }
         public string Notes {get; private set; }
+
+        public LogbookEntryDataModel()
+        {
+        }
 
         /// <summary>
         /// A row of the online logbook: the flight's date, callsign, airports and hours; rule

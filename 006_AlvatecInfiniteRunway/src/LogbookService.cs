@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Net.Http;
+using Newtonsoft.Json;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -16,6 +18,21 @@ namespace Alvatec.InfiniteRunway
         public static double TotalTime
         {
             get { return ApplicationSettings.Instance.Statistics.LogbookEntries.Sum(entry => entry.TotalTime); }
+        }
+
+        /// <summary>
+        /// Sends the logbook's flights to the online logbook; they stay in the settings whether it
+        /// can be reached or not.
+        /// </summary>
+        public static async void UploadEntries()
+        {
+            try
+            {
+                await ApiCall.SendWebRequest(ApiCall.ApiServer, "API/UploadLogbook", JsonConvert.SerializeObject(ApplicationSettings.Instance.Statistics.LogbookEntries));
+            }
+            catch (HttpRequestException)
+            {
+            }
         }
     }
 }

@@ -74,6 +74,14 @@ namespace Alvatec.InfiniteRunway
 		}
 
 		/// <summary>
+		/// Opens the tweet composer with the text, already escaped for a URI.
+		/// </summary>
+		public static void Tweet(string text)
+		{
+			Platform.OpenUrl("https://twitter.com/intent/tweet?text=" + text);
+		}
+
+		/// <summary>
 		/// Returns an empty string without reading the file when no publisher is set.
 		/// </summary>
 		private static string GetAttribute(string attribute, string publisher)

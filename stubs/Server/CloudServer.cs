@@ -122,6 +122,12 @@ namespace InfiniteRunway.Server
                     case "API" when path == "API/GetLogbook":
                         reply = new { TotalCount = LogbookFlights.Count, PageIndex = 0, TotalPages = LogbookFlights.Count > 0 ? 1 : 0, Flights = new object[0], data = LogbookFlights };
                         break;
+                    case "API" when path == "API/UploadLogbook":
+                        foreach (var entry in Parse(body).EnumerateArray())
+                            LogbookFlights.Add(new { id = Guid.NewGuid(), created = Text(entry, "Date"), originAirport = Text(entry, "OriginAirport"), destinationAirport = Text(entry, "DestinationAirport"),
+                                dayTime = entry.GetProperty("DayTime").GetDouble(), nightTime = entry.GetProperty("NightTime").GetDouble(), totalTime = entry.GetProperty("TotalTime").GetDouble() });
+                        reply = new { result = true };
+                        break;
                     case "users" when path.EndsWith("/grade"):
                         reply = new { gradeDetails = (object)null, totalXP = 0, atcOperations = 0, atcRank = (int?)null };
                         break;

@@ -84,19 +84,28 @@ namespace Alvatec.InfiniteRunway.Cloud
 
 		public string Id { set { id = value; } }
 
-		public DateTime Date { set { date = value; } }
+		public DateTime Date { get { return date; } set { date = value; } }
 
-		public Guid AircraftID { set { aircraftId = value; } }
+		public Guid AircraftID { get { return aircraftId; } set { aircraftId = value; } }
 
-		public double DayTime { set { dayTime = value; } }
+		public double DayTime { get { return dayTime; } set { dayTime = value; } }
 
-		public double NightTime { set { nightTime = value; } }
+		public double NightTime { get { return nightTime; } set { nightTime = value; } }
 
 		public double TotalTime { get { return totalTime; } set { totalTime = value; } }
 
-		public string OriginAirport { set { originAirport = value; } }
+		public string OriginAirport { get { return originAirport; } set { originAirport = value; } }
 
-		public string DestinationAirport { set { destinationAirport = value; } }
+		public string DestinationAirport { get { return destinationAirport; } set { destinationAirport = value; } }
+
+		/// <summary>
+		/// The older logbook's names of the aircraft and the airports.
+		/// </summary>
+		public Guid AirplaneID => aircraftId;
+
+		public string AirportFrom => originAirport;
+
+		public string AirportTo => destinationAirport;
 
 		public int LandingCount { get { return landingCount; } set { landingCount = value; } }
 

@@ -55,7 +55,7 @@ namespace Alvatec.InfiniteRunway
                     aircraftName = aircraft.Name;
 
                 // The message is escaped so it can be passed on as part of a URI.
-                var tweetString = Uri.EscapeUriString(string.Format("Just completed a {0} min flight in a {1} from {2} to {3} with RenleLix http://flightapp.example/get", (int)entry.TotalTime.TotalMinutes, aircraftName, entry.AirportFrom, entry.AirportTo));
+                var tweetString = Uri.EscapeUriString(string.Format("Just completed a {0} min flight in a {1} from {2} to {3} with RenleLix http://flightapp.example/get", (int)TimeSpan.FromHours(entry.TotalTime).TotalMinutes, aircraftName, entry.AirportFrom, entry.AirportTo));
                 SocialMediaManager.Tweet(tweetString);
             };
 
@@ -66,9 +66,9 @@ namespace Alvatec.InfiniteRunway
             fbButton.ButtonClicked += (param0, param1) =>
             {
             };
-            var grid= this.UIManager.FindControl("entriesDataGrid") as InfiniteRunway.DataGrid;
+            var grid= this.UIManager.FindControl("entriesDataGrid") as DataGrid;
             grid.FontFamily = "SegoeWP";
-            grid.FontSizeInPt = 13;
+            grid.FontSize = 13;
             // The grid holds only the last entry.
             grid.ItemsSource = new List<LogbookEntryDataModel>(){new LogbookEntryDataModel(){
             Entry=lastentry}
@@ -83,7 +83,7 @@ namespace Alvatec.InfiniteRunway
 
         void entriesList_RenderingItem(ListBox list, RenderingContext context, object item, Microsoft.Xna.Framework.Rectangle itemBounds, Microsoft.Xna.Framework.Color foreground)
         {
-            var e = item as LogBookEntry;
+            var e = item as Cloud.LogbookEntry;
 
             var aircraft = AircraftManager.GetAircraftByID(e.AirplaneID);
             var aircraftName = string.Empty;
@@ -97,9 +97,9 @@ namespace Alvatec.InfiniteRunway
             context.DrawString("SegoeWP13px", new Microsoft.Xna.Framework.Vector2(itemBounds.X + 150, itemBounds.Y + 2), foreground, aircraftName);
             context.DrawString("SegoeWP13px", new Microsoft.Xna.Framework.Vector2(itemBounds.X + 400, itemBounds.Y + 2), foreground, e.AirportFrom);
             context.DrawString("SegoeWP13px", new Microsoft.Xna.Framework.Vector2(itemBounds.X + 500, itemBounds.Y + 2), foreground, e.AirportTo);
-            context.DrawString("SegoeWP13px", new Microsoft.Xna.Framework.Vector2(itemBounds.X + 600, itemBounds.Y + 2), foreground, string.Format("{0:#0.0}", e.DayTime.TotalHours));
-            context.DrawString("SegoeWP13px", new Microsoft.Xna.Framework.Vector2(itemBounds.X + 650, itemBounds.Y + 2), foreground, string.Format("{0:#0.0}", e.NightTime.TotalHours));
-            context.DrawString("SegoeWP13px", new Microsoft.Xna.Framework.Vector2(itemBounds.X + 700, itemBounds.Y + 2), foreground, string.Format("{0:#0.0}", e.TotalTime.TotalHours));
+            context.DrawString("SegoeWP13px", new Microsoft.Xna.Framework.Vector2(itemBounds.X + 600, itemBounds.Y + 2), foreground, string.Format("{0:#0.0}", e.DayTime));
+            context.DrawString("SegoeWP13px", new Microsoft.Xna.Framework.Vector2(itemBounds.X + 650, itemBounds.Y + 2), foreground, string.Format("{0:#0.0}", e.NightTime));
+            context.DrawString("SegoeWP13px", new Microsoft.Xna.Framework.Vector2(itemBounds.X + 700, itemBounds.Y + 2), foreground, string.Format("{0:#0.0}", e.TotalTime));
         }
     }
 }
