@@ -42,6 +42,7 @@ namespace Alvatec.InfiniteRunway
 
 		public object SelectedItem
 		{
+			get { return listBox.SelectedItem; }
 			set
 			{
 				listBox.SelectedIndex = internalList.IndexOf(value);
@@ -61,6 +62,7 @@ namespace Alvatec.InfiniteRunway
 
 		public object ItemsSource
 		{
+			get { return _itemsSource; }
 			set
 			{
 				this._itemsSource = value;

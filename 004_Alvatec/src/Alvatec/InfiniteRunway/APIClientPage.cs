@@ -1,16 +1,10 @@
 using Alvatec.Framework;
-using Alvatec.Framework.Messaging;
 using Alvatec.Framework.Networking;
-using Alvatec.Graph.AirportJason.GeoJSON;
 using Alvatec.PRIRETRO;
 using Alvatec.InfiniteRunway.LocalAPI;
-using Alvatec.InfiniteRunway.MapEditor;
-using Alvatec.InfiniteRunway.Messages;
-using Alvatec.InfiniteRunway.UI.Panels;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using OpenTK.Graphics;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -95,7 +89,7 @@ namespace Alvatec.InfiniteRunway
 
             if (info != null)
             {
-                var localIPs = RenleLixTCPConnector.GetLocalIP();
+                var localIPs = APIConnectionManager.GetLocalIP();
 
                 // The list update runs on the dispatcher because DataReceived fires outside the UI
                 // loop; localIPs is read before the hop so the lookup stays off that thread.
@@ -291,7 +285,7 @@ namespace Alvatec.InfiniteRunway
                 // state whose value is null or another type is not registered.
                 if (state.Value is int)
                 {
-                    StateManager.Register<int>(state.Path,
+                    StateManager.Register(state.Path,
                         () =>
                         {
                             // Each read asks the client to refresh the state, then returns the
@@ -302,7 +296,7 @@ namespace Alvatec.InfiniteRunway
                 }
                 if (state.Value is float)
                 {
-                    StateManager.Register<float>(state.Path,
+                    StateManager.Register(state.Path,
                         () =>
                         {
                             InfiniteRunwayGame.Instance.APIClient.GetState(state.ID);
@@ -311,7 +305,7 @@ namespace Alvatec.InfiniteRunway
                 }
                 if (state.Value is double)
                 {
-                    StateManager.Register<double>(state.Path,
+                    StateManager.Register(state.Path,
                         () =>
                         {
                             InfiniteRunwayGame.Instance.APIClient.GetState(state.ID);
@@ -320,7 +314,7 @@ namespace Alvatec.InfiniteRunway
                 }
                 if (state.Value is long)
                 {
-                    StateManager.Register<long>(state.Path,
+                    StateManager.Register(state.Path,
                         () =>
                         {
                             InfiniteRunwayGame.Instance.APIClient.GetState(state.ID);
@@ -329,7 +323,7 @@ namespace Alvatec.InfiniteRunway
                 }
                 if (state.Value is bool)
                 {
-                    StateManager.Register<bool>(state.Path,
+                    StateManager.Register(state.Path,
                         () =>
                         {
                             InfiniteRunwayGame.Instance.APIClient.GetState(state.ID);
@@ -338,7 +332,7 @@ namespace Alvatec.InfiniteRunway
                 }
                 if (state.Value is string)
                 {
-                    StateManager.Register<string>(state.Path,
+                    StateManager.Register(state.Path,
                         () =>
                         {
                             InfiniteRunwayGame.Instance.APIClient.GetState(state.ID);
