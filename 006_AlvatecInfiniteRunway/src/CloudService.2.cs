@@ -63,6 +63,7 @@ namespace Alvatec.InfiniteRunway
         public event EventHandler<GameItemPurchaseEventArgs>	GameItemPurchaseStarted;
 		public event EventHandler<GameItemPurchaseEventArgs>	GameItemPurchaseCompleted;
         public event EventHandler<GameItemPurchaseEventArgs>	GameItemPurchaseFailed;
+		public static RenleLixCloudService Instance => InfiniteRunwayGame.Instance.CloudService;
 		public static bool LiveMode { get => _liveMode; set => _liveMode = value; }
 		public static bool ControllerMode { get => _controllerMode; set => _controllerMode = value; }
 		public static bool ReplayMode { get => _playbackMode; internal set => _playbackMode = value ; }

@@ -19,6 +19,8 @@ namespace Alvatec.InfiniteRunway
 		public float Width;
 		public float Height;
 
+		public float Y => Height;
+
 		public Size(int width, float height) : this((float)width, height)
 		{ }
 

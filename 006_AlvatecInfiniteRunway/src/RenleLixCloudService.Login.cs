@@ -26,6 +26,10 @@ namespace Alvatec.InfiniteRunway
 
 		public User User => InfiniteRunwayGame.Instance.AuthManager.Status.User;
 
+		public bool IsLoggedIn => IsAuthenticated;
+
+		public CurrentUserInfo CurrentUser => CurrentUserInfo;
+
 		/// <summary>
 		/// Signs in with the e-mail and the password's hash (CryptoHelper.GetHash).
 		/// </summary>

@@ -35,7 +35,7 @@ namespace Alvatec.InfiniteRunway
 
         public Vector2 AbsolutePosition { get { return new Vector2(ScreenBounds.X, ScreenBounds.Y); } }
 
-        public Size Size { get { return new Size(Bounds.Width, Bounds.Height); } }
+        public Size Size { get { return new Size(Bounds.Width, Bounds.Height); } set { Bounds = new Rectangle(Bounds.X, Bounds.Y, (int)value.Width, (int)value.Height); } }
 
         /// <summary>
         /// The background, null when there is none.

@@ -4,7 +4,6 @@ using System.Text;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Cloud;
 using Alvatec.Framework;
-using Alvatec.Framework.Input;
 using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway
@@ -57,13 +56,13 @@ namespace Alvatec.InfiniteRunway
 
             displayNameTextBlock = new TextBlock(FontEx.Normal, Theme.PrimaryTextColor)
             {
-                Alignment = TextBlock.TextAlignment.Center,
+                Alignment = TextAlignment.Center,
                 VerticalAlignment = TextBlock.VertialTextAlignment.Top,
                 HorizontalAlignment = Alignment.Center,
                 Margin = new ControlMargin(10, 0, 10, 160)
             };
             
-            callsignTextBlock = Utility.CreateTextBlock("", 35, TextBlock.VertialTextAlignment.Bottom, new ControlMargin(10, 0, 10, 160), TextBlock.TextAlignment.Center);                          
+            callsignTextBlock = Utility.CreateTextBlock("", 35, TextBlock.VertialTextAlignment.Bottom, new ControlMargin(10, 0, 10, 160), TextAlignment.Center);                          
             Controls.Add(displayNameTextBlock);
             Controls.Add(callsignTextBlock);
 
@@ -128,7 +127,7 @@ namespace Alvatec.InfiniteRunway
                 Margin = new ControlMargin(270, (int)t.Size.Y, 0, 0)
             };
 
-            upgradeSubscriptionButton.ButtonClicked += (a, b) => Globals.Store.ShowStore();
+            upgradeSubscriptionButton.ButtonClicked += (a, b) => WindowContainer.Instance.Navigate(new LoginSubscriptionPage());
            
             // Subscribed for the page's lifetime and removed only in Destroy.
             CloudService.Instance.AuthenticationCompleted += CloudService_AuthenticationCompleted;
@@ -166,7 +165,7 @@ namespace Alvatec.InfiniteRunway
         }
         void LinkAccountButton_ButtonClicked(object sender, EventArgs e)
         {
-            Flight.AddMessage("LINKING_UNAVAILABLE".Localize(), MessageBoxButtons.OK);
+            ModalAlert.Show("LINKING_UNAVAILABLE".Localize());
         }
 
         public override void OnNavigatedFrom(PageBase nextPage)
@@ -195,7 +194,7 @@ namespace Alvatec.InfiniteRunway
         }
         void CloudService_AuthenticationCompleted(object sender, EventArgs e)
         {
-            MainRunwayView.Instance.RunOnUIThread(() => this.UpdateControls());
+            this.UpdateControls();
         }
         /// <summary>
         /// Reassigning sb to a non-null builder stops Udpate from calling this again every frame.
@@ -286,7 +285,7 @@ namespace Alvatec.InfiniteRunway
             if(renderAvatar)
             {
                 renderAvatar = false;
-                userAvatarImage.Image = ProfileControl.AvatarImage(CloudService.Instance.CurrentUser.AvatarIndex, false);
+                userAvatarImage.Bitmap = ProfileControl.AvatarImage(CloudService.Instance.CurrentUser.AvatarIndex, false);
             }
 
             if(CloudService.Instance.CurrentUser!=null)

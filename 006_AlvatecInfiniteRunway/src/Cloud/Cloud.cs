@@ -196,6 +196,8 @@ namespace Alvatec.InfiniteRunway.Cloud
 		[DataMember()]
 		[ProtoMember(2)]
 		public bool IsValid { set { isValid = value; } get { return isValid; } }
+
+		public bool Active => isValid;
 		
 		/// <summary>
 		/// Gets or sets the expiration date.

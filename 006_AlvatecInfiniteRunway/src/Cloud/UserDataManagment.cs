@@ -395,6 +395,24 @@ namespace Alvatec.InfiniteRunway.Cloud
 		public string AuthenticationToken { get; set; }
 
 		/// <summary>
+		/// The account page's figures of the player: the signed-in name, the older API's
+		/// subscriptions and the logbook's totals; the rest the cloud does not give.
+		/// </summary>
+		public string Username => InfiniteRunwayGame.Instance.AuthManager.Status.User?.Username;
+		public string Callsign => CallSign;
+		public int Role { get; set; }
+		public int DenyCounter { get; set; }
+		public int AvatarIndex { get; set; } = -1;
+		public int Grade { get; set; }
+		public GradedFlight[] BestGradedFlights { get; set; } = new GradedFlight[3];
+		public SubscriptionStatus[] Subscription => ApiCall.CurrentLoginResponse.Subscriptions ?? new SubscriptionStatus[0];
+		public double TotalFlightTime => LogbookService.TotalTime;
+		public double MultiPilotFlightTime { get; set; }
+		public int TotalLanding => LogbookService.LandingCount;
+		public int ATCLicense { get; set; }
+		public int PilotLicense { get; set; }
+
+		/// <summary>
 		/// Gets a value indicating whether this <see cref="UserInfo"/> is linked.
 		/// </summary>
 		/// <value><c>true</c> if is linked; otherwise, <c>false</c>.</value>
