@@ -25,8 +25,9 @@ namespace InfiniteRunway.Tests
         }
 
         // The login page's register button opens the registration: signing up creates the account and signs
-        // in with it, back past both pages; the login page then shows who is signed in. Signed out, the login
-        // page signs in again with the e-mail and the password (as its boxes' bindings hold them) and goes back.
+        // in with it, back past both pages; the login page then shows who is signed in, and changes the username
+        // to the one entered (the input dialog stand-in gives the settings' name). Signed out, the login page signs
+        // in again with the e-mail and the password (as its boxes' bindings hold them) and goes back.
         [Fact]
         public void ARegisteredAccountSignsInFromTheLoginPage()
         {
@@ -34,6 +35,7 @@ namespace InfiniteRunway.Tests
             {
                 var container = WindowContainer.Instance;
                 var cloud = start.Game.CloudService;
+                var username = ApplicationSettings.Instance.Username;
                 cloud.LogOut();
                 var below = container.CurrentPage;
                 var login = new LoginPage();
@@ -55,7 +57,12 @@ namespace InfiniteRunway.Tests
 
                 login = new LoginPage();
                 container.Navigate(login);
-                Assert.Equal("Logged in as newpilot", ((TextBlock)login.UIManager.FindControl("loggedInTextBlock")).Text);
+                var loggedIn = (TextBlock)login.UIManager.FindControl("loggedInTextBlock");
+                Assert.Equal("Logged in as newpilot", loggedIn.Text);
+                ApplicationSettings.Instance.Username = "renamedpilot";
+                PageNavigationTests.Tap(login.UIManager.FindControl("changeUsernameButton"));
+                WaitFor(() => loggedIn.Text == "Logged in as renamedpilot");
+                Assert.Equal("Logged in as renamedpilot", loggedIn.Text);
                 PageNavigationTests.Tap(login.UIManager.FindControl("closeButton"));
                 cloud.LogOut();
 
@@ -70,6 +77,7 @@ namespace InfiniteRunway.Tests
                 Assert.Same(below, container.CurrentPage);
                 Assert.Equal(user, cloud.User.Id);
                 cloud.LogOut();
+                ApplicationSettings.Instance.Username = username;
             });
         }
 
