@@ -216,7 +216,7 @@ namespace Alvatec.InfiniteRunway
 
 		public int SelectedIndex
 		{
-			get { return listBox.SelectedIndex; }
+			get { return listBox != null ? listBox.SelectedIndex : -1; }
 			set
 			{
 				if (listBox != null)

@@ -28,7 +28,7 @@ namespace Alvatec.InfiniteRunway.Core
             Atmosphere.Initialize();
             Earth = new Planet(graphicsDevice, Ellipsoid.Default);
             InfiniteRunwayGame.Instance.Services.AddService(Earth);
-            SimInterface.Instance = new SimInterface { AviationData = AviationDataManager, Atmosphere = AtmosphereModel };
+            SimInterface.Instance = new SimInterface { AviationData = AviationDataManager, Atmosphere = AtmosphereModel, InputService = InputService.Instance };
         }
 
         partial void UpdateScenery(float dt)
@@ -57,6 +57,7 @@ namespace Alvatec.InfiniteRunway.Core
             AirportManager.RenderAlpha(dt);
             UserAircraft.Instance?.CurrentModel?.RenderLights(UserAircraft.Instance, ShadingData.RenderProj);
             Renderer.DrawLights();
+            SceneryEditor.Render(dt, ShadingData.RenderProj);
             Atmosphere.Draw();
         }
     }

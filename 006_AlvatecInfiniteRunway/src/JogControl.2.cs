@@ -120,10 +120,13 @@ namespace Alvatec.InfiniteRunway
             return IndexOf(hoveredItem);
         }
 
+        /// <summary>
+        /// The item's place among the items counted from 1 (the last is GetCount()), or null.
+        /// </summary>
         private int? IndexOf(JogControlItem item)
         {
             int index = items == null ? -1 : items.IndexOf(item);
-            return index < 0 ? (int?)null : index;
+            return index < 0 ? (int?)null : index + 1;
         }
 
         /// <summary>
@@ -142,7 +145,7 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// The value follows the hovered item.
+        /// Each frame's update brings the control's value up to date (OnValueUpdated).
         /// </summary>
         protected virtual void UpdateValue()
         {

@@ -29,7 +29,7 @@ namespace Alvatec.InfiniteRunway
         }
         public List<JogControlItem> Children
         {
-            get { return this.children; }
+            get { return this.children ?? (this.children = new List<JogControlItem>()); }
             set { this.children = value; }
         }
         public object Tag
@@ -39,8 +39,10 @@ namespace Alvatec.InfiniteRunway
         }
         public JogControlItem Parent
         {
+            get { return this.parent; }
             set { this.parent = value; }
         }
+        public object ID { get; set; }
         public string ShortText
         {
             get { return this.shortText; }
@@ -125,7 +127,7 @@ namespace Alvatec.InfiniteRunway
         #region Button drawing
         private int defaultIndex = Theme.Current.JogControl.DefaultIndex;
         private Texture2D image = null;
-        private bool showBackground = Theme.Current.JogControl.ShowBackground;
+        protected bool showBackground = Theme.Current.JogControl.ShowBackground;
         private bool alwaysShowOutline = Theme.Current.JogControl.ShowOutline;
         private bool alwaysShowItemFlyout;
         private bool autoSquareItemSize = false;
@@ -141,7 +143,7 @@ namespace Alvatec.InfiniteRunway
         private float fadeInSpeed = Theme.Current.JogControl.FadeInSpeed;
         private float fadeOutSpeed = Theme.Current.JogControl.FadeOutSpeed;
 
-        public bool Checked { set { buttonChecked = value; } }
+        public bool Checked { get { return buttonChecked; } set { buttonChecked = value; } }
         public int SquareSizeX { set { squareSizeX = value; } }
         public int SquareSizeY { set { squareSizeY = value; } }
         public int HeaderSize { set { headerSize = value; } }
@@ -153,7 +155,7 @@ namespace Alvatec.InfiniteRunway
         public bool EnableVerticalSlideRollover { set { enableVertSlideRollover = value; } }
         public bool EnableSwipeRollover { set { enableSwipeRollover = value; } }
         public bool ShowText { set { showText = value; } }
-        public List<JogControlItem> Items { set { items = value; } }
+        public List<JogControlItem> Items { get { return items ?? (items = new List<JogControlItem>()); } set { items = value; } }
 
         public object SelectedValue
         {
@@ -180,7 +182,7 @@ namespace Alvatec.InfiniteRunway
             }
         }
 
-        public JogControlItem SelectedItem { set { selectedItem = value; } }
+        public JogControlItem SelectedItem { get { return selectedItem; } set { selectedItem = value; } }
         public int SelectedIndex { set { selectedIndex = value; } }
         public Vector2 PopupOrigin { set { } }
         public SelectionMethod SelectionMethod { set { selectionMethod = value; } }
@@ -587,7 +589,7 @@ namespace Alvatec.InfiniteRunway
                                 jogStyle = JogStyle.SingleButtonPress;
                             else
                             {
-                                while (++index <= count && hoveredItem.Children != null)
+                                while (++index <= count && hoveredItem?.Children != null)
                                 {
                                     HoveredItem = GetItem(2, index.Value);
                                     eventArgs.Set(e);
@@ -611,7 +613,7 @@ namespace Alvatec.InfiniteRunway
                             }
                             else
                             {
-                                while (--index >= 1 && hoveredItem.Children != null)
+                                while (--index >= 1 && hoveredItem?.Children != null)
                                 {
                                     HoveredItem = GetItem(2, index.Value);
                                     eventArgs.Set(e);
@@ -1203,6 +1205,8 @@ namespace Alvatec.InfiniteRunway
 
         protected void DrawItemText(RenderingContext context, Rectangle rectangle, JogControlItem item, int index, int count)
         {
+            if (item == null)
+                return;
             // setup the label
             text.Length = 0;
 

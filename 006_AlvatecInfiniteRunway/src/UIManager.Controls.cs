@@ -43,6 +43,11 @@ namespace Alvatec.InfiniteRunway
 				capturedControls.Remove(id);
 		}
 
+		public static UIControl GetControlCapturedByFingerID(int id)
+		{
+			return capturedControls != null && capturedControls.TryGetValue(id, out UIControl holder) ? holder : null;
+		}
+
 		public static bool IsInputCaptured()
 		{
 			return capturedControls != null && capturedControls.Count > 0;
@@ -54,6 +59,14 @@ namespace Alvatec.InfiniteRunway
 		public static Texture2D GetImage(string name)
 		{
 			return AssetManager.Manager.LoadTexture(ApplicationInfo.AssetFile, name);
+		}
+
+		/// <summary>
+		/// The page opens over the current one; PopCurrentPage closes it.
+		/// </summary>
+		public void AddPage(PageBase page)
+		{
+			WindowContainer.Instance.Navigate(page);
 		}
 
 		public void PopCurrentPage()

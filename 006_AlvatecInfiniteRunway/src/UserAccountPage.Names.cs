@@ -119,7 +119,7 @@ namespace Alvatec.InfiniteRunway
         public static Color whiteIsh = new Color(240, 240, 240);
     }
 
-    public static class Utility
+    public static partial class Utility
     {
         public static TextBlock CreateTextBlock(string text, int fontSize, VerticalAlignment verticalAlignment, Margin margin, TextAlignment alignment)
         {

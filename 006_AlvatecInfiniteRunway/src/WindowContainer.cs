@@ -263,6 +263,8 @@ namespace Alvatec.InfiniteRunway
 
 			pages.Push(page);
 			page.OnNavigatedTo();
+			// The new page is laid out in the window, as the first page is.
+			page.AlignPageToWindow();
 			CurrentPageChanged?.Invoke(this, new PageChangedEventArgs(previousPage, page.GetType(), removeCurrentPageFromStack));
 
 			// Touches that are not persistent are released, so the new page does not receive a

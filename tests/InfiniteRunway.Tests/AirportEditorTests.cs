@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Alvatec.InfiniteRunway;
+using Alvatec.InfiniteRunway.Core;
+using Xunit;
+
+namespace InfiniteRunway.Tests
+{
+    [Collection("Game")]
+    public class AirportEditorTests
+    {
+        readonly GameStart start;
+
+        public AirportEditorTests(GameStart start)
+        {
+            this.start = start;
+        }
+
+        // The editor opens on the situation's start airport, as the scenery editor page shows it.
+        static AirportEditorControl OpenEditor(string icao)
+        {
+            var airport = new AirportDefinition { ICAO = icao, Name = icao, Location = new Coordinate(8.55, 47.46) };
+            InfiniteRunwayCore.Instance.RunSituation.StartLocation = new SituationStartLocation { AirportDefinition = airport, Location = airport.Location };
+            new JoystickPanningArea();
+            // The page's camera looks at the airport.
+            Alvatec.Framework.Geodesy.LatLonToWorld(Alvatec.Framework.Ellipsoid.Default, Alvatec.Framework.MathHelperD.ToRadians(47.46), Alvatec.Framework.MathHelperD.ToRadians(8.55), 430, out var target, out var up);
+            var camera = new SceneryEditorCamera(false) { UseTargetPosition = true, TargetPosition = target, Location = new Coordinate(8.55, 47.46, 1000) };
+            InfiniteRunwayCore.Instance.CameraContainers.OfType<GroundCameras>().First().AddCamera(camera);
+            InfiniteRunwayCore.Instance.SetCurrentCamera(camera);
+            return new AirportEditorControl();
+        }
+
+        static void TapField(AirportEditorControl editor, string button)
+        {
+            PageNavigationTests.Tap((UIControl)typeof(AirportEditorControl).GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor));
+        }
+
+        // A frame of the editor while its session plays: the toolbar follows the selection.
+        static void EditorFrame(AirportEditorControl editor)
+        {
+            var state = InfiniteRunwayCore.Instance.GameState;
+            InfiniteRunwayCore.Instance.GameState = GameState.Playing;
+            editor.Update(0.016f);
+            InfiniteRunwayCore.Instance.GameState = state;
+        }
+
+        static void TapText(ContainerControl container, string text)
+        {
+            var buttons = new List<Button>();
+            container.FindControls(container.Children, buttons);
+            PageNavigationTests.Tap(buttons.First(b => b.Text == text));
+        }
+
+        // The package as File > Save left it in the airport files cache.
+        static AirportPackageDataModel Saved(string icao)
+        {
+            var saved = new AirportPackageDataModel();
+            Assert.True(saved.Load(icao, SceneryEditor.CurrentAirport));
+            return saved;
+        }
+
+        [Fact]
+        public void AStartLocationAddedFromTheLibraryAtTheCursorIsSavedWithThePackage()
+        {
+            start.AsUIThread(() =>
+            {
+                string icao = "A" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant();
+                var editor = OpenEditor(icao);
+                ((GroupFlowLayoutControl)editor.FindControl("modelsFlowLayoutControl")).SelectedItem = "Start Location";
+                SceneryEditor.SetCursorPosition(47.461, 8.552);
+                var library = (FlowLayoutControl)editor.FindControl("libraryFlowControl");
+                PageNavigationTests.Tap(library.Controls.OfType<Button>().First(b => b.Text == "Add Object"));
+
+                var placed = (SceneryManagerStartLocation)AirportEditorControl.SceneryDataModel.GetObjectInfo(Assert.Single(AirportEditorControl.SceneryDataModel.StartLocations));
+                Assert.Equal(47.461, placed.latitude, 6);
+                TapField(editor, "fileButton");
+                TapField(editor, "saveFileButton");
+
+                var saved = Saved(icao);
+                var location = (SceneryManagerStartLocation)saved.GetObjectInfo(Assert.Single(saved.StartLocations));
+                Assert.Equal(8.552, location.longitude, 6);
+                Assert.Equal(icao, saved.AirportProperties.ICAO);
+                editor.Dispose();
+            });
+        }
+
+        [Fact]
+        public void APointInsertedAfterATaxiwayNodeSplitsTheSegmentAtItsMiddle()
+        {
+            start.AsUIThread(() =>
+            {
+                string icao = "B" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant();
+                var editor = OpenEditor(icao);
+                var model = AirportEditorControl.SceneryDataModel;
+                var nodes = new List<PathNode<Coordinate>>
+                {
+                    new PathNode<Coordinate> { Location = new Coordinate(8.550, 47.460), NodeType = NodeType.SimpleLine },
+                    new PathNode<Coordinate> { Location = new Coordinate(8.552, 47.460), NodeType = NodeType.OpenLineEnd }
+                };
+                int line = model.AddTaxiwayLine(nodes, "A");
+                // The line is picked, then its first node, as a tap on a node in shape editing does.
+                editor.SelectItems(new SelectionInfo { ObjectIDs = new[] { line }, Type = SelectionType.Object });
+                editor.SelectItems(new SelectionInfo { ObjectIDs = new[] { line }, PointIndices = new[] { 0 }, Type = SelectionType.Point });
+                AirportEditorControl.CurrentSelectionInfo.Type = SelectionType.Point;
+                // A frame of the editor offers Insert Point for the selected node.
+                EditorFrame(editor);
+                TapField(editor, "insertPointButton");
+                TapField(editor, "fileButton");
+                TapField(editor, "saveFileButton");
+
+                var saved = Saved(icao);
+                var savedLine = (PathBasedSceneryItem)saved.GetObjectInfo(Assert.Single(saved.TaxiwayLines));
+                Assert.Equal(3, savedLine.Coordinates.Count);
+                Assert.Equal(8.551, savedLine.Coordinates[1].Location.Longitude, 6);
+                editor.Dispose();
+            });
+        }
+    
+        [Fact]
+        public void UploadInTheFileManagerSendsThePackageWithItsChangelogToTheCloud()
+        {
+            start.AsUIThread(() =>
+            {
+                string icao = "C" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant();
+                var editor = OpenEditor(icao);
+                TapField(editor, "fileButton");
+                TapText((ContainerControl)typeof(AirportEditorControl).GetField("fileMenuPage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor), "File Manager");
+                var page = WindowContainer.Instance.CurrentPage;
+                var manager = page.UIManager.Children.OfType<AirportEditorFileManager>().Single();
+                PageNavigationTests.Tap(manager.FindControl("uploadButton"));
+                // The question shows on the next frame; Yes asks for the changelog (the stand-in keyboard
+                // answers its default) and the upload runs on.
+                Dispatcher.ExecuteInvokes();
+                PageNavigationTests.Tap(page.UIManager.FindControl("mainActionButton"));
+                var manifest = AirportEditorControl.SceneryDataModel.Manifest;
+                for (int i = 0; i < 200 && manifest.Status != "Uploaded"; i++)
+                    System.Threading.Thread.Sleep(50);
+
+                Assert.Equal("Uploaded", manifest.Status);
+                var version = Assert.Single(ApiCall.GetAirportPackageVersions(icao).GetAwaiter().GetResult());
+                Assert.Equal("New Bundle", version.Changelog);
+                Assert.Equal(AirportPackageStatus.Original, version.PackageStatus);
+                PageNavigationTests.Tap(page.UIManager.FindControl("actionButton"));
+                manager.Visibility = false;
+                page.UIManager.RemoveChild(manager);
+                editor.Dispose();
+            });
+        }
+    
+        [Fact]
+        public void DeletingTheSelectionAfterYesTakesTheStartLocationOutOfThePackage()
+        {
+            start.AsUIThread(() =>
+            {
+                string icao = "D" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant();
+                var editor = OpenEditor(icao);
+                var model = AirportEditorControl.SceneryDataModel;
+                int gate = model.AddStartLocation(47.461, 8.552, "A1", string.Empty, RampOperationType.Airline, 90, RampSize.HeavyAirliner, RampStartType.Gate, 0, null);
+                editor.SelectItems(new SelectionInfo { ObjectIDs = new[] { gate }, Type = SelectionType.Object });
+                EditorFrame(editor);
+
+                TapField(editor, "deleteObjectButton");
+                // The question shows on the next frame.
+                Dispatcher.ExecuteInvokes();
+                PageNavigationTests.Tap(WindowContainer.Instance.CurrentPage.UIManager.FindControl("mainActionButton"));
+
+                Assert.Empty(model.StartLocations);
+                Assert.Null(model.GetObjectInfo(gate));
+                editor.Dispose();
+            });
+        }
+    
+        [Fact]
+        public void CheckSceneryInTheStatisticsListsAPackageWithoutBoundaryAsAnError()
+        {
+            start.AsUIThread(() =>
+            {
+                var editor = OpenEditor("E" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant());
+                TapField(editor, "fileButton");
+                TapText((ContainerControl)typeof(AirportEditorControl).GetField("fileMenuPage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor), "Scenery Stats");
+                var page = WindowContainer.Instance.CurrentPage;
+                var statistics = page.UIManager.Children.OfType<SceneryStatisticsControl>().Single();
+                var check = (Button)statistics.FindControl("checkSceneryButton");
+                PageNavigationTests.Tap(check);
+                // The check runs aside; its findings come into the list on the game's thread.
+                for (int i = 0; i < 200 && check.Text != "Check Scenery"; i++)
+                    System.Threading.Thread.Sleep(50);
+                Dispatcher.ExecuteInvokes();
+
+                var errors = ((IEnumerable<SceneryCheckItem>)((DataGrid)statistics.FindControl("errorsDataGrid")).ItemsSource).ToList();
+                var boundary = Assert.Single(errors, e => e.ErrorCode == SceneryCheckErrorCodes.NoBoundaryFound);
+                Assert.Equal(SceneryCheckSeverity.Error, boundary.Severity);
+                page.UIManager.RemoveChild(statistics);
+                editor.Dispose();
+            });
+        }
+    
+        [Fact]
+        public void DownloadOsmBringsTheBuildingsAroundTheAirportIntoThePackage()
+        {
+            start.AsUIThread(() =>
+            {
+                start.Server.OsmMap = "<osm version=\"0.6\">" +
+                    "<node id=\"1\" lat=\"47.4600\" lon=\"8.5500\"/><node id=\"2\" lat=\"47.4604\" lon=\"8.5500\"/><node id=\"3\" lat=\"47.4604\" lon=\"8.5506\"/><node id=\"4\" lat=\"47.4600\" lon=\"8.5506\"/>" +
+                    "<way id=\"10\"><nd ref=\"1\"/><nd ref=\"2\"/><nd ref=\"3\"/><nd ref=\"4\"/><nd ref=\"1\"/><tag k=\"building\" v=\"hangar\"/><tag k=\"height\" v=\"12\"/></way></osm>";
+                var editor = OpenEditor("F" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant());
+                int before = AirportEditorControl.SceneryDataModel.ItemsCount;
+                TapField(editor, "fileButton");
+                TapText((ContainerControl)typeof(AirportEditorControl).GetField("fileMenuPage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor), "Download OSM");
+                // The extract is fetched aside and loaded on the game's thread.
+                for (int i = 0; i < 200 && editor.osmDownloadStringBuilder.ToString().StartsWith("Downloading"); i++)
+                {
+                    System.Threading.Thread.Sleep(50);
+                    Dispatcher.ExecuteInvokes();
+                }
+
+                Assert.Equal("OSM: 1 objects added", editor.osmDownloadStringBuilder.ToString());
+                Assert.Equal(before + 1, AirportEditorControl.SceneryDataModel.ItemsCount);
+                start.Server.OsmMap = "<osm version=\"0.6\"/>";
+                editor.Dispose();
+            });
+        }
+    }
+}
