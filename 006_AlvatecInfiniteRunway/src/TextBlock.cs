@@ -47,7 +47,7 @@ namespace Alvatec.InfiniteRunway
         private int _oldFont;
         private string[] line;
         private bool showPlaceHolderTextInEditBox;
-        private string editPlaceholderText;
+        private string editPlaceholderText = string.Empty;
         private Color editPlaceholderColor;
         private bool showPlaceholderWhenEmpty;
         private string editBoxDialogTitle;
