@@ -163,7 +163,7 @@ namespace Alvatec.InfiniteRunway
             .Concat(new[] { new Color(28, 28, 28), Color.Transparent, new Color(0, 105, 205), new Color(40, 40, 40), Color.White }).ToArray();
     }
 
-    public static class Utility
+    public static partial class Utility
     {
         public static float ConvertDipToPixel(float dip)
         {

@@ -26,8 +26,6 @@ namespace Alvatec.InfiniteRunway
         {
         }
 
-        public bool IsAuthenticated => CurrentUserInfo != null;
-
         /// <summary>
         /// The boards' queries of the live service: its sessions, a session's facilities and the
         /// arrivals; the cloud API has none of them, so they answer nothing.
