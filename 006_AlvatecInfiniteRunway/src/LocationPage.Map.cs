@@ -129,7 +129,7 @@ namespace Alvatec.InfiniteRunway
             var airport = CurrentAirport ?? InfiniteRunwayCore.Instance.CurrentSituation?.CurrentAirport;
             if (airport == null)
                 return null;
-            var frequency = airport.Frequencies?.FirstOrDefault(f => f.ID.ToString() == key);
+            var frequency = airport.Frequencies?.FirstOrDefault(f => f.FrequencyID.ToString() == key);
             if (frequency != null)
                 item = new ATCItem { Airport = airport, Position = airport.Location, MapDataItem = new MapDataItem { Entry = frequency } };
             else if (airport.ID.ToString() == key)
