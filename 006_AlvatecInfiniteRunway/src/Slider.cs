@@ -14,7 +14,8 @@ namespace Alvatec.InfiniteRunway
 		public event EventHandler<SliderPositionChangedEventArgs> SliderPositionChanged;
 
 		private float minimum;
-		private float maximum;
+		// A slider not given its range runs from 0 to 1 (the time page reads a fraction of a day).
+		private float maximum = 1;
 		private float value;
 
 		private SliderOrientation sliderOrientation;
