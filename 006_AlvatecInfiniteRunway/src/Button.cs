@@ -32,10 +32,11 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// Write-only; a string replaces the image and a Texture2D clears the text. Any other type,
+        /// Reads as the text block; a string replaces the image and a Texture2D clears the text. Any other type,
         /// including null, leaves both unchanged.
         /// </summary>
         public object Content {
+            get { return TextBlock; }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set {
                 if (value is string)

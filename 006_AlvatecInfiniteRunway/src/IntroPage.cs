@@ -94,6 +94,7 @@ namespace Alvatec.InfiniteRunway
 
         private void replay_ButtonClicked(object sender, EventArgs e)
         {
+            NavigateToPage(new ReplayMenuPage());
         }
 
         public override void Udpate(float dt)

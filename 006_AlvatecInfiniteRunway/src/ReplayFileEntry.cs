@@ -7,7 +7,7 @@ namespace Alvatec.InfiniteRunway
     /// Metadata for one saved replay. Most properties are write-only, and only DateString and
     /// TotalTime can be read.
     /// </summary>
-    public class ReplayFileEntry
+    public partial class ReplayFileEntry
     {
         private string filename = null;
         private DateTime date;
@@ -59,6 +59,6 @@ namespace Alvatec.InfiniteRunway
 
         public string Comments { [MethodImpl(MethodImplOptions.NoInlining)] set { this.comments = value; } }
 
-        public string Name { [MethodImpl(MethodImplOptions.NoInlining)] set { this.name = value; } }
+        public string Name { get { return this.name; } [MethodImpl(MethodImplOptions.NoInlining)] set { this.name = value; } }
     }
 }

@@ -9,9 +9,11 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 
+#if IPHONE
 using Foundation;
 
 using UIKit;
+#endif
 
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Cloud;
@@ -51,6 +53,7 @@ namespace Alvatec.InfiniteRunway
         {         
             // "public.item" accepts any document type. A cancelled pick passes a null url, and
             // nothing is imported.
+#if IPHONE
             new DocumentPickerController(new string[] { "public.item" }).PickFile((url) =>
             {
                 if (url == null) return;
@@ -68,6 +71,7 @@ namespace Alvatec.InfiniteRunway
                     }
                 }, val=> {return true;}, close: false);
             });
+#endif
         }
         void ReplayFilesDataGrid_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -428,6 +432,7 @@ namespace Alvatec.InfiniteRunway
                         MainFlightPage.CurrentSettings.LastSharedReplay = files[0];
                         MainFlightPage.CurrentSettings.SaveSettings();
 
+#if IPHONE
                         NSUrl url = NSUrl.FromString("");
                         MainRunwayView.Instance.RunOnUIThread(()=> {
                             // Both closing the spinner and completing the share sheet call
@@ -441,6 +446,7 @@ namespace Alvatec.InfiniteRunway
                                 SharingFinished();
                             });
                         });
+#endif
                     }
                     else
                     {
