@@ -164,7 +164,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         void ContextMenu_ItemClicked(object sender, EventArgs e)
         {
-            var ie = sender as ContextMenuEx.MenuItem;
+            var ie = ((ContextMenuEx)sender).SelectedItem as ContextMenuEx.MenuItem;
             try
             {
                 switch (ie.Source)
