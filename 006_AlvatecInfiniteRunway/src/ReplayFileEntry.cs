@@ -4,8 +4,8 @@ using System.Runtime.CompilerServices;
 namespace Alvatec.InfiniteRunway
 {
     /// <summary>
-    /// Metadata for one saved replay. Most properties are write-only, and only DateString and
-    /// TotalTime can be read.
+    /// Metadata for one saved replay. Most properties are write-only, and only DateString,
+    /// TotalTime and Name can be read.
     /// </summary>
     public partial class ReplayFileEntry
     {
