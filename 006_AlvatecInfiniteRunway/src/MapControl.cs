@@ -182,7 +182,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         private Vector3D[] ATCAircraftFPL;
         private Guid locatedPlaneID;
-        private SpeechSystem speechService;
+        private SpeechSystem speechService = InfiniteRunwayGame.Instance?.Services.GetService(typeof(SpeechSystem)) as SpeechSystem;
         #endregion
 
         #region Settings
