@@ -458,6 +458,13 @@ namespace Alvatec.InfiniteRunway
 			return Newtonsoft.Json.JsonConvert.DeserializeObject<WorldStatus>(response);
 		}
 
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static async Task<LiveResponse<AtcSessionGroupSummary>> GetATCSessionGroupSummary(Guid sessionId)
+		{
+			string response = await SendWebRequest(ApiCall.ApiServer, "API/GetATCSessionGroupSummary", "{ \"sessionId\":\"" + sessionId + "\" }");
+			return Newtonsoft.Json.JsonConvert.DeserializeObject<LiveResponse<AtcSessionGroupSummary>>(response, NewtonsoftEnumConverter.ConverterOptions);
+		}
+
         #endregion
 
         #region ANNOUNCEMENTS/NOTIFICATIONS/NOTAMS
@@ -525,10 +532,10 @@ namespace Alvatec.InfiniteRunway
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static async Task<Cloud.User> CreateUser(Cloud.UserInfo user)
+		public static async Task<CreateUserResponse> CreateUser(Cloud.UserInfo user)
 		{
 			var response = await SendWebRequest(ApiCall.ApiServer, "API/CreateUser", JsonConvert.SerializeObject(user, NewtonsoftEnumConverter.ConverterOptions));
-			var created = JsonConvert.DeserializeObject<Cloud.User>(response);
+			var created = JsonConvert.DeserializeObject<CreateUserResponse>(response);
 
 			return created;
 		}

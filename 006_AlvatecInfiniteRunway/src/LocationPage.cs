@@ -5,6 +5,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Alvatec.InfiniteRunway.UI;
 using System.Diagnostics;
 using Alvatec.InfiniteRunway.Core;
+using HorizontalTextAlign = Alvatec.Framework.HorizontalAlignment;
+using VerticalTextAlign = Alvatec.Framework.VerticalAlignment;
+using Sound = Alvatec.InfiniteRunway.UISound.OneShot;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -201,7 +204,7 @@ namespace Alvatec.InfiniteRunway
                     var menuItem = control as ApplicationMenuItem;
                     if (menuItem != null)
                     {
-                        if (object.Equals(menuItem.FrequencyID, item.MapDataItem.Entry.ID))
+                        if (object.Equals(menuItem.FrequencyID, item.MapDataItem.Entry.FrequencyID))
                         {
                             menuItem.IsSelected = true;
                             break;
@@ -238,7 +241,7 @@ namespace Alvatec.InfiniteRunway
         public override void Udpate(float dt)
         {
             // Tab "1" rebuilds the facility list at most once every 5000 ms, e.g. after 5.2 s.
-            switch (propertyTabControl.SelectedPage.Name)
+            switch (propertyTabControl.SelectedPage)
             {
                 case "0":
                 this.RefreshData ();
@@ -304,11 +307,11 @@ namespace Alvatec.InfiniteRunway
                     Frequency = frequency,
                     Airport = currentAirport,
                     Checked = false,
-                    FrequencyID = frequency.ID,
+                    FrequencyID = frequency.FrequencyID,
                     FacilityState = FacilityState.NotChecked
                 };
 
-                var menuItem = new ApplicationMenuItem(item.ID);
+                var menuItem = new ApplicationMenuItem(item.FrequencyID);
                 menuItem.Tag = entry;
 
                 var nameText = new TextBlock(facilityName);

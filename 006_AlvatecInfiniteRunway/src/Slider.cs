@@ -9,12 +9,13 @@ namespace Alvatec.InfiniteRunway
 	/// This is the slider for touch devices. It can either be a vertical or horizontal slider.
 	/// To get the value, either register an event handler for SliderPositionChanged or use DataContext.
 	/// </summary>
-	public class Slider : BindableUIControl
+	public partial class Slider : BindableUIControl
 	{
 		public event EventHandler<SliderPositionChangedEventArgs> SliderPositionChanged;
 
 		private float minimum;
-		private float maximum;
+		// A slider not given its range runs from 0 to 1 (the time page reads a fraction of a day).
+		private float maximum = 1;
 		private float value;
 
 		private SliderOrientation sliderOrientation;

@@ -42,7 +42,7 @@ namespace Alvatec.InfiniteRunway
 
         public Vector2 AbsolutePosition { get { return new Vector2(ScreenBounds.X, ScreenBounds.Y); } }
 
-        public Size Size { get { return new Size(Bounds.Width, Bounds.Height); } }
+        public Size Size { get { return new Size(Bounds.Width, Bounds.Height); } set { Bounds = new Rectangle(Bounds.X, Bounds.Y, (int)value.Width, (int)value.Height); } }
 
         /// <summary>
         /// The background, null when there is none.
@@ -209,6 +209,8 @@ namespace Alvatec.InfiniteRunway
         {
             set { FontFamily = value >= 700 ? "DejaVuSansCondensed-Bold" : null; }
         }
+
+        public bool ForceBold { set { FontWeight = value ? 700 : 400; } }
     }
 
     /// <summary>

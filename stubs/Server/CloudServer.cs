@@ -26,6 +26,8 @@ namespace InfiniteRunway.Server
         const int NoSubscription = -1;
         // PurchaseRegistrationResponseCode of the client: no purchase is on record here
         const int NoSubscriptionsFound = 4;
+        // ErrorCode.AuthProviderFailure: the password does not match; ResponseMessage codes of the older API
+        const int WrongPassword = 4, Created = 0, UsernameTaken = 2, EmailAlreadyInUse = 13;
 
         class UserRecord
         {
@@ -34,6 +36,7 @@ namespace InfiniteRunway.Server
             public string Username;
             public string Callsign;
             public string Refresh;
+            public string Password;
         }
 
         readonly HttpListener listener = new HttpListener();
@@ -48,6 +51,11 @@ namespace InfiniteRunway.Server
         /// The flights the online logbook holds (in its JSON shape), answered on one page.
         /// </summary>
         public List<object> LogbookFlights { get; } = new List<object>();
+
+        /// <summary>
+        /// The summaries of the controllers' sessions (in their JSON shape) by session.
+        /// </summary>
+        public Dictionary<Guid, object> AtcSessionSummaries { get; } = new Dictionary<Guid, object>();
 
         /// <summary>
         /// The OpenStreetMap extract the map call answers: empty unless a test gives one.
@@ -117,8 +125,20 @@ namespace InfiniteRunway.Server
                     case "GlobalConfiguration.aspx":
                         reply = new { Configuration = new[] { new { Key = "AppReviewEnabled", Value = "false" }, new { Key = "ElevationTileSet", Value = "elevation" }, new { Key = "ImageryTileSet", Value = "imagery" } } };
                         break;
+                    case "API" when path == "API/CreateUser":
+                        reply = CreateUser(Parse(body));
+                        break;
+                    case "API" when path == "API/Login":
+                        reply = PasswordLogin(Parse(body));
+                        break;
                     case "API" when path == "API/GetLogbook":
                         reply = new { TotalCount = LogbookFlights.Count, PageIndex = 0, TotalPages = LogbookFlights.Count > 0 ? 1 : 0, Flights = new object[0], data = LogbookFlights };
+                        break;
+                    case "API" when path == "API/UploadLogbook":
+                        foreach (var entry in Parse(body).EnumerateArray())
+                            LogbookFlights.Add(new { id = Guid.NewGuid(), created = Text(entry, "Date"), originAirport = Text(entry, "OriginAirport"), destinationAirport = Text(entry, "DestinationAirport"),
+                                dayTime = entry.GetProperty("DayTime").GetDouble(), nightTime = entry.GetProperty("NightTime").GetDouble(), totalTime = entry.GetProperty("TotalTime").GetDouble() });
+                        reply = new { result = true };
                         break;
                     case "users" when path.EndsWith("/grade"):
                         reply = new { gradeDetails = (object)null, totalXP = 0, atcOperations = 0, atcRank = (int?)null };
@@ -131,6 +151,10 @@ namespace InfiniteRunway.Server
                         break;
                     case "API" when path == "API/GetNotams":
                         reply = new object[0];
+                        break;
+                    case "API" when path == "API/GetATCSessionGroupSummary":
+                        reply = Guid.TryParse(Text(Parse(body), "sessionId"), out var session) && AtcSessionSummaries.TryGetValue(session, out var summary)
+                            ? new { errorCode = Ok, data = summary } : new { errorCode = MissingRequestParameters, data = (object)null };
                         break;
                     case "API" when path == "API/GetCallSignManifest":
                         reply = new { airline = new object[0], ga = new object[0], data = new object[0] };
@@ -258,6 +282,36 @@ namespace InfiniteRunway.Server
             return Tokens(user);
         }
 
+        /// <summary>
+        /// The older API's e-mail accounts: the password is kept as the client signs in with it, the base64 of
+        /// the SHA-256 of its UTF-16 text.
+        /// </summary>
+        object CreateUser(JsonElement request)
+        {
+            string email = Text(request, "Email"), name = Text(request, "DisplayName");
+
+            if (usersByLogin.ContainsKey("email:" + email))
+                return new { Code = EmailAlreadyInUse };
+            if (usersById.Values.Any(u => u.Username == name))
+                return new { Code = UsernameTaken };
+
+            var user = new UserRecord { Id = Guid.NewGuid(), Provider = "DBLogin", Username = name, Callsign = (name ?? "").ToUpperInvariant() };
+            user.Password = Convert.ToBase64String(SHA256.HashData(Encoding.Unicode.GetBytes(Text(request, "Password"))));
+            usersByLogin["email:" + email] = user;
+            usersById[user.Id] = user;
+            return new { Code = Created, UserID = user.Id.ToString(), DisplayName = name, CallSign = user.Callsign };
+        }
+
+        object PasswordLogin(JsonElement request)
+        {
+            if (!usersByLogin.TryGetValue("email:" + Text(request, "login"), out var user))
+                return new { errorCode = UserNotFound };
+            if (user.Password != Text(request, "password"))
+                return new { errorCode = WrongPassword };
+
+            return Tokens(user);
+        }
+
         object Refresh(JsonElement request, ref int status)
         {
             string refresh = Text(request, "RefreshToken");
@@ -290,6 +344,9 @@ namespace InfiniteRunway.Server
             }
 
             user.Callsign = Text(request, "callsign") ?? user.Callsign;
+            string username = Text(request, "username");
+            if (!string.IsNullOrEmpty(username))
+                user.Username = username;
             return Tokens(user);
         }
 

@@ -74,6 +74,64 @@ namespace InfiniteRunway.Tests
             });
         }
 
+        // The time page (which nothing opens) of the core's situation: its Sunrise box sets the situation to sunrise.
+        [Fact]
+        public void TheTimePagesSunriseBoxSetsTheCoresSituationToSunrise()
+        {
+            start.AsUIThread(() =>
+            {
+                var situation = InfiniteRunwayCore.Instance.RunSituation;
+                var (time, preset) = (situation.LocalTime, situation.TimePreset);
+                var page = new TimePage { Situation = situation };
+                WindowContainer.Instance.Navigate(page);
+                start.Game.RunOneFrame();
+
+                PageNavigationTests.Tap(FindCheckBox(page.UIManager.Children, "Sunrise"));
+                Assert.Equal(TimePreset.Sunrise, situation.TimePreset);
+                Assert.Equal(6, situation.LocalTime.Hour);
+
+                WindowContainer.Instance.GoBack();
+                situation.LocalTime = time;
+                situation.TimePreset = preset;
+            });
+        }
+
+        // The location page (which nothing opens) for picking an ATC facility lists the frequencies of the
+        // situation's airport; its first row, selected, is that facility picked on the map.
+        [Fact]
+        public void TheLocationPagesFirstAtcFacilityIsPickedOnItsMap()
+        {
+            start.AsUIThread(() =>
+            {
+                var situation = InfiniteRunwayCore.Instance.RunSituation;
+                var tower = new Frequency(118300, FrequencyType.Tower, "Zurich Tower") { FrequencyID = Guid.NewGuid() };
+                situation.CurrentAirport = new AirportDefinition { ICAO = "LSZH", Location = new Coordinate(8.55, 47.46) };
+                situation.CurrentAirport.Frequencies.Add(tower);
+
+                var page = new LocationPage(situation, true);
+                WindowContainer.Instance.Navigate(page);
+                start.Game.RunOneFrame();
+
+                var map = (MapControl)page.UIManager.FindControl("LocationPageMapControl");
+                Assert.Same(tower, Assert.IsType<ATCItem>(map.SelectedItem).MapDataItem.Entry);
+                Assert.Single(((ControlsListBox)page.UIManager.FindControl("ATCFacilitiesListBox")).Children);
+
+                WindowContainer.Instance.GoBack();
+                situation.CurrentAirport = null;
+            });
+        }
+
+        static CheckBox FindCheckBox(System.Collections.Generic.IEnumerable<UIControl> controls, string text)
+        {
+            foreach (var control in controls)
+            {
+                var found = (control as CheckBox)?.Text == text ? (CheckBox)control : FindCheckBox(control.Children, text);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
         // Flies the solo menu's situation in a plain aircraft and pauses it, as GamePageTests does, for the steps
         // on the pause panel; then ends the flight and goes back to the main menu, the weather as it was.
         void InPausedFlight(Action<GamePage> steps)

@@ -56,6 +56,17 @@ namespace Alvatec.Framework
 
         public int CurrentFont => currentFont >= 0 ? currentFont : currentFont = GetFont(FallbackFont, TextAttributes.DefaultUITextSize);
 
+        public int SecondaryFont => CurrentFont;
+
+        public int PrimaryFont => CurrentFont;
+
+        public int TimesNewRoman => GetFont("TimesNewRoman", TextAttributes.DefaultUITextSize);
+
+        public T LoadAsset<T>(string name)
+        {
+            return Content.Load<T>(name);
+        }
+
         public void SetFont(int font, float size = 0)
         {
             currentFont = font;

@@ -82,6 +82,8 @@ namespace Alvatec.InfiniteRunway {
         Available = 1,
         NotQualified = 2,
         Occupied = 3,
+        NotChecked = 4,
+        Checked = 5,
     }
 	
 	/// <summary>
@@ -420,6 +422,9 @@ namespace Alvatec.InfiniteRunway {
         MasterWarning = 257,
         MasterError = 258,
         MasterInformation = 259,
+        // Kinds of the controller's messages, as its log names them.
+        Text = 1 << 9, RequestLanding, RequestTakeoff, RequestPushback, RequestHoldShort, RequestTaxi, VectorRequest, RequestDeparture,
+        UnableVectorDirection, RequestRerouteToStar, FlightFollowingRequest, SquawkReadback, NewDestination, RadarContact,
     }
 
 	public enum MouseDeviceButton {
@@ -611,6 +616,7 @@ namespace Alvatec.InfiniteRunway {
     }
 
 	public enum ProfileType {
+        Unknown = -1,
         Low = 0,
         Medium = 1,
         High = 2,
