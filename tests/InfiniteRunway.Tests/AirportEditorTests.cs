@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;
 using Xunit;
@@ -44,6 +45,9 @@ namespace InfiniteRunway.Tests
             InfiniteRunwayCore.Instance.GameState = GameState.Playing;
             editor.Update(0.016f);
             InfiniteRunwayCore.Instance.GameState = state;
+            // The item list the frame queued for half a second later is rebuilt while the editor is open.
+            Thread.Sleep(500);
+            Dispatcher.ExecuteInvokes();
         }
 
         static void TapText(ContainerControl container, string text)
