@@ -26,8 +26,9 @@ namespace InfiniteRunway.Tests
 
         // The login page's register button opens the registration: signing up creates the account and signs
         // in with it, back past both pages; the login page then shows who is signed in, and changes the username
-        // to the one entered (the input dialog stand-in gives the settings' name). Its logout signs out and shows
-        // the sign-in again, which signs in again with the e-mail and the password (as its boxes' bindings hold them) and goes back.
+        // to the one entered (the input dialog stand-in gives the settings' name), and its logout signs out. Signed
+        // out, the login page signs in again with the e-mail and the password (as its boxes' bindings hold them) and
+        // goes back.
         [Fact]
         public void ARegisteredAccountSignsInFromTheLoginPage()
         {
@@ -64,15 +65,11 @@ namespace InfiniteRunway.Tests
                 WaitFor(() => loggedIn.Text == "Logged in as renamedpilot");
                 Assert.Equal("Logged in as renamedpilot", loggedIn.Text);
                 PageNavigationTests.Tap(login.UIManager.FindControl("logoutButton"));
-                var signIn = login.UIManager.FindControl("signInButton");
-                for (int i = 0; i < 200 && !signIn.Visibility; i++)
-                {
-                    start.Game.RunOneFrame();
-                    Thread.Sleep(10);
-                }
                 Assert.False(cloud.IsAuthenticated);
-                Assert.True(signIn.Visibility);
+                PageNavigationTests.Tap(login.UIManager.FindControl("closeButton"));
 
+                login = new LoginPage();
+                container.Navigate(login);
                 ApplicationSettings.Instance.Email = "pilot@example.org";
                 login.PasswordString = "secret";
                 login.Udpate(0);

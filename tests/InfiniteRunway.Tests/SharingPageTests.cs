@@ -15,7 +15,7 @@ namespace InfiniteRunway.Tests
             this.start = start;
         }
 
-        // The sharing page draws the logbook's last flight; OK sends the logbook to the online logbook and goes
+        // The sharing page shows the logbook's last flight; OK sends the logbook to the online logbook and goes
         // back.
         [Fact]
         public void SharingPageShowsTheLastFlightAndOkUploadsTheLogbook()
@@ -28,7 +28,6 @@ namespace InfiniteRunway.Tests
                 var below = container.CurrentPage;
                 var page = new SharingPage();
                 container.Navigate(page);
-                start.Game.RunOneFrame();
 
                 var row = Assert.IsType<LogbookEntryDataModel>(((DataGrid)page.UIManager.FindControl("entriesDataGrid")).GetItemAt(0));
                 Assert.Equal(("2026/03/01", "KSFO", "KLAX", "1.5"), (row.Date, row.From, row.To, row.TotalTime));
