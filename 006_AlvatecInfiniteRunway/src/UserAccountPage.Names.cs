@@ -111,7 +111,9 @@ namespace Alvatec.InfiniteRunway
 
         public static Style Button { get; } = new Style();
 
-        public static TextBlock BodyText { get; } = new TextBlock();
+        static TextBlock bodyText;
+
+        public static TextBlock BodyText => bodyText ??= new TextBlock();
     }
 
     public static class ThemeColors
