@@ -9,7 +9,7 @@ namespace Alvatec.InfiniteRunway.ATC
     /// <summary>
     /// Packet that is sent to the client by the server when the client successfully connects to the server
     /// </summary>
-    public class WelcomePacketReceivedEventArgs : EventArgs
+    public partial class WelcomePacketReceivedEventArgs : EventArgs
     {
         /// <summary>
         /// Welcome packet from the server
@@ -47,7 +47,7 @@ namespace Alvatec.InfiniteRunway.ATC
     /// <summary>
     /// Event that is fired off when a text message comes over the network
     /// </summary>
-    public class TextMessageReceivedEventArgs : EventArgs
+    public partial class TextMessageReceivedEventArgs : EventArgs
     {
         /// <summary>
         /// Text Message packet
@@ -124,7 +124,7 @@ namespace Alvatec.InfiniteRunway.ATC
     /// <summary>
     /// Event that is fired off when a ATC message comes over the network
     /// </summary>
-    public class ATCMessageReceivedEventArgs : EventArgs
+    public partial class ATCMessageReceivedEventArgs : EventArgs
     {
         /// <summary>
         /// Message that comes over the network
@@ -223,7 +223,7 @@ namespace Alvatec.InfiniteRunway.ATC
     /// <summary>
     /// Event that is fired off when a list of currently connected ATC comes from the server
     /// </summary>
-    public class ActiveATCListEventArgs : EventArgs
+    public partial class ActiveATCListEventArgs : EventArgs
     {
         /// <summary>
         /// Active ATC List
@@ -249,7 +249,7 @@ namespace Alvatec.InfiniteRunway.ATC
     /// Event that is fired off when a list of frequencies is received from the server based off our request
     /// to tune these frequencies
     /// </summary>
-    public class ATCFrequencyTuningConfirmationEventArgs : EventArgs
+    public partial class ATCFrequencyTuningConfirmationEventArgs : EventArgs
     {
         /// <summary>
         /// The frequencies array is stored as assigned, with no copy and no null check.

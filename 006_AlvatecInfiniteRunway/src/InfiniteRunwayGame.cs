@@ -364,6 +364,7 @@ namespace Alvatec.InfiniteRunway
             new SystemStatusService(this);
             Services.AddService(new AircraftSoundSystem());
             new ATC.NotamsManager(this);
+            new ATC.SpeechSystem(this);
             // The scenery editor's and the builders' lines and markers are queued here and drawn after the frame.
             var debugRenderer = new DebugRenderer(this, SamplerState.LinearClamp);
             Services.AddService(debugRenderer);
@@ -770,6 +771,24 @@ namespace Alvatec.InfiniteRunway
         }
 
         public void Screenshot() => Screenshot(null!, "screenshot.png", false);
+
+        /// <summary>
+        /// A screenshot at a multiple of the screen's resolution (1, 2, 4, ...).
+        /// </summary>
+        public void Screenshot(int scale)
+        {
+            screenshotContext.Scale = scale;
+            Screenshot();
+        }
+
+        /// <summary>
+        /// Whether a screenshot is being captured, and how far it is (0 to 1).
+        /// </summary>
+        public bool IsCapturingScreenshot(out double amount)
+        {
+            amount = screenshotContext.TotalFrameCount == 0 ? 1 : (double)screenshotContext.FrameCount / screenshotContext.TotalFrameCount;
+            return screenshotContext.Capturing;
+        }
 
         /// <summary>
         /// Sets whether the cursor should be shown when pointing at the app.

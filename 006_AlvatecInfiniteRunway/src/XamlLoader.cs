@@ -53,9 +53,15 @@ namespace Alvatec.InfiniteRunway
 			{"ValueScaleControl", typeof(ValueScaleControl)},
 			{"FlatHudCompass", typeof(FlatHudCompass)},
 			{"MapControl", typeof(MapControl)},
+			{"ControlsListBox", typeof(ControlsListBox)},
+			{"ItemSearchControl", typeof(ItemSearchControl)},
+			{"MapItemInfoControl", typeof(UI.MapItemInfoControl)},
 			{"SimpleSlider", typeof(SimpleSlider)},
 			{"MiddleSnapSlider", typeof(MiddleSnapSlider)},
 			{"UiButtonsPanel", typeof(UiButtonsPanel)},
+			{"LiveReplayTimelineControl", typeof(LiveReplayTimelineControl)},
+			{"MessageLogListBox", typeof(MessageLogListBox)},
+			{"HudControl", typeof(HudControl)},
 		};
 
 		private const float defaultWidth = 800f;
