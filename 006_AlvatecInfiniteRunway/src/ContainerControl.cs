@@ -132,7 +132,8 @@ namespace Alvatec.InfiniteRunway
             {
                 foreach (var item in this.children)
                 {
-                    item.Render(context);
+                    if (item.Visibility)
+                        item.Render(context);
                 }
             }
             // Children are drawn even at zero size. Only the container's loading overlay is
