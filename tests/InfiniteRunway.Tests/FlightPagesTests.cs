@@ -141,21 +141,7 @@ namespace InfiniteRunway.Tests
                 var core = InfiniteRunwayCore.Instance;
                 var weather = core.RunSituation.Weather;
                 core.RunSituation.Weather = new WeatherState();
-                core.RunSituation.AircraftModel = new AircraftDataModel
-                {
-                    Configuration = new AircraftConfiguration
-                    {
-                        WeightPointDefinitions = new[] { new WeightPointDefinition(Vector3.Zero, new Vector3(2, 1, 6), 1000) },
-                        WheelDefinitions = new WheelDefinition[0],
-                        EngineDefinitions = new EngineDefinition[0],
-                        FlapsStates = new[] { 0f, 20f },
-                        ControlSurfacesDefinitions = new[]
-                        {
-                            new ControlSurfaceDefinition { ControlSurfaceType = ControlSurfaceType.Flaps },
-                            new ControlSurfaceDefinition { ControlSurfaceType = ControlSurfaceType.ElevatorTrim }
-                        }
-                    }
-                };
+                core.RunSituation.AircraftModel = GamePageTests.PlainAircraft();
                 core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
                 var container = WindowContainer.Instance;
                 PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));

@@ -20,6 +20,26 @@ namespace InfiniteRunway.Tests
             this.start = start;
         }
 
+        // An aircraft with a body, flaps and trim and nothing else, for the HUD's controls to bind to.
+        internal static AircraftDataModel PlainAircraft()
+        {
+            return new AircraftDataModel
+            {
+                Configuration = new AircraftConfiguration
+                {
+                    WeightPointDefinitions = new[] { new WeightPointDefinition(Vector3.Zero, new Vector3(2, 1, 6), 1000) },
+                    WheelDefinitions = new WheelDefinition[0],
+                    EngineDefinitions = new EngineDefinition[0],
+                    FlapsStates = new[] { 0f, 20f },
+                    ControlSurfacesDefinitions = new[]
+                    {
+                        new ControlSurfaceDefinition { ControlSurfaceType = ControlSurfaceType.Flaps },
+                        new ControlSurfaceDefinition { ControlSurfaceType = ControlSurfaceType.ElevatorTrim }
+                    }
+                }
+            };
+        }
+
         // Fly on the solo flight menu opens the game page: the flight of the menu's situation plays with its HUD
         // over it; ending the flight takes the aircraft away and the page goes back to the menu.
         [Fact]
@@ -28,21 +48,7 @@ namespace InfiniteRunway.Tests
             start.AsUIThread(() =>
             {
                 var core = InfiniteRunwayCore.Instance;
-                core.RunSituation.AircraftModel = new AircraftDataModel
-                {
-                    Configuration = new AircraftConfiguration
-                    {
-                        WeightPointDefinitions = new[] { new WeightPointDefinition(Vector3.Zero, new Vector3(2, 1, 6), 1000) },
-                        WheelDefinitions = new WheelDefinition[0],
-                        EngineDefinitions = new EngineDefinition[0],
-                        FlapsStates = new[] { 0f, 20f },
-                        ControlSurfacesDefinitions = new[]
-                        {
-                            new ControlSurfaceDefinition { ControlSurfaceType = ControlSurfaceType.Flaps },
-                            new ControlSurfaceDefinition { ControlSurfaceType = ControlSurfaceType.ElevatorTrim }
-                        }
-                    }
-                };
+                core.RunSituation.AircraftModel = PlainAircraft();
                 core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
                 var container = WindowContainer.Instance;
                 PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
