@@ -76,6 +76,10 @@ namespace Alvatec.InfiniteRunway
         /// <value>The index of the next waypoint.</value>
         public int NextWaypointIndex { get; private set; }
 
+        public int CurrentIndex => NextWaypointIndex;
+
+        public Waypoint this[int index] => waypoints[index];
+
         /// <summary>
         /// WaypointName reads this field, so assigning null makes the displayed name an empty
         /// string.

@@ -90,6 +90,10 @@ namespace Alvatec.InfiniteRunway
         public float ETEToNext { get { return eteToNext; } set { eteToNext = value; } }
         public float CummulativeETE { get { return cummulativeETE; } set { cummulativeETE = value; } }
         public int Altitude { get { return altitude; } set { altitude = value; } }
+        /// <summary>
+        /// The top of descent, where VNAV leaves its altitude for the next one.
+        /// </summary>
+        public bool IsTOD { get; set; }
         public string AltitudeStr { get { return altitudeStr; } set { altitudeStr = value; } }
         /// <summary>
         /// MagneticVariation and the grouping setters are internal, so only this assembly can

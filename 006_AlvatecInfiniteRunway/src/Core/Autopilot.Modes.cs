@@ -9,7 +9,6 @@ namespace Alvatec.InfiniteRunway.Core
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;
     using Alvatec.InfiniteRunway;
-    using Alvatec.InfiniteAtc;
     using System.Linq;
 
     /// <summary>
@@ -24,7 +23,7 @@ namespace Alvatec.InfiniteRunway.Core
             {
                 // Auto-disengage runs before any control output, so a trip stops the outputs
                 // within this same frame.
-                this.AutoDeactivate();
+                this.AutoDeactivate(dt);
             }
 
             // Settings need to be reconfigured on different configurations
@@ -109,9 +108,9 @@ namespace Alvatec.InfiniteRunway.Core
                     
                     // Speed brakes are retracted once per approach. After that the pilot can
                     // re-extend them.
-                    if (this.fc.SpeedBrakes == true && !this.autolandBrakesApplied)
+                    if (this.fc.SpeedBrakes > 0 && !this.autolandBrakesApplied)
                     {
-                        this.fc.SpeedBrakes = false;
+                        this.fc.SpeedBrakes = 0;
                         this.autolandBrakesApplied = true;
                     }
                 }
@@ -270,15 +269,15 @@ namespace Alvatec.InfiniteRunway.Core
             }
         }
 
-        private void AutoDeactivate()
+        private void AutoDeactivate(float dt)
         {
             if (this.Enabled)
             {
-                bool ignoreFD = Flight.Session.IsOnlineSession;
-                bool disConnectAcComputing = (!ignoreFD) && (!Atc.Instance.isconnected);
-                if (Flight.Session.IsOnlineSession)
+                bool ignoreFD = IsOnlineSession;
+                bool disConnectAcComputing = (!ignoreFD) && (!IsOnlineSession);
+                if (IsOnlineSession)
                 {
-                    if (Flight.Session.AutopilotIsEnabled)
+                    if (this.Enabled)
                     {
                         if (!disConnectAcComputing)
                         {
@@ -288,7 +287,7 @@ namespace Alvatec.InfiniteRunway.Core
 
                     // The threshold setting is a percentage, so it is divided by 100. Air brakes
                     // more than 0.05 above it trip the warning.
-                    if ((this.fc.Aibreakes - 0.05) > (HeliCore.Instance.options.Settings.APAutoDisengageThreshold / 100))
+                    if ((this.fc.Aibreakes - 0.05) > (ApplicationSettings.Instance.APAutoDisengageThreshold / 100))
                     {
                         this.apDisabledWarning = true;
                     }
@@ -304,7 +303,7 @@ namespace Alvatec.InfiniteRunway.Core
                         this.apDisabledWarning = true;
                     }
 
-                    if (Flight.Session.IsOnlineSession && Flight.Session.AutopilotIsEnabled)
+                    if (IsOnlineSession && this.Enabled)
                     {
 
                     }
@@ -367,15 +366,15 @@ namespace Alvatec.InfiniteRunway.Core
                         }
                 }
 
-                                if (HeliCore.Instance.options.Settings.APAllowInFlight == false)
+                                if (ApplicationSettings.Instance.APAllowInFlight == false)
                 {
                     bool isInFlightWithAP = (this.aircraftState.AGL > 200) && (this.heading || this.HeadingController.Target > 10) && (Math.Abs(this.BankAngleController.Target) > 20 || Math.Abs(this.BankAngleController.Target) > 60);
                     if (isInFlightWithAP)
                     {
                         this.apDisabledWarning = true;
                         // Disengagement comes only after more than 2 seconds of this condition,
-                        // measured with the global clock rather than dt.
-                        this.apDisabledWarningTime += (float)Clock.Instance.ElapsedTime;
+                        // counted over the frames' dt.
+                        this.apDisabledWarningTime += dt;
                     }
                     else
                     {
@@ -398,7 +397,7 @@ namespace Alvatec.InfiniteRunway.Core
 
         public void RestoreState(AutopilotState state)
         {
-            this.EnableHeading = state.Heading;
+            this.EnableHeading = state.EnableHeading;
             this.EnableClimbRate = state.EnableClimbRate;
             this.EnableAltitude = state.EnableAltitude;
             this.EnableVNAV = state.EnableVNav;

@@ -626,6 +626,67 @@ namespace Alvatec.InfiniteRunway.Core
 
         private float easeInTime = 0;
 
+        /// <summary>
+        /// The climb rate the autoland's auto vertical speed asks for.
+        /// </summary>
+        private double maxClimbRate;
+
+        /// <summary>
+        /// The flight plan VNAV flies: the situation's, while it has a waypoint at its current
+        /// index.
+        /// </summary>
+        private FlightPlan fp
+        {
+            get
+            {
+                FlightPlan plan = InfiniteRunwayCore.Instance?.CurrentSituation?.FlightPlan;
+                return plan != null && plan.CurrentIndex < plan.Waypoints.Count ? plan : null;
+            }
+        }
+
+        /// <summary>
+        /// The aircraft flies an online session while the ATC world is connected.
+        /// </summary>
+        private static bool IsOnlineSession => ATC.ATCManager.Instance?.World?.UDPClient?.IsConnected == true;
+
+        /// <summary>
+        /// The turn from the current heading onto the target, -180 to 180 degrees.
+        /// </summary>
+        private double calcDiffHeadingFromCurrentOnTarget(double target, double current)
+        {
+            double diff = (target - current) % 360;
+            return diff > 180 ? diff - 360 : diff < -180 ? diff + 360 : diff;
+        }
+
+        /// <summary>
+        /// VNAV descends to the TOD waypoint's altitude: the altitude hold takes it as its target
+        /// and the climb-rate hold flies there.
+        /// </summary>
+        private void FlightPlan_OnDescent()
+        {
+            this.originalWaypointAltitude = this.vNavWaypoint.Altitude;
+            this.AltitudeController.Target = this.vNavWaypoint.Altitude;
+            this.altitude = true;
+            this.climbRate = true;
+        }
+
+        /// <summary>
+        /// VNAV climbs to the waypoint's altitude, easing the climb rate in from the one it
+        /// had when the transition began over autopilotParameterRefreshTime.
+        /// </summary>
+        private void FlightPlan_OnClimb(float dt)
+        {
+            if (this.easeInTime == 0)
+            {
+                this.startVNavVS = this.aircraftState.VerticalSpeed;
+            }
+            this.FlightPlan_OnDescent();
+            this.easeInTime = Math.Min(this.easeInTime + dt, this.autopilotParameterRefreshTime);
+            this.targetVNavVS = (float)this.AltitudeController.Update(this.aircraftState.MSLAltitude, dt);
+            this.TargetClimbRate = MathHelper.Lerp(this.startVNavVS, this.targetVNavVS, this.easeInTime / this.autopilotParameterRefreshTime);
+            this.altitude = false;
+        }
+
         #endregion
 
         private bool enabled = false;

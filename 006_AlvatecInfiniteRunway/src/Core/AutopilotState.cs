@@ -54,6 +54,36 @@ namespace Alvatec.InfiniteRunway.Core
 
 		[ProtoMember(12, IsRequired = true)]
 		public bool EnableApproach { get; set; }
+
+		[ProtoMember(13)]
+		public bool EnableVNav { get; set; }
+
+		[ProtoMember(14)]
+		public bool EnableLNAV { get; set; }
+
+		[ProtoMember(15)]
+		public bool AutoVerticalSpeed { get; set; }
+
+		[ProtoMember(16)]
+		public SpeedHoldMode SpeedHoldMode { get; set; }
+
+		[ProtoMember(17)]
+		public int OriginalTargetWaypointAltitude { get; set; }
+
+		[ProtoMember(18)]
+		public float TargetVNavVS { get; set; }
+
+		[ProtoMember(19)]
+		public float StartVNavVS { get; set; }
+
+		[ProtoMember(20)]
+		public float EaseInTime { get; set; }
+
+		[ProtoMember(21)]
+		public Autopilot.VNAVMode VNavMode { get; set; }
+
+		[ProtoMember(22)]
+		public float TargetBankAngle { get; set; }
 	}
 
 	[DataContract]

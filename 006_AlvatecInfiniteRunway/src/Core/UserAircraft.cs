@@ -397,13 +397,14 @@ namespace Alvatec.InfiniteRunway.Core {
 
         /// <summary>
         /// One frame: the flight state from where the physics left the body, the flight commands
-        /// onto steering and the systems, then the engines' forces, the wings' lift and drag and
+        /// (as the autopilot changes them) onto steering and the systems, then the engines' forces, the wings' lift and drag and
         /// the weight into the body.
         /// The physics engine steps after all aircraft have updated.
         /// </summary>
         public override void Update(float dt) {
             GetPositionFromPhysics();
             FlightCommands.Update(dt);
+            Systems.Autopilot.Update(dt);
             Configuration.SteeringAngle = FlightCommands.Rudder * 30;
             TrimPitch = FlightCommands.ElevatorTrimAxis.Value / 1000f;
             Rearwards = State.LocalGroundSpeedKts < 0;

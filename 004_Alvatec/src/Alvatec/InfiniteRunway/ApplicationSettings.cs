@@ -88,6 +88,14 @@ namespace Alvatec.InfiniteRunway
 		[ProtoBuf.ProtoMember(13, IsRequired = true)]
 		public bool DisableCrash { get; set; }
 
+		/// <summary>
+		/// The aileron input, in percent, past which the autopilot disengages online; whether it
+		/// may hold more than 20 degrees of bank in flight.
+		/// </summary>
+		public float APAutoDisengageThreshold { get; set; }
+
+		public bool APAllowInFlight { get; set; }
+
 		[DataMember]
 		[ProtoBuf.ProtoMember(15)]
 		public int UsageCount { get; set; }
