@@ -75,6 +75,26 @@ namespace InfiniteRunway.Tests
         }
 
         [Fact]
+        public void SpeedHoldBelowTheTargetOpensTheThrottle()
+        {
+            WithFlightPlan(() =>
+            {
+                UserAircraft aircraft = Aircraft();
+                Autopilot autopilot = aircraft.Systems.Autopilot;
+                autopilot.SpeedHoldMode = SpeedHoldMode.BySpeed;
+                // 50 m/s is 97 kt: 150 kt is faster than the aircraft flies.
+                autopilot.TargetSpeed = 150;
+                autopilot.EnableSpeed = true;
+                autopilot.Activate();
+                aircraft.Update(Dt);
+                Assert.True(autopilot.Enabled);
+                // Already the proportional part, 0.025 per knot of the 53 kt short, asks for full
+                // throttle.
+                Assert.True(aircraft.FlightCommands.Thrust >= 1);
+            });
+        }
+
+        [Fact]
         public void HeadingHoldBanksTowardsTheTargetHeading()
         {
             WithFlightPlan(() =>

@@ -1,7 +1,7 @@
 namespace Alvatec.InfiniteRunway.Core
 {
     /// <summary>
-    /// Members carry implicit values 0 and 1, so a stored or compared value changes meaning if they
+    /// Members carry implicit values from 0, so a stored or compared value changes meaning if they
     /// are reordered. The autopilot holds its speed by the throttle (BySpeed, the IAS the PFDs
     /// show, or ByThrottle) or by the pitch.
     /// </summary>
