@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
@@ -71,7 +72,21 @@ namespace InfiniteRunway.Tests
                 Game.RunOneFrame();
                 runUIThreadWork.Invoke(null, null);
             }
+            // The GL context is current on one thread at a time: this one lets it go for AsUIThread to take.
+            context = SDL_GL_GetCurrentContext();
+            SDL_GL_MakeCurrent(Game.Window.Handle, IntPtr.Zero);
         }
+
+        IntPtr context;
+
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern IntPtr SDL_GL_GetCurrentContext();
+
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern IntPtr SDL_GL_GetCurrentWindow();
+
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern int SDL_GL_MakeCurrent(IntPtr window, IntPtr context);
 
         // Runs a test's steps as MonoGame's UI thread: xunit may run a test on another thread than the one that
         // started the game, and MonoGame would queue the steps' GPU uploads for a UI thread that no longer pumps.
@@ -79,7 +94,22 @@ namespace InfiniteRunway.Tests
         {
             FieldInfo mainThread = typeof(Microsoft.Xna.Framework.Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetField("_mainThreadId", BindingFlags.NonPublic | BindingFlags.Static);
             mainThread.SetValue(null, Environment.CurrentManagedThreadId);
-            steps();
+            if (context == IntPtr.Zero)
+            {
+                steps();
+                return;
+            }
+            // The steps' frames draw with the game's GL context, which goes back after them.
+            IntPtr window = SDL_GL_GetCurrentWindow(), current = SDL_GL_GetCurrentContext();
+            SDL_GL_MakeCurrent(Game.Window.Handle, context);
+            try
+            {
+                steps();
+            }
+            finally
+            {
+                SDL_GL_MakeCurrent(window, current);
+            }
         }
 
         public void Dispose()

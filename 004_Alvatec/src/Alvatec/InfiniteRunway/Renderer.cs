@@ -284,6 +284,8 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public static void Clear(GraphicsDevice device, ShadingData shading)
         {
+            // The frame starts on the sky's blue (the splash screen's): the sky pass only adds the sun.
+            device.Clear(new Color(140, 175, 213));
             atmosphereUniformsCache.Clear();
 
             if (opaqueInstanceBufferPool is null)
