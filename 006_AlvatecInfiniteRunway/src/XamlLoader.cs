@@ -151,9 +151,9 @@ namespace Alvatec.InfiniteRunway
 
 						FillProperties(child, instance);
 
-						// The recursion assumes the new instance is a ContainerControl; for other
-						// types the cast gives null.
-						if (child.HasElements)
+						// Only a container holds controls; the child elements of other types are
+						// their properties.
+						if (child.HasElements && instance is ContainerControl)
 						{
 							ProcessElement(instance as ContainerControl, child);
 						}
@@ -423,16 +423,14 @@ namespace Alvatec.InfiniteRunway
 					methodName = XamlPropertyParser.ExtractArguments(element.Value);
 				}
 
-				// The switch below reads element.Value, the element's combined text, rather than
-				// the child's own value.
 				object value = null;
 					switch (propertyName.Substring(startIndex, endIndex - startIndex))
 					{
 						case "X":
-							parsed = element.Value.StartsWith("{") && element.Value.EndsWith("}") && element.Value.Contains("X,");
+							parsed = child.Value.StartsWith("{") && child.Value.EndsWith("}") && child.Value.Contains("X,");
 							if (parsed)
 							{
-								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(double));
+								object returnValue = ExtensionParser.ParseExtensionParameters(child.Value, typeof(double));
 								value = new Binding((UIControl)instance, "X", (BindingModes)returnValue, typeof(double));
 								((Binding)value).Apply();
 							}
@@ -441,80 +439,80 @@ namespace Alvatec.InfiniteRunway
 								// Positions are scaled from the 800x480 reference, either to the
 								// screen or to 1920x1080. For example, x = 400 maps to 960 when
 								// scaling is off.
-								if (XamlPropertyParser.FloatTryParse(element.Value, out float x))
+								if (XamlPropertyParser.FloatTryParse(child.Value, out float x))
 								{
 									((UIControl)instance).X = (x * (EnableAutoLayoutScaling ? PlatformManager.ScreenWidth : 1920)) / defaultWidth;
 								}
 							}
 							break;
 						case "Y":
-							parsed = element.Value.StartsWith("{") && element.Value.EndsWith("}") && element.Value.Contains("Y,");
+							parsed = child.Value.StartsWith("{") && child.Value.EndsWith("}") && child.Value.Contains("Y,");
 							if (parsed)
 							{
-								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(double));
+								object returnValue = ExtensionParser.ParseExtensionParameters(child.Value, typeof(double));
 								value = new Binding((UIControl)instance, "Y", (BindingModes)returnValue, typeof(double));
 								((Binding)value).Apply();
 							}
 							else
 							{
-								if (XamlPropertyParser.FloatTryParse(element.Value, out float y))
+								if (XamlPropertyParser.FloatTryParse(child.Value, out float y))
 								{
 									((UIControl)instance).Y = (y * (EnableAutoLayoutScaling ? PlatformManager.ScreenHeight : 1080)) / defaultHeight;
 								}
 							}
 							break;
 						case "Width":
-							parsed = element.Value.StartsWith("{") && element.Value.EndsWith("}") && element.Value.Contains("Width,");
+							parsed = child.Value.StartsWith("{") && child.Value.EndsWith("}") && child.Value.Contains("Width,");
 							if (parsed)
 							{
-								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(double));
+								object returnValue = ExtensionParser.ParseExtensionParameters(child.Value, typeof(double));
 								value = new Binding((UIControl)instance, "Width", (BindingModes)returnValue, typeof(double));
 								((Binding)value).Apply();
 							}
 							else
 							{
-								((UIControl)instance).Width = (float)double.Parse(element.Value);
+								((UIControl)instance).Width = (float)double.Parse(child.Value);
 							}
 							break;
 						case "Height":
-							parsed = element.Value.StartsWith("{") && element.Value.EndsWith("}") && element.Value.Contains("Height,");
+							parsed = child.Value.StartsWith("{") && child.Value.EndsWith("}") && child.Value.Contains("Height,");
 							if (parsed)
 							{
-								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(double));
+								object returnValue = ExtensionParser.ParseExtensionParameters(child.Value, typeof(double));
 								value = new Binding((UIControl)instance, "Height", (BindingModes)returnValue, typeof(double));
 								((Binding)value).Apply();
 							}
 							else
 							{
-								((UIControl)instance).Height = (float)double.Parse(element.Value);
+								((UIControl)instance).Height = (float)double.Parse(child.Value);
 							}
 							break;
 						case "HorizontalContentAlignment":
 						case "HorizontalAlignment":
-							parsed = element.Value.StartsWith("{") && element.Value.EndsWith("}") && element.Value.Contains("HorizontalAlignment");
+							parsed = child.Value.StartsWith("{") && child.Value.EndsWith("}") && child.Value.Contains("HorizontalAlignment");
 							if (parsed)
 							{
-								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(HorizontalAlignment));
+								object returnValue = ExtensionParser.ParseExtensionParameters(child.Value, typeof(HorizontalAlignment));
 								value = new Binding((UIControl)instance, "HorizontalAlignment", (BindingModes)returnValue, typeof(HorizontalAlignment));
 								((Binding)value).Apply();
 							}
 							else
 							{
-								((UIControl)instance).HorizontalAlignment = (HorizontalAlignment)Enum.Parse(typeof(HorizontalAlignment), element.Value, true);
+								((UIControl)instance).HorizontalAlignment = (HorizontalAlignment)Enum.Parse(typeof(HorizontalAlignment), child.Value, true);
 							}
 							break;
 						case "VerticalContentAlignment":
 						case "VerticalAlignment":
-							parsed = element.Value.StartsWith("{") && element.Value.EndsWith("}") && element.Value.Contains("VerticalAlignment");
+							parsed = child.Value.StartsWith("{") && child.Value.EndsWith("}") && child.Value.Contains("VerticalAlignment");
 							if (parsed)
 							{
-								object returnValue = ExtensionParser.ParseExtensionParameters(element.Value, typeof(VerticalAlignment));
+								object returnValue = ExtensionParser.ParseExtensionParameters(child.Value, typeof(VerticalAlignment));
 								value = new Binding((UIControl)instance, "VerticalAlignment", (BindingModes)returnValue, typeof(VerticalAlignment));
 								((Binding)value).Apply();
 							}
 							else
 							{
-								((UIControl)instance).VerticalAlignment = (VerticalAlignment)Enum.Parse(typeof(VerticalAlignment), element.Value, true);
+								((UIControl)instance).VerticalAlignment = (VerticalAlignment)Enum.Parse(typeof(VerticalAlignment), child.Value, true);
 							}
 							break;
 						default:

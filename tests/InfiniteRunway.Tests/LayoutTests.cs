@@ -16,6 +16,15 @@ namespace InfiniteRunway.Tests
         }
 
         [Fact]
+        public void HudLayoutPlacesAnIndicatorByAllOfItsPositionAndSizeElements()
+        {
+            // X and Y are written for 800 x 480 and placed on 1920 x 1080: (40, 96) is (96, 216); the size stays.
+            using var graphics = new UIGraphics();
+            Canvas hud = XamlLoader.Load("UI/Pages/HudPage.xml");
+            Assert.Equal(new Rectangle(96, 216, 100, 320), hud.FindControl("airspeedIndicator").Bounds);
+        }
+
+        [Fact]
         public void GridGivesFixedCellsTheirSizeAndStarCellsTheRest()
         {
             // 300 x 200: a 100-pixel column and two star columns of (300 - 100) / 2 = 100; a star
