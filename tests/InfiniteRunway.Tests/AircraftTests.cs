@@ -61,12 +61,12 @@ namespace InfiniteRunway.Tests
             return (engine, aircraft, commands);
         }
 
-        static WheelDefinition Wheel(float x, float z, bool braked)
+        internal static WheelDefinition Wheel(float x, float z, bool braked)
         {
             return new WheelDefinition { LinkedObjectAxis = new Vector3(x, -0.5f, z), SuspensionTravel = 0.3f, Radius = 0.3f, Friction = 0.8f, IsAffectedByBrakes = braked, SteeringNodes = new string[0] };
         }
 
-        static void Run(BEPUPhysicsEngine engine, UserAircraft aircraft, float seconds)
+        internal static void Run(BEPUPhysicsEngine engine, UserAircraft aircraft, float seconds)
         {
             for (int i = 0; i < seconds / Dt; i++)
             {

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;
@@ -28,9 +27,6 @@ namespace InfiniteRunway.Tests
             physics.Space.Add(new StaticMesh(
                 new[] { new Vector3(-30, 0, -100), new Vector3(30, 0, -100), new Vector3(30, 0, 100), new Vector3(-30, 0, 100) },
                 new[] { 0, 1, 2, 0, 2, 3 }));
-            WheelDefinition[] wheels = new[] { new Vector2(0, -2), new Vector2(-1.5f, 1), new Vector2(1.5f, 1) }
-                .Select(p => new WheelDefinition { LinkedObjectAxis = new Vector3(p.X, -0.5f, p.Y), SuspensionTravel = 0.3f, Radius = 0.3f, Friction = 0.8f, IsAffectedByBrakes = p.Y > 0, SteeringNodes = new string[0] })
-                .ToArray();
             AircraftConfiguration configuration = new AircraftConfiguration
             {
                 WeightPointDefinitions = new[]
@@ -38,7 +34,7 @@ namespace InfiniteRunway.Tests
                     new WeightPointDefinition(Vector3.Zero, new Vector3(2, 1, 6), 1000),
                     new WeightPointDefinition(Vector3.Zero, new Vector3(1, 1, 1), 100) { WeightPointType = WeightPointType.FuelTank, MaxMass = 200 }
                 },
-                WheelDefinitions = wheels,
+                WheelDefinitions = new[] { AircraftTests.Wheel(0, -2, false), AircraftTests.Wheel(-1.5f, 1, true), AircraftTests.Wheel(1.5f, 1, true) },
                 EngineDefinitions = new[]
                 {
                     new EngineDefinition
@@ -58,11 +54,11 @@ namespace InfiniteRunway.Tests
             CommandsManager commands = new CommandsManager();
             commands.Initialize();
             GenericAdvancedJetEngine jet = Assert.IsType<GenericAdvancedJetEngine>(aircraft.Systems.Engines[0]);
-            Run(physics, aircraft, 1);
+            AircraftTests.Run(physics, aircraft, 1);
 
             // On the ground the engine starts only with the parking brake set.
             commands.StartEngine.Execute();
-            Run(physics, aircraft, 1);
+            AircraftTests.Run(physics, aircraft, 1);
             Assert.Equal(EngineState.Stopped, jet.EngineState);
 
             commands.ParkingBrakesCommand.Execute();
@@ -71,7 +67,7 @@ namespace InfiniteRunway.Tests
             Assert.True(aircraft.Systems.StarterSystem.Engaged);
             double fuel = aircraft.Systems.FuelTanks[0].Remaining;
             // The start takes the definition's default 30 s to idle.
-            Run(physics, aircraft, 31);
+            AircraftTests.Run(physics, aircraft, 31);
             Assert.Equal(EngineState.Running, jet.EngineState);
             Assert.Equal(0.2f, jet.N1, 3);
             Assert.Equal(0.4f, jet.N2, 3);
@@ -82,18 +78,9 @@ namespace InfiniteRunway.Tests
 
             // Stopped on the ground at idle throttle, its spools are let go at once and it burns nothing.
             commands.StopEngine.Execute();
-            Run(physics, aircraft, 0.1f);
+            AircraftTests.Run(physics, aircraft, 0.1f);
             Assert.Equal(EngineState.Stopped, jet.EngineState);
             Assert.Equal(0f, jet.FuelFlow);
-        }
-
-        static void Run(BEPUPhysicsEngine physics, UserAircraft aircraft, float seconds)
-        {
-            for (int i = 0; i < seconds / Dt; i++)
-            {
-                aircraft.Update(Dt);
-                physics.Update(Dt);
-            }
         }
     }
 }
