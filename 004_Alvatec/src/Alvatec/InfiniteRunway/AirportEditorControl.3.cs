@@ -508,6 +508,15 @@ namespace Alvatec.InfiniteRunway
             Platform.OpenFilePickerAsync(new string[] { "application/*" }, "Select a .geojson file");
         }
 
+        internal static void SetDirty()
+        {
+            if (SceneryDataModel != null)
+            {
+                SceneryDataModel.AutoSaveModified = true;
+                SceneryDataModel.Modified = true;
+            }
+        }
+
         private void DeleteBundle()
         {
             if (this.modelsFlowControl.SelectedItem is ModelBundle)

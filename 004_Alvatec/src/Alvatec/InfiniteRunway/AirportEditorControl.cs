@@ -51,6 +51,10 @@ namespace Alvatec.InfiniteRunway
     private Margin buttonMargin;
     private int controlsWidth;
     private int controlsHeight;
+    /// <summary>
+    /// Static, so the scenery data model is shared across editor instances.
+    /// </summary>
+    public static AirportPackageDataModel SceneryDataModel;
     private RectangleShape backgroundRect;
     private int glyphFont;
     private GroupFlowLayoutControl modelsFlowControl;
