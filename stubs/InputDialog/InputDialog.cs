@@ -8,25 +8,15 @@ namespace Alvatec.InfiniteRunway
     {
         public static IAsyncResult BeginShowKeyboardInput(string title, string description, string defaultText, AsyncCallback callback, object state, bool usePasswordMode, object inputScope = null)
         {
-            var result = Task.FromResult(defaultText);
-            var asyncResult = new TaskAsyncResult(result, state);
-            callback?.Invoke(asyncResult);
-            return asyncResult;
+            var completion = new TaskCompletionSource<string>(state);
+            completion.SetResult(defaultText);
+            callback?.Invoke(completion.Task);
+            return completion.Task;
         }
 
         public static string EndShowKeyboardInput(IAsyncResult result)
         {
-            return ((TaskAsyncResult)result).Text.Result;
-        }
-
-        private class TaskAsyncResult : IAsyncResult
-        {
-            public TaskAsyncResult(Task<string> text, object state) { Text = text; AsyncState = state; }
-            public Task<string> Text { get; }
-            public object AsyncState { get; }
-            public System.Threading.WaitHandle AsyncWaitHandle { get { return ((IAsyncResult)Text).AsyncWaitHandle; } }
-            public bool CompletedSynchronously { get { return true; } }
-            public bool IsCompleted { get { return true; } }
+            return ((Task<string>)result).Result;
         }
     }
 }
