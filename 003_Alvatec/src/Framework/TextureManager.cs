@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Alvatec.Framework
@@ -16,22 +15,12 @@ namespace Alvatec.Framework
 
         public class TextureCollection
         {
-            private readonly Dictionary<string, TextureEntry> entries = new Dictionary<string, TextureEntry>();
-
+            /// <summary>
+            /// The content manager keeps each texture it has loaded, so a name loads once.
+            /// </summary>
             public TextureEntry this[string name]
             {
-                get
-                {
-                    lock (entries)
-                    {
-                        if (!entries.TryGetValue(name, out TextureEntry entry))
-                        {
-                            entry = new TextureEntry { texture = Alvatec.InfiniteRunway.InfiniteRunwayGame.Instance.Content.Load<Texture2D>(@"Scenery\1.0\Textures\" + name) };
-                            entries.Add(name, entry);
-                        }
-                        return entry;
-                    }
-                }
+                get { return new TextureEntry { texture = Alvatec.InfiniteRunway.InfiniteRunwayGame.Instance.Content.Load<Texture2D>(@"Scenery\1.0\Textures\" + name) }; }
             }
         }
 
