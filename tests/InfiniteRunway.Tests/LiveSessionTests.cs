@@ -45,15 +45,7 @@ namespace InfiniteRunway.Tests
 
             var player = new ATCManager();
             var core = InfiniteRunwayCore.Instance;
-            core.RunSituation.AircraftModel = new AircraftDataModel
-            {
-                Configuration = new AircraftConfiguration
-                {
-                    WeightPointDefinitions = new[] { new WeightPointDefinition(Vector3.Zero, new Vector3(2, 1, 6), 1000) },
-                    WheelDefinitions = new WheelDefinition[0],
-                    EngineDefinitions = new EngineDefinition[0]
-                }
-            };
+            core.RunSituation.AircraftModel = GamePageTests.PlainAircraft();
             core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
             Session.Start();
             core.StartGame();
