@@ -41,15 +41,7 @@ namespace InfiniteRunway.Tests
             server.Start();
             manager.World.Entity = new AirplaneEntity { ID = Guid.NewGuid(), Name = "N123AB", Type = ATCEntityType.Aircraft };
             manager.World.Connect("127.0.0.1", server.Port, ConnectionProtocol.UDP, 5, true);
-            NetIncomingMessage first = null;
-            var watch = Stopwatch.StartNew();
-            while (first == null && watch.ElapsedMilliseconds < 5000)
-            {
-                var msg = server.ReadMessage();
-                if (msg != null && msg.MessageType == NetIncomingMessageType.Data)
-                    first = msg;
-                Thread.Sleep(5);
-            }
+            var first = NetworkedATCWorldTests.Next(server, NetIncomingMessageType.Data);
             Send(server, first.SenderConnection, new WelcomePacket { ProtocolVersion = "1.0", ConnectedUserCount = 2 });
             return first;
         }

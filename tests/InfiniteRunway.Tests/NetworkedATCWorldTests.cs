@@ -13,7 +13,7 @@ namespace InfiniteRunway.Tests
     [Collection("ATC")]
     public class NetworkedATCWorldTests
     {
-        static NetIncomingMessage Next(NetPeer peer, NetIncomingMessageType type)
+        internal static NetIncomingMessage Next(NetPeer peer, NetIncomingMessageType type)
         {
             var watch = Stopwatch.StartNew();
             while (watch.ElapsedMilliseconds < 5000)
