@@ -11,7 +11,7 @@ namespace Alvatec.Framework
         /// </summary>
         public static float Lerp(this float value, float target, float amount)
         {
-            return value + (target - value) * amount;
+            return LerpUtils.Lerp(value, target, amount);
         }
 
         /// <summary>
