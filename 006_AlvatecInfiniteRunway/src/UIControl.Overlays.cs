@@ -132,11 +132,6 @@ namespace Alvatec.InfiniteRunway
             return FindControl(name);
         }
 
-        public void AddPage(PageBase page, Action removed)
-        {
-            AddPage(page);
-        }
-
         internal void AddPage(ModalAlert alert)
         {
         }

@@ -65,7 +65,7 @@ namespace Alvatec.InfiniteRunway
 		/// The page opens over the current one (a page this build doesn't have, none);
 		/// PopCurrentPage closes it.
 		/// </summary>
-		public void AddPage(PageBase page)
+		public void AddPage(PageBase page, System.Action removed = null)
 		{
 			if (page != null)
 				WindowContainer.Instance.Navigate(page);
