@@ -104,11 +104,6 @@ namespace Alvatec.InfiniteRunway
         }
     }
 
-    public partial class Theme
-    {
-        public static Color DarkGray = Color.DarkGray;
-    }
-
     /// <summary>
     /// Pages as the game page keeps them: a page opens over the current one on the page stack; an
     /// overlay (the wait dialog) is one of the manager's controls, over the page's, until removed;

@@ -12,6 +12,7 @@ namespace Alvatec.InfiniteRunway
 
         public static Color Black = Color.Black;
         public static Color White = Color.White;
+        public static Color DarkGray = Color.DarkGray;
 
         public JogControlSettings JogControl { get; } = new JogControlSettings();
 
