@@ -35,15 +35,7 @@ namespace Alvatec.InfiniteRunway
         /// <summary>
         /// The page's top controls: the children of its root grid, made on first use.
         /// </summary>
-        protected List<UIControl> Controls
-        {
-            get
-            {
-                if (resizeGrid == null)
-                    InitializeResizeGrid();
-                return resizeGrid.Children;
-            }
-        }
+        protected List<UIControl> Controls => Root.Children;
         public Vector2 AdPosition { get; set; }
 
         static PageBase()
