@@ -49,8 +49,7 @@ namespace Alvatec.InfiniteRunway
         public static void DrawGlyph(RenderingContext context, string glyph, ColorPaletteEffectTypes effect, int centerX, int centerY, bool shadows)
         {
             int font = context.GetFont(Theme.DefaultGlyphFontFamily, TextAttributes.DefaultUITextSize);
-            Vector2 size = context.MeasureString(font, glyph);
-            context.DrawString(glyph, centerX - size.X / 2, centerY - size.Y / 2, font, context.Palette.ForegroundColor);
+            context.DrawText(font, glyph, new Vector2(centerX, centerY), context.Palette.ForegroundColor, HorizontalAlignment.Center, VerticalAlignment.Center);
         }
     }
 
