@@ -258,9 +258,6 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// Does the action on the control and its property of that name, e.g. its image.
-        /// </summary>
-        /// <summary>
         /// Keeps the property at the value's result for the control, e.g. its parent's colour.
         /// </summary>
         public static T Add<T>(this T control, string property, Func<T, object> value) where T : UIControl
@@ -273,6 +270,9 @@ namespace Alvatec.InfiniteRunway
             return control;
         }
 
+        /// <summary>
+        /// Does the action on the control and its property of that name, e.g. its image.
+        /// </summary>
         public static T Add<T, TValue>(this T control, string property, Action<T, TValue> action) where T : UIControl
         {
             var info = typeof(T).GetProperties().First(p => p.Name == property && typeof(TValue).IsAssignableFrom(p.PropertyType));
