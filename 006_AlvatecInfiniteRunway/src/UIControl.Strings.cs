@@ -16,14 +16,6 @@ namespace Alvatec.InfiniteRunway
         protected ref Rectangle transformedBounds => ref bounds;
     }
 
-    public partial class UIManager
-    {
-        public static bool IsInputCapturedByFingerID(int id)
-        {
-            return capturedControls != null && capturedControls.ContainsKey(id);
-        }
-    }
-
     public partial class Button
     {
         public string StringID { set { Text = PageBase.Localizer.Instance.GetString(value); } }

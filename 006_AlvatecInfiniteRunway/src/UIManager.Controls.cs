@@ -48,6 +48,11 @@ namespace Alvatec.InfiniteRunway
 			return capturedControls != null && capturedControls.TryGetValue(id, out UIControl holder) ? holder : null;
 		}
 
+		public static bool IsInputCapturedByFingerID(int id)
+		{
+			return capturedControls != null && capturedControls.ContainsKey(id);
+		}
+
 		public static bool IsInputCaptured()
 		{
 			return capturedControls != null && capturedControls.Count > 0;
