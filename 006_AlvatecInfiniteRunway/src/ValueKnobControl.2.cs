@@ -81,10 +81,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         protected void EfficientDraw(RenderingContext context, StringBuilder text)
         {
-            int font = context.GetFont(Theme.DefaultFontFamily, TextAttributes.DefaultUITextSize);
-            Vector2 size = context.MeasureString(font, text);
-            Rectangle bounds = TransformedBounds;
-            context.DrawString(text, bounds.Center.X - size.X / 2, bounds.Center.Y - size.Y / 2, font, foreground);
+            UIManager.DrawButtonContent(context, text, 0, TransformedBounds.Center.ToVector2(), Alignment.Center, (1, 1), foreground);
         }
     }
 }
