@@ -19,7 +19,7 @@ namespace Alvatec.InfiniteRunway
 
         protected UIControl GetElementById(string id)
         {
-            return resizeGrid.Get(id);
+            return resizeGrid.FindControl(id);
         }
 
         protected void InvokeOnMainThread(Action action)

@@ -54,11 +54,6 @@ namespace Alvatec.InfiniteRunway
 
     public static class ContainerControlLookup
     {
-        public static UIControl Get(this ContainerControl container, string name)
-        {
-            return container.FindControl(name);
-        }
-
         public static T Get<T>(this ContainerControl container, string name) where T : UIControl
         {
             return container.FindControl(name) as T;
