@@ -54,11 +54,6 @@ namespace Alvatec.InfiniteRunway
 
     public static class ContainerControlLookup
     {
-        public static UIControl Get(this ContainerControl container, string name)
-        {
-            return container.FindControl(name);
-        }
-
         public static T Get<T>(this ContainerControl container, string name) where T : UIControl
         {
             return container.FindControl(name) as T;
@@ -104,11 +99,6 @@ namespace Alvatec.InfiniteRunway
         }
     }
 
-    public partial class Theme
-    {
-        public static Color DarkGray = Color.DarkGray;
-    }
-
     /// <summary>
     /// Pages as the game page keeps them: a page opens over the current one on the page stack; an
     /// overlay (the wait dialog) is one of the manager's controls, over the page's, until removed;
@@ -130,11 +120,6 @@ namespace Alvatec.InfiniteRunway
         public UIControl Get(string name)
         {
             return FindControl(name);
-        }
-
-        public void AddPage(PageBase page, Action removed)
-        {
-            AddPage(page);
         }
 
         internal void AddPage(ModalAlert alert)

@@ -48,6 +48,11 @@ namespace Alvatec.InfiniteRunway
 			return capturedControls != null && capturedControls.TryGetValue(id, out UIControl holder) ? holder : null;
 		}
 
+		public static bool IsInputCapturedByFingerID(int id)
+		{
+			return capturedControls != null && capturedControls.ContainsKey(id);
+		}
+
 		public static bool IsInputCaptured()
 		{
 			return capturedControls != null && capturedControls.Count > 0;
@@ -65,7 +70,7 @@ namespace Alvatec.InfiniteRunway
 		/// The page opens over the current one (a page this build doesn't have, none);
 		/// PopCurrentPage closes it.
 		/// </summary>
-		public void AddPage(PageBase page)
+		public void AddPage(PageBase page, System.Action removed = null)
 		{
 			if (page != null)
 				WindowContainer.Instance.Navigate(page);
