@@ -172,22 +172,19 @@ namespace InfiniteRunway.Server
                         reply = UploadAirport(context.Request.QueryString["icao"], Parse(context.Request.Headers["X-Airport-Upload"]), raw.ToArray());
                         break;
                     case "API" when path == "API/GetAirportPackageVersions":
-                        reply = airports.Where(a => a.name == Text(Parse(body), "icao")).Select(a => a.Manifest()).ToArray();
+                        string icao = Text(Parse(body), "icao");
+                        reply = airports.Where(a => a.name == icao).Select(a => a.Manifest()).ToArray();
                         break;
                     case "API" when path == "API/GetSceneryManifest":
                         reply = airports.GroupBy(a => a.name).Select(g => g.Last().Manifest()).ToArray();
                         break;
                     case "api" when path == "api/0.6/map":
-                        byte[] osm = Encoding.UTF8.GetBytes(OsmMap);
-                        context.Response.OutputStream.Write(osm, 0, osm.Length);
-                        context.Response.Close();
+                        Write(context.Response, Encoding.UTF8.GetBytes(OsmMap));
                         return;
                     case "Airports":
                         var package = airports.FirstOrDefault(a => a.url == path);
                         context.Response.StatusCode = package == null ? 404 : 200;
-                        if (package != null)
-                            context.Response.OutputStream.Write(package.package, 0, package.package.Length);
-                        context.Response.Close();
+                        Write(context.Response, package?.package ?? new byte[0]);
                         return;
                     case "Weather" when path == "Weather/GetMetars":
                         WriteMetars(context.Response);
@@ -208,11 +205,9 @@ namespace InfiniteRunway.Server
                 }
             }
 
-            byte[] data = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply));
             context.Response.StatusCode = status;
             context.Response.ContentType = "application/json";
-            context.Response.OutputStream.Write(data, 0, data.Length);
-            context.Response.Close();
+            Write(context.Response, Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply)));
         }
 
         /// <summary>
@@ -385,9 +380,6 @@ namespace InfiniteRunway.Server
         }
 
         /// <summary>
-        /// The client reads the package manifest gzip-compressed; no packages are served.
-        /// </summary>
-        /// <summary>
         /// An uploaded airport package: the first of an airport is its original, later ones are published.
         /// </summary>
         class AirportVersion
@@ -417,6 +409,9 @@ namespace InfiniteRunway.Server
             return new { sceneryEdit = version.Manifest(), errorCode = Ok };
         }
 
+        /// <summary>
+        /// The client reads the package manifest gzip-compressed; no packages are served.
+        /// </summary>
         static void WritePackageManifest(HttpListenerResponse response)
         {
             var manifest = new
@@ -452,11 +447,15 @@ namespace InfiniteRunway.Server
                 using (var gzip = new GZipStream(compressed, CompressionMode.Compress))
                     gzip.Write(content, 0, content.Length);
 
-                byte[] data = compressed.ToArray();
                 response.ContentType = "application/gzip";
-                response.OutputStream.Write(data, 0, data.Length);
-                response.Close();
+                Write(response, compressed.ToArray());
             }
+        }
+
+        static void Write(HttpListenerResponse response, byte[] data)
+        {
+            response.OutputStream.Write(data, 0, data.Length);
+            response.Close();
         }
     }
 }
