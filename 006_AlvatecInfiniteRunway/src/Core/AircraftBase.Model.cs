@@ -1,19 +1,7 @@
 using System;
-using System.Collections.Concurrent;
-using System.Collections.Generic;
-using System.Diagnostics;
-using System.Globalization;
-using System.IO;
-using Alvatec.Framework;
-using Alvatec.PRIRETRO;
-using Alvatec.InfiniteRunway.Core;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-#if __ANDROID__
-using Alvatec.RenleLix.Android.Core;
-#endif
 using System.Linq;
-using System.Text;
+using Alvatec.Framework;
+using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway.Core
 {
@@ -22,36 +10,18 @@ namespace Alvatec.InfiniteRunway.Core
     /// </summary>
     public partial class AircraftBase
     {
-        private AircraftModel aircraftModel;
-
         /// <summary>
         /// Gets or sets the current aircraft model
         /// </summary>
         /// <value>The current model.</value>
-        public AircraftModel CurrentModel
-        {
-            get { return aircraftModel; }
-            set
-            {
-                if (aircraftModel == value)
-                    return;
-
-                aircraftModel = value;
-            }
-        }
+        public AircraftModel CurrentModel { get; set; }
 
         /// <summary>
         /// The configuration, which tells what aircraft this is.
         /// </summary>
         public AircraftConfiguration Definition => Configuration;
 
-        private AircraftModel[] _models;
-
-        public AircraftModel[] Models
-        {
-            get { return _models; }
-            private set{ _models = value; }
-        }
+        public AircraftModel[] Models { get; private set; }
 
         /// <summary>
         /// The ground under the aircraft, for its lights' effect: the up direction there, the
