@@ -31,10 +31,18 @@ namespace Alvatec.InfiniteRunway
 
         private UIControl LiveOptions()
         {
+            return OptionsGrid("Live", LiveOptionsPropertyGrid_AddingItem);
+        }
+
+        /// <summary>
+        /// A property grid of the settings in the given category.
+        /// </summary>
+        private UIControl OptionsGrid(string category, EventHandler<PropertyGridItemEventArgs> addingItem)
+        {
             var grid = new PropertyGrid();
-            grid.AddingItem += LiveOptionsPropertyGrid_AddingItem;
+            grid.AddingItem += addingItem;
             grid.CanAddEnumItem += propertyGrid_CanAddEnumItem;
-            grid.Category = "Live";
+            grid.Category = category;
             grid.SelectedObject = ApplicationSettings.Instance;
             return grid;
         }
@@ -58,12 +66,7 @@ namespace Alvatec.InfiniteRunway
 
         private UIControl SetupAdvanced()
         {
-            var grid = new PropertyGrid();
-            grid.AddingItem += advancedOptionsPropertyGrid_AddingItem;
-            grid.CanAddEnumItem += propertyGrid_CanAddEnumItem;
-            grid.Category = "Advanced";
-            grid.SelectedObject = ApplicationSettings.Instance;
-            return grid;
+            return OptionsGrid("Advanced", advancedOptionsPropertyGrid_AddingItem);
         }
 
         /// <summary>
