@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading.Tasks;
 using Alvatec.Framework;
 using Microsoft.Xna.Framework;
 
@@ -44,11 +43,11 @@ namespace Alvatec.InfiniteRunway.UI
     public static class Timeout
     {
         /// <summary>
-        /// Runs the action once, the milliseconds later.
+        /// Runs the action once on the game's thread, the milliseconds later.
         /// </summary>
         public static void Set(int milliseconds, Action action)
         {
-            Task.Delay(milliseconds).ContinueWith(t => action());
+            Dispatcher.BeginInvoke(action, milliseconds);
         }
     }
 
