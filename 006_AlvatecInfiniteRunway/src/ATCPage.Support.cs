@@ -61,11 +61,47 @@ namespace Alvatec.InfiniteRunway
         public void AddColumnDefinition(ColumnDefinition column)
         {
         }
+
+        public int GetRowIndex(int row)
+        {
+            return row;
+        }
     }
 
+    /// <summary>
+    /// The message list's rows as the other list generation adds them.
+    /// </summary>
     public partial class FlowLayoutControl
     {
         public Orientation StackOrientation { get; set; }
+
+        public bool UpdateOnPause { get; set; }
+
+        public object CurrentMouseEvent { get; set; }
+
+        public void AddItem(object item, int width = 0, int height = 1)
+        {
+        }
+
+        public void AddItems(List<SelectionEntry> items)
+        {
+            foreach (var item in items)
+                AddItem(item);
+        }
+
+        public void ClearItems()
+        {
+        }
+
+        public object GetVisibleItem(int index)
+        {
+            return null;
+        }
+
+        public void ShowError(string title, string message, object view, bool modal)
+        {
+            ModalAlert.Show(title, message);
+        }
     }
 
     public partial class MessageEntriesListBox
@@ -73,6 +109,19 @@ namespace Alvatec.InfiniteRunway
         public string FlightGridServer { get; set; }
 
         public string FlightInfo { get; set; }
+
+        /// <summary>
+        /// The list the controller's replies are added to.
+        /// </summary>
+        protected FlowLayoutControl entriesList = new FlowLayoutControl();
+
+        void UpdateEntry()
+        {
+        }
+
+        void AddFrequencyButton(Frequency frequency)
+        {
+        }
     }
 
     public static class ChildrenExtensions
@@ -259,10 +308,7 @@ namespace Alvatec.InfiniteRunway
         {
         }
     }
-}
 
-namespace Alvatec.InfiniteRunway
-{
     public partial class SelectionEntry
     {
         public ATCSelectionStage Stage { get; set; }
@@ -290,14 +336,6 @@ namespace Alvatec.InfiniteRunway
         }
     }
 
-    public partial class ListBox
-    {
-        public int GetRowIndex(int row)
-        {
-            return row;
-        }
-    }
-
     public partial class UIControl
     {
         public bool Hit(object mouseEvent)
@@ -310,56 +348,6 @@ namespace Alvatec.InfiniteRunway
         }
     }
 
-    /// <summary>
-    /// The message list's rows as the other list generation adds them.
-    /// </summary>
-    public partial class FlowLayoutControl
-    {
-        public bool UpdateOnPause { get; set; }
-
-        public object CurrentMouseEvent { get; set; }
-
-        public void AddItem(object item, int width = 0, int height = 1)
-        {
-        }
-
-        public void AddItems(List<SelectionEntry> items)
-        {
-            foreach (var item in items)
-                AddItem(item);
-        }
-
-        public void ClearItems()
-        {
-        }
-
-        public object GetVisibleItem(int index)
-        {
-            return null;
-        }
-
-        public void ShowError(string title, string message, object view, bool modal)
-        {
-            ModalAlert.Show(title, message);
-        }
-    }
-
-    public partial class MessageEntriesListBox
-    {
-        /// <summary>
-        /// The list the controller's replies are added to.
-        /// </summary>
-        protected FlowLayoutControl entriesList = new FlowLayoutControl();
-
-        void UpdateEntry()
-        {
-        }
-
-        void AddFrequencyButton(Frequency frequency)
-        {
-        }
-    }
-
     public static class Delay
     {
         public static void RunDelay(float seconds, Action action)
@@ -367,18 +355,7 @@ namespace Alvatec.InfiniteRunway
             Dispatcher.BeginInvoke(action, (int)(seconds * 1000));
         }
     }
-}
 
-namespace Alvatec.InfiniteRunway.ATC
-{
-    public static class Messages
-    {
-        public const string NOGPS = "NO GPS";
-    }
-}
-
-namespace Alvatec.InfiniteRunway
-{
     public enum ChatSource { From, To }
 
     /// <summary>
@@ -390,5 +367,13 @@ namespace Alvatec.InfiniteRunway
         {
             Text = message.Label;
         }
+    }
+}
+
+namespace Alvatec.InfiniteRunway.ATC
+{
+    public static class Messages
+    {
+        public const string NOGPS = "NO GPS";
     }
 }
