@@ -105,7 +105,7 @@ namespace Alvatec.InfiniteRunway
 
     public partial class Theme
     {
-        public static Color PrimaryTextColor => Color.White;
+        public static Color PrimaryTextColor => White;
 
         public static FontEx NormalFont => FontEx.Normal;
 

@@ -11,7 +11,7 @@ namespace Alvatec.InfiniteRunway
         public static Theme Current => ThemeManager.Shared.Theme;
 
         public static Color Black = Color.Black;
-        public static Color White = Color.White;
+        public static Color White => WHITE;
         public static Color DarkGray = Color.DarkGray;
 
         public JogControlSettings JogControl { get; } = new JogControlSettings();
