@@ -51,16 +51,19 @@ namespace Alvatec.InfiniteRunway
             tabControl.TabHeaderSize = 100;
             overlayContainer.Controls.Add(tabControl);
 
+            // The live tab in rows: the title, the page counter with the details button and its
+            // badge, the flights, the paging buttons.
             var liveFlightsGrid = new Grid();
+            liveFlightsGrid.ColumnSizes = new double[] { -1, -1, -1 };
+            liveFlightsGrid.RowSizes = new double[] { 60, 40, -1, 60 };
             // Any modal dialog change stops grid scrolling, so a fling does not keep moving the
             // list under a dialog; the handler is removed in Destroy.
             UIManager.ModalDialogChanged += UIManager_ModalDialogChanged;
 
             var titleTextBlock = new TextBlock();
-            titleTextBlock.SetRelativeBounds(0f, 0.02f, 1f, 0.1f);
             titleTextBlock.Text = this.GetLocalizedString("Lbl.Logbook");
             titleTextBlock.Alignment = TextAlignment.Center;
-            liveFlightsGrid.Controls.Add(titleTextBlock);
+            liveFlightsGrid.AddChild(0, 0, 3, 1, titleTextBlock);
 
             // Font size for the page counter follows the screen size classes: 16 for tall, narrow
             // or compact screens, 22 otherwise. The last branch tests the same condition as the
@@ -85,24 +88,20 @@ namespace Alvatec.InfiniteRunway
             }
 
             pageIndexTextBlock = new TextBlock();
-            pageIndexTextBlock.SetRelativeBounds(0.25f, 0.06f, 0.48f, 0.04f);
             pageIndexTextBlock.Font = UIUtils.GetFont(Theme.DefaultFontFamily, pageIndexFontSize);
             pageIndexTextBlock.Foreground = new Color(108, 108, 108);
             pageIndexTextBlock.Alignment = TextAlignment.Center;
-            liveFlightsGrid.Controls.Add(pageIndexTextBlock);
+            liveFlightsGrid.AddChild(1, 1, pageIndexTextBlock);
 
             detailsButton = new Button();
-            detailsButton.SetRelativeBounds(0.52f, 0.185f, 0.23f, 0.03f);
             detailsButton.Font = this.detailsFont;
             detailsButton.StringID = "Btn.FlightDetails";
             detailsButton.CornerRadius = UIUtils.ScaleForCurrentDPI(2);
-            detailsButton.HorizontalAlignment = HorizontalAlignment.Center;
             detailsButton.InternalStringID = "detailButton";
             detailsButton.ButtonClicked += DetailsButton_ButtonClicked;
-            liveFlightsGrid.Controls.Add(detailsButton);
+            liveFlightsGrid.AddChild(2, 1, detailsButton);
 
             detailsTextBlock = new TextBlock();
-            detailsTextBlock.SetRelativeBounds(0.53f, 0.165f, 0.04f, 0.014f);
             detailsTextBlock.Font = this.detailsFont;
             detailsTextBlock.Background = Color.Black;
             detailsTextBlock.Foreground = Color.White;
@@ -110,16 +109,14 @@ namespace Alvatec.InfiniteRunway
             detailsTextBlock.HorizontalAlignment = HorizontalAlignment.Center;
             detailsTextBlock.StringID = "Lbl.New";
             detailsTextBlock.Clicked += DetailsTextBlock_Clicked;
-            liveFlightsGrid.Controls.Add(detailsTextBlock);
+            liveFlightsGrid.AddChild(0, 1, detailsTextBlock);
 
             liveFlightsDataGrid = new DataGrid();
-            liveFlightsDataGrid.SetRelativeBounds(0.014f, 0.235f, 0.965f, 0.56f);
             liveFlightsDataGrid.ItemSelected += LiveFlightsDataGrid_SelectedIndexChanged;
             liveFlightsDataGrid.CellRendering += LiveFlightsDataGrid_CellRendering;
-            liveFlightsGrid.Controls.Add(liveFlightsDataGrid);
+            liveFlightsGrid.AddChild(0, 2, 3, 1, liveFlightsDataGrid);
 
             previousPageButton = new Button();
-            previousPageButton.SetRelativeBounds(0.015f, 0.8f, 0.05f, 0.1f);
             previousPageButton.Icon = App.Assets.BackIcon;
             previousPageButton.IconColor = Color.White;
             // Both paging buttons start disabled; GetFlightData only sets their Tag, and the
@@ -128,17 +125,16 @@ namespace Alvatec.InfiniteRunway
             previousPageButton.StringID = "Btn.Previous";
             previousPageButton.Pressed += PreviousPageButton_ButtonClicked;
             previousPageButton.Background = new Color(0x44, 0x9b, 0xd8);
-            liveFlightsGrid.Controls.Add(previousPageButton);
+            liveFlightsGrid.AddChild(0, 3, previousPageButton);
 
             nextPageButton = new Button();
-            nextPageButton.SetRelativeBounds(0.94f, 0.8f, 0.05f, 0.1f);
             nextPageButton.Icon = App.Assets.ForwardIcon;
             nextPageButton.EnabledForegroundColor = Color.White;
             nextPageButton.IsEnabled = false;
             nextPageButton.StringID = "Btn.Next";
             nextPageButton.Pressed += NextPageButton_ButtonClicked;
             nextPageButton.Background = new Color(0x44, 0x9b, 0xd8);
-            liveFlightsGrid.Controls.Add(nextPageButton);
+            liveFlightsGrid.AddChild(2, 3, nextPageButton);
 
             var liveFlightsTab = new TabItem();
             // AddTab builds its own TabItem from the header text, so the icon size and StringID

@@ -18,10 +18,11 @@ namespace Alvatec.InfiniteRunway
             generalOptionsPropertyGrid = new PropertyGrid() { Category = "General", SelectedObject = settings };
             generalOptionsPropertyGrid.CanAddEnumItem += propertyGrid_CanAddEnumItem;
             // Each slider writes its value to the setting named by its Label.
-            airplaneSoundsSlider = new Slider() { DataContext = settings, Label = "GeneralVolume", Minimum = 0, Maximum = 1, Value = settings.GeneralVolume };
-            atcSoundsSlider = new Slider() { DataContext = settings, Label = "TextToSpeechVolume", Minimum = 0, Maximum = 1, Value = settings.TextToSpeechVolume };
+            airplaneSoundsSlider = new Slider() { DataContext = settings, Label = "GeneralVolume", Text = "Airplane sounds", Minimum = 0, Maximum = 1, Value = settings.GeneralVolume };
+            atcSoundsSlider = new Slider() { DataContext = settings, Label = "TextToSpeechVolume", Text = "ATC sounds", Minimum = 0, Maximum = 1, Value = settings.TextToSpeechVolume };
 
-            var grid = new Grid() { RowSizes = new double[] { -1, -1, 40, 40 } };
+            // The account list is as high as its five rows; the options scroll below it.
+            var grid = new Grid() { RowSizes = new double[] { UIUtils.ScaleForCurrentDPI(400), -1, 60, 60 } };
             grid.AddChild(0, 0, userAccountControl);
             grid.AddChild(0, 1, generalOptionsPropertyGrid);
             grid.AddChild(0, 2, airplaneSoundsSlider);

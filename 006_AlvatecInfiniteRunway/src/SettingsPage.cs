@@ -34,7 +34,8 @@ namespace Alvatec.InfiniteRunway
         {
             this.AllowsModalInteraction = true;
             Controls.Add(new TabControl());
-            aboutButton = new Button() { Name = "aboutButton", ImageGlyph = Theme.Glyphs.InfoCircle, HorizontalAlignment = HorizontalAlignment.Right, VerticalAlignment = VerticalAlignment.Top };
+            // The about button stands in the tab strip's free end.
+            aboutButton = new Button() { Name = "aboutButton", Text = AppResources.Settings_About, ShowBackground = true, ImageGlyph = Theme.Glyphs.InfoCircle, HorizontalAlignment = HorizontalAlignment.Right, VerticalAlignment = VerticalAlignment.Bottom, Width = 200, Height = 100 };
             aboutButton.ButtonClicked += about_ButtonClicked;
             Controls.Add(aboutButton);
         }

@@ -135,6 +135,9 @@ namespace Alvatec.InfiniteRunway
 
 		public Slider()
 		{
+			// The theme's slider look.
+			trackColor = Theme.SliderTrackColor;
+			thumbColor = Theme.SliderThumbColor;
 		}
 
 		internal override void OnFingerMoved(TouchActionEventArgs e)
@@ -258,8 +261,14 @@ namespace Alvatec.InfiniteRunway
 		{
 		}
 
+		/// <summary>
+		/// The thumb stands on the track at the value's share of the range.
+		/// </summary>
 		protected virtual void RenderThumb(RenderingContext context)
 		{
+			int size = 20;
+			int x = Bounds.X + (maximum > minimum ? (int)((value - minimum) / (maximum - minimum) * (Bounds.Width - size)) : 0);
+			context.DrawRectangle(new Rectangle(x, Bounds.Center.Y - size / 2, size, size), thumbColor, Color.Transparent, 0, size / 2);
 		}
 
 		#endregion Methods

@@ -88,6 +88,8 @@ namespace Alvatec.InfiniteRunway
 
         private void UpdateTabStripPlacement()
         {
+            // The strip and the contents start on the whole control; each side takes its share.
+            buttonsGrid.Bounds = containerGrid.Bounds = Bounds;
             if (tabStripPlacement == Dock.Bottom)
             {
                 buttonsGrid.SetRelativeBoundsHeight((float)tabHeaderPercentage);
@@ -108,12 +110,10 @@ namespace Alvatec.InfiniteRunway
             {
                 buttonsGrid.SetRelativeBoundsWidth(0f);
                 // With Dock.Left the strip is a fixed tabHeaderSize wide and ends 24 points above
-                // the container's bottom. The container is offset by that same width.
+                // the container's bottom. The container takes the rest of the width beside it.
                 buttonsGrid.SetBounds(containerGrid.Bounds.Left, null, tabHeaderSize, null, containerGrid.Bounds.Bottom - UIUtils.ScaleForCurrentDPI(24));
                 buttonsGrid.HorizontalAlignment = HorizontalAlignment.Center; buttonsGrid.VerticalAlignment = VerticalAlignment.Center;
-                containerGrid.SetBounds(tabHeaderSize, null, 0, null, 1f);
-                HorizontalAlignment = HorizontalAlignment.Center; VerticalAlignment = VerticalAlignment.Bottom;
-                
+                containerGrid.SetBounds(Bounds.Left + tabHeaderSize, null, Bounds.Width - tabHeaderSize, null, Bounds.Bottom);
             }
             else if (tabStripPlacement == Dock.Right)
             {
@@ -170,8 +170,17 @@ namespace Alvatec.InfiniteRunway
             // Each new column's size is 200 divided by the new tab count, e.g. the third tab's
             // column gets 66. Columns added earlier keep their sizes.
             column.Size = 200/ tabs.Count;
-            buttonsGrid.AddChild(tabItem.Index, 0, tabItem);
+            // A strip at a side stacks its tabs, each a row as high as the strip is wide.
+            if (tabStripPlacement == Dock.Left || tabStripPlacement == Dock.Right)
+            {
+                buttonsGrid.AddRowDefinition(new RowDefinition(GridUnit.Pixel, tabHeaderSize));
+                buttonsGrid.AddChild(0, tabItem.Index, buttonsGrid.ColumnDefinitions.Count, 1, tabItem);
+            }
+            else
+                buttonsGrid.AddChild(tabItem.Index, 0, tabItem);
             containerGrid.AddChild(0, 0, control);
+            // Only the selected tab's content shows.
+            control.Visibility = tabItem.Index == selectedTabIndex;
         }
 
         /// <summary>
@@ -208,13 +217,6 @@ namespace Alvatec.InfiniteRunway
                 UpdateTabStripPlacement();
 
             base.OnBoundsChanged();
-        }
-
-        public override void Render(RenderingContext context)
-        {
-            // Fills this control's bounds before drawing the children.
-            context.DrawRectangle(Bounds, new Color(248, 248, 248, 255));
-            base.Render(context);
         }
 
         /// <summary>

@@ -20,7 +20,6 @@ namespace Alvatec.InfiniteRunway
         #region Events
         public event EventHandler<TextChangedEventArgs> TextChanging = delegate { };
         public event EventHandler<EventArgs> TextChanged = delegate { };
-        public event EventHandler Clicked = delegate { };
         #endregion
 
         #region Private Fields

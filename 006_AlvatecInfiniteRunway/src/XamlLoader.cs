@@ -151,6 +151,13 @@ namespace Alvatec.InfiniteRunway
 
 						FillProperties(child, instance);
 
+						// A caption given as the element's Text attribute.
+						string caption = (string)child.Attribute("Text");
+						if (instance is Button && caption != null)
+							((Button)instance).Text = caption;
+						else if (instance is TextBlock && caption != null)
+							((TextBlock)instance).Text = caption;
+
 						// Only a container holds controls; the child elements of other types are
 						// their properties.
 						if (child.HasElements && instance is ContainerControl)

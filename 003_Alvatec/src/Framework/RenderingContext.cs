@@ -184,8 +184,14 @@ namespace Alvatec.Framework
 
         public void PushClip(Rectangle rectangle)
         {
-            // A pushed clip replaces the current one; it is not intersected with the enclosing
-            // clip.
+            // A clip inside another keeps to both (a control in a scrolled list draws only in the
+            // list); where they don't meet nothing is drawn, which an empty clip can't say.
+            if (!cachedClip.IsEmpty)
+            {
+                rectangle = Rectangle.Intersect(cachedClip, rectangle);
+                if (rectangle.IsEmpty)
+                    rectangle = new Rectangle(-1, -1, 0, 0);
+            }
             cachedClip = rectangle;
             clipStack.Push(cachedClip);
             pushStack.Push(PushType.Clip);

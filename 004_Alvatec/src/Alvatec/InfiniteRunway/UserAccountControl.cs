@@ -301,12 +301,14 @@ namespace Alvatec.InfiniteRunway
                 // Worked example: a description measuring 500 px, with 30 px of DPI-scaled margin
                 // and a 300 px field, gives ceil(530 / 300) = 2 lines, so 65 + 15 * 2 = 95 before
                 // DPI scaling. If descriptionFieldWidth is still 0 the division runs on floats and
-                // gives infinity, so Update must set the width before this runs.
-                itemHeights[i] = UIUtils.ScaleForCurrentDPI(65 + 15 * (int)Math.Ceiling((desciptionSize.X + UIUtils.ScaleForCurrentDPI(30)) / descriptionFieldWidth));
+                // gives infinity, so Update must set the width before this runs. The list takes
+                // each row's bottom, the rows' heights added up.
+                itemHeights[i] = (i > 0 ? itemHeights[i - 1] : 0) + UIUtils.ScaleForCurrentDPI(65 + 15 * (int)Math.Ceiling((desciptionSize.X + UIUtils.ScaleForCurrentDPI(30)) / descriptionFieldWidth));
             }
 
-            ItemsSource = itemsSource;
+            // The heights go first: the list takes its height from them when its items are set.
             ItemHeights = itemHeights;
+            ItemsSource = itemsSource;
         }
 
         void AccountRows_RenderingItem(ResizableListBox list, RenderingContext context, object item, Rectangle bounds, Color foreground, int rowIndex)
@@ -335,9 +337,9 @@ namespace Alvatec.InfiniteRunway
             if (control != null)
             {
                 // Action controls are not laid out by the list; each is moved onto its row every
-                // time the row renders. The X position keeps the control's own width and is offset
-                // by the touch-safe left inset.
-                control.Bounds = new Rectangle(bounds.Width - control.Bounds.Width + WindowContainer.Instance.TouchSafeZone.Left + UIUtils.ScaleForCurrentResolution(50), bounds.Y + UIUtils.ScaleForCurrentResolution(16), control.Bounds.Width, control.Bounds.Height);
+                // time the row renders, at the row's right end. The X position keeps the control's
+                // own width and is offset by the touch-safe left inset.
+                control.Bounds = new Rectangle(bounds.Right - control.Bounds.Width + WindowContainer.Instance.TouchSafeZone.Left - UIUtils.ScaleForCurrentResolution(50), bounds.Y + UIUtils.ScaleForCurrentResolution(16), control.Bounds.Width, control.Bounds.Height);
                 // Enabled is overwritten on every render from the row's Active flag, which takes
                 // the place of the LoggedIn-only values set in UpdateAuthData. That is how the
                 // forum and switch-account rows also become disabled outside the main menu.
