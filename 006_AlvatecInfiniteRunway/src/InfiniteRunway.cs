@@ -278,8 +278,9 @@ namespace Alvatec.InfiniteRunway
 				int depth = root.GetDepth();
 
 				// Children start one level below the root's own depth, and each nesting level adds
-				// one.
-				DispatchMessages(root.Children, depth + 1, events);
+				// one. While a modal dialog is up, it alone takes the touches.
+				if (currentDialogControl == null || !currentDialogControl.Visibility || !rootControls.Contains(currentDialogControl) || root == currentDialogControl)
+					DispatchMessages(root.Children, depth + 1, events);
 
 				foreach (TouchActionEventArgs touchEvent in events)
 				{
@@ -308,7 +309,9 @@ namespace Alvatec.InfiniteRunway
 
 				child.SendMessages(events);
 
-				DispatchMessages(child.Children, depth + 1, events);
+				// A control that clips its children (a scroll viewer) lets them take only the
+				// fingers pressed inside it.
+				DispatchMessages(child.Children, depth + 1, child.ClipToBounds ? events.FindAll(e => e.State != TouchLocationState.Pressed || child.Bounds.Contains(e.Position)) : events);
 			}
 		}
 

@@ -148,8 +148,10 @@ namespace Alvatec.InfiniteRunway
 
         public InfiniteRunwayGame()
         {
-            Instance = this;
+            // The settings are read before the game is the instance: a setting that applies itself
+            // to the game (full screen) waits for its graphics, set up below.
             LoadSettings();
+            Instance = this;
             CloudService = new RenleLixCloudService();
 
             graphics = new GraphicsDeviceManager(this);

@@ -40,6 +40,17 @@ namespace Alvatec.InfiniteRunway
             Controls.Add(aboutButton);
         }
 
+        /// <summary>
+        /// While the page shows, each touch ends with the settings written, so a change is kept
+        /// when the program ends.
+        /// </summary>
+        private bool saveSettings;
+
+        private void Settings_FingerReleased(object sender, TouchActionEventArgs e)
+        {
+            saveSettings = true;
+        }
+
         public SettingsPage(int tabIndex) : this()
         {
             LoadPage(tabIndex);
@@ -137,10 +148,12 @@ namespace Alvatec.InfiniteRunway
         {
             // Change the button on mac when switching
             this.Application_ResumingGameHandler();
+            Alvatec.InfiniteRunway.UIManager.FingerReleased += Settings_FingerReleased;
         }
 
         public override void OnNavigatedFrom(PageBase nextPage)
         {
+            Alvatec.InfiniteRunway.UIManager.FingerReleased -= Settings_FingerReleased;
         }
 
         /// <summary>
@@ -195,6 +208,12 @@ namespace Alvatec.InfiniteRunway
         public override void Udpate(float dt)
         {
             base.Udpate(dt);
+            // After the page's controls took the touch.
+            if (saveSettings)
+            {
+                saveSettings = false;
+                InfiniteRunwayGame.Instance.SaveSettings();
+            }
         }
     }
 }

@@ -133,8 +133,9 @@ namespace Alvatec.InfiniteRunway
 					{
 						instance.Name = child.Attributes().First(a => a.Name.LocalName == "Name").Value;
 
-						// Grid children are placed through their X/Y/Rows/Columns attributes; all
-						// other containers simply append the child.
+						// Grid children are placed through their X/Y/Rows/Columns attributes; a panel's
+						// child stands where its X, Y, Width and Height attributes say, read as the
+						// elements of those names are.
 						if (containerControl is Grid)
 						{
 							AddGridChild(((Grid)containerControl), child, instance);
@@ -142,6 +143,7 @@ namespace Alvatec.InfiniteRunway
 						else
 						{
 							containerControl.AddChild(instance);
+							FillProperties(new XElement("Panel", child.Attributes().Where(a => a.Name.LocalName is "X" or "Y" or "Width" or "Height").Select(a => new XElement(a.Name.LocalName, a.Value))), instance);
 						}
 
 						if (containerControl is TabControl)
