@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Runtime.Serialization;
 
+using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
 
 namespace Alvatec.InfiniteRunway
@@ -30,6 +31,17 @@ namespace Alvatec.InfiniteRunway
             this.Description = this.packageManifest.Description;
             this.Class = configuration.Class;
             this.IsProOnly = configuration.IsProOnly;
+        }
+
+        /// <summary>
+        /// The configuration its installed configuration package holds, AircraftConfiguration.json in the
+        /// aircraft's folder; none without a configuration package, or until that package is installed.
+        /// </summary>
+        private AircraftConfiguration ReadConfiguration() {
+            if (this.configurationPackage == null)
+                return null;
+            string file = FileSystem.FixPathForPlatform(System.IO.Path.Combine(FileSystem.ContentRoot, this.path, "AircraftConfiguration") + ".json");
+            return FileSystem.FileExists(file) ? Serializer.DeserializeJsonFromFile<AircraftConfiguration>(file) : null;
         }
 
         /// <summary>

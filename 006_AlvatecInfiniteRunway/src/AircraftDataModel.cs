@@ -34,7 +34,7 @@ namespace Alvatec.InfiniteRunway {
         [IgnoreDataMember]
         public AircraftConfiguration Configuration {
             get {
-                return this.configuration;
+                return this.configuration ??= ReadConfiguration();
             }
             set {
                 this.configuration = value ?? throw new ArgumentNullException(nameof(value));

@@ -19,10 +19,10 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         [DataMember]
         [ProtoBuf.ProtoMember(1)]
-        public PIDControllerDefinition[] Controllers { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set => this.controllers = value; }
+        public PIDControllerDefinition[] Controllers { get => this.controllers; [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set => this.controllers = value; }
 
         [DataMember]
         [ProtoBuf.ProtoMember(2)]
-        public AdvancedPIDControllerDefinition[] AdvancedDefinition { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set => this.advanced = value; }
+        public AdvancedPIDControllerDefinition[] AdvancedDefinition { get => this.advanced; [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] set => this.advanced = value; }
     }
 }

@@ -36,11 +36,12 @@ namespace Alvatec.InfiniteRunway.Core
         {
             Situation situation = RunSituation;
             UserAircraft aircraft = new UserAircraft { AircraftPhysics = PhysicsEngine.CreateAircraft() };
-            aircraft.Initialize(situation.AircraftModel ?? AircraftManager.GetAircraftDataModelByID(situation.AircraftID), Guid.Empty, ApplicationSettings.Instance.TextureQuality, false);
+            aircraft.Initialize(situation.CurrentPlane, Guid.Empty, ApplicationSettings.Instance.TextureQuality, false);
             SituationStartLocation start = situation.StartLocation;
             // The physics works in single precision about an origin at the start location.
             PhysicsEngine.OriginLocation = start.Location;
-            aircraft.SetAircraftPosition(start.Location, (float)start.Location.Altitude, start.RunwayDefinition == null ? 0 : (start.RunwayEnd == RunwayEnd.High ? start.RunwayDefinition.HighEnd : start.RunwayDefinition.LowEnd).Heading, 0, 0);
+            // The aircraft stands on its wheels there: its reset altitude offset above the ground.
+            aircraft.SetAircraftPosition(start.Location, (float)start.Location.Altitude + aircraft.Configuration.ResetAltitudeOffset, start.RunwayDefinition == null ? 0 : (start.RunwayEnd == RunwayEnd.High ? start.RunwayDefinition.HighEnd : start.RunwayDefinition.LowEnd).Heading, 0, 0);
             Aircraft = aircraft;
             SimInterface.Instance.Aircraft = aircraft;
             SetCamerasTarget(aircraft);

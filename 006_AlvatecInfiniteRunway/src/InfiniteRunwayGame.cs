@@ -371,6 +371,10 @@ namespace Alvatec.InfiniteRunway
             Components.Add(debugRenderer);
             // The core's planet reads its tile sets from the global configuration, so it is there before the core starts.
             globalConfiguration = ApiCall.GetGlobalConfig().GetAwaiter().GetResult();
+            // Then the aircraft catalogue, and the packages of each aircraft's default livery (with what they depend on).
+            if (packageManager.DownloadAirplanesManifest().GetAwaiter().GetResult())
+                foreach (AircraftDataModel aircraft in AircraftManager.AircraftDataModels)
+                    packageManager.DownloadPackage(aircraft.DefaultLivery.Package);
 
             base.Initialize();
             InitializeTargetElapsedTime();

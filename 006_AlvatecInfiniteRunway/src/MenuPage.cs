@@ -1,5 +1,6 @@
 using RenleLix.DataTypes;
 using Alvatec.InfiniteRunway.Cloud;
+using Alvatec.InfiniteRunway.Resources;
 using Alvatec.InfiniteRunway.UI;
 using System;
 using System.Diagnostics;
@@ -152,6 +153,13 @@ namespace Alvatec.InfiniteRunway
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual void Fly()
         {
+            // A flight starts from the location picked on the map: without one, the menu says so.
+            if (this.runway.CurrentSituation.StartLocation == null)
+            {
+                ModalAlert.ShowModal(ModalAlert.Types.SimpleOkButton, AppResources.Global_Warning, AppResources.MenuPageBase_NoLocationSelected, res => { });
+                return;
+            }
+
             // When the callback result is true, the game starts. Otherwise the user confirms: Ok
             // plays unsaved, Cancel returns to the main page, and any other answer does nothing.
             this.ExecuteWhenConnectedToInternet(result =>

@@ -181,6 +181,9 @@ namespace InfiniteRunway.Server
                     case "api" when path == "api/0.6/map":
                         Write(context.Response, Encoding.UTF8.GetBytes(OsmMap));
                         return;
+                    case "Packages":
+                        WritePackage(context, path.Substring("Packages/".Length));
+                        return;
                     case "Airports":
                         var package = airports.FirstOrDefault(a => a.url == path);
                         context.Response.StatusCode = package == null ? 404 : 200;
@@ -410,20 +413,58 @@ namespace InfiniteRunway.Server
         }
 
         /// <summary>
-        /// The client reads the package manifest gzip-compressed; no packages are served.
+        /// The packages held, one folder each under Packages/ beside the server: its Package.json is its entry in the
+        /// manifest, its other files are the package, zipped.
+        /// </summary>
+        static IEnumerable<(Dictionary<string, JsonElement> entry, string folder)> HeldPackages()
+        {
+            string root = Path.Combine(AppContext.BaseDirectory, "Packages");
+            return Directory.GetDirectories(root).OrderBy(folder => folder)
+                .Select(folder => (JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(Path.Combine(folder, "Package.json"))), folder));
+        }
+
+        static byte[] Zip(string folder)
+        {
+            var zip = new MemoryStream();
+            using (var archive = new ZipArchive(zip, ZipArchiveMode.Create))
+                foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories).Where(f => Path.GetFileName(f) != "Package.json").OrderBy(f => f))
+                    archive.CreateEntryFromFile(file, Path.GetRelativePath(folder, file));
+            return zip.ToArray();
+        }
+
+        /// <summary>
+        /// The client reads the package manifest gzip-compressed: the packages held in the lists of their type (the
+        /// client's PackageType: model, livery, sound, configuration), each with the size of its zip.
         /// </summary>
         static void WritePackageManifest(HttpListenerResponse response)
         {
-            var manifest = new
+            string[] lists = { "ModelPackages", "LiveryPackages", "SoundPackages", "ConfigurationPackages", "SharedPackages" };
+            var manifest = lists.ToDictionary(list => list, list => new List<object>());
+            foreach (var (entry, folder) in HeldPackages())
             {
-                SoundPackages = new object[0],
-                ConfigurationPackages = new object[0],
-                ModelPackages = new object[0],
-                LiveryPackages = new object[0],
-                SharedPackages = new object[0],
-            };
+                var item = entry.ToDictionary(property => property.Key, property => (object)property.Value);
+                item["Size"] = Zip(folder).Length;
+                manifest[lists[entry["Type"].GetInt32()]].Add(item);
+            }
 
             WriteGzip(response, Encoding.UTF8.GetBytes(JsonSerializer.Serialize(manifest)));
+        }
+
+        /// <summary>
+        /// A package as PackageManager asks for it, Packages/{ID}_v{Version}.zip: HEAD gives its Content-Length
+        /// alone, GET the zip.
+        /// </summary>
+        static void WritePackage(HttpListenerContext context, string name)
+        {
+            var (_, folder) = HeldPackages().FirstOrDefault(p => string.Equals(name, p.entry["ID"].GetString() + "_v" + p.entry["Version"].GetInt32() + ".zip", StringComparison.OrdinalIgnoreCase));
+            byte[] zip = folder == null ? new byte[0] : Zip(folder);
+            context.Response.StatusCode = folder == null ? 404 : 200;
+            context.Response.ContentType = "application/zip";
+            context.Response.ContentLength64 = zip.Length;
+            if (context.Request.HttpMethod == "HEAD")
+                context.Response.Close();
+            else
+                Write(context.Response, zip);
         }
 
         /// <summary>

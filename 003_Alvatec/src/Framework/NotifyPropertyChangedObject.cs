@@ -1,11 +1,13 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
 
 namespace Alvatec.Framework
 {
     /// <summary>
     /// Base for definitions whose property setters tell listeners which property changed.
     /// </summary>
+    [DataContract]
     public class NotifyPropertyChangedObject : INotifyPropertyChanged, INotifyPropertyChanging
     {
         public event PropertyChangedEventHandler PropertyChanged;

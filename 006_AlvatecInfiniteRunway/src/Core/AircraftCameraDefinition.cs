@@ -112,6 +112,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(5)]
         public float ShakeRatio
         {
+            get { return shakeRatio; }
             set
             {
                 if (shakeRatio != value)
@@ -127,6 +128,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(6)]
         public bool IsVisible
         {
+            get { return isVisible; }
             set
             {
                 if (isVisible != value)
@@ -142,6 +144,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(7)]
         public string ParentCameraType
         {
+            get { return parentCameraType; }
             // Unlike the other setters, this one raises no change notifications.
             set
             {
@@ -156,6 +159,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(8)]
         public float MaxAngleY
         {
+            get { return maxAngleY; }
             set
             {
                 if (maxAngleY != value)
@@ -171,6 +175,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(9)]
         public float MaxAngleX
         {
+            get { return maxAngleX; }
             set
             {
                 if (maxAngleX != value)
@@ -188,6 +193,7 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember]
         public bool Inside
         {
+            get { return inside; }
             set
             {
                 if (inside != value)
@@ -234,6 +240,7 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember]
         public bool HideAircraft
         {
+            get { return hideAircraft; }
             set
             {
                 if (hideAircraft != value)
@@ -248,6 +255,7 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember]
         public CameraType CameraType
         {
+            get { return cameraType; }
             set
             {
                 if (cameraType != value)

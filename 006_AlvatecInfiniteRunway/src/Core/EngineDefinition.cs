@@ -235,6 +235,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(10)]
         public Vector3 NodeRotationAxis
         {
+            get
+            {
+                return this.nodeRotationAxis;
+            }
             set
             {
                 this.nodeRotationAxis = value;
@@ -246,6 +250,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(11)]
         public ReverseThrustRestrictions ReverseThrustRestrictions
         {
+            get
+            {
+                return this.reverseThrustRestrictions;
+            }
             set
             {
                 this.reverseThrustRestrictions = value;

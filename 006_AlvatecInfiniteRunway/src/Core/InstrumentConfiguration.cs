@@ -19,7 +19,7 @@ namespace Alvatec.InfiniteRunway.Core
 
         private int _index;
         [DataMember]
-        public int Index { set { _index = value; } }
+        public int Index { get { return _index; } set { _index = value; } }
 
         private string _name;
         [DataMember]
@@ -27,7 +27,7 @@ namespace Alvatec.InfiniteRunway.Core
 
         private string[] _inputs;
         [DataMember]
-        public string[] Inputs { set { _inputs = value; } }
+        public string[] Inputs { get { return _inputs; } set { _inputs = value; } }
 
         private StateConfiguration[] _initialStates;
         [DataMember]
@@ -39,7 +39,7 @@ namespace Alvatec.InfiniteRunway.Core
         /// marked DataMember.
         /// </summary>
         [DataMember]
-        internal string Group { set { _group = value; } }
+        internal string Group { get { return _group; } set { _group = value; } }
 
         private InstrumentHandle _handle;
         /// <summary>

@@ -112,6 +112,10 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(1)]
         public float FlapDeflection
         {
+            get
+            {
+                return _flapDeflection;
+            }
             set
             {
                 _flapDeflection = value;

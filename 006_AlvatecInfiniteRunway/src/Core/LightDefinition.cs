@@ -12,6 +12,6 @@ namespace Alvatec.InfiniteRunway.Core
     {
         private LightDefinitionType _type;
         [DataMember]
-        public LightDefinitionType Type { set { _type = value; } }
+        public LightDefinitionType Type { get { return _type; } set { _type = value; } }
     }
 }

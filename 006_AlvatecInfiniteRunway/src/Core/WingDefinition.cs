@@ -100,7 +100,7 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember]
         [ProtoMember(9)]
         public string Name
-        { set { _name = value; } }
+        { get { return _name; } set { _name = value; } }
         
         string _airfoilTypeName;
 
@@ -108,6 +108,7 @@ namespace Alvatec.InfiniteRunway.Core
         [ProtoMember(10)]
         public string AirfoilTypeName
         {
+            get { return _airfoilTypeName; }
             set { _airfoilTypeName = value; }
         }
 

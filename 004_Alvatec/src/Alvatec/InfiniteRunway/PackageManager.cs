@@ -27,7 +27,7 @@ namespace Alvatec.InfiniteRunway
         private Dictionary<string, bool> pendingThumbnailRequests = new Dictionary<string, bool>();
         public PackageManager()
         {
-            ServerURL = "https://downloads.example/package-container/2021.05/";
+            ServerURL = ApplicationSettings.Instance.CloudServer;
             Task.Factory.StartNew(() =>
             {
                 DownloadTaskThread();
