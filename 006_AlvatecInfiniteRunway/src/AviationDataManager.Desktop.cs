@@ -84,13 +84,14 @@ namespace Alvatec.InfiniteRunway
 
         /// <summary>
         /// The vector tile set named by the end of uri (e.g. "aviation"), its tiles from the tile
-        /// server of the settings and its manifest from its database in the caches; null while that
-        /// database is not there.
+        /// server of the settings, its levels and manifest from its database in the content
+        /// (aviation.tiles.db, beside the aviation database aviation.db); null while that database
+        /// is not there.
         /// </summary>
         private static VectorTileFetcher OpenVectorTiles(string uri, int maxTileLevel)
         {
             string tileSet = uri.Substring(uri.LastIndexOf('/') + 1);
-            string path = Path.Combine(FileSystem.AppDataRoot, "Caches", tileSet + ".db");
+            string path = Path.Combine(AppContext.BaseDirectory, "Content", tileSet + ".tiles.db");
             if (!File.Exists(path) || !Uri.IsWellFormedUriString(ApplicationSettings.Instance.TileServer, UriKind.Absolute))
                 return null;
             var database = new DatabaseFilesystem();

@@ -294,6 +294,7 @@ namespace Alvatec.InfiniteRunway
                 async () => {
                     var cacheDir = Path.Combine(FileSystem.AppDataRoot, "Caches");
 
+                    Directory.CreateDirectory(cacheDir);
                     aviationDBFilename = Path.Combine(cacheDir, aviationDB);
                     aviationDBURLFilename = Path.Combine(cacheDir, aviationDBURL);
 

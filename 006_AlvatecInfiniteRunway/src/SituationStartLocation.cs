@@ -124,8 +124,8 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// Read-only here. The runway part of DetailedDescription appears only while this is
-        /// non-null.
+        /// The runway of a runway start, which the world map sets. The runway part of
+        /// DetailedDescription appears only while this is non-null.
         /// </summary>
         [ProtoIgnore]
         public RunwayDefinition RunwayDefinition
@@ -133,6 +133,10 @@ namespace Alvatec.InfiniteRunway
             get
             {
                 return this.runwayDefinition;
+            }
+            set
+            {
+                this.runwayDefinition = value;
             }
         }
 

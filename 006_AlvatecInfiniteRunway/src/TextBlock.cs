@@ -29,7 +29,7 @@ namespace Alvatec.InfiniteRunway
         private TextWrapping textWrapping;
         private bool clipToBounds;
         private bool disableEllipsis;
-        private string text;
+        private string text = string.Empty;
 
         private StringBuilder stringBuilder;
         private StringBuilder TextStringBuilder;

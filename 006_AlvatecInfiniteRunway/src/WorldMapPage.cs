@@ -60,10 +60,16 @@ namespace Alvatec.InfiniteRunway
 
         /// <summary>
         /// A parking spot starts there; a runway end starts on its threshold, or on its final
-        /// approach point.
+        /// approach point; an airport (tapped or searched) starts on its first runway's low end.
         /// </summary>
         private void MapControl_SelectedItemChanged(object sender, EventArgs e)
         {
+            var airport = mapControl.SelectedItem as AirportDefinition;
+            if (airport != null && airport.Runways.Count > 0)
+            {
+                mapControl.SelectedItem = new MapControl.StartLocation { Airport = airport, StartLoc = airport.Runways[0].LowEnd };
+                return;
+            }
             if (!(mapControl.SelectedItem is MapControl.StartLocation))
             {
                 return;
@@ -88,7 +94,8 @@ namespace Alvatec.InfiniteRunway
             {
                 StartLocation.Name = runwayEnd.Identifier;
                 StartLocation.Location = selected.IsFinalApproach ? Runway.ProjectFinalApproach(runwayEnd, Runway.UIApproachDistanceMeters) : runwayEnd.Location;
-                StartLocation.RunwayEnd = selected.Airport.Runways.First(runway => runway.RunwayEnds.Contains(runwayEnd)).HighEnd == runwayEnd ? RunwayEnd.High : RunwayEnd.Low;
+                StartLocation.RunwayDefinition = selected.Airport.Runways.First(runway => runway.RunwayEnds.Contains(runwayEnd));
+                StartLocation.RunwayEnd = StartLocation.RunwayDefinition.HighEnd == runwayEnd ? RunwayEnd.High : RunwayEnd.Low;
             }
 
             if (InfiniteRunwayCore.Instance != null && InfiniteRunwayCore.Instance.CurrentSituation != null)

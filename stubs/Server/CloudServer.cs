@@ -184,6 +184,9 @@ namespace InfiniteRunway.Server
                     case "Packages":
                         WritePackage(context, path.Substring("Packages/".Length));
                         return;
+                    case "tiles":
+                        WriteTile(context.Response, path.Substring("tiles/".Length));
+                        return;
                     case "Airports":
                         var package = airports.FirstOrDefault(a => a.url == path);
                         context.Response.StatusCode = package == null ? 404 : 200;
@@ -465,6 +468,18 @@ namespace InfiniteRunway.Server
                 context.Response.Close();
             else
                 Write(context.Response, zip);
+        }
+
+        /// <summary>
+        /// A tile as the game's tile sources ask for it (the planet's and the map's elevation and imagery, the map's
+        /// vector tiles), tiles/{tileset}/{face}/{level}/{x}/{y}: the file held under Tiles/ beside the server, else
+        /// 404, which the game keeps as an empty tile.
+        /// </summary>
+        static void WriteTile(HttpListenerResponse response, string tile)
+        {
+            string file = Path.Combine(AppContext.BaseDirectory, "Tiles", tile);
+            response.StatusCode = File.Exists(file) ? 200 : 404;
+            Write(response, File.Exists(file) ? File.ReadAllBytes(file) : new byte[0]);
         }
 
         /// <summary>

@@ -67,10 +67,12 @@ namespace Alvatec.Framework
             }
 
             /// <summary>
-            /// Adds the ids in the box from the nodes held in memory; states counts the nodes visited.
+            /// The ids in the box from the nodes held in memory, in place of what results held; states
+            /// counts the nodes visited.
             /// </summary>
             public void Search(BoundingBox box, ref int states, List<int> results)
             {
+                results.Clear();
                 if (Nodes != null)
                     Search(box, ref states, results, index => Nodes[index]);
             }
