@@ -84,10 +84,11 @@ namespace Alvatec.InfiniteRunway
 			var theme = ThemeManager.Shared.Theme;
             var bounds = new Rectangle(0, 0, theme.NormalizeLength(Width), theme.NormalizeLength(Height));
             context.PushClip(new Rectangle(Bounds.Location, bounds.Size));
-            RenderControl(context);
+            // The box goes under the caption, so a checked (filled) box keeps it readable.
             context.PushTranslation(Bounds.X, Bounds.Y);
             DrawCheckbox(context, ref bounds);
             context.Pop();
+            RenderControl(context);
 			context.Pop();
 		}
 

@@ -309,9 +309,10 @@ namespace Alvatec.InfiniteRunway
 
 				child.SendMessages(events);
 
-				// A control that clips its children (a scroll viewer) lets them take only the
-				// fingers pressed inside it.
-				DispatchMessages(child.Children, depth + 1, child.ClipToBounds ? events.FindAll(e => e.State != TouchLocationState.Pressed || child.Bounds.Contains(e.Position)) : events);
+				// A hidden control's children take no touches; a control that clips its children (a
+				// scroll viewer) lets them take only the fingers pressed inside it.
+				if (child.IsVisible)
+					DispatchMessages(child.Children, depth + 1, child.ClipToBounds ? events.FindAll(e => e.State != TouchLocationState.Pressed || child.Bounds.Contains(e.Position)) : events);
 			}
 		}
 

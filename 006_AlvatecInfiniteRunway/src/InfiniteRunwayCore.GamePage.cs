@@ -12,7 +12,7 @@ namespace Alvatec.InfiniteRunway.Core
     {
         public LiveNetwork Network { get; } = new LiveNetwork();
 
-        public SettingsPage SettingsPage => new SettingsPage();
+        public SettingsPage SettingsPage => new SettingsPage(0);
 
         public WeightAndBalancePage WeightAndBalance => new WeightAndBalancePage();
 

@@ -136,6 +136,9 @@ namespace Alvatec.InfiniteRunway
                 this.ScrollOffset = this.TotalHeight - Bounds.Height;
             }
             base.OnBoundsChanged();
+            // The content keeps the viewer's width and its place, moved by the scroll.
+            if (Child != null)
+                Child.Bounds = new Rectangle(Bounds.X, Bounds.Y + (int)Child.TransformY, Bounds.Width, Child.Bounds.Height);
         }
 
         public override void Update(float p)

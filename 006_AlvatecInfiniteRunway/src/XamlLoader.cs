@@ -159,6 +159,8 @@ namespace Alvatec.InfiniteRunway
 							((Button)instance).Text = caption;
 						else if (instance is TextBlock && caption != null)
 							((TextBlock)instance).Text = caption;
+						else if (instance is Slider && caption != null)
+							((Slider)instance).Text = caption;
 
 						// Only a container holds controls; the child elements of other types are
 						// their properties.
