@@ -403,12 +403,24 @@ public class GamePage : PageBase
 		crashGamePanel.Visible = true;
 	}
 
+	/// <summary>
+	/// The back key asks whether to leave the flight; its OK ends it.
+	/// </summary>
+	public override void OnBackKeyPressed()
+	{
+		BackMainMenu();
+	}
+
 	private void BackMainMenu()
 	{
 		UIManager.AddPage
 		(new ModalAlert ("RenleLix",
 			Colors.DarkGray,
-			"Are you sure you\nwish to exit?"));
+			"Are you sure you\nwish to exit?", ModalAlert.ModalButtons.OkCancel, (ModalAlert.ModalAlertResult result) =>
+			{
+				if (result == ModalAlert.ModalAlertResult.MainAction)
+					EndFlight();
+			}));
 	}
 	#region Udpate
 

@@ -177,6 +177,12 @@ namespace Alvatec.InfiniteRunway
 				{
 					RenderStats.ShowStats = !RenderStats.ShowStats;
 				}
+
+				// The platform's back key (Escape on the desktop) goes to the page shown.
+				if (keyEvent.State == KeyInputState.Pressed && keyEvent.Key == Keys.Escape)
+				{
+					CurrentPanel.OnBackKeyPressed();
+				}
 			}
 
 			InputManager.Manager.EndKeyInput(inputSession);

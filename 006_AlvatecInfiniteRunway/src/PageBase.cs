@@ -160,6 +160,13 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
+        /// The platform's back key was pressed; a page with a back action of its own takes it.
+        /// </summary>
+        public virtual void OnBackKeyPressed()
+        {
+        }
+
+        /// <summary>
         /// The network connection dropped; a page that shows live data reacts.
         /// </summary>
         public virtual void OnNetworkDropped()

@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.Physics;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace InfiniteRunway.Tests
@@ -41,7 +44,7 @@ namespace InfiniteRunway.Tests
         }
 
         // Fly on the solo flight menu opens the game page: the flight of the menu's situation plays with its HUD
-        // over it; ending the flight takes the aircraft away and the page goes back to the menu.
+        // over it; ending the flight through the back key takes the aircraft away and the page goes back to the menu.
         [Fact]
         public void FlyOnTheSoloMenuOpensTheFlightWithItsHudAndEndingItReturnsToTheMenu()
         {
@@ -109,8 +112,15 @@ namespace InfiniteRunway.Tests
                 Assert.False(core.IsPaused);
                 Assert.Null(core.Exception);
 
-                game.EndFlight();
-                game.Update(0.016f);
+                // The back key (Escape) asks whether to leave the flight; its OK ends the flight and the menu shows.
+                var keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                keys.Add(Keys.Escape);
+                start.Game.RunOneFrame();
+                keys.Remove(Keys.Escape);
+                start.Game.RunOneFrame();
+                Assert.Same(game, container.CurrentPage);
+                PageNavigationTests.Tap(game.UIManager.FindControl("mainActionButton"));
+                start.Game.RunOneFrame();
                 Assert.Same(menu, container.CurrentPage);
                 Assert.Null(core.Aircraft);
                 Assert.Null(Hud2.Instance);
