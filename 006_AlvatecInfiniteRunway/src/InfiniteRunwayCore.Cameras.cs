@@ -38,6 +38,9 @@ namespace Alvatec.InfiniteRunway.Core
                 return;
             CurrentCamera.Update(dt);
             ShadingData.Update(CurrentCamera, NearPlane, FarPlane);
+            // The planet picks and culls its tiles for what the camera sees.
+            Earth.SetCameraPosition(ShadingData.cameraPositionD);
+            Earth.SetViewProjection(ref ShadingData.viewD, ref ShadingData.RenderProj.projectionD, ref ShadingData.RenderProj.cameraSpaceViewProjectionD);
         }
 
         /// <summary>

@@ -186,6 +186,9 @@ namespace InfiniteRunway.Server
                         context.Response.StatusCode = package == null ? 404 : 200;
                         Write(context.Response, package?.package ?? new byte[0]);
                         return;
+                    case "tiles":
+                        WriteTile(context.Response, path.Split('/'));
+                        return;
                     case "Weather" when path == "Weather/GetMetars":
                         WriteMetars(context.Response);
                         return;
@@ -438,6 +441,45 @@ namespace InfiniteRunway.Server
                 writer.Write(0);
             }
             WriteGzip(response, file.ToArray());
+        }
+
+        // The planet's tile sizes (its elevation and imagery samplers) and the ground's colour (RGB 565)
+        const int ElevationTileSize = 64, ImageryTileSize = 256;
+        const ushort GroundColour = (12 << 11) | (26 << 5) | 8;
+
+        /// <summary>
+        /// A tile of the tile sets the global configuration names (tiles/{tileset}/{face}/{level}/{x}/{y}), made
+        /// for the request as the planet reads it, one LZ4 block: the world is flat at sea level under one ground
+        /// colour. An elevation tile is its lowest and highest height (floats) and a ushort per sample between
+        /// them; an imagery tile is DXT1, 8 bytes per 4 x 4 pixels (two colours and their indices).
+        /// </summary>
+        static void WriteTile(HttpListenerResponse response, string[] request)
+        {
+            var tile = new MemoryStream();
+            using (var writer = new BinaryWriter(tile))
+            {
+                if (request.Length != 6 || !request.Skip(2).All(n => int.TryParse(n, out _)))
+                    response.StatusCode = 404;
+                else if (request[1] == "elevation")
+                {
+                    writer.Write(0f);
+                    writer.Write(0f);
+                    writer.Write(new byte[ElevationTileSize * ElevationTileSize * 2]);
+                }
+                else if (request[1] == "imagery")
+                    for (int block = 0; block < ImageryTileSize / 4 * (ImageryTileSize / 4); block++)
+                    {
+                        writer.Write(GroundColour);
+                        writer.Write(GroundColour);
+                        writer.Write(0u);
+                    }
+                else
+                    response.StatusCode = 404;
+            }
+
+            byte[] content = tile.ToArray(), encoded = new byte[K4os.Compression.LZ4.LZ4Codec.MaximumOutputSize(content.Length)];
+            int length = content.Length == 0 ? 0 : K4os.Compression.LZ4.LZ4Codec.Encode(content, 0, content.Length, encoded, 0, encoded.Length);
+            Write(response, encoded.Take(length).ToArray());
         }
 
         static void WriteGzip(HttpListenerResponse response, byte[] content)
