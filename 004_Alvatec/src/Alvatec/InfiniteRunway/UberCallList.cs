@@ -379,9 +379,10 @@ namespace Alvatec.InfiniteRunway
         result.Visible = visible;
         result.Distance = minW;
         // The width and height of the screen-space bounding rectangle, in NDC units, where 2
-        // covers the whole screen.
-        result.CoverageWidth = maxOX - minOX;
-        result.CoverageHeight = maxOY - minOY;
+        // covers the whole screen. A box reaching behind the eye (a corner with w <= 0) has no
+        // such rectangle from the divide: it is taken to cover the whole screen.
+        result.CoverageWidth = minW > 0 ? maxOX - minOX : 2;
+        result.CoverageHeight = minW > 0 ? maxOY - minOY : 2;
       }
     }
 
