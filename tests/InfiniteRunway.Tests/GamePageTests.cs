@@ -83,6 +83,15 @@ namespace InfiniteRunway.Tests
                 var pixel = new Color[1];
                 target.GetData(0, new Rectangle(target.Width / 6, target.Height * 2 / 5, 1, 1), pixel, 0, 1);
                 Assert.Equal(new Color(140, 175, 213), pixel[0]);
+                // Below the horizon the ground shows once the planet's tiles came from the stand-in server: its one
+                // colour, (99, 105, 66) at 5-6-5 bits.
+                for (int i = 0; i < 600 && pixel[0] == new Color(140, 175, 213); i++)
+                {
+                    Thread.Sleep(16);
+                    start.Game.RunOneFrame();
+                    target.GetData(0, new Rectangle(target.Width / 6, target.Height * 4 / 5, 1, 1), pixel, 0, 1);
+                }
+                Assert.Equal(new Color(99, 105, 66), pixel[0]);
 
                 // A system message sent during the flight shows in the page's warning control.
                 SystemMessaging.Send("AUTOPILOT DISENGAGED", TimeSpan.FromSeconds(3), MessageType.MasterWarning);
