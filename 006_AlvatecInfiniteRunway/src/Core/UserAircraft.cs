@@ -100,7 +100,7 @@ namespace Alvatec.InfiniteRunway.Core {
 
         /// <summary>
         /// Loads the configuration with its systems, engines and control surfaces, creates the
-        /// physics body from it, then the model and the saved state. The flaps begin retracted,
+        /// physics body from it, then the model, its instruments and the saved state. The flaps begin retracted,
         /// the gear down and the throttle at idle.
         /// </summary>
         public override void Initialize(AircraftDataModel model, Guid livery, TextureQuality textureQuality, bool loadInternalSounds, Guid guid = default) {
@@ -113,6 +113,7 @@ namespace Alvatec.InfiniteRunway.Core {
             LoadConfiguration(model);
             InitializePhysics();
             LoadAircraftModel(model, livery);
+            LoadInstruments();
             LoadSavedState(loadInternalSounds);
 
             _aircraftStates = new Queue<SavedAircraftState>();
