@@ -37,9 +37,10 @@ namespace Alvatec.InfiniteRunway.Core
                 var l = new InternalInstrumentDefinition();
                 l.Path = $"{AircraftPath}systems/{configuration.Name}";
                 l.Configuration = configuration;
-                l.Inputs = (configuration.Inputs ?? new string[0]).Select(input => $"{AircraftPath}systems/{input}").ToList();
+                string[] inputs = (configuration.Inputs ?? new string[0]).Select(input => $"{AircraftPath}systems/{input}").ToArray();
+                l.Inputs = inputs.ToList();
                 Instruments.Add(l);
-                l.Handle = InstrumentManager.Create(configuration.Instrument, l.Path, l.Inputs.ToArray());
+                l.Handle = InstrumentManager.Create(configuration.Instrument, l.Path, inputs);
                 foreach (StateConfiguration state in configuration.InitialStates ?? new StateConfiguration[0])
                 {
                     StateHandle stateHandle = StateManager.GetHandle($"{l.Path}/{state.Name}");

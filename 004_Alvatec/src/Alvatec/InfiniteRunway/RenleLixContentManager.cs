@@ -20,6 +20,22 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public bool UseIsolatedStorage { get; set; }
 
+        /// <summary>
+        /// Stock MonoGame's Load takes no rooted name: file paths load here, each once, as its
+        /// other assets do.
+        /// </summary>
+        public override T Load<T>(string assetName)
+        {
+            if (!UseIsolatedStorage)
+                return base.Load<T>(assetName);
+            string key = assetName.Replace('\\', '/');
+            if (LoadedAssets.TryGetValue(key, out object asset) && asset is T loaded)
+                return loaded;
+            T result = ReadAsset<T>(assetName, null);
+            LoadedAssets[key] = result;
+            return result;
+        }
+
         protected override Stream OpenStream(string assetName)
         {
             if (!UseIsolatedStorage)
