@@ -7,7 +7,7 @@ namespace Alvatec.InfiniteRunway.Core
     /// The player's aircraft and the physics it flies in. The aircraft exists during a flight: the
     /// flight's start makes it (its body from the physics engine, then Initialize from the data
     /// model, placed at the start location). Each frame the aircraft updates, then the physics
-    /// steps.
+    /// steps and its sounds follow it.
     /// </summary>
     public partial class InfiniteRunwayCore
     {
@@ -30,7 +30,8 @@ namespace Alvatec.InfiniteRunway.Core
 
         /// <summary>
         /// Starts the flight of the run situation: the aircraft of its model, placed at its start
-        /// location heading down the runway, the cameras following it, then the world plays.
+        /// location heading down the runway, the cameras following it, its sounds, then the world
+        /// plays.
         /// </summary>
         public void StartGame()
         {
@@ -46,17 +47,19 @@ namespace Alvatec.InfiniteRunway.Core
             SimInterface.Instance.Aircraft = aircraft;
             SetCamerasTarget(aircraft);
             CurrentCamera?.Activate();
+            SoundManager.Start(aircraft);
             GameState = GameState.Playing;
         }
 
         /// <summary>
-        /// The flight's aircraft goes, with its body, and the cameras stop following it.
+        /// The flight's aircraft goes, with its body and its sounds, and the cameras stop following it.
         /// </summary>
         private void DestroyAircraft()
         {
             if (Aircraft == null)
                 return;
             SetCamerasTarget(null);
+            SoundManager.Stop();
             Aircraft.Destroy();
             Aircraft = null;
             SimInterface.Instance.Aircraft = null;
@@ -75,6 +78,7 @@ namespace Alvatec.InfiniteRunway.Core
                 return;
             Aircraft.Update(dt);
             PhysicsEngine.Update(dt);
+            SoundManager.Update();
         }
     }
 }

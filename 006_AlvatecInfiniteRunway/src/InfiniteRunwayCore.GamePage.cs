@@ -36,16 +36,6 @@ namespace Alvatec.InfiniteRunway.Core
             public System.Collections.Generic.Dictionary<Guid, Situation> Situations { get; } = new System.Collections.Generic.Dictionary<Guid, Situation>();
         }
 
-        /// <summary>
-        /// The aircraft's sounds start with it.
-        /// </summary>
-        public FlightSounds SoundManager { get; } = new FlightSounds();
-
-        public class FlightSounds
-        {
-            public bool IsStarting => false;
-        }
-
         public double LastMessageTime { get; set; }
 
         public double TotalSeconds => InfiniteRunwayGame.UptimeInSeconds;

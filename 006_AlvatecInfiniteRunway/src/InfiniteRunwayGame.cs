@@ -362,6 +362,8 @@ namespace Alvatec.InfiniteRunway
             packageManager = new PackageManager();
             weatherManagerService = new WeatherManagerService(this);
             new SystemStatusService(this);
+            // The sound system starts here on the desktop, as the platforms' own starters start theirs.
+            Alvatec.Framework.Audio.fModSoundSystem.Initialize();
             Services.AddService(new AircraftSoundSystem());
             new ATC.NotamsManager(this);
             new ATC.SpeechSystem(this);
