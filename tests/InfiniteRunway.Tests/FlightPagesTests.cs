@@ -145,7 +145,14 @@ namespace InfiniteRunway.Tests
                 core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
                 var container = WindowContainer.Instance;
                 PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
-                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("okButton"));
+                var menu = container.CurrentPage;
+                PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
+                // Without a network the menu first asks (on the next frame) whether to fly unsaved; its OK flies.
+                if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
+                {
+                    start.Game.RunOneFrame();
+                    PageNavigationTests.Tap(menu.UIManager.FindControl("mainActionButton"));
+                }
                 var game = Assert.IsType<GamePage>(container.CurrentPage);
                 var menuButton = ((ContainerControl)game.UIManager.FindControl("inGameMenuGrid")).FindControl("menuButton");
                 PageNavigationTests.Tap(menuButton);
