@@ -122,6 +122,9 @@ namespace InfiniteRunway.Server
                     case "discourse":
                         Discourse(context);
                         return;
+                    case "auth":
+                        ProviderPage(context);
+                        return;
                     case "GlobalConfiguration.aspx":
                         reply = new { Configuration = new[] { new { Key = "AppReviewEnabled", Value = "false" }, new { Key = "ElevationTileSet", Value = "elevation" }, new { Key = "ImageryTileSet", Value = "imagery" } } };
                         break;
@@ -226,6 +229,18 @@ namespace InfiniteRunway.Server
             {
                 context.Response.Redirect(redirectTo + "?payload=forum-" + Environment.UserName);
             }
+            context.Response.Close();
+        }
+
+        /// <summary>
+        /// A provider's sign-in page (auth/app: Google or Facebook, auth/authorize: Apple): the user of this computer
+        /// signs in at once and the browser goes back to the app's address with the state it was given.
+        /// </summary>
+        void ProviderPage(HttpListenerContext context)
+        {
+            var query = context.Request.QueryString;
+            string payload = "social-" + Environment.UserName;
+            context.Response.Redirect((query["redirectTo"] ?? query["redirect_uri"]) + "?source=google&payload=" + payload + "&code=" + payload + "&state=" + query["state"]);
             context.Response.Close();
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using Alvatec.Framework;
 
@@ -11,6 +12,19 @@ namespace Alvatec.InfiniteRunway
     /// </summary>
     public static class AuthProviderLogin
     {
+        /// <summary>
+        /// A callback address on this computer at a port no one listens on, e.g.
+        /// http://127.0.0.1:41234/discourse_redirect/.
+        /// </summary>
+        public static Uri LoopbackCallback(string path)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return new Uri("http://127.0.0.1:" + port + "/" + path + "/");
+        }
+
         public static async Task<WebAuthenticatorResult> AuthenticateAsync(Uri url, Uri callbackUrl)
         {
             using (var listener = new HttpListener())

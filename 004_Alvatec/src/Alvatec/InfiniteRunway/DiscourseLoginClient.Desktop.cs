@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -16,10 +13,7 @@ namespace Alvatec.InfiniteRunway
 
         public async void Login()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            string callback = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/discourse_redirect/";
-            listener.Stop();
+            string callback = AuthProviderLogin.LoopbackCallback("discourse_redirect").ToString();
 
             var response = await ApiCall.CallMethod(ApiCall.AuthenticationServer, $"discourse/url?redirectTo={Uri.EscapeDataString(callback)}&deviceName={Uri.EscapeDataString(Environment.MachineName)}", null);
             if (!(response?.IsSuccessStatusCode ?? false))

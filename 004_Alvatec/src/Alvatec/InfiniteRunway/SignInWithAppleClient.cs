@@ -8,15 +8,15 @@ namespace Alvatec.InfiniteRunway
     public class SignInWithAppleClient
     {
         private const string ClientID = "YOUR_SIGN_IN_WITH_APPLE_CLIENT_ID";
-        private const string AuthorizationEndpoint = "https://appleid.apple.com/auth/authorize";
-        public string CallbackScheme = "renlelix://siwa";
+        private static string AuthorizationEndpoint => ApiCall.AuthenticationServer + "auth/authorize";
+        public string CallbackScheme = AuthProviderLogin.LoopbackCallback("siwa").ToString();
         public event EventHandler SignInWithAppleLoginFailed;
 
         public async Task Login()
         {
             var handler = SignInWithAppleLoginFailed;
             var nonce = RandomDataBase64URL(32);
-            var authUri = $"{AuthorizationEndpoint}?client_id={ClientID}&redirect_uri={Uri.EscapeDataString($"https://web.flightapp.example/api/auth/siwa/android")}&response_type={"code"}&scopes={"name%20email"}&response_mode={"form_post"}&state={nonce}";
+            var authUri = $"{AuthorizationEndpoint}?client_id={ClientID}&redirect_uri={Uri.EscapeDataString(CallbackScheme)}&response_type={"code"}&scopes={"name%20email"}&response_mode={"form_post"}&state={nonce}";
 
             try
             {

@@ -8,14 +8,14 @@ namespace Alvatec.InfiniteRunway
 	{
 		public event EventHandler SocialLoginFailed;
 
-		public Uri CallbackScheme = new("renlelix://auth_redirect");
+		public Uri CallbackScheme = AuthProviderLogin.LoopbackCallback("auth_redirect");
 
 		public async void Login()
 		{
 			// The state value goes out with the request and must come back unchanged, so a
 			// redirect this call did not start is rejected at the comparison below.
 			string state = AuthProviders.RandomDataBase64URL(32);
-			var url = new Uri($"https://auth.example/auth/app?state={state}");
+			var url = new Uri($"{ApiCall.AuthenticationServer}auth/app?state={state}&redirectTo={Uri.EscapeDataString(CallbackScheme.ToString())}");
 			try
 			{
 				WebAuthenticatorResult res = await AuthProviderLogin.AuthenticateAsync(url, CallbackScheme);
