@@ -255,11 +255,12 @@ namespace Alvatec.InfiniteRunway
 			}
 			Debug.WriteLine("Attempting to navigate to page " + page.GetType().Name);
 
-			// When the current page is not removed, previousPage keeps whatever value it had
-			// before.
+			// The page navigated from becomes previousPage, whether it is removed or stays below.
 			CurrentPage.OnNavigatedFrom(page);
 			if (removeCurrentPageFromStack)
 				previousPage = pages.Pop().GetType();
+			else
+				previousPage = CurrentPage.GetType();
 
 			pages.Push(page);
 			page.OnNavigatedTo();

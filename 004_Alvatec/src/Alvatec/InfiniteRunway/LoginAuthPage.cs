@@ -281,6 +281,16 @@ namespace Alvatec.InfiniteRunway
             ShowMainScreen();
         }
 
+        /// <summary>
+        /// The page is left for good (its sign-in goes back or on): its sign-in handlers go with it,
+        /// so a later sign-in on another page does not navigate for this one too.
+        /// </summary>
+        public override void OnNavigatedFrom(PageBase nextPage)
+        {
+            Destroy();
+            base.OnNavigatedFrom(nextPage);
+        }
+
         public override void Destroy()
         {
             InfiniteRunwayGame.Instance.AuthManager.AuthProviderLoginSucceeded -= AuthManager_AuthProviderLoginSucceeded;
