@@ -148,6 +148,19 @@ namespace Alvatec.InfiniteRunway
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual void PurchaseGameItem(Guid guid)
 		{
+			OnGameItemPurchaseStarted(guid);
+			Core.InfiniteRunwayCore.Instance.InAppPurchaseManager.PurchaseProduct(guid);
+		}
+
+		/// <summary>
+		/// Joins the store: the products it holds are the game items on offer, and a purchase it
+		/// turns down comes back as the purchase's failure.
+		/// </summary>
+		public virtual void InitializeStandaloneIAP()
+		{
+			var store = (Utils.PlayStoreManager)Core.InfiniteRunwayCore.Instance.InAppPurchaseManager;
+			GameItems = store.Products;
+			store.TransactionFailed += (sender, e) => OnGameItemPurchaseFailed(ResponseMessage.AppStoreError, e.Message);
 		}
 		/// <summary>
 		/// Unlocks a purchased game or subscription item.

@@ -573,6 +573,7 @@ namespace Alvatec.InfiniteRunway
             OnResize(Window, EventArgs.Empty);
 
             infiniteRunway = new InfiniteRunwayCore(GraphicsDevice);
+            CloudService.InitializeStandaloneIAP();
             Task.Run(() => authManager.InitializeAuthentication());
         }
 

@@ -88,6 +88,7 @@ namespace Alvatec.InfiniteRunway.Utils
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected void OnTransactionFailed(TransactionFailedEventArgs e)
         {
+            TransactionFailed(this, e);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected void OnProductRestoreComplete(RestoreTransactionEventArgs e)

@@ -4,5 +4,13 @@ namespace Alvatec.InfiniteRunway.Utils
 {
     public class TransactionFailedEventArgs : EventArgs
     {
+        public TransactionFailedEventArgs(Guid productID, string message)
+        {
+            ProductID = productID;
+            Message = message;
+        }
+
+        public Guid ProductID { get; }
+        public string Message { get; }
     }
 }

@@ -40,6 +40,7 @@ namespace Alvatec.InfiniteRunway
 
             backButton = UIManager.FindControl("backButton") as Button;
             backButton.ShowShadow = true;
+            backButton.ButtonClicked += (a, b) => WindowContainer.Instance.GoBack(null);
 
             backgroundRectangle = UIManager.FindControl("backgroundRectangle") as RectangleShape;
             backgroundRectangle.Fill = new Color(0.15294118f, 0.18039216f, 0.23921569f, 0.84f);
