@@ -62,6 +62,11 @@ namespace InfiniteRunway.Server
         /// </summary>
         public string OsmMap { get; set; } = "<osm version=\"0.6\"/>";
 
+        /// <summary>
+        /// The callsigns on offer (the client's CallsignManifest: airlines, general aviation prefixes, suffix ranges).
+        /// </summary>
+        public string CallsignManifest { get; set; } = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "CallsignManifest.json"));
+
         public CloudServer(int port)
         {
             Address = "http://127.0.0.1:" + port + "/";
@@ -160,10 +165,10 @@ namespace InfiniteRunway.Server
                             ? new { errorCode = Ok, data = summary } : new { errorCode = MissingRequestParameters, data = (object)null };
                         break;
                     case "API" when path == "API/GetCallSignManifest":
-                        reply = new { airline = new object[0], ga = new object[0], data = new object[0] };
+                        reply = Parse(CallsignManifest);
                         break;
                     case "API" when path == "API/GetLastCallSignSuffix":
-                        reply = -1;
+                        reply = LastCallSignSuffix(Text(Parse(body), "callsign"));
                         break;
                     case "API" when path == "API/GetAircraftVoices":
                         reply = new[] { new { Name = "Default", Language = "en" } };
@@ -242,6 +247,18 @@ namespace InfiniteRunway.Server
             string payload = "social-" + Environment.UserName;
             context.Response.Redirect((query["redirectTo"] ?? query["redirect_uri"]) + "?source=google&payload=" + payload + "&code=" + payload + "&state=" + query["state"]);
             context.Response.Close();
+        }
+
+        /// <summary>
+        /// The last suffix issued with an airline's callsign: the highest number after its ICAO code among the users'
+        /// callsigns, -1 when none has one.
+        /// </summary>
+        int LastCallSignSuffix(string callsign)
+        {
+            var airline = Parse(CallsignManifest).GetProperty("airline").EnumerateArray().FirstOrDefault(a => Text(a, "callsign") == callsign);
+            string icao = Text(airline, "airlineIcao") ?? callsign;
+            return usersById.Values.Select(u => u.Callsign ?? "").Where(c => c.StartsWith(icao) && c.Length > icao.Length && c.Substring(icao.Length).All(char.IsDigit))
+                .Select(c => int.Parse(c.Substring(icao.Length))).DefaultIfEmpty(-1).Max();
         }
 
         static JsonElement Parse(string body)

@@ -139,6 +139,10 @@ this Callsign in that app as well.")
             // The manifest is fetched once here. Every later lookup filters database.Data or
             // database.Airlines, so both must be filled before the user selects anything.
             database = Alvatec.InfiniteRunway.APIClient.Client.GetCallSignManifest();
+            foreach (var airline in database.Airlines)
+                telephonyCodesListbox.Items.Add(new ListBoxItem() { Object = airline, Text = airline.CallSign });
+            foreach (var country in database.GeneralAviationCallsigns)
+                gaTelephonyCodesListbox.Items.Add(new ListBoxItem() { Object = country, Text = country.Prefix });
 
             var backImage = Engine.Current.AssetManager.GetAsset<Image>("SettingsPattern.png");
             var buttonStyle = GenericButtonStyle;
@@ -379,6 +383,10 @@ this Callsign in that app as well.")
         {
             var listbox = sender as ListBox;
 
+            // A telephony code picked offers its suffixes.
+            if (listbox == telephonyCodesListbox || listbox == gaTelephonyCodesListbox)
+                UpdateSuffixListBox(listbox);
+
             if (listbox == telephonyCodesListbox)
             {
                 if (telephonyCodesListbox.SelectedIndex >= 0)
@@ -504,6 +512,7 @@ this Callsign in that app as well.")
                              settings.CallSignForGA = currentCallsign + currentGASuffix;
                          }
                          Engine.Current.SettingsManager.Write(settings);
+                         _ = InfiniteRunwayGame.Instance.AuthManager.UpdateCallsign(mainTabControl.SelectedTabIndex == 0 ? settings.CallSignForAirline : settings.CallSignForGA);
 
                          // Leaves the page only after the settings write.
                          Engine.Current.GameStateManager.PopState();
@@ -519,9 +528,19 @@ this Callsign in that app as well.")
                 var settings = Engine.Current.SettingsManager.Read<EngineSettings>();
                 settings.CallSignForGA = currentCallsign + currentGASuffix;
                 Engine.Current.SettingsManager.Write(settings);
+                _ = InfiniteRunwayGame.Instance.AuthManager.UpdateCallsign(settings.CallSignForGA);
 
                 Engine.Current.GameStateManager.PopState();
             }
+        }
+
+        /// <summary>
+        /// SELECT takes the open tab's callsign once its suffix is picked.
+        /// </summary>
+        public override void Udpate(float dt)
+        {
+            okButton.IsEnabled = (mainTabControl.SelectedTabIndex == 0 ? suffixListbox : gaSuffixListbox).SelectedIndex >= 0;
+            base.Udpate(dt);
         }
 
         /// <summary>
