@@ -1,6 +1,11 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
+using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
+using Alvatec.InfiniteRunway.UI;
 using Xunit;
 
 namespace InfiniteRunway.Tests
@@ -80,6 +85,91 @@ namespace InfiniteRunway.Tests
                 Assert.Equal(user, cloud.User.Id);
                 cloud.LogOut();
                 ApplicationSettings.Instance.Username = username;
+            });
+        }
+
+        // The account's sign-in: the subscription page's existing-account button opens the login page, whose legacy
+        // sign-in opens the provider's page in the browser (the stand-in follows its redirect to the game's callback);
+        // signed in, it goes back past both pages. A later sign-in, from a login page opened on the settings, goes back
+        // once: the first login page took its handlers with it when it was left.
+        [Fact]
+        public void ASignInThroughTheBrowserGoesBackToWhereItWasOpened()
+        {
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/Browser")) + ":" + path);
+            start.AsUIThread(() =>
+            {
+                var container = WindowContainer.Instance;
+                var auth = start.Game.AuthManager;
+                auth.Logout();
+                var settings = new SettingsPage(0);
+                container.Navigate(settings);
+                var subscription = new LoginSubscriptionPage();
+                container.Navigate(subscription);
+                PageNavigationTests.Tap(subscription.UIManager.FindControl("existingAccountButton"));
+                var login = Assert.IsType<LoginAuthPage>(container.CurrentPage);
+
+                PageNavigationTests.Tap(login.UIManager.FindControl("legacySignInButton"));
+                WaitFor(() => container.CurrentPage == settings);
+                Assert.Same(settings, container.CurrentPage);
+                Assert.True(auth.Status.LoggedIn);
+
+                login = new LoginAuthPage("", false, false);
+                container.Navigate(login);
+                bool signedIn = false;
+                auth.AuthProviderLoginSucceeded += (sender, e) => signedIn = true;
+                PageNavigationTests.Tap(login.UIManager.FindControl("renleLixSignInButton"));
+                WaitFor(() => signedIn);
+                Assert.True(auth.Status.LoggedIn);
+                Assert.Same(settings, container.CurrentPage);
+                container.GoBack();
+            });
+            Environment.SetEnvironmentVariable("PATH", path);
+        }
+
+        // The account's call sign: the call sign page offers the airlines of the server's manifest and the picked one's
+        // suffixes; SELECT asks to agree to the disclaimer, and cancelling it keeps the call sign. Agreed, the call sign
+        // is the account's, saved and on the server, which signs in with it again after a restart.
+        [Fact]
+        public void APickedCallSignIsTheAccountsAndACancelledDisclaimerKeepsIt()
+        {
+            start.AsUIThread(() =>
+            {
+                var container = WindowContainer.Instance;
+                var auth = start.Game.AuthManager;
+                auth.AuthenticateWithAuthProvider(AuthProvider.Discourse, "callsign-pilot").Wait();
+                string callsign = auth.Status.User.Callsign;
+                var below = container.CurrentPage;
+                var page = new CallSignSelectionPage();
+                container.Navigate(page);
+                ListBox List(string name) => (ListBox)typeof(CallSignSelectionPage).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+                var airlines = List("telephonyCodesListbox");
+                var suffixes = List("suffixListbox");
+                var select = (Button)typeof(CallSignSelectionPage).GetField("okButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+
+                airlines.SelectedIndex = airlines.Items.Select(i => i.Text).ToList().IndexOf("SAMPLE");
+                WaitFor(() => suffixes.Items.Count == 100);
+                suffixes.SelectedIndex = 0;
+                page.Udpate(0);
+                Assert.True(select.IsEnabled);
+                PageNavigationTests.Tap(select);
+                Dispatcher.ExecuteInvokes();
+                PageNavigationTests.Tap(page.UIManager.FindControl("secondaryActionButton"));
+                Assert.Same(page, container.CurrentPage);
+                Assert.Equal(callsign, auth.Status.User.Callsign);
+
+                string token = auth.Status.RawAccessToken;
+                PageNavigationTests.Tap(select);
+                Dispatcher.ExecuteInvokes();
+                PageNavigationTests.Tap(page.UIManager.FindControl("mainActionButton"));
+                Assert.Same(below, container.CurrentPage);
+                Assert.Equal("SMP100", ApplicationSettings.Instance.CallSignForAirline);
+                Assert.Equal("SMP100", auth.Status.User.Callsign);
+                WaitFor(() => auth.Status.RawAccessToken != token);
+
+                start.Game.AuthManager = new AuthManager();
+                start.Game.AuthManager.InitializeAuthentication().Wait();
+                Assert.Equal("SMP100", start.Game.AuthManager.Status.User.Callsign);
             });
         }
 
