@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
 using Xunit;
 
@@ -28,6 +29,32 @@ namespace InfiniteRunway.Tests
             Assert.False(game.CloudService.HasAllRegions);
             Assert.False(game.CloudService.HasAllAirplanes);
             Assert.False(game.CloudService.IsLocationAvailable(47.46, 8.55));
+        }
+
+        // The subscription page offers the store's monthly subscription at its price; buying it, the store answers
+        // unpaid and the page says so and offers it again; Back returns to the page below.
+        [Fact]
+        public void TheSubscriptionPageOffersTheProductBuyingAnswersUnpaidAndBackReturns()
+        {
+            start.AsUIThread(() =>
+            {
+                var container = WindowContainer.Instance;
+                var below = container.CurrentPage;
+                var page = new LoginSubscriptionPage();
+                container.Navigate(page);
+                var purchase = (Button)page.UIManager.FindControl("purchaseButton");
+                Assert.Equal("Pricing $9.99", purchase.Text);
+
+                PageNavigationTests.Tap(purchase);
+                Dispatcher.ExecuteInvokes();
+                Dispatcher.ExecuteInvokes();
+                Assert.Equal("Not paid: this computer has no store to pay in.", ((TextBlock)page.UIManager.FindControl("message")).Text);
+                Assert.True(purchase.Enabled);
+                PageNavigationTests.Tap(page.UIManager.FindControl("actionButton"));
+
+                PageNavigationTests.Tap(page.UIManager.FindControl("backButton"));
+                Assert.Same(below, container.CurrentPage);
+            });
         }
     }
 }
