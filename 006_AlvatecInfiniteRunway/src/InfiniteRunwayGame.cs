@@ -148,8 +148,10 @@ namespace Alvatec.InfiniteRunway
 
         public InfiniteRunwayGame()
         {
-            Instance = this;
+            // The saved settings are read before this is the game: the setters that apply a value
+            // to the game (full screen) wait for it to have its graphics.
             LoadSettings();
+            Instance = this;
             CloudService = new RenleLixCloudService();
 
             graphics = new GraphicsDeviceManager(this);
