@@ -207,13 +207,12 @@ namespace Alvatec.InfiniteRunway
 
             // Inject aiport data without upscaling:
             var vectorTileFetcher = InfiniteRunwayCore.Instance.AviationDataManager.VectorAviationTileFetcher;
-            // Ignore airports for lower levels because they merge; without the aviation tile set
-            // (its database not there) there are none to inject.
-            if (!Flatten && tileKey.Level >= 8 && vectorTileFetcher != null)
+            // Airport vector tiles exist only at levels whose remainder by the increment equals
+            // this value.
+            var restLevel = vectorTileFetcher.MaxTileLevel % vectorTileFetcher.TileLevelIncrement; // The tiles levels never hit these values but intermediates are always there
+            // Ignore airports for lower levels because they merge
+            if (!Flatten && tileKey.Level >= 8)
             {
-                // Airport vector tiles exist only at levels whose remainder by the increment equals
-                // this value.
-                var restLevel = vectorTileFetcher.MaxTileLevel % vectorTileFetcher.TileLevelIncrement; // The tiles levels never hit these values but intermediates are always there
                 // Walks up to level 8 or lower, at a level where airport vector data exists.
                 var aiportTileKey = tileKey;
                 // Find underlying tilekey thats actually contains airport data to inject
