@@ -13,7 +13,7 @@ namespace Microsoft.Xna.Framework.Content
     /// <summary>
     /// Loads like ContentManager. An effect that is not in the content folder comes back as the
     /// stand-in effect: its one technique answers to t_DebugFallback, the technique CommonEffect
-    /// falls back on, and it has five of the shaders' parameters, which CommonEffect binds by name:
+    /// falls back on, and it has six of the shaders' parameters, which CommonEffect binds by name:
     /// a vertex goes through u_m44World then u_m44ViewProjection (the renderer's camera-relative
     /// world and view-projection) and takes the colour of u_t2AlbedoSampler at its texture
     /// coordinate (scaled by u_v2TextureScale, moved by u_v2TextureOffset) times u_v4AlbedoColor.
