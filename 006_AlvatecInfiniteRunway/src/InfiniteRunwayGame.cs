@@ -148,8 +148,8 @@ namespace Alvatec.InfiniteRunway
 
         public InfiniteRunwayGame()
         {
-            // The settings are read before the game is the instance: a setting that applies itself
-            // to the game (full screen) waits for its graphics, set up below.
+            // The saved settings are read before this is the game: the setters that apply a value
+            // to the game (full screen) wait for it to have its graphics.
             LoadSettings();
             Instance = this;
             CloudService = new RenleLixCloudService();
@@ -364,6 +364,8 @@ namespace Alvatec.InfiniteRunway
             packageManager = new PackageManager();
             weatherManagerService = new WeatherManagerService(this);
             new SystemStatusService(this);
+            // The sound system starts here on the desktop, as the platforms' own starters start theirs.
+            Alvatec.Framework.Audio.fModSoundSystem.Initialize();
             Services.AddService(new AircraftSoundSystem());
             new ATC.NotamsManager(this);
             new ATC.SpeechSystem(this);
@@ -579,6 +581,7 @@ namespace Alvatec.InfiniteRunway
             OnResize(Window, EventArgs.Empty);
 
             infiniteRunway = new InfiniteRunwayCore(GraphicsDevice);
+            CloudService.InitializeStandaloneIAP();
             Task.Run(() => authManager.InitializeAuthentication());
         }
 

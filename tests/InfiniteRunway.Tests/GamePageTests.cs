@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.Physics;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace InfiniteRunway.Tests
@@ -41,7 +44,7 @@ namespace InfiniteRunway.Tests
         }
 
         // Fly on the solo flight menu opens the game page: the flight of the menu's situation plays with its HUD
-        // over it; ending the flight takes the aircraft away and the page goes back to the menu.
+        // over it; ending the flight through the back key takes the aircraft away and the page goes back to the menu.
         [Fact]
         public void FlyOnTheSoloMenuOpensTheFlightWithItsHudAndEndingItReturnsToTheMenu()
         {
@@ -80,6 +83,15 @@ namespace InfiniteRunway.Tests
                 var pixel = new Color[1];
                 target.GetData(0, new Rectangle(target.Width / 6, target.Height * 2 / 5, 1, 1), pixel, 0, 1);
                 Assert.Equal(new Color(140, 175, 213), pixel[0]);
+                // Below the horizon the ground shows once the planet's tiles came from the stand-in server: its one
+                // colour, (99, 105, 66) at 5-6-5 bits.
+                for (int i = 0; i < 600 && pixel[0] == new Color(140, 175, 213); i++)
+                {
+                    Thread.Sleep(16);
+                    start.Game.RunOneFrame();
+                    target.GetData(0, new Rectangle(target.Width / 6, target.Height * 4 / 5, 1, 1), pixel, 0, 1);
+                }
+                Assert.Equal(new Color(99, 105, 66), pixel[0]);
 
                 // A system message sent during the flight shows in the page's warning control.
                 SystemMessaging.Send("AUTOPILOT DISENGAGED", TimeSpan.FromSeconds(3), MessageType.MasterWarning);
@@ -109,8 +121,15 @@ namespace InfiniteRunway.Tests
                 Assert.False(core.IsPaused);
                 Assert.Null(core.Exception);
 
-                game.EndFlight();
-                game.Update(0.016f);
+                // The back key (Escape) asks whether to leave the flight; its OK ends the flight and the menu shows.
+                var keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                keys.Add(Keys.Escape);
+                start.Game.RunOneFrame();
+                keys.Remove(Keys.Escape);
+                start.Game.RunOneFrame();
+                Assert.Same(game, container.CurrentPage);
+                PageNavigationTests.Tap(game.UIManager.FindControl("mainActionButton"));
+                start.Game.RunOneFrame();
                 Assert.Same(menu, container.CurrentPage);
                 Assert.Null(core.Aircraft);
                 Assert.Null(Hud2.Instance);
