@@ -119,9 +119,10 @@ namespace Alvatec.InfiniteRunway
 			var allAircraft = InfiniteRunway.Instance.Airplanes;
 			var aircraftsToDisplay = allAircraft;
 
-			// Each call adds another spinner to the preview image.
+			// Each call adds another spinner over the preview image, in its cell.
 			spinner = new Spinner { Bounds = new Rectangle(32, -26, 80, 80) };
 			spinner.Z = 5;
+			Grid.SetColumn(spinner, 1);
 
 			Controls.Add(spinner);
 

@@ -165,6 +165,8 @@ namespace Alvatec.InfiniteRunway
 				if (this.bounds != value) {
 					this.bounds = value;
                     this.OnBoundsChanged();
+                    // Controls are drawn untransformed: their bounds are their transformed bounds.
+                    this.OnTransformedBoundsChanged();
 					this.isDirty = true;
                     // The touch rectangle is rebuilt last, from the bounds just stored.
                     this.UpdateTouchBounds();

@@ -253,8 +253,12 @@ namespace Alvatec.InfiniteRunway
 
 		protected override void OnTransformedBoundsChanged()
 		{
-			previousButton.Bounds = new Rectangle(0, 0, buttonWidth, Bounds.Height);
-			nextButton.Bounds = new Rectangle(Bounds.Width - buttonWidth, 0, buttonWidth, Bounds.Height);
+			// The first bounds come from the base constructor, before the arrows exist.
+			if (nextButton == null)
+				return;
+			// The arrows stand at the control's left and right ends (bounds are screen pixels).
+			previousButton.Bounds = new Rectangle(Bounds.X, Bounds.Y, buttonWidth, Bounds.Height);
+			nextButton.Bounds = new Rectangle(Bounds.Right - buttonWidth, Bounds.Y, buttonWidth, Bounds.Height);
 			// Swipe threshold is 10% of the width. For a 1000 px control, a 100 px drag changes
 			// the item.
 			offsetBounds.X = (int)(TransformedBounds.Width * .1f);
