@@ -1,3 +1,5 @@
+using System.Linq;
+using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
 using Microsoft.Xna.Framework;
 using Xunit;
@@ -38,6 +40,66 @@ namespace InfiniteRunway.Tests
 
             Assert.Equal(new Rectangle(0, 0, 100, 150), first.Bounds);
             Assert.Equal(new Rectangle(100, 150, 200, 50), wide.Bounds);
+        }
+
+        [Fact]
+        public void PanelLayoutPlacesAChildByItsAttributesAndCaptionsItsButtons()
+        {
+            // A panel's child stands where its X, Y, Width and Height attributes say, read as the
+            // elements are: the pause panel's grid at (105, 44) is (252, 99); Text captions a button.
+            using var graphics = new UIGraphics();
+            Canvas menu = XamlLoader.Load("UI/Pages/InGameMenuPage.xml");
+            Assert.Equal(new Rectangle(252, 99, 390, 486), menu.FindControl("pausedGameGrid").Bounds);
+            Assert.Equal("Settings", ((Button)menu.FindControl("SettingsButton")).Text);
+        }
+
+        [Fact]
+        public void TabControlGivesItsStripAndItsSelectedTabsContentsTheirSideOfIt()
+        {
+            // At the bottom the contents take the width above the strip; at the left the strip is as
+            // wide as the header size with a tab a row, and the contents take the width beside it.
+            // Only the selected tab's contents show.
+            using var graphics = new UIGraphics();
+            var bottom = new TabControl();
+            var general = new Grid();
+            bottom.AddTab("General", general);
+            bottom.Bounds = new Rectangle(0, 0, 1280, 720);
+            bottom.Update(0);
+            Assert.Equal(new Rectangle(0, 0, 1280, 612), general.Bounds);
+
+            var left = new TabControl { TabStripPlacement = Dock.Left, TabHeaderSize = 100 };
+            var live = new Grid();
+            var mine = new Grid();
+            left.AddTab("Live", live);
+            left.AddTab("My", mine);
+            left.Bounds = new Rectangle(0, 0, 1280, 720);
+            left.Update(0);
+            Assert.Equal(new Rectangle(0, 100, 100, 100), left.Children.OfType<Grid>().First().Children[1].Bounds);
+            Assert.Equal(new Rectangle(100, 0, 1180, 720), mine.Bounds);
+            Assert.True(live.IsVisible);
+            Assert.False(mine.IsVisible);
+        }
+
+        [Fact]
+        public void CarouselStandsItsArrowsAtItsEnds()
+        {
+            using var graphics = new UIGraphics();
+            var carousel = new CarouselControl { Bounds = new Rectangle(0, 60, 1280, 540) };
+            var arrows = carousel.Children.OfType<Button>().ToList();
+            Assert.Equal(new Rectangle(0, 60, arrows[0].Bounds.Width, 540), arrows[0].Bounds);
+            Assert.Equal(new Rectangle(1280 - arrows[1].Bounds.Width, 60, arrows[1].Bounds.Width, 540), arrows[1].Bounds);
+        }
+
+        [Fact]
+        public void TappingATextBlockRaisesItsClicked()
+        {
+            // As the account's call sign field, which opens the call sign page.
+            using var graphics = new UIGraphics();
+            var field = new TextBlock { Bounds = new Rectangle(0, 0, 350, 40) };
+            bool clicked = false;
+            field.Clicked += (sender, e) => clicked = true;
+            PageNavigationTests.Tap(field);
+            Assert.True(clicked);
         }
     }
 }
