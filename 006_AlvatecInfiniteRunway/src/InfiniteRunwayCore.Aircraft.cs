@@ -29,8 +29,9 @@ namespace Alvatec.InfiniteRunway.Core
         }
 
         /// <summary>
-        /// Starts the flight of the run situation: the aircraft of its model, placed at its start
-        /// location heading down the runway, the cameras following it, then the world plays.
+        /// Starts the flight of the run situation: the aircraft of its plane, its engines running,
+        /// placed at its start location heading down the runway, the cameras following it, then the
+        /// world plays.
         /// </summary>
         public void StartGame()
         {
@@ -42,6 +43,11 @@ namespace Alvatec.InfiniteRunway.Core
             PhysicsEngine.OriginLocation = start.Location;
             // The aircraft stands on its wheels there: its reset altitude offset above the ground.
             aircraft.SetAircraftPosition(start.Location, (float)start.Location.Altitude + aircraft.Configuration.ResetAltitudeOffset, start.RunwayDefinition == null ? 0 : (start.RunwayEnd == RunwayEnd.High ? start.RunwayDefinition.HighEnd : start.RunwayDefinition.LowEnd).Heading, 0, 0);
+            // It is held there until the world about it has loaded.
+            aircraft.EnablePhysics = false;
+            // The engines run from the start unless the settings leave them to the pilot.
+            if (ApplicationSettings.Instance.AutoStartEngine)
+                aircraft.Systems.AutoStart(true);
             Aircraft = aircraft;
             SimInterface.Instance.Aircraft = aircraft;
             SetCamerasTarget(aircraft);
@@ -73,6 +79,8 @@ namespace Alvatec.InfiniteRunway.Core
         {
             if (Aircraft == null)
                 return;
+            // The ground under the aircraft is there once the world about it has loaded.
+            Aircraft.EnablePhysics |= Earth.IsReady;
             Aircraft.Update(dt);
             PhysicsEngine.Update(dt);
         }

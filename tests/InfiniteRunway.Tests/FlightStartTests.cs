@@ -33,8 +33,9 @@ namespace InfiniteRunway.Tests
             core.RunSituation.AircraftModel = GamePageTests.PlainAircraft();
             core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
             core.StartGame();
+            // The aircraft is held until the ground under it has loaded, then falls onto it.
             Vector3 before = core.Aircraft.State.Position;
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < 600 && core.Aircraft.State.Position == before; i++)
                 Frame(core);
             Assert.Equal(GameState.Playing, core.GameState);
             Assert.NotEqual(before, core.Aircraft.State.Position);

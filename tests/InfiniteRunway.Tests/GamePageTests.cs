@@ -66,8 +66,9 @@ namespace InfiniteRunway.Tests
                 Assert.Same(core.Aircraft, game.Aircraft);
                 Assert.NotNull(Hud2.Instance);
                 Assert.IsType<ValueScaleControl>(game.UIManager.FindControl("airspeedIndicator"));
+                // The aircraft is held until the ground under it has loaded, then falls onto it.
                 Vector3 before = core.Aircraft.State.Position;
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < 600 && core.Aircraft.State.Position == before; i++)
                 {
                     Thread.Sleep(16);
                     start.Game.RunOneFrame();

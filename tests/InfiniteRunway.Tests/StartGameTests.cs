@@ -58,7 +58,7 @@ namespace InfiniteRunway.Tests
             Server.Start();
             FileSystem.AppDataRoot = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(FileSystem.AppDataRoot);
-            File.WriteAllText(Path.Combine(FileSystem.AppDataRoot, "Settings.json"), "{\"CloudServer\":\"" + Server.Address + "\"}");
+            File.WriteAllText(Path.Combine(FileSystem.AppDataRoot, "Settings.json"), "{\"CloudServer\":\"" + Server.Address + "\",\"TileServer\":\"" + Server.Address + "tiles/\"}");
 
             // MonoGame takes the first thread that used it for its UI thread: this one runs the game. Its window
             // loop (Run) crashes once another test's graphics device was disposed, so the frames are run here,

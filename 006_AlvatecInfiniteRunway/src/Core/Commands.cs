@@ -307,8 +307,10 @@ namespace Alvatec.InfiniteRunway.Core
         /// </summary>
         public Key DefaultKeyboardKey
         {
+            get { return defaultKeyboardKey; }
             set
             {
+                defaultKeyboardKey = value;
             }
         }
 

@@ -695,31 +695,36 @@ namespace Alvatec.InfiniteRunway.Core
             // zooms, use the two-argument (value, dt) form instead. So SimulatorCommand accepts
             // both action shapes, and a command that changes from one group to the other must also
             // change its lambda signature.
+            // The roll axis rolls left and the pitch axis pitches up the higher it is.
             RollLeftCommand = new SimulatorCommand("RollLeft", paramList =>
             {
-            });
+                StepAxis(UserAircraft.Instance?.FlightCommands?.RollAxis, ControlStep);
+            }) { DefaultKeyboardKey = Key.Left };
 
             RollRightCommand = new SimulatorCommand("RollRight", paramList =>
             {
-            });
+                StepAxis(UserAircraft.Instance?.FlightCommands?.RollAxis, -ControlStep);
+            }) { DefaultKeyboardKey = Key.Right };
 
             PitchUpCommand = new SimulatorCommand("PitchUp", paramList =>
             {
-            });
+                StepAxis(UserAircraft.Instance?.FlightCommands?.PitchAxis, ControlStep);
+            }) { DefaultKeyboardKey = Key.Down };
 
             PitchDownCommand = new SimulatorCommand("PitchDown", paramList =>
             {
-            });
+                StepAxis(UserAircraft.Instance?.FlightCommands?.PitchAxis, -ControlStep);
+            }) { DefaultKeyboardKey = Key.Up };
 
             ThrottleUpCommand = new SimulatorCommand("ThrottleUp", paramList =>
             {
                 StepAxis(UserAircraft.Instance?.FlightCommands?.ThrottleAxis, -ThrottleStep);
-            });
+            }) { DefaultKeyboardKey = Key.PageUp };
 
             ThrottleDownCommand = new SimulatorCommand("ThrottleDown", paramList =>
             {
                 StepAxis(UserAircraft.Instance?.FlightCommands?.ThrottleAxis, ThrottleStep);
-            });
+            }) { DefaultKeyboardKey = Key.PageDown };
 
             ResetControlSurfacesCommand = new SimulatorCommand("ResetControlSurfaces", paramList =>
             {
@@ -728,12 +733,12 @@ namespace Alvatec.InfiniteRunway.Core
             ElevatorTrimUpCommand = new SimulatorCommand("ElevatorTrimUp", paramList =>
             {
                 StepAxis(UserAircraft.Instance?.FlightCommands?.ElevatorTrimAxis, TrimStep);
-            });
+            }) { DefaultKeyboardKey = Key.Home };
 
             ElevatorTrimDownCommand = new SimulatorCommand("ElevatorTrimDown", paramList =>
             {
                 StepAxis(UserAircraft.Instance?.FlightCommands?.ElevatorTrimAxis, -TrimStep);
-            });
+            }) { DefaultKeyboardKey = Key.End };
 
             // Uses the (value, dt) form, like the camera move and zoom commands, so its action
             // takes a value together with a time step instead of a parameter list.
@@ -882,7 +887,7 @@ namespace Alvatec.InfiniteRunway.Core
             {
                 if (UserAircraft.Instance != null)
                     UserAircraft.Instance.IsBraking = !UserAircraft.Instance.IsBraking;
-            });
+            }) { DefaultKeyboardKey = Key.B };
             ParkingBrakesCommand = new SimulatorCommand("ParkingBrakes", paramList =>
             {
                 if (UserAircraft.Instance != null)
@@ -891,11 +896,11 @@ namespace Alvatec.InfiniteRunway.Core
             FlapsDown = new SimulatorCommand("FlapsDown", paramList =>
             {
                 UserAircraft.Instance?.SetFlapsIndex(UserAircraft.Instance.FlapsIndex + 1);
-            });
+            }) { DefaultKeyboardKey = Key.F7 };
             FlapsUp = new SimulatorCommand("FlapsUp", paramList =>
             {
                 UserAircraft.Instance?.SetFlapsIndex(UserAircraft.Instance.FlapsIndex - 1);
-            });
+            }) { DefaultKeyboardKey = Key.F6 };
             FlapsFullDown = new SimulatorCommand("FlapsFullDown", paramList =>
             {
                 UserAircraft.Instance?.SetFlapsIndex(int.MaxValue);
@@ -917,7 +922,7 @@ namespace Alvatec.InfiniteRunway.Core
             LandingGear = new SimulatorCommand("LandingGear", paramList =>
             {
                 UserAircraft.Instance?.ToogleLandingGearState();
-            });
+            }) { DefaultKeyboardKey = Key.G };
             PushbackCommand = new SimulatorCommand("Pushback", paramList =>
             {
             });
@@ -1011,10 +1016,12 @@ namespace Alvatec.InfiniteRunway.Core
         }
 
         /// <summary>
-        /// A throttle key press moves the lever a twentieth of its travel; a trim press a fortieth.
+        /// A throttle key press moves the lever a twentieth of its travel; a trim press a fortieth; a
+        /// pitch or roll press the stick a twentieth.
         /// </summary>
         const float ThrottleStep = 100;
         const float TrimStep = 50;
+        const float ControlStep = 100;
 
         /// <summary>
         /// Makes the core's first camera that matches current.

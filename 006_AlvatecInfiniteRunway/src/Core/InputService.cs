@@ -115,9 +115,13 @@ namespace Alvatec.InfiniteRunway.Core
 		}
 		
 
+		/// <summary>
+		/// A command is registered bound to its default key.
+		/// </summary>
 		public void RegisterCommand(SimulatorCommand command)
         {
             _commands.Add(command);
+            AssignKey(command, command.DefaultKeyboardKey, false);
         }
 
         public void ConfigureJoystick(bool force = false, object commandFilter = null)
