@@ -148,8 +148,10 @@ namespace Alvatec.InfiniteRunway
 
         public InfiniteRunwayGame()
         {
-            Instance = this;
+            // The saved settings are read before this is the game: the setters that apply a value
+            // to the game (full screen) wait for it to have its graphics.
             LoadSettings();
+            Instance = this;
             CloudService = new RenleLixCloudService();
 
             graphics = new GraphicsDeviceManager(this);
@@ -362,6 +364,8 @@ namespace Alvatec.InfiniteRunway
             packageManager = new PackageManager();
             weatherManagerService = new WeatherManagerService(this);
             new SystemStatusService(this);
+            // The sound system starts here on the desktop, as the platforms' own starters start theirs.
+            Alvatec.Framework.Audio.fModSoundSystem.Initialize();
             Services.AddService(new AircraftSoundSystem());
             new ATC.NotamsManager(this);
             new ATC.SpeechSystem(this);
@@ -577,6 +581,7 @@ namespace Alvatec.InfiniteRunway
             OnResize(Window, EventArgs.Empty);
 
             infiniteRunway = new InfiniteRunwayCore(GraphicsDevice);
+            CloudService.InitializeStandaloneIAP();
             Task.Run(() => authManager.InitializeAuthentication());
         }
 

@@ -62,6 +62,11 @@ namespace InfiniteRunway.Server
         /// </summary>
         public string OsmMap { get; set; } = "<osm version=\"0.6\"/>";
 
+        /// <summary>
+        /// The callsigns on offer (the client's CallsignManifest: airlines, general aviation prefixes, suffix ranges).
+        /// </summary>
+        public string CallsignManifest { get; set; } = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "CallsignManifest.json"));
+
         public CloudServer(int port)
         {
             Address = "http://127.0.0.1:" + port + "/";
@@ -122,6 +127,9 @@ namespace InfiniteRunway.Server
                     case "discourse":
                         Discourse(context);
                         return;
+                    case "auth":
+                        ProviderPage(context);
+                        return;
                     case "GlobalConfiguration.aspx":
                         reply = new { Configuration = new[] { new { Key = "AppReviewEnabled", Value = "false" }, new { Key = "ElevationTileSet", Value = "elevation" }, new { Key = "ImageryTileSet", Value = "imagery" } } };
                         break;
@@ -157,10 +165,10 @@ namespace InfiniteRunway.Server
                             ? new { errorCode = Ok, data = summary } : new { errorCode = MissingRequestParameters, data = (object)null };
                         break;
                     case "API" when path == "API/GetCallSignManifest":
-                        reply = new { airline = new object[0], ga = new object[0], data = new object[0] };
+                        reply = Parse(CallsignManifest);
                         break;
                     case "API" when path == "API/GetLastCallSignSuffix":
-                        reply = -1;
+                        reply = LastCallSignSuffix(Text(Parse(body), "callsign"));
                         break;
                     case "API" when path == "API/GetAircraftVoices":
                         reply = new[] { new { Name = "Default", Language = "en" } };
@@ -184,13 +192,13 @@ namespace InfiniteRunway.Server
                     case "Packages":
                         WritePackage(context, path.Substring("Packages/".Length));
                         return;
-                    case "tiles":
-                        WriteTile(context.Response, path.Substring("tiles/".Length));
-                        return;
                     case "Airports":
                         var package = airports.FirstOrDefault(a => a.url == path);
                         context.Response.StatusCode = package == null ? 404 : 200;
                         Write(context.Response, package?.package ?? new byte[0]);
+                        return;
+                    case "tiles":
+                        WriteTile(context.Response, path.Split('/'));
                         return;
                     case "Weather" when path == "Weather/GetMetars":
                         WriteMetars(context.Response);
@@ -233,6 +241,30 @@ namespace InfiniteRunway.Server
                 context.Response.Redirect(redirectTo + "?payload=forum-" + Environment.UserName);
             }
             context.Response.Close();
+        }
+
+        /// <summary>
+        /// A provider's sign-in page (auth/app: Google or Facebook, auth/authorize: Apple): the user of this computer
+        /// signs in at once and the browser goes back to the app's address with the state it was given.
+        /// </summary>
+        void ProviderPage(HttpListenerContext context)
+        {
+            var query = context.Request.QueryString;
+            string payload = "social-" + Environment.UserName;
+            context.Response.Redirect((query["redirectTo"] ?? query["redirect_uri"]) + "?source=google&payload=" + payload + "&code=" + payload + "&state=" + query["state"]);
+            context.Response.Close();
+        }
+
+        /// <summary>
+        /// The last suffix issued with an airline's callsign: the highest number after its ICAO code among the users'
+        /// callsigns, -1 when none has one.
+        /// </summary>
+        int LastCallSignSuffix(string callsign)
+        {
+            var airline = Parse(CallsignManifest).GetProperty("airline").EnumerateArray().FirstOrDefault(a => Text(a, "callsign") == callsign);
+            string icao = Text(airline, "airlineIcao") ?? callsign;
+            return usersById.Values.Select(u => u.Callsign ?? "").Where(c => c.StartsWith(icao) && c.Length > icao.Length && c.Substring(icao.Length).All(char.IsDigit))
+                .Select(c => int.Parse(c.Substring(icao.Length))).DefaultIfEmpty(-1).Max();
         }
 
         static JsonElement Parse(string body)
@@ -471,18 +503,6 @@ namespace InfiniteRunway.Server
         }
 
         /// <summary>
-        /// A tile as the game's tile sources ask for it (the planet's and the map's elevation and imagery, the map's
-        /// vector tiles), tiles/{tileset}/{face}/{level}/{x}/{y}: the file held under Tiles/ beside the server, else
-        /// 404, which the game keeps as an empty tile.
-        /// </summary>
-        static void WriteTile(HttpListenerResponse response, string tile)
-        {
-            string file = Path.Combine(AppContext.BaseDirectory, "Tiles", tile);
-            response.StatusCode = File.Exists(file) ? 200 : 404;
-            Write(response, File.Exists(file) ? File.ReadAllBytes(file) : new byte[0]);
-        }
-
-        /// <summary>
         /// The METAR file: its time, the number of airports (none here), their ICAO codes and offsets.
         /// </summary>
         static void WriteMetars(HttpListenerResponse response)
@@ -494,6 +514,45 @@ namespace InfiniteRunway.Server
                 writer.Write(0);
             }
             WriteGzip(response, file.ToArray());
+        }
+
+        // The planet's tile sizes (its elevation and imagery samplers) and the ground's colour (RGB 565)
+        const int ElevationTileSize = 64, ImageryTileSize = 256;
+        const ushort GroundColour = (12 << 11) | (26 << 5) | 8;
+
+        /// <summary>
+        /// A tile of the tile sets the global configuration names (tiles/{tileset}/{face}/{level}/{x}/{y}), made
+        /// for the request as the planet reads it, one LZ4 block: the world is flat at sea level under one ground
+        /// colour. An elevation tile is its lowest and highest height (floats) and a ushort per sample between
+        /// them; an imagery tile is DXT1, 8 bytes per 4 x 4 pixels (two colours and their indices).
+        /// </summary>
+        static void WriteTile(HttpListenerResponse response, string[] request)
+        {
+            var tile = new MemoryStream();
+            using (var writer = new BinaryWriter(tile))
+            {
+                if (request.Length != 6 || !request.Skip(2).All(n => int.TryParse(n, out _)))
+                    response.StatusCode = 404;
+                else if (request[1] == "elevation")
+                {
+                    writer.Write(0f);
+                    writer.Write(0f);
+                    writer.Write(new byte[ElevationTileSize * ElevationTileSize * 2]);
+                }
+                else if (request[1] == "imagery")
+                    for (int block = 0; block < ImageryTileSize / 4 * (ImageryTileSize / 4); block++)
+                    {
+                        writer.Write(GroundColour);
+                        writer.Write(GroundColour);
+                        writer.Write(0u);
+                    }
+                else
+                    response.StatusCode = 404;
+            }
+
+            byte[] content = tile.ToArray(), encoded = new byte[K4os.Compression.LZ4.LZ4Codec.MaximumOutputSize(content.Length)];
+            int length = content.Length == 0 ? 0 : K4os.Compression.LZ4.LZ4Codec.Encode(content, 0, content.Length, encoded, 0, encoded.Length);
+            Write(response, encoded.Take(length).ToArray());
         }
 
         static void WriteGzip(HttpListenerResponse response, byte[] content)
