@@ -33,6 +33,7 @@ namespace InfiniteRunway.Tests
                     Frame();
                 var situation = core.RunSituation;
                 core.RunSituation = new Situation();
+                core.ResetWeatherAndTimeConditions();
                 core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
                 var container = WindowContainer.Instance;
                 PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));

@@ -56,7 +56,8 @@ namespace InfiniteRunway.Tests
                 var core = InfiniteRunwayCore.Instance;
                 // No aircraft or place picked yet: a situation as the game starts one.
                 var situation = core.RunSituation;
-                core.RunSituation = new Situation { Weather = situation.Weather };
+                core.RunSituation = new Situation();
+                core.ResetWeatherAndTimeConditions();
                 var container = WindowContainer.Instance;
                 PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
                 var menu = Assert.IsType<MenuPageBase>(container.CurrentPage);
