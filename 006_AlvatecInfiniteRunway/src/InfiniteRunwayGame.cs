@@ -162,6 +162,7 @@ namespace Alvatec.InfiniteRunway
             graphics.DeviceResetting += Graphics_DeviceResetting;
             graphics.DeviceReset += Graphics_DeviceReset;
             Window.ClientSizeChanged += OnResize;
+            Window.KeyDown += InputManager.KeyDown;
             Activated += InfiniteRunwayGame_Activated;
             Deactivated += InfiniteRunwayGame_Deactivated;
             Content = new Microsoft.Xna.Framework.Content.StandInEffectContentManager(Services);
@@ -588,6 +589,7 @@ namespace Alvatec.InfiniteRunway
         protected override void Update(GameTime gameTime)
         {
             BeginTick();
+            InputManager.NextFrame();
             Shaders.TotalTime = (float)UptimeInSeconds;
 
             while (mainThreadActions.TryDequeue(out Action action))

@@ -17,6 +17,25 @@ namespace Alvatec.InfiniteRunway
         private List<TouchActionEventArgs> touches = new List<TouchActionEventArgs>();
         private List<KeyEvent> keys = new List<KeyEvent>();
         private KeyboardState previousKeyboard;
+        private static readonly HashSet<Keys> keysDownSinceFrame = new HashSet<Keys>();
+
+        /// <summary>
+        /// This frame's keyboard: the keys held now and those pressed since the last frame, even where they were
+        /// let go before it (a tap shorter than a frame). NextFrame reads it once a frame.
+        /// </summary>
+        public static KeyboardState FrameKeyboard { get; private set; }
+
+        public static void KeyDown(object sender, InputKeyEventArgs e)
+        {
+            keysDownSinceFrame.Add(e.Key);
+        }
+
+        public static void NextFrame()
+        {
+            keysDownSinceFrame.UnionWith(Keyboard.GetState().GetPressedKeys());
+            FrameKeyboard = new KeyboardState(new List<Keys>(keysDownSinceFrame).ToArray());
+            keysDownSinceFrame.Clear();
+        }
 
         private class Session
         {
@@ -43,7 +62,7 @@ namespace Alvatec.InfiniteRunway
 
         public object BeginKeyInput()
         {
-            KeyboardState keyboard = Keyboard.GetState();
+            KeyboardState keyboard = FrameKeyboard;
             keys.Clear();
             foreach (Keys key in keyboard.GetPressedKeys())
                 if (previousKeyboard.IsKeyUp(key))

@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework.Input;
 using Alvatec.Framework;
+using Alvatec.InfiniteRunway;
 using Alvatec.Input;
 using System;
 using System.Collections.Generic;
@@ -25,7 +26,7 @@ namespace Alvatec.Inputs
         public void Update(float dt)
         {
             _previousState = _state;
-            _state = Keyboard.GetState();
+            _state = InputManager.FrameKeyboard;
         }
 
         /// <summary>
