@@ -328,6 +328,7 @@ namespace Alvatec.InfiniteRunway
             });
 
             map = mapPanel.FindControl("mapControl") as MapControl;
+            map.ShowTraffic = true;
             map.SelectedItemChanged += new EventHandler((object param0, EventArgs param1) =>
             {
                 CurrentWaypoint = map.SelectedItem as IWaypoint;
