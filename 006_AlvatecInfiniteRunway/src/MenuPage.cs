@@ -43,6 +43,10 @@ namespace Alvatec.InfiniteRunway
             Load(file);
 
             pm = playMode;
+            // The multiplayer and ATC menus play in the live session (ATC as its controller), so
+            // their situation is a live one; the others set up a situation of their own.
+            CloudService.LiveMode = pm == PlayMode.Multiplayer || pm == PlayMode.ATC;
+            CloudService.ControllerMode = pm == PlayMode.ATC;
 
             locationButton = FindElement<Button>("locationButton");
             locationButton.ButtonClicked += (object a, EventArgs b) => GoToPage(ApplicationPage.WorldMapPage);

@@ -15,7 +15,7 @@ namespace Alvatec.InfiniteRunway
     /// </summary>
     public partial class Situation
     {
-        public bool Frozen => true;
+        public bool Frozen => !CloudService.LiveMode;
 
         /// <summary>
         /// The script a scripted situation runs; none for a free flight.
