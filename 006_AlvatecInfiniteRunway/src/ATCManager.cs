@@ -80,6 +80,7 @@ namespace Alvatec.InfiniteRunway.ATC
                 }
             });
             World.MessageReceived += (sender, e) => pendingUpdates.Enqueue(() => UpdateFlightStrip(e.Message));
+            World.MessageReceived += (sender, e) => pendingUpdates.Enqueue(() => ShowControllerMessage(e.Message));
             World.MessageSent += (sender, e) => pendingUpdates.Enqueue(() => UpdateFlightStrip(e.Message));
             World.DisconnectedEntitiesListReceived += (sender, e) => pendingUpdates.Enqueue(() =>
                 Airplanes.RemoveAll(x => Array.IndexOf(e.IDs ?? new Guid[0], x.ID) >= 0));
@@ -156,6 +157,15 @@ namespace Alvatec.InfiniteRunway.ATC
             var aircraft = message.Emitter as AirplaneEntity ?? message.Receiver as AirplaneEntity;
             if (aircraft != null)
                 ATCFlightStripsManager.UpdateStrip(message, aircraft.ID);
+        }
+
+        /// <summary>
+        /// A controller's message shows among the system messages, as a human controller's.
+        /// </summary>
+        private void ShowControllerMessage(MessageBase message)
+        {
+            if (message.Emitter is ATCEntity)
+                SystemMessaging.Send(message.ToString(), TimeSpan.FromSeconds(10), Alvatec.InfiniteRunway.MessageType.ATCSelf);
         }
 
         private NetworkedAircraft AddAircraft(Guid id)

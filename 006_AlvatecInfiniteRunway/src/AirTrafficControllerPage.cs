@@ -42,6 +42,17 @@ namespace Alvatec.InfiniteRunway
 			layoutRoot.Bind (HeightProperty, "Height");
 
 		    this.Background = Color.Black;
+
+		    // The page's controls: the flight list and job board of the left column, the tower
+		    // view and the positions' tabs; its setup (Initialize) runs once it is on a page.
+		    incomingFlightsControl = new ATCIncomingFlightsControl ();
+		    atcStatusControl = new ATCJobBoardControl ();
+		    atcStatusControl.JobBoardRefreshed += atcStatusControl_JobBoardRefreshed;
+		    towerViewGrid = new Grid ();
+		    atcTabControl = new TabControl ();
+		    atcTabControl.SelectedTabChanged += atcTabControl_SelectedTabChanged;
+		    AddItem (atcTabControl);
+		    InitializeCameraButton ();
 		}
 
 		public override void Render(RenderingContext context)
@@ -417,6 +428,8 @@ namespace Alvatec.InfiniteRunway
 
 		public override void Update(float p)
 		{
+			if (world == null)
+				Initialize ();
 			base.Update(p);
 		    // Sums across all tabs, hidden ones included.
 		    incomingFlightsControl.ErrorCount = atcEntityControls.Sum(x => x.ErrorCount);

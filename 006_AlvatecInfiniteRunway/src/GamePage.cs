@@ -55,6 +55,17 @@ public class GamePage : PageBase
 		}
 	}
 
+	/// <summary>
+	/// The controller's page, which covers the flight in ATC mode.
+	/// </summary>
+	internal AirTrafficControllerPage AirTrafficControllerPage
+	{
+		set
+		{
+			atcPage = value;
+		}
+	}
+
 	public bool ShowDebug
 	{
 		set
@@ -197,6 +208,13 @@ public class GamePage : PageBase
             warningControl = new WarningMessageControl();
             instance.Paused += PausedStateChanged;
             InitializePageUI();
+            if (atcPage != null)
+            {
+                var panel = new Canvas { Bounds = UIManager.ContainerBounds };
+                panel.AddChild(atcPage);
+                UIManager.AddChild(panel);
+                atcPage.Bounds = panel.Bounds;
+            }
             InfiniteRunwayCore.Instance.Network.SystemMessaging.NewMessage += SystemMessaging_NewMessage;
             InfiniteRunwayCore.Instance.Network.SystemMessaging.MessageDeleted += SystemMessaging_MessageDeleted;
         }

@@ -37,8 +37,8 @@ namespace Alvatec.InfiniteRunway
 
         /// <summary>
         /// The main page is the main menu under the pages opened from it; the others open on top.
-        /// A page this build doesn't have (the server page, the ATC game page) opens nothing; the
-        /// game page opens from PageBase.GamePage.cs.
+        /// A page this build doesn't have (the server page) opens nothing; the game page opens from
+        /// PageBase.GamePage.cs.
         /// </summary>
         protected void GoToPage(ApplicationPage page)
         {

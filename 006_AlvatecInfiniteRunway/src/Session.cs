@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Alvatec.InfiniteRunway.ATC;
 using RenleLix.Cloud.Multiplayer.Shared;
@@ -8,7 +9,8 @@ namespace Alvatec.InfiniteRunway
     /// <summary>
     /// The live session the player flies in from a multiplayer menu: the ATC world connects to the
     /// live server (its address is a setting) as the player's
-    /// aircraft at the chosen start, and the session is recorded for the replays.
+    /// aircraft at the chosen start, or in ATC mode as the controller of the start's tower, whose job
+    /// the world's job board holds; the session is recorded for the replays.
     /// </summary>
     public static class Session
     {
@@ -18,24 +20,36 @@ namespace Alvatec.InfiniteRunway
             var situation = ApplicationSettings.Instance.Situation;
             var user = InfiniteRunwayGame.Instance != null ? InfiniteRunwayGame.Instance.AuthManager.Status.User : null;
             var location = situation.StartLocation != null ? situation.StartLocation.Location : new Coordinate();
-            world.Entity = new AirplaneEntity
+            world.Entity = CloudService.ControllerMode ? Controller(situation) : new AirplaneEntity
             {
-                ID = user != null ? user.Id : Guid.NewGuid(),
-                Name = user != null ? user.Callsign : null,
-                Username = user != null ? user.Username : null,
                 Type = ATCEntityType.Aircraft,
-                AircraftID = situation.AircraftID,
-                Location = location
+                AircraftID = situation.AircraftID
             };
+            world.Entity.ID = user != null ? user.Id : Guid.NewGuid();
+            world.Entity.Name = world.Entity.Name ?? (user != null ? user.Callsign : null);
+            world.Entity.Username = user != null ? user.Username : null;
+            world.Entity.Location = location;
+            world.ATCJobBoard.Jobs.Clear();
+            if (CloudService.ControllerMode)
+                world.ATCJobBoard.Jobs.Add(new ATCEntityJob { Entity = world.Entity, Zone = AtcZone.Tower });
             CloudService.LiveMode = true;
 
             var sessionID = Guid.NewGuid();
             Directory.CreateDirectory(LiveReplaySystem.ReplayStorageDirectory);
             LiveReplaySystem.StartRecording(world.Entity.ID, sessionID, world.Entity.Username, location.Latitude, location.Longitude,
-                LiveReplaySystem.RecordingType.Multiplayer, situation.AircraftID, Guid.Empty,
+                CloudService.ControllerMode ? LiveReplaySystem.RecordingType.ATC : LiveReplaySystem.RecordingType.Multiplayer, situation.AircraftID, Guid.Empty,
                 File.Create(Path.Combine(LiveReplaySystem.ReplayStorageDirectory, sessionID + ".trk")));
             var server = new Uri(ApiCall.LiveServer);
             world.Connect(server.Host, server.Port, ConnectionProtocol.UDP, 60, true);
+        }
+
+        /// <summary>
+        /// The controller: the tower of the start's airport, a user in the ATC role.
+        /// </summary>
+        static TowerEntity Controller(Situation situation)
+        {
+            var airport = situation.StartLocation?.AirportDefinition;
+            return new TowerEntity { Name = airport != null ? airport.ICAO + " TOWER" : null, Roles = new List<UserRoles> { UserRoles.IFATC } };
         }
     }
 }
