@@ -445,6 +445,9 @@ namespace Alvatec.InfiniteRunway
 		protected override void OnBoundsChanged()
 		{
 			base.OnBoundsChanged();
+			// The base constructor sizes the page before this constructor has made its controls.
+			if (layoutRoot == null)
+				return;
 			// Keeps layoutRoot the same size as the page before the children are laid out again.
 			layoutRoot.Bounds = new Rectangle(0, 0, (int)Bounds.Width, (int)Bounds.Height);
 			HandleResize();

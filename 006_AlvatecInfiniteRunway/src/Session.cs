@@ -49,7 +49,12 @@ namespace Alvatec.InfiniteRunway
         static TowerEntity Controller(Situation situation)
         {
             var airport = situation.StartLocation?.AirportDefinition;
-            return new TowerEntity { Name = airport != null ? airport.ICAO + " TOWER" : null, Roles = new List<UserRoles> { UserRoles.IFATC } };
+            return new TowerEntity
+            {
+                Name = airport != null ? airport.ICAO + " TOWER" : null,
+                AirportDefinition = airport != null ? ATCUtils.ToATCAirportDefinition(airport) : null,
+                Roles = new List<UserRoles> { UserRoles.IFATC }
+            };
         }
     }
 }

@@ -88,6 +88,14 @@ namespace Alvatec.InfiniteRunway
 
         private void UpdateTabStripPlacement()
         {
+            // Above or below the pages, the strip and the pages take the control's whole width.
+            if (tabStripPlacement == Dock.Bottom || tabStripPlacement == Dock.Top)
+            {
+                buttonsGrid.SetRelativeBoundsWidth(1f);
+                buttonsGrid.AlignLeft(0, null);
+                containerGrid.SetRelativeBoundsWidth(1f);
+                containerGrid.AlignLeft(0, null);
+            }
             if (tabStripPlacement == Dock.Bottom)
             {
                 buttonsGrid.SetRelativeBoundsHeight((float)tabHeaderPercentage);

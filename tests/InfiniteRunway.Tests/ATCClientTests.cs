@@ -143,6 +143,7 @@ namespace InfiniteRunway.Tests
                 Emitter = new GroundEntity { ID = Guid.NewGuid(), Name = "LSZH GND", Type = ATCEntityType.Ground },
                 Receiver = player,
                 State = new System.Collections.Generic.Dictionary<int, string> { { EntityState.CurrentRunway, "28" } },
+                SelectedOptions = new System.Collections.Generic.List<MessageOption> { new MessageOption { Label = "28" } },
                 PathItems = new[] { new TaxiwayPathItem { Name = "B" }, new TaxiwayPathItem { Name = "28", Type = TaxiwayPathItemType.DestinationRunway } }
             });
             UpdateUntil(manager, () => manager.AircraftFlightStrip != null && manager.AircraftFlightStrip.CurrentTaxiPathItems != null);

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -15,8 +17,11 @@ namespace InfiniteRunway.Tests
     [Collection("Game")]
     public class LiveSessionTests
     {
+        readonly GameStart start;
+
         public LiveSessionTests(GameStart start)
         {
+            this.start = start;
         }
 
         static void Until(Func<bool> done, Action step)
@@ -69,6 +74,76 @@ namespace InfiniteRunway.Tests
             Thread.Sleep(600);
             File.Delete(trk);
             File.Delete(trk.Replace("trk", "json"));
+        }
+
+        // The ATC menu's Fly (a new user: its warning's OK) opens the controller's page, empty while nobody flies
+        // in the session; a pilot's flight shows on its tab, and a message the tab sends reaches the pilot's
+        // session, where it shows among the system messages.
+        [Fact]
+        public void TheATCMenusFlyOpensTheControllersPageWhoseMessageReachesAFlightOfTheSession()
+        {
+            start.AsUIThread(() =>
+            {
+                var live = new InfiniteRunway.Server.LiveServer(0);
+                live.Start();
+                string liveServer = ApplicationSettings.Instance.LiveServer;
+                ApplicationSettings.Instance.LiveServer = "udp://127.0.0.1:" + live.Port;
+                var pilot = new ATCManager();
+                var id = Guid.NewGuid();
+                pilot.World.Entity = new AirplaneEntity { ID = id, Name = "DAL42", Type = ATCEntityType.Aircraft };
+                pilot.World.Connect("127.0.0.1", live.Port, ConnectionProtocol.UDP, 5, true);
+                Until(() => pilot.World.ProtocolVersion != null, () => { });
+                var received = new List<MessageBase>();
+                pilot.MessageReceived += (sender, e) => received.Add(e.Message);
+
+                var atc = new ATCManager();
+                var core = InfiniteRunwayCore.Instance;
+                core.RunSituation.AircraftModel = GamePageTests.PlainAircraft();
+                core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5), AirportDefinition = new AirportDefinition { ICAO = "LSZH" } };
+                start.Game.CloudService.LogOut();
+                var container = WindowContainer.Instance;
+                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("atcButton"));
+                var menu = Assert.IsType<ATCMenuPage>(container.CurrentPage);
+                // Nobody is signed in: the menu warns, and the warning's OK flies (unsaved, without a network).
+                for (int i = 0; i < 2 && container.CurrentPage == menu; i++)
+                {
+                    start.Game.RunOneFrame();
+                    PageNavigationTests.Tap(menu.UIManager.FindControl("mainActionButton"));
+                }
+                var game = Assert.IsType<GamePage>(container.CurrentPage);
+                Assert.IsType<TowerEntity>(atc.World.Entity);
+                Until(() => atc.World.ProtocolVersion != null, () => { });
+                start.Game.RunOneFrame();
+                var tab = Assert.IsType<ATCEntityControl>(((TabControl)Find<AirTrafficControllerPage>(game).Children[0]).SelectedControl);
+                var lists = tab.Children.OfType<ListBox>().ToArray();
+                Assert.Equal(0, lists[0].ItemCount);
+                Assert.Null(core.Exception);
+
+                pilot.World.SendPacketAsync(new PositionReport { EmitterID = id, XPosition = 6378137 + 1000 });
+                Until(() => lists[0].ItemCount == 1, () => { atc.Update(0.016f); start.Game.RunOneFrame(); });
+                PageNavigationTests.Tap(lists[0], new Vector2(lists[0].Bounds.Center.X, lists[0].Bounds.Top + lists[0].ItemHeight / 2));
+                Assert.NotEqual(0, lists[1].ItemCount);
+                PageNavigationTests.Tap(lists[1], new Vector2(lists[1].Bounds.Center.X, lists[1].Bounds.Top + lists[1].ItemHeight / 2));
+                Until(() => received.Count > 0, () => pilot.Update(0.016f));
+
+                var message = Assert.Single(received);
+                Assert.Equal(id, message.Receiver.ID);
+                Assert.Equal(atc.World.Entity.ID, message.Emitter.ID);
+                Assert.Equal(message.ToString(), SystemMessaging.GetFirstMessageByType(MessageType.ATCSelf).Text);
+                Assert.Null(core.Exception);
+
+                game.EndFlight();
+                game.Update(0.016f);
+                container.GoBack();
+                pilot.World.Disconnect(ConnectionClosedReason.UserDisconnected);
+                live.Stop();
+                ApplicationSettings.Instance.LiveServer = liveServer;
+            });
+        }
+
+        static T Find<T>(PageBase page) where T : UIControl
+        {
+            return page.UIManager.Children.OfType<ContainerControl>().SelectMany(c => c.Children).OfType<T>().First();
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Alvatec.InfiniteRunway.UI;
 using Microsoft.Xna.Framework.Graphics;
 using RenleLix.Cloud.Multiplayer.Shared;
 
@@ -34,25 +35,48 @@ namespace Alvatec.InfiniteRunway.ATC
         }
 
         /// <summary>
-        /// The position's messages for the flight picked, none while no flight is.
+        /// The position's messages for the flight picked (none while no flight is), as the message
+        /// manager makes them for the position's kind.
         /// </summary>
         private void ShowMessages()
         {
             var flight = flightsListBox.SelectedIndex >= 0 ? flights[flightsListBox.SelectedIndex] : null;
-            messages = flight != null && WorldEntity != null ? WorldEntity.GetCurrentMessages(flight.Entity) : new MessageBase[0];
-            messagesListBox.ItemsSource = messages.Select(m => m.ToString()).ToList();
+            MessageClass kind = null;
+            if (flight == null || WorldEntity == null || !ATCMessageManager.Instance.ATCMessagesByState.TryGetValue(WorldEntity.Type, out kind))
+                messages = new MessageBase[0];
+            else
+                messages = kind.Messages.Select(m => Whole(m, flight.Entity)).Where(m => m != null).ToArray();
+            Show(messagesListBox, messages.Select(m => m.ToString()));
+        }
+
+        /// <summary>
+        /// The message to the flight when it is whole as it stands (no option left to pick), else
+        /// null; so is one whose options need what this session has not given (the aviation data's
+        /// frequencies, the session's controller rules).
+        /// </summary>
+        private MessageBase Whole(MessageBase prototype, WorldEntity flight)
+        {
+            var message = (MessageBase)Activator.CreateInstance(prototype.GetType());
+            message.Emitter = WorldEntity;
+            message.FrequencyEntity = WorldEntity;
+            message.Receiver = flight;
+            try
+            {
+                message.UpdateMessageOptions();
+                return message.MessageOptions.Count == 0 && message.ToString() != null ? message : null;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         private void SendSelectedMessage()
         {
             var index = messagesListBox.SelectedIndex;
-            if (index < 0 || index >= messages.Length || flightsListBox.SelectedIndex < 0)
+            if (index < 0 || index >= messages.Length)
                 return;
-            var message = messages[index];
-            message.Emitter = WorldEntity;
-            message.FrequencyEntity = WorldEntity;
-            message.Receiver = flights[flightsListBox.SelectedIndex].Entity;
-            world.SendMessage(message);
+            world.SendMessage(messages[index]);
         }
 
         /// <summary>
@@ -65,8 +89,15 @@ namespace Alvatec.InfiniteRunway.ATC
             if (current.SequenceEqual(flights))
                 return;
             flights = current;
-            flightsListBox.ItemsSource = flights.Select(a => a.Callsign ?? a.ID.ToString()).ToList();
+            Show(flightsListBox, flights.Select(a => a.Callsign ?? a.ID.ToString()));
             ShowMessages();
+        }
+
+        private static void Show(ListBox list, IEnumerable<string> rows)
+        {
+            list.Items.Clear();
+            foreach (var row in rows)
+                list.Items.Add(new ListBoxItem { Text = row });
         }
     }
 }
