@@ -35,6 +35,11 @@ namespace Alvatec.InfiniteRunway.ATC
         public List<NetworkedAircraft> Airplanes { get; } = new List<NetworkedAircraft>();
 
         /// <summary>
+        /// Puts the other aircraft's models in the scene, one at a time.
+        /// </summary>
+        public AirplaneLoaderQueue AirplaneLoader { get; } = new AirplaneLoaderQueue();
+
+        /// <summary>
         /// Indices into Airplanes, nearest to the user's entity first.
         /// </summary>
         public List<int> CameraSortedAirplaneIndices { get; } = new List<int>();
@@ -83,7 +88,10 @@ namespace Alvatec.InfiniteRunway.ATC
             World.MessageReceived += (sender, e) => pendingUpdates.Enqueue(() => ShowControllerMessage(e.Message));
             World.MessageSent += (sender, e) => pendingUpdates.Enqueue(() => UpdateFlightStrip(e.Message));
             World.DisconnectedEntitiesListReceived += (sender, e) => pendingUpdates.Enqueue(() =>
-                Airplanes.RemoveAll(x => Array.IndexOf(e.IDs ?? new Guid[0], x.ID) >= 0));
+            {
+                foreach (var aircraft in Airplanes.FindAll(x => Array.IndexOf(e.IDs ?? new Guid[0], x.ID) >= 0))
+                    RemoveAircraft(aircraft);
+            });
             World.WeatherUpdateReceived += (sender, e) =>
             {
                 foreach (var report in e.WeatherReports ?? new WeatherReport[0])
@@ -132,6 +140,7 @@ namespace Alvatec.InfiniteRunway.ATC
         public void RemoveAircraft(NetworkedAircraft aircraft)
         {
             Airplanes.Remove(aircraft);
+            aircraft.Dispose();
         }
 
         /// <summary>
@@ -182,8 +191,10 @@ namespace Alvatec.InfiniteRunway.ATC
             while (pendingUpdates.TryDequeue(out update))
                 update();
 
+            AirplaneLoader.Update(dt);
             foreach (var aircraft in Airplanes)
             {
+                aircraft.Update(dt);
                 aircraft.FlightPlan = ATCFlightStripsManager.GetFlightStrip(aircraft.ID)?.FlightPlan;
                 aircraft.DistanceFromUser = World.Entity == null || aircraft.CurrentPosition == null ? float.MaxValue :
                     (float)Coordinate.Distance(World.Entity.Location, aircraft.Location);

@@ -24,18 +24,34 @@ namespace Alvatec.InfiniteRunway {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public AirplaneLoaderQueue() {
+            loadingAirplanes = new List<NetworkedAircraft>();
+            downloadingAirplanes = new List<NetworkedAircraft>();
+            timer = new Stopwatch();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void QueueAirplaneLoad(NetworkedAircraft airplane) {
+            if (airplane != currentlyLoadingAirplane && !loadingAirplanes.Contains(airplane))
+                AddAirplaneToQueue(airplane);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void AddAirplaneToQueue(NetworkedAircraft airplane) {
+            loadingAirplanes.Add(airplane);
         }
 
+        /// <summary>
+        /// Loads the next aircraft queued, one a frame.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Update(float dt) {
+            if (loadingAirplanes.Count == 0)
+                return;
+            currentlyLoadingAirplane = loadingAirplanes[0];
+            loadingAirplanes.RemoveAt(0);
+            timer.Restart();
+            currentlyLoadingAirplane.LoadAirplane();
+            currentlyLoadingAirplane = null;
         }
 
         /// <summary>
@@ -43,6 +59,9 @@ namespace Alvatec.InfiniteRunway {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void Clear() {
+            loadingAirplanes.Clear();
+            downloadingAirplanes.Clear();
+            currentlyLoadingAirplane = null;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using Alvatec.Framework;
+using Microsoft.Xna.Framework;
 using Alvatec.InfiniteRunway.ATC;
 using RenleLix.Cloud.Multiplayer.Shared;
 
@@ -27,7 +28,7 @@ namespace Alvatec.InfiniteRunway.Core
         }
 
         /// <summary>
-        /// The aircraft's place (world frame, metres) and velocity over the ground; the place, heading
+        /// The aircraft's place (world frame, metres), orientation and velocity over the ground; the place, heading
         /// and altitude the ATC messages read (degrees, radians, feet) stay with the sender.
         /// </summary>
         private static PositionReport GetPositionReport(Guid emitterID, AircraftState state)
@@ -36,6 +37,7 @@ namespace Alvatec.InfiniteRunway.Core
             double course = MathHelperD.ToRadians(state.CourseTrue);
             Vector3D position = state.Transformation.Translation;
             Vector3D velocity = frame.Forward * (state.GroundSpeed * Math.Cos(course)) + frame.Right * (state.GroundSpeed * Math.Sin(course)) + frame.Up * state.VerticalSpeed;
+            Quaternion orientation = Quaternion.CreateFromRotationMatrix(state.Transformation.ToMatrix());
             return new PositionReport
             {
                 EmitterID = emitterID,
@@ -46,6 +48,10 @@ namespace Alvatec.InfiniteRunway.Core
                 YVelocity = (float)velocity.Y,
                 ZVelocity = (float)velocity.Z,
                 IsOnGround = state.IsOnGround,
+                OrientationX = orientation.X,
+                OrientationY = orientation.Y,
+                OrientationZ = orientation.Z,
+                OrientationW = orientation.W,
                 IndicatedAirspeed = (ushort)(state.IndicatedAirspeed * 100),
                 Latitude = state.Location.Latitude,
                 Longitude = state.Location.Longitude,

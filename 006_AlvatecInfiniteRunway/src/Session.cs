@@ -23,7 +23,7 @@ namespace Alvatec.InfiniteRunway
             world.Entity = CloudService.ControllerMode ? Controller(situation) : new AirplaneEntity
             {
                 Type = ATCEntityType.Aircraft,
-                AircraftID = situation.AircraftID
+                AircraftID = situation.CurrentPlane.ID
             };
             world.Entity.ID = user != null ? user.Id : Guid.NewGuid();
             world.Entity.Name = world.Entity.Name ?? (user != null ? user.Callsign : null);

@@ -259,8 +259,23 @@ namespace Alvatec.InfiniteRunway.ATC
 			// Blue is 155/255, about 0.608, so this is a mid-intensity pure blue with full alpha.
 			Alvatec.InfiniteRunway.ATC.NetworkedAircraft.moderatorColor = new Microsoft.Xna.Framework.Color(0f, 0f, 155f / 255f, 1f);
 		}
+		/// <summary>
+		/// Puts the aircraft's model in the scene: the player's aircraft as the game holds it, in the
+		/// livery the player flies; unavailable when the game does not hold that aircraft.
+		/// </summary>
 		public async void LoadAirplane()
 		{
+			ModelState = AirplaneModelState.Loading;
+			AircraftDataModel = AircraftManager.GetAircraftDataModelByID(Entity.AircraftID);
+			if (AircraftDataModel == null)
+			{
+				ModelState = AirplaneModelState.Unavailable;
+				return;
+			}
+			var aircraft = new AircraftBase();
+			aircraft.Initialize(AircraftDataModel, Entity.LiveryID, ApplicationSettings.Instance.TextureQuality, false, ID);
+			Aircraft = aircraft;
+			ModelState = AirplaneModelState.Available;
 		}
 		public void LoadAirplaneData()
 		{
@@ -313,17 +328,41 @@ namespace Alvatec.InfiniteRunway.ATC
 		public void ForceLastReceivedDataTime()
 		{
 		}
+		/// <summary>
+		/// Once the session has told who and where the aircraft is, its model is queued to load; the
+		/// loaded model stands where and as the last report has it.
+		/// </summary>
 		public void Update(float dt)
 		{
+			if (ModelState == AirplaneModelState.NotLoaded && IsDataComplete)
+			{
+				ModelState = AirplaneModelState.PendingLoad;
+				ATCManager.Instance.AirplaneLoader.QueueAirplaneLoad(this);
+			}
+			if (Aircraft?.CurrentModel == null || CurrentPosition == null)
+				return;
+			var report = CurrentPosition;
+			var rotation = Matrix.CreateFromQuaternion(new Quaternion(report.OrientationX, report.OrientationY, report.OrientationZ, report.OrientationW));
+			var world = new MatrixD(rotation.M11, rotation.M12, rotation.M13, 0, rotation.M21, rotation.M22, rotation.M23, 0,
+				rotation.M31, rotation.M32, rotation.M33, 0, report.XPosition, report.YPosition, report.ZPosition, 1);
+			Aircraft.CurrentModel.SetTransform(ref world);
+			Aircraft.CurrentModel.SetVisibility(true);
 		}
 		private void ProcessPositionUpdate(float dt)
 		{
 		}
 		internal void Dispose()
 		{
+			DestroyAirplaneModel();
 		}
+		/// <summary>
+		/// Takes the aircraft's model out of the scene.
+		/// </summary>
 		public void DestroyAirplaneModel()
 		{
+			Aircraft?.Destroy();
+			Aircraft = null;
+			ModelState = AirplaneModelState.NotLoaded;
 		}
 		internal void PositionReset(DateTime resetTime)
 		{

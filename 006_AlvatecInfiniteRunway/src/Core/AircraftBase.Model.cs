@@ -54,6 +54,19 @@ namespace Alvatec.InfiniteRunway.Core
         }
 
         /// <summary>
+        /// An aircraft that is not flown here (another player's): its configuration and its models in
+        /// the livery of that ID.
+        /// </summary>
+        partial void InitializeFromDataModel(AircraftDataModel model, Guid livery, TextureQuality textureQuality, bool isUserAircraft, Guid id)
+        {
+            IsUserAircraft = isUserAircraft;
+            ID = id;
+            AircraftDataModel = model;
+            Configuration = model.Configuration;
+            LoadAircraftModel(model, livery);
+        }
+
+        /// <summary>
         /// Takes the aircraft's models out of the scene.
         /// </summary>
         partial void DestroyModels()
