@@ -4,7 +4,7 @@ namespace Alvatec.InfiniteRunway
 {
     /// <summary>
     /// A facility's frequency in a zone of its airport, as the controller's page tunes it: its
-    /// facility type, place and callsign; its id is the entity's id and the zone.
+    /// facility type, airport, place and callsign; its id is the entity's id and the zone.
     /// </summary>
     public partial class Frequency
     {
@@ -41,7 +41,7 @@ namespace Alvatec.InfiniteRunway
 
         public static Frequency GetZonedFrequency(WorldEntity entity, AtcZone zone)
         {
-            return new Frequency { ID = IDFromEntityZone(entity, zone), Name = entity.Name, Callsign = entity.Name, Zone = zone, Type = entity.Type, Latitude = entity.Location.Latitude, Longitude = entity.Location.Longitude };
+            return new Frequency { ID = IDFromEntityZone(entity, zone), Name = entity.Name, Callsign = entity.Name, Zone = zone, Type = entity.Type, AirportId = (entity as ATCEntity)?.AirportDefinition?.ICAO, Latitude = entity.Location.Latitude, Longitude = entity.Location.Longitude };
         }
 
         public static Frequency FromZonedFrequency(FrequencyInfo info)
