@@ -192,13 +192,13 @@ namespace InfiniteRunway.Server
                     case "Packages":
                         WritePackage(context, path.Substring("Packages/".Length));
                         return;
-                    case "tiles":
-                        WriteTile(context.Response, path.Substring("tiles/".Length));
-                        return;
                     case "Airports":
                         var package = airports.FirstOrDefault(a => a.url == path);
                         context.Response.StatusCode = package == null ? 404 : 200;
                         Write(context.Response, package?.package ?? new byte[0]);
+                        return;
+                    case "tiles":
+                        WriteTile(context.Response, path.Split('/'));
                         return;
                     case "Weather" when path == "Weather/GetMetars":
                         WriteMetars(context.Response);
@@ -503,18 +503,6 @@ namespace InfiniteRunway.Server
         }
 
         /// <summary>
-        /// A tile as the game's tile sources ask for it (the planet's and the map's elevation and imagery, the map's
-        /// vector tiles), tiles/{tileset}/{face}/{level}/{x}/{y}: the file held under Tiles/ beside the server, else
-        /// 404, which the game keeps as an empty tile.
-        /// </summary>
-        static void WriteTile(HttpListenerResponse response, string tile)
-        {
-            string file = Path.Combine(AppContext.BaseDirectory, "Tiles", tile);
-            response.StatusCode = File.Exists(file) ? 200 : 404;
-            Write(response, File.Exists(file) ? File.ReadAllBytes(file) : new byte[0]);
-        }
-
-        /// <summary>
         /// The METAR file: its time, the number of airports (none here), their ICAO codes and offsets.
         /// </summary>
         static void WriteMetars(HttpListenerResponse response)
@@ -526,6 +514,45 @@ namespace InfiniteRunway.Server
                 writer.Write(0);
             }
             WriteGzip(response, file.ToArray());
+        }
+
+        // The planet's tile sizes (its elevation and imagery samplers) and the ground's colour (RGB 565)
+        const int ElevationTileSize = 64, ImageryTileSize = 256;
+        const ushort GroundColour = (12 << 11) | (26 << 5) | 8;
+
+        /// <summary>
+        /// A tile of the tile sets the global configuration names (tiles/{tileset}/{face}/{level}/{x}/{y}), made
+        /// for the request as the planet reads it, one LZ4 block: the world is flat at sea level under one ground
+        /// colour. An elevation tile is its lowest and highest height (floats) and a ushort per sample between
+        /// them; an imagery tile is DXT1, 8 bytes per 4 x 4 pixels (two colours and their indices).
+        /// </summary>
+        static void WriteTile(HttpListenerResponse response, string[] request)
+        {
+            var tile = new MemoryStream();
+            using (var writer = new BinaryWriter(tile))
+            {
+                if (request.Length != 6 || !request.Skip(2).All(n => int.TryParse(n, out _)))
+                    response.StatusCode = 404;
+                else if (request[1] == "elevation")
+                {
+                    writer.Write(0f);
+                    writer.Write(0f);
+                    writer.Write(new byte[ElevationTileSize * ElevationTileSize * 2]);
+                }
+                else if (request[1] == "imagery")
+                    for (int block = 0; block < ImageryTileSize / 4 * (ImageryTileSize / 4); block++)
+                    {
+                        writer.Write(GroundColour);
+                        writer.Write(GroundColour);
+                        writer.Write(0u);
+                    }
+                else
+                    response.StatusCode = 404;
+            }
+
+            byte[] content = tile.ToArray(), encoded = new byte[K4os.Compression.LZ4.LZ4Codec.MaximumOutputSize(content.Length)];
+            int length = content.Length == 0 ? 0 : K4os.Compression.LZ4.LZ4Codec.Encode(content, 0, content.Length, encoded, 0, encoded.Length);
+            Write(response, encoded.Take(length).ToArray());
         }
 
         static void WriteGzip(HttpListenerResponse response, byte[] content)
