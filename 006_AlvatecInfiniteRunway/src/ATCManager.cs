@@ -35,6 +35,11 @@ namespace Alvatec.InfiniteRunway.ATC
         public List<NetworkedAircraft> Airplanes { get; } = new List<NetworkedAircraft>();
 
         /// <summary>
+        /// Puts the other aircraft's models in the scene, one at a time.
+        /// </summary>
+        public AirplaneLoaderQueue AirplaneLoader { get; } = new AirplaneLoaderQueue();
+
+        /// <summary>
         /// Indices into Airplanes, nearest to the user's entity first.
         /// </summary>
         public List<int> CameraSortedAirplaneIndices { get; } = new List<int>();
@@ -80,9 +85,13 @@ namespace Alvatec.InfiniteRunway.ATC
                 }
             });
             World.MessageReceived += (sender, e) => pendingUpdates.Enqueue(() => UpdateFlightStrip(e.Message));
+            World.MessageReceived += (sender, e) => pendingUpdates.Enqueue(() => ShowControllerMessage(e.Message));
             World.MessageSent += (sender, e) => pendingUpdates.Enqueue(() => UpdateFlightStrip(e.Message));
             World.DisconnectedEntitiesListReceived += (sender, e) => pendingUpdates.Enqueue(() =>
-                Airplanes.RemoveAll(x => Array.IndexOf(e.IDs ?? new Guid[0], x.ID) >= 0));
+            {
+                foreach (var aircraft in Airplanes.FindAll(x => Array.IndexOf(e.IDs ?? new Guid[0], x.ID) >= 0))
+                    RemoveAircraft(aircraft);
+            });
             World.WeatherUpdateReceived += (sender, e) =>
             {
                 foreach (var report in e.WeatherReports ?? new WeatherReport[0])
@@ -131,6 +140,7 @@ namespace Alvatec.InfiniteRunway.ATC
         public void RemoveAircraft(NetworkedAircraft aircraft)
         {
             Airplanes.Remove(aircraft);
+            aircraft.Dispose();
         }
 
         /// <summary>
@@ -158,6 +168,15 @@ namespace Alvatec.InfiniteRunway.ATC
                 ATCFlightStripsManager.UpdateStrip(message, aircraft.ID);
         }
 
+        /// <summary>
+        /// A controller's message shows among the system messages, as a human controller's.
+        /// </summary>
+        private void ShowControllerMessage(MessageBase message)
+        {
+            if (message.Emitter is ATCEntity)
+                SystemMessaging.Send(message.ToString(), TimeSpan.FromSeconds(10), Alvatec.InfiniteRunway.MessageType.ATCSelf);
+        }
+
         private NetworkedAircraft AddAircraft(Guid id)
         {
             var aircraft = new NetworkedAircraft { ID = id };
@@ -172,8 +191,10 @@ namespace Alvatec.InfiniteRunway.ATC
             while (pendingUpdates.TryDequeue(out update))
                 update();
 
+            AirplaneLoader.Update(dt);
             foreach (var aircraft in Airplanes)
             {
+                aircraft.Update(dt);
                 aircraft.FlightPlan = ATCFlightStripsManager.GetFlightStrip(aircraft.ID)?.FlightPlan;
                 aircraft.DistanceFromUser = World.Entity == null || aircraft.CurrentPosition == null ? float.MaxValue :
                     (float)Coordinate.Distance(World.Entity.Location, aircraft.Location);
