@@ -160,10 +160,14 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// The platform's back key was pressed; a page with a back action of its own takes it.
+        /// The platform's back key was pressed: it goes back a page, as a device's back button
+        /// does, unless the page keeps the back button (OverrideBackButtonBehaviour) or is the
+        /// first; a page with a back action of its own takes it.
         /// </summary>
         public virtual void OnBackKeyPressed()
         {
+            if (!OverrideBackButtonBehaviour && WindowContainer.Instance.Pages.Count > 1)
+                WindowContainer.Instance.GoBack();
         }
 
         /// <summary>

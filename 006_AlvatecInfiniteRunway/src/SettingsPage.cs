@@ -151,14 +151,6 @@ namespace Alvatec.InfiniteRunway
             Alvatec.InfiniteRunway.UIManager.FingerReleased += Settings_FingerReleased;
         }
 
-        /// <summary>
-        /// The page has no back button: the back key leaves it.
-        /// </summary>
-        public override void OnBackKeyPressed()
-        {
-            WindowContainer.Instance.GoBack();
-        }
-
         public override void OnNavigatedFrom(PageBase nextPage)
         {
             Alvatec.InfiniteRunway.UIManager.FingerReleased -= Settings_FingerReleased;
