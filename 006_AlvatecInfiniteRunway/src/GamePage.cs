@@ -199,6 +199,12 @@ public class GamePage : PageBase
             InitializePageUI();
             InfiniteRunwayCore.Instance.Network.SystemMessaging.NewMessage += SystemMessaging_NewMessage;
             InfiniteRunwayCore.Instance.Network.SystemMessaging.MessageDeleted += SystemMessaging_MessageDeleted;
+            // A replayed session shows the replay page over the flight, on the HUD's touch area.
+            if (CloudService.ReplayMode)
+            {
+                liveReplayPage = new LiveReplayPage { Bounds = Bounds };
+                UIManager.AddChild(liveReplayPage);
+            }
         }
     }
 
@@ -215,6 +221,11 @@ public class GamePage : PageBase
         InfiniteRunwayCore.Instance.Network.SystemMessaging.MessageDeleted -= SystemMessaging_MessageDeleted;
         instance.Paused -= PausedStateChanged;
         hud2.Dispose();
+        if (liveReplayPage != null)
+        {
+            UIManager.RemoveChild(liveReplayPage);
+            liveReplayPage.Dispose();
+        }
     }
 
     public void CreateWaitDialog()

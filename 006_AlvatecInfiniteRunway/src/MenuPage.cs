@@ -182,7 +182,11 @@ namespace Alvatec.InfiniteRunway
         private void GoToGamePage()
         {
             Debug.WriteLine("GoToGamePage");
-            Session.Start();
+            // The replay menu plays the recording it opened; the other menus start a live session.
+            if (pm == PlayMode.Replay)
+                Session.Replay(LiveReplaySystem.CurrentFile);
+            else
+                Session.Start();
             // Every mode except ATC, WorldMap included, opens the multiplayer game page.
             GoToPage(pm == PlayMode.ATC ? ApplicationPage.ATCGamePage : ApplicationPage.MultiplayerGamePage);
         }

@@ -36,10 +36,15 @@ namespace Alvatec.InfiniteRunway
 
         /// <summary>
         /// A live session ends: the world leaves the server and the session's recording stops
-        /// where the aircraft is.
+        /// where the aircraft is. A replayed session ends by leaving the recording.
         /// </summary>
         public void EndFlight()
         {
+            if (CloudService.ReplayMode)
+            {
+                CloudService.ReplayMode = false;
+                ATCManager.Instance.World.Disconnect(ConnectionClosedReason.UserDisconnected);
+            }
             if (!CloudService.LiveMode)
                 return;
             CloudService.LiveMode = false;

@@ -158,9 +158,10 @@ namespace Alvatec.InfiniteRunway
             }
         }
         /// <summary>
-        /// Source values are the ids given to the menu items in Fly: 1 shares, 3 edits the comment,
-        /// and 0, 2, 4 and 5 all delete the selection. Clearing whenGetFocus takes focus away from
-        /// the context menu before the action runs. Any exception is swallowed.
+        /// Source values are the ids given to the menu items in Fly: 1 opens the recording, 2
+        /// shares, 3 edits the comment, and 0, 4 and 5 delete the selection. Clearing whenGetFocus
+        /// takes focus away from the context menu before the action runs. Any exception is
+        /// swallowed.
         /// </summary>
         void ContextMenu_ItemClicked(object sender, EventArgs e)
         {
@@ -171,10 +172,14 @@ namespace Alvatec.InfiniteRunway
                 {
                     case 1:
                         MainRunwayView.whenGetFocus = null;
+                        LiveReplaySystem.CurrentFile = editedEntry.FullName;
+                        base.Fly();
+                        break;
+                    case 2:
+                        MainRunwayView.whenGetFocus = null;
                         ShareFileInternal();
                         break;
                     case 0:
-                    case 2:
                     case 4:
                     case 5:
                         MainRunwayView.whenGetFocus = null;

@@ -8,7 +8,8 @@ namespace Alvatec.InfiniteRunway
     /// <summary>
     /// The live session the player flies in from a multiplayer menu: the ATC world connects to the
     /// live server (its address is a setting) as the player's
-    /// aircraft at the chosen start, and the session is recorded for the replays.
+    /// aircraft at the chosen start, and the session is recorded for the replays; a recording
+    /// opened on the replay menu plays as a session.
     /// </summary>
     public static class Session
     {
@@ -36,6 +37,18 @@ namespace Alvatec.InfiniteRunway
                 File.Create(Path.Combine(LiveReplaySystem.ReplayStorageDirectory, sessionID + ".trk")));
             var server = new Uri(ApiCall.LiveServer);
             world.Connect(server.Host, server.Port, ConnectionProtocol.UDP, 60, true);
+        }
+
+        /// <summary>
+        /// A recorded session plays again: the world connects to the recording (its replay client)
+        /// as an entity of its own, so the recorded aircraft fly in it as the session's aircraft.
+        /// </summary>
+        public static void Replay(string file)
+        {
+            var world = ATCManager.Instance.World;
+            world.Entity = new AirplaneEntity { ID = Guid.NewGuid(), Type = ATCEntityType.Aircraft };
+            CloudService.ReplayMode = true;
+            world.Connect("", 0, ConnectionProtocol.UDP, 60, false, 1408, file);
         }
     }
 }

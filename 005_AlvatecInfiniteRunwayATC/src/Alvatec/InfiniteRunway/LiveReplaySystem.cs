@@ -232,7 +232,7 @@ namespace Alvatec.InfiniteRunway
 
         static LiveReplaySystem()
         {
-            ReplayStorageDirectory = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + Path.DirectorySeparatorChar + "RenleLix" + Path.DirectorySeparatorChar + "Recordings" + Path.DirectorySeparatorChar;
+            ReplayStorageDirectory = Alvatec.Framework.FileSystem.AppDataRoot + "RenleLix" + Path.DirectorySeparatorChar + "Recordings" + Path.DirectorySeparatorChar;
         }
 
         /// <summary>
