@@ -233,7 +233,9 @@ namespace Alvatec.InfiniteRunway
 			var index = 0;
 			var count = rootControls.Count;
 
-			foreach (var root in rootControls)
+			// A touch can open or close a root (a menu), so the walk goes over the roots as they
+			// stood when it began.
+			foreach (var root in rootControls.ToArray())
 			{
 				session = InputManager.Manager.BeginOutput();
 
@@ -352,9 +354,13 @@ namespace Alvatec.InfiniteRunway
 			RenderOverlay?.Invoke(this, new OverlayRenderEventArgs());
 		}
 
+		/// <summary>
+		/// A root already shown (a menu opened again) stays once.
+		/// </summary>
 		internal void AddChild(UIControl control)
 		{
-			rootControls.Add(control);
+			if (!rootControls.Contains(control))
+				rootControls.Add(control);
 		}
 
 		internal void RemoveChild(UIControl control)

@@ -68,8 +68,8 @@ namespace Alvatec.InfiniteRunway.UI
 
         public void FitContentSize()
         {
-            Width = 256;
-            Height = itemsListBox.ItemHeight * itemsListBox.Count;
+            Width = itemsListBox.Width = 256;
+            Height = itemsListBox.Height = itemsListBox.ItemHeight * itemsListBox.Count;
         }
 
         public void Animate_In()

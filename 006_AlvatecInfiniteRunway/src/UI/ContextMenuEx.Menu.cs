@@ -5,7 +5,8 @@ using Microsoft.Xna.Framework;
 namespace Alvatec.InfiniteRunway.UI
 {
     /// <summary>
-    /// A menu of actions, each with the id its handler switches on, opened at a point.
+    /// A menu of actions, each with the id its handler switches on, opened at a point as large as
+    /// its rows.
     /// </summary>
     public partial class ContextMenuEx
     {
@@ -35,6 +36,7 @@ namespace Alvatec.InfiniteRunway.UI
         public void ShowMenu(Menu menu, Vector2 position, PageBase page, UIControl owner, Rectangle ownerBounds, int mode)
         {
             ItemsSource = menu.Items;
+            FitContentSize();
             Open(position);
         }
 
