@@ -26,10 +26,10 @@ namespace Alvatec.InfiniteRunway
             Instance = this;
             noReplayFoundTextBlock = FindElement<TextBlock>("noReplayFoundTextBlock");
             replayFilesDataGrid = FindElement<DataGrid>("replayFilesDataGrid");
-            replayFilesDataGrid.AddColumn(new DataGridColumnDefinition { Binding = "Name", HasStar = true });
             replayFilesDataGrid.AddColumn(new DataGridColumnDefinition { Binding = "DateString", HasStar = true });
             replayFilesDataGrid.AddColumn(new DataGridColumnDefinition { Binding = "TotalTime", HasStar = true });
             replayFilesDataGrid.AddColumn(new DataGridColumnDefinition { Binding = "Comment", HasStar = true });
+            replayFilesDataGrid.AddColumn(new DataGridColumnDefinition { Binding = "Name", HasStar = true });
             replayFilesDataGrid.ListBox.ItemHeight = 68;
             replayFilesDataGrid.SelectedIndexChanged += ReplayFilesDataGrid_SelectedIndexChanged;
             replayFilesDataGrid.CellRendering += ReplayFilesDataGrid_CellRendering;

@@ -1,4 +1,7 @@
 using System;
+using System.Linq;
+using Alvatec.InfiniteRunway.Resources;
+using Microsoft.Xna.Framework;
 
 namespace Alvatec.InfiniteRunway
 {
@@ -11,18 +14,26 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// Asks for a text, starting from the one given; an empty answer is refused with badLengthText.
+        /// Asks for a text in an alert whose message is the text, starting from the one given and
+        /// typed into from the keyboard; Ok answers it, and an empty answer is refused with
+        /// badLengthText.
         /// </summary>
         public static void MultilineInputBox(PageBase page, string text, string prompt, string title, Action<InputBoxResult> completed, string badLengthText = null)
         {
-            InputDialog.BeginShowKeyboardInput(title, prompt, text, result =>
+            TextBlock entry = null;
+            Show(title, text ?? string.Empty, AppResources.Global_Ok, AppResources.Global_Cancel, true, result =>
             {
-                string answer = InputDialog.EndShowKeyboardInput(result);
-                if (string.IsNullOrEmpty(answer))
+                Game.DisableSimpleTextInput(entry, entry.Text);
+                if (result != ModalAlertResult.MainAction)
+                    return;
+                if (string.IsNullOrEmpty(entry.Text))
                     Show(badLengthText);
                 else
-                    completed(new InputBoxResult { Ok = true, Text = answer });
-            }, null, false);
+                    completed(new InputBoxResult { Ok = true, Text = entry.Text });
+            });
+            entry = (TextBlock)((ContainerControl)WindowContainer.Instance.CurrentPage.UIManager.Children.Last()).FindControl("message");
+            entry.IsEditable = true;
+            entry.SetFocus();
         }
     }
 }
