@@ -20,10 +20,28 @@ namespace Alvatec.InfiniteRunway.Core
         partial void UpdateATC(float dt)
         {
             ATCManager.Update(dt);
-            // A flight in a live session reports the aircraft to it every frame.
+            // A flight in a live session reports the aircraft to it every frame; in a replayed
+            // session the aircraft is where the recording's pilot reported it.
             var world = NetworkedATCWorld.Instance;
-            if (Aircraft != null && world != null && world.ConnectionState == ConnectionState.Online && world.Entity is AirplaneEntity entity)
+            if (Aircraft == null || world == null || world.ConnectionState != ConnectionState.Online)
+                return;
+            if (CloudService.ReplayMode)
+                FollowReport(ATCManager.GetAircraftByEntityID(LiveReplaySystem.UserID)?.CurrentPosition);
+            else if (world.Entity is AirplaneEntity entity)
                 entity.SendPositionReport(GetPositionReport(entity.ID, Aircraft.State));
+        }
+
+        /// <summary>
+        /// Places the aircraft at the report's place (degrees, metres), nose on its heading, moving
+        /// with its velocity.
+        /// </summary>
+        private void FollowReport(PositionReport report)
+        {
+            if (report == null)
+                return;
+            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, MathHelperD.ToRadians(report.Latitude), MathHelperD.ToRadians(report.Longitude), report.Altitude,
+                -report.Yaw, 0, 0, out MatrixD transform);
+            Aircraft.SetAircraftPosition(transform, new Vector3D(report.XVelocity, report.YVelocity, report.ZVelocity), Microsoft.Xna.Framework.Vector3.Zero, false);
         }
 
         /// <summary>

@@ -534,7 +534,7 @@ namespace Alvatec.InfiniteRunway.Core {
         /// Places the body at the world transform with the world velocity, pitched up by a further
         /// defaultPitch degrees, and tells listeners if asked.
         /// </summary>
-        private void SetAircraftPosition(MatrixD transform, Alvatec.Framework.Vector3D velocity, Vector3 angularVelocity, bool notify, float defaultPitch = 0.0f) {
+        internal void SetAircraftPosition(MatrixD transform, Alvatec.Framework.Vector3D velocity, Vector3 angularVelocity, bool notify, float defaultPitch = 0.0f) {
             aircraftPhysics.TransformD = MatrixD.CreateRotationX(MathHelperD.ToRadians(defaultPitch)) * transform;
             // The physics frame is turned from the world by the same rotation as the body's two
             // transforms differ by.
