@@ -46,6 +46,7 @@ namespace Alvatec.InfiniteRunway
             Id = metadata.FlightID;
             Date = DateTime.FromFileTimeUtc(metadata.StartTime);
             EndTime = DateTime.FromFileTimeUtc(metadata.EndTime);
+            Location = new Coordinate(metadata.StartLongitude, metadata.StartLatitude);
             Incomplete = metadata.EndTime <= metadata.StartTime;
             Comment = metadata.Comments;
             Favorite = metadata.Favorite;

@@ -5,7 +5,7 @@ namespace Alvatec.InfiniteRunway
 {
     /// <summary>
     /// Metadata for one saved replay. Most properties are write-only, and only DateString,
-    /// TotalTime and Name can be read.
+    /// TotalTime, Name and Location can be read.
     /// </summary>
     public partial class ReplayFileEntry
     {
@@ -33,7 +33,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public string DateString { [MethodImpl(MethodImplOptions.NoInlining)] get { return this.date.ToString(); } }
 
-        public Coordinate Location { [MethodImpl(MethodImplOptions.NoInlining)] set { this.location = value; } }
+        public Coordinate Location { get { return this.location; } [MethodImpl(MethodImplOptions.NoInlining)] set { this.location = value; } }
 
         public string Details { [MethodImpl(MethodImplOptions.NoInlining)] set { this.details = value; } }
 

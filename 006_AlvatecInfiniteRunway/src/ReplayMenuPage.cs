@@ -172,7 +172,9 @@ namespace Alvatec.InfiniteRunway
                 {
                     case 1:
                         MainRunwayView.whenGetFocus = null;
+                        // The recording plays where it was flown.
                         LiveReplaySystem.CurrentFile = editedEntry.FullName;
+                        runway.CurrentSituation.StartLocation = new SituationStartLocation { Location = editedEntry.Location };
                         base.Fly();
                         break;
                     case 2:
