@@ -49,8 +49,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public SavedAircraftState AircraftState
         {
-            // The properties on this frame have setters only, so other code can fill a frame but
-            // cannot read its values back through them.
+            get { return aircraftState; }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {

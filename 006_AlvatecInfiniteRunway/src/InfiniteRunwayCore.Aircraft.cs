@@ -48,6 +48,7 @@ namespace Alvatec.InfiniteRunway.Core
             SetCamerasTarget(aircraft);
             CurrentCamera?.Activate();
             SoundManager.Start(aircraft);
+            ReplayManager.StartSession();
             GameState = GameState.Playing;
         }
 

@@ -34,13 +34,19 @@ namespace Alvatec.InfiniteRunway
 		/// <summary>
 		/// The list passed in is stored as it is, so the caller and this session share it.
 		/// </summary>
-		public List<FlightKeyFrame> KeyFrames { set { keyFrames = value; } }
+		public List<FlightKeyFrame> KeyFrames { get { return keyFrames; } set { keyFrames = value; } }
 
 		public TimeSpan TotalTime { set; get; }
 
 		#region Constructors
+		/// <summary>
+		/// A session keeps the last ten minutes of key frames.
+		/// </summary>
 		public RecordedSession(ReplayManager replayManager)
         {
+			this.replayManager = replayManager;
+			keyFrames = new List<FlightKeyFrame>();
+			MaxKeyFrames = 6000;
         }
 
 		#endregion 
@@ -53,8 +59,16 @@ namespace Alvatec.InfiniteRunway
 		{
 		}
 
+		/// <summary>
+		/// A frame of the flight at that time (ms), filled by those recording it.
+		/// </summary>
 		internal void AddKeyFrame(long time)
 		{
+			var keyFrame = new FlightKeyFrame { Time = time, Index = keyFrames.Count };
+			replayManager.OnRecordKeyFrame(keyFrame);
+			keyFrames.Add(keyFrame);
+			if (keyFrames.Count > MaxKeyFrames)
+				keyFrames.RemoveAt(0);
 		} 
 
 		internal void Destroy()
@@ -62,6 +76,8 @@ namespace Alvatec.InfiniteRunway
 		}
 		internal void RemoveKeys(int fromIndex)
 		{
+			if (fromIndex < keyFrames.Count)
+				keyFrames.RemoveRange(fromIndex, keyFrames.Count - fromIndex);
 		} 
 		#endregion
 	}

@@ -131,6 +131,10 @@ namespace Alvatec.InfiniteRunway
 		[ProtoMember(6)]
 		public float GroundSpeed
 		{
+			get
+			{
+				return this.groundSpeed;
+			}
 			set
 			{
 				if (this.groundSpeed != value)

@@ -107,6 +107,8 @@ namespace Alvatec.InfiniteRunway.Core {
             // Subscribes every time Initialize runs, so two calls on the same instance attach the
             // handler twice.
             InputService.DeviceListUpdated += InputService_DeviceListUpdated;
+            if (InfiniteRunwayCore.Instance != null)
+                InfiniteRunwayCore.Instance.ReplayManager.RecordKeyFrame += ReplayManager_RecordKeyFrame;
 
             AircraftDataModel = model;
             CurrentLiveryID = livery;
@@ -125,6 +127,13 @@ namespace Alvatec.InfiniteRunway.Core {
         }
 
         partial void LoadSavedState(bool loadInternalSounds);
+
+        /// <summary>
+        /// A key frame of the flight holds where the aircraft is and how fast it goes.
+        /// </summary>
+        private void ReplayManager_RecordKeyFrame(object sender, KeyFrameRecordEventArgs e) {
+            e.KeyFrame.AircraftState = new SavedAircraftState { Transformation = State.Transformation, GroundSpeed = State.GroundSpeed };
+        }
 
         /// <summary>
         /// A change in the list of input devices rebuilds the axis overrides.
@@ -183,6 +192,8 @@ namespace Alvatec.InfiniteRunway.Core {
         public AircraftTraffic Traffic { get; } = new AircraftTraffic();
 
         public override void Destroy() {
+            if (InfiniteRunwayCore.Instance != null)
+                InfiniteRunwayCore.Instance.ReplayManager.RecordKeyFrame -= ReplayManager_RecordKeyFrame;
             aircraftPhysics.Destroy();
             Systems.Dispose();
             base.Destroy();
