@@ -107,7 +107,7 @@ namespace Alvatec.InfiniteRunway.Core {
             // Subscribes every time Initialize runs, so two calls on the same instance attach the
             // handler twice.
             InputService.DeviceListUpdated += InputService_DeviceListUpdated;
-            if (InfiniteRunwayCore.Instance != null)
+            if (InfiniteRunwayCore.Instance?.ReplayManager != null)
                 InfiniteRunwayCore.Instance.ReplayManager.RecordKeyFrame += ReplayManager_RecordKeyFrame;
 
             AircraftDataModel = model;
@@ -192,7 +192,7 @@ namespace Alvatec.InfiniteRunway.Core {
         public AircraftTraffic Traffic { get; } = new AircraftTraffic();
 
         public override void Destroy() {
-            if (InfiniteRunwayCore.Instance != null)
+            if (InfiniteRunwayCore.Instance?.ReplayManager != null)
                 InfiniteRunwayCore.Instance.ReplayManager.RecordKeyFrame -= ReplayManager_RecordKeyFrame;
             aircraftPhysics.Destroy();
             Systems.Dispose();
