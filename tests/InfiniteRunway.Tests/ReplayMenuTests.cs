@@ -185,6 +185,7 @@ namespace InfiniteRunway.Tests
                 while (watch.ElapsedMilliseconds < 500)
                     start.Game.RunOneFrame();
                 Assert.False(playStop.IsVisible);
+                Assert.True(game.UIManager.FindControl("replayButton").IsVisible);
                 Assert.InRange(core.Aircraft.State.Location.Longitude, flown - 0.0002, flown + 0.001);
                 Assert.Null(core.Exception);
                 Leave(game);

@@ -1287,6 +1287,12 @@ namespace Alvatec.InfiniteRunway
             Dispatcher.BeginInvoke(new Action(() =>
                 {
                     InfiniteRunwayCore.Instance.ReplayManager.Stop();
+                    // The flight's buttons come back with the flight: its menu, and of the button
+                    // rows the current one.
+                    buttonsGrid.Visibility = true;
+                    buttonsCanvas.Visibility = true;
+                    foreach (var grid in buttonsCanvas.Children)
+                        grid.Visibility = grid == currentGrid;
                 }), 200);
         }
 
