@@ -8,7 +8,11 @@ namespace Alvatec.InfiniteRunway
 		static void Main(string[] args)
 		{
 			using (var game = new InfiniteRunwayGame())
+			{
+				// Closing the window ends the flight flown in it: its session and its recording.
+				game.Exiting += (sender, e) => RenleLixAPI.Instance.EndFlight();
 				game.Run();
+			}
 		}
 	}
 }
