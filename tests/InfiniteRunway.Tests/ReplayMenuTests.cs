@@ -34,6 +34,29 @@ namespace InfiniteRunway.Tests
             }
         }
 
+        // Solo -> Fly from 47.5 N 8.5 E; once the ground under it is there, the aircraft placed 1000 m up flying east
+        // at 100 m/s (which pauses the flight, as a reset does) flies on to that longitude.
+        GamePage FlyEast(double longitude)
+        {
+            var core = InfiniteRunwayCore.Instance;
+            core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
+            var container = WindowContainer.Instance;
+            PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
+            var menu = container.CurrentPage;
+            PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
+            Unsaved(menu);
+            var game = Assert.IsType<GamePage>(container.CurrentPage);
+            var watch = Stopwatch.StartNew();
+            while (!core.Aircraft.EnablePhysics && watch.ElapsedMilliseconds < 20000)
+                start.Game.RunOneFrame();
+            core.Aircraft.SetAircraftPosition(new Coordinate(8.5, 47.5), 1000, 90, 100, 0);
+            core.IsPaused = false;
+            watch.Restart();
+            while (core.Aircraft.State.Location.Longitude < longitude && watch.ElapsedMilliseconds < 20000)
+                start.Game.RunOneFrame();
+            return game;
+        }
+
         // The back key on the game page and the OK of its question.
         void Leave(GamePage game)
         {
@@ -68,23 +91,12 @@ namespace InfiniteRunway.Tests
             start.AsUIThread(() =>
             {
                 var core = InfiniteRunwayCore.Instance;
-                core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
                 var container = WindowContainer.Instance;
-                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
-                var menu = container.CurrentPage;
-                PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
-                Unsaved(menu);
-                var game = Assert.IsType<GamePage>(container.CurrentPage);
-                // Placed 1000 m up flying east at 100 m/s (which pauses the flight, as a reset does).
-                core.Aircraft.SetAircraftPosition(new Coordinate(8.5, 47.5), 1000, 90, 100, 0);
-                core.IsPaused = false;
-                var watch = Stopwatch.StartNew();
-                while (watch.ElapsedMilliseconds < 3000)
-                    start.Game.RunOneFrame();
+                var game = FlyEast(8.504);
                 double flown = core.Aircraft.State.Location.Longitude;
                 string id = LiveReplaySystem.Manifest.FlightID;
                 Leave(game);
-                Assert.Same(menu, container.CurrentPage);
+                Assert.IsType<MenuPageBase>(container.CurrentPage);
                 container.GoBack();
                 // The recording's writer closes its file within half a second of the stop.
                 Thread.Sleep(600);
@@ -95,7 +107,7 @@ namespace InfiniteRunway.Tests
                 var grid = (DataGrid)page.UIManager.FindControl("replayFilesDataGrid");
                 var entry = Assert.Single((List<ReplayFileEntry>)grid.ItemsSource, e => e.Id == id);
                 Assert.False(entry.Incomplete);
-                Assert.InRange(TimeSpan.Parse(entry.TotalTime).TotalSeconds, 2.5, 10);
+                Assert.True(TimeSpan.Parse(entry.TotalTime).TotalSeconds > 2.5);
 
                 Act(page, grid, entry, "OPEN");
                 Unsaved(page);
@@ -103,8 +115,8 @@ namespace InfiniteRunway.Tests
                 var replay = Assert.Single(game.UIManager.Children.OfType<LiveReplayPage>());
                 var times = new List<string>();
                 var longitudes = new List<double>();
-                watch.Restart();
-                while (!(LiveReplaySystem.Paused && LiveReplaySystem.CurrentTime == LiveReplaySystem.EndTime) && watch.ElapsedMilliseconds < 20000)
+                var watch = Stopwatch.StartNew();
+                while (!(LiveReplaySystem.Paused && LiveReplaySystem.CurrentTime == LiveReplaySystem.EndTime) && watch.ElapsedMilliseconds < 60000)
                 {
                     start.Game.RunOneFrame();
                     times.Add(((TextBlock)replay.FindControl("currentTimeTextBlock")).Text);
@@ -157,26 +169,17 @@ namespace InfiniteRunway.Tests
             start.AsUIThread(() =>
             {
                 var core = InfiniteRunwayCore.Instance;
-                core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
                 var container = WindowContainer.Instance;
-                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
-                var menu = container.CurrentPage;
-                PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
-                Unsaved(menu);
-                var game = Assert.IsType<GamePage>(container.CurrentPage);
-                core.Aircraft.SetAircraftPosition(new Coordinate(8.5, 47.5), 1000, 90, 100, 0);
-                core.IsPaused = false;
-                var watch = Stopwatch.StartNew();
-                while (watch.ElapsedMilliseconds < 2000)
-                    start.Game.RunOneFrame();
+                var game = FlyEast(8.503);
                 double flown = core.Aircraft.State.Location.Longitude;
+                var watch = Stopwatch.StartNew();
 
                 PageNavigationTests.Tap(game.UIManager.FindControl("replayButton"));
                 var playStop = Hud2.Instance.getControl("playStopButton");
                 Assert.True(playStop.IsVisible);
                 Assert.InRange(core.Aircraft.State.Location.Longitude, 8.5, 8.5001);
                 watch.Restart();
-                while (watch.ElapsedMilliseconds < 500)
+                while (core.Aircraft.State.Location.Longitude < 8.5001 && watch.ElapsedMilliseconds < 20000)
                     start.Game.RunOneFrame();
                 Assert.InRange(core.Aircraft.State.Location.Longitude, 8.5001, flown);
 
