@@ -334,7 +334,9 @@ namespace Alvatec.InfiniteRunway.ATC
 		/// </summary>
 		public void Update(float dt)
 		{
-			if (ModelState == AirplaneModelState.NotLoaded && IsDataComplete)
+			// A replay's pilot is flown by the user's aircraft, so, as on the map, it has no model of
+			// its own.
+			if (ModelState == AirplaneModelState.NotLoaded && IsDataComplete && !(CloudService.ReplayMode && ID == LiveReplaySystem.UserID))
 			{
 				ModelState = AirplaneModelState.PendingLoad;
 				ATCManager.Instance.AirplaneLoader.QueueAirplaneLoad(this);
