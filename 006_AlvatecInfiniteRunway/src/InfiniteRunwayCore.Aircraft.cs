@@ -53,6 +53,7 @@ namespace Alvatec.InfiniteRunway.Core
             SetCamerasTarget(aircraft);
             CurrentCamera?.Activate();
             SoundManager.Start(aircraft);
+            ReplayManager.StartSession();
             GameState = GameState.Playing;
         }
 

@@ -10,7 +10,8 @@ namespace Alvatec.InfiniteRunway
     /// The live session the player flies in from a multiplayer menu: the ATC world connects to the
     /// live server (its address is a setting) as the player's
     /// aircraft at the chosen start, or in ATC mode as the controller of the start's tower, whose job
-    /// the world's job board holds; the session is recorded for the replays.
+    /// the world's job board holds; the session is recorded for the replays. A recording opened on
+    /// the replay menu plays as a session.
     /// </summary>
     public static class Session
     {
@@ -55,6 +56,18 @@ namespace Alvatec.InfiniteRunway
                 AirportDefinition = airport != null ? ATCUtils.ToATCAirportDefinition(airport) : null,
                 Roles = new List<UserRoles> { UserRoles.IFATC }
             };
+        }
+
+        /// <summary>
+        /// A recorded session plays again: the world connects to the recording (its replay client)
+        /// as an entity of its own, so the recorded aircraft fly in it as the session's aircraft.
+        /// </summary>
+        public static void Replay(string file)
+        {
+            var world = ATCManager.Instance.World;
+            world.Entity = new AirplaneEntity { ID = Guid.NewGuid(), Type = ATCEntityType.Aircraft };
+            CloudService.ReplayMode = true;
+            world.Connect("", 0, ConnectionProtocol.UDP, 60, false, 1408, file);
         }
     }
 }
