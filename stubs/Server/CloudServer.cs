@@ -12,6 +12,7 @@ using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.IdentityModel.Tokens;
+using Alvatec.Framework;
 
 namespace InfiniteRunway.Server
 {
@@ -196,6 +197,9 @@ namespace InfiniteRunway.Server
                         var package = airports.FirstOrDefault(a => a.url == path);
                         context.Response.StatusCode = package == null ? 404 : 200;
                         Write(context.Response, package?.package ?? new byte[0]);
+                        return;
+                    case "tiles" when path.StartsWith("tiles/aviation/"):
+                        WriteAviationTile(context.Response, path.Split('/'));
                         return;
                     case "tiles":
                         WriteTile(context.Response, path.Split('/'));
@@ -553,6 +557,63 @@ namespace InfiniteRunway.Server
             byte[] content = tile.ToArray(), encoded = new byte[K4os.Compression.LZ4.LZ4Codec.MaximumOutputSize(content.Length)];
             int length = content.Length == 0 ? 0 : K4os.Compression.LZ4.LZ4Codec.Encode(content, 0, content.Length, encoded, 0, encoded.Length);
             Write(response, encoded.Take(length).ToArray());
+        }
+
+        // The aviation tiles' vertices: face units times this, from the tile's centre
+        const int AviationTileMultiplier = 1 << 30;
+
+        /// <summary>
+        /// A tile of the aviation vector tile set (tiles/aviation/{face}/{level}/{x}/{y}) made from the airports of the
+        /// aviation database the game ships (Content/aviation.db beside the server), as VectorTileFetcher reads it: the
+        /// tile's length, then the tile in one LZ4 block. Each airport in the tile is a point of the map items layer
+        /// with its id, ICAO code and icon (towered or not); the other layers are empty. A tile without an airport is
+        /// not found (404), which the game keeps as empty.
+        /// </summary>
+        static void WriteAviationTile(HttpListenerResponse response, string[] request)
+        {
+            int[] key = request.Skip(2).Select(n => int.TryParse(n, out int value) ? value : -1).ToArray();
+            var vertices = new List<int>();
+            var values = new List<object>();
+            using (var file = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Content", "aviation.db")))
+            {
+                var airports = new Alvatec.InfiniteRunway.AviationDataManager.AirportDefinitionProvider(new DatabaseFilesystem(file));
+                for (int id = 0; key.Length == 4 && key.Min() >= 0 && id < airports.AirportCount; id++)
+                {
+                    var airport = airports.GetAirportFromId(id);
+                    Geodesy.LatlonToCubeface(airport.Location.LatitudeRad, airport.Location.LongitudeRad, out int face, out double u, out double v);
+                    double size = 1.0 / (1 << key[1]);
+                    if (face == key[0] && (int)(u / size) == key[2] && (int)(v / size) == key[3])
+                    {
+                        vertices.Add((int)Math.Round((u - (key[2] + 0.5) * size) * AviationTileMultiplier));
+                        vertices.Add((int)Math.Round((v - (key[3] + 0.5) * size) * AviationTileMultiplier));
+                        values.AddRange(new object[] { (uint)id, airport.ICAO, (int)(airport.IsTowered ? IconType.ToweredAirport : IconType.NonToweredAirport) });
+                    }
+                }
+            }
+
+            if (values.Count == 0)
+            {
+                response.StatusCode = 404;
+                response.Close();
+                return;
+            }
+            int count = values.Count / 3;
+            var layers = Enumerable.Range(0, (int)VectorLayer.Layers.Total).Select(layer => new VectorLayer { AttributeValues = new object[0] }).ToArray();
+            layers[(int)VectorLayer.Layers.MapItems] = new VectorLayer
+            {
+                Vertices = vertices.ToArray(),
+                Commands = Enumerable.Repeat(VectorLayer.CommandType.MoveTo, count).ToArray(),
+                CommandOffsets = Enumerable.Repeat(1u, count).ToArray(),
+                AttributeKeys = new[] { (byte)VectorDataAttribute.Id, (byte)VectorDataAttribute.Name, (byte)VectorDataAttribute.IconType },
+                AttributeValues = values.ToArray(),
+                Attributes = Enumerable.Range(0, values.Count).SelectMany(value => new[] { (uint)(value % 3), (uint)value }).ToArray(),
+                AttributeOffsets = Enumerable.Repeat(6u, count).ToArray()
+            };
+            var tile = new MemoryStream();
+            Serializer.Serialize(tile, new VectorTile { Layers = layers, Multiplier = AviationTileMultiplier });
+            byte[] content = tile.ToArray(), encoded = new byte[K4os.Compression.LZ4.LZ4Codec.MaximumOutputSize(content.Length)];
+            int length = K4os.Compression.LZ4.LZ4Codec.Encode(content, 0, content.Length, encoded, 0, encoded.Length);
+            Write(response, BitConverter.GetBytes(content.Length).Concat(encoded.Take(length)).ToArray());
         }
 
         static void WriteGzip(HttpListenerResponse response, byte[] content)

@@ -110,5 +110,25 @@ namespace InfiniteRunway.Tests
                 core.RunSituation = situation;
             });
         }
+
+        // The world map's airports come in the aviation tiles the game's fetcher asks of the tile server: the tile
+        // of an airport's place, at the set's deepest level, holds it there, so a tap on it finds its id.
+        [Fact]
+        public void TheAviationTileOfAnAirportsPlaceHoldsItForTheMap()
+        {
+            var aviationData = InfiniteRunwayCore.Instance.AviationDataManager;
+            AirportDefinition heathrow = aviationData.GetAirportDefinition("EGLL");
+            Alvatec.Framework.Geodesy.LatlonToCubeface(heathrow.Location.LatitudeRad, heathrow.Location.LongitudeRad, out int face, out double u, out double v);
+            var key = new Alvatec.Framework.TileKey(face, 13, (int)(u * (1 << 13)), (int)(v * (1 << 13)));
+            var data = new Alvatec.Framework.VectorTile[1];
+
+            Assert.True(aviationData.VectorAviationTileFetcher.Fetch(key, data));
+            var tile = new MapTilesManager.MapTile { Key = key, Data = data[0] };
+            tile.Process();
+            Alvatec.Framework.Geodesy.LatLonToWorld(Alvatec.Framework.Ellipsoid.Default, heathrow.Location.LatitudeRad, heathrow.Location.LongitudeRad, 0, out Alvatec.Framework.Vector3D place, out _);
+            var found = new List<uint>();
+            tile.SearchItems(place, 10, found);
+            Assert.Equal("EGLL", aviationData.AirportDefinitions.GetAirportFromId((int)found.Single()).ICAO);
+        }
     }
 }
