@@ -894,7 +894,7 @@ namespace Alvatec.InfiniteRunway
             }
 
             // When the buffer is empty and placeholders are enabled, the placeholder text is shown
-            // in the placeholder colour. Otherwise the live buffer is shown.
+            // in the placeholder colour. Otherwise the live buffer is shown, in the foreground.
             if (showPlaceHolderTextInEditBox && textBuilder.Length == 0)
             {
                 stringBuilder.Clear();
@@ -913,6 +913,7 @@ namespace Alvatec.InfiniteRunway
             {
                 stringBuilder.Clear();
                 stringBuilder.Append(textBuilder.ToString());
+                currentForegroundColor = Foreground;
             }
 
 
