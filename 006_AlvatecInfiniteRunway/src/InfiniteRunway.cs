@@ -239,7 +239,8 @@ namespace Alvatec.InfiniteRunway
 			var index = 0;
 			var count = rootControls.Count;
 
-			foreach (var root in rootControls)
+			// A copy: a dialog's button may take the dialog out of the roots while they are walked.
+			foreach (var root in rootControls.ToArray())
 			{
 				session = InputManager.Manager.BeginOutput();
 
@@ -284,8 +285,9 @@ namespace Alvatec.InfiniteRunway
 				int depth = root.GetDepth();
 
 				// Children start one level below the root's own depth, and each nesting level adds
-				// one.
-				DispatchMessages(root.Children, depth + 1, events);
+				// one. While a modal dialog is shown, a press is the dialog's alone: the other roots
+				// take none (they still get the moves and release of the fingers they hold).
+				DispatchMessages(root.Children, depth + 1, rootControls.Contains(currentDialogControl) && root != currentDialogControl ? new List<int>() : activeIDs, events);
 
 				foreach (TouchActionEventArgs touchEvent in events)
 				{
@@ -306,15 +308,15 @@ namespace Alvatec.InfiniteRunway
 		/// <summary>
 		/// Depth-first walk: a parent receives state and messages before any of its descendants.
 		/// </summary>
-		private void DispatchMessages(List<UIControl> Children, int depth, List<TouchActionEventArgs> events)
+		private void DispatchMessages(List<UIControl> Children, int depth, List<int> pressedIDs, List<TouchActionEventArgs> events)
 		{
 			foreach (UIControl child in Children)
 			{
-				child.SetState(this.activeIDs, depth, events);
+				child.SetState(pressedIDs, depth, events);
 
 				child.SendMessages(events);
 
-				DispatchMessages(child.Children, depth + 1, events);
+				DispatchMessages(child.Children, depth + 1, pressedIDs, events);
 			}
 		}
 
