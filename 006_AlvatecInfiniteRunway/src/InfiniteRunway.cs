@@ -285,9 +285,9 @@ namespace Alvatec.InfiniteRunway
 				int depth = root.GetDepth();
 
 				// Children start one level below the root's own depth, and each nesting level adds
-				// one. While a modal dialog is shown, a press is the dialog's alone: the other roots
-				// take none (they still get the moves and release of the fingers they hold).
-				DispatchMessages(root.Children, depth + 1, rootControls.Contains(currentDialogControl) && root != currentDialogControl ? new List<int>() : activeIDs, events);
+				// one. While a modal dialog is up, it alone takes the touches.
+				if (currentDialogControl == null || !currentDialogControl.Visibility || !rootControls.Contains(currentDialogControl) || root == currentDialogControl)
+					DispatchMessages(root.Children, depth + 1, events);
 
 				foreach (TouchActionEventArgs touchEvent in events)
 				{
@@ -308,15 +308,18 @@ namespace Alvatec.InfiniteRunway
 		/// <summary>
 		/// Depth-first walk: a parent receives state and messages before any of its descendants.
 		/// </summary>
-		private void DispatchMessages(List<UIControl> Children, int depth, List<int> pressedIDs, List<TouchActionEventArgs> events)
+		private void DispatchMessages(List<UIControl> Children, int depth, List<TouchActionEventArgs> events)
 		{
 			foreach (UIControl child in Children)
 			{
-				child.SetState(pressedIDs, depth, events);
+				child.SetState(this.activeIDs, depth, events);
 
 				child.SendMessages(events);
 
-				DispatchMessages(child.Children, depth + 1, pressedIDs, events);
+				// A hidden control's children take no touches; a control that clips its children (a
+				// scroll viewer) lets them take only the fingers pressed inside it.
+				if (child.IsVisible)
+					DispatchMessages(child.Children, depth + 1, child.ClipToBounds ? events.FindAll(e => e.State != TouchLocationState.Pressed || child.Bounds.Contains(e.Position)) : events);
 			}
 		}
 
