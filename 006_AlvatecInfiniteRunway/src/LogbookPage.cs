@@ -122,8 +122,8 @@ namespace Alvatec.InfiniteRunway
             previousPageButton.SetRelativeBounds(0.015f, 0.8f, 0.05f, 0.1f);
             previousPageButton.Icon = App.Assets.BackIcon;
             previousPageButton.IconColor = Color.White;
-            // Both paging buttons start disabled; GetFlightData only sets their Tag, and the
-            // details handler enables a button when its Tag is non-null.
+            // Both paging buttons start disabled; GetFlightData sets their Tag and enables a button
+            // when its Tag is non-null.
             previousPageButton.IsEnabled = false;
             previousPageButton.StringID = "Btn.Previous";
             previousPageButton.Pressed += PreviousPageButton_ButtonClicked;
@@ -164,9 +164,9 @@ namespace Alvatec.InfiniteRunway
             flightDetailsControl.DetailsChanged += FlightDetailsControl_DetailsChanged;
             Controls.Add(flightDetailsControl);
 
-            // Loads page 0 on construction; the call is async void, so the constructor returns
-            // before any data arrives.
-            GetFlightData(0);
+            // Loads page 1 (the cloud counts pages from 1) on construction; the call is async void,
+            // so the constructor returns before any data arrives.
+            GetFlightData(1);
         }
 
         /// <summary>
@@ -341,11 +341,13 @@ namespace Alvatec.InfiniteRunway
                 // Stored only after the fetch succeeds, so the paging handlers always step from
                 // the last page that actually loaded.
                 currentFlightData = data;
-                // The counter is one-based, e.g. PageIndex 0 of 5 pages shows "1/5".
-                pageIndexTextBlock.Text = (data.PageIndex + 1).ToString() + "/" + data.TotalPages.ToString();
+                // The counter is one-based, as the cloud's pages are, e.g. PageIndex 1 of 5 pages shows "1/5".
+                pageIndexTextBlock.Text = data.PageIndex.ToString() + "/" + data.TotalPages.ToString();
                 // A non-null Tag marks that the neighbouring page exists; its value is never read.
                 nextPageButton.Tag = data.HasNextPage ? (object)new object() : null;
                 previousPageButton.Tag = data.HasPreviousPage ? (object)new object() : null;
+                nextPageButton.IsEnabled = nextPageButton.Tag != null;
+                previousPageButton.IsEnabled = previousPageButton.Tag != null;
             }
             catch (Exception)
             {

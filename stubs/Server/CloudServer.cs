@@ -48,9 +48,9 @@ namespace InfiniteRunway.Server
         public string Address { get; }
 
         /// <summary>
-        /// The flights the online logbook holds (in its JSON shape), answered on one page.
+        /// The flights the online logbook holds: flown in the live sessions or uploaded, answered per user and page.
         /// </summary>
-        public List<object> LogbookFlights { get; } = new List<object>();
+        public List<LogbookFlight> LogbookFlights { get; } = new List<LogbookFlight>();
 
         /// <summary>
         /// The summaries of the controllers' sessions (in their JSON shape) by session.
@@ -132,16 +132,18 @@ namespace InfiniteRunway.Server
                         reply = PasswordLogin(Parse(body));
                         break;
                     case "API" when path == "API/GetLogbook":
-                        reply = new { TotalCount = LogbookFlights.Count, PageIndex = 0, TotalPages = LogbookFlights.Count > 0 ? 1 : 0, Flights = new object[0], data = LogbookFlights };
+                        reply = Logbook(Parse(body));
                         break;
                     case "API" when path == "API/UploadLogbook":
-                        foreach (var entry in Parse(body).EnumerateArray())
-                            LogbookFlights.Add(new { id = Guid.NewGuid(), created = Text(entry, "Date"), originAirport = Text(entry, "OriginAirport"), destinationAirport = Text(entry, "DestinationAirport"),
-                                dayTime = entry.GetProperty("DayTime").GetDouble(), nightTime = entry.GetProperty("NightTime").GetDouble(), totalTime = entry.GetProperty("TotalTime").GetDouble() });
+                        UploadLogbook(Parse(body));
                         reply = new { result = true };
                         break;
+                    case "API" when path == "API/RateLogbookEntry":
+                        reply = new { result = Rate(Parse(body)) };
+                        break;
                     case "users" when path.EndsWith("/grade"):
-                        reply = new { gradeDetails = (object)null, totalXP = 0, atcOperations = 0, atcRank = (int?)null };
+                        Guid.TryParse(path.Split('/')[1], out var gradedUser);
+                        reply = new { gradeDetails = (object)null, totalXP = LogbookFlights.Where(f => f.userId == gradedUser).Sum(f => f.xp), atcOperations = 0, atcRank = (int?)null };
                         break;
                     case "API" when path == "API/Sessions":
                         reply = new[] { new { Id = "live", Name = "Live", Server = "127.0.0.1", ServerRegion = "local", MaxUsers = 100, Description = "Live server stand-in" } };
@@ -207,7 +209,7 @@ namespace InfiniteRunway.Server
 
             context.Response.StatusCode = status;
             context.Response.ContentType = "application/json";
-            Write(context.Response, Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply)));
+            Write(context.Response, Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply, new JsonSerializerOptions { IncludeFields = true })));
         }
 
         /// <summary>
@@ -377,6 +379,81 @@ namespace InfiniteRunway.Server
             var token = new JwtSecurityToken("cloud-stand-in", "client", claims, DateTime.UtcNow, DateTime.UtcNow.AddHours(1),
                 new SigningCredentials(key, SecurityAlgorithms.HmacSha256));
             return new JwtSecurityTokenHandler().WriteToken(token);
+        }
+
+        /// <summary>
+        /// A flight of the online logbook in its JSON shape (the client's OnlineLogbookEntry): created and updated
+        /// are when it began and ended; its rating gives its XP, violations, landings and day and night hours.
+        /// </summary>
+        public class LogbookFlight
+        {
+            public Guid id = Guid.NewGuid(), userId, aircraftId;
+            public DateTime created, updated;
+            public string callsign, originAirport, destinationAirport;
+            public double dayTime, nightTime, totalTime;
+            public int landingCount, xp, violationCount;
+        }
+
+        const int LogbookPageSize = 10;
+
+        /// <summary>
+        /// Keeps a flight that a live session flew.
+        /// </summary>
+        public void Record(LogbookFlight flight)
+        {
+            lock (usersById)
+                LogbookFlights.Add(flight);
+        }
+
+        /// <summary>
+        /// The user's flights, the latest first, a page at a time; pages count from 1.
+        /// </summary>
+        object Logbook(JsonElement request)
+        {
+            Guid.TryParse(Text(request, "userId"), out var user);
+            int.TryParse(Text(request, "page"), out int page);
+            var flights = LogbookFlights.Where(f => f.userId == user).OrderByDescending(f => f.created).ToList();
+            return new { pageIndex = page, totalPages = (flights.Count + LogbookPageSize - 1) / LogbookPageSize, totalCount = flights.Count,
+                data = flights.Skip((page - 1) * LogbookPageSize).Take(LogbookPageSize) };
+        }
+
+        /// <summary>
+        /// The client sends its whole logbook each time: a flight of the user's already held (by its date) is
+        /// not added again.
+        /// </summary>
+        void UploadLogbook(JsonElement entries)
+        {
+            foreach (var entry in entries.EnumerateArray())
+            {
+                var flight = new LogbookFlight
+                {
+                    created = entry.GetProperty("Date").GetDateTime(), aircraftId = entry.GetProperty("AircraftID").GetGuid(),
+                    originAirport = Text(entry, "OriginAirport"), destinationAirport = Text(entry, "DestinationAirport"), landingCount = entry.GetProperty("LandingCount").GetInt32(),
+                    dayTime = entry.GetProperty("DayTime").GetDouble(), nightTime = entry.GetProperty("NightTime").GetDouble(), totalTime = entry.GetProperty("TotalTime").GetDouble()
+                };
+                Guid.TryParse(Text(entry, "UserID"), out flight.userId);
+                if (!LogbookFlights.Any(f => f.userId == flight.userId && f.created == flight.created))
+                    LogbookFlights.Add(flight);
+            }
+        }
+
+        /// <summary>
+        /// A flight's rating (the client's FlightRatingResults) is kept on the user's flight it names.
+        /// </summary>
+        bool Rate(JsonElement rating)
+        {
+            Guid.TryParse(Text(rating, "FlightID"), out var id);
+            Guid.TryParse(Text(rating, "UserID"), out var user);
+            var flight = LogbookFlights.FirstOrDefault(f => f.id == id && f.userId == user);
+            if (flight == null)
+                return false;
+
+            flight.xp = (int)rating.GetProperty("Rating").GetSingle();
+            flight.violationCount = rating.GetProperty("ViolationCount").GetInt32();
+            flight.landingCount = rating.GetProperty("LandingCount").GetInt32();
+            flight.dayTime = TimeSpan.Parse(Text(rating, "DayTime")).TotalHours;
+            flight.nightTime = TimeSpan.Parse(Text(rating, "NightTime")).TotalHours;
+            return true;
         }
 
         /// <summary>

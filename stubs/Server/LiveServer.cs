@@ -5,6 +5,7 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using K4os.Compression.LZ4;
+using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.ATC;
 using Lidgren.Network;
 using RenleLix.Cloud.Multiplayer.Shared;
@@ -15,7 +16,7 @@ namespace InfiniteRunway.Server
     /// A live session (NetworkedATCWorld) first sends its entity in an EntityInfoUpdateList; the
     /// answer is a WelcomePacket with the number of sessions greeted so far. The entities and position
     /// reports a session sends reach the other sessions. Packets to the client are LZ4 blocks, as the
-    /// game connects with compression on.
+    /// game connects with compression on. Each session's flight goes to the logbook when the session ends.
     /// </summary>
     public class LiveServer
     {
@@ -26,6 +27,11 @@ namespace InfiniteRunway.Server
         bool running;
 
         public int Port => server.Port;
+
+        /// <summary>
+        /// The cloud server whose logbook keeps the sessions' flights.
+        /// </summary>
+        public CloudServer Logbook { get; set; }
 
         public LiveServer(int port)
         {
@@ -45,6 +51,8 @@ namespace InfiniteRunway.Server
                         Thread.Sleep(5);
                     else if (msg.MessageType == NetIncomingMessageType.Data)
                         Answer(msg);
+                    else if (msg.MessageType == NetIncomingMessageType.StatusChanged && (NetConnectionStatus)msg.ReadByte() == NetConnectionStatus.Disconnected)
+                        EndFlight(msg.SenderConnection);
                 }
             });
         }
@@ -66,11 +74,52 @@ namespace InfiniteRunway.Server
             }
             if (!(packet is EntityInfoUpdateList || packet is PositionReport) || !sessions.Contains(msg.SenderConnection))
                 return;
+            FollowFlight(msg.SenderConnection, packet);
             foreach (var other in sessions)
             {
                 if (other != msg.SenderConnection)
                     Send(msg.Data, other, packet is PositionReport ? NetDeliveryMethod.UnreliableSequenced : NetDeliveryMethod.ReliableOrdered);
             }
+        }
+
+        /// <summary>
+        /// A session's flight as its packets tell it: the user, call sign, aircraft and start place of the
+        /// aircraft it announces, from then on, and the place of its last report.
+        /// </summary>
+        class Flight
+        {
+            public CloudServer.LogbookFlight Entry;
+            public PositionReport LastReport;
+        }
+
+        readonly Dictionary<NetConnection, Flight> flights = new Dictionary<NetConnection, Flight>();
+
+        void FollowFlight(NetConnection session, PacketBase packet)
+        {
+            if (packet is EntityInfoUpdateList list && list.Entities[0] is AirplaneEntity aircraft && !flights.ContainsKey(session))
+                flights[session] = new Flight { Entry = new CloudServer.LogbookFlight { userId = aircraft.ID, callsign = aircraft.Name, aircraftId = aircraft.AircraftID, created = DateTime.UtcNow, originAirport = aircraft.Location.ToShortString() } };
+            else if (packet is PositionReport report && flights.TryGetValue(session, out var flight))
+                flight.LastReport = report;
+        }
+
+        /// <summary>
+        /// The session has ended, and its flight with it: the flight goes to the logbook with its end time and
+        /// where its last report put it (the reports give earth-centred metres).
+        /// </summary>
+        void EndFlight(NetConnection session)
+        {
+            sessions.Remove(session);
+            if (!flights.Remove(session, out var flight))
+                return;
+            flight.Entry.updated = DateTime.UtcNow;
+            flight.Entry.totalTime = (flight.Entry.updated - flight.Entry.created).TotalHours;
+            if (flight.LastReport != null)
+            {
+                var world = new Alvatec.Framework.Vector3D(flight.LastReport.XPosition, flight.LastReport.YPosition, flight.LastReport.ZPosition);
+                Alvatec.Framework.Geodesy.WorldToLatLon(Alvatec.Framework.Ellipsoid.Default, ref world, out double latitude, out double longitude, out double altitude);
+                flight.Entry.destinationAirport = new Coordinate(Alvatec.Framework.MathHelperD.ToDegrees(longitude), Alvatec.Framework.MathHelperD.ToDegrees(latitude)).ToShortString();
+            }
+            Logbook?.Record(flight.Entry);
         }
 
         void Send(byte[] packet, NetConnection connection, NetDeliveryMethod method)

@@ -11,7 +11,7 @@ namespace InfiniteRunway.Server
             int port = args.Length > 0 ? int.Parse(args[0]) : 5080;
             var server = new CloudServer(port);
             server.Start();
-            var live = new LiveServer(10100);
+            var live = new LiveServer(10100) { Logbook = server };
             live.Start();
             Console.WriteLine("Listening on " + server.Address + " and the live server on UDP port " + live.Port);
             Thread.Sleep(Timeout.Infinite);

@@ -1,7 +1,15 @@
 using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Alvatec.InfiniteRunway;
+using Alvatec.InfiniteRunway.ATC;
+using Alvatec.InfiniteRunway.ATC.Utils;
+using Alvatec.InfiniteRunway.Cloud;
+using Alvatec.InfiniteRunway.Core;
 using Xunit;
 
 namespace InfiniteRunway.Tests
@@ -16,41 +24,130 @@ namespace InfiniteRunway.Tests
             this.start = start;
         }
 
-        // The logbook button opens the logbook, which lists the online logbook's flights as the cloud
-        // server answers them; a controller's report counts apart from the rule violations, and
-        // picking a flight opens its details over the page, the report dated in its row.
-        [Fact]
-        public void LogbookButtonListsTheServersFlightsAndARowOpensItsDetails()
+        static void WaitFor(Func<bool> done, Action step = null)
         {
-            start.Server.LogbookFlights.Add(new
+            for (int i = 0; i < 200 && !done(); i++)
             {
-                id = Guid.NewGuid(), created = new DateTime(2026, 3, 1, 10, 0, 0), callsign = "N123AB", originAirport = "KSFO", destinationAirport = "KLAX",
-                totalTime = 1.25f, violationCount = 1,
-                violations = new[] { new { level = 1, type = 0, created = new DateTime(2026, 3, 1, 10, 30, 0), creatorUsername = "tower", description = "late" } }
-            });
+                Thread.Sleep(25);
+                step?.Invoke();
+            }
+        }
+
+        // The logbook button opens the logbook page and waits for its page of flights.
+        LogbookPage OpenLogbook(out DataGrid grid, out TextBlock pageIndex)
+        {
+            var container = WindowContainer.Instance;
+            PageNavigationTests.Tap(Assert.IsType<IntroPage>(container.CurrentPage).UIManager.FindControl("logbookButton"));
+            var logbook = Assert.IsType<LogbookPage>(container.CurrentPage);
+            grid = (DataGrid)typeof(LogbookPage).GetField("liveFlightsDataGrid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(logbook);
+            var counter = pageIndex = (TextBlock)typeof(LogbookPage).GetField("pageIndexTextBlock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(logbook);
+            WaitFor(() => !string.IsNullOrEmpty(counter.Text));
+            return logbook;
+        }
+
+        // A signed-in pilot flies in the live session (as Fly starts it) and ends the flight: the stand-in live
+        // server records it, and Logbook lists it with the aircraft's call sign and its date and hours; the row
+        // opens its details. A rating sent for the flight shows when the logbook opens again; another pilot's
+        // logbook does not list the flight.
+        [Fact]
+        public async Task AFlightFlownAndEndedIsInItsPilotsLogbookWithItsRating()
+        {
+            var live = new InfiniteRunway.Server.LiveServer(0) { Logbook = start.Server };
+            live.Start();
+            string liveServer = ApplicationSettings.Instance.LiveServer;
+            ApplicationSettings.Instance.LiveServer = "udp://127.0.0.1:" + live.Port;
+            start.Game.CloudService.LogOut();
+            await start.Game.AuthManager.AuthenticateWithAuthProvider(AuthProvider.Discourse, "logbook-pilot");
+            var pilot = start.Game.AuthManager.Status.User;
+
             start.AsUIThread(() =>
             {
-                var container = WindowContainer.Instance;
-                var intro = Assert.IsType<IntroPage>(container.CurrentPage);
-                PageNavigationTests.Tap(intro.UIManager.FindControl("logbookButton"));
-                var logbook = Assert.IsType<LogbookPage>(container.CurrentPage);
+                var player = new ATCManager();
+                var core = InfiniteRunwayCore.Instance;
+                core.RunSituation.AircraftModel = GamePageTests.PlainAircraft();
+                core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
+                Session.Start();
+                core.StartGame();
+                WaitFor(() => player.World.ProtocolVersion != null, () => core.BeginTick());
+                RenleLixAPI.Instance.EndFlight();
+                core.EndGame(null);
+            });
+            WaitFor(() => start.Server.LogbookFlights.Any(f => f.userId == pilot.Id));
+            var trk = Path.Combine(LiveReplaySystem.ReplayStorageDirectory, LiveReplaySystem.Manifest.FlightID + ".trk");
+            File.Delete(trk);
+            File.Delete(Path.ChangeExtension(trk, ".json"));
 
-                var grid = (DataGrid)typeof(LogbookPage).GetField("liveFlightsDataGrid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(logbook);
-                var pageIndex = (TextBlock)typeof(LogbookPage).GetField("pageIndexTextBlock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(logbook);
-                for (int i = 0; i < 200 && pageIndex.Text != "1/1"; i++)
-                    Thread.Sleep(50);
+            start.AsUIThread(() =>
+            {
+                var logbook = OpenLogbook(out var grid, out var pageIndex);
+                Assert.Equal("1/1", pageIndex.Text);
                 var row = Assert.IsType<LogbookEntryDataModel>(grid.GetItemAt(0));
-                Assert.Equal(("N123AB", "KSFO", "KLAX", "1.3", 1, 1), (row.Airplane, row.From, row.To, row.TotalTime, row.ViolationsCount, row.ATCReportsCount));
-
+                Assert.Equal((pilot.Callsign, DateTime.UtcNow.ToString("yyyy/MM/dd"), "47.5000 N, 8.5000 E", "0.0"), (row.Airplane, row.Date, row.From, row.TotalTime));
                 start.Game.RunOneFrame();
                 grid.SelectedIndex = 0;
-                var details = Assert.Single(logbook.UIManager.Children[0].Children, c => c is FlightDetailsControl && c.Visible);
-                var events = (DataGrid)typeof(FlightDetailsControl).GetField("eventDataGrid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(details);
-                Assert.Equal("2026/03/01 10:30 UTC", events.Columns[1].GetText(events.GetItemAt(0)));
-                start.Game.RunOneFrame();
-                container.GoBack();
-                start.Server.LogbookFlights.Clear();
+                Assert.Single(logbook.UIManager.Children[0].Children, c => c is FlightDetailsControl && c.Visible);
+                WindowContainer.Instance.GoBack();
             });
+
+            var flight = start.Server.LogbookFlights.Single(f => f.userId == pilot.Id);
+            Assert.True(await ApiCall.SubmitForRating(new FlightRatingResults { UserID = pilot.Id, FlightID = flight.id, Rating = 40, ViolationCount = 1, LandingCount = 1, NightTime = TimeSpan.FromHours(0.5) }));
+            start.AsUIThread(() =>
+            {
+                OpenLogbook(out var grid, out _);
+                var row = Assert.IsType<LogbookEntryDataModel>(grid.GetItemAt(0));
+                Assert.Equal(("0.5", 1), (row.NightTime, row.ViolationsCount));
+                WindowContainer.Instance.GoBack();
+            });
+
+            start.Game.CloudService.LogOut();
+            await start.Game.AuthManager.AuthenticateWithAuthProvider(AuthProvider.Discourse, "another-pilot");
+            start.AsUIThread(() =>
+            {
+                OpenLogbook(out var grid, out var pageIndex);
+                Assert.Equal("1/0", pageIndex.Text);
+                Assert.Empty((IList)grid.ItemsSource);
+                WindowContainer.Instance.GoBack();
+            });
+
+            start.Game.CloudService.LogOut();
+            live.Stop();
+            ApplicationSettings.Instance.LiveServer = liveServer;
+            start.Server.LogbookFlights.Clear();
+        }
+
+        // The pilot's logbook sent to the cloud carries the pilot; with more flights than a page holds, the
+        // logbook opens on the latest ones, Next shows the rest and Previous goes back.
+        [Fact]
+        public async Task NextShowsTheFlightsPastTheFirstPage()
+        {
+            start.Game.CloudService.LogOut();
+            await start.Game.AuthManager.AuthenticateWithAuthProvider(AuthProvider.Discourse, "paging-pilot");
+            var entries = ApplicationSettings.Instance.Statistics.LogbookEntries;
+            for (int day = 1; day <= 12; day++)
+                entries.Add(new LogbookEntry { Date = new DateTime(2026, 3, day), TotalTime = day, UserID = start.Game.AuthManager.Status.User.Id.ToString() });
+            LogbookService.UploadEntries();
+            WaitFor(() => start.Server.LogbookFlights.Count == 12);
+
+            start.AsUIThread(() =>
+            {
+                var logbook = OpenLogbook(out var grid, out var pageIndex);
+                Assert.Equal(("1/2", "2026/03/12"), (pageIndex.Text, ((LogbookEntryDataModel)grid.GetItemAt(0)).Date));
+                var next = (Button)typeof(LogbookPage).GetField("nextPageButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(logbook);
+                var previous = (Button)typeof(LogbookPage).GetField("previousPageButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(logbook);
+                Assert.False(previous.Enabled);
+
+                PageNavigationTests.Tap(next);
+                WaitFor(() => pageIndex.Text == "2/2");
+                Assert.Equal(new[] { "2026/03/02", "2026/03/01" }, ((IList)grid.ItemsSource).Cast<LogbookEntryDataModel>().Select(r => r.Date));
+                Assert.False(next.Enabled);
+                PageNavigationTests.Tap(previous);
+                WaitFor(() => pageIndex.Text == "1/2");
+                Assert.Equal(10, ((IList)grid.ItemsSource).Count);
+                WindowContainer.Instance.GoBack();
+            });
+            entries.Clear();
+            start.Game.CloudService.LogOut();
+            start.Server.LogbookFlights.Clear();
         }
     }
 }

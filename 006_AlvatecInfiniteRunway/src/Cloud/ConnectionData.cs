@@ -111,7 +111,7 @@ namespace Alvatec.InfiniteRunway.Cloud
 
 		public int CrashCount { set { crashCount = value; } }
 
-		public string UserID { set { userId = value; } }
+		public string UserID { get { return userId; } set { userId = value; } }
 
 		/// <summary>
 		/// The flight as the online logbook has it; null for a flight only logged here.
