@@ -53,13 +53,14 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// A row of the online logbook: the flight's date, callsign, airports and hours; rule
-        /// violations (level 1) and controllers' reports counted apart.
+        /// A row of the online logbook: the flight's date, aircraft (its name where the catalogue holds
+        /// it, else the flight's callsign), airports and hours; rule violations (level 1) and
+        /// controllers' reports counted apart.
         /// </summary>
         public LogbookEntryDataModel(Cloud.OnlineLogbookEntry item)
         {
             Date = item.Created.ToString("yyyy/MM/dd");
-            Airplane = item.Callsign;
+            Airplane = AircraftManager.GetAircraftByID(item.AircraftId)?.Name ?? item.Callsign;
             From = item.OriginAirport;
             To = item.DestinationAirport;
             DayTime = item.DayTime.ToString("0.0");

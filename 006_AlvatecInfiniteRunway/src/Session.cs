@@ -24,7 +24,7 @@ namespace Alvatec.InfiniteRunway
                 Name = user != null ? user.Callsign : null,
                 Username = user != null ? user.Username : null,
                 Type = ATCEntityType.Aircraft,
-                AircraftID = situation.AircraftID,
+                AircraftID = situation.CurrentPlane.ID,
                 Location = location
             };
             CloudService.LiveMode = true;
