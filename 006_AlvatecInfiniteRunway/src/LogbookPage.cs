@@ -114,6 +114,14 @@ namespace Alvatec.InfiniteRunway
             liveFlightsDataGrid = new DataGrid();
             liveFlightsDataGrid.ItemSelected += LiveFlightsDataGrid_SelectedIndexChanged;
             liveFlightsDataGrid.CellRendering += LiveFlightsDataGrid_CellRendering;
+            // A row's columns: the flight's date, aircraft, airports, day, night and total hours and
+            // its violations, each drawn by the page's cell handler.
+            foreach (var binding in new[] { "Date", "Airplane", "From", "To", "DayTime", "NightTime", "TotalTime", "ViolationsCount" })
+            {
+                var column = new DataGridTextColumn(GridUnit.Relative, 1f) { Binding = binding };
+                column.CellRendering += LiveFlightsDataGrid_CellRendering;
+                liveFlightsDataGrid.Columns.Add(column);
+            }
             liveFlightsGrid.AddChild(0, 2, 3, 1, liveFlightsDataGrid);
 
             previousPageButton = new Button();
