@@ -45,9 +45,9 @@ namespace InfiniteRunway.Tests
             return logbook;
         }
 
-        // A signed-in pilot flies in the live session (as Fly starts it) and ends the flight: the stand-in live
-        // server records it, and Logbook lists it with the aircraft's call sign and its date and hours; the row
-        // opens its details. A rating sent for the flight shows when the logbook opens again; another pilot's
+        // A signed-in pilot flies from the main menu (Solo -> Fly, in the catalogue's Trainer) and ends the flight
+        // with the back key: the stand-in live server records the session's flight, and Logbook lists it with its
+        // aircraft, date, start place and hours; the row opens its details. A rating sent for the flight shows when the logbook opens again; another pilot's
         // logbook does not list the flight.
         [Fact]
         public async Task AFlightFlownAndEndedIsInItsPilotsLogbookWithItsRating()
@@ -62,15 +62,32 @@ namespace InfiniteRunway.Tests
 
             start.AsUIThread(() =>
             {
-                var player = new ATCManager();
                 var core = InfiniteRunwayCore.Instance;
-                core.RunSituation.AircraftModel = GamePageTests.PlainAircraft();
-                core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
-                Session.Start();
-                core.StartGame();
-                WaitFor(() => player.World.ProtocolVersion != null, () => core.BeginTick());
-                RenleLixAPI.Instance.EndFlight();
-                core.EndGame(null);
+                WaitFor(() => AircraftManager.AircraftDataModels.Count > 0, () => start.Game.RunOneFrame());
+                var situation = core.RunSituation;
+                core.RunSituation = new Situation { StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) } };
+                core.ResetWeatherAndTimeConditions();
+                var container = WindowContainer.Instance;
+                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
+                var menu = container.CurrentPage;
+                PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
+                if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
+                {
+                    start.Game.RunOneFrame();
+                    PageNavigationTests.Tap(menu.UIManager.FindControl("mainActionButton"));
+                }
+                var game = Assert.IsType<GamePage>(container.CurrentPage);
+                WaitFor(() => ATCManager.Instance.World.ProtocolVersion != null, () => start.Game.RunOneFrame());
+
+                // The back key asks whether to leave the flight; its OK ends it.
+                game.OnBackKeyPressed();
+                WaitFor(() => (game.UIManager.Children.Last() as ContainerControl)?.FindControl("mainActionButton") != null, () => start.Game.RunOneFrame());
+                var alert = (ContainerControl)game.UIManager.Children.Last();
+                PageNavigationTests.Tap(new[] { "mainActionButton", "actionButton" }.Select(alert.FindControl).First(button => button.IsVisible));
+                WaitFor(() => container.CurrentPage == menu, () => start.Game.RunOneFrame());
+                Assert.Same(menu, container.CurrentPage);
+                container.GoBack();
+                core.RunSituation = situation;
             });
             WaitFor(() => start.Server.LogbookFlights.Any(f => f.userId == pilot.Id));
             var trk = Path.Combine(LiveReplaySystem.ReplayStorageDirectory, LiveReplaySystem.Manifest.FlightID + ".trk");
@@ -82,7 +99,7 @@ namespace InfiniteRunway.Tests
                 var logbook = OpenLogbook(out var grid, out var pageIndex);
                 Assert.Equal("1/1", pageIndex.Text);
                 var row = Assert.IsType<LogbookEntryDataModel>(grid.GetItemAt(0));
-                Assert.Equal((pilot.Callsign, DateTime.UtcNow.ToString("yyyy/MM/dd"), "47.5000 N, 8.5000 E", "0.0"), (row.Airplane, row.Date, row.From, row.TotalTime));
+                Assert.Equal(("Trainer", DateTime.UtcNow.ToString("yyyy/MM/dd"), "47.5000 N, 8.5000 E", "0.0"), (row.Airplane, row.Date, row.From, row.TotalTime));
                 start.Game.RunOneFrame();
                 grid.SelectedIndex = 0;
                 Assert.Single(logbook.UIManager.Children[0].Children, c => c is FlightDetailsControl && c.Visible);
