@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using K4os.Compression.LZ4;
@@ -105,7 +106,7 @@ namespace InfiniteRunway.Server
         void FollowFlight(NetConnection session, PacketBase packet)
         {
             if (packet is EntityInfoUpdateList list && list.Entities[0] is AirplaneEntity aircraft && !flights.ContainsKey(session))
-                flights[session] = new Flight { Entry = new CloudServer.LogbookFlight { userId = aircraft.ID, callsign = aircraft.Name, aircraftId = aircraft.AircraftID, created = DateTime.UtcNow, originAirport = aircraft.Location.ToShortString() } };
+                flights[session] = new Flight { Entry = new CloudServer.LogbookFlight { userId = aircraft.ID, callsign = aircraft.Name, aircraftId = aircraft.AircraftID, created = DateTime.UtcNow, originAirport = Place(aircraft.Location) } };
             else if (packet is PositionReport report && flights.TryGetValue(session, out var flight))
                 flight.LastReport = report;
         }
@@ -126,9 +127,28 @@ namespace InfiniteRunway.Server
             {
                 var world = new Alvatec.Framework.Vector3D(flight.LastReport.XPosition, flight.LastReport.YPosition, flight.LastReport.ZPosition);
                 Alvatec.Framework.Geodesy.WorldToLatLon(Alvatec.Framework.Ellipsoid.Default, ref world, out double latitude, out double longitude, out double altitude);
-                flight.Entry.destinationAirport = new Coordinate(Alvatec.Framework.MathHelperD.ToDegrees(longitude), Alvatec.Framework.MathHelperD.ToDegrees(latitude)).ToShortString();
+                flight.Entry.destinationAirport = Place(new Coordinate(Alvatec.Framework.MathHelperD.ToDegrees(longitude), Alvatec.Framework.MathHelperD.ToDegrees(latitude)));
             }
             Logbook?.Record(flight.Entry);
+        }
+
+        // How near an airport a place is to count as at it, in metres
+        const double AirportRadius = 5000;
+
+        /// <summary>
+        /// A place as the logbook names it: the airport of the aviation database the game ships (beside the server)
+        /// within AirportRadius of it, else the place itself.
+        /// </summary>
+        static string Place(Coordinate place)
+        {
+            using (var file = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Content", "aviation.db")))
+            {
+                var airports = new AviationDataManager.AirportDefinitionProvider(new Alvatec.Framework.DatabaseFilesystem(file));
+                Func<AirportDefinition, double> distance = airport => Alvatec.Framework.Geodesy.Distance(Alvatec.Framework.Ellipsoid.Default,
+                    airport.Location.LatitudeRad, airport.Location.LongitudeRad, place.LatitudeRad, place.LongitudeRad);
+                var nearest = Enumerable.Range(0, (int)airports.AirportCount).Select(airports.GetAirportFromId).OrderBy(distance).FirstOrDefault();
+                return nearest != null && distance(nearest) < AirportRadius ? nearest.ICAO : place.ToShortString();
+            }
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.ATC.Utils;
 using Alvatec.InfiniteRunway.Cloud;
 using Alvatec.InfiniteRunway.Core;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace InfiniteRunway.Tests
@@ -45,9 +46,9 @@ namespace InfiniteRunway.Tests
             return logbook;
         }
 
-        // A signed-in pilot flies from the main menu (Solo -> Fly, in the catalogue's Trainer) and ends the flight
-        // with the back key: the stand-in live server records the session's flight, and Logbook lists it with its
-        // aircraft, date, start place and hours; the row opens its details. A rating sent for the flight shows when the logbook opens again; another pilot's
+        // A signed-in pilot flies from the main menu (Solo, Heathrow found on the world map, Fly in the catalogue's
+        // Trainer) and leaves the flight with the back key: the stand-in live server records the session's flight, and
+        // Logbook lists it with its aircraft, date, airports and hours; the row opens its details. A rating sent for the flight shows when the logbook opens again; another pilot's
         // logbook does not list the flight.
         [Fact]
         public async Task AFlightFlownAndEndedIsInItsPilotsLogbookWithItsRating()
@@ -65,11 +66,18 @@ namespace InfiniteRunway.Tests
                 var core = InfiniteRunwayCore.Instance;
                 WaitFor(() => AircraftManager.AircraftDataModels.Count > 0, () => start.Game.RunOneFrame());
                 var situation = core.RunSituation;
-                core.RunSituation = new Situation { StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) } };
+                core.RunSituation = new Situation();
                 core.ResetWeatherAndTimeConditions();
                 var container = WindowContainer.Instance;
                 PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
                 var menu = container.CurrentPage;
+                PageNavigationTests.Tap(menu.UIManager.FindControl("locationButton"));
+                var worldMap = Assert.IsType<WorldMapPage>(container.CurrentPage);
+                ((TextBlock)worldMap.UIManager.FindControl("searchTextBlock")).Text = "heathrow";
+                var results = (ListBox)worldMap.UIManager.FindControl("airportsListBox");
+                WaitFor(() => worldMap.UIManager.FindControl("airportListPanel").Visibility, () => start.Game.RunOneFrame());
+                PageNavigationTests.Tap(results, new Vector2(results.Bounds.Center.X, results.Bounds.Top + results.ItemHeight / 2));
+                PageNavigationTests.Tap(worldMap.UIManager.FindControl("BackButton"));
                 PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
                 if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
                 {
@@ -99,7 +107,7 @@ namespace InfiniteRunway.Tests
                 var logbook = OpenLogbook(out var grid, out var pageIndex);
                 Assert.Equal("1/1", pageIndex.Text);
                 var row = Assert.IsType<LogbookEntryDataModel>(grid.GetItemAt(0));
-                Assert.Equal(("Trainer", DateTime.UtcNow.ToString("yyyy/MM/dd"), "47.5000 N, 8.5000 E", "0.0"), (row.Airplane, row.Date, row.From, row.TotalTime));
+                Assert.Equal(("Trainer", DateTime.UtcNow.ToString("yyyy/MM/dd"), "EGLL", "EGLL", "0.0"), (row.Airplane, row.Date, row.From, row.To, row.TotalTime));
                 start.Game.RunOneFrame();
                 grid.SelectedIndex = 0;
                 Assert.Single(logbook.UIManager.Children[0].Children, c => c is FlightDetailsControl && c.Visible);
