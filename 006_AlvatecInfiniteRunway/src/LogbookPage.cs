@@ -115,7 +115,9 @@ namespace Alvatec.InfiniteRunway
             liveFlightsDataGrid.ItemSelected += LiveFlightsDataGrid_SelectedIndexChanged;
             liveFlightsDataGrid.CellRendering += LiveFlightsDataGrid_CellRendering;
             // A row's columns: the flight's date, aircraft, airports, day, night and total hours and
-            // its violations, each drawn by the page's cell handler.
+            // its violations, each drawn by the page's cell handler in the details font.
+            liveFlightsDataGrid.Font = detailsFont;
+            liveFlightsDataGrid.ListBox.ItemHeight = UIUtils.ScaleForCurrentDPI(40);
             foreach (var binding in new[] { "Date", "Airplane", "From", "To", "DayTime", "NightTime", "TotalTime", "ViolationsCount" })
             {
                 var column = new DataGridTextColumn(GridUnit.Relative, 1f) { Binding = binding };
@@ -300,6 +302,8 @@ namespace Alvatec.InfiniteRunway
                 if (result)
                 {
                     flightControl.OnHidden += FlightDetailsControl_OnHidden;
+                    // The details cover the page.
+                    flightControl.Bounds = Bounds;
                     Controls.Add(flightControl);
                 }
             }
