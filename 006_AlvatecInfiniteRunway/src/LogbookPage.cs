@@ -114,13 +114,23 @@ namespace Alvatec.InfiniteRunway
             liveFlightsDataGrid = new DataGrid();
             liveFlightsDataGrid.ItemSelected += LiveFlightsDataGrid_SelectedIndexChanged;
             liveFlightsDataGrid.CellRendering += LiveFlightsDataGrid_CellRendering;
+            // A row's columns: the flight's date, aircraft, airports, day, night and total hours and
+            // its violations, each drawn by the page's cell handler in the details font.
+            liveFlightsDataGrid.Font = detailsFont;
+            liveFlightsDataGrid.ListBox.ItemHeight = UIUtils.ScaleForCurrentDPI(40);
+            foreach (var binding in new[] { "Date", "Airplane", "From", "To", "DayTime", "NightTime", "TotalTime", "ViolationsCount" })
+            {
+                var column = new DataGridTextColumn(GridUnit.Relative, 1f) { Binding = binding };
+                column.CellRendering += LiveFlightsDataGrid_CellRendering;
+                liveFlightsDataGrid.Columns.Add(column);
+            }
             liveFlightsGrid.AddChild(0, 2, 3, 1, liveFlightsDataGrid);
 
             previousPageButton = new Button();
             previousPageButton.Icon = App.Assets.BackIcon;
             previousPageButton.IconColor = Color.White;
-            // Both paging buttons start disabled; GetFlightData only sets their Tag, and the
-            // details handler enables a button when its Tag is non-null.
+            // Both paging buttons start disabled; GetFlightData sets their Tag and enables a button
+            // when its Tag is non-null.
             previousPageButton.IsEnabled = false;
             previousPageButton.StringID = "Btn.Previous";
             previousPageButton.Pressed += PreviousPageButton_ButtonClicked;
@@ -160,9 +170,9 @@ namespace Alvatec.InfiniteRunway
             flightDetailsControl.DetailsChanged += FlightDetailsControl_DetailsChanged;
             Controls.Add(flightDetailsControl);
 
-            // Loads page 0 on construction; the call is async void, so the constructor returns
-            // before any data arrives.
-            GetFlightData(0);
+            // Loads page 1 (the cloud counts pages from 1) on construction; the call is async void,
+            // so the constructor returns before any data arrives.
+            GetFlightData(1);
         }
 
         /// <summary>
@@ -292,6 +302,8 @@ namespace Alvatec.InfiniteRunway
                 if (result)
                 {
                     flightControl.OnHidden += FlightDetailsControl_OnHidden;
+                    // The details cover the page.
+                    flightControl.Bounds = Bounds;
                     Controls.Add(flightControl);
                 }
             }
@@ -337,11 +349,13 @@ namespace Alvatec.InfiniteRunway
                 // Stored only after the fetch succeeds, so the paging handlers always step from
                 // the last page that actually loaded.
                 currentFlightData = data;
-                // The counter is one-based, e.g. PageIndex 0 of 5 pages shows "1/5".
-                pageIndexTextBlock.Text = (data.PageIndex + 1).ToString() + "/" + data.TotalPages.ToString();
+                // The counter is one-based, as the cloud's pages are, e.g. PageIndex 1 of 5 pages shows "1/5".
+                pageIndexTextBlock.Text = data.PageIndex.ToString() + "/" + data.TotalPages.ToString();
                 // A non-null Tag marks that the neighbouring page exists; its value is never read.
                 nextPageButton.Tag = data.HasNextPage ? (object)new object() : null;
                 previousPageButton.Tag = data.HasPreviousPage ? (object)new object() : null;
+                nextPageButton.IsEnabled = nextPageButton.Tag != null;
+                previousPageButton.IsEnabled = previousPageButton.Tag != null;
             }
             catch (Exception)
             {

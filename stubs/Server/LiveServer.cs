@@ -2,9 +2,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using K4os.Compression.LZ4;
+using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.ATC;
 using Lidgren.Network;
 using RenleLix.Cloud.Multiplayer.Shared;
@@ -17,7 +19,7 @@ namespace InfiniteRunway.Server
     /// reports a session sends reach the other sessions, and a session that joins is told the entities
     /// already there. An ATC message goes to the sessions whose entities it names (its receiver, or
     /// the entity of its frequency). Packets to the client are LZ4 blocks, as the game connects with
-    /// compression on.
+    /// compression on. Each session's flight goes to the logbook when the session ends.
     /// </summary>
     public class LiveServer
     {
@@ -29,6 +31,11 @@ namespace InfiniteRunway.Server
         bool running;
 
         public int Port => server.Port;
+
+        /// <summary>
+        /// The cloud server whose logbook keeps the sessions' flights.
+        /// </summary>
+        public CloudServer Logbook { get; set; }
 
         public LiveServer(int port)
         {
@@ -48,6 +55,8 @@ namespace InfiniteRunway.Server
                         Thread.Sleep(5);
                     else if (msg.MessageType == NetIncomingMessageType.Data)
                         Answer(msg);
+                    else if (msg.MessageType == NetIncomingMessageType.StatusChanged && (NetConnectionStatus)msg.ReadByte() == NetConnectionStatus.Disconnected)
+                        EndFlight(msg.SenderConnection);
                 }
             });
         }
@@ -74,10 +83,71 @@ namespace InfiniteRunway.Server
                 PassOn(message, msg);
             if (!(packet is EntityInfoUpdateList || packet is PositionReport) || !sessions.Contains(msg.SenderConnection))
                 return;
+            FollowFlight(msg.SenderConnection, packet);
             foreach (var other in sessions)
             {
                 if (other != msg.SenderConnection)
                     Send(msg.Data, other, packet is PositionReport ? NetDeliveryMethod.UnreliableSequenced : NetDeliveryMethod.ReliableOrdered);
+            }
+        }
+
+        /// <summary>
+        /// A session's flight as its packets tell it: the user, call sign, aircraft and start place of the
+        /// aircraft it announces, from then on, and the place of its last report.
+        /// </summary>
+        class Flight
+        {
+            public CloudServer.LogbookFlight Entry;
+            public PositionReport LastReport;
+        }
+
+        readonly Dictionary<NetConnection, Flight> flights = new Dictionary<NetConnection, Flight>();
+
+        void FollowFlight(NetConnection session, PacketBase packet)
+        {
+            if (packet is EntityInfoUpdateList list && list.Entities[0] is AirplaneEntity aircraft && !flights.ContainsKey(session))
+                flights[session] = new Flight { Entry = new CloudServer.LogbookFlight { userId = aircraft.ID, callsign = aircraft.Name, aircraftId = aircraft.AircraftID, created = DateTime.UtcNow, originAirport = Place(aircraft.Location) } };
+            else if (packet is PositionReport report && flights.TryGetValue(session, out var flight))
+                flight.LastReport = report;
+        }
+
+        /// <summary>
+        /// The session has ended, and its flight with it: the flight goes to the logbook with its end time and
+        /// where its last report put it (the reports give earth-centred metres).
+        /// </summary>
+        void EndFlight(NetConnection session)
+        {
+            sessions.Remove(session);
+            entities.Remove(session);
+            if (!flights.Remove(session, out var flight))
+                return;
+            flight.Entry.updated = DateTime.UtcNow;
+            flight.Entry.totalTime = (flight.Entry.updated - flight.Entry.created).TotalHours;
+            if (flight.LastReport != null)
+            {
+                var world = new Alvatec.Framework.Vector3D(flight.LastReport.XPosition, flight.LastReport.YPosition, flight.LastReport.ZPosition);
+                Alvatec.Framework.Geodesy.WorldToLatLon(Alvatec.Framework.Ellipsoid.Default, ref world, out double latitude, out double longitude, out double altitude);
+                flight.Entry.destinationAirport = Place(new Coordinate(Alvatec.Framework.MathHelperD.ToDegrees(longitude), Alvatec.Framework.MathHelperD.ToDegrees(latitude)));
+            }
+            Logbook?.Record(flight.Entry);
+        }
+
+        // How near an airport a place is to count as at it, in metres
+        const double AirportRadius = 5000;
+
+        /// <summary>
+        /// A place as the logbook names it: the airport of the aviation database the game ships (beside the server)
+        /// within AirportRadius of it, else the place itself.
+        /// </summary>
+        static string Place(Coordinate place)
+        {
+            using (var file = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Content", "aviation.db")))
+            {
+                var airports = new AviationDataManager.AirportDefinitionProvider(new Alvatec.Framework.DatabaseFilesystem(file));
+                Func<AirportDefinition, double> distance = airport => Alvatec.Framework.Geodesy.Distance(Alvatec.Framework.Ellipsoid.Default,
+                    airport.Location.LatitudeRad, airport.Location.LongitudeRad, place.LatitudeRad, place.LongitudeRad);
+                var nearest = Enumerable.Range(0, (int)airports.AirportCount).Select(airports.GetAirportFromId).OrderBy(distance).FirstOrDefault();
+                return nearest != null && distance(nearest) < AirportRadius ? nearest.ICAO : place.ToShortString();
             }
         }
 
