@@ -126,6 +126,23 @@ namespace Alvatec.InfiniteRunway
         private const double cRayleighToMieScatteringCoefficient_Y = 0.42797175448390185;
         private const double cRayleighToMieScatteringCoefficient_Z = 0.1752972306366063;
 
+        // Scale heights of the air molecules and of the aerosols, the aerosols' scattering
+        // coefficient and the share of their extinction that scatters
+        // (Bruneton and Neyret, Eurographics 2008 - Section 3).
+        private const double cRayleighScaleHeight = 8000.0;
+        private const double cMieScaleHeight = 1200.0;
+        private const double cMieScatteringCoefficient = 4E-06;
+        private const double cMieScatteringToExtinction = 0.9;
+
+        // The sun's intensity, and the exposure that maps the sky's radiance into display colours
+        // (NVidia HDR Atmospheric Scattering).
+        private const double cSunIntensity = 20.0;
+        private const double cExposure = 2.0;
+
+        // Steps along a view ray, and along the way from each of its points to the light.
+        private const int cViewSteps = 16;
+        private const int cLightSteps = 8;
+
         #endregion
 
         private bool disposed = false;
@@ -297,6 +314,16 @@ namespace Alvatec.InfiniteRunway
         Vector3D lightDirectionD = Vector3D.UnitZ;
         #endregion
 
+        #region Colours
+
+        Vector3D sunColorD = new Vector3D(1.0);
+        Color skyColor = new Color(140, 175, 213);
+
+        Sample[] samples = new Sample[8];
+        Vector3D[] colors = new Vector3D[8];
+        Vector3D[] aerials = new Vector3D[8];
+        #endregion
+
         #region Sun parameters
 
         double sunLength = 0.0;
@@ -384,9 +411,18 @@ namespace Alvatec.InfiniteRunway
         public double DaylightAmbientAttenuation => Math.Min(Math.Max(dotSunZenith * 4.0, 0.0), 1.0);
         public Coordinate Origin { [MethodImpl(MethodImplOptions.NoInlining)] set {} }
 
+        /// <summary>
+        /// The frame's sky where the camera looks: blue by day, red toward a low sun, dark by night.
+        /// </summary>
+        public Color SkyColor => skyColor;
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public AtmosphereV2()
-        {}
+        {
+            // The aerosols' forward lobe (Bruneton and Neyret, Eurographics 2008 - Section 3).
+            mieForwardLobeWidth = 0.8;
+            sqMieForwardLobeWidth = mieForwardLobeWidth * mieForwardLobeWidth;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Dispose()
@@ -440,6 +476,45 @@ namespace Alvatec.InfiniteRunway
             lightDirectionD = dayLight ? sunDirectionD : -sunDirectionD;
 
             model.SunDirection = sunDirectionD.ToVector3();
+            if (cameraDistance > 0)
+                UpdateColors(ref cameraPosition, model);
+        }
+
+        /// <summary>
+        /// The sun's colour through the air, the horizon's (the fog's) and the sky's where the
+        /// camera looks, no lower than 15 degrees above the horizon; beyond the air the sky is black.
+        /// </summary>
+        private void UpdateColors(ref Vector3D cameraPosition, Atmosphere model)
+        {
+            Geodesy.WorldToLatLon(Ellipsoid.Default, ref cameraPosition, out _, out _, out double altitude);
+            Vector3D zenith = Vector3D.Normalize(cameraPosition);
+            samples[0].Position = zenith * (cScatteringPlanetRadius + Math.Max(altitude, 1.0));
+            samples[0].Direction = sunDirectionD;
+            ComputeSunColor(samples, 1, colors);
+            sunColorD = colors[0];
+            model.SunColor = new Color(sunColorD.ToVector3());
+
+            ComputeHorizonColor(8, ref lightDirectionD, Vector3D.Dot(lightDirectionD, zenith), out Vector3D scattering, out _);
+            hdr(ref scattering, cExposure, out Vector3D horizon);
+            model.AtmosphereColor = new Color(horizon.ToVector3());
+
+            if (!insideAtmosphere)
+            {
+                skyColor = Color.Black;
+                return;
+            }
+            Vector3D forward = Core.InfiniteRunwayCore.Instance.ShadingData.cameraForwardD;
+            double elevation = Vector3D.Dot(forward, zenith);
+            if (elevation < 0.2588)
+            {
+                Vector3D bearing = forward - zenith * elevation;
+                if (bearing.LengthSquared() < 1E-12)
+                    ComputeBasis(ref zenith, out bearing, out _);
+                forward = Vector3D.Normalize(bearing) * 0.9659 + zenith * 0.2588;
+            }
+            samples[0].Direction = Vector3D.Normalize(forward);
+            ComputeSkyColorInsideAtmosphere(samples, 1, colors);
+            skyColor = new Color(colors[0].ToVector3());
         }
 
         #region IAtmosphere Methods
@@ -450,8 +525,8 @@ namespace Alvatec.InfiniteRunway
         public EffectFeature.Atmosphere NewAtmosphereFeature { [MethodImpl(MethodImplOptions.NoInlining)] get; }
 
         /// <summary>
-        /// Draws the sun's disc (0.53 degrees across) halfway to the far plane in its direction,
-        /// around the camera, after the scene so that the terrain in front of it hides it.
+        /// Draws the sun's disc in its colour through the air, after the scene so that the terrain
+        /// in front of it hides it.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Draw()
@@ -459,23 +534,13 @@ namespace Alvatec.InfiniteRunway
             SunEffect effect = Renderer.SunEffect;
             GraphicsDevice device = effect.GraphicsDevice;
             ShadingProjection proj = Core.InfiniteRunwayCore.Instance.ShadingData.RenderProj;
-
-            sunDistance = proj.nearFarFov.Y * 0.5;
-            sunRadius = sunDistance * Math.Tan(0.00465);
-            ComputeBasis(ref sunDirectionD, out Vector3D up, out Vector3D right);
-            Vector3D center = sunDirectionD * sunDistance;
-            up *= sunRadius;
-            right *= sunRadius;
-            sunVertices[0] = new VertexPositionTexture((center - right - up).ToVector3(), new Vector2(0, 1));
-            sunVertices[1] = new VertexPositionTexture((center - right + up).ToVector3(), new Vector2(0, 0));
-            sunVertices[2] = new VertexPositionTexture((center + right + up).ToVector3(), new Vector2(1, 0));
-            sunVertices[3] = new VertexPositionTexture((center + right - up).ToVector3(), new Vector2(1, 1));
+            InitSunQuad(out Vector3D hdrColor);
 
             effect.Features.Atmosphere = AtmosphereFeature;
             effect.viewProjection.SetF(ref proj.cameraSpaceViewProjectionF);
             effect.logDepth.SetF(ref proj.logDepthF);
             effect.sunDirection.SetD(ref sunDirectionD);
-            effect.lightColor.Set3F((float)sunIntensityD);
+            effect.lightColor.SetD(ref hdrColor);
 
             device.BlendState = BlendState.Additive;
             device.DepthStencilState = DepthStencilState.DepthRead;
@@ -590,23 +655,135 @@ namespace Alvatec.InfiniteRunway
             up = Vector3D.Cross(at, right);
         }
 
+        /// <summary>
+        /// The sun's disc (0.53 degrees across) halfway to the far plane in its direction, around
+        /// the camera, and its colour through the air.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void InitSunQuad(out Vector3D hdrColor)
         {
-            hdrColor = default(Vector3D);
+            ShadingProjection proj = Core.InfiniteRunwayCore.Instance.ShadingData.RenderProj;
+            sunDistance = proj.nearFarFov.Y * 0.5;
+            sunRadius = sunDistance * Math.Tan(0.00465);
+            ComputeBasis(ref sunDirectionD, out Vector3D up, out Vector3D right);
+            Vector3D center = sunDirectionD * sunDistance;
+            up *= sunRadius;
+            right *= sunRadius;
+            sunVertices[0] = new VertexPositionTexture((center - right - up).ToVector3(), new Vector2(0, 1));
+            sunVertices[1] = new VertexPositionTexture((center - right + up).ToVector3(), new Vector2(0, 0));
+            sunVertices[2] = new VertexPositionTexture((center + right + up).ToVector3(), new Vector2(1, 0));
+            sunVertices[3] = new VertexPositionTexture((center + right - up).ToVector3(), new Vector2(1, 1));
+            hdrColor = sunColorD;
         }
 
+        /// <summary>
+        /// The sun seen from each sample along its direction: its light less what the air on the
+        /// way scatters and absorbs, white overhead and reddening toward the horizon; none below it.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ComputeSunColor(Sample[] samples, int count, Vector3D[] colors)
-        {}
+        {
+            for (int i = 0; i < count; i++)
+            {
+                colors[i] = Vector3D.Zero;
+                if (OpticalDepth(ref samples[i].Position, ref samples[i].Direction, cLightSteps, out double rayleigh, out double mie))
+                    colors[i] = Transmittance(rayleigh, mie) * cSunIntensity;
+            }
+            hdr(colors, cExposure, count, colors);
+        }
 
+        /// <summary>
+        /// Single scattering along each sample's view ray up to the edge of the air or the ground:
+        /// colors the light the molecules (Rayleigh) and the aerosols (Mie) scatter toward the
+        /// camera from the points the light reaches, aerials what the air on the way lets through.
+        /// The light is the sun's by day and the moon's, much fainter, by night.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ComputeScattering(
             Sample[] samples,
             int count,
             Vector3D[] colors,
             Vector3D[] aerials)
-        {}
+        {
+            double intensity = dayLight ? cSunIntensity : cSunIntensity * moonIntensityD;
+            for (int i = 0; i < count; i++)
+            {
+                Vector3D position = samples[i].Position, direction = samples[i].Direction;
+                double step = RayLength(ref position, ref direction) / cViewSteps;
+                double viewRayleigh = 0.0, viewMie = 0.0;
+                Vector3D rayleigh = Vector3D.Zero, mie = Vector3D.Zero;
+                for (int j = 0; j < cViewSteps; j++)
+                {
+                    Vector3D point = position + direction * (step * (j + 0.5));
+                    double height = point.Length() - cScatteringPlanetRadius;
+                    double densityRayleigh = Math.Exp(-height / cRayleighScaleHeight) * step;
+                    double densityMie = Math.Exp(-height / cMieScaleHeight) * step;
+                    viewRayleigh += densityRayleigh;
+                    viewMie += densityMie;
+                    if (OpticalDepth(ref point, ref lightDirectionD, cLightSteps, out double lightRayleigh, out double lightMie))
+                    {
+                        Vector3D transmittance = Transmittance(viewRayleigh + lightRayleigh, viewMie + lightMie);
+                        rayleigh += transmittance * densityRayleigh;
+                        mie += transmittance * densityMie;
+                    }
+                }
+
+                double mu = Vector3D.Dot(direction, lightDirectionD);
+                double phaseRayleigh = 0.75 / c4Pi * (1.0 + mu * mu);
+                double phaseMie = 1.5 / c4Pi * (1.0 - sqMieForwardLobeWidth) * (1.0 + mu * mu)
+                    / ((2.0 + sqMieForwardLobeWidth) * Math.Pow(1.0 + sqMieForwardLobeWidth - 2.0 * mieForwardLobeWidth * mu, 1.5));
+                colors[i] = new Vector3D(
+                    rayleigh.X * cRayleighScatteringCoefficient_X * phaseRayleigh,
+                    rayleigh.Y * cRayleighScatteringCoefficient_Y * phaseRayleigh,
+                    rayleigh.Z * cRayleighScatteringCoefficient_Z * phaseRayleigh) + mie * (cMieScatteringCoefficient * phaseMie);
+                colors[i] *= intensity;
+                aerials[i] = Transmittance(viewRayleigh, viewMie);
+            }
+        }
+
+        /// <summary>
+        /// How far a ray from a point in the air goes before it leaves the air or meets the ground.
+        /// </summary>
+        private static double RayLength(ref Vector3D position, ref Vector3D direction)
+        {
+            double b = Vector3D.Dot(position, direction), c = position.LengthSquared();
+            double ground = b * b - c + cScatteringPlanetRadius * cScatteringPlanetRadius;
+            if (b < 0.0 && ground > 0.0)
+                return -b - Math.Sqrt(ground);
+            return -b + Math.Sqrt(Math.Max(b * b - c + cScatteringAtmosphereSquareRadius, 0.0));
+        }
+
+        /// <summary>
+        /// The air's molecules and aerosols, each weighed by its density, along a ray from a point
+        /// to the edge of the air; false where the ground is in the way.
+        /// </summary>
+        private static bool OpticalDepth(ref Vector3D position, ref Vector3D direction, int steps, out double rayleigh, out double mie)
+        {
+            rayleigh = mie = 0.0;
+            double b = Vector3D.Dot(position, direction), c = position.LengthSquared();
+            if (b < 0.0 && b * b - c + cScatteringPlanetRadius * cScatteringPlanetRadius > 0.0)
+                return false;
+            double step = RayLength(ref position, ref direction) / steps;
+            for (int i = 0; i < steps; i++)
+            {
+                double height = (position + direction * (step * (i + 0.5))).Length() - cScatteringPlanetRadius;
+                rayleigh += Math.Exp(-height / cRayleighScaleHeight) * step;
+                mie += Math.Exp(-height / cMieScaleHeight) * step;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// What passes through the given amounts of molecules and aerosols.
+        /// </summary>
+        private static Vector3D Transmittance(double rayleigh, double mie)
+        {
+            double aerosols = cMieScatteringCoefficient / cMieScatteringToExtinction * mie;
+            return new Vector3D(
+                Math.Exp(-cRayleighScatteringCoefficient_X * rayleigh - aerosols),
+                Math.Exp(-cRayleighScatteringCoefficient_Y * rayleigh - aerosols),
+                Math.Exp(-cRayleighScatteringCoefficient_Z * rayleigh - aerosols));
+        }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ComputeAerial(ref Vector3D position, Vector3D[] aerial)
         {}
@@ -639,11 +816,17 @@ namespace Alvatec.InfiniteRunway
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void hdr(Vector3D[] input, double intensity, int count, Vector3D[] output)
-        {}
+        {
+            for (int i = 0; i < count; i++)
+                hdr(ref input[i], intensity, out output[i]);
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void hdr(Vector3D[] input, double[] intensities, int count, Vector3D[] output)
-        {}
+        {
+            for (int i = 0; i < count; i++)
+                hdr(ref input[i], intensities[i], out output[i]);
+        }
 
         /// <summary>
         /// Exposure tone mapping of a radiance into [0, 1).
@@ -656,18 +839,47 @@ namespace Alvatec.InfiniteRunway
             output.Z = 1.0 - Math.Exp(-input.Z * intensity);
         }
 
+        /// <summary>
+        /// The sky just above the horizon seen from the first sample's position, averaged over count
+        /// bearings from the light's round:
+        /// the light it scatters toward the camera and what the air on the way lets through.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ComputeHorizonColor(int count, ref Vector3D lightDirection, double dotLightZenith,
             out Vector3D scattering,
             out Vector3D aerial)
         {
-            scattering = default(Vector3D);
-            aerial = default(Vector3D);
+            Vector3D zenith = Vector3D.Normalize(samples[0].Position);
+            Vector3D bearing = lightDirection - zenith * dotLightZenith;
+            if (bearing.LengthSquared() < 1E-12)
+                ComputeBasis(ref zenith, out bearing, out _);
+            bearing = Vector3D.Normalize(bearing);
+            Vector3D side = Vector3D.Cross(zenith, bearing);
+            for (int i = 0; i < count; i++)
+            {
+                double angle = c2PI * i / count;
+                samples[i].Position = samples[0].Position;
+                samples[i].Direction = Vector3D.Normalize((bearing * Math.Cos(angle) + side * Math.Sin(angle)) * 0.9998 + zenith * 0.02);
+            }
+            ComputeScattering(samples, count, colors, aerials);
+
+            scattering = aerial = Vector3D.Zero;
+            for (int i = 0; i < count; i++)
+            {
+                scattering += colors[i] / count;
+                aerial += aerials[i] / count;
+            }
         }
 
+        /// <summary>
+        /// The sky's display colour along each sample's view ray, from inside the air.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ComputeSkyColorInsideAtmosphere(Sample[] samples, int count, Vector3D[] colors)
-        {}
+        {
+            ComputeScattering(samples, count, colors, aerials);
+            hdr(colors, cExposure, count, colors);
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ComputeSkyColorOutsideAtmosphere(Sample[] samples, int count, Vector3D[] colors)

@@ -19,12 +19,14 @@ namespace InfiniteRunway.Tests
         }
 
         // The flight's time button opens the time page on the game's time; the hour slid there and applied is the
-        // core's game time, and the page closes over the flight.
+        // core's game time, and the page closes over the flight. Flown on, the sky the frames start on is the
+        // time's: blue at noon, dark at midnight.
         [Fact]
-        public void TheHourSlidOnTheFlightsTimePageIsTheCoresGameTime()
+        public void TheHourSlidOnTheFlightsTimePageIsTheCoresGameTimeAndItsSky()
         {
             InPausedFlight(game =>
             {
+                var menuButton = ((ContainerControl)game.UIManager.FindControl("inGameMenuGrid")).FindControl("menuButton");
                 PageNavigationTests.Tap(game.UIManager.FindControl("TimeButton"));
                 var select = Assert.IsType<SelectGameTime>(WindowContainer.Instance.CurrentPage);
 
@@ -33,6 +35,21 @@ namespace InfiniteRunway.Tests
                 PageNavigationTests.Tap(select.UIManager.FindControl("okButton"));
                 Assert.Equal(12, InfiniteRunwayCore.Instance.TimeController.LocalGameTime.TimeOfDay.TotalHours, 3);
                 Assert.Same(game, WindowContainer.Instance.CurrentPage);
+                PageNavigationTests.Tap(menuButton);
+                start.Game.RunOneFrame();
+                Color noon = InfiniteRunwayCore.Instance.Atmosphere.SkyColor;
+                Assert.True(noon.B > 150 && noon.B > noon.R, noon.ToString());
+
+                PageNavigationTests.Tap(menuButton);
+                PageNavigationTests.Tap(game.UIManager.FindControl("TimeButton"));
+                select = Assert.IsType<SelectGameTime>(WindowContainer.Instance.CurrentPage);
+                select.DateTime = select.DateTime.Date;
+                PageNavigationTests.Tap(select.UIManager.FindControl("okButton"));
+                PageNavigationTests.Tap(menuButton);
+                start.Game.RunOneFrame();
+                Color midnight = InfiniteRunwayCore.Instance.Atmosphere.SkyColor;
+                Assert.True(midnight.B < 20, midnight.ToString());
+                PageNavigationTests.Tap(menuButton);
             });
         }
 
@@ -145,7 +162,14 @@ namespace InfiniteRunway.Tests
                 core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
                 var container = WindowContainer.Instance;
                 PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
-                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("okButton"));
+                var menu = container.CurrentPage;
+                PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
+                // Without a network the menu first asks (on the next frame) whether to fly unsaved; its OK flies.
+                if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
+                {
+                    start.Game.RunOneFrame();
+                    PageNavigationTests.Tap(menu.UIManager.FindControl("mainActionButton"));
+                }
                 var game = Assert.IsType<GamePage>(container.CurrentPage);
                 var menuButton = ((ContainerControl)game.UIManager.FindControl("inGameMenuGrid")).FindControl("menuButton");
                 PageNavigationTests.Tap(menuButton);

@@ -74,12 +74,12 @@ namespace InfiniteRunway.Tests
                 }
                 Assert.Same(game, container.CurrentPage);
                 Assert.NotEqual(before, core.Aircraft.State.Position);
-                // The frame shows the scene under the HUD: the renderer's clear paints the sky's blue where the main
+                // The frame shows the scene under the HUD: the renderer's clear paints the sky's colour where the main
                 // menu's Solo tile was drawn before, and the sky pass only adds the sun (far from this pixel).
                 var target = InfiniteRunwayGame.Instance.MainRenderTarget;
                 var pixel = new Color[1];
                 target.GetData(0, new Rectangle(target.Width / 6, target.Height * 2 / 5, 1, 1), pixel, 0, 1);
-                Assert.Equal(new Color(140, 175, 213), pixel[0]);
+                Assert.Equal(core.Atmosphere.SkyColor, pixel[0]);
 
                 // A system message sent during the flight shows in the page's warning control.
                 SystemMessaging.Send("AUTOPILOT DISENGAGED", TimeSpan.FromSeconds(3), MessageType.MasterWarning);

@@ -324,6 +324,7 @@ namespace Alvatec.InfiniteRunway.Core {
 
             AircraftState state = State;
             state.Transformation = world;
+            TransformationD = world;
             state.TangentFrame = tangentFrame;
             state.Position = local.Translation;
             state.Location = new Coordinate(MathHelperD.ToDegrees(longitude), MathHelperD.ToDegrees(latitude), altitude);

@@ -284,8 +284,8 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public static void Clear(GraphicsDevice device, ShadingData shading)
         {
-            // The frame starts on the sky's blue (the splash screen's): the sky pass only adds the sun.
-            device.Clear(new Color(140, 175, 213));
+            // The frame starts on the sky's colour where the camera looks: the sky pass only adds the sun.
+            device.Clear(InfiniteRunwayCore.Instance.Atmosphere.SkyColor);
             atmosphereUniformsCache.Clear();
 
             if (opaqueInstanceBufferPool is null)
