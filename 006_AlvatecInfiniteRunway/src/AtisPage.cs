@@ -3,8 +3,8 @@ using Alvatec.InfiniteRunway.Core;
 namespace Alvatec.InfiniteRunway
 {
     /// <summary>
-    /// The ATIS data of the weather the flight has, in the order a broadcast reads it: wind,
-    /// visibility, temperature and dew point. Back returns to the weather page.
+    /// The ATIS of the flight's departure airport as the weather service broadcasts it (the station's
+    /// report read out), or word that the station has none. Back returns to the weather page.
     /// </summary>
     public class AtisPage : PageBase
     {
@@ -22,10 +22,15 @@ namespace Alvatec.InfiniteRunway
         public override void OnNavigatedTo()
         {
             base.OnNavigatedTo();
-            var weather = InfiniteRunwayCore.Instance.CurrentSituation.Weather;
-            atisTextBlock.Text = string.Format("Wind {0:000} at {1:0} kt\nVisibility {2:0.#} mi\nTemperature {3:0}, dew point {4:0}",
-                weather.WindDirection, FlightSimUtils.ConvertMetersPerSecToKnots(weather.WindVelocity),
-                weather.Visibility / Distance.MeterPerStatuteMile, weather.Temperature, weather.DewPoint);
+            var airport = InfiniteRunwayCore.Instance.CurrentSituation.StartLocation?.AirportDefinition;
+            if (airport == null)
+            {
+                atisTextBlock.Text = "No departure airport";
+                return;
+            }
+            atisTextBlock.Text = "ATIS " + airport.ICAO + "...";
+            InfiniteRunwayGame.Instance.WeatherManagerService.GetAirportDAtis(airport.ICAO, atis =>
+                atisTextBlock.Text = string.IsNullOrEmpty(atis) ? "No ATIS for " + airport.ICAO : atis);
         }
     }
 }

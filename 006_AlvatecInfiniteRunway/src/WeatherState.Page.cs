@@ -35,10 +35,13 @@ namespace Alvatec.InfiniteRunway
         public float RainIntensity => WeatherLayers != null && WeatherLayers.Any(x => x.Precipitation == ATC.Precipitation.Rain) ? 1 : 0;
 
         /// <summary>
-        /// The scene reads the visibility from the weather as it draws: there is nothing to rebuild.
+        /// The visibility the user set on the weather page is kept (the stations' reports no longer
+        /// change it) and goes to the flight's atmosphere now.
         /// </summary>
         public void UpdateAtmosphere()
         {
+            UseCustomVisibility = true;
+            InfiniteRunwayGame.Instance.WeatherManagerService.UpdateAtmosphereInfo(true);
         }
     }
 }

@@ -62,6 +62,13 @@ namespace InfiniteRunway.Server
         /// </summary>
         public string OsmMap { get; set; } = "<osm version=\"0.6\"/>";
 
+        /// <summary>
+        /// The weather reports (METARs) held, by station: those of Metars.txt beside the server (one a line,
+        /// for the airports of the shipped aviation database) unless a test changes them.
+        /// </summary>
+        public Dictionary<string, string> Metars { get; } = File.ReadLines(Path.Combine(AppContext.BaseDirectory, "Metars.txt"))
+            .Where(line => line.Trim().Length > 0).ToDictionary(line => line.Trim().Split(' ')[0], line => line.Trim());
+
         public CloudServer(int port)
         {
             Address = "http://127.0.0.1:" + port + "/";
@@ -193,7 +200,7 @@ namespace InfiniteRunway.Server
                         WriteGzip(context.Response, Encoding.UTF8.GetBytes("[]"));
                         return;
                     case "Weather" when path == "Weather/GetATIS":
-                        context.Response.Close();
+                        Write(context.Response, Encoding.UTF8.GetBytes(Atis(Text(Parse(body), "icao"))));
                         return;
                     case "Weather" when path == "Weather/GetWorldwideWeather":
                         reply = new { dataPoints = new object[0], queryTimeMS = 0, currentWeatherFile = "" };
@@ -427,17 +434,42 @@ namespace InfiniteRunway.Server
         }
 
         /// <summary>
-        /// The METAR file: its time, the number of airports (none here), their ICAO codes and offsets.
+        /// The METAR file: its time, the number of stations held, their ICAO codes, the offsets of their reports,
+        /// then each report (its length in bytes, then its ASCII text).
         /// </summary>
-        static void WriteMetars(HttpListenerResponse response)
+        void WriteMetars(HttpListenerResponse response)
         {
             var file = new MemoryStream();
             using (var writer = new BinaryWriter(file))
             {
+                string[] stations = Metars.Keys.ToArray();
                 writer.Write(DateTime.UtcNow.ToBinary());
-                writer.Write(0);
+                writer.Write(stations.Length);
+                foreach (string icao in stations)
+                    writer.Write(icao);
+                long offsets = file.Position;
+                file.Position += 4 * stations.Length;
+                var starts = new int[stations.Length];
+                for (int i = 0; i < stations.Length; i++)
+                {
+                    starts[i] = (int)file.Position;
+                    byte[] report = Encoding.ASCII.GetBytes(Metars[stations[i]]);
+                    writer.Write((short)report.Length);
+                    writer.Write(report);
+                }
+                file.Position = offsets;
+                foreach (int start in starts)
+                    writer.Write(start);
             }
             WriteGzip(response, file.ToArray());
+        }
+
+        /// <summary>
+        /// A station's ATIS reads out the report held for it; a station without one has none.
+        /// </summary>
+        string Atis(string icao)
+        {
+            return icao != null && Metars.TryGetValue(icao.ToUpperInvariant(), out string metar) ? "ATIS " + metar : "";
         }
 
         static void WriteGzip(HttpListenerResponse response, byte[] content)

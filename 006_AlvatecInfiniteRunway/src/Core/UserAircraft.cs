@@ -303,9 +303,23 @@ namespace Alvatec.InfiniteRunway.Core {
         }
 
         /// <summary>
+        /// The wind the aircraft flies in, in the physics frame (east X, up Y, north -Z): the
+        /// atmosphere's, blowing from its wind direction (true) at its speed.
+        /// </summary>
+        private static Vector3 Wind {
+            get {
+                Atmosphere atmosphere = SimInterface.Instance?.Atmosphere;
+                if (atmosphere == null)
+                    return Vector3.Zero;
+                float direction = MathHelper.ToRadians(atmosphere.WindDirection);
+                return new Vector3(-MathF.Sin(direction), 0, MathF.Cos(direction)) * atmosphere.Wind.Length();
+            }
+        }
+
+        /// <summary>
         /// Works out the flight state from the body: place, attitude against the local horizon and
-        /// north, speeds over the ground and through the air (still air, standard atmosphere),
-        /// accelerations and rates over the last frame.
+        /// north, speeds over the ground and through the air (in the atmosphere's wind, standard
+        /// atmosphere), accelerations and rates over the last frame.
         /// </summary>
         private void GetPositionFromPhysics() {
             Matrix local = aircraftPhysics.Transform;
@@ -350,15 +364,17 @@ namespace Alvatec.InfiniteRunway.Core {
 
             double temperature = 288.15 - 0.0065 * altitude;
             double density = AirDensity(state.AltitudeMSL);
-            float trueAirspeed = aircraftPhysics.LinearVelocity.Length();
-            state.TrueAirspeedVector = aircraftPhysics.LinearVelocity;
+            Vector3 airVelocity = aircraftPhysics.LinearVelocity - Wind;
+            Vector3 bodyAirVelocity = Vector3.TransformNormal(airVelocity, toBody);
+            float trueAirspeed = airVelocity.Length();
+            state.TrueAirspeedVector = airVelocity;
             state.TrueAirspeed = FlightSimUtils.ConvertMetersPerSecToKnots(trueAirspeed);
             state.IndicatedAirspeed = (float)(trueAirspeed * Math.Sqrt(density / 1.225));
             state.IndicatedAirspeedKts = FlightSimUtils.ConvertMetersPerSecToKnots(state.IndicatedAirspeed);
             state.MaxIndicatedAirspeedKts = Math.Max(state.MaxIndicatedAirspeedKts, state.IndicatedAirspeedKts);
             state.MachNumber = (float)(trueAirspeed / Math.Sqrt(1.4 * 287.05 * temperature));
             state.AngleOfAttack = trueAirspeed > 1
-                ? ((float)MathHelper.ToDegrees((float)Math.Atan2(-bodyVelocity.Y, -bodyVelocity.Z)), (float)MathHelper.ToDegrees((float)Math.Atan2(bodyVelocity.X, -bodyVelocity.Z)))
+                ? ((float)MathHelper.ToDegrees((float)Math.Atan2(-bodyAirVelocity.Y, -bodyAirVelocity.Z)), (float)MathHelper.ToDegrees((float)Math.Atan2(bodyAirVelocity.X, -bodyAirVelocity.Z)))
                 : (0f, 0f);
 
             // What the body feels: its acceleration less gravity, in its own axes (1 g up at rest).
@@ -424,14 +440,14 @@ namespace Alvatec.InfiniteRunway.Core {
             // frame, turned into the body's axes.
             Matrix toBody = Matrix.Invert(aircraftPhysics.Transform);
             toBody.Translation = Vector3.Zero;
-            Vector3 wind = Vector3.Zero;
+            Vector3 wind = Wind;
             foreach (Wing wing in wings) {
                 wing.Update(dt, ref toBody, ref wind);
                 wing.ApplyForces();
             }
             // The fuselage's drag, 1/2 rho v^2 times its drag coefficient (which carries its area),
             // against the motion through the air.
-            Vector3 airVelocity = Vector3.TransformNormal(aircraftPhysics.LinearVelocity, toBody);
+            Vector3 airVelocity = Vector3.TransformNormal(aircraftPhysics.LinearVelocity - wind, toBody);
             fuselageDrag = allDragDisabled ? 0 : (float)(0.5 * AirDensity(State.AltitudeMSL) * airVelocity.LengthSquared() * Configuration.FuselageDragCoeficient);
             if (fuselageDrag > 0) {
                 Vector3 drag = -Vector3.Normalize(airVelocity) * fuselageDrag * dt, centreOfDrag = Vector3.Zero;

@@ -244,7 +244,8 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     // The world velocity must be stored first, because the local velocity is
                     // derived from it, and the angle of attack is derived from the local velocity.
-                    SectionWorldVelocityVector = aircraft.SectionVelocityVector(ref inverseAircraftTransformation, Position);
+                    // It is the section's velocity through the air: less the wind.
+                    SectionWorldVelocityVector = aircraft.SectionVelocityVector(ref inverseAircraftTransformation, Position) - Vector3.TransformNormal(wind, inverseAircraftTransformation);
                     SectionLocalVelocityVector = aircraft.LocalSectionVelocityVector(SectionWorldVelocityVector, LocalMatrixTranspose);
                     CalculateAngleOfAttack(ref inverseAircraftTransformation);
                     UpdateLiftAndDrag();

@@ -101,7 +101,7 @@ namespace Alvatec.InfiniteRunway
         {
             var task = Task.Factory.StartNew(async () => 
             {
-                string result = await ApiCall.GetATIS(icao, RenleLixCloudService.CurrentSession.Id.ToString().ToLower());
+                string result = await ApiCall.GetATIS(icao, InfiniteRunwayGame.Instance.CurrentServerInfo.Id?.ToLower());
                 // The callback runs through Dispatcher, not on the worker thread.
                 Dispatcher.BeginInvoke(() =>
                 {
@@ -706,10 +706,11 @@ namespace Alvatec.InfiniteRunway
                         // example, an airport 4 NM away gets weight 0.25.
                         double distanceFromAirport = FlightSimUtils.DistanceBetweenCoordinates(a.Location, entityLocation);
 
-                        WeatherReport airportWeather;
-                        // Only airports whose report has already been decoded enter the blend.
-                        // Others contribute nothing until their decode finishes.
-                        if (this.weatherReportsByID.TryGetValue(a.Id, out airportWeather))
+                        // The airport's report is asked for the first time it is near. Only airports
+                        // whose report has already been decoded enter the blend. Others contribute
+                        // nothing until their decode finishes.
+                        WeatherReport airportWeather = GetWeatherReport(a.Id);
+                        if (airportWeather != null)
                         {
                             if (airportWeather.Status == WeatherReportStatus.Available)
                             {
@@ -777,8 +778,10 @@ namespace Alvatec.InfiniteRunway
                     if (i == 0)
                     {
                         // Wind direction is taken from the first airport alone, because averaging
-                        // angles would mix across north.
+                        // angles would mix across north; so are its clouds and weather.
                         report.WindDirection = weatherReport.WindDirection;
+                        report.CloudLayers = weatherReport.CloudLayers;
+                        report.WeatherLayers = weatherReport.WeatherLayers;
                         cachedReport = weatherReport;
 
                         this.distanceFromAirport = (float)distanceFromAirport;
@@ -871,8 +874,11 @@ namespace Alvatec.InfiniteRunway
                     }
 
                     //Handle visibility from 0 to 10,000m. For very clear skies, extend visibility out in the world
-                    //so we can see more distant objects.
-                    if (this.distanceFromAirport < maxDistanceAirportWeather)
+                    //so we can see more distant objects. A visibility the user set stays.
+                    if (InfiniteRunwayCore.Instance.CurrentSituation.Weather.UseCustomVisibility)
+                    {
+                    }
+                    else if (this.distanceFromAirport < maxDistanceAirportWeather)
                     {
                         // Visibility of 10000 m or more is tripled and capped at 50000. For
                         // example, 12000 becomes 36000.
@@ -961,9 +967,10 @@ namespace Alvatec.InfiniteRunway
             var atmosphere = SimInterface.Instance.Atmosphere;
 
             atmosphere.SetWindDirection(situation.Weather.WindDirection, force);
-            atmosphere.SetGustVelocity(situation.Weather.GustVelocity, force);
+            // The weather's speeds are in m/s, the atmosphere's in knots.
+            atmosphere.SetGustVelocity(FlightSimUtils.ConvertMetersPerSecToKnots(situation.Weather.GustVelocity), force);
             atmosphere.SetTurbulence(situation.Weather.TurbulenceFactor, force);
-            atmosphere.SetWindVelocity(situation.Weather.WindVelocity, force);
+            atmosphere.SetWindVelocity(FlightSimUtils.ConvertMetersPerSecToKnots(situation.Weather.WindVelocity), force);
             atmosphere.SetCurrentVisibility(situation.Weather.Visibility, force);
             atmosphere.SetCurrentTemperature(situation.Weather.Temperature, force);
             atmosphere.SetSurfaceTemperature(situation.Weather.SurfaceTemperature, force);
