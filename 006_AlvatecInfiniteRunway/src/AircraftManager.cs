@@ -18,7 +18,7 @@ namespace Alvatec.InfiniteRunway {
         private List<AircraftDataModel> airplanes;
         private WeightAndBalanceSettings weightAndBalance;
 
-        public static AircraftManager Instance { get; private set; }
+        public static AircraftManager Instance { get; private set; } = new AircraftManager();
 
         /// <summary>
         /// The aircraft of the package catalogue, one data model each (PackageManager fills it).
@@ -39,7 +39,11 @@ namespace Alvatec.InfiniteRunway {
             }
         }
 
+        /// <summary>
+        /// The loads set for each aircraft, as saved last until they are changed.
+        /// </summary>
         public WeightAndBalanceSettings WeightAndBalance {
+            get => weightAndBalance ??= WeightAndBalanceSettings.LoadData();
             set {
                 this.weightAndBalance = value ?? throw new ArgumentNullException(nameof(value));
             }

@@ -168,7 +168,13 @@ namespace Alvatec.InfiniteRunway.Core {
         public void StopRefueling(bool isFull) {
         }
 
+        /// <summary>
+        /// The body's mass follows the weight points' shares of the aircraft's weight.
+        /// </summary>
         public void UpdateWeightInfo() {
+            aircraftPhysics.ClearShapes();
+            foreach (WeightPointDefinition point in Configuration.PhysicsDefinition.WeightPoints)
+                aircraftPhysics.AddShape(point);
         }
 
         /// <summary>
@@ -234,6 +240,16 @@ namespace Alvatec.InfiniteRunway.Core {
                 .Where(w => w.WeightPointType == WeightPointType.FuelTank)
                 .Select((w, i) => new GenericFuelTank { AircraftSystems = systems, Name = w.Name ?? "Tank " + (i + 1), Capacity = w.MaxMass, Remaining = w.Mass, WeightPoint = w })
                 .ToArray();
+            // The loads last set on the weight and balance page for this aircraft, by name.
+            AircraftWeightAndBalanceData saved = AircraftManager.Instance.WeightAndBalance.AircraftData.FirstOrDefault(a => a.ID == Configuration.ID);
+            foreach (WeightPointEntry entry in saved?.WeightPoints ?? new WeightPointEntry[0]) {
+                GenericFuelTank tank = systems.FuelTanks.FirstOrDefault(t => t.Name == entry.Name);
+                WeightPointDefinition point = Configuration.WeightPointDefinitions.FirstOrDefault(w => w.Name == entry.Name && w.WeightPointType != WeightPointType.Structure);
+                if (tank != null)
+                    tank.Remaining = entry.Mass;
+                else if (point != null)
+                    point.Mass = entry.Mass;
+            }
             systems.Autopilot = new Autopilot { FlightCommands = FlightCommands, AircraftState = State };
             systems.GPS = new GPS();
             Systems = systems;
@@ -253,7 +269,7 @@ namespace Alvatec.InfiniteRunway.Core {
 
         /// <summary>
         /// The aircraft's weight is the sum of its weight points, a fuel tank's being the fuel in
-        /// it; each point carries its share.
+        /// it; each point carries its share, and the body's mass follows.
         /// </summary>
         public void ApplyWeights() {
             WeightPointDefinition[] points = Configuration.WeightPointDefinitions;
@@ -267,6 +283,7 @@ namespace Alvatec.InfiniteRunway.Core {
             for (int i = 0; i < points.Length; i++)
                 points[i].PercentageLoad = total > 0 ? masses[i] / total : 0;
             Configuration.Weight = total;
+            UpdateWeightInfo();
         }
 
         /// <summary>

@@ -482,20 +482,28 @@ namespace Alvatec.Physics.BEPU
             return toLow + (value - fromLow) * (toHigh - toLow) / (fromHigh - fromLow);
         }
 
+        /// <summary>
+        /// The body's mass is made again from the weight points added after this.
+        /// </summary>
         public void ClearShapes()
         {
             if (_mainBody == null)
             {
                 return;
             }
+            _mainBody.Mass = 0f;
         }
 
+        /// <summary>
+        /// The point's share of the aircraft's weight adds to the body's mass.
+        /// </summary>
         public void AddShape(WeightPointDefinition weight)
         {
             if (_mainBody == null)
             {
                 return;
             }
+            _mainBody.Mass += (float)(weight.PercentageLoad * configuration.Weight);
         }
 
         public void SetSteeringAngle(float percentage)
