@@ -642,12 +642,13 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// The rows' grid is as wide as the list and as high as its rows.
+        /// The rows' grid (once made) is as wide as the list and as high as its rows.
         /// </summary>
         protected override void OnBoundsChanged()
         {
             base.OnBoundsChanged();
-            grid.Bounds = new Rectangle(Bounds.X, Bounds.Y, Bounds.Width, Math.Max((int)TotalHeight, Bounds.Height));
+            if (grid != null)
+                grid.Bounds = new Rectangle(Bounds.X, Bounds.Y, Bounds.Width, Math.Max((int)TotalHeight, Bounds.Height));
         }
 
         /// <summary>
@@ -714,12 +715,13 @@ namespace Alvatec.InfiniteRunway
                 MeasureElements();
             }
             /// <summary>
-            /// The slider takes the row's lower half.
+            /// The slider (once made) takes the row's lower half.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
             private void MeasureElements()
             {
-                valueSlider.Bounds = new Rectangle(Bounds.X + 10, Bounds.Y + Bounds.Height / 2, Bounds.Width - 20, Bounds.Height / 2);
+                if (valueSlider != null)
+                    valueSlider.Bounds = new Rectangle(Bounds.X + 10, Bounds.Y + Bounds.Height / 2, Bounds.Width - 20, Bounds.Height / 2);
             }
             /// <summary>
             /// A mass slid to is the load's, and the list tells of it.
