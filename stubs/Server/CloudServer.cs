@@ -69,6 +69,11 @@ namespace InfiniteRunway.Server
         public Dictionary<string, string> Metars { get; } = File.ReadLines(Path.Combine(AppContext.BaseDirectory, "Metars.txt"))
             .Where(line => line.Trim().Length > 0).ToDictionary(line => line.Trim().Split(' ')[0], line => line.Trim());
 
+        /// <summary>
+        /// The callsigns on offer (the client's CallsignManifest: airlines, general aviation prefixes, suffix ranges).
+        /// </summary>
+        public string CallsignManifest { get; set; } = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "CallsignManifest.json"));
+
         public CloudServer(int port)
         {
             Address = "http://127.0.0.1:" + port + "/";
@@ -129,6 +134,9 @@ namespace InfiniteRunway.Server
                     case "discourse":
                         Discourse(context);
                         return;
+                    case "auth":
+                        ProviderPage(context);
+                        return;
                     case "GlobalConfiguration.aspx":
                         reply = new { Configuration = new[] { new { Key = "AppReviewEnabled", Value = "false" }, new { Key = "ElevationTileSet", Value = "elevation" }, new { Key = "ImageryTileSet", Value = "imagery" } } };
                         break;
@@ -164,10 +172,10 @@ namespace InfiniteRunway.Server
                             ? new { errorCode = Ok, data = summary } : new { errorCode = MissingRequestParameters, data = (object)null };
                         break;
                     case "API" when path == "API/GetCallSignManifest":
-                        reply = new { airline = new object[0], ga = new object[0], data = new object[0] };
+                        reply = Parse(CallsignManifest);
                         break;
                     case "API" when path == "API/GetLastCallSignSuffix":
-                        reply = -1;
+                        reply = LastCallSignSuffix(Text(Parse(body), "callsign"));
                         break;
                     case "API" when path == "API/GetAircraftVoices":
                         reply = new[] { new { Name = "Default", Language = "en" } };
@@ -237,6 +245,30 @@ namespace InfiniteRunway.Server
                 context.Response.Redirect(redirectTo + "?payload=forum-" + Environment.UserName);
             }
             context.Response.Close();
+        }
+
+        /// <summary>
+        /// A provider's sign-in page (auth/app: Google or Facebook, auth/authorize: Apple): the user of this computer
+        /// signs in at once and the browser goes back to the app's address with the state it was given.
+        /// </summary>
+        void ProviderPage(HttpListenerContext context)
+        {
+            var query = context.Request.QueryString;
+            string payload = "social-" + Environment.UserName;
+            context.Response.Redirect((query["redirectTo"] ?? query["redirect_uri"]) + "?source=google&payload=" + payload + "&code=" + payload + "&state=" + query["state"]);
+            context.Response.Close();
+        }
+
+        /// <summary>
+        /// The last suffix issued with an airline's callsign: the highest number after its ICAO code among the users'
+        /// callsigns, -1 when none has one.
+        /// </summary>
+        int LastCallSignSuffix(string callsign)
+        {
+            var airline = Parse(CallsignManifest).GetProperty("airline").EnumerateArray().FirstOrDefault(a => Text(a, "callsign") == callsign);
+            string icao = Text(airline, "airlineIcao") ?? callsign;
+            return usersById.Values.Select(u => u.Callsign ?? "").Where(c => c.StartsWith(icao) && c.Length > icao.Length && c.Substring(icao.Length).All(char.IsDigit))
+                .Select(c => int.Parse(c.Substring(icao.Length))).DefaultIfEmpty(-1).Max();
         }
 
         static JsonElement Parse(string body)
