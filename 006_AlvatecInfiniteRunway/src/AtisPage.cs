@@ -28,7 +28,7 @@ namespace Alvatec.InfiniteRunway
                 atisTextBlock.Text = "No departure airport";
                 return;
             }
-            atisTextBlock.Text = "ATIS " + airport.ICAO + "...";
+            atisTextBlock.Text = "Asking for the ATIS of " + airport.ICAO;
             InfiniteRunwayGame.Instance.WeatherManagerService.GetAirportDAtis(airport.ICAO, atis =>
                 atisTextBlock.Text = string.IsNullOrEmpty(atis) ? "No ATIS for " + airport.ICAO : atis);
         }

@@ -624,6 +624,9 @@ namespace Alvatec.InfiniteRunway
             }
 
             _inputService?.ClearFrameEvents();
+
+            // The game's services (the weather, the systems' status) update as its components.
+            base.Update(gameTime);
         }
 
         public void UpdatePostEffectQuad()

@@ -42,7 +42,10 @@ namespace Alvatec.InfiniteRunway
             var stack = resizeGrid.Get<Grid>("PanelStack");
             var visibilityTextBlock = stack.Get<TextBlock>("VisibilityTextBlock");
             visibilitySlider = stack.Get<Slider>("VisibilitySlider");
+            // Set up again on every visit: the handlers are removed first so that each is there once.
+            visibilitySlider.SliderPositionChanged -= visibilitySlider_SliderPositionChanged;
             visibilitySlider.SliderPositionChanged += visibilitySlider_SliderPositionChanged;
+            visibilitySlider.FingerReleased -= visibilitySlider_FingerReleased;
             visibilitySlider.FingerReleased += visibilitySlider_FingerReleased;
             shouldUpdateAtmosphere = false;
 
@@ -57,9 +60,13 @@ namespace Alvatec.InfiniteRunway
             visibilitySlider.Value = (float)visibility;
             visibilityTextBlock.Text = string.Format("Visibility: {0:0.##} mi", visibility / Distance.MeterPerStatuteMile);
 
-            stack.Get<OverlayButton>("ATISDataButton").ButtonClicked += delegate {
-                UIManager.AddPage(new AtisPage());
-            };
+            stack.Get<OverlayButton>("ATISDataButton").ButtonClicked -= atisDataButton_ButtonClicked;
+            stack.Get<OverlayButton>("ATISDataButton").ButtonClicked += atisDataButton_ButtonClicked;
+        }
+
+        void atisDataButton_ButtonClicked(object sender, EventArgs e)
+        {
+            UIManager.AddPage(new AtisPage());
         }
 
         private void UpdateData()
@@ -155,8 +162,6 @@ namespace Alvatec.InfiniteRunway
         public override void OnNavigatedTo()
         {
             base.OnNavigatedTo();
-            // The UI is set up on every navigation here, so each visit adds the slider handlers
-            // again.
             InitializeUI();
         }
 

@@ -1,4 +1,7 @@
 using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;
@@ -53,42 +56,111 @@ namespace InfiniteRunway.Tests
             });
         }
 
-        // The flight's weather button opens the weather page; the visibility slid there is the weather the core
-        // flies in, and its ATIS page reads it.
+        // A flight from KSFO, whose report the stand-in holds: its weather page shows the report's temperature and
+        // dry air, its ATIS page the report, and the report's wind (290 at 14 kt) is the air the aircraft flies in. The visibility slid on the weather page is the atmosphere's at once. A station the stand-in holds
+        // no report for has no ATIS, and the page still goes back.
         [Fact]
-        public void TheVisibilitySlidOnTheFlightsWeatherPageIsTheCoresWeatherAndTheAtisReadsIt()
+        public void TheDepartureAirportsReportIsTheFlightsWeatherAndItsWindTheAircraftsAir()
         {
             InPausedFlight(game =>
             {
                 var container = WindowContainer.Instance;
+                var core = InfiniteRunwayCore.Instance;
+                var menuButton = ((ContainerControl)game.UIManager.FindControl("inGameMenuGrid")).FindControl("menuButton");
+                PageNavigationTests.Tap(menuButton);
+                for (int i = 0; i < 200 && core.CurrentSituation.Weather.WindVelocity == 0; i++)
+                {
+                    Thread.Sleep(50);
+                    start.Game.RunOneFrame();
+                }
+                Assert.Equal(290, core.CurrentSituation.Weather.WindDirection);
+                Assert.Equal(14, FlightSimUtils.ConvertMetersPerSecToKnots(core.CurrentSituation.Weather.WindVelocity), 1);
+                start.Game.RunOneFrame();
+                // The air the aircraft flies in moves over the ground at 14 kt toward 110 (east X, north -Z).
+                Vector3 air = UserAircraft.Instance.AircraftPhysics.LinearVelocity - UserAircraft.Instance.State.TrueAirspeedVector;
+                Assert.Equal(14, FlightSimUtils.ConvertMetersPerSecToKnots(new Vector2(air.X, air.Z).Length()), 0.5);
+                Assert.Equal(110, MathHelper.ToDegrees(MathF.Atan2(air.X, -air.Z)), 1);
+                PageNavigationTests.Tap(menuButton);
+
                 PageNavigationTests.Tap(game.UIManager.FindControl("WeatherButton"));
                 var page = Assert.IsType<WeatherPage>(container.CurrentPage);
                 start.Game.RunOneFrame();
                 Assert.Equal("Dry", ((TextBlock)page.UIManager.FindControl("RainValueTextBlock")).Text);
+                Assert.StartsWith("13°", ((TextBlock)page.UIManager.FindControl("TemperatureValueTextBlock")).Text);
 
                 // The slider's middle is half the 50 km it reaches.
                 PageNavigationTests.Tap(page.UIManager.FindControl("VisibilitySlider"));
-                Assert.Equal(25000, InfiniteRunwayCore.Instance.CurrentSituation.Weather.Visibility);
+                Assert.Equal(25000, core.CurrentSituation.Weather.Visibility);
+                Assert.Equal(25000, SimInterface.Instance.Atmosphere.Visibility);
 
                 PageNavigationTests.Tap(page.UIManager.FindControl("ATISDataButton"));
                 var atis = Assert.IsType<AtisPage>(container.CurrentPage);
-                Assert.Contains("Visibility 15.5 mi", ((TextBlock)atis.Control).Text);
+                Assert.Equal("ATIS " + start.Server.Metars["KSFO"], AtisText(atis));
                 container.GoBack();
+
+                string report = start.Server.Metars["KSFO"];
+                start.Server.Metars.Remove("KSFO");
+                PageNavigationTests.Tap(page.UIManager.FindControl("ATISDataButton"));
+                atis = Assert.IsType<AtisPage>(container.CurrentPage);
+                Assert.Equal("No ATIS for KSFO", AtisText(atis));
+                start.Server.Metars["KSFO"] = report;
+                start.Game.RunOneFrame();
+                PageNavigationTests.Tap(atis.Footer.Control);
+                Assert.Same(page, container.CurrentPage);
                 container.GoBack();
-            });
+            }, "KSFO");
         }
 
-        // The flight's weight and balance button opens the weight and balance page over the flight.
+        // The ATIS page's text once the stand-in has answered.
+        string AtisText(AtisPage atis)
+        {
+            var text = (TextBlock)atis.Control;
+            for (int i = 0; i < 100 && text.Text.StartsWith("Asking"); i++)
+            {
+                Thread.Sleep(20);
+                start.Game.RunOneFrame();
+            }
+            return text.Text;
+        }
+
+        // The flight's weight and balance button opens the page on the Trainer's loads: its fuel, the total weight.
+        // A fuel reset is the aircraft's fuel and weight, kept when the page is left and opened again.
         [Fact]
-        public void TheFlightsWeightAndBalanceButtonOpensItsPage()
+        public void TheWeightAndBalancePagesFuelIsTheAircraftsAndIsKept()
         {
             InPausedFlight(game =>
             {
+                var container = WindowContainer.Instance;
+                var aircraft = InfiniteRunwayCore.Instance.Aircraft;
                 PageNavigationTests.Tap(game.UIManager.FindControl("WeightAndBalanceButton"));
-                Assert.IsType<WeightAndBalancePage>(WindowContainer.Instance.CurrentPage);
-                WindowContainer.Instance.GoBack();
-                Assert.Same(game, WindowContainer.Instance.CurrentPage);
-            });
+                var page = Assert.IsType<WeightAndBalancePage>(container.CurrentPage);
+                start.Game.RunOneFrame();
+                var fuel = Assert.Single(Rows(page));
+                Assert.Equal(("Fuel", 100f), (fuel.DataModel.Name, fuel.DataModel.Mass));
+                Assert.Equal("Total: 1000 kg", ((TextBlock)page.UIManager.FindControl("totalWeightTextBlock")).Text);
+
+                PageNavigationTests.Tap(page.UIManager.FindControl("reset75PercentButton"));
+                Assert.Equal(150, fuel.ValueSlider.Value);
+                Assert.Equal("Total: 1050 kg", ((TextBlock)page.UIManager.FindControl("totalWeightTextBlock")).Text);
+                Assert.Equal(1050, aircraft.Configuration.Weight);
+
+                PageNavigationTests.Tap(page.UIManager.FindControl("backButton"));
+                Assert.Same(game, container.CurrentPage);
+                Assert.Equal(150, AircraftManager.Instance.WeightAndBalance.AircraftData.Single(a => a.ID == aircraft.Configuration.ID).WeightPoints.Single().Mass);
+                PageNavigationTests.Tap(game.UIManager.FindControl("WeightAndBalanceButton"));
+                page = Assert.IsType<WeightAndBalancePage>(container.CurrentPage);
+                start.Game.RunOneFrame();
+                Assert.Equal(150, Assert.Single(Rows(page)).DataModel.Mass);
+
+                PageNavigationTests.Tap(page.UIManager.FindControl("reset50PercentButton"));
+                container.GoBack();
+            }, "KSFO");
+        }
+
+        static WeightAndBalanceList.WeightItemControl[] Rows(WeightAndBalancePage page)
+        {
+            var list = ((ContainerControl)page.UIManager.FindControl("containerGrid")).Children.OfType<WeightAndBalanceList>().Single();
+            return ((ContainerControl)list.Child).Children.OfType<WeightAndBalanceList.WeightItemControl>().ToArray();
         }
 
         // The time page (which nothing opens) of the core's situation: its Sunrise box sets the situation to sunrise.
@@ -150,19 +222,27 @@ namespace InfiniteRunway.Tests
         }
 
         // Flies the solo menu's situation in a plain aircraft and pauses it, as GamePageTests does, for the steps
-        // on the pause panel; then ends the flight and goes back to the main menu, the weather as it was.
-        void InPausedFlight(Action<GamePage> steps)
+        // on the pause panel; then ends the flight and goes back to the main menu, the weather (and the air's) as it
+        // was. From an airport, the flight is the catalogue's aircraft's from that airport picked on the world map.
+        void InPausedFlight(Action<GamePage> steps, string airport = null)
         {
             start.AsUIThread(() =>
             {
                 var core = InfiniteRunwayCore.Instance;
                 var weather = core.RunSituation.Weather;
                 core.RunSituation.Weather = new WeatherState();
-                core.RunSituation.AircraftModel = GamePageTests.PlainAircraft();
+                core.RunSituation.AircraftModel = airport == null ? GamePageTests.PlainAircraft() : AircraftManager.AircraftDataModels.Single(a => a.Name == "Trainer");
                 core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
                 var container = WindowContainer.Instance;
                 PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
                 var menu = container.CurrentPage;
+                if (airport != null)
+                {
+                    PageNavigationTests.Tap(menu.UIManager.FindControl("locationButton"));
+                    var map = (MapControl)typeof(WorldMapPage).GetField("mapControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(container.CurrentPage);
+                    map.SelectedItem = core.AviationDataManager.GetAirportDefinition(airport);
+                    container.GoBack();
+                }
                 PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
                 // Without a network the menu first asks (on the next frame) whether to fly unsaved; its OK flies.
                 if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
@@ -181,6 +261,9 @@ namespace InfiniteRunway.Tests
                 game.Update(0.016f);
                 container.GoBack();
                 core.RunSituation.Weather = weather;
+                // The flight's weather leaves with it: the tests after it fly in still air.
+                InfiniteRunwayGame.Instance.WeatherManagerService.UpdateAtmosphereInfo(true);
+                SimInterface.Instance.Atmosphere.Wind = Vector3.Zero;
             });
         }
     }

@@ -656,9 +656,9 @@ namespace Alvatec.InfiniteRunway
             {
                 nearestAirports.AddRange(InfiniteRunwayCore.Instance.ATCManager.NearestAirports);
             }
-            else
+            else if (InfiniteRunwayCore.Instance.CurrentSituation.StartLocation?.AirportDefinition != null)
             {
-                //Fallback if the ATC Manager does not exist
+                //Fallback if the ATC Manager does not exist (or has no airports yet): the start airport, when there is one
                 nearestAirports.Add(InfiniteRunwayCore.Instance.CurrentSituation.StartLocation.AirportDefinition);
             }
             if (nearestAirports != null)
