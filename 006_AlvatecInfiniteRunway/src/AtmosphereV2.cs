@@ -451,18 +451,19 @@ namespace Alvatec.InfiniteRunway
         /// <summary>
         /// Places the sun for the time of day and season in the planet's frame (x through
         /// Greenwich, z through the north pole) and derives the light from its height above the
-        /// camera's horizon.
+        /// camera's horizon. The game's time is the local (solar) time where the camera is, so its
+        /// noon has the sun the highest there; a UTC time is taken as it is.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Update(double dt, DateTime time, Atmosphere model)
         {
-            DateTime utc = time.ToUniversalTime();
+            Vector3D cameraPosition = Core.InfiniteRunwayCore.Instance.ShadingData.cameraPositionD;
+            DateTime utc = time.Kind == DateTimeKind.Utc ? time : time.AddHours(-MathHelperD.ToDegrees(Math.Atan2(cameraPosition.Y, cameraPosition.X)) / 15.0);
             double hours = utc.TimeOfDay.TotalHours;
             double declination = -23.44 * Math.PI / 180.0 * Math.Cos(c2PI * (utc.DayOfYear + 9 + hours / 24.0) / 365.0);
             double longitude = -c2PI * (hours - 12.0) / 24.0;
             sunDirectionD = new Vector3D(Math.Cos(declination) * Math.Cos(longitude), Math.Cos(declination) * Math.Sin(longitude), Math.Sin(declination));
 
-            Vector3D cameraPosition = Core.InfiniteRunwayCore.Instance.ShadingData.cameraPositionD;
             double cameraDistance = cameraPosition.Length();
             dotSunZenith = cameraDistance > 0 ? Vector3D.Dot(sunDirectionD, cameraPosition) / cameraDistance : 1.0;
             insideAtmosphere = cameraDistance < cScatteringAtmosphereRadius;

@@ -73,6 +73,7 @@ namespace InfiniteRunway.Tests
                     Thread.Sleep(50);
                     start.Game.RunOneFrame();
                 }
+                Assert.Null(core.Exception);
                 Assert.Equal(290, core.CurrentSituation.Weather.WindDirection);
                 Assert.Equal(14, FlightSimUtils.ConvertMetersPerSecToKnots(core.CurrentSituation.Weather.WindVelocity), 1);
                 start.Game.RunOneFrame();
