@@ -32,7 +32,7 @@ namespace InfiniteRunway.Tests
                 for (int i = 0; i < 600 && AircraftManager.AircraftDataModels.Count == 0; i++)
                     Frame();
                 var situation = core.RunSituation;
-                core.RunSituation = new Situation();
+                core.RunSituation = new Situation { Weather = new WeatherState() };
                 core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
                 var container = WindowContainer.Instance;
                 PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
