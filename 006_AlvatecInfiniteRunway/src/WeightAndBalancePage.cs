@@ -276,6 +276,7 @@ namespace Alvatec.InfiniteRunway
             reset75PercentButton.ButtonClicked += (s, e) => ResetWeight(0.75f);
             unitsButton.ButtonClicked += unitsButton_ButtonClicked;
             FindElement<Button>("backButton").ButtonClicked += (s, e) => Destroy();
+            weightsDataGrid.ListBox.ItemHeight = WeightAndBalanceList.ItemHeight;
             weightsDataGrid.CellRendering += WeightsDataGrid_CellRendering;
             weightsDataGrid.SelectedIndexChanged += (s, e) =>
             {
@@ -583,7 +584,7 @@ namespace Alvatec.InfiniteRunway
         public int TotalWeight
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return (int)weightPoints.Sum(w => w.Mass); }
+            get { return (int)Math.Round(weightPoints.Sum(w => w.Mass)); }
         }
 
         public List<WeightAndBalancePage.WeightViewModel> WeightPoints

@@ -57,8 +57,9 @@ namespace InfiniteRunway.Tests
         }
 
         // A flight from KSFO, whose report the stand-in holds: its weather page shows the report's temperature and
-        // dry air, its ATIS page the report, and the report's wind (290 at 14 kt) is the air the aircraft flies in. The visibility slid on the weather page is the atmosphere's at once. A station the stand-in holds
-        // no report for has no ATIS, and the page still goes back.
+        // dry air, its ATIS page the report, and the report's wind (120 at 14 kt) is the air the aircraft flies in.
+        // The visibility slid on the weather page is the atmosphere's at once. A station the stand-in holds no report
+        // for has no ATIS, and the page still goes back.
         [Fact]
         public void TheDepartureAirportsReportIsTheFlightsWeatherAndItsWindTheAircraftsAir()
         {
@@ -74,13 +75,13 @@ namespace InfiniteRunway.Tests
                     start.Game.RunOneFrame();
                 }
                 Assert.Null(core.Exception);
-                Assert.Equal(290, core.CurrentSituation.Weather.WindDirection);
+                Assert.Equal(120, core.CurrentSituation.Weather.WindDirection);
                 Assert.Equal(14, FlightSimUtils.ConvertMetersPerSecToKnots(core.CurrentSituation.Weather.WindVelocity), 1);
                 start.Game.RunOneFrame();
-                // The air the aircraft flies in moves over the ground at 14 kt toward 110 (east X, north -Z).
+                // The air the aircraft flies in moves over the ground at 14 kt toward 300 (east X, north -Z).
                 Vector3 air = UserAircraft.Instance.AircraftPhysics.LinearVelocity - UserAircraft.Instance.State.TrueAirspeedVector;
                 Assert.Equal(14, FlightSimUtils.ConvertMetersPerSecToKnots(new Vector2(air.X, air.Z).Length()), 0.5);
-                Assert.Equal(110, MathHelper.ToDegrees(MathF.Atan2(air.X, -air.Z)), 1);
+                Assert.Equal(300, MathHelper.ToDegrees(MathF.Atan2(air.X, -air.Z)) + 360, 1);
                 PageNavigationTests.Tap(menuButton);
 
                 PageNavigationTests.Tap(game.UIManager.FindControl("WeatherButton"));
