@@ -78,15 +78,15 @@ namespace InfiniteRunway.Tests
                 }
                 Assert.Same(game, container.CurrentPage);
                 Assert.NotEqual(before, core.Aircraft.State.Position);
-                // The frame shows the scene under the HUD: the renderer's clear paints the sky's blue where the main
+                // The frame shows the scene under the HUD: the renderer's clear paints the sky's colour where the main
                 // menu's Solo tile was drawn before, and the sky pass only adds the sun (far from this pixel).
                 var target = InfiniteRunwayGame.Instance.MainRenderTarget;
                 var pixel = new Color[1];
                 target.GetData(0, new Rectangle(target.Width / 6, target.Height * 2 / 5, 1, 1), pixel, 0, 1);
-                Assert.Equal(new Color(140, 175, 213), pixel[0]);
+                Assert.Equal(core.Atmosphere.SkyColor, pixel[0]);
                 // Below the horizon the ground shows once the planet's tiles came from the stand-in server: its one
                 // colour, (99, 105, 66) at 5-6-5 bits.
-                for (int i = 0; i < 600 && pixel[0] == new Color(140, 175, 213); i++)
+                for (int i = 0; i < 600 && pixel[0] == core.Atmosphere.SkyColor; i++)
                 {
                     Thread.Sleep(16);
                     start.Game.RunOneFrame();
