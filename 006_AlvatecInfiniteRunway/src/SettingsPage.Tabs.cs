@@ -50,7 +50,7 @@ namespace Alvatec.InfiniteRunway
 
         private UIControl SetupControlsPage()
         {
-            useNetworkJoystickButton = new Button() { Text = AppResources.Settings_Controls_UseNetworkJoystick };
+            useNetworkJoystickButton = new Button() { Text = AppResources.Settings_Controls_UseNetworkJoystick, ShowBackground = true };
             useNetworkJoystickButton.ButtonClicked += (sender, e) => WindowContainer.Instance.Navigate(new ControllerLayoutPage());
             var grid = new Grid() { RowSizes = new double[] { 40, -1 } };
             grid.AddChild(0, 0, useNetworkJoystickButton);
@@ -88,9 +88,11 @@ namespace Alvatec.InfiniteRunway
         {
             public static UIControl SetupNetworkControls()
             {
-                var button = new Button() { Text = AppResources.Settings_Controls };
+                var button = new Button() { Text = AppResources.Settings_Controls, ShowBackground = true };
                 button.ButtonClicked += (sender, e) => WindowContainer.Instance.Navigate(new ControllerLayoutPage());
-                return button;
+                var grid = new Grid() { RowSizes = new double[] { 40, -1 } };
+                grid.AddChild(0, 0, button);
+                return grid;
             }
         }
     }

@@ -183,8 +183,10 @@ namespace Alvatec.InfiniteRunway.UI
             {
                 DataModel = new PropertyItemDataModel()
                 {
-                    Name = name,
-                    Description = desc,
+                    // The attribute's name and description are the keys of their texts in the
+                    // app's resources, as the settings' enum values are.
+                    Name = Resources.AppResources.ResourceManager.GetString(name) ?? name,
+                    Description = Resources.AppResources.ResourceManager.GetString(desc) ?? desc,
                     ValueConverter = valueConverterType,
                     Property = property,
                     Instance = selectedObject,
