@@ -92,6 +92,7 @@ namespace Alvatec.InfiniteRunway
             aircraftPreviewImage = FindElement<Image>("aircraftPreviewImage");
             aircraftNameTextBlock = FindElement<TextBlock>("aircraftNameTextBlock");
             descriptionTextBlock = FindElement<TextBlock>("descriptionTextBlock");
+            descriptionTextBlock.TextWrapping = TextWrapping.Wrap;
             showLegacyAircraftButton = FindElement<CheckBox>("showLegacyAircraftButton");
             showProAircraftButton = FindElement<CheckBox>("showProAircraftButton");
             backButton = FindElement<Button>("backButton");

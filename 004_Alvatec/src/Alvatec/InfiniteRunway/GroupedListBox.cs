@@ -272,11 +272,15 @@ namespace Alvatec.InfiniteRunway
                     index++;
                 }
 
-                // Floating group header drawn over the top of the list
-                Vector2 groupHeaderSize = context.MeasureString(GroupHeaderFont, GroupHeaderString);
-                context.DrawRectangle(groupHeaderRectangle, Theme.LightBlueColor, Color.Transparent);
-                context.DrawString(GroupHeaderString, groupHeaderRectangle.Left + UIUtils.ScaleForCurrentDPI(6),
-                    (int)(groupHeaderRectangle.Y + (groupHeaderRectangle.Height - groupHeaderSize.Y) / 2), GroupHeaderFont, Color.White);
+                // Floating group header drawn over the top of the list; a list of plain rows has
+                // no group to pin over its first row.
+                if (internalList.Any(x => x.IsGroupHeader))
+                {
+                    Vector2 groupHeaderSize = context.MeasureString(GroupHeaderFont, GroupHeaderString);
+                    context.DrawRectangle(groupHeaderRectangle, Theme.LightBlueColor, Color.Transparent);
+                    context.DrawString(GroupHeaderString, groupHeaderRectangle.Left + UIUtils.ScaleForCurrentDPI(6),
+                        (int)(groupHeaderRectangle.Y + (groupHeaderRectangle.Height - groupHeaderSize.Y) / 2), GroupHeaderFont, Color.White);
+                }
 
 
                 // Pops the clip pushed before the row loop. It must stay paired with PushClip.

@@ -406,6 +406,8 @@ namespace Alvatec.InfiniteRunway
             mapButton1.ButtonClicked += new EventHandler((object param0, EventArgs param1) =>
             {
                 mfdPanel.Visibility = true;
+                // Showing the panel shows all its children: the current page's grid alone stays.
+                UpdateMFDPage();
                 pfdPanel.Visibility = false;
                 joystickPanningArea.Enabled = false;
                 this.Push(mapButtonsGrid);
