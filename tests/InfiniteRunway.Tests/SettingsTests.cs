@@ -37,6 +37,8 @@ namespace InfiniteRunway.Tests
             var page = new SettingsPage(0);
             container.Pages = new Stack<PageBase>(new PageBase[] { page });
 
+            // The rows are named by their texts, not by the keys of them.
+            Assert.DoesNotContain(page.UIManager.Children.SelectMany(Below).OfType<TextBlock>(), t => t.Text != null && t.Text.StartsWith("Settings."));
             var box = page.UIManager.Children.SelectMany(Below).OfType<Alvatec.InfiniteRunway.CheckBox>().First();
             var before = BoolSettings();
 
