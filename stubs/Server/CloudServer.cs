@@ -75,10 +75,31 @@ namespace InfiniteRunway.Server
         /// </summary>
         public string CallsignManifest { get; set; } = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "CallsignManifest.json"));
 
-        public CloudServer(int port)
+        readonly string usersFile;
+        static readonly JsonSerializerOptions UsersJson = new JsonSerializerOptions { IncludeFields = true };
+
+        /// <summary>
+        /// With a users file, the users (by their sign-in) are read from it and written to it as they change, so a
+        /// sign-in outlives a restart of the server.
+        /// </summary>
+        public CloudServer(int port, string usersFile = null)
         {
             Address = "http://127.0.0.1:" + port + "/";
             listener.Prefixes.Add(Address);
+            this.usersFile = usersFile;
+            if (usersFile != null && File.Exists(usersFile))
+                foreach (var pair in JsonSerializer.Deserialize<Dictionary<string, UserRecord>>(File.ReadAllText(usersFile), UsersJson))
+                {
+                    usersByLogin[pair.Key] = usersById[pair.Value.Id] = pair.Value;
+                    if (pair.Value.Refresh != null)
+                        usersByRefresh[pair.Value.Refresh] = pair.Value;
+                }
+        }
+
+        void SaveUsers()
+        {
+            if (usersFile != null)
+                File.WriteAllText(usersFile, JsonSerializer.Serialize(usersByLogin, UsersJson));
         }
 
         public void Start()
@@ -345,6 +366,7 @@ namespace InfiniteRunway.Server
             user.Password = Convert.ToBase64String(SHA256.HashData(Encoding.Unicode.GetBytes(Text(request, "Password"))));
             usersByLogin["email:" + email] = user;
             usersById[user.Id] = user;
+            SaveUsers();
             return new { Code = Created, UserID = user.Id.ToString(), DisplayName = name, CallSign = user.Callsign };
         }
 
@@ -404,6 +426,7 @@ namespace InfiniteRunway.Server
                 usersByRefresh[user.Refresh] = user;
             }
 
+            SaveUsers();
             return new { access = Token(user), refresh = user.Refresh, errorCode = Ok };
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the game's cloud servers (sign-in, configuration, logbook, packages, NOTAMs, sessions, weather) and its live server, answering on loopback.
 using System;
+using System.IO;
 using System.Threading;
 
 namespace InfiniteRunway.Server
@@ -9,7 +10,10 @@ namespace InfiniteRunway.Server
         public static void Main(string[] args)
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 5080;
-            var server = new CloudServer(port);
+            // The users are kept in the user's local application data, so a sign-in outlives a restart of the server.
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "InfiniteRunway.Server");
+            Directory.CreateDirectory(folder);
+            var server = new CloudServer(port, Path.Combine(folder, "Users.json"));
             server.Start();
             var live = new LiveServer(10100) { Logbook = server };
             live.Start();
