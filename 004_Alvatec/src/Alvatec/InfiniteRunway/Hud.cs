@@ -159,6 +159,9 @@ namespace Alvatec.InfiniteRunway
                 canShowControls = value;
                 buttonsGrid.Visibility = value;
                 cameraButtonGrid.Visibility = value;
+                // The paused flight's panel keeps off the map screens too, and comes back with the
+                // flight's buttons while the flight is paused.
+                controlsPanel.FindControl("PausedGamePanel").Visibility = value && InfiniteRunwayCore.Instance.PausedState;
             }
         }
 
