@@ -92,6 +92,13 @@ namespace Alvatec.InfiniteRunway.ATC
                 foreach (var aircraft in Airplanes.FindAll(x => Array.IndexOf(e.IDs ?? new Guid[0], x.ID) >= 0))
                     RemoveAircraft(aircraft);
             });
+            // The session's aircraft leave with it (a live session left, a recording's replay ended).
+            World.Disconnected += (sender, e) => pendingUpdates.Enqueue(() =>
+            {
+                foreach (var aircraft in Airplanes.ToArray())
+                    RemoveAircraft(aircraft);
+                AirplaneLoader.Clear();
+            });
             World.WeatherUpdateReceived += (sender, e) =>
             {
                 foreach (var report in e.WeatherReports ?? new WeatherReport[0])

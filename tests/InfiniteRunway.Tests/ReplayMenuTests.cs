@@ -66,6 +66,16 @@ namespace InfiniteRunway.Tests
             start.Game.RunOneFrame();
         }
 
+        // Whatever step failed, the flight is left and the game goes back to the main menu, for the tests after.
+        void BackToMenu()
+        {
+            var container = WindowContainer.Instance;
+            if (container.CurrentPage is GamePage game)
+                Leave(game);
+            if (!(container.CurrentPage is IntroPage))
+                container.GoBack(typeof(IntroPage));
+        }
+
         // A row's action menu, opened by tapping the row, and a tap on its item of that caption.
         static void Act(ReplayMenuPage page, DataGrid grid, ReplayFileEntry entry, string caption)
         {
@@ -88,77 +98,84 @@ namespace InfiniteRunway.Tests
             live.Start();
             string liveServer = ApplicationSettings.Instance.LiveServer;
             ApplicationSettings.Instance.LiveServer = "udp://127.0.0.1:" + live.Port;
-            start.AsUIThread(() =>
+            try
             {
-                var core = InfiniteRunwayCore.Instance;
-                var container = WindowContainer.Instance;
-                var game = FlyEast(8.504);
-                double flown = core.Aircraft.State.Location.Longitude;
-                string id = LiveReplaySystem.Manifest.FlightID;
-                Leave(game);
-                Assert.IsType<MenuPageBase>(container.CurrentPage);
-                container.GoBack();
-                // The recording's writer closes its file within half a second of the stop.
-                Thread.Sleep(600);
-
-                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("replaysButton"));
-                var page = Assert.IsType<ReplayMenuPage>(container.CurrentPage);
-                start.Game.RunOneFrame();
-                var grid = (DataGrid)page.UIManager.FindControl("replayFilesDataGrid");
-                var entry = Assert.Single((List<ReplayFileEntry>)grid.ItemsSource, e => e.Id == id);
-                Assert.False(entry.Incomplete);
-                Assert.True(TimeSpan.Parse(entry.TotalTime).TotalSeconds > 2.5);
-
-                Act(page, grid, entry, "OPEN");
-                Unsaved(page);
-                game = Assert.IsType<GamePage>(container.CurrentPage);
-                var replay = Assert.Single(game.UIManager.Children.OfType<LiveReplayPage>());
-                var times = new List<string>();
-                var longitudes = new List<double>();
-                var watch = Stopwatch.StartNew();
-                while (!(LiveReplaySystem.Paused && LiveReplaySystem.CurrentTime == LiveReplaySystem.EndTime) && watch.ElapsedMilliseconds < 60000)
+                start.AsUIThread(() =>
                 {
-                    start.Game.RunOneFrame();
-                    times.Add(((TextBlock)replay.FindControl("currentTimeTextBlock")).Text);
-                    longitudes.Add(core.Aircraft.State.Location.Longitude);
-                }
-                start.Game.RunOneFrame();
-                Assert.Equal(LiveReplaySystem.CurrentTime.ToLongTimeString(), ((TextBlock)replay.FindControl("currentTimeTextBlock")).Text);
-                Assert.True(times.Distinct().Count() >= 2);
-                var east = longitudes.Where(l => l > 8.5001).ToList();
-                Assert.True(east.Distinct().Count() >= 2);
-                Assert.Equal(east.OrderBy(l => l), east);
-                Assert.InRange(core.Aircraft.State.Location.Longitude, flown - 0.001, flown + 0.001);
-                Assert.Null(core.Exception);
-                Leave(game);
-                Assert.Same(page, container.CurrentPage);
+                    var core = InfiniteRunwayCore.Instance;
+                    var container = WindowContainer.Instance;
+                    var game = FlyEast(8.504);
+                    double flown = core.Aircraft.State.Location.Longitude;
+                    string id = LiveReplaySystem.Manifest.FlightID;
+                    Leave(game);
+                    Assert.IsType<MenuPageBase>(container.CurrentPage);
+                    container.GoBack();
+                    // The recording's writer closes its file within half a second of the stop.
+                    Thread.Sleep(600);
 
-                // The comment is typed on the keyboard into the alert the edit item opens; its OK keeps it.
-                Act(page, grid, entry, "EDIT_BUTTON_COMMENT");
-                var keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-                foreach (var key in new[] { Keys.G, Keys.O, Keys.O, Keys.D, Keys.Space, Keys.L, Keys.A, Keys.N, Keys.D, Keys.I, Keys.N, Keys.G })
-                {
-                    keys.Add(key);
+                    PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("replaysButton"));
+                    var page = Assert.IsType<ReplayMenuPage>(container.CurrentPage);
                     start.Game.RunOneFrame();
-                    keys.Remove(key);
-                    start.Game.RunOneFrame();
-                }
-                PageNavigationTests.Tap(page.UIManager.FindControl("mainActionButton"));
-                start.Game.RunOneFrame();
-                container.GoBack();
-                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("replaysButton"));
-                start.Game.RunOneFrame();
-                Assert.Equal("good landing", Assert.Single((List<ReplayFileEntry>)grid.ItemsSource, e => e.Id == id).Comment);
+                    var grid = (DataGrid)page.UIManager.FindControl("replayFilesDataGrid");
+                    var entry = Assert.Single((List<ReplayFileEntry>)grid.ItemsSource, e => e.Id == id);
+                    Assert.False(entry.Incomplete);
+                    Assert.True(TimeSpan.Parse(entry.TotalTime).TotalSeconds > 2.5);
 
-                grid.SelectedIndex = ((List<ReplayFileEntry>)grid.ItemsSource).FindIndex(e => e.Id == id);
-                PageNavigationTests.Tap(page.UIManager.FindControl("deleteButton"));
-                start.Game.RunOneFrame();
-                Assert.False(File.Exists(entry.FullName));
-                Assert.DoesNotContain(grid.Visible ? (List<ReplayFileEntry>)grid.ItemsSource : new List<ReplayFileEntry>(), e => e.Id == id);
-                container.GoBack();
-            });
-            live.Stop();
-            ApplicationSettings.Instance.LiveServer = liveServer;
+                    Act(page, grid, entry, "OPEN");
+                    Unsaved(page);
+                    game = Assert.IsType<GamePage>(container.CurrentPage);
+                    var replay = Assert.Single(game.UIManager.Children.OfType<LiveReplayPage>());
+                    var times = new List<string>();
+                    var longitudes = new List<double>();
+                    var watch = Stopwatch.StartNew();
+                    while (!(LiveReplaySystem.Paused && LiveReplaySystem.CurrentTime == LiveReplaySystem.EndTime) && watch.ElapsedMilliseconds < 60000)
+                    {
+                        start.Game.RunOneFrame();
+                        times.Add(((TextBlock)replay.FindControl("currentTimeTextBlock")).Text);
+                        longitudes.Add(core.Aircraft.State.Location.Longitude);
+                    }
+                    start.Game.RunOneFrame();
+                    Assert.Equal(LiveReplaySystem.CurrentTime.ToLongTimeString(), ((TextBlock)replay.FindControl("currentTimeTextBlock")).Text);
+                    Assert.True(times.Distinct().Count() >= 2);
+                    var east = longitudes.Where(l => l > 8.5001).ToList();
+                    Assert.True(east.Distinct().Count() >= 2);
+                    Assert.Equal(east.OrderBy(l => l), east);
+                    Assert.InRange(core.Aircraft.State.Location.Longitude, flown - 0.001, flown + 0.001);
+                    Assert.Null(core.Exception);
+                    Leave(game);
+                    Assert.Same(page, container.CurrentPage);
+
+                    // The comment is typed on the keyboard into the alert the edit item opens; its OK keeps it.
+                    Act(page, grid, entry, "EDIT_BUTTON_COMMENT");
+                    var keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                    foreach (var key in new[] { Keys.G, Keys.O, Keys.O, Keys.D, Keys.Space, Keys.L, Keys.A, Keys.N, Keys.D, Keys.I, Keys.N, Keys.G })
+                    {
+                        keys.Add(key);
+                        start.Game.RunOneFrame();
+                        keys.Remove(key);
+                        start.Game.RunOneFrame();
+                    }
+                    PageNavigationTests.Tap(page.UIManager.FindControl("mainActionButton"));
+                    start.Game.RunOneFrame();
+                    container.GoBack();
+                    PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("replaysButton"));
+                    start.Game.RunOneFrame();
+                    Assert.Equal("good landing", Assert.Single((List<ReplayFileEntry>)grid.ItemsSource, e => e.Id == id).Comment);
+
+                    grid.SelectedIndex = ((List<ReplayFileEntry>)grid.ItemsSource).FindIndex(e => e.Id == id);
+                    PageNavigationTests.Tap(page.UIManager.FindControl("deleteButton"));
+                    start.Game.RunOneFrame();
+                    Assert.False(File.Exists(entry.FullName));
+                    Assert.DoesNotContain(grid.Visible ? (List<ReplayFileEntry>)grid.ItemsSource : new List<ReplayFileEntry>(), e => e.Id == id);
+                    container.GoBack();
+                });
+            }
+            finally
+            {
+                start.AsUIThread(BackToMenu);
+                live.Stop();
+                ApplicationSettings.Instance.LiveServer = liveServer;
+            }
         }
 
         // The HUD's replay button plays the flight so far back in its replay panel: the aircraft goes back to where
@@ -166,34 +183,41 @@ namespace InfiniteRunway.Tests
         [Fact]
         public void TheHudsReplayButtonPlaysTheFlightBackAndExitFliesOnFromItsEnd()
         {
-            start.AsUIThread(() =>
+            try
             {
-                var core = InfiniteRunwayCore.Instance;
-                var container = WindowContainer.Instance;
-                var game = FlyEast(8.503);
-                double flown = core.Aircraft.State.Location.Longitude;
-                var watch = Stopwatch.StartNew();
+                start.AsUIThread(() =>
+                {
+                    var core = InfiniteRunwayCore.Instance;
+                    var container = WindowContainer.Instance;
+                    var game = FlyEast(8.503);
+                    double flown = core.Aircraft.State.Location.Longitude;
+                    var watch = Stopwatch.StartNew();
 
-                PageNavigationTests.Tap(game.UIManager.FindControl("replayButton"));
-                var playStop = Hud2.Instance.getControl("playStopButton");
-                Assert.True(playStop.IsVisible);
-                Assert.InRange(core.Aircraft.State.Location.Longitude, 8.5, 8.5001);
-                watch.Restart();
-                while (core.Aircraft.State.Location.Longitude < 8.5001 && watch.ElapsedMilliseconds < 20000)
-                    start.Game.RunOneFrame();
-                Assert.InRange(core.Aircraft.State.Location.Longitude, 8.5001, flown);
+                    PageNavigationTests.Tap(game.UIManager.FindControl("replayButton"));
+                    var playStop = Hud2.Instance.getControl("playStopButton");
+                    Assert.True(playStop.IsVisible);
+                    Assert.InRange(core.Aircraft.State.Location.Longitude, 8.5, 8.5001);
+                    watch.Restart();
+                    while (core.Aircraft.State.Location.Longitude < 8.5001 && watch.ElapsedMilliseconds < 20000)
+                        start.Game.RunOneFrame();
+                    Assert.InRange(core.Aircraft.State.Location.Longitude, 8.5001, flown);
 
-                PageNavigationTests.Tap(((ContainerControl)playStop.Parent).FindControl("menuButton"));
-                watch.Restart();
-                while (watch.ElapsedMilliseconds < 500)
-                    start.Game.RunOneFrame();
-                Assert.False(playStop.IsVisible);
-                Assert.True(game.UIManager.FindControl("replayButton").IsVisible);
-                Assert.InRange(core.Aircraft.State.Location.Longitude, flown - 0.0002, flown + 0.001);
-                Assert.Null(core.Exception);
-                Leave(game);
-                container.GoBack();
-            });
+                    PageNavigationTests.Tap(((ContainerControl)playStop.Parent).FindControl("menuButton"));
+                    watch.Restart();
+                    while (watch.ElapsedMilliseconds < 500)
+                        start.Game.RunOneFrame();
+                    Assert.False(playStop.IsVisible);
+                    Assert.True(game.UIManager.FindControl("replayButton").IsVisible);
+                    Assert.InRange(core.Aircraft.State.Location.Longitude, flown - 0.0002, flown + 0.001);
+                    Assert.Null(core.Exception);
+                    Leave(game);
+                    container.GoBack();
+                });
+            }
+            finally
+            {
+                start.AsUIThread(BackToMenu);
+            }
         }
     }
 }

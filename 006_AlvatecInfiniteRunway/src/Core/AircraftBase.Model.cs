@@ -54,8 +54,8 @@ namespace Alvatec.InfiniteRunway.Core
         }
 
         /// <summary>
-        /// An aircraft that is not flown here (another player's): its configuration and its models in
-        /// the livery of that ID.
+        /// An aircraft that is not flown here (another player's): its configuration, a control surface
+        /// manager with no surfaces (its models' surfaces stay at rest) and its models in the livery of that ID.
         /// </summary>
         partial void InitializeFromDataModel(AircraftDataModel model, Guid livery, TextureQuality textureQuality, bool isUserAircraft, Guid id)
         {
@@ -63,6 +63,7 @@ namespace Alvatec.InfiniteRunway.Core
             ID = id;
             AircraftDataModel = model;
             Configuration = model.Configuration;
+            ControlSurfaceManager = new ControlSurfaceManager(this);
             LoadAircraftModel(model, livery);
         }
 
