@@ -69,9 +69,10 @@ namespace InfiniteRunway.Tests
                 var core = InfiniteRunwayCore.Instance;
                 var menuButton = ((ContainerControl)game.UIManager.FindControl("inGameMenuGrid")).FindControl("menuButton");
                 PageNavigationTests.Tap(menuButton);
-                for (int i = 0; i < 200 && core.CurrentSituation.Weather.WindVelocity == 0; i++)
+                // The report comes down and is applied in the flight's weather updates, within seconds.
+                for (var watch = System.Diagnostics.Stopwatch.StartNew(); watch.ElapsedMilliseconds < 40000 && core.CurrentSituation.Weather.WindVelocity == 0;)
                 {
-                    Thread.Sleep(50);
+                    Thread.Sleep(20);
                     start.Game.RunOneFrame();
                 }
                 Assert.Null(core.Exception);
@@ -256,16 +257,25 @@ namespace InfiniteRunway.Tests
                 var menuButton = ((ContainerControl)game.UIManager.FindControl("inGameMenuGrid")).FindControl("menuButton");
                 PageNavigationTests.Tap(menuButton);
 
-                steps(game);
-
-                PageNavigationTests.Tap(menuButton);
-                game.EndFlight();
-                game.Update(0.016f);
-                container.GoBack();
-                core.RunSituation.Weather = weather;
-                // The flight's weather leaves with it: the tests after it fly in still air.
-                InfiniteRunwayGame.Instance.WeatherManagerService.UpdateAtmosphereInfo(true);
-                SimInterface.Instance.Atmosphere.Wind = Vector3.Zero;
+                try
+                {
+                    steps(game);
+                }
+                finally
+                {
+                    // Whatever step fails, the flight ends and the main menu shows for the tests after it.
+                    for (int i = 0; i < 3 && container.CurrentPage != game; i++)
+                        container.GoBack();
+                    if (core.PausedState)
+                        PageNavigationTests.Tap(menuButton);
+                    game.EndFlight();
+                    game.Update(0.016f);
+                    container.GoBack();
+                    core.RunSituation.Weather = weather;
+                    // The flight's weather leaves with it: the tests after it fly in still air.
+                    InfiniteRunwayGame.Instance.WeatherManagerService.UpdateAtmosphereInfo(true);
+                    SimInterface.Instance.Atmosphere.Wind = Vector3.Zero;
+                }
             });
         }
     }
