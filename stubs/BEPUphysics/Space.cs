@@ -157,8 +157,8 @@ namespace BEPUphysics
         /// direction it resists with rolling friction, or with sliding friction while braking;
         /// across it, with sliding friction. The impulses are found by a few rounds of stopping
         /// each wheel's motion in each direction, each wheel's total held within its friction
-        /// limit. The ground holds pitch and roll, so of their moments only the turn about the up
-        /// axis is applied.
+        /// limit. The ground holds roll: the body keeps no turning about its forward axis while its
+        /// wheels bear it; of the friction's moments only the turn about the up axis is applied.
         /// </summary>
         private void ApplyWheelFriction(Entity entity, float normalImpulse)
         {
@@ -176,6 +176,8 @@ namespace BEPUphysics
             {
                 return;
             }
+            Vector3 rollAxis = Vector3.Transform(Vector3.Forward, entity.Orientation);
+            entity.AngularVelocity -= rollAxis * Vector3.Dot(entity.AngularVelocity, rollAxis);
             float load = normalImpulse / supported.Count;
             float[] totals = new float[supported.Count * 2];
             for (int round = 0; round < 8; round++)
