@@ -272,11 +272,14 @@ namespace Alvatec.InfiniteRunway
                     index++;
                 }
 
-                // Floating group header drawn over the top of the list
-                Vector2 groupHeaderSize = context.MeasureString(GroupHeaderFont, GroupHeaderString);
-                context.DrawRectangle(groupHeaderRectangle, Theme.LightBlueColor, Color.Transparent);
-                context.DrawString(GroupHeaderString, groupHeaderRectangle.Left + UIUtils.ScaleForCurrentDPI(6),
-                    (int)(groupHeaderRectangle.Y + (groupHeaderRectangle.Height - groupHeaderSize.Y) / 2), GroupHeaderFont, Color.White);
+                // Floating group header drawn over the top of the list, when it has groups
+                if (internalList.Any(x => x.IsGroupHeader))
+                {
+                    Vector2 groupHeaderSize = context.MeasureString(GroupHeaderFont, GroupHeaderString);
+                    context.DrawRectangle(groupHeaderRectangle, Theme.LightBlueColor, Color.Transparent);
+                    context.DrawString(GroupHeaderString, groupHeaderRectangle.Left + UIUtils.ScaleForCurrentDPI(6),
+                        (int)(groupHeaderRectangle.Y + (groupHeaderRectangle.Height - groupHeaderSize.Y) / 2), GroupHeaderFont, Color.White);
+                }
 
 
                 // Pops the clip pushed before the row loop. It must stay paired with PushClip.
