@@ -470,10 +470,10 @@ namespace Alvatec.InfiniteRunway.Core {
             Matrix toBody = Matrix.Invert(aircraftPhysics.Transform);
             toBody.Translation = Vector3.Zero;
             Vector3 wind = Wind;
-            foreach (Wing wing in wings) {
+            foreach (Wing wing in wings)
                 wing.Update(dt, ref toBody, ref wind);
+            foreach (Wing wing in wings)
                 wing.ApplyForces();
-            }
             // The fuselage's drag, 1/2 rho v^2 times its drag coefficient (which carries its area),
             // against the motion through the air.
             Vector3 airVelocity = Vector3.TransformNormal(aircraftPhysics.LinearVelocity - wind, toBody);
