@@ -272,7 +272,8 @@ namespace Alvatec.InfiniteRunway
                     index++;
                 }
 
-                // Floating group header drawn over the top of the list, when it has groups
+                // Floating group header drawn over the top of the list; a list of plain rows has
+                // no group to pin over its first row.
                 if (internalList.Any(x => x.IsGroupHeader))
                 {
                     Vector2 groupHeaderSize = context.MeasureString(GroupHeaderFont, GroupHeaderString);

@@ -159,6 +159,9 @@ namespace Alvatec.InfiniteRunway
                 canShowControls = value;
                 buttonsGrid.Visibility = value;
                 cameraButtonGrid.Visibility = value;
+                // The paused flight's panel keeps off the map screens too, and comes back with the
+                // flight's buttons while the flight is paused.
+                controlsPanel.FindControl("PausedGamePanel").Visibility = value && InfiniteRunwayCore.Instance.PausedState;
             }
         }
 
@@ -406,6 +409,8 @@ namespace Alvatec.InfiniteRunway
             mapButton1.ButtonClicked += new EventHandler((object param0, EventArgs param1) =>
             {
                 mfdPanel.Visibility = true;
+                // Showing the panel shows all its children: the current page's grid alone stays.
+                UpdateMFDPage();
                 pfdPanel.Visibility = false;
                 joystickPanningArea.Enabled = false;
                 this.Push(mapButtonsGrid);
