@@ -63,6 +63,7 @@ namespace Alvatec.InfiniteRunway.Core
             ID = id;
             AircraftDataModel = model;
             Configuration = model.Configuration;
+            ControlSurfaceManager = new ControlSurfaceManager(this);
             LoadAircraftModel(model, livery);
         }
 
