@@ -1554,8 +1554,13 @@ namespace Alvatec.Framework
             bool clip = (flags & TextFormatFlags.NoClipping) == 0;
             if (clip)
             {
-                Vector2 topLeft = Vector2.Transform(new Vector2(x, y), cachedTransform);
-                PushClip(new Rectangle((int)topLeft.X, (int)topLeft.Y, (int)Math.Ceiling(Math.Max(width, size.X)), (int)Math.Ceiling(Math.Max(height, size.Y))));
+                // The box as the transform turns it (a map's aircraft glyph is drawn rotated): the rectangle around its corners.
+                float right = x + Math.Max(width, size.X), bottom = y + Math.Max(height, size.Y);
+                Vector2[] corners = { new Vector2(x, y), new Vector2(right, y), new Vector2(x, bottom), new Vector2(right, bottom) };
+                Vector2.Transform(corners, ref cachedTransform, corners);
+                Vector2 topLeft = Vector2.Min(Vector2.Min(corners[0], corners[1]), Vector2.Min(corners[2], corners[3]));
+                Vector2 bottomRight = Vector2.Max(Vector2.Max(corners[0], corners[1]), Vector2.Max(corners[2], corners[3]));
+                PushClip(new Rectangle((int)topLeft.X, (int)topLeft.Y, (int)Math.Ceiling(bottomRight.X - topLeft.X), (int)Math.Ceiling(bottomRight.Y - topLeft.Y)));
             }
             SyncPath();
             textRenderer.DrawText(pathRenderer, text, font, x, y, 0, Vector2.One, color);
