@@ -112,13 +112,20 @@ namespace InfiniteRunway.Server
         }
 
         /// <summary>
-        /// The session has ended, and its flight with it: the flight goes to the logbook with its end time and
-        /// where its last report put it (the reports give earth-centred metres).
+        /// The session has ended, and its flight with it: the other sessions are told its entities left; the
+        /// flight goes to the logbook with its end time and where its last report put it (the reports give
+        /// earth-centred metres).
         /// </summary>
         void EndFlight(NetConnection session)
         {
             sessions.Remove(session);
-            entities.Remove(session);
+            if (entities.Remove(session, out var left))
+            {
+                var stream = new MemoryStream();
+                Serializer.Serialize<PacketBase>(stream, new DisconnectedEntitiesList { IDs = Array.ConvertAll(left.Entities ?? new WorldEntity[0], e => e.ID) });
+                foreach (var other in sessions)
+                    Send(stream.ToArray(), other, NetDeliveryMethod.ReliableOrdered);
+            }
             if (!flights.Remove(session, out var flight))
                 return;
             flight.Entry.updated = DateTime.UtcNow;
