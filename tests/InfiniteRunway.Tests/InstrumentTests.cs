@@ -58,6 +58,32 @@ namespace InfiniteRunway.Tests
             Assert.True(text > 50, "text pixels: " + text);
         }
 
+        // A text drawn turned (the map's aircraft glyph, turned to its track) is clipped to its box as turned.
+        [Fact]
+        public void TextDrawnTurnedShows()
+        {
+            using var game = new Game();
+            var graphics = new GraphicsDeviceManager(game);
+            ((IGraphicsDeviceManager)graphics).CreateDevice();
+            GraphicsDevice device = game.GraphicsDevice;
+            var rc = (RenderingContext)Activator.CreateInstance(typeof(RenderingContext), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { null, device, null }, null);
+            var target = new RenderTarget2D(device, 64, 64);
+            device.SetRenderTarget(target);
+            device.Clear(Color.Black);
+            rc.Begin();
+            rc.PushTranslation(32, 32);
+            rc.PushRotation(2f + MathHelper.TwoPi);
+            var box = new Rectangle(-12, -12, 24, 24);
+            rc.DrawString("W", ref box, rc.GetFont("DejaVuSans", 20), Color.White, VerticalAlignment.Middle, HorizontalAlignment.Middle);
+            rc.Pop();
+            rc.Pop();
+            rc.End();
+            device.SetRenderTarget(null);
+            var pixels = new Color[64 * 64];
+            target.GetData(pixels);
+            Assert.True(Array.FindAll(pixels, c => c.R > 128).Length > 20);
+        }
+
         [Fact]
         public void PackedSlotsStayInsideTheTargetAndNeverOverlap()
         {
