@@ -35,7 +35,7 @@ namespace InfiniteRunway.Tests
         }
 
         // A flight in a live session reports the aircraft; another player of the session, already in
-        // it, sees the aircraft where it flies, through the stand-in live server.
+        // it, sees the aircraft where it flies, through the stand-in live server, until the flight leaves.
         [Fact]
         public void AFlightInALiveSessionShowsTheAircraftToTheOtherPlayers()
         {
@@ -68,6 +68,9 @@ namespace InfiniteRunway.Tests
             var trk = Path.Combine(LiveReplaySystem.ReplayStorageDirectory, LiveReplaySystem.Manifest.FlightID + ".trk");
             LiveReplaySystem.StopRecording(47.5, 8.5);
             player.World.Disconnect(ConnectionClosedReason.UserDisconnected);
+            // The player has left the session: the other player's session drops the aircraft.
+            Until(() => other.GetAircraftByEntityID(id) == null, () => other.Update(0.016f));
+            Assert.Null(other.GetAircraftByEntityID(id));
             other.World.Disconnect(ConnectionClosedReason.UserDisconnected);
             live.Stop();
             ApplicationSettings.Instance.LiveServer = liveServer;
