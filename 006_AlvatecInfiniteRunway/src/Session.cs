@@ -38,7 +38,7 @@ namespace Alvatec.InfiniteRunway
             var sessionID = Guid.NewGuid();
             Directory.CreateDirectory(LiveReplaySystem.ReplayStorageDirectory);
             LiveReplaySystem.StartRecording(world.Entity.ID, sessionID, world.Entity.Username, location.Latitude, location.Longitude,
-                CloudService.ControllerMode ? LiveReplaySystem.RecordingType.ATC : LiveReplaySystem.RecordingType.Multiplayer, situation.AircraftID, Guid.Empty,
+                CloudService.ControllerMode ? LiveReplaySystem.RecordingType.ATC : LiveReplaySystem.RecordingType.Multiplayer, situation.CurrentPlane.ID, Guid.Empty,
                 File.Create(Path.Combine(LiveReplaySystem.ReplayStorageDirectory, sessionID + ".trk")));
             var server = new Uri(ApiCall.LiveServer);
             world.Connect(server.Host, server.Port, ConnectionProtocol.UDP, 60, true);

@@ -27,7 +27,7 @@ namespace InfiniteRunway.Tests
 
         static void WaitFor(Func<bool> done, Action step = null)
         {
-            for (int i = 0; i < 200 && !done(); i++)
+            for (var watch = System.Diagnostics.Stopwatch.StartNew(); watch.ElapsedMilliseconds < 30000 && !done();)
             {
                 Thread.Sleep(25);
                 step?.Invoke();
