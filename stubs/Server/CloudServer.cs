@@ -76,7 +76,8 @@ namespace InfiniteRunway.Server
         public string CallsignManifest { get; set; } = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "CallsignManifest.json"));
 
         readonly string usersFile;
-        static readonly JsonSerializerOptions UsersJson = new JsonSerializerOptions { IncludeFields = true };
+        // The users file and the replies (the logbook's flights) hold their members in fields
+        static readonly JsonSerializerOptions FieldsJson = new JsonSerializerOptions { IncludeFields = true };
 
         /// <summary>
         /// With a users file, the users (by their sign-in) are read from it and written to it as they change, so a
@@ -88,7 +89,7 @@ namespace InfiniteRunway.Server
             listener.Prefixes.Add(Address);
             this.usersFile = usersFile;
             if (usersFile != null && File.Exists(usersFile))
-                foreach (var pair in JsonSerializer.Deserialize<Dictionary<string, UserRecord>>(File.ReadAllText(usersFile), UsersJson))
+                foreach (var pair in JsonSerializer.Deserialize<Dictionary<string, UserRecord>>(File.ReadAllText(usersFile), FieldsJson))
                 {
                     usersByLogin[pair.Key] = usersById[pair.Value.Id] = pair.Value;
                     if (pair.Value.Refresh != null)
@@ -99,7 +100,7 @@ namespace InfiniteRunway.Server
         void SaveUsers()
         {
             if (usersFile != null)
-                File.WriteAllText(usersFile, JsonSerializer.Serialize(usersByLogin, UsersJson));
+                File.WriteAllText(usersFile, JsonSerializer.Serialize(usersByLogin, FieldsJson));
         }
 
         public void Start()
@@ -255,7 +256,7 @@ namespace InfiniteRunway.Server
 
             context.Response.StatusCode = status;
             context.Response.ContentType = "application/json";
-            Write(context.Response, Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply, new JsonSerializerOptions { IncludeFields = true })));
+            Write(context.Response, Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply, FieldsJson)));
         }
 
         /// <summary>
