@@ -25,8 +25,6 @@ namespace Alvatec.InfiniteRunway {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public AirplaneLoaderQueue() {
             loadingAirplanes = new List<NetworkedAircraft>();
-            downloadingAirplanes = new List<NetworkedAircraft>();
-            timer = new Stopwatch();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -49,7 +47,6 @@ namespace Alvatec.InfiniteRunway {
                 return;
             currentlyLoadingAirplane = loadingAirplanes[0];
             loadingAirplanes.RemoveAt(0);
-            timer.Restart();
             currentlyLoadingAirplane.LoadAirplane();
             currentlyLoadingAirplane = null;
         }
@@ -60,7 +57,6 @@ namespace Alvatec.InfiniteRunway {
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void Clear() {
             loadingAirplanes.Clear();
-            downloadingAirplanes.Clear();
             currentlyLoadingAirplane = null;
         }
     }
