@@ -185,8 +185,8 @@ namespace Alvatec.InfiniteRunway.UI
                 {
                     // The attribute's name and description are the keys of their texts in the
                     // app's resources, as the settings' enum values are.
-                    Name = Resources.AppResources.ResourceManager.GetString(name) ?? name,
-                    Description = Resources.AppResources.ResourceManager.GetString(desc) ?? desc,
+                    Name = name.Localize(),
+                    Description = desc.Localize(),
                     ValueConverter = valueConverterType,
                     Property = property,
                     Instance = selectedObject,
