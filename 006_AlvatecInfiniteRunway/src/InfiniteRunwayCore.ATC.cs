@@ -33,14 +33,14 @@ namespace Alvatec.InfiniteRunway.Core
         }
 
         /// <summary>
-        /// Places the aircraft at the report's place (degrees, metres), nose on its heading, moving
+        /// Places the aircraft at the report's place (degrees, feet), nose on its heading, moving
         /// with its velocity.
         /// </summary>
         private void FollowReport(PositionReport report)
         {
             if (report == null)
                 return;
-            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, MathHelperD.ToRadians(report.Latitude), MathHelperD.ToRadians(report.Longitude), report.Altitude,
+            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, MathHelperD.ToRadians(report.Latitude), MathHelperD.ToRadians(report.Longitude), FlightSimUtils.ConvertFeetToMeters((float)report.Altitude),
                 -report.Yaw, 0, 0, out MatrixD transform);
             Aircraft.SetAircraftPosition(transform, new Vector3D(report.XVelocity, report.YVelocity, report.ZVelocity), Microsoft.Xna.Framework.Vector3.Zero, false);
         }
