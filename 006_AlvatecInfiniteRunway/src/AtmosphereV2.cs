@@ -824,10 +824,7 @@ namespace Alvatec.InfiniteRunway
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void hdr(Vector3D[] input, double[] intensities, int count, Vector3D[] output)
-        {
-            for (int i = 0; i < count; i++)
-                hdr(ref input[i], intensities[i], out output[i]);
-        }
+        {}
 
         /// <summary>
         /// Exposure tone mapping of a radiance into [0, 1).
