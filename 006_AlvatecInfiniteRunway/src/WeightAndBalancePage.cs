@@ -422,7 +422,7 @@ namespace Alvatec.InfiniteRunway
             totalWeightTextBlock.Text = "Total: " + WeightViewModel.FormatMass(configuration?.Weight ?? 0);
             maxTakeOffWeightTextBlock.Text = "Max take-off: " + WeightViewModel.FormatMass(configuration?.MaxTakeoffWeight ?? 0);
             maxLandingWeightTextBlock.Text = "Max landing: " + WeightViewModel.FormatMass(configuration?.MaxLandingWeight ?? 0);
-            weightsDataGrid.ItemsSource = weightsDataGrid.ItemsSource;
+            weightsDataGrid.RefreshDataGrid();
             ShowFuelStats();
         }
 
