@@ -216,8 +216,6 @@ namespace Alvatec.InfiniteRunway
         public WeightAndBalancePage()
         {
             Load("UI/Pages/WeightAndBalancePage.xml");
-            situation = InfiniteRunwayCore.Instance.RunSituation;
-            builder = new StringBuilder();
             backgroundColor = Color.Black * 0.8f;
             InitializeUI();
         }
@@ -235,7 +233,7 @@ namespace Alvatec.InfiniteRunway
         {
             base.OnNavigatedFrom();
             var aircraft = UserAircraft.Instance;
-            if (aircraft == null || isDisposed)
+            if (aircraft == null)
                 return;
             var settings = AircraftManager.Instance.WeightAndBalance;
             settings.UpdateData(aircraft.Configuration, aircraft.Systems.FuelTanks);
