@@ -39,11 +39,7 @@ namespace InfiniteRunway.Tests
                 PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
                 var menu = container.CurrentPage;
                 PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
-                if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
-                {
-                    start.Game.RunOneFrame();
-                    PageNavigationTests.Tap(menu.UIManager.FindControl("mainActionButton"));
-                }
+                ReplayMenuTests.Unsaved(start, menu);
                 var game = Assert.IsType<GamePage>(container.CurrentPage);
                 Assert.Equal("Trainer", core.Aircraft.AircraftDataModel.Name);
                 Assert.IsType<HUDCockpitCamera>(core.CurrentCamera);

@@ -247,12 +247,7 @@ namespace InfiniteRunway.Tests
                     container.GoBack();
                 }
                 PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
-                // Without a network the menu first asks (on the next frame) whether to fly unsaved; its OK flies.
-                if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
-                {
-                    start.Game.RunOneFrame();
-                    PageNavigationTests.Tap(menu.UIManager.FindControl("mainActionButton"));
-                }
+                ReplayMenuTests.Unsaved(start, menu);
                 var game = Assert.IsType<GamePage>(container.CurrentPage);
                 var menuButton = ((ContainerControl)game.UIManager.FindControl("inGameMenuGrid")).FindControl("menuButton");
                 PageNavigationTests.Tap(menuButton);

@@ -83,11 +83,7 @@ namespace InfiniteRunway.Tests
                 // The aircraft's packages come down while the menus show.
                 FramesUntil(() => AircraftManager.AircraftDataModels.Single().Configuration != null);
                 PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
-                if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
-                {
-                    start.Game.RunOneFrame();
-                    PageNavigationTests.Tap(menu.UIManager.FindControl("mainActionButton"));
-                }
+                ReplayMenuTests.Unsaved(start, menu);
                 var game = Assert.IsType<GamePage>(container.CurrentPage);
                 UserAircraft aircraft = core.Aircraft;
                 Assert.Equal(89.6, aircraft.State.HeadingTrue, 1);

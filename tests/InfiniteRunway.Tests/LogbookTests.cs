@@ -79,11 +79,7 @@ namespace InfiniteRunway.Tests
                 PageNavigationTests.Tap(results, new Vector2(results.Bounds.Center.X, results.Bounds.Top + results.ItemHeight / 2));
                 PageNavigationTests.Tap(worldMap.UIManager.FindControl("BackButton"));
                 PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
-                if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
-                {
-                    start.Game.RunOneFrame();
-                    PageNavigationTests.Tap(menu.UIManager.FindControl("mainActionButton"));
-                }
+                ReplayMenuTests.Unsaved(start, menu);
                 var game = Assert.IsType<GamePage>(container.CurrentPage);
                 WaitFor(() => ATCManager.Instance.World.ProtocolVersion != null, () => start.Game.RunOneFrame());
 

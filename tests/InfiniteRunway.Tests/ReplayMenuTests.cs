@@ -25,7 +25,7 @@ namespace InfiniteRunway.Tests
         }
 
         // Without a network a menu first asks (on the next frame) whether to go on unsaved; its OK goes on.
-        void Unsaved(PageBase menu)
+        internal static void Unsaved(GameStart start, PageBase menu)
         {
             if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
             {
@@ -44,7 +44,7 @@ namespace InfiniteRunway.Tests
             PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
             var menu = container.CurrentPage;
             PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
-            Unsaved(menu);
+            Unsaved(start, menu);
             var game = Assert.IsType<GamePage>(container.CurrentPage);
             var watch = Stopwatch.StartNew();
             while (!core.Aircraft.EnablePhysics && watch.ElapsedMilliseconds < 20000)
@@ -122,7 +122,7 @@ namespace InfiniteRunway.Tests
                     Assert.True(TimeSpan.Parse(entry.TotalTime).TotalSeconds > 2.5);
 
                     Act(page, grid, entry, "OPEN");
-                    Unsaved(page);
+                    Unsaved(start, page);
                     game = Assert.IsType<GamePage>(container.CurrentPage);
                     var replay = Assert.Single(game.UIManager.Children.OfType<LiveReplayPage>());
                     var times = new List<string>();
