@@ -29,8 +29,7 @@ namespace InfiniteRunway.Tests
             start.AsUIThread(() =>
             {
                 var core = InfiniteRunwayCore.Instance;
-                for (int i = 0; i < 600 && AircraftManager.AircraftDataModels.Count == 0; i++)
-                    Frame();
+                LogbookTests.WaitFor(() => AircraftManager.AircraftDataModels.Count > 0, start.Game.RunOneFrame);
                 var situation = core.RunSituation;
                 core.RunSituation = new Situation();
                 core.ResetWeatherAndTimeConditions();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
@@ -19,16 +18,6 @@ namespace InfiniteRunway.Tests
         public FlyFromMenuTests(GameStart start)
         {
             this.start = start;
-        }
-
-        // Frames until the condition holds, ten seconds' worth at most.
-        void FramesUntil(Func<bool> condition)
-        {
-            for (int i = 0; i < 600 && !condition(); i++)
-            {
-                Thread.Sleep(16);
-                start.Game.RunOneFrame();
-            }
         }
 
         // A key pressed on one frame and let go on the next, as MonoGame's keyboard reports it.
@@ -74,14 +63,14 @@ namespace InfiniteRunway.Tests
                 var worldMap = Assert.IsType<WorldMapPage>(container.CurrentPage);
                 ((TextBlock)worldMap.UIManager.FindControl("searchTextBlock")).Text = "heathrow";
                 var results = (ListBox)worldMap.UIManager.FindControl("airportsListBox");
-                FramesUntil(() => worldMap.UIManager.FindControl("airportListPanel").Visibility);
+                LogbookTests.WaitFor(() => worldMap.UIManager.FindControl("airportListPanel").Visibility, start.Game.RunOneFrame);
                 PageNavigationTests.Tap(results, new Vector2(results.Bounds.Center.X, results.Bounds.Top + results.ItemHeight / 2));
                 PageNavigationTests.Tap(worldMap.UIManager.FindControl("BackButton"));
                 Assert.Same(menu, container.CurrentPage);
                 Assert.Equal("Location: London Heathrow", ((Button)menu.UIManager.FindControl("locationButton")).Text);
 
                 // The aircraft's packages come down while the menus show.
-                FramesUntil(() => AircraftManager.AircraftDataModels.Single().Configuration != null);
+                LogbookTests.WaitFor(() => AircraftManager.AircraftDataModels.Single().Configuration != null, start.Game.RunOneFrame);
                 PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
                 ReplayMenuTests.Unsaved(start, menu);
                 var game = Assert.IsType<GamePage>(container.CurrentPage);
@@ -89,13 +78,13 @@ namespace InfiniteRunway.Tests
                 Assert.Equal(89.6, aircraft.State.HeadingTrue, 1);
                 Assert.NotEqual(EngineState.Stopped, aircraft.Systems.Engines.Single().EngineState);
 
-                FramesUntil(() => aircraft.EnablePhysics);
+                LogbookTests.WaitFor(() => aircraft.EnablePhysics, start.Game.RunOneFrame);
                 Press(Keys.PageUp, 20);
-                FramesUntil(() => aircraft.State.GroundSpeed > 30);
+                LogbookTests.WaitFor(() => aircraft.State.GroundSpeed > 30, start.Game.RunOneFrame);
                 Assert.True(aircraft.State.IsOnGround);
                 Assert.True(aircraft.State.GroundSpeed > 30);
                 Press(Keys.Down, 7);
-                FramesUntil(() => aircraft.State.AltitudeAGL > 30);
+                LogbookTests.WaitFor(() => aircraft.State.AltitudeAGL > 30, start.Game.RunOneFrame);
                 Assert.False(aircraft.State.IsOnGround);
                 Assert.True(aircraft.State.VerticalSpeed > 0);
                 Assert.Null(core.Exception);

@@ -46,14 +46,10 @@ namespace InfiniteRunway.Tests
             PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
             Unsaved(start, menu);
             var game = Assert.IsType<GamePage>(container.CurrentPage);
-            var watch = Stopwatch.StartNew();
-            while (!core.Aircraft.EnablePhysics && watch.ElapsedMilliseconds < 20000)
-                start.Game.RunOneFrame();
+            LogbookTests.WaitFor(() => core.Aircraft.EnablePhysics, start.Game.RunOneFrame);
             core.Aircraft.SetAircraftPosition(new Coordinate(8.5, 47.5), 1000, 90, 100, 0);
             core.IsPaused = false;
-            watch.Restart();
-            while (core.Aircraft.State.Location.Longitude < longitude && watch.ElapsedMilliseconds < 20000)
-                start.Game.RunOneFrame();
+            LogbookTests.WaitFor(() => core.Aircraft.State.Location.Longitude >= longitude, start.Game.RunOneFrame);
             return game;
         }
 
@@ -191,19 +187,16 @@ namespace InfiniteRunway.Tests
                     var container = WindowContainer.Instance;
                     var game = FlyEast(8.503);
                     double flown = core.Aircraft.State.Location.Longitude;
-                    var watch = Stopwatch.StartNew();
 
                     PageNavigationTests.Tap(game.UIManager.FindControl("replayButton"));
                     var playStop = Hud2.Instance.getControl("playStopButton");
                     Assert.True(playStop.IsVisible);
                     Assert.InRange(core.Aircraft.State.Location.Longitude, 8.5, 8.5001);
-                    watch.Restart();
-                    while (core.Aircraft.State.Location.Longitude < 8.5001 && watch.ElapsedMilliseconds < 20000)
-                        start.Game.RunOneFrame();
+                    LogbookTests.WaitFor(() => core.Aircraft.State.Location.Longitude >= 8.5001, start.Game.RunOneFrame);
                     Assert.InRange(core.Aircraft.State.Location.Longitude, 8.5001, flown);
 
                     PageNavigationTests.Tap(((ContainerControl)playStop.Parent).FindControl("menuButton"));
-                    watch.Restart();
+                    var watch = Stopwatch.StartNew();
                     while (watch.ElapsedMilliseconds < 500)
                         start.Game.RunOneFrame();
                     Assert.False(playStop.IsVisible);
