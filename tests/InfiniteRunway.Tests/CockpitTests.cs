@@ -29,8 +29,7 @@ namespace InfiniteRunway.Tests
             start.AsUIThread(() =>
             {
                 var core = InfiniteRunwayCore.Instance;
-                for (int i = 0; i < 600 && AircraftManager.AircraftDataModels.Count == 0; i++)
-                    Frame();
+                LogbookTests.WaitFor(() => AircraftManager.AircraftDataModels.Count > 0, start.Game.RunOneFrame);
                 var situation = core.RunSituation;
                 core.RunSituation = new Situation();
                 core.ResetWeatherAndTimeConditions();
@@ -39,11 +38,7 @@ namespace InfiniteRunway.Tests
                 PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
                 var menu = container.CurrentPage;
                 PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
-                if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
-                {
-                    start.Game.RunOneFrame();
-                    PageNavigationTests.Tap(menu.UIManager.FindControl("mainActionButton"));
-                }
+                ReplayMenuTests.Unsaved(start, menu);
                 var game = Assert.IsType<GamePage>(container.CurrentPage);
                 Assert.Equal("Trainer", core.Aircraft.AircraftDataModel.Name);
                 Assert.IsType<HUDCockpitCamera>(core.CurrentCamera);

@@ -118,11 +118,7 @@ namespace InfiniteRunway.Tests
         string AtisText(AtisPage atis)
         {
             var text = (TextBlock)atis.Control;
-            for (int i = 0; i < 100 && text.Text.StartsWith("Asking"); i++)
-            {
-                Thread.Sleep(20);
-                start.Game.RunOneFrame();
-            }
+            LogbookTests.WaitFor(() => !text.Text.StartsWith("Asking"), start.Game.RunOneFrame);
             return text.Text;
         }
 
@@ -247,12 +243,7 @@ namespace InfiniteRunway.Tests
                     container.GoBack();
                 }
                 PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
-                // Without a network the menu first asks (on the next frame) whether to fly unsaved; its OK flies.
-                if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
-                {
-                    start.Game.RunOneFrame();
-                    PageNavigationTests.Tap(menu.UIManager.FindControl("mainActionButton"));
-                }
+                ReplayMenuTests.Unsaved(start, menu);
                 var game = Assert.IsType<GamePage>(container.CurrentPage);
                 var menuButton = ((ContainerControl)game.UIManager.FindControl("inGameMenuGrid")).FindControl("menuButton");
                 PageNavigationTests.Tap(menuButton);
