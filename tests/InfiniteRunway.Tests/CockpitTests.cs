@@ -29,7 +29,8 @@ namespace InfiniteRunway.Tests
             start.AsUIThread(() =>
             {
                 var core = InfiniteRunwayCore.Instance;
-                LogbookTests.WaitFor(() => AircraftManager.AircraftDataModels.Count > 0, start.Game.RunOneFrame);
+                for (int i = 0; i < 600 && AircraftManager.AircraftDataModels.Count == 0; i++)
+                    Frame();
                 var situation = core.RunSituation;
                 core.RunSituation = new Situation();
                 core.ResetWeatherAndTimeConditions();

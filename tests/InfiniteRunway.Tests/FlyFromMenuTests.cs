@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
@@ -18,6 +19,16 @@ namespace InfiniteRunway.Tests
         public FlyFromMenuTests(GameStart start)
         {
             this.start = start;
+        }
+
+        // Frames until the condition holds, ten seconds' worth at most.
+        void FramesUntil(Func<bool> condition)
+        {
+            for (int i = 0; i < 600 && !condition(); i++)
+            {
+                Thread.Sleep(16);
+                start.Game.RunOneFrame();
+            }
         }
 
         // A key pressed on one frame and let go on the next, as MonoGame's keyboard reports it.
@@ -63,14 +74,14 @@ namespace InfiniteRunway.Tests
                 var worldMap = Assert.IsType<WorldMapPage>(container.CurrentPage);
                 ((TextBlock)worldMap.UIManager.FindControl("searchTextBlock")).Text = "heathrow";
                 var results = (ListBox)worldMap.UIManager.FindControl("airportsListBox");
-                LogbookTests.WaitFor(() => worldMap.UIManager.FindControl("airportListPanel").Visibility, start.Game.RunOneFrame);
+                FramesUntil(() => worldMap.UIManager.FindControl("airportListPanel").Visibility);
                 PageNavigationTests.Tap(results, new Vector2(results.Bounds.Center.X, results.Bounds.Top + results.ItemHeight / 2));
                 PageNavigationTests.Tap(worldMap.UIManager.FindControl("BackButton"));
                 Assert.Same(menu, container.CurrentPage);
                 Assert.Equal("Location: London Heathrow", ((Button)menu.UIManager.FindControl("locationButton")).Text);
 
                 // The aircraft's packages come down while the menus show.
-                LogbookTests.WaitFor(() => AircraftManager.AircraftDataModels.Single().Configuration != null, start.Game.RunOneFrame);
+                FramesUntil(() => AircraftManager.AircraftDataModels.Single().Configuration != null);
                 PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
                 ReplayMenuTests.Unsaved(start, menu);
                 var game = Assert.IsType<GamePage>(container.CurrentPage);
@@ -78,13 +89,13 @@ namespace InfiniteRunway.Tests
                 Assert.Equal(89.6, aircraft.State.HeadingTrue, 1);
                 Assert.NotEqual(EngineState.Stopped, aircraft.Systems.Engines.Single().EngineState);
 
-                LogbookTests.WaitFor(() => aircraft.EnablePhysics, start.Game.RunOneFrame);
+                FramesUntil(() => aircraft.EnablePhysics);
                 Press(Keys.PageUp, 20);
-                LogbookTests.WaitFor(() => aircraft.State.GroundSpeed > 30, start.Game.RunOneFrame);
+                FramesUntil(() => aircraft.State.GroundSpeed > 30);
                 Assert.True(aircraft.State.IsOnGround);
                 Assert.True(aircraft.State.GroundSpeed > 30);
                 Press(Keys.Down, 7);
-                LogbookTests.WaitFor(() => aircraft.State.AltitudeAGL > 30, start.Game.RunOneFrame);
+                FramesUntil(() => aircraft.State.AltitudeAGL > 30);
                 Assert.False(aircraft.State.IsOnGround);
                 Assert.True(aircraft.State.VerticalSpeed > 0);
                 Assert.Null(core.Exception);

@@ -71,7 +71,11 @@ namespace InfiniteRunway.Tests
                 Assert.IsType<ValueScaleControl>(game.UIManager.FindControl("airspeedIndicator"));
                 // The aircraft is held until the ground under it has loaded, then falls onto it.
                 Vector3 before = core.Aircraft.State.Position;
-                LogbookTests.WaitFor(() => core.Aircraft.State.Position != before, start.Game.RunOneFrame);
+                for (int i = 0; i < 600 && core.Aircraft.State.Position == before; i++)
+                {
+                    Thread.Sleep(16);
+                    start.Game.RunOneFrame();
+                }
                 Assert.Same(game, container.CurrentPage);
                 Assert.NotEqual(before, core.Aircraft.State.Position);
                 // The frame shows the scene under the HUD: the renderer's clear paints the sky's colour where the main

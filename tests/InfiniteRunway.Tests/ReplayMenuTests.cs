@@ -46,10 +46,14 @@ namespace InfiniteRunway.Tests
             PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
             Unsaved(start, menu);
             var game = Assert.IsType<GamePage>(container.CurrentPage);
-            LogbookTests.WaitFor(() => core.Aircraft.EnablePhysics, start.Game.RunOneFrame);
+            var watch = Stopwatch.StartNew();
+            while (!core.Aircraft.EnablePhysics && watch.ElapsedMilliseconds < 20000)
+                start.Game.RunOneFrame();
             core.Aircraft.SetAircraftPosition(new Coordinate(8.5, 47.5), 1000, 90, 100, 0);
             core.IsPaused = false;
-            LogbookTests.WaitFor(() => core.Aircraft.State.Location.Longitude >= longitude, start.Game.RunOneFrame);
+            watch.Restart();
+            while (core.Aircraft.State.Location.Longitude < longitude && watch.ElapsedMilliseconds < 20000)
+                start.Game.RunOneFrame();
             return game;
         }
 
@@ -187,16 +191,19 @@ namespace InfiniteRunway.Tests
                     var container = WindowContainer.Instance;
                     var game = FlyEast(8.503);
                     double flown = core.Aircraft.State.Location.Longitude;
+                    var watch = Stopwatch.StartNew();
 
                     PageNavigationTests.Tap(game.UIManager.FindControl("replayButton"));
                     var playStop = Hud2.Instance.getControl("playStopButton");
                     Assert.True(playStop.IsVisible);
                     Assert.InRange(core.Aircraft.State.Location.Longitude, 8.5, 8.5001);
-                    LogbookTests.WaitFor(() => core.Aircraft.State.Location.Longitude >= 8.5001, start.Game.RunOneFrame);
+                    watch.Restart();
+                    while (core.Aircraft.State.Location.Longitude < 8.5001 && watch.ElapsedMilliseconds < 20000)
+                        start.Game.RunOneFrame();
                     Assert.InRange(core.Aircraft.State.Location.Longitude, 8.5001, flown);
 
                     PageNavigationTests.Tap(((ContainerControl)playStop.Parent).FindControl("menuButton"));
-                    var watch = Stopwatch.StartNew();
+                    watch.Restart();
                     while (watch.ElapsedMilliseconds < 500)
                         start.Game.RunOneFrame();
                     Assert.False(playStop.IsVisible);
