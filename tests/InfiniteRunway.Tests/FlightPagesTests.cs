@@ -118,11 +118,7 @@ namespace InfiniteRunway.Tests
         string AtisText(AtisPage atis)
         {
             var text = (TextBlock)atis.Control;
-            for (int i = 0; i < 100 && text.Text.StartsWith("Asking"); i++)
-            {
-                Thread.Sleep(20);
-                start.Game.RunOneFrame();
-            }
+            LogbookTests.WaitFor(() => !text.Text.StartsWith("Asking"), start.Game.RunOneFrame);
             return text.Text;
         }
 

@@ -25,7 +25,7 @@ namespace InfiniteRunway.Tests
             this.start = start;
         }
 
-        static void WaitFor(Func<bool> done, Action step = null)
+        internal static void WaitFor(Func<bool> done, Action step = null)
         {
             for (var watch = System.Diagnostics.Stopwatch.StartNew(); watch.ElapsedMilliseconds < 30000 && !done();)
             {
