@@ -22,6 +22,13 @@ namespace InfiniteRunway.Tests
     [Collection("Aircraft")]
     public class AerodynamicsTests
     {
+        // These aircraft fly in still air, whatever wind the game's flights in other tests left in its atmosphere.
+        public AerodynamicsTests()
+        {
+            if (SimInterface.Instance?.Atmosphere != null)
+                SimInterface.Instance.Atmosphere.Wind = Vector3.Zero;
+        }
+
         const float Dt = 1f / 60f;
 
         static PartLiftParameters Table(float deflection)

@@ -21,6 +21,13 @@ namespace InfiniteRunway.Tests
     [Collection("Aircraft")]
     public class AircraftTests
     {
+        // These aircraft fly in still air, whatever wind the game's flights in other tests left in its atmosphere.
+        public AircraftTests()
+        {
+            if (SimInterface.Instance?.Atmosphere != null)
+                SimInterface.Instance.Atmosphere.Wind = Vector3.Zero;
+        }
+
         const float Dt = 1f / 60f;
 
         static (BEPUPhysicsEngine, UserAircraft, CommandsManager) OnRunway(double fuselageDrag = 0)
