@@ -106,6 +106,7 @@ namespace InfiniteRunway.Tests
 
             LiveReplaySystem.StopRecording(37.6, -122.4);
             manager.World.Disconnect(ConnectionClosedReason.UserDisconnected);
+            CloudService.LiveMode = false;
             live.Stop();
             Thread.Sleep(600);
             File.Delete(trk);

@@ -157,9 +157,12 @@ namespace InfiniteRunway.Tests
                 var previous = (Button)typeof(LogbookPage).GetField("previousPageButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(logbook);
                 Assert.False(previous.Enabled);
 
+                // The page's buttons are set after its counter, on the thread that fetched the page.
+                WaitFor(() => next.Enabled);
                 PageNavigationTests.Tap(next);
                 WaitFor(() => pageIndex.Text == "2/2");
                 Assert.Equal(new[] { "2026/03/02", "2026/03/01" }, ((IList)grid.ItemsSource).Cast<LogbookEntryDataModel>().Select(r => r.Date));
+                WaitFor(() => previous.Enabled);
                 Assert.False(next.Enabled);
                 PageNavigationTests.Tap(previous);
                 WaitFor(() => pageIndex.Text == "1/2");

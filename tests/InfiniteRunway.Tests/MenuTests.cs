@@ -60,6 +60,7 @@ namespace InfiniteRunway.Tests
                 var catalogue = AircraftManager.AircraftDataModels;
                 var situation = InfiniteRunwayCore.Instance.RunSituation;
                 InfiniteRunwayCore.Instance.RunSituation = new Situation();
+                InfiniteRunwayCore.Instance.ResetWeatherAndTimeConditions();
                 var beaver = new AircraftDataModel { Name = "Beaver" };
                 AircraftManager.AircraftDataModels = new List<AircraftDataModel> { new AircraftDataModel { Name = "Cub" }, beaver };
                 var container = WindowContainer.Instance;
