@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
+using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.Core;
 using Alvatec.InfiniteRunway.UI;
 using Microsoft.Xna.Framework.Input;
@@ -36,7 +37,7 @@ namespace InfiniteRunway.Tests
 
         // Solo -> Fly from 47.5 N 8.5 E; once the ground under it is there, the aircraft placed 1000 m up flying east
         // at 100 m/s (which pauses the flight, as a reset does) flies on to that longitude.
-        GamePage FlyEast(double longitude)
+        GamePage FlyEast(double longitude, bool live = false)
         {
             var core = InfiniteRunwayCore.Instance;
             core.RunSituation.StartLocation = new SituationStartLocation { Location = new Coordinate(8.5, 47.5) };
@@ -49,6 +50,9 @@ namespace InfiniteRunway.Tests
             var watch = Stopwatch.StartNew();
             while (!core.Aircraft.EnablePhysics && watch.ElapsedMilliseconds < 20000)
                 start.Game.RunOneFrame();
+            // A live session's flight is recorded from when the world is connected to the live server.
+            if (live)
+                LogbookTests.WaitFor(() => ATCManager.Instance.World.ProtocolVersion != null, () => start.Game.RunOneFrame());
             core.Aircraft.SetAircraftPosition(new Coordinate(8.5, 47.5), 1000, 90, 100, 0);
             core.IsPaused = false;
             watch.Restart();
@@ -104,7 +108,7 @@ namespace InfiniteRunway.Tests
                 {
                     var core = InfiniteRunwayCore.Instance;
                     var container = WindowContainer.Instance;
-                    var game = FlyEast(8.504);
+                    var game = FlyEast(8.504, true);
                     double flown = core.Aircraft.State.Location.Longitude;
                     string id = LiveReplaySystem.Manifest.FlightID;
                     Leave(game);
