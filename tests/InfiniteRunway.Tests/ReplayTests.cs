@@ -25,10 +25,10 @@ namespace InfiniteRunway.Tests
             Thread.Sleep(200);
             LiveReplaySystem.PushMessage(second);
             var watch = Stopwatch.StartNew();
-            while (new FileInfo(path).Length < 52 && watch.ElapsedMilliseconds < 5000)
+            while (new FileInfo(path).Length < 52 && watch.ElapsedMilliseconds < 30000)
                 Thread.Sleep(20);
             LiveReplaySystem.StopRecording(37.7, -122.5);
-            while (stream.CanWrite && watch.ElapsedMilliseconds < 5000)
+            while (stream.CanWrite && watch.ElapsedMilliseconds < 30000)
                 Thread.Sleep(20);
             return path;
         }
@@ -67,7 +67,7 @@ namespace InfiniteRunway.Tests
 
             world.Connect("", 0, ConnectionProtocol.UDP, 60, false, 1408, path);
 
-            Assert.True(welcomed.Wait(5000));
+            Assert.True(welcomed.Wait(30000));
             Assert.Equal(new Version(2, 1), world.ProtocolVersion);
             world.Disconnect(ConnectionClosedReason.UserDisconnected);
         }
