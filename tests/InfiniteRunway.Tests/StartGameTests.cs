@@ -41,7 +41,8 @@ namespace InfiniteRunway.Tests
                 FirstPage ??= WindowContainer.Instance.CurrentPage.GetType();
                 if (WindowContainer.Instance.CurrentPage is IntroPage)
                     IntroFrames++;
-                Done |= IntroFrames >= 3 || UptimeInSeconds > 120;
+                // The tests begin once the catalogue's aircraft packages have come, as a flight needs them.
+                Done |= IntroFrames >= 3 && PackageManager.CurrentTask == null && PackageManager.Tasks.IsEmpty || UptimeInSeconds > 120;
             }
         }
 
