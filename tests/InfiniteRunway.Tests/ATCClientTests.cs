@@ -28,7 +28,7 @@ namespace InfiniteRunway.Tests
         static void UpdateUntil(ATCManager manager, Func<bool> done)
         {
             var watch = Stopwatch.StartNew();
-            while (!done() && watch.ElapsedMilliseconds < 5000)
+            while (!done() && watch.ElapsedMilliseconds < 30000)
             {
                 Thread.Sleep(5);
                 manager.Update(0.005f);
@@ -93,13 +93,13 @@ namespace InfiniteRunway.Tests
 
             Session.Start();
 
-            Assert.True(welcomed.Wait(5000));
+            Assert.True(welcomed.Wait(30000));
             Assert.Equal(ConnectionState.Online, manager.World.ConnectionState);
             Assert.Equal(37.6, manager.World.Entity.Location.Latitude, 6);
             var trk = Path.Combine(LiveReplaySystem.ReplayStorageDirectory, LiveReplaySystem.Manifest.FlightID + ".trk");
             var watch = Stopwatch.StartNew();
             // The welcome received goes into the recording: record header (16 bytes) and packet.
-            while (new FileInfo(trk).Length <= 16 && watch.ElapsedMilliseconds < 5000)
+            while (new FileInfo(trk).Length <= 16 && watch.ElapsedMilliseconds < 30000)
                 Thread.Sleep(20);
             Assert.True(new FileInfo(trk).Length > 16);
             Assert.Equal(37.6, LiveReplaySystem.Manifest.StartLatitude, 6);

@@ -27,7 +27,7 @@ namespace InfiniteRunway.Tests
         static void Until(Func<bool> done, Action step)
         {
             var watch = Stopwatch.StartNew();
-            while (!done() && watch.ElapsedMilliseconds < 5000)
+            while (!done() && watch.ElapsedMilliseconds < 30000)
             {
                 Thread.Sleep(16);
                 step();

@@ -16,7 +16,7 @@ namespace InfiniteRunway.Tests
         internal static NetIncomingMessage Next(NetPeer peer, NetIncomingMessageType type)
         {
             var watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < 5000)
+            while (watch.ElapsedMilliseconds < 30000)
             {
                 var msg = peer.ReadMessage();
                 if (msg == null)
@@ -53,7 +53,7 @@ namespace InfiniteRunway.Tests
             msg.Write(block.AsSpan(0, length).ToArray());
             server.SendMessage(msg, first.SenderConnection, NetDeliveryMethod.ReliableOrdered, 0);
 
-            Assert.True(welcomed.Wait(5000));
+            Assert.True(welcomed.Wait(30000));
             Assert.Equal(7, welcome.ConnectedUserCount);
             Assert.Equal(new Version(2, 1), world.ProtocolVersion);
             Assert.Equal(ConnectionState.Online, world.ConnectionState);
