@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using Alvatec.InfiniteRunway;
 using Xunit;
 
@@ -34,8 +33,7 @@ namespace InfiniteRunway.Tests
 
                 PageNavigationTests.Tap(page.UIManager.FindControl("okButton"));
                 Assert.Same(below, container.CurrentPage);
-                for (int i = 0; i < 200 && start.Server.LogbookFlights.Count == 0; i++)
-                    Thread.Sleep(50);
+                LogbookTests.WaitFor(() => start.Server.LogbookFlights.Count > 0);
                 Assert.Single(start.Server.LogbookFlights);
             });
             entries.Clear();
