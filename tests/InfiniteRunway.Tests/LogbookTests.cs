@@ -78,10 +78,13 @@ namespace InfiniteRunway.Tests
                 WaitFor(() => worldMap.UIManager.FindControl("airportListPanel").Visibility, () => start.Game.RunOneFrame());
                 PageNavigationTests.Tap(results, new Vector2(results.Bounds.Center.X, results.Bounds.Top + results.ItemHeight / 2));
                 PageNavigationTests.Tap(worldMap.UIManager.FindControl("BackButton"));
+                // The world keeps the protocol version of an earlier session: this session is on once it is welcomed.
+                bool welcomed = false;
+                ATCManager.Instance.World.WelcomePacketReceived += (sender, e) => welcomed = true;
                 PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
                 ReplayMenuTests.Unsaved(start, menu);
                 var game = Assert.IsType<GamePage>(container.CurrentPage);
-                WaitFor(() => ATCManager.Instance.World.ProtocolVersion != null, () => start.Game.RunOneFrame());
+                WaitFor(() => welcomed, () => start.Game.RunOneFrame());
 
                 // The back key asks whether to leave the flight; its OK ends it.
                 game.OnBackKeyPressed();

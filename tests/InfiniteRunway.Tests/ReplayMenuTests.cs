@@ -44,15 +44,17 @@ namespace InfiniteRunway.Tests
             var container = WindowContainer.Instance;
             PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
             var menu = container.CurrentPage;
+            bool welcomed = false;
+            ATCManager.Instance.World.WelcomePacketReceived += (sender, e) => welcomed = true;
             PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
             Unsaved(start, menu);
             var game = Assert.IsType<GamePage>(container.CurrentPage);
             var watch = Stopwatch.StartNew();
             while (!core.Aircraft.EnablePhysics && watch.ElapsedMilliseconds < 20000)
                 start.Game.RunOneFrame();
-            // A live session's flight is recorded from when the world is connected to the live server.
+            // A live session's flight is recorded from when the live server has welcomed it.
             if (live)
-                LogbookTests.WaitFor(() => ATCManager.Instance.World.ProtocolVersion != null, () => start.Game.RunOneFrame());
+                LogbookTests.WaitFor(() => welcomed, () => start.Game.RunOneFrame());
             core.Aircraft.SetAircraftPosition(new Coordinate(8.5, 47.5), 1000, 90, 100, 0);
             core.IsPaused = false;
             watch.Restart();
