@@ -5,6 +5,7 @@ using Alvatec.InfiniteRunway.UI;
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Net.Http;
 using System.Runtime.CompilerServices;
 
 namespace Alvatec.InfiniteRunway
@@ -88,6 +89,9 @@ namespace Alvatec.InfiniteRunway
                 backButton?.Hide();
             }
             
+            // With no session chosen, the preferred one is taken while the cloud still offers it, else the first.
+            if (RenleLixCloudService.CurrentSession == null)
+                ChooseSession();
 
             currentSituation = this.runway.CurrentSituation;
             // With no situation nothing else is set up: the buttons stay hidden and their labels
@@ -140,6 +144,25 @@ namespace Alvatec.InfiniteRunway
             {
                 modalShown = true;
                 ModalAlert.ShowModal(ModalAlert.Types.SimpleOkButton, Map.Instance.Notams.Where(n => n.ShowModal).First().Title, Map.Instance.Notams.Where(n => n.ShowModal).First().FormattedModalMessage(), res => { });
+            }
+        }
+
+        /// <summary>
+        /// Without an answer from the cloud the menu flies in no chosen session, as before.
+        /// </summary>
+        private async void ChooseSession()
+        {
+            try
+            {
+                var sessions = await MultiplayerServerPage.GetSessions();
+                Dispatcher.BeginInvoke(() =>
+                {
+                    RenleLixCloudService.CurrentSession ??= sessions.FirstOrDefault(x => Guid.Parse(x.Id) == ApplicationSettings.Instance.PreferredSession) ?? sessions.FirstOrDefault();
+                    serverButton.Text = Lang.GetWithFormat("mmplSelectedServerButton", " " + this.runway.CurrentServerInfo.Name);
+                });
+            }
+            catch (HttpRequestException)
+            {
             }
         }
 

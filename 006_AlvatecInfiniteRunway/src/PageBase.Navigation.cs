@@ -37,8 +37,7 @@ namespace Alvatec.InfiniteRunway
 
         /// <summary>
         /// The main page is the main menu under the pages opened from it; the others open on top.
-        /// A page this build doesn't have (the server page) opens nothing; the game page opens from
-        /// PageBase.GamePage.cs.
+        /// The game page opens from PageBase.GamePage.cs.
         /// </summary>
         protected void GoToPage(ApplicationPage page)
         {
@@ -52,6 +51,9 @@ namespace Alvatec.InfiniteRunway
                     break;
                 case ApplicationPage.AircraftPage:
                     WindowContainer.Instance.Navigate(new AircraftPage());
+                    break;
+                case ApplicationPage.MultiplayerServerPage:
+                    WindowContainer.Instance.Navigate(new MultiplayerServerPage());
                     break;
                 case ApplicationPage.LoginIntroPage:
                     WindowContainer.Instance.Navigate(new LoginIntroPage());

@@ -8,7 +8,7 @@ namespace Alvatec.InfiniteRunway
 {
     /// <summary>
     /// The live session the player flies in from a multiplayer menu: the ATC world connects to the
-    /// live server (its address is a setting) as the player's
+    /// chosen session's server (the live server's port is a setting) as the player's
     /// aircraft at the chosen start, or in ATC mode as the controller of the start's tower, whose job
     /// the world's job board holds; the session is recorded for the replays. A recording opened on
     /// the replay menu plays as a session.
@@ -41,7 +41,7 @@ namespace Alvatec.InfiniteRunway
                 CloudService.ControllerMode ? LiveReplaySystem.RecordingType.ATC : LiveReplaySystem.RecordingType.Multiplayer, situation.CurrentPlane.ID, Guid.Empty,
                 File.Create(Path.Combine(LiveReplaySystem.ReplayStorageDirectory, sessionID + ".trk")));
             var server = new Uri(ApiCall.LiveServer);
-            world.Connect(server.Host, server.Port, ConnectionProtocol.UDP, 60, true);
+            world.Connect(RenleLixCloudService.CurrentSession?.Server ?? server.Host, server.Port, ConnectionProtocol.UDP, 60, true);
         }
 
         /// <summary>

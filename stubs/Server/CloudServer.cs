@@ -59,6 +59,11 @@ namespace InfiniteRunway.Server
         public Dictionary<Guid, object> AtcSessionSummaries { get; } = new Dictionary<Guid, object>();
 
         /// <summary>
+        /// The live server (on this machine) whose session API/Sessions lists; none unless one is given.
+        /// </summary>
+        public LiveServer Live { get; set; }
+
+        /// <summary>
         /// The OpenStreetMap extract the map call answers: empty unless a test gives one.
         /// </summary>
         public string OsmMap { get; set; } = "<osm version=\"0.6\"/>";
@@ -184,7 +189,7 @@ namespace InfiniteRunway.Server
                         reply = new { gradeDetails = (object)null, totalXP = LogbookFlights.Where(f => f.userId == gradedUser).Sum(f => f.xp), atcOperations = 0, atcRank = (int?)null };
                         break;
                     case "API" when path == "API/Sessions":
-                        reply = new[] { new { Id = "live", Name = "Live", Server = "127.0.0.1", ServerRegion = "local", MaxUsers = 100, Description = "Live server stand-in" } };
+                        reply = Live == null ? new object[0] : new[] { new { Id = Live.SessionId, Name = "Live", Server = context.Request.Url.Host, ServerRegion = "local", MaxUsers = 100, UserCount = Live.UserCount, Description = "Live server stand-in" } };
                         break;
                     case "PurchaseAPI" when path == "PurchaseAPI/CheckSubscriptionExLogin":
                         reply = new { Code = NoSubscriptionsFound };

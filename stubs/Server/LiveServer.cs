@@ -33,6 +33,13 @@ namespace InfiniteRunway.Server
         public int Port => server.Port;
 
         /// <summary>
+        /// The one session this live server holds, and the sessions connected to it now.
+        /// </summary>
+        public Guid SessionId { get; } = Guid.NewGuid();
+
+        public int UserCount => sessions.Count;
+
+        /// <summary>
         /// The cloud server whose logbook keeps the sessions' flights.
         /// </summary>
         public CloudServer Logbook { get; set; }

@@ -16,6 +16,7 @@ namespace InfiniteRunway.Server
             var server = new CloudServer(port, Path.Combine(folder, "Users.json"));
             server.Start();
             var live = new LiveServer(10100) { Logbook = server };
+            server.Live = live;
             live.Start();
             Console.WriteLine("Listening on " + server.Address + " and the live server on UDP port " + live.Port);
             Thread.Sleep(Timeout.Infinite);

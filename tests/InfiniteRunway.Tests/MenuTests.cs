@@ -1,8 +1,12 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
+using System.Threading;
 using Alvatec.InfiniteRunway;
+using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
+using RenleLix.Cloud.Multiplayer.Shared;
 using Xunit;
 
 namespace InfiniteRunway.Tests
@@ -81,6 +85,93 @@ namespace InfiniteRunway.Tests
                 container.GoBack();
                 AircraftManager.AircraftDataModels = catalogue;
                 InfiniteRunwayCore.Instance.RunSituation = situation;
+            });
+        }
+
+        // A new user's flight menu names the session the stand-in's live server holds; the server button lists it with
+        // its region and users, the row tapped is the chosen and preferred session, and a flight joins its server.
+        [Fact]
+        public void TheSessionTappedOnTheServerPageIsTheOneTheMenuNamesAndTheFlightJoins()
+        {
+            start.AsUIThread(() =>
+            {
+                var live = new InfiniteRunway.Server.LiveServer(0);
+                live.Start();
+                start.Server.Live = live;
+                RenleLixCloudService.CurrentSession = null;
+                var situation = InfiniteRunwayCore.Instance.RunSituation;
+                InfiniteRunwayCore.Instance.RunSituation = new Situation();
+                InfiniteRunwayCore.Instance.ResetWeatherAndTimeConditions();
+                var container = WindowContainer.Instance;
+                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
+                var menu = Assert.IsType<MenuPageBase>(container.CurrentPage);
+                var serverButton = (Button)menu.UIManager.FindControl("serverButton");
+                PageNavigationTests.Tap(serverButton);
+                var page = Assert.IsType<MultiplayerServerPage>(container.CurrentPage);
+                var list = (GroupedListBox)page.UIManager.FindControl("sessionsListbox");
+                LogbookTests.WaitFor(() => list.ItemsSource != null && RenleLixCloudService.CurrentSession != null, () => start.Game.RunOneFrame());
+                Assert.Equal("Live   local   0/100", Assert.Single((List<GroupedListBox.ListItem>)list.ItemsSource).Item);
+                // The menu has taken the first session offered; the one tapped is the chosen one.
+                Assert.Equal(live.SessionId.ToString(), RenleLixCloudService.CurrentSession.Id);
+                RenleLixCloudService.CurrentSession = null;
+                list.Update(0);
+                PageNavigationTests.Tap(list, new Vector2(list.Bounds.Center.X, list.Bounds.Top + list.ListItemHeight / 2));
+                Assert.Equal(live.SessionId.ToString(), RenleLixCloudService.CurrentSession.Id);
+                Assert.Equal(live.SessionId, ApplicationSettings.Instance.PreferredSession);
+                PageNavigationTests.Tap(page.UIManager.FindControl("backButton"));
+                Assert.Equal("Server: Live", serverButton.Text);
+
+                // The live server's address is the chosen session's, not the setting's host.
+                string liveServer = ApplicationSettings.Instance.LiveServer;
+                ApplicationSettings.Instance.LiveServer = "udp://live.invalid:" + live.Port;
+                Session.Start();
+                LogbookTests.WaitFor(() => live.UserCount == 1);
+                Assert.Equal(1, live.UserCount);
+                var trk = Path.Combine(LiveReplaySystem.ReplayStorageDirectory, LiveReplaySystem.Manifest.FlightID + ".trk");
+                LiveReplaySystem.StopRecording(0, 0);
+                ATCManager.Instance.World.Disconnect(ConnectionClosedReason.UserDisconnected);
+                CloudService.LiveMode = false;
+                live.Stop();
+                start.Server.Live = null;
+                RenleLixCloudService.CurrentSession = null;
+                ApplicationSettings.Instance.LiveServer = liveServer;
+                container.GoBack();
+                InfiniteRunwayCore.Instance.RunSituation = situation;
+                Thread.Sleep(600);
+                File.Delete(trk);
+                File.Delete(trk.Replace("trk", "json"));
+            });
+        }
+
+        // With the cloud not answering, the menu names no session and the server page stays empty under the error
+        // alert; its Back still returns to the menu.
+        [Fact]
+        public void WithoutTheCloudTheServerPageShowsTheErrorAndBackReturnsToTheMenu()
+        {
+            start.AsUIThread(() =>
+            {
+                string cloud = ApplicationSettings.Instance.CloudServer;
+                ApplicationSettings.Instance.CloudServer = "http://127.0.0.1:1/";
+                RenleLixCloudService.CurrentSession = null;
+                var situation = InfiniteRunwayCore.Instance.RunSituation;
+                InfiniteRunwayCore.Instance.RunSituation = new Situation();
+                InfiniteRunwayCore.Instance.ResetWeatherAndTimeConditions();
+                var container = WindowContainer.Instance;
+                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
+                var menu = container.CurrentPage;
+                PageNavigationTests.Tap(menu.UIManager.FindControl("serverButton"));
+                var page = Assert.IsType<MultiplayerServerPage>(container.CurrentPage);
+                LogbookTests.WaitFor(() => page.UIManager.FindControl("message") != null, () => start.Game.RunOneFrame());
+                Assert.Contains("refused", ((TextBlock)page.UIManager.FindControl("message")).Text);
+                PageNavigationTests.Tap(page.UIManager.FindControl("mainActionButton"));
+                Assert.Null(((GroupedListBox)page.UIManager.FindControl("sessionsListbox")).ItemsSource);
+
+                PageNavigationTests.Tap(page.UIManager.FindControl("backButton"));
+                Assert.Same(menu, container.CurrentPage);
+                Assert.Equal("Server: ", ((Button)menu.UIManager.FindControl("serverButton")).Text);
+                container.GoBack();
+                InfiniteRunwayCore.Instance.RunSituation = situation;
+                ApplicationSettings.Instance.CloudServer = cloud;
             });
         }
 
