@@ -33,9 +33,9 @@ namespace InfiniteRunway.Server
         public int Port => server.Port;
 
         /// <summary>
-        /// The one session this live server holds, and the sessions connected to it now.
+        /// The one session this live server holds (named by its port, so that it outlives a restart), and the sessions connected to it now.
         /// </summary>
-        public Guid SessionId { get; } = Guid.NewGuid();
+        public Guid SessionId => new Guid(Port, 0, 0, new byte[8]);
 
         public int UserCount => sessions.Count;
 
