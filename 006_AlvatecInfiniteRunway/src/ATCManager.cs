@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using Alvatec.InfiniteRunway.Core;
 using RenleLix.Cloud.Multiplayer.Shared;
 
 namespace Alvatec.InfiniteRunway.ATC
@@ -68,6 +69,7 @@ namespace Alvatec.InfiniteRunway.ATC
             World.MessageReceived += (sender, e) => MessageReceived?.Invoke(this, e);
             World.MessageSent += (sender, e) => MessageSent?.Invoke(this, e);
             ATCFlightStripsManager.World = World;
+            World.ConnectionFailed += (sender, e) => InfiniteRunwayCore.Instance?.Network.ConnectionFailed(World);
             World.EntityInfoUpdateListReceived += (sender, e) => pendingUpdates.Enqueue(() =>
             {
                 foreach (var entity in e.Entities)

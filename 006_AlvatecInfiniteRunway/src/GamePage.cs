@@ -578,6 +578,9 @@ public class GamePage : PageBase
 				var count = (int)Math.Round (InfiniteRunwayCore.Instance.Network.SecondsUntilNextConnectionAttempt);
 				centerMessageTextBlock.Text = "Could not connect to server, retrying in " + count + " seconds.";
             }
+            // The retry message goes once the session is connected.
+            else if (InfiniteRunwayCore.Instance.Network.NetworkSession.Server != null && centerMessageTextBlock.Text.StartsWith("Could not connect"))
+                centerMessageTextBlock.Text = null;
         }
 
         if (InfiniteRunwayCore.Instance.FlightSummary != null)

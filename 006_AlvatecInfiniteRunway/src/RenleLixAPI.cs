@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Alvatec.InfiniteRunway.ATC;
 using Alvatec.InfiniteRunway.Core;
 using RenleLix.Cloud.Multiplayer.Shared;
@@ -55,8 +56,8 @@ namespace Alvatec.InfiniteRunway
 
     /// <summary>
     /// The live session's state as the game page shows it: the system messages as they come and
-    /// go (SystemMessaging's), a failure to report, and the server once connected (no reconnection
-    /// is scheduled).
+    /// go (SystemMessaging's), a failure to report, the seconds until a session that could not
+    /// connect tries again, and the server once connected.
     /// </summary>
     public class LiveNetwork
     {
@@ -99,7 +100,33 @@ namespace Alvatec.InfiniteRunway
 
         public string ExceptionMessage { get; set; }
 
-        public float SecondsUntilNextConnectionAttempt => 0;
+        /// <summary>
+        /// The seconds a session that could not connect waits before it connects again.
+        /// </summary>
+        public const float ConnectionAttemptInterval = 10;
+
+        DateTime nextConnectionAttempt;
+
+        public float SecondsUntilNextConnectionAttempt => ATCManager.Instance.World.ConnectionState == ConnectionState.Offline ? Math.Max(0, (float)(nextConnectionAttempt - DateTime.UtcNow).TotalSeconds) : 0;
+
+        /// <summary>
+        /// The live session's world could not connect: the failure is reported, and the world
+        /// connects again to its server once the interval has passed, unless the session has
+        /// ended or connected again by then.
+        /// </summary>
+        public void ConnectionFailed(NetworkedATCWorld world)
+        {
+            if (!CloudService.LiveMode)
+                return;
+            ExceptionMessage = ErrorManager.GetErrorMessage(ErrorCode.NetworkError);
+            IsException = true;
+            var attempt = nextConnectionAttempt = DateTime.UtcNow.AddSeconds(ConnectionAttemptInterval);
+            Task.Delay(TimeSpan.FromSeconds(ConnectionAttemptInterval)).ContinueWith(task =>
+            {
+                if (CloudService.LiveMode && attempt == nextConnectionAttempt && world.ConnectionState == ConnectionState.Offline)
+                    world.Connect(true);
+            });
+        }
 
         /// <summary>
         /// Guests fly unpaid ATC sessions; this build's store answers unpaid and offers none.

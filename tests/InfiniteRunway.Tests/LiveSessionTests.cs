@@ -79,6 +79,38 @@ namespace InfiniteRunway.Tests
             File.Delete(trk.Replace("trk", "json"));
         }
 
+        // A live session whose server does not answer says so and counts down to its next attempt,
+        // which connects to the same server once it answers.
+        [Fact]
+        public void ALiveSessionThatCannotConnectSaysSoAndConnectsOnceItsServerAnswers()
+        {
+            var live = new InfiniteRunway.Server.LiveServer(0);
+            live.Start();
+            int port = live.Port;
+            live.Stop();
+            var player = new ATCManager();
+            var network = InfiniteRunwayCore.Instance.Network;
+            player.World.Entity = new AirplaneEntity { ID = Guid.NewGuid(), Type = ATCEntityType.Aircraft };
+            CloudService.LiveMode = true;
+            player.World.Connect("127.0.0.1", port, ConnectionProtocol.UDP, 1, true);
+            Until(() => network.IsException, () => { });
+
+            Assert.Equal(ErrorManager.GetErrorMessage(ErrorCode.NetworkError), network.ExceptionMessage);
+            Until(() => player.World.ConnectionState == ConnectionState.Offline, () => { });
+            Assert.InRange(network.SecondsUntilNextConnectionAttempt, 1, LiveNetwork.ConnectionAttemptInterval);
+            Assert.Null(network.NetworkSession.Server);
+            live = new InfiniteRunway.Server.LiveServer(port);
+            live.Start();
+            Until(() => player.World.ConnectionState == ConnectionState.Online, () => { });
+
+            Assert.Equal("127.0.0.1", network.NetworkSession.Server);
+            Assert.Equal(0, network.SecondsUntilNextConnectionAttempt);
+            network.IsException = false;
+            CloudService.LiveMode = false;
+            player.World.Disconnect(ConnectionClosedReason.UserDisconnected);
+            live.Stop();
+        }
+
         // The ATC menu's Fly (a new user: its warning's OK) opens the controller's page, empty while nobody flies
         // in the session; a pilot's flight shows on its tab, and a message the tab sends reaches the pilot's
         // session, where it shows among the system messages.

@@ -167,6 +167,7 @@ namespace RenleLix.Cloud.Multiplayer.Shared
                     UseCompression = useCompression;
                     Protocol = protocol;
                     Hostname = hostname;
+                    Port = port;
                     ConnectionStarted(this, EventArgs.Empty);
                     ConnectionState = ConnectionState.Connecting;
 
