@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Alvatec.Framework;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -62,19 +63,20 @@ namespace Alvatec.InfiniteRunway
 			};
 
 			// All four columns route through ReportsGrid_CellRendering. It custom-draws column 0
-			// and hands the others to the default renderer.
+			// and hands the others, an entry's Value, RequiredValue and Level, to the default renderer.
 			var nameColumn = new DataGridTextColumn(GridUnit.Pixel, 200);
 			nameColumn.CellRendering += ReportsGrid_CellRendering;
-			var valueColumn = new DataGridTextColumn(GridUnit.Pixel, 100);
+			var valueColumn = new DataGridTextColumn(GridUnit.Pixel, 100) { Binding = "Value" };
 			valueColumn.CellRendering += ReportsGrid_CellRendering;
-			var requiredValueColumn = new DataGridTextColumn(GridUnit.Pixel, 100);
+			var requiredValueColumn = new DataGridTextColumn(GridUnit.Pixel, 100) { Binding = "RequiredValue" };
 			requiredValueColumn.CellRendering += ReportsGrid_CellRendering;
-			var levelColumn = new DataGridTextColumn(GridUnit.Pixel, 100);
+			var levelColumn = new DataGridTextColumn(GridUnit.Pixel, 100) { Binding = "Level" };
 			levelColumn.CellRendering += ReportsGrid_CellRendering;
 			reportsGrid.Columns.Add(nameColumn);
 			reportsGrid.Columns.Add(valueColumn);
 			reportsGrid.Columns.Add(requiredValueColumn);
 			reportsGrid.Columns.Add(levelColumn);
+			reportsGrid.ListBox.ItemHeight = 50;
 
 			var reportsRectangle = new RectangleShape()
 			{
@@ -118,12 +120,32 @@ namespace Alvatec.InfiniteRunway
 			Load();
 		}
 
+		/// <summary>
+		/// Shows the signed-in user's grade as the cloud gave it at sign-in: a row with the grade's
+		/// name and state, then a row for each of its rules with the user's value, the value
+		/// required and whether it passes; a panel closed before shows again.
+		/// </summary>
 		public void Load()
 		{
+			var details = RenleLixCloudService.CurrentUserInfo?.GradeDetails;
+			if (details == null)
+				return;
+
+			var grade = details.Grades[details.GradeIndex];
+			var entries = new List<Entry> { new Entry { Type = grade.Name, Level = grade.State.ToString() } };
+			foreach (var rule in grade.Rules)
+			{
+				// A rule names its definition by its index among the configuration's definitions.
+				var definition = details.RuleDefinitions[rule.RuleIndex];
+				entries.Add(new Entry { Type = definition.Name, Value = rule.UserValueString, RequiredValue = rule.ReferenceValueString, Level = rule.State.ToString() });
+			}
+			reportsGrid.ItemsSource = entries;
+			IsVisible = true;
 		}
 
 		/// <summary>
-		/// Date, Tag and Description can only be written. The renderers read only Type.
+		/// Date, Tag and Description can only be written. The renderers read Type, and the columns
+		/// Value, RequiredValue and Level.
 		/// </summary>
 		public class Entry
 		{
@@ -145,12 +167,17 @@ namespace Alvatec.InfiniteRunway
 
 			public string Type { get; internal set; }
 			public DateTimeOffset DateVal { get; internal set; }
+			public string Value { get; internal set; }
+			public string RequiredValue { get; internal set; }
+			public string Level { get; internal set; }
 		}
 
 		void CloseButton_ButtonClicked(object sender, EventArgs e)
 		{
-			// The panel is hidden, not removed, so setting IsVisible shows it again.
+			// The panel is hidden, not removed, so setting IsVisible shows it again. The page's
+			// modal state ends with it, as the other dialogs end theirs.
 			IsVisible = false;
+			WindowContainer.Instance.CurrentPage.UIManager.ResetModal();
 		}
 
 		/// <summary>
@@ -199,7 +226,8 @@ namespace Alvatec.InfiniteRunway
 
 				String key = "Events_";
 				// Any type starting with Strings.VIOLATION shares the single Events_Violation
-				// glyph. Other types need an Events_<Type> member or Enum.Parse throws.
+				// glyph. Other types draw an Events_<Type> glyph where there is one (a grade's
+				// rows have none).
 				if (entry.Type.StartsWith (Strings.VIOLATION)) {
 					key += "Violation";
 				} else {
@@ -208,8 +236,9 @@ namespace Alvatec.InfiniteRunway
 
 
 				context.SetFont(Fonts.GLPYHS_LARGE);
-				context.DrawText(((Glyphs)Enum.Parse(typeof(Glyphs), key)).ToString(),
-					new Vector2(cellBounds.X + 8, cellBounds.Y + 4), foreground);
+				if (Enum.TryParse(key, out Glyphs glyph))
+					context.DrawText(glyph.ToString(),
+						new Vector2(cellBounds.X + 8, cellBounds.Y + 4), foreground);
 
 			}
 			else

@@ -105,6 +105,8 @@ namespace Alvatec.InfiniteRunway
 		{
 			this.activeIDs = new List<int>();
 			this.pressedItems = new List<int>();
+			this.modalControlList = new List<UIControl>();
+			this.modalDialogBackground = new RectangleShape();
 		}
 
 		public void Initialize()
@@ -415,11 +417,14 @@ namespace Alvatec.InfiniteRunway
 
 		/// <summary>
 		/// Pending touches are dropped first so a tap that opened the dialog cannot also land on
-		/// it.
+		/// it. A dialog shown for the first time joins the end of the chain.
 		/// </summary>
 		internal void ShowDialog(ContainerControl control)
 		{
 			InputManager.Manager.ClearTouchInputs();
+
+			if (!modalControlList.Contains(control))
+				modalControlList.Add(control);
 
 			UIManager.ModalControl = control;
 
@@ -438,11 +443,11 @@ namespace Alvatec.InfiniteRunway
 
 		/// <summary>
 		/// At most one dialog sits in rootControls at a time; the previous one is removed and
-		/// hidden before the new one is added.
+		/// hidden before the new one is added (a dialog shown again stays as it is).
 		/// </summary>
 		internal void SetModal(UIControl control)
 		{
-			if (currentDialogControl != null)
+			if (currentDialogControl != null && currentDialogControl != control)
 			{
 				rootControls.Remove(currentDialogControl);
 				currentDialogControl.Visibility = false;

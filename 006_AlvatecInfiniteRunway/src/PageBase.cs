@@ -162,11 +162,17 @@ namespace Alvatec.InfiniteRunway
         /// <summary>
         /// The platform's back key was pressed: it goes back a page, as a device's back button
         /// does, unless the page keeps the back button (OverrideBackButtonBehaviour) or is the
-        /// first; a page with a back action of its own takes it.
+        /// first; a page with a back action of its own takes it. A dialog shown over the page
+        /// (ShowDialog) is closed first, as its own Close does.
         /// </summary>
         public virtual void OnBackKeyPressed()
         {
-            if (!OverrideBackButtonBehaviour && WindowContainer.Instance.Pages.Count > 1)
+            if (Alvatec.InfiniteRunway.UIManager.ModalControl != null)
+            {
+                Alvatec.InfiniteRunway.UIManager.ModalControl.IsVisible = false;
+                uiManager.ResetModal();
+            }
+            else if (!OverrideBackButtonBehaviour && WindowContainer.Instance.Pages.Count > 1)
                 WindowContainer.Instance.GoBack();
         }
 

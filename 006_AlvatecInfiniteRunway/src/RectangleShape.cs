@@ -31,10 +31,12 @@ namespace Alvatec.InfiniteRunway
         public int BoxAlpha { set { Fill = new Color(fillColor.R, fillColor.G, fillColor.B, value); } }
 
         /// <summary>
-        /// Draws nothing; stroke and fill set on it have no visible effect.
+        /// Fills its bounds and draws its border, each where its colour is not transparent.
         /// </summary>
         public override void Render(RenderingContext context)
         {
+            if (IsVisible)
+                context.DrawRectangle(Bounds, Fill, Stroke, StrokeThickness);
         }
     }
 }

@@ -4,8 +4,8 @@ using Microsoft.Xna.Framework;
 namespace Alvatec.InfiniteRunway
 {
     /// <summary>
-    /// Base for drawn shapes; holds stroke colour, stroke thickness and fill, which are write-only
-    /// here and left to subclasses to use.
+    /// Base for drawn shapes; holds stroke colour, stroke thickness and fill, which subclasses
+    /// draw with.
     /// </summary>
     public abstract class Shape : UIControl
     {
@@ -13,9 +13,9 @@ namespace Alvatec.InfiniteRunway
         int _StrokeThickness;
         Color _Fill;
 
-        public Color Stroke { set { _Stroke = value; } }
-        public int StrokeThickness { set { _StrokeThickness = value; } }
-        public Color Fill { set { _Fill = value; } }
+        public Color Stroke { get { return _Stroke; } set { _Stroke = value; } }
+        public int StrokeThickness { get { return _StrokeThickness; } set { _StrokeThickness = value; } }
+        public Color Fill { get { return _Fill; } set { _Fill = value; } }
 
         public Shape()
         {

@@ -10,6 +10,7 @@ using System.Security.Claims;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Microsoft.IdentityModel.Tokens;
 using Alvatec.Framework;
@@ -181,7 +182,7 @@ namespace InfiniteRunway.Server
                         break;
                     case "users" when path.EndsWith("/grade"):
                         Guid.TryParse(path.Split('/')[1], out var gradedUser);
-                        reply = new { gradeDetails = (object)null, totalXP = LogbookFlights.Where(f => f.userId == gradedUser).Sum(f => f.xp), atcOperations = 0, atcRank = (int?)null };
+                        reply = new { gradeDetails = Grade(gradedUser), totalXP = LogbookFlights.Where(f => f.userId == gradedUser).Sum(f => f.xp), atcOperations = 0, atcRank = (int?)null };
                         break;
                     case "API" when path == "API/Sessions":
                         reply = new[] { new { Id = "live", Name = "Live", Server = "127.0.0.1", ServerRegion = "local", MaxUsers = 100, Description = "Live server stand-in" } };
@@ -527,6 +528,45 @@ namespace InfiniteRunway.Server
             flight.dayTime = TimeSpan.Parse(Text(rating, "DayTime")).TotalHours;
             flight.nightTime = TimeSpan.Parse(Text(rating, "NightTime")).TotalHours;
             return true;
+        }
+
+        static readonly string[] OperatorSigns = { ">", "<", ">=", "<=", "=" };
+
+        /// <summary>
+        /// The user's grades (the client's GradeConfiguration): the grade table beside the server (Grades.json), each
+        /// rule's user value worked out from the user's flights (Property names a flight's field to add up, or
+        /// "flights" to count them; times in hours show as h:mm) and compared with its reference by its definition's
+        /// operator (the client's RuleOperator). The user holds the last grade whose rules all pass, the first while none does.
+        /// </summary>
+        JsonNode Grade(Guid user)
+        {
+            var flights = LogbookFlights.Where(f => f.userId == user).ToList();
+            var table = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Grades.json")));
+            Func<string, double, string> format = (property, value) => property.EndsWith("Time") ? (int)value + TimeSpan.FromHours(value).ToString(@"\:mm") : value.ToString();
+            int gradeIndex = 0;
+            foreach (var grade in table["Grades"].AsArray())
+            {
+                bool passed = true;
+                foreach (var rule in grade["Rules"].AsArray())
+                {
+                    var definition = table["RuleDefinitions"][(int)rule["RuleIndex"]];
+                    string property = (string)definition["Property"];
+                    int op = (int)definition["Operator"];
+                    double value = property == "flights" ? flights.Count : flights.Sum(f => Convert.ToDouble(typeof(LogbookFlight).GetField(property).GetValue(f)));
+                    double reference = (double)rule["ReferenceValue"];
+                    bool pass = op == 0 ? value > reference : op == 1 ? value < reference : op == 2 ? value >= reference : op == 3 ? value <= reference : value == reference;
+                    rule["UserValue"] = value;
+                    rule["State"] = pass ? 1 : 0;
+                    rule["UserValueString"] = format(property, value);
+                    rule["ReferenceValueString"] = OperatorSigns[op] + " " + format(property, reference);
+                    passed &= pass;
+                }
+                grade["State"] = passed ? 1 : 0;
+                if (passed)
+                    gradeIndex = (int)grade["Index"];
+            }
+            table["GradeIndex"] = gradeIndex;
+            return table;
         }
 
         /// <summary>

@@ -139,6 +139,55 @@ namespace InfiniteRunway.Tests
             start.Server.LogbookFlights.Clear();
         }
 
+        // Settings -> View stats shows the signed-in pilot's grade as the cloud works it out from the pilot's flights (read
+        // at sign-in): the grade's row, then each of its rules with the pilot's value, the value required and whether it
+        // passes. Close (or the back key) hides the dialog and ends the page's modal state; View stats opens it again.
+        [Fact]
+        public async Task ViewStatsShowsTheGradeWorkedOutFromThePilotsFlights()
+        {
+            start.Game.CloudService.LogOut();
+            await start.Game.AuthManager.AuthenticateWithAuthProvider(AuthProvider.Discourse, "graded-pilot");
+            var entries = ApplicationSettings.Instance.Statistics.LogbookEntries;
+            for (int day = 1; day <= 2; day++)
+                entries.Add(new LogbookEntry { Date = new DateTime(2026, 3, day), TotalTime = 0.01, UserID = start.Game.AuthManager.Status.User.Id.ToString() });
+            LogbookService.UploadEntries();
+            WaitFor(() => start.Server.LogbookFlights.Count == 2);
+            await start.Game.AuthManager.AuthenticateWithAuthProvider(AuthProvider.Discourse, "graded-pilot");
+
+            start.AsUIThread(() =>
+            {
+                var container = WindowContainer.Instance;
+                PageNavigationTests.Tap(Assert.IsType<IntroPage>(container.CurrentPage).UIManager.FindControl("settingsButton"));
+                var settings = Assert.IsType<SettingsPage>(container.CurrentPage);
+                start.Game.RunOneFrame();
+                var account = typeof(SettingsPage).GetField("userAccountControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(settings);
+                var stats = (Button)typeof(UserAccountControl).GetField("statsButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(account);
+                PageNavigationTests.Tap(stats);
+                var dialog = Assert.Single(settings.UIManager.Children.OfType<GradeControl>(), c => c.IsVisible);
+                var grid = (DataGrid)typeof(GradeControl).GetField("reportsGrid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+                Assert.Equal(new[] { ("Grade 1", null, null, "Fail"), ("Flights", "2", ">= 1", "OK"), ("Flight time", "0:01", ">= 0:03", "Fail") },
+                    ((IList)grid.ItemsSource).Cast<GradeControl.Entry>().Select(e => (e.Type, e.Value, e.RequiredValue, e.Level)));
+                // The rows draw through the grid's cell renderers.
+                start.Game.RunOneFrame();
+
+                var close = (Button)typeof(GradeControl).GetField("closeButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+                PageNavigationTests.Tap(close);
+                Assert.False(dialog.IsVisible);
+                Assert.Null(UIManager.ModalControl);
+                PageNavigationTests.Tap(stats);
+                Assert.True(dialog.IsVisible);
+                // The back key closes the dialog as Close does, and leaves the page only then.
+                settings.OnBackKeyPressed();
+                Assert.False(dialog.IsVisible);
+                Assert.Null(UIManager.ModalControl);
+                Assert.Same(settings, container.CurrentPage);
+                settings.OnBackKeyPressed();
+            });
+            entries.Clear();
+            start.Game.CloudService.LogOut();
+            start.Server.LogbookFlights.Clear();
+        }
+
         // The pilot's logbook sent to the cloud carries the pilot; with more flights than a page holds, the
         // logbook opens on the latest ones, Next shows the rest and Previous goes back.
         [Fact]
