@@ -141,6 +141,8 @@ namespace Alvatec.InfiniteRunway
             }
             
             control.Load();
+            // The grade is read anew from the cloud, so that the flights flown since sign-in count.
+            InfiniteRunwayGame.Instance.CloudService.RefreshGradeInfo().ContinueWith(task => Dispatcher.BeginInvoke(() => { if (control.IsVisible) control.Load(); }));
 
             var vp = InfiniteRunwayGame.Instance.GraphicsDevice.Viewport;
             var width = UIUtils.ScaleForCurrentDPI(800);
