@@ -68,6 +68,7 @@ namespace Alvatec.InfiniteRunway
     
         public string BindingStringFormat
         {
+            get { return this.bindingStringFormat; }
             set { this.bindingStringFormat = value; }
         }
     

@@ -844,6 +844,8 @@ namespace Alvatec.InfiniteRunway
         public override void SetBinding(object parent, string propertyName)
         {
             base.SetBinding(parent, propertyName);
+            // The text is the bound value, in the binding's format.
+            contentDelegate = () => string.Format(BindingStringFormat ?? "{0}", GetBindingValue());
         }
 
         public override void Render(RenderingContext context)

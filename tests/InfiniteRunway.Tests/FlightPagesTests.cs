@@ -184,6 +184,46 @@ namespace InfiniteRunway.Tests
             });
         }
 
+        // Frames of the flight until the condition holds, ten seconds' worth at most.
+        void FramesUntil(Func<bool> condition)
+        {
+            for (int i = 0; i < 600 && !condition(); i++)
+            {
+                Thread.Sleep(16);
+                start.Game.RunOneFrame();
+            }
+        }
+
+        // The Trainer's flaps step through the settings of its configuration: Flaps down tapped twice on its HUD reads
+        // the last, 20 degrees, to which its wings' flap sections deflect (their lift tables are read at it); Flaps up
+        // takes them back a setting.
+        [Fact]
+        public void TheTrainersFlapsStepThroughItsConfigurationsSettingsOntoItsWingsFlapSections()
+        {
+            InPausedFlight(game =>
+            {
+                var hud = (ContainerControl)game.UIManager.FindControl("inGameMenuGrid");
+                PageNavigationTests.Tap(hud.FindControl("menuButton"));
+                UserAircraft aircraft = InfiniteRunwayCore.Instance.Aircraft;
+                var flaps = aircraft.Wings.SelectMany(w => (WingSection[])typeof(Wing).GetField("wingSections", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(w)).Where(s => s.ControlSurfaceType == eSections.LeftFlap || s.ControlSurfaceType == eSections.RightFlap).ToList();
+                var label = (TextBlock)hud.FindControl("flapsIndicatorLabel");
+
+                PageNavigationTests.Tap(hud.FindControl("flapsDownButton"));
+                PageNavigationTests.Tap(hud.FindControl("flapsDownButton"));
+                FramesUntil(() => label.Text == "20 Deg" && aircraft.EnablePhysics && flaps[0].AileronAngle > 19.9);
+                Assert.Equal("20 Deg", label.Text);
+                Assert.Equal(4, flaps.Count);
+                Assert.All(flaps, section => Assert.Equal(20, section.AileronAngle, 0));
+
+                PageNavigationTests.Tap(hud.FindControl("flapsUpButton"));
+                FramesUntil(() => label.Text == "10 Deg");
+                Assert.Equal(1, aircraft.FlapsIndex);
+                Assert.Equal("10 Deg", label.Text);
+                PageNavigationTests.Tap(hud.FindControl("flapsUpButton"));
+                Assert.Equal(0f, aircraft.FlightCommands.FlapsAmount);
+            }, "KSFO");
+        }
+
         // The location page (which nothing opens) for picking an ATC facility lists the frequencies of the
         // situation's airport; its first row, selected, is that facility picked on the map.
         [Fact]
