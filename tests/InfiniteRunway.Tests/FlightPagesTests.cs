@@ -224,6 +224,33 @@ namespace InfiniteRunway.Tests
             }, "KSFO");
         }
 
+        // Trim up tapped on the Trainer's HUD trims as the Home key does: the trim moves, its label reads the trim's
+        // deflection, and the elevator, which carries the trim, deflects that much further nose up (negative).
+        [Fact]
+        public void TrimUpOnTheTrainersHudTrimsItsElevatorNoseUp()
+        {
+            InPausedFlight(game =>
+            {
+                var hud = (ContainerControl)game.UIManager.FindControl("inGameMenuGrid");
+                PageNavigationTests.Tap(hud.FindControl("menuButton"));
+                FlightCommands commands = InfiniteRunwayCore.Instance.Aircraft.FlightCommands;
+                ControlSurface elevator = InfiniteRunwayCore.Instance.Aircraft.ControlSurfaceManager.GetControlSurface(eSections.Elevator);
+                var label = (TextBlock)hud.FindControl("trimLabel");
+
+                for (int i = 0; i < 4; i++)
+                    PageNavigationTests.Tap(hud.FindControl("trimUpButton"));
+                FramesUntil(() => label.Text == "-0.2" && Math.Abs(elevator.AileronAngle + commands.Pitch + 0.2f) < 0.001f);
+                Assert.Equal(200f, commands.ElevatorTrimAxis.Value);
+                Assert.Equal("-0.2", label.Text);
+                Assert.Equal(-commands.Pitch - 0.2f, elevator.AileronAngle, 2);
+
+                for (int i = 0; i < 4; i++)
+                    PageNavigationTests.Tap(hud.FindControl("trimDownButton"));
+                start.Game.RunOneFrame();
+                Assert.Equal(0f, commands.ElevatorTrimAxis.Value);
+            }, "KSFO");
+        }
+
         // The location page (which nothing opens) for picking an ATC facility lists the frequencies of the
         // situation's airport; its first row, selected, is that facility picked on the map.
         [Fact]

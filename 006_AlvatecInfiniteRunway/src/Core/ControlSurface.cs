@@ -150,6 +150,10 @@ namespace Alvatec.InfiniteRunway.Core
             {
                 this._AileronAngle = this._AileronAngleInterpolator.Update(dt);
             }
+            // The elevator's trim surface is the elevator trim, from the frame after the manager
+            // holds the surfaces (the trim has an angle by then).
+            if (this.trimSurface == null && this.definition.ControlSurfaceType == ControlSurfaceType.Elevator)
+                this.trimSurface = this.manager.GetControlSurface(eSections.ElevatorTrim);
         }
 
         /// <summary>

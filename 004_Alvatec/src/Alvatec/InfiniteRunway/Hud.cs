@@ -1070,11 +1070,14 @@ namespace Alvatec.InfiniteRunway
                 SimInterface.Instance.InputService.FlightCommands.YawAxis.OverrideValue = -(float)args.Value * sensitivity;
             });
 
-            // With both overrides set, the yaw and throttle axes take their value from these
-            // sliders rather than from their normal input source.
+            // With the overrides set, the yaw and throttle axes take their value from these
+            // sliders, and the elevator trim from the trim buttons, rather than from their normal
+            // input source.
             SimInterface.Instance.InputService.FlightCommands.YawAxis.Override = true;
 
             SimInterface.Instance.InputService.FlightCommands.ThrottleAxis.Override = true;
+
+            SimInterface.Instance.InputService.FlightCommands.ElevatorTrimAxis.Override = true;
 
             brakesButton = (CheckBox)controlsPanel.FindControl("brakesButton");
             brakesButton.ButtonClicked += new EventHandler((object param0, EventArgs param1) =>
