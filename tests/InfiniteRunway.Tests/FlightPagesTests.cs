@@ -251,6 +251,13 @@ namespace InfiniteRunway.Tests
             }, "KSFO");
         }
 
+        // The Trainer has no spoilers: its HUD has no Spoilers toggle, which showing the flight's buttons would show.
+        [Fact]
+        public void TheTrainersHudHasNoSpoilersToggle()
+        {
+            InPausedFlight(game => Assert.Null(game.UIManager.FindControl("spoilersButton")), "KSFO");
+        }
+
         // The location page (which nothing opens) for picking an ATC facility lists the frequencies of the
         // situation's airport; its first row, selected, is that facility picked on the map.
         [Fact]

@@ -1043,7 +1043,7 @@ namespace Alvatec.InfiniteRunway
             });
             if (!InfiniteRunwayCore.Instance.Aircraft.Systems.Engines.Any())
             {
-                controlsPanel.Children.Remove(throttleSlider);
+                throttleSlider.Parent.Children.Remove(throttleSlider);
             }
 
             rudderSlider = controlsPanel.FindControl("rudderSlider") as MiddleSnapSlider;
@@ -1099,7 +1099,7 @@ namespace Alvatec.InfiniteRunway
             }
             else
             {
-                controlsPanel.Children.Remove(spoilersButton);
+                spoilersButton.Parent.Children.Remove(spoilersButton);
             }
 
             landingGearButton = (CheckBox)controlsPanel.FindControl("landingGearButton");
