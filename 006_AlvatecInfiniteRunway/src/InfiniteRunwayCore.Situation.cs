@@ -35,13 +35,15 @@ namespace Alvatec.InfiniteRunway.Core
         }
 
         /// <summary>
-        /// Ends the flight, its aircraft gone, and goes back to the main menu; ended runs after.
+        /// Ends the flight, its aircraft gone, and goes back to the main menu; the situation flown
+        /// is kept with the settings; ended runs after.
         /// </summary>
         public void EndGame(Action ended)
         {
             DestroyAircraft();
             GameState = GameState.MainMenu;
             IsPaused = false;
+            InfiniteRunwayGame.Instance?.SaveSettings();
             ended?.Invoke();
         }
 

@@ -130,7 +130,8 @@ namespace Alvatec.InfiniteRunway
 
         /// <summary>
         /// Runway and StartLocation share _runway. Runway is the DataContract copy and protobuf
-        /// skips it; StartLocation is protobuf tag 12. Both names read and write the same object.
+        /// skips it; StartLocation is protobuf tag 12. Both names read and write the same object,
+        /// but a copy read back without a place (a cleared location) is no start location.
         /// </summary>
         [DataMember]
         [ProtoIgnore]
@@ -143,7 +144,7 @@ namespace Alvatec.InfiniteRunway
             }
             set
             {
-                this._runway = value;
+                this._runway = value != null && value.Location.Equals(default(Coordinate)) ? null : value;
             }
         }
 

@@ -7,8 +7,8 @@ using ProtoBuf;
 namespace Alvatec.InfiniteRunway
 {
     /// <summary>
-    /// Start spot for a session. It has no ProtoMember or DataMember, so neither serializer writes
-    /// any of these values.
+    /// Start spot for a session. Its data contract keeps where it is (the settings' copy); protobuf
+    /// writes none of its values.
     /// </summary>
     [DataContract]
     [ProtoContract]
@@ -46,6 +46,7 @@ namespace Alvatec.InfiniteRunway
 
         public bool IsCompatibleWithCurrentPlane { get; }
 
+        [DataMember]
         [ProtoIgnore]
         public string Name
         {
@@ -59,6 +60,7 @@ namespace Alvatec.InfiniteRunway
             }
         }
 
+        [DataMember]
         [ProtoIgnore]
         public string AirportIdentifier
         {
@@ -72,6 +74,7 @@ namespace Alvatec.InfiniteRunway
             }
         }
 
+        [DataMember]
         [ProtoIgnore]
         public bool IsFinalApproach
         {
@@ -85,6 +88,7 @@ namespace Alvatec.InfiniteRunway
             }
         }
 
+        [DataMember]
         [ProtoIgnore]
         public RunwayEnd RunwayEnd
         {
@@ -98,6 +102,7 @@ namespace Alvatec.InfiniteRunway
             }
         }
 
+        [DataMember]
         [ProtoIgnore]
         public bool IsParking
         {
@@ -115,6 +120,9 @@ namespace Alvatec.InfiniteRunway
         {
             get
             {
+                // A kept start location has its airport's identifier; the airport is looked up.
+                if (this.airportDefinition == null && this.airportIdentifier != null)
+                    this.airportDefinition = Core.SimInterface.Instance?.AviationData?.GetAirportDefinition(this.airportIdentifier);
                 return this.airportDefinition;
             }
             set
@@ -132,6 +140,9 @@ namespace Alvatec.InfiniteRunway
         {
             get
             {
+                // A kept runway start has its runway end's identifier as its name.
+                if (this.runwayDefinition == null && !this.isParking && this.AirportDefinition?.Runways != null)
+                    this.runwayDefinition = this.AirportDefinition.Runways.FirstOrDefault(runway => (this.runwayEnd == RunwayEnd.High ? runway.HighEnd : runway.LowEnd)?.Identifier == this.name);
                 return this.runwayDefinition;
             }
             set
@@ -164,6 +175,7 @@ namespace Alvatec.InfiniteRunway
             }
         }
 
+        [DataMember]
         [ProtoIgnore]
         public Coordinate Location { get; set; }
 

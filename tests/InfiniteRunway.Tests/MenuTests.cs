@@ -50,6 +50,45 @@ namespace InfiniteRunway.Tests
             });
         }
 
+        // The start picked on the world map is kept with the settings when a flight ends: read back as the game reads
+        // them when it starts again, the menu names its airport and the start is on its runway. A start whose place
+        // was cleared is read back as none, so Fly asks for a location.
+        [Fact]
+        public void TheStartPickedOnTheMapIsKeptWithTheSettingsAcrossARestart()
+        {
+            start.AsUIThread(() =>
+            {
+                var core = InfiniteRunwayCore.Instance;
+                var settings = ApplicationSettings.Instance;
+                var container = WindowContainer.Instance;
+                MethodInfo loadSettings = typeof(InfiniteRunwayGame).GetMethod("LoadSettings", BindingFlags.NonPublic | BindingFlags.Instance);
+                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
+                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("locationButton"));
+                var map = (MapControl)typeof(WorldMapPage).GetField("mapControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(container.CurrentPage);
+                map.SelectedItem = core.AviationDataManager.GetAirportDefinition("EHAM");
+                SituationStartLocation picked = core.RunSituation.StartLocation;
+                container.GoBack();
+                container.GoBack();
+
+                core.EndGame(null);
+                loadSettings.Invoke(start.Game, null);
+                SituationStartLocation kept = core.RunSituation.StartLocation;
+                Assert.NotSame(picked, kept);
+                Assert.Equal(picked.Location, kept.Location);
+                Assert.Equal(picked.RunwayEnd, kept.RunwayEnd);
+                Assert.Equal(picked.RunwayDefinition.ToString(), kept.RunwayDefinition.ToString());
+                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
+                Assert.Equal("Location: Amsterdam Schiphol", ((Button)container.CurrentPage.UIManager.FindControl("locationButton")).Text);
+                container.GoBack();
+
+                kept.ResetLocation();
+                core.EndGame(null);
+                loadSettings.Invoke(start.Game, null);
+                Assert.Null(core.RunSituation.StartLocation);
+                start.Game.Settings = ApplicationSettings.Instance = settings;
+            });
+        }
+
         // The menu's aircraft button opens the aircraft page; the aircraft tapped there is the situation's, and the
         // menu names it when it shows again.
         [Fact]
