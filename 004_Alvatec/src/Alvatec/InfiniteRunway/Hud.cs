@@ -1043,7 +1043,7 @@ namespace Alvatec.InfiniteRunway
             });
             if (!InfiniteRunwayCore.Instance.Aircraft.Systems.Engines.Any())
             {
-                controlsPanel.Children.Remove(throttleSlider);
+                throttleSlider.Parent.Children.Remove(throttleSlider);
             }
 
             rudderSlider = controlsPanel.FindControl("rudderSlider") as MiddleSnapSlider;
@@ -1070,11 +1070,14 @@ namespace Alvatec.InfiniteRunway
                 SimInterface.Instance.InputService.FlightCommands.YawAxis.OverrideValue = -(float)args.Value * sensitivity;
             });
 
-            // With both overrides set, the yaw and throttle axes take their value from these
-            // sliders rather than from their normal input source.
+            // With the overrides set, the yaw and throttle axes take their value from these
+            // sliders, and the elevator trim from the trim buttons, rather than from their normal
+            // input source.
             SimInterface.Instance.InputService.FlightCommands.YawAxis.Override = true;
 
             SimInterface.Instance.InputService.FlightCommands.ThrottleAxis.Override = true;
+
+            SimInterface.Instance.InputService.FlightCommands.ElevatorTrimAxis.Override = true;
 
             brakesButton = (CheckBox)controlsPanel.FindControl("brakesButton");
             brakesButton.ButtonClicked += new EventHandler((object param0, EventArgs param1) =>
@@ -1096,7 +1099,7 @@ namespace Alvatec.InfiniteRunway
             }
             else
             {
-                controlsPanel.Children.Remove(spoilersButton);
+                spoilersButton.Parent.Children.Remove(spoilersButton);
             }
 
             landingGearButton = (CheckBox)controlsPanel.FindControl("landingGearButton");
