@@ -26,9 +26,9 @@ namespace BEPUphysics.Entities
         public ActivityInformation ActivityInformation { get; }
 
         /// <summary>
-        /// Height of the body's lowest point below Position (negative or zero).
+        /// The corners of the body's boxes about Position, in its own axes.
         /// </summary>
-        internal float BottomOffset;
+        internal List<Vector3> Corners = new List<Vector3>();
         internal bool IsTouching;
         internal List<Wheel> Wheels = new List<Wheel>();
 
@@ -86,19 +86,22 @@ namespace BEPUphysics.Entities.Prefabs
     public class CompoundBody : Entities.Entity
     {
         /// <summary>
-        /// Mass is the sum of the entries' masses; the body's lowest point is the lowest box bottom.
+        /// Mass is the sum of the entries' masses; the corners of the entries' boxes are where the
+        /// body meets the ground.
         /// </summary>
         public CompoundBody(IList<CompoundShapeEntry> entries)
         {
             float mass = 0f;
-            float bottom = 0f;
             foreach (CompoundShapeEntry entry in entries)
             {
                 mass += entry.Weight;
-                bottom = MathHelper.Min(bottom, entry.LocalPosition.Y - entry.Shape.Height * 0.5f);
+                Vector3 half = new Vector3(entry.Shape.Width, entry.Shape.Height, entry.Shape.Length) * 0.5f;
+                for (int i = 0; i < 8; i++)
+                {
+                    Corners.Add(entry.LocalPosition + half * new Vector3((i & 1) == 0 ? -1f : 1f, (i & 2) == 0 ? -1f : 1f, (i & 4) == 0 ? -1f : 1f));
+                }
             }
             Mass = mass > 0f ? mass : 1f;
-            BottomOffset = bottom;
         }
     }
 }

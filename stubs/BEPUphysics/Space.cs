@@ -64,9 +64,9 @@ namespace BEPUphysics
         /// Semi-implicit Euler: velocities take gravity first; a body standing on a mesh then
         /// loses its downward speed, the momentum taken away being the normal impulse its
         /// supporting wheels share for friction; then positions and orientations move by the
-        /// velocities. A body whose lowest box or wheel ends below a mesh's surface is lifted onto
-        /// it. Only boxes touching the ground raise the collision event, as wheels are not
-        /// collidables.
+        /// velocities. A body whose lowest box corner or wheel ends below a mesh's surface is lifted
+        /// onto it, so no body passes below a mesh. Only boxes touching the ground raise the
+        /// collision event, once as they meet it, as wheels are not collidables.
         /// </summary>
         public void Update(float dt)
         {
@@ -110,15 +110,22 @@ namespace BEPUphysics
         }
 
         /// <summary>
-        /// How far the body's lowest box (boxDepth) or lowest wheel is below the ground; negative
-        /// when above it.
+        /// How far the body's lowest box corner (boxDepth), as the body is turned, or its lowest
+        /// wheel is below the ground; negative when above it.
         /// </summary>
         private float Depth(Entity entity, out float boxDepth, out StaticMesh mesh)
         {
             boxDepth = float.MinValue;
-            if (TryGetGround(entity.Position.X, entity.Position.Z, out float height, out mesh))
+            mesh = null;
+            float height;
+            foreach (Vector3 corner in entity.Corners)
             {
-                boxDepth = height - (entity.Position.Y + entity.BottomOffset);
+                Vector3 point = entity.Position + Vector3.Transform(corner, entity.Orientation);
+                if (TryGetGround(point.X, point.Z, out height, out StaticMesh ground) && height - point.Y > boxDepth)
+                {
+                    boxDepth = height - point.Y;
+                    mesh = ground;
+                }
             }
             float depth = boxDepth;
             foreach (Wheel wheel in entity.Wheels)
