@@ -1,6 +1,7 @@
 #define UI_ENABLED
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
+using Alvatec.InfiniteRunway.Resources;
 using Alvatec.InfiniteRunway.UI;
 using Microsoft.Xna.Framework;
 using System;
@@ -334,6 +335,7 @@ public class GamePage : PageBase
 		buttonsPanel.PausePanelRightButton.IsVisible = false;
 
 		pausedGamePanel.Visible = false;
+		crashGamePanel.Visible = false;
 
 		reset20SecsAgoButton = hud2.getControl<Button>("Reset20SecsAgoButton");
 		resetFinalApproachButton = hud2.getControl<Button>("ResetFinalApproachButton");
@@ -388,6 +390,22 @@ public class GamePage : PageBase
 			this.UIManager.AddPage(instance.WeightAndBalance);
 		};
 
+		// The crash panel's resets do what the pause panel's of the same name do, its replay what
+		// the HUD's does; each closes the panel.
+		hud2.getControl<TextBlock>("CrashPageTitleTextBlock").Text = AppResources.GameMenu_Crash;
+		crashPageReset20SecsAgoButton = hud2.getControl<Button>("CrashPageReset20SecsAgoButton");
+		crashPageResetFinalApproachButton = hud2.getControl<Button>("CrashPageResetFinalApproachButton");
+		crashPageResetTakeoffButton = hud2.getControl<Button>("CrashPageResetTakeoffButton");
+		crashPageReplayButton = hud2.getControl<Button>("CrashPageReplayButton");
+		crashPageReset20SecsAgoButton.ButtonClicked += delegate { CrashPageReset(() => InfiniteRunwayCore.Instance.Reset20SecsAgoPage); };
+		crashPageResetFinalApproachButton.ButtonClicked += delegate { CrashPageReset(() => InfiniteRunwayCore.Instance.ResetFinalApproachPage); };
+		crashPageResetTakeoffButton.ButtonClicked += delegate { CrashPageReset(() => InfiniteRunwayCore.Instance.ResetTakeOffPage); };
+		crashPageReplayButton.ButtonClicked += delegate
+		{
+			crashGamePanel.Visible = false;
+			InfiniteRunwayCore.Instance.ReplayManager.Play(0);
+		};
+
 		RenleLixAPI.Instance.Aircraft.AircraftPositionReset += AircraftPositionReset;
 		RenleLixAPI.Instance.Aircraft.Crashed += OnAircraftCrashed;
 	}
@@ -430,6 +448,14 @@ public class GamePage : PageBase
 	private void OnAircraftCrashed(object sender, EventArgs e)
 	{
 		crashGamePanel.Visible = true;
+	}
+
+	private void CrashPageReset(Func<PageBase> resetPage)
+	{
+		crashGamePanel.Visible = false;
+		HideWarningMessageControl();
+		this.TogglePausedState();
+		this.UIManager.AddPage(resetPage());
 	}
 
 	/// <summary>

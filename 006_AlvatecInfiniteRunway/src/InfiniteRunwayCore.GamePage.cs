@@ -4,9 +4,8 @@ namespace Alvatec.InfiniteRunway.Core
 {
     /// <summary>
     /// What the game page asks of the core: the live session's state, the pages its pause menu
-    /// opens (this build has no reset pages: those buttons pause and open none), the summary a
-    /// flight leaves, the sounds it waits for, and the sign-in it asks for when the session needs
-    /// one.
+    /// opens (each reset page makes its reset of the flight's aircraft), the summary a flight
+    /// leaves, the sounds it waits for, and the sign-in it asks for when the session needs one.
     /// </summary>
     public partial class InfiniteRunwayCore
     {
@@ -16,11 +15,11 @@ namespace Alvatec.InfiniteRunway.Core
 
         public WeightAndBalancePage WeightAndBalance => new WeightAndBalancePage();
 
-        public PageBase Reset20SecsAgoPage => null;
+        public PageBase Reset20SecsAgoPage => new ResetPage(Aircraft.Reset15SecondsAgo);
 
-        public PageBase ResetFinalApproachPage => null;
+        public PageBase ResetFinalApproachPage => new ResetPage(() => Aircraft.SetAircraftPositionAtNearestFinalApproach((float)Runway.ApproachDistanceMeters));
 
-        public PageBase ResetTakeOffPage => null;
+        public PageBase ResetTakeOffPage => new ResetPage(Aircraft.SetAircraftPositionAtNearestRunway);
 
         public object FlightSummary { get; set; }
 

@@ -124,7 +124,8 @@ namespace Alvatec.InfiniteRunway.Core
 
         /// <summary>
         /// Advances the world by the time since the last tick, scaled by TimeMultiplier; while
-        /// paused only the clock warning check runs.
+        /// paused only the clock warning check runs and the view follows the aircraft, which a
+        /// reset moves.
         /// </summary>
         public void BeginTick()
         {
@@ -144,7 +145,10 @@ namespace Alvatec.InfiniteRunway.Core
 
             TimeController.Update(IsPaused ? 0 : dt);
             if (IsPaused)
+            {
+                UpdateCameras(0);
                 return;
+            }
 
             try
             {

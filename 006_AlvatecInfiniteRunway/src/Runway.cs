@@ -52,8 +52,11 @@ namespace Alvatec.InfiniteRunway
         private GlidePathInfo highEndGlidePath;
         private bool isVisible;
 
-        public static readonly double ApproachDistanceNM;
-        public static readonly double ApproachDistanceMeters;
+        /// <summary>
+        /// How far before the runway a reset on final approach places the aircraft.
+        /// </summary>
+        public static readonly double ApproachDistanceNM = 3;
+        public static readonly double ApproachDistanceMeters = Core.FlightSimUtils.ConvertNauticalMilesToMeters((float)ApproachDistanceNM);
         public static readonly double UIApproachDistanceMeters;
         public static readonly string VALID_RUNWAY_ID_CHARS;
 

@@ -165,6 +165,10 @@ namespace Alvatec.InfiniteRunway
 		[ProtoMember(9)]
 		public float Throttle
 		{
+			get
+			{
+				return this.throttle;
+			}
 			set
 			{
 				if (this.throttle != value)
@@ -178,6 +182,10 @@ namespace Alvatec.InfiniteRunway
 		[ProtoMember(10)]
 		public int FlapsIndex
 		{
+			get
+			{
+				return this.flapsIndex;
+			}
 			set
 			{
 				if (this.flapsIndex != value)
@@ -191,6 +199,10 @@ namespace Alvatec.InfiniteRunway
 		[ProtoMember(11)]
 		public bool IsBraking
 		{
+			get
+			{
+				return this.isBraking;
+			}
 			set
 			{
 				if (this.isBraking != value)
@@ -204,6 +216,10 @@ namespace Alvatec.InfiniteRunway
 		[ProtoMember(12)]
 		public GearState GearState
 		{
+			get
+			{
+				return this.gearState;
+			}
 			set
 			{
 				if (this.gearState != value)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -138,6 +139,119 @@ namespace InfiniteRunway.Tests
                 InfiniteRunwayGame.Instance.CommandManager.ToggleHUD.Execute();
                 Assert.Equal(GameState.MainMenu, core.GameState);
                 container.GoBack();
+            });
+        }
+
+        // In a flight from the solo menu at San Francisco (runway 10L-28R), paused by the in-game menu: its reset on
+        // final approach opens the paused page with the aircraft 3 NM out on the extended centre line of the runway end
+        // nearest it, 3 degrees above, heading down the runway at the reset speed; Resume flies on. Flown nose down into
+        // the ground it never goes below it, and the crash panel shows; its take-off reset puts the aircraft at rest on
+        // the nearest end and closes the panel. After a few seconds' roll, 20 seconds ago takes it back to the oldest
+        // state kept, at rest with the throttle at idle. Escape and OK then end the flight.
+        [Fact]
+        public void TheResetsPlaceTheAircraftAndTheCrashPanelStartsTheFlightAgain()
+        {
+            start.AsUIThread(() =>
+            {
+                var core = InfiniteRunwayCore.Instance;
+                var container = WindowContainer.Instance;
+                var situation = core.RunSituation;
+                core.RunSituation = new Situation();
+                core.ResetWeatherAndTimeConditions();
+                AirportDefinition airport = core.AviationDataManager.GetAirportDefinition("KSFO");
+                RunwayDefinition runway = airport.Runways[0];
+                core.RunSituation.StartLocation = new SituationStartLocation { AirportDefinition = airport, Location = runway.LowEnd.Location, RunwayDefinition = runway, RunwayEnd = RunwayEnd.Low };
+                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
+                var menu = container.CurrentPage;
+                PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
+                ReplayMenuTests.Unsaved(start, menu);
+                var game = Assert.IsType<GamePage>(container.CurrentPage);
+                UserAircraft aircraft = core.Aircraft;
+                void Frames(int count)
+                {
+                    for (int i = 0; i < count; i++)
+                    {
+                        Thread.Sleep(16);
+                        start.Game.RunOneFrame();
+                    }
+                }
+                void Near(double expected, double actual, double tolerance) => Assert.InRange(actual, expected - tolerance, expected + tolerance);
+                var keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                void Press(Keys key, int times)
+                {
+                    for (int i = 0; i < times; i++)
+                    {
+                        keys.Add(key);
+                        start.Game.RunOneFrame();
+                        keys.Remove(key);
+                        start.Game.RunOneFrame();
+                    }
+                }
+                LogbookTests.WaitFor(() => aircraft.EnablePhysics, () => start.Game.RunOneFrame());
+                var menuButton = ((ContainerControl)game.UIManager.FindControl("inGameMenuGrid")).FindControl("menuButton");
+
+                PageNavigationTests.Tap(menuButton);
+                PageNavigationTests.Tap(game.UIManager.FindControl("ResetFinalApproachButton"));
+                var paused = Assert.IsType<ResetPage>(container.CurrentPage);
+                Assert.True(core.IsPaused);
+                Coordinate place = aircraft.State.Location, threshold = runway.LowEnd.Location;
+                Near(5556, Coordinate.Distance(place, threshold), 1);
+                Near(runway.LowEnd.Heading, aircraft.State.HeadingTrue, 0.1);
+                Near(runway.LowEnd.Heading, Geodesy.Bearing(place.LatitudeRad, place.LongitudeRad, threshold.LatitudeRad, threshold.LongitudeRad), 0.1);
+                Near(FlightSimUtils.ConvertMetersToFeet(threshold.Altitude + 5556 * Math.Tan(MathHelper.ToRadians(3))), aircraft.State.AltitudeMSL, 1);
+                Near(70, aircraft.State.GroundSpeedKts, 0.5);
+                PageNavigationTests.Tap(paused.UIManager.FindControl("resumeButton"));
+                Assert.Same(game, container.CurrentPage);
+                Assert.False(core.IsPaused);
+
+                bool crashed = false;
+                aircraft.Crashed += (sender, e) => crashed = true;
+                Press(Keys.Up, 20);
+                float lowest = float.MaxValue;
+                for (int i = 0; i < 1200 && !crashed; i++)
+                {
+                    Frames(1);
+                    lowest = Math.Min(lowest, aircraft.State.AltitudeMSL);
+                }
+                Assert.True(crashed);
+                Assert.True(lowest > 0);
+                Assert.True(game.UIManager.FindControl("CrashGamePanel").IsVisible);
+                Assert.Equal("Crash", ((TextBlock)game.UIManager.FindControl("CrashPageTitleTextBlock")).Text);
+
+                PageNavigationTests.Tap(game.UIManager.FindControl("CrashPageResetTakeoffButton"));
+                paused = Assert.IsType<ResetPage>(container.CurrentPage);
+                Assert.False(game.UIManager.FindControl("CrashGamePanel").IsVisible);
+                RunwayEndDefinition end = new[] { runway.LowEnd, runway.HighEnd }.MinBy(e => Coordinate.Distance(aircraft.State.Location, e.Location));
+                Assert.True(Coordinate.Distance(aircraft.State.Location, end.Location) < 1);
+                Near(end.Heading, aircraft.State.HeadingTrue, 0.1);
+                Assert.Equal(0, aircraft.State.GroundSpeed);
+                PageNavigationTests.Tap(paused.UIManager.FindControl("resumeButton"));
+                // Within 20 seconds of the reset, the oldest state kept is the first after it.
+                var clock = Stopwatch.StartNew();
+                while (clock.ElapsedMilliseconds < 1500)
+                    Frames(1);
+                Press(Keys.PageUp, 10);
+                while (aircraft.State.GroundSpeed < 2 && clock.ElapsedMilliseconds < 15000)
+                    Frames(1);
+                Assert.True(aircraft.State.GroundSpeed >= 2);
+
+                PageNavigationTests.Tap(menuButton);
+                PageNavigationTests.Tap(game.UIManager.FindControl("Reset20SecsAgoButton"));
+                paused = Assert.IsType<ResetPage>(container.CurrentPage);
+                Assert.True(Coordinate.Distance(aircraft.State.Location, end.Location) < 1);
+                Assert.True(aircraft.State.GroundSpeed < 0.1f);
+                Assert.Equal(1000, aircraft.FlightCommands.ThrottleAxis.OverrideValue);
+                PageNavigationTests.Tap(paused.UIManager.FindControl("resumeButton"));
+
+                game.OnBackKeyPressed();
+                start.Game.RunOneFrame();
+                PageNavigationTests.Tap(game.UIManager.FindControl("mainActionButton"));
+                start.Game.RunOneFrame();
+                Assert.Same(menu, container.CurrentPage);
+                Assert.Null(core.Aircraft);
+                Assert.Null(core.Exception);
+                container.GoBack();
+                core.RunSituation = situation;
             });
         }
     }

@@ -432,7 +432,20 @@ namespace Alvatec.InfiniteRunway.Core {
 
         private void UpdateGearWarning() {}
 
+        /// <summary>
+        /// The key frame's state: its throttle, flaps, gear and brakes, and, if asked, its place,
+        /// attitude and motion.
+        /// </summary>
         public void ApplyState(FlightKeyFrame keyFrame, bool resetPosition) {
+            SavedAircraftState state = keyFrame.AircraftState;
+            FlightCommands.ThrottleAxis.OverrideValue = state.Throttle;
+            SetFlapsIndex(state.FlapsIndex);
+            SetGearState(state.GearState);
+            IsBraking = state.IsBraking;
+            if (resetPosition) {
+                Vector3 velocity = state.VelocityVector;
+                SetAircraftPosition(state.Transformation, Vector3D.TransformNormal(new Vector3D(velocity.X, velocity.Y, velocity.Z), state.Transformation), state.AngularVelocity, true);
+            }
         }
 
         protected override void UpdateWheels(float dt) {
@@ -449,6 +462,7 @@ namespace Alvatec.InfiniteRunway.Core {
         /// </summary>
         public override void Update(float dt) {
             GetPositionFromPhysics();
+            RecordState(dt);
             FlightCommands.Update(dt);
             Systems.Autopilot.Update(dt);
             Configuration.SteeringAngle = FlightCommands.Rudder * 30;
@@ -507,7 +521,13 @@ namespace Alvatec.InfiniteRunway.Core {
 
         private void RenderWind() {}
 
+        /// <summary>
+        /// A reset starts the flight again: the aircraft is no longer crashed, and the states kept
+        /// before it go.
+        /// </summary>
         protected virtual void OnAircraftPositionReset() {
+            State.IsCrashed = false;
+            _aircraftStates.Clear();
             base.OnAircraftPositionReset();
         }
 
@@ -518,7 +538,13 @@ namespace Alvatec.InfiniteRunway.Core {
 
         partial void LoadModelFiles(AircraftDataModel dataModel);
 
-        public void SetAircraftPositionAtNearestRunway() { }
+        /// <summary>
+        /// At rest at the start of the nearest airport's runway, at its end nearest the aircraft.
+        /// </summary>
+        public void SetAircraftPositionAtNearestRunway() {
+            if (NearestRunwayEnd(NearestAirport, out Runway runway, out RunwayEnd runwayEnd))
+                SetTakeoffAircraftPosition(runway, runwayEnd);
+        }
 
         public bool HasSpoilers => Configuration.SpoilerType > SpoilerType.None;
 
@@ -595,13 +621,39 @@ namespace Alvatec.InfiniteRunway.Core {
         }
 
         internal void SetAircraftPositionAtNearestFinalApproach(float distance) {
+            SetAircraftPositionAtNearestFinalApproach(NearestAirport, distance);
         }
 
         internal void SetAircraftPositionAtNearestParking() {}
 
         private void SetPositionAtParking(float elevation, StartLocation startLocation) {}
 
+        /// <summary>
+        /// The aircraft goes back to the oldest state kept, about 20 seconds ago.
+        /// </summary>
         public void Reset15SecondsAgo() {
+            if (_aircraftStates.Count > 0)
+                ApplyState(new FlightKeyFrame { AircraftState = _aircraftStates.Peek() }, true);
+        }
+
+        /// <summary>
+        /// Once a second the aircraft's state is kept: its place, attitude and motion (the velocity
+        /// in its own axes) and its controls; the last 20 stay.
+        /// </summary>
+        private void RecordState(float dt) {
+            recordTime += dt;
+            if (recordTime < 1)
+                return;
+            recordTime = 0;
+            Matrix toBody = Matrix.Invert(aircraftPhysics.Transform);
+            toBody.Translation = Vector3.Zero;
+            _aircraftStates.Enqueue(new SavedAircraftState {
+                Transformation = State.Transformation, GroundSpeed = State.GroundSpeed,
+                VelocityVector = Vector3.TransformNormal(aircraftPhysics.LinearVelocity, toBody), AngularVelocity = aircraftPhysics.AngularVelocity,
+                Throttle = FlightCommands.ThrottleAxis.OverrideValue, FlapsIndex = FlapsIndex, GearState = State.GearState, IsBraking = IsBraking
+            });
+            if (_aircraftStates.Count > 20)
+                _aircraftStates.Dequeue();
         }
 
         public bool DisableAllDrag {
