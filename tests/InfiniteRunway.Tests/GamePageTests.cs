@@ -214,6 +214,8 @@ namespace InfiniteRunway.Tests
                     lowest = Math.Min(lowest, aircraft.State.AltitudeMSL);
                 }
                 Assert.True(crashed);
+                // Full nose down (Up 20 times) back to neutral for the flights after this one, which share the input.
+                Press(Keys.Down, 10);
                 Assert.True(lowest > 0);
                 Assert.True(game.UIManager.FindControl("CrashGamePanel").IsVisible);
                 Assert.Equal("Crash", ((TextBlock)game.UIManager.FindControl("CrashPageTitleTextBlock")).Text);
