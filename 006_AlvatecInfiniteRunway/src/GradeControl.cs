@@ -121,9 +121,10 @@ namespace Alvatec.InfiniteRunway
 		}
 
 		/// <summary>
-		/// Shows the signed-in user's grade as the cloud gave it at sign-in: a row with the grade's
-		/// name and state, then a row for each of its rules with the user's value, the value
-		/// required and whether it passes; a panel closed before shows again.
+		/// Shows the signed-in user's grade as the cloud last gave it (at sign-in, and again on each
+		/// View stats): a row with the grade's name and state, then a row for each of its rules with
+		/// the user's value, the value required and whether it passes; a panel closed before shows
+		/// again.
 		/// </summary>
 		public void Load()
 		{
