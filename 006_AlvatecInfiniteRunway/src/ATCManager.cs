@@ -70,6 +70,7 @@ namespace Alvatec.InfiniteRunway.ATC
             World.MessageSent += (sender, e) => MessageSent?.Invoke(this, e);
             ATCFlightStripsManager.World = World;
             World.ConnectionFailed += (sender, e) => InfiniteRunwayCore.Instance?.Network.ConnectionFailed(World);
+            World.ConnectionEstablished += (sender, e) => Session.Record(World);
             World.EntityInfoUpdateListReceived += (sender, e) => pendingUpdates.Enqueue(() =>
             {
                 foreach (var entity in e.Entities)

@@ -10,8 +10,8 @@ namespace Alvatec.InfiniteRunway
     /// The live session the player flies in from a multiplayer menu: the ATC world connects to the
     /// chosen session's server (the live server's port is a setting) as the player's
     /// aircraft at the chosen start, or in ATC mode as the controller of the start's tower, whose job
-    /// the world's job board holds; the session is recorded for the replays. A recording opened on
-    /// the replay menu plays as a session.
+    /// the world's job board holds; the session is recorded for the replays once it connects. A
+    /// recording opened on the replay menu plays as a session.
     /// </summary>
     public static class Session
     {
@@ -34,14 +34,26 @@ namespace Alvatec.InfiniteRunway
             if (CloudService.ControllerMode)
                 world.ATCJobBoard.Jobs.Add(new ATCEntityJob { Entity = world.Entity, Zone = AtcZone.Tower });
             CloudService.LiveMode = true;
+            // The flight has no recording until its session connects (Record): its end rewrites no earlier one's manifest.
+            LiveReplaySystem.Manifest = null;
 
-            var sessionID = Guid.NewGuid();
-            Directory.CreateDirectory(LiveReplaySystem.ReplayStorageDirectory);
-            LiveReplaySystem.StartRecording(world.Entity.ID, sessionID, world.Entity.Username, location.Latitude, location.Longitude,
-                CloudService.ControllerMode ? LiveReplaySystem.RecordingType.ATC : LiveReplaySystem.RecordingType.Multiplayer, situation.CurrentPlane.ID, Guid.Empty,
-                File.Create(Path.Combine(LiveReplaySystem.ReplayStorageDirectory, sessionID + ".trk")));
             var server = new Uri(ApiCall.LiveServer);
             world.Connect(RenleLixCloudService.CurrentSession?.Server ?? server.Host, server.Port, ConnectionProtocol.UDP, 60, true);
+        }
+
+        /// <summary>
+        /// The live session's world has connected (the live server's welcome, also after a retry): the
+        /// session is recorded from then on, so a session that never connects leaves no recording.
+        /// </summary>
+        public static void Record(NetworkedATCWorld world)
+        {
+            if (!CloudService.LiveMode)
+                return;
+            var sessionID = Guid.NewGuid();
+            Directory.CreateDirectory(LiveReplaySystem.ReplayStorageDirectory);
+            LiveReplaySystem.StartRecording(world.Entity.ID, sessionID, world.Entity.Username, world.Entity.Location.Latitude, world.Entity.Location.Longitude,
+                CloudService.ControllerMode ? LiveReplaySystem.RecordingType.ATC : LiveReplaySystem.RecordingType.Multiplayer, ApplicationSettings.Instance.Situation.CurrentPlane.ID, Guid.Empty,
+                File.Create(Path.Combine(LiveReplaySystem.ReplayStorageDirectory, sessionID + ".trk")));
         }
 
         /// <summary>

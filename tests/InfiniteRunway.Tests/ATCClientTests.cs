@@ -86,13 +86,19 @@ namespace InfiniteRunway.Tests
         {
             var live = new InfiniteRunway.Server.LiveServer(0);
             live.Start();
-            ApplicationSettings.Instance = new ApplicationSettings { LiveServer = "udp://127.0.0.1:" + live.Port, Situation = new Situation { StartLocation = new SituationStartLocation { Location = new Coordinate(-122.4, 37.6) } } };
+            int port = live.Port;
+            live.Stop();
+            ApplicationSettings.Instance = new ApplicationSettings { LiveServer = "udp://127.0.0.1:" + port, Situation = new Situation { StartLocation = new SituationStartLocation { Location = new Coordinate(-122.4, 37.6) } } };
             var manager = new ATCManager();
             var welcomed = new ManualResetEventSlim();
             manager.World.WelcomePacketReceived += (sender, e) => welcomed.Set();
 
             Session.Start();
 
+            // Nothing is recorded while the live server does not answer; the session is, once it does.
+            Assert.Null(LiveReplaySystem.Manifest);
+            live = new InfiniteRunway.Server.LiveServer(port);
+            live.Start();
             Assert.True(welcomed.Wait(30000));
             Assert.Equal(ConnectionState.Online, manager.World.ConnectionState);
             Assert.Equal(37.6, manager.World.Entity.Location.Latitude, 6);

@@ -164,7 +164,7 @@ namespace InfiniteRunway.Tests
                 string liveServer = ApplicationSettings.Instance.LiveServer;
                 ApplicationSettings.Instance.LiveServer = "udp://live.invalid:" + live.Port;
                 Session.Start();
-                LogbookTests.WaitFor(() => live.UserCount == 1);
+                LogbookTests.WaitFor(() => live.UserCount == 1 && LiveReplaySystem.Manifest != null);
                 Assert.Equal(1, live.UserCount);
                 var trk = Path.Combine(LiveReplaySystem.ReplayStorageDirectory, LiveReplaySystem.Manifest.FlightID + ".trk");
                 LiveReplaySystem.StopRecording(0, 0);
