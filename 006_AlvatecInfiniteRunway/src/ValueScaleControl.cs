@@ -141,6 +141,9 @@ namespace Alvatec.InfiniteRunway
 
             context.PushOpacity(Opacity);
 
+            // The scale draws inside its own bounds.
+            context.Translate(Bounds.X, Bounds.Y);
+
             var size = context.Resources.CalendarFont.MeasureString("000000");
 
             // The vertical offset puts the current value on the scale, where currentMax is the top
@@ -247,8 +250,8 @@ namespace Alvatec.InfiniteRunway
 
             context.Translate(-(GetRenderableBounds().Height + size.X + 2), 0);
 
-            // The opacity and the four moves of the origin are taken back for later draws.
-            for (int i = 0; i < 5; i++)
+            // The opacity and the five moves of the origin are taken back for later draws.
+            for (int i = 0; i < 6; i++)
                 context.Pop();
         }
 

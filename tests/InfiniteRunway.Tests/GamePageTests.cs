@@ -94,6 +94,13 @@ namespace InfiniteRunway.Tests
                     target.GetData(0, new Rectangle(target.Width / 6, target.Height * 4 / 5, 1, 1), pixel, 0, 1);
                 }
                 Assert.Equal(new Color(99, 105, 66), pixel[0]);
+                // The airspeed and altitude scales draw in their slots: their top mark's white bar, beside its label.
+                foreach (string scale in new[] { "airspeedIndicator", "altimeter" })
+                {
+                    Rectangle slot = game.UIManager.FindControl(scale).Bounds;
+                    target.GetData(0, new Rectangle(slot.X + slot.Height * 2 + 30, slot.Y + 2, 1, 1), pixel, 0, 1);
+                    Assert.True(pixel[0].R > 190 && pixel[0].B > 190, scale);
+                }
 
                 // A system message sent during the flight shows in the page's warning control.
                 SystemMessaging.Send("AUTOPILOT DISENGAGED", TimeSpan.FromSeconds(3), MessageType.MasterWarning);

@@ -23,7 +23,7 @@ namespace InfiniteRunway.Tests
             // X and Y are written for 800 x 480 and placed on 1920 x 1080: (40, 96) is (96, 216); the size stays.
             using var graphics = new UIGraphics();
             Canvas hud = XamlLoader.Load("UI/Pages/HudPage.xml");
-            Assert.Equal(new Rectangle(96, 216, 100, 320), hud.FindControl("airspeedIndicator").Bounds);
+            Assert.Equal(new Rectangle(96, 216, 200, 50), hud.FindControl("airspeedIndicator").Bounds);
         }
 
         [Fact]

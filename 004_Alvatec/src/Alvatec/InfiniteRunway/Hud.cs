@@ -279,6 +279,17 @@ namespace Alvatec.InfiniteRunway
 
             airspeedIndicator = hudPanel.FindControl("airspeedIndicator") as ValueScaleControl;
             altimeter = hudPanel.FindControl("altimeter") as ValueScaleControl;
+            // The scales in knots and feet, a labelled mark each six intervals; Max above Min gives each a span at 0 too.
+            airspeedIndicator.Min = 0;
+            airspeedIndicator.Max = 60;
+            airspeedIndicator.Interval = 10;
+            airspeedIndicator.VisibleExtends = 301;
+            airspeedIndicator.SmallTicks = 2;
+            altimeter.Min = 0;
+            altimeter.Max = 600;
+            altimeter.Interval = 100;
+            altimeter.VisibleExtends = 3001;
+            altimeter.SmallTicks = 2;
             verticalSpeedLabel = hudPanel.FindControl("verticalSpeedLabel") as TextBlock;
             verticalSpeedLabel.Foreground = UIColor;
             verticalSpeedLabel.Shadow = true;
