@@ -154,7 +154,8 @@ namespace InfiniteRunway.Tests
         // nearest it, 3 degrees above, heading down the runway at the reset speed; Resume flies on. Flown nose down into
         // the ground it never goes below it, and the crash panel shows; its take-off reset puts the aircraft at rest on
         // the nearest end and closes the panel. After a few seconds' roll, 20 seconds ago takes it back to the oldest
-        // state kept, at rest with the throttle at idle. Escape and OK then end the flight.
+        // state kept, at rest with the throttle at idle. Escape and OK then end the flight; the next starts with the stick
+        // centred.
         [Fact]
         public void TheResetsPlaceTheAircraftAndTheCrashPanelStartsTheFlightAgain()
         {
@@ -221,8 +222,6 @@ namespace InfiniteRunway.Tests
                     lowest = Math.Min(lowest, aircraft.State.AltitudeMSL);
                 }
                 Assert.True(crashed);
-                // Full nose down (Up 20 times) back to neutral for the flights after this one, which share the input.
-                Press(Keys.Down, 10);
                 Assert.True(lowest > 0);
                 Assert.True(game.UIManager.FindControl("CrashGamePanel").IsVisible);
                 Assert.Equal("Crash", ((TextBlock)game.UIManager.FindControl("CrashPageTitleTextBlock")).Text);
@@ -259,6 +258,13 @@ namespace InfiniteRunway.Tests
                 Assert.Same(menu, container.CurrentPage);
                 Assert.Null(core.Aircraft);
                 Assert.Null(core.Exception);
+                // The stick, full nose down since the dive, is centred for the next flight.
+                PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
+                ReplayMenuTests.Unsaved(start, menu);
+                Assert.Equal(0, core.Aircraft.FlightCommands.PitchAxis.OverrideValue);
+                game = Assert.IsType<GamePage>(container.CurrentPage);
+                game.EndFlight();
+                game.Update(0.016f);
                 container.GoBack();
                 core.RunSituation = situation;
             });

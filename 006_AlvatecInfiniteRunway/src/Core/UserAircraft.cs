@@ -101,7 +101,8 @@ namespace Alvatec.InfiniteRunway.Core {
         /// <summary>
         /// Loads the configuration with its systems, engines and control surfaces, creates the
         /// physics body from it, then the model, its instruments and the saved state. The flaps begin retracted,
-        /// the gear down and the throttle at idle.
+        /// the gear down, the controls centred (the flight commands are the input service's, kept from the
+        /// last flight) and the throttle at idle.
         /// </summary>
         public override void Initialize(AircraftDataModel model, Guid livery, TextureQuality textureQuality, bool loadInternalSounds, Guid guid = default) {
             // Subscribes every time Initialize runs, so two calls on the same instance attach the
@@ -121,6 +122,8 @@ namespace Alvatec.InfiniteRunway.Core {
             _aircraftStates = new Queue<SavedAircraftState>();
             FlapsIndex = 0;
             State.GearState = GearState.Down;
+            foreach (FlightCommandAxis axis in FlightCommands.Axes)
+                axis.OverrideValue = 0;
             FlightCommands.ThrottleAxis.Override = true;
             FlightCommands.ThrottleAxis.OverrideValue = 1000;
             InitializationComplete();
