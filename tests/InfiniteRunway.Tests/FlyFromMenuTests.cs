@@ -47,7 +47,7 @@ namespace InfiniteRunway.Tests
         // As a new user flies: Solo; the aircraft page lists the stand-in's aircraft and the menu names the one tapped;
         // the world map's search finds an airport of the aviation database and the menu names the one picked; Fly
         // starts on its runway, heading down it with the engine running; Page Up throttles up and the aircraft rolls,
-        // Down pitches up and it lifts off.
+        // Down pitches up and it lifts off; as many Up put the stick back to neutral, and it flies on, climbing.
         [Fact]
         public void SoloFliesTheCataloguesAircraftFromAnAirportSearchedOnTheMapWithTheKeys()
         {
@@ -98,6 +98,11 @@ namespace InfiniteRunway.Tests
                 FramesUntil(() => aircraft.State.AltitudeAGL > 30);
                 Assert.False(aircraft.State.IsOnGround);
                 Assert.True(aircraft.State.VerticalSpeed > 0);
+                Press(Keys.Up, 7);
+                float neutral = aircraft.State.AltitudeAGL;
+                FramesUntil(() => aircraft.State.IsOnGround);
+                Assert.False(aircraft.State.IsOnGround);
+                Assert.True(aircraft.State.AltitudeAGL > neutral);
                 Assert.Null(core.Exception);
 
                 game.EndFlight();

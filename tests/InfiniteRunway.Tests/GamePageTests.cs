@@ -199,7 +199,7 @@ namespace InfiniteRunway.Tests
                 Near(runway.LowEnd.Heading, aircraft.State.HeadingTrue, 0.1);
                 Near(runway.LowEnd.Heading, Geodesy.Bearing(place.LatitudeRad, place.LongitudeRad, threshold.LatitudeRad, threshold.LongitudeRad), 0.1);
                 Near(FlightSimUtils.ConvertMetersToFeet(threshold.Altitude + 5556 * Math.Tan(MathHelper.ToRadians(3))), aircraft.State.AltitudeMSL, 1);
-                Near(70, aircraft.State.GroundSpeedKts, 0.5);
+                Near(62, aircraft.State.GroundSpeedKts, 0.5);
                 PageNavigationTests.Tap(paused.UIManager.FindControl("resumeButton"));
                 Assert.Same(game, container.CurrentPage);
                 Assert.False(core.IsPaused);

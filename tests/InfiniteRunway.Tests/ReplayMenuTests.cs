@@ -36,7 +36,7 @@ namespace InfiniteRunway.Tests
         }
 
         // Solo -> Fly from 47.5 N 8.5 E; once the ground under it is there, the aircraft placed 1000 m up flying east
-        // at 100 m/s (which pauses the flight, as a reset does) flies on to that longitude.
+        // at 40 m/s, the Trainer's cruise (which pauses the flight, as a reset does) flies on to that longitude.
         GamePage FlyEast(double longitude, bool live = false)
         {
             var core = InfiniteRunwayCore.Instance;
@@ -55,7 +55,7 @@ namespace InfiniteRunway.Tests
             // A live session's flight is recorded from when the live server has welcomed it.
             if (live)
                 LogbookTests.WaitFor(() => welcomed, () => start.Game.RunOneFrame());
-            core.Aircraft.SetAircraftPosition(new Coordinate(8.5, 47.5), 1000, 90, 100, 0);
+            core.Aircraft.SetAircraftPosition(new Coordinate(8.5, 47.5), 1000, 90, 40, 0);
             core.IsPaused = false;
             watch.Restart();
             while (core.Aircraft.State.Location.Longitude < longitude && watch.ElapsedMilliseconds < 20000)
