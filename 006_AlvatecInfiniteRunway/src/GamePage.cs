@@ -438,10 +438,12 @@ public class GamePage : PageBase
 	}
 
 	/// <summary>
-	/// TogglePausedState only sets pause on, so every position reset leaves the flight paused.
+	/// TogglePausedState only sets pause on, so every position reset leaves the flight paused. The
+	/// aircraft is no longer crashed, so the crash panel goes, whichever panel's reset it was.
 	/// </summary>
 	private void AircraftPositionReset(object sender, EventArgs e)
 	{
+		crashGamePanel.Visible = false;
 		this.TogglePausedState();
 	}
 
