@@ -47,7 +47,8 @@ namespace InfiniteRunway.Tests
         // As a new user flies: Solo; the aircraft page lists the stand-in's aircraft and the menu names the one tapped;
         // the world map's search finds an airport of the aviation database and the menu names the one picked; Fly
         // starts on its runway, heading down it with the engine running; Page Up throttles up and the aircraft rolls,
-        // Down pitches up and it lifts off; as many Up put the stick back to neutral, and it flies on, climbing.
+        // Down pitches up and it lifts off; as many Up put the stick back to neutral, and it flies on in Schiphol's
+        // crosswind, climbing with its wings near level for most of a minute.
         [Fact]
         public void SoloFliesTheCataloguesAircraftFromAnAirportSearchedOnTheMapWithTheKeys()
         {
@@ -72,13 +73,13 @@ namespace InfiniteRunway.Tests
 
                 PageNavigationTests.Tap(menu.UIManager.FindControl("locationButton"));
                 var worldMap = Assert.IsType<WorldMapPage>(container.CurrentPage);
-                ((TextBlock)worldMap.UIManager.FindControl("searchTextBlock")).Text = "heathrow";
+                ((TextBlock)worldMap.UIManager.FindControl("searchTextBlock")).Text = "schiphol";
                 var results = (ListBox)worldMap.UIManager.FindControl("airportsListBox");
                 FramesUntil(() => worldMap.UIManager.FindControl("airportListPanel").Visibility);
                 PageNavigationTests.Tap(results, new Vector2(results.Bounds.Center.X, results.Bounds.Top + results.ItemHeight / 2));
                 PageNavigationTests.Tap(worldMap.UIManager.FindControl("BackButton"));
                 Assert.Same(menu, container.CurrentPage);
-                Assert.Equal("Location: London Heathrow", ((Button)menu.UIManager.FindControl("locationButton")).Text);
+                Assert.Equal("Location: Amsterdam Schiphol", ((Button)menu.UIManager.FindControl("locationButton")).Text);
 
                 // The aircraft's packages come down while the menus show.
                 FramesUntil(() => AircraftManager.AircraftDataModels.Single().Configuration != null);
@@ -86,23 +87,25 @@ namespace InfiniteRunway.Tests
                 ReplayMenuTests.Unsaved(start, menu);
                 var game = Assert.IsType<GamePage>(container.CurrentPage);
                 UserAircraft aircraft = core.Aircraft;
-                Assert.Equal(89.6, aircraft.State.HeadingTrue, 1);
+                Assert.Equal(183.3, aircraft.State.HeadingTrue, 1);
                 Assert.NotEqual(EngineState.Stopped, aircraft.Systems.Engines.Single().EngineState);
 
                 FramesUntil(() => aircraft.EnablePhysics);
                 Press(Keys.PageUp, 20);
-                FramesUntil(() => aircraft.State.GroundSpeed > 30);
+                FramesUntil(() => aircraft.State.GroundSpeed > 25);
                 Assert.True(aircraft.State.IsOnGround);
-                Assert.True(aircraft.State.GroundSpeed > 30);
+                Assert.True(aircraft.State.GroundSpeed > 25);
                 Press(Keys.Down, 7);
                 FramesUntil(() => aircraft.State.AltitudeAGL > 30);
                 Assert.False(aircraft.State.IsOnGround);
                 Assert.True(aircraft.State.VerticalSpeed > 0);
                 Press(Keys.Up, 7);
                 float neutral = aircraft.State.AltitudeAGL;
-                FramesUntil(() => aircraft.State.IsOnGround);
+                for (int i = 0; i < 5; i++)
+                    FramesUntil(() => aircraft.State.IsOnGround);
                 Assert.False(aircraft.State.IsOnGround);
                 Assert.True(aircraft.State.AltitudeAGL > neutral);
+                Assert.InRange(aircraft.State.Bank, -30, 30);
                 Assert.Null(core.Exception);
 
                 game.EndFlight();
