@@ -21,8 +21,8 @@ namespace Alvatec.Framework
         private static Dictionary<string, FMOD.Studio.Bank> fmodStudioBanks = new Dictionary<string, FMOD.Studio.Bank>();
         private static EventInstance[] fmodStudioEventInstances;
         /// <summary>
-        /// One counter per ResourceType; handles start at 1 because the counter is pre-incremented,
-        /// so slot 0 of the instance array is never handed out.
+        /// One counter per ResourceType; handles start at 0 because the counter is post-incremented,
+        /// so every slot of the instance array can be handed out.
         /// </summary>
         private static int[] nextResourceHandle = new int[Enum.GetNames(typeof(ResourceType)).Length];
         private static int[] freeResourceCount = new int[Enum.GetNames(typeof(ResourceType)).Length];
@@ -184,9 +184,9 @@ namespace Alvatec.Framework
             {
                 return freeResourceHandles[(int)resourceType, --freeResourceCount[(int)resourceType]];
             }
-            // A new handle equals the number already minted, so with the default size the 1024th
-            // new handle indexes past fmodStudioEventInstances and throws.
-            return ++nextResourceHandle[(int)resourceType];
+            // A new handle equals the number already minted before it, so handles fill
+            // fmodStudioEventInstances from slot 0 up to its last slot.
+            return nextResourceHandle[(int)resourceType]++;
         }
 
         private static void ReleaseResourceHandle(ResourceType resourceType, int resourceHandle)
