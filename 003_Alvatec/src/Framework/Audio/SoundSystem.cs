@@ -95,10 +95,11 @@ namespace Alvatec.Framework.Audio
 		{
 			CheckFmodResult(FMOD.Factory.System_Create(out s_System));
 			CheckFmodResult(s_System.getCoreSystem(out s_CoreSystem));
-			CheckFmodResult(s_CoreSystem.setSoftwareFormat(1024, FMOD.SPEAKERMODE.MONO, 0));
+			int sampleRate = (int)AVAudioSession.SharedInstance().SampleRate;
+			CheckFmodResult(s_CoreSystem.setSoftwareFormat(sampleRate, FMOD.SPEAKERMODE.MONO, 0));
 
 			// iOS requires a specific audio sample rate
-			CheckFmodResult(s_CoreSystem.setSoftwareFormat(0, FMOD.SPEAKERMODE.STEREO, 0));
+			CheckFmodResult(s_CoreSystem.setSoftwareFormat(sampleRate, FMOD.SPEAKERMODE.STEREO, 0));
 			CheckFmodResult(s_CoreSystem.setOutput(FMOD.OUTPUTTYPE.COREAUDIO));
 			// Set the required speaker mode for best possible default settings
 			CheckFmodResult(s_CoreSystem.setSoftwareChannels(15));
@@ -318,7 +319,8 @@ namespace Alvatec.Framework.Audio
 			if (!s_EmitterHandleMap.TryGetValue(emitterHandle, out EmitterData emitter))
 				return;
 
-			CheckFmodResult(emitter.Channel.setPaused(true));
+			if (!emitter.Persisted || immediate)
+				CheckFmodResult(emitter.Channel.setPaused(true));
 			// Non-persisted emitters are only paused here and keep their handle until destroyed.
 			if (emitter.Persisted)
 			{
