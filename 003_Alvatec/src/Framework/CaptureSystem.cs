@@ -344,6 +344,10 @@ namespace Alvatec.Framework
                 }
                 catch (Exception)
                 {
+                    mediaRecorder.Reset();
+                    mediaProjection.Stop();
+                    mediaProjection.Dispose();
+
                     var alertDialog = new AlertDialog.Builder(Game.Activity, DialogTheme);
                     alertDialog.SetTitle("Can't start video capture");
                     alertDialog.SetMessage("Your device is currently not supported.");
