@@ -225,7 +225,7 @@ namespace Alvatec.Framework
     public struct AlvatecEffectParamMatrix32
     {
         public EffectBinding binding;
-        void Bind(CommonEffect source, string name)
+        public void Bind(CommonEffect source, string name)
         {
             AlvatecEffectParameter.BindMatrix(source, name, ref binding, 3, 2);
         }
