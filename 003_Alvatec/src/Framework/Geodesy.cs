@@ -200,13 +200,13 @@ namespace Alvatec.Framework {
             var axis = normal;
             var tangent = Vector3D.Cross(Vector3D.UnitZ, axis);
             // At the poles the cross product with UnitZ vanishes (squared length below 1e-11), so
-            // a fixed frame is used instead. Sign(normal.Y) is nearly always 0 there, which would
-            // give a degenerate frame with zero rows.
+            // a fixed frame is used instead. Sign(normal.Z) picks the pole, and the up row is the
+            // normal itself.
             if (tangent.LengthSquared() < 0.00000000001) {
-                var flip = (double)Math.Sign(normal.Y);
+                var flip = (double)Math.Sign(normal.Z);
                 tangentFrame.M11 = 1.0; tangentFrame.M12 = 0.0; tangentFrame.M13 = 0.0; tangentFrame.M14 = 0.0;
-                tangentFrame.M21 = 0.0; tangentFrame.M22 = -flip; tangentFrame.M23 = 0.0; tangentFrame.M24 = 0.0;
-                tangentFrame.M31 = 0.0; tangentFrame.M32 = 0.0; tangentFrame.M33 = flip; tangentFrame.M34 = 0.0;
+                tangentFrame.M21 = 0.0; tangentFrame.M22 = 0.0; tangentFrame.M23 = flip; tangentFrame.M24 = 0.0;
+                tangentFrame.M31 = 0.0; tangentFrame.M32 = -flip; tangentFrame.M33 = 0.0; tangentFrame.M34 = 0.0;
                 tangentFrame.M41 = 0.0; tangentFrame.M42 = 0.0; tangentFrame.M43 = 0.0; tangentFrame.M44 = 1.0;
                 return;
 
@@ -230,10 +230,10 @@ namespace Alvatec.Framework {
             var axis = normal;            
             var tangent = Microsoft.Xna.Framework.Vector3.Cross(Microsoft.Xna.Framework.Vector3.UnitZ, axis);            
             if (tangent.LengthSquared() < 0.00000000001) {
-                var flip = (float)Math.Sign(normal.Y);
+                var flip = (float)Math.Sign(normal.Z);
                 tangentFrame.M11 = 1.0f; tangentFrame.M12 = 0.0f; tangentFrame.M13 = 0.0f; tangentFrame.M14 = 0.0f;
-                tangentFrame.M21 = 0.0f; tangentFrame.M22 = -flip; tangentFrame.M23 = 0.0f; tangentFrame.M24 = 0.0f;
-                tangentFrame.M31 = 0.0f; tangentFrame.M32 = 0.0f; tangentFrame.M33 = flip; tangentFrame.M34 = 0.0f;
+                tangentFrame.M21 = 0.0f; tangentFrame.M22 = 0.0f; tangentFrame.M23 = flip; tangentFrame.M24 = 0.0f;
+                tangentFrame.M31 = 0.0f; tangentFrame.M32 = -flip; tangentFrame.M33 = 0.0f; tangentFrame.M34 = 0.0f;
                 tangentFrame.M41 = 0.0f; tangentFrame.M42 = 0.0f; tangentFrame.M43 = 0.0f; tangentFrame.M44 = 1.0f;
                 return;
             }
@@ -1353,9 +1353,9 @@ namespace Alvatec.Framework {
                         vTo = -t1 + 1;
                         break;
                     }
-                    if (vTo < -1) {
+                    if (vTo >= 2) {
                         faceTo = 4;
-                        vTo += 2;
+                        vTo -= 2;
                         break;
                     }
                     if (vTo < 0) {
