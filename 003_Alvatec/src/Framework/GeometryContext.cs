@@ -360,7 +360,7 @@ namespace Alvatec.Framework
                 this.vertices[vertexCount].X = (float)v.X;
                 this.vertices[vertexCount].Y = (float)v.Y;
                 this.vertices[vertexCount].Z = (float)v.Z;
-                this.vertices[vertexCount].Color = Color.Red;
+                this.vertices[vertexCount].Color = state.Color;
                 this.vertices[vertexCount].U = vertices[i].U;
                 this.vertices[vertexCount].V = vertices[i].V;
                 ++vertexCount;
