@@ -87,7 +87,7 @@ namespace Alvatec.Framework
                 n = (int)Math.Ceiling((double)n / nodeSize);
                 totalNodes += n;
                 levelBounds.Add(totalNodes);
-            } while (n != 1);
+            } while (n > 1);
             this.levelBounds = levelBounds.ToArray();
 
             indices = new int[totalNodes];
