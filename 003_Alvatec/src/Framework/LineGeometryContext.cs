@@ -146,6 +146,7 @@ namespace Alvatec.Framework
         public LineGeometryContext()
         {
             states = new State[64];
+            state.Transform = MatrixD.Identity;
             points = new Point[256];
             lines = new Line[256];
             drawCommands = new DrawCommand[256];
