@@ -75,6 +75,8 @@ namespace Alvatec.Framework {
 						// Moving the tail back one makes the slot before the evicted one the new
 						// tail.
 						poolTail = pool[index].Previous;
+						if(poolTail == -1)
+							poolTail = index;
 
 						if(index != -1)
 							pool[index].Next = -1;
