@@ -52,7 +52,7 @@ namespace Alvatec.Framework
             // Marshal.SizeOf gives the marshalled size, e.g. a struct of two ints is 8 bytes, so
             // index 2 gives arrayOffset 16.
             var sizeInBytes = Marshal.SizeOf(typeof(T));
-            var byteLength = sizeInBytes * (count - index);
+            var byteLength = sizeInBytes * count;
             var arrayOffset = sizeInBytes * index;
 
             // Pinning keeps the GC from moving the array while its raw address is in use. The
@@ -111,7 +111,7 @@ namespace Alvatec.Framework
         public static void ReadArray<T>(this MemoryStream stream, long byteOffset, T[] array, int index, int count) where T : struct
         {
             var sizeInBytes = Marshal.SizeOf(typeof(T));
-            var byteLength = sizeInBytes * (count - index);
+            var byteLength = sizeInBytes * count;
             var arrayOffset = sizeInBytes * index;
 
             // Bytes are read into a managed buffer first and then copied into the pinned array at
