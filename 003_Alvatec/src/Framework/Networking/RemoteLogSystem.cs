@@ -47,6 +47,7 @@ namespace Alvatec.Framework.Networking
 							}
 						} catch (Exception e) {
 							// Handle exception accepting client
+							listener.Stop ();
 							listener = null;
 						}
 					} catch {
