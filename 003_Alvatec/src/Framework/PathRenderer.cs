@@ -1767,11 +1767,25 @@ namespace Alvatec.Framework
 
             if (drawCommandType == DrawCommandType.Stencil)
             {
-                int quadBaseVertex = 9;
+                if (this.vertexCount + 4 > this.vertices.Length)
+                {
+                    Array.Resize(ref this.vertices, Math.Max(this.vertexCount + 4, (int)(this.vertices.Length * ArrayGrowthFactor)));
+                }
+                if (this.indexCount + 6 > this.indices.Length)
+                {
+                    Array.Resize(ref this.indices, Math.Max(this.indexCount + 6, (int)(this.indices.Length * ArrayGrowthFactor)));
+                }
+                if (this.drawCommandCount + 1 > this.drawCommands.Length)
+                {
+                    Array.Resize(ref this.drawCommands, Math.Max(this.drawCommandCount + 1, (int)(this.drawCommands.Length * ArrayGrowthFactor)));
+                }
+                int quadBaseVertex = this.vertexCount;
                 // Cover with cached quad
                 DrawCommand command = new DrawCommand();
                 command.Type = DrawCommandType.Cover;
                 command.Texture = FillStylePattern;
+                command.ClipRectangle = this.ClipRectangle;
+                command.SamplerState = this.SamplerState;
                 command.StartIndex = this.indexCount;
                 command.StartVertex = 0;
                 command.BaseVertex = quadBaseVertex;
