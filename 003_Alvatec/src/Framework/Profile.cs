@@ -84,7 +84,9 @@ namespace Alvatec.Framework
         {
             var endMemory = GC.GetTotalMemory(false);
 
-            TotalMemory += endMemory - StartMemory;
+            // StartMemory stays 0 until the first Begin, so an End before any Begin adds no memory.
+            if (StartMemory != 0)
+                TotalMemory += endMemory - StartMemory;
 
             TimeSpan frameTime = (endTime - StartTime);
 
