@@ -265,7 +265,7 @@ namespace Alvatec.Framework
                 currentPos.Y = y + ((float)Math.Sin(MathHelper.ToRadians(i - 90)) * radius);
                 if (i != 0)
                 {
-                    DrawLine(ref currentPos, ref lastPos, color, width);
+                    DrawLine(currentPos, lastPos, color, width);
                 }
                 lastPos.X = currentPos.X;
                 lastPos.Y = currentPos.Y;
@@ -428,10 +428,12 @@ namespace Alvatec.Framework
 
                 float width = (float)Math.Ceiling(max.X - min.X);
                 float height = (float)Math.Ceiling(max.Y - min.Y);
-                rectangleVertices[0].Position.X = 0; rectangleVertices[0].Position.Y = 0; rectangleVertices[0].Color = color;
-                rectangleVertices[1].Position.X = width; rectangleVertices[1].Position.Y = 0; rectangleVertices[1].Color = color;
-                rectangleVertices[2].Position.X = width; rectangleVertices[2].Position.Y = height; rectangleVertices[2].Color = color;
-                rectangleVertices[3].Position.X = 0; rectangleVertices[3].Position.Y = height; rectangleVertices[3].Color = color;
+                float left = (float)min.X;
+                float top = (float)min.Y;
+                rectangleVertices[0].Position.X = left; rectangleVertices[0].Position.Y = top; rectangleVertices[0].Color = color;
+                rectangleVertices[1].Position.X = left + width; rectangleVertices[1].Position.Y = top; rectangleVertices[1].Color = color;
+                rectangleVertices[2].Position.X = left + width; rectangleVertices[2].Position.Y = top + height; rectangleVertices[2].Color = color;
+                rectangleVertices[3].Position.X = left; rectangleVertices[3].Position.Y = top + height; rectangleVertices[3].Color = color;
 
                 // Draws a quad the size of the polygon's extent, rounded up. Colour reaches only
                 // the pixels the mask pass left nonzero.
@@ -451,7 +453,7 @@ namespace Alvatec.Framework
         private EffectParameter pathEffectWorldViewProjParam;
         private EffectTechnique pathEffectStencilTechnique;
         private readonly BlendState pathStencilBlendState = new BlendState() { ColorWriteChannels = ColorWriteChannels.None };
-        private readonly DepthStencilState pathStencilEvenOddDepthStencilState = new DepthStencilState() { DepthBufferWriteEnable = false, DepthBufferEnable = false, StencilEnable = true, StencilFail = StencilOperation.Invert, StencilDepthBufferFail = StencilOperation.Invert, StencilPass = StencilOperation.Invert, StencilFunction = CompareFunction.Equal };
+        private readonly DepthStencilState pathStencilEvenOddDepthStencilState = new DepthStencilState() { DepthBufferWriteEnable = false, DepthBufferEnable = false, StencilEnable = true, StencilFail = StencilOperation.Keep, StencilDepthBufferFail = StencilOperation.Keep, StencilPass = StencilOperation.Invert, StencilFunction = CompareFunction.Equal };
         private readonly DepthStencilState pathStencilNonZeroDepthStencilState = new DepthStencilState() { DepthBufferWriteEnable = false, DepthBufferEnable = false, StencilEnable = true, StencilFail = StencilOperation.Keep, StencilDepthBufferFail = StencilOperation.Keep, StencilPass = StencilOperation.Increment, StencilFunction = CompareFunction.Equal, CounterClockwiseStencilFail = StencilOperation.Keep, CounterClockwiseStencilDepthBufferFail = StencilOperation.Keep, CounterClockwiseStencilPass = StencilOperation.Decrement, CounterClockwiseStencilFunction = CompareFunction.Equal, TwoSidedStencilMode = true };
         private readonly DepthStencilState pathCoverDepthStencilState = new DepthStencilState() { DepthBufferWriteEnable = false, DepthBufferEnable = false, StencilEnable = true, StencilFail = StencilOperation.Keep, StencilDepthBufferFail = StencilOperation.Keep, StencilPass = StencilOperation.Zero, StencilFunction = CompareFunction.NotEqual };
         private readonly RasterizerState pathStencilRasterizerState = new RasterizerState() { CullMode = CullMode.None };
@@ -793,7 +795,7 @@ namespace Alvatec.Framework
                     // characters plus "...".
                     float ratio = bounds.Width / (float)strMeasurement.X;
 
-                    int maxChars = (int)Math.Max(3, Math.Floor(str.Length * ratio - 3));
+                    int maxChars = (int)Math.Min(str.Length, Math.Max(3, Math.Floor(str.Length * ratio - 3)));
 
                     str = str.Substring(0, maxChars) + "...";
                 }
