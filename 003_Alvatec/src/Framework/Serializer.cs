@@ -80,6 +80,7 @@ namespace Alvatec.Framework
             }
             catch (Exception)
             {
+                throw;
             }
 		}
 
