@@ -46,7 +46,7 @@ namespace Alvatec.Framework
         {
             counter = 0;
 
-            using (var reader = new System.IO.FileStream(filepath, System.IO.FileMode.Open))
+            using (var reader = new System.IO.FileStream(filepath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             using (var binReader = new System.IO.BinaryReader(reader))
             {
                 var code = ReverseBytes(binReader.ReadInt32());
