@@ -116,9 +116,12 @@ namespace Alvatec.Framework
 				
 				if (pivotTransforms != null) {
 				
-					// A root bone keeps its boneTransforms value from Init or the previous pass.
+					// A root bone takes its boneTransforms value directly from its animation transform.
 					if (parentIndex != -1) {
 						Matrix.Multiply(ref animationTransforms[i], ref boneTransforms[parentIndex], out boneTransforms[i]);
+					}
+					else {
+						boneTransforms[i] = animationTransforms[i];
 					}
 					
 					Matrix.Multiply(ref pivotTransforms[i], ref boneTransforms[i], out absoluteTransforms[i]);
@@ -126,6 +129,9 @@ namespace Alvatec.Framework
 				else if (parentIndex != -1) {
 					
 					Matrix.Multiply(ref animationTransforms[i], ref absoluteTransforms[parentIndex], out absoluteTransforms[i]);
+				}
+				else {
+					absoluteTransforms[i] = animationTransforms[i];
 				}
 			}
 		}
