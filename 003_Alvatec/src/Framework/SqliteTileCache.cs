@@ -73,15 +73,21 @@ namespace Alvatec.Framework
                     else
                     {
                         sqlite3_stmt pragmaRead = null;
-                        CheckResult(raw.sqlite3_prepare_v2(connection, "PRAGMA user_version;", out pragmaRead));
-                        raw.sqlite3_step(pragmaRead);
-
-                        int version = raw.sqlite3_column_int(pragmaRead, 0);
-                        pragmaRead.Dispose();
-
-                        if (version != Version)
+                        if (raw.sqlite3_prepare_v2(connection, "PRAGMA user_version;", out pragmaRead) != raw.SQLITE_OK)
                         {
                             failed = true;
+                        }
+                        else
+                        {
+                            raw.sqlite3_step(pragmaRead);
+
+                            int version = raw.sqlite3_column_int(pragmaRead, 0);
+                            pragmaRead.Dispose();
+
+                            if (version != Version)
+                            {
+                                failed = true;
+                            }
                         }
                     }
 
