@@ -205,8 +205,9 @@ namespace Alvatec.Framework
         {
             // Copies char by char, so a builder can be appended to itself only up to its original
             // length.
-            sb.EnsureCapacity(sb.Length + sb2.Length);
-            for (int i = 0; i < sb2.Length; ++i)
+            int length = sb2.Length;
+            sb.EnsureCapacity(sb.Length + length);
+            for (int i = 0; i < length; ++i)
                 sb.Append(sb2[i]);
             return sb;
         }
