@@ -49,7 +49,7 @@ namespace Alvatec.Framework
 		void UpdateBounds()
 		{
 			lastValueInTable1 = table1[table1.Length-1];
-			lastValueInTable2 = table2[table2.Length-1];
+			lastValueInTable2 = table2[table1.Length-1];
 			firstValueInTable1 = table1[0];
 			firstValueInTable2 = table2[0];
 		}
