@@ -154,6 +154,11 @@ namespace Alvatec.Framework
                         this.poolIndex.Remove(this.pool[index].Key);
                         this.poolTail = this.pool[index].Previous;
 
+                        if (this.poolTail == -1)
+                        {
+                            this.poolHead = -1;
+                        }
+
                         if (index != -1)
                         {
                             this.pool[index].Next = -1;
