@@ -456,9 +456,10 @@ namespace Alvatec.Framework
         /// </summary>
         public unsafe static void RadixSort(uint[] keys, uint[] tmpKeys, int[] items, int[] tmpItems, int size)
         {
-            // stackalloc memory has no guaranteed initial content here, and bins is only cleared
-            // after each pass, so the first pass counts on top of whatever it holds.
+            // stackalloc memory has no guaranteed initial content here, so bins is cleared
+            // before the first pass as well as after each pass.
             int* bins = stackalloc int[256];
+            for (int b = 0; b < 256; b++) bins[b] = 0;
             int* prefix_sum = stackalloc int[256];
 
             fixed (uint* ptrKeys = keys, tmpKeysPtr = tmpKeys)
