@@ -63,11 +63,12 @@ namespace Alvatec.Framework.Utils {
                 // Index wraps modulo the list length, so the list is walked in order forever.
                 connectionAddressIndex %= addresses.Length;
 
+                Socket clientSocket = null;
                 try {
                     IPAddress ipAddress = Dns.GetHostEntry(addresses[connectionAddressIndex]).AddressList[0];
                     IPEndPoint remoteEndPoint = new IPEndPoint(ipAddress, 80);
 
-                    Socket clientSocket = new Socket(remoteEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+                    clientSocket = new Socket(remoteEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                     connectionTime = Stopwatch.StartNew();
                     IAsyncResult connectionResponse = clientSocket.BeginConnect(remoteEndPoint, new AsyncCallback(connectCallback), clientSocket);
                     // Waits at most 2 seconds for the connect on port 80; a socket still pending
@@ -77,6 +78,7 @@ namespace Alvatec.Framework.Utils {
                         clientSocket.Close();
                         connectionResponses.Add(string.Format("  Connection Failed {2}ms+ - {0} - {1}", addresses[connectionAddressIndex], "Timeout!", connectionTime.ElapsedMilliseconds));
                     } else {
+                        clientSocket.EndConnect(connectionResponse);
                         lock (connectionResponses) {
                             connectionResponses.Add(String.Format("  Connection OK: {0}ms to {1}", connectionTime.ElapsedMilliseconds, addresses[connectionAddressIndex]));
                         }
@@ -84,6 +86,9 @@ namespace Alvatec.Framework.Utils {
                 } catch (Exception ex) {
                     connectionResponses.Add(String.Format("  Connection Failed {0} - {1}", addresses[connectionAddressIndex], ex.Message));
                 } finally {
+                    if (clientSocket != null) {
+                        clientSocket.Close();
+                    }
                     // Each run schedules the next one, whatever the outcome, so the test never
                     // stops by itself.
                     TestConnection();
