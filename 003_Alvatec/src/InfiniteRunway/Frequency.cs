@@ -38,8 +38,8 @@ namespace Alvatec.InfiniteRunway
             get { return (double)IntegerFrequency / 1000; }
             set
             {
-                // The cast truncates toward zero, so any fraction beyond thousandths is dropped.
-                IntegerFrequency = (int)(value * 1000);
+                // The value is rounded to the nearest thousandth, so any finer fraction is dropped.
+                IntegerFrequency = (int)System.Math.Round(value * 1000);
                 _Frequency = value;
             }
         }
