@@ -19,6 +19,7 @@ namespace Alvatec.Scripting
 
 		public virtual void Start()
 		{	
+			Completed = false;
 			watch = Stopwatch.StartNew();
 			if (StartAction != null)
 			{
