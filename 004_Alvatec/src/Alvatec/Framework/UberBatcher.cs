@@ -54,7 +54,7 @@ namespace Alvatec.Framework
 
 		/// <summary>
 		/// Parts with no primitives are dropped. maxBinds sizes a batch only when it is first
-		/// created, and a batch holds at most that many parts until Render resets it.
+		/// created, and a batch grows when more parts than that arrive before Render resets it.
 		/// </summary>
 		public void Batch(ModelMeshPart part, UberEffect effect, UberConfiguration configuration, bool immediate, int maxBinds)
 		{
@@ -82,6 +82,10 @@ namespace Alvatec.Framework
 				}
 
 				int count = batch.count;
+				if (count >= batch.parts.Length)
+				{
+					System.Array.Resize(ref batch.parts, System.Math.Max(count * 2, count + 1));
+				}
 				batch.parts[count].part = part;
 				batch.parts[count].effect = effect;
 				batch.parts[count].configuration = configuration;
