@@ -51,6 +51,8 @@ namespace Alvatec.Framework
 		/// </summary>
 		public void SetFogVector(float fogStart, float fogEnd, ref Microsoft.Xna.Framework.Matrix worldView)
 		{
+			dirty |= Uber.Dirty.FogVector;
+
 			// Equal start and end would divide by zero; (0,0,0,1) gives a constant 1 instead.
 			if (fogStart == fogEnd)
 			{
