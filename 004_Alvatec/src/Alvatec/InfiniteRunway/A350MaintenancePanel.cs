@@ -339,7 +339,7 @@ namespace Alvatec.InfiniteRunway
                 float diff = (ballPosition.X - barPosition) / (barSize / 2);
                 diff *= 1.5f;
 
-                ballVelocity.Y *= -1;
+                ballVelocity.Y = -Math.Abs(ballVelocity.Y);
                 ballVelocity.X = diff * 100;
             }
 
