@@ -1886,7 +1886,7 @@ namespace Alvatec.InfiniteRunway
 			}
 			else
 			{
-				var selectedCourse = InstrumentUtils.ToControlX(visibleMinimum, visibleMaximum, ref bounds, autopilotHeadingTarget);
+				var selectedCourse = InstrumentUtils.ToControlX(visibleMinimum, visibleMaximum, ref bounds, heading + cdiLeft);
 
 				rc.BeginPath();
 				rc.AddTriangle(selectedCourse, bounds.Y, selectedCourse + 8, bounds.Y - 16, selectedCourse - 8, bounds.Y - 16);
@@ -1930,7 +1930,7 @@ namespace Alvatec.InfiniteRunway
 				}
 				else
 				{
-					var nav1CoursePosition = InstrumentUtils.ToControlX(visibleMinimum, visibleMaximum, ref bounds, nav1CourseTarget);
+					var nav1CoursePosition = InstrumentUtils.ToControlX(visibleMinimum, visibleMaximum, ref bounds, heading + cdi);
 
 					rc.BeginPath();
 
@@ -2834,8 +2834,8 @@ namespace Alvatec.InfiniteRunway
 							// Each coordinate entry must hold latitude and longitude separated by
 							// a comma. A value that fails to parse becomes 0.
 							var cSplit = coordinates[i].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-							double.TryParse(cSplit[0], out fplLatitudes[i]);
-							double.TryParse(cSplit[1], out fplLongitudes[i]);
+							double.TryParse(cSplit[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fplLatitudes[i]);
+							double.TryParse(cSplit[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fplLongitudes[i]);
 							fplNames[i] = designation;
 						}
 					}
