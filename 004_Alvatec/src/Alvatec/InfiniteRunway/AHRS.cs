@@ -20,6 +20,7 @@ namespace Alvatec.InfiniteRunway
 		/// </summary>
 		public event EventHandler<AHRSDataEventArgs> AHRSDataReceived = delegate { };
 		byte[] buffer = new byte[1024];
+		DateTime lastAttitudeRaised = DateTime.MinValue;
 
 
 		public AHRS()
@@ -29,6 +30,7 @@ namespace Alvatec.InfiniteRunway
 		public void Start()
 		{
 			processThread = new Thread(ProcessingMethod);
+			processThread.IsBackground = true;
 			processThread.Start();
 		}
 
@@ -62,11 +64,13 @@ namespace Alvatec.InfiniteRunway
 				// becomes 65535.
 				state.ErrorCode = (ErrorCode)(ushort)short.Parse(tokens[7]);
 
-				AHRSDataReceived(this, new AHRSDataEventArgs(state));
-
-				// This runs on the reading thread, so reading pauses for 100 ms after each
-				// attitude update.
-				Thread.Sleep(100);
+				// Attitude updates are raised at most once per 100 ms; reading itself never pauses.
+				DateTime now = DateTime.UtcNow;
+				if (now - lastAttitudeRaised >= TimeSpan.FromMilliseconds(100))
+				{
+					lastAttitudeRaised = now;
+					AHRSDataReceived(this, new AHRSDataEventArgs(state));
+				}
 
 			}
 			else if (command == "$APENV1")
@@ -97,7 +101,15 @@ namespace Alvatec.InfiniteRunway
 			IPEndPoint endPoint = new IPEndPoint(IPAddress.Parse("169.254.1.1"), 2000);
 			TcpClient tcpclnt = new TcpClient();
 
-			tcpclnt.Connect(endPoint);
+			try
+			{
+				tcpclnt.Connect(endPoint);
+			}
+			catch (SocketException)
+			{
+				tcpclnt.Close();
+				return;
+			}
 
 			NetworkStream ns = tcpclnt.GetStream();
 			StreamReader sr = new StreamReader(ns);
@@ -107,7 +119,13 @@ namespace Alvatec.InfiniteRunway
 			while (!sr.EndOfStream)
 			{
 				string line = sr.ReadLine();
-				ParseLine(line);
+				try
+				{
+					ParseLine(line);
+				}
+				catch (FormatException) { }
+				catch (IndexOutOfRangeException) { }
+				catch (OverflowException) { }
 			}
 		}
 	}
