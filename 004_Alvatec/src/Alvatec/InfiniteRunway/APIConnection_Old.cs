@@ -209,7 +209,16 @@ namespace Alvatec.InfiniteRunway
         int ReadInt(NetworkStream networkStream)
         {
             var x = new byte[4];
-            networkStream.Read(x, 0, 4);
+            var offset = 0;
+            while (offset < 4)
+            {
+                var read = networkStream.Read(x, offset, 4 - offset);
+                if (read == 0)
+                {
+                    return 0;
+                }
+                offset += read;
+            }
             return BitConverter.ToInt32(x, 0);
         }
 
