@@ -265,6 +265,7 @@ namespace Alvatec.InfiniteRunway.ATC
                     var cachedNotams = cache.Notams!;
 
                     Notams = cachedNotams;
+                    updatePending = false;
                     // Update listeners
                     NotamsUpdateReceived(this, EventArgs.Empty);
                     return;
