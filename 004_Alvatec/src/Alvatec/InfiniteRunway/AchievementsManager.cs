@@ -106,7 +106,7 @@ namespace Alvatec.InfiniteRunway
           ID = new Guid("{1c0919f7-e31a-49f7-99cc-04dd71b23ca3}"),
           Name = "Private Pilot",
           Description = "Achieve 150 landings and 2 hours total flight time",
-          Validate = () => { return LogbookService.LandingCount > 50 && LogbookService.TotalTime >= 2; },
+          Validate = () => { return LogbookService.LandingCount > 150 && LogbookService.TotalTime >= 2; },
         },
         new Achievement
         {
