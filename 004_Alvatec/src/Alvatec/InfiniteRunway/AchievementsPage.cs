@@ -43,9 +43,8 @@ namespace Alvatec.InfiniteRunway
 
       this.UpdateList();
 
-      // The selection index comes from the logbook entry count, not from the achievement count, so
-      // it can point past the end of this list.
-      this.entriesList.SelectedIndex = ApplicationSettings.Instance.Statistics.LogbookEntries.Count - 1;
+      // The selection index points at the last achievement in the list as currently shown.
+      this.entriesList.SelectedIndex = (this.ShowAllAchievements ? AchievementsManager.Achievenents.Count() : AchievementsManager.Achievenents.Count(x => x.Validated)) - 1;
       this.entriesList.BringSelectedItemIntoView();
     }
 
