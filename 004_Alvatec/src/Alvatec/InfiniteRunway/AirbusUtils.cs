@@ -18,7 +18,7 @@ namespace Alvatec.InfiniteRunway
         private static float ToControlAngle(float min, float max, float angleSpan, float startAngle, float value)
         {
             value = Math.Max(min, Math.Min(max, value));
-            return startAngle + ((min + value / (max - min)) * angleSpan);
+            return startAngle + (((value - min) / (max - min)) * angleSpan);
         }
 
         /// <summary>
