@@ -98,10 +98,9 @@ namespace Alvatec.InfiniteRunway
             {
                 def.ID = SceneryModelManager.CreateAnimation(modelID, def.Nodes, def.TimeMultiplier, def.AnimationType.ToString());
 
-                // Animation types with no case below keep this default section, so their slot
-                // still gets an AircraftAnimationDefinition whose surface is looked up as
-                // AileronTrim.
-                var section = eSections.AileronTrim;
+                // Animation types with no case below have no section, so their slot gets an
+                // AircraftAnimationDefinition with no surface.
+                eSections? section = null;
 
                 switch (def.AnimationType)
                 {
@@ -134,7 +133,7 @@ namespace Alvatec.InfiniteRunway
                 {
                     animationID = def.ID,
                     animationType = def.AnimationType,
-                    surface = aircraft.ControlSurfaceManager.GetControlSurface(section)
+                    surface = section.HasValue ? aircraft.ControlSurfaceManager.GetControlSurface(section.Value) : null
             };
 
             }
@@ -831,13 +830,13 @@ namespace Alvatec.InfiniteRunway
 
             if (player != null)
             {
-                animations = new AircraftAnimation[Configuration.AnimationDefinitions.Length];
+                animations = new AircraftAnimation[Configuration.AnimationDefinitions.Select(d => (int)d.AnimationType + 1).DefaultIfEmpty(0).Max()];
 
                 //Construct the model animations
                 foreach (var def in Configuration.AnimationDefinitions)
                 {
-                    // The array is sized by the number of definitions but indexed by the
-                    // AnimationType value, so every type used must be below that count.
+                    // The array is sized by the largest AnimationType value used and indexed by
+                    // that value.
                     animations[(int)def.AnimationType] = new AircraftAnimation()
                     {
                         Animation = new Graphics.AnimationBundle(player, def.Nodes),
@@ -960,7 +959,7 @@ namespace Alvatec.InfiniteRunway
                     {
                         if (gauge.BindingType == BindingType.Lighting)
                         {
-                            List<string> namesList = new List<string>(gauge.NodeNames);
+                            List<string> namesList = new List<string>(gauge.NodeNames ?? new string[0]);
 
                             //Check list for each mesh name for duplicates. Add if missing.
                             foreach (var name in emissiveObjects)
