@@ -56,7 +56,15 @@ namespace Alvatec.InfiniteRunway
                 ModalAlert.Show("Airplane Editor", $"Confirm overwriting {AirplaneDataModel.Name}", "OK", "Cancel", true, (ModalAlert.ModalAlertResult result) => {
                     if (result == ModalAlert.ModalAlertResult.OK)
                     {
-                        Serializer.SerializeJsonToFile<AircraftConfiguration>(ConfigurationFilename, Configuration);
+                        try
+                        {
+                            Serializer.SerializeJsonToFile<AircraftConfiguration>(ConfigurationFilename, Configuration);
+                        }
+                        catch (Exception ex)
+                        {
+                            ModalAlert.Show("Error saving file");
+                            Log.ShowException(ex);
+                        }
                     }
                 });
             }
