@@ -328,10 +328,6 @@ namespace Alvatec.InfiniteRunway
                     var north = double.Parse(northValue, CultureInfo.InvariantCulture);
                     var east = double.Parse(eastValue, CultureInfo.InvariantCulture);
 
-                    // Bounds are stored as (west, south) for the minimum and (east, north) for the
-                    // maximum, so X holds longitude and Y holds latitude.
-                    SceneryDataModel.CurrentSatelliteTileBounds.Add(RectangleD.FromMinMax(west, south, east, north));
-
                     // The texture sits next to the KML with the same base name. Replace swaps
                     // every "kml" in the full path, including any in folder names. The last
                     // fallback strips the extension entirely.
@@ -347,11 +343,13 @@ namespace Alvatec.InfiniteRunway
                         texturePath = file.Replace(".kml", string.Empty);
                     }
 
-                    // A bounds entry is added even when no texture file is found, while a path is
-                    // added only if the file exists. The bounds list can therefore grow longer
-                    // than the paths list.
+                    // A bounds entry and a path are added together only if the texture file
+                    // exists, so the lists stay the same length.
                     if (FileSystem.FileExists(texturePath))
                     {
+                        // Bounds are stored as (west, south) for the minimum and (east, north) for the
+                        // maximum, so X holds longitude and Y holds latitude.
+                        SceneryDataModel.CurrentSatelliteTileBounds.Add(RectangleD.FromMinMax(west, south, east, north));
                         SceneryDataModel.CurrentSatelliteTilePaths.Add(texturePath);
                         // A null slot is added here, presumably to be filled with a texture later
                         // from the matching path.
@@ -537,11 +535,12 @@ namespace Alvatec.InfiniteRunway
             if (CurrentSelectionInfo != null)
             {
                 bool scheduleAsyncForTerrain = false;
-                // found is shared across all selected objects. A single object with a neighbour is
-                // enough to skip the terrain queries for the whole selection.
+                // found is reset for each selected object, so only objects without a neighbour
+                // are queued for a terrain query.
                 bool found = false;
                 for (int i = 0; i < CurrentSelectionInfo.ObjectIDs.Length; i++)
                 {
+                    found = false;
                     var objectID = CurrentSelectionInfo.ObjectIDs[i];
                     var selectedObject = SceneryDataModel.GetObjectInfo(objectID);
 
@@ -587,18 +586,18 @@ namespace Alvatec.InfiniteRunway
                             }
                         }
                     }
+
+                    if (!found)
+                    {
+                        this.elevationQueryObjectIDs.Add(objectID);
+                    }
                 }
 
-                // If nothing was found, every selected ID is queued. Each QueryNext call tears
-                // down the pending query and starts a new one, so only the last query created
-                // survives.
-                if (!found && CurrentSelectionInfo.ObjectIDs.Length > 0)
+                // Every selected ID without a neighbour has been queued. QueryNext tears down
+                // any pending query and starts one for the head of the queue.
+                if (this.elevationQueryObjectIDs.Count > 0)
                 {
-                    for (int i = 0; i < CurrentSelectionInfo.ObjectIDs.Length; i++)
-                    {
-                        this.elevationQueryObjectIDs.Add(CurrentSelectionInfo.ObjectIDs[i]);
-                        this.QueryNext();
-                    }
+                    this.QueryNext();
                 }
 
                 if (scheduleAsyncForTerrain)
