@@ -157,7 +157,7 @@ namespace Alvatec.InfiniteRunway
 					{
 						// Add does not remove duplicates, so a repeated index can appear twice in
 						// PointIndices.
-						selectedIndices = CurrentSelectionInfo.PointIndices.ToList();
+						selectedIndices = CurrentSelectionInfo.PointIndices?.ToList() ?? new List<int>();
 						selectedIndices.AddRange(newSelectionInfo.PointIndices);
 					}
 					else
@@ -183,7 +183,7 @@ namespace Alvatec.InfiniteRunway
 
 					CurrentSelectionInfo.PointIndices = selectedIndices.ToArray();
 				}
-				else if (newSelectionInfo.Type == SelectionType.Segment)
+				else if (newSelectionInfo.Type == SelectionType.Segment && CurrentSelectionInfo != null)
 				{
 					List<int> selectedSegments = new List<int>();
 					if (modifier == SelectionModifiers.Replace)
@@ -192,10 +192,10 @@ namespace Alvatec.InfiniteRunway
 					}
 					else if (modifier == SelectionModifiers.Add)
 					{
-						selectedSegments = CurrentSelectionInfo.SegmentIndices.ToList();
+						selectedSegments = CurrentSelectionInfo.SegmentIndices?.ToList() ?? new List<int>();
 						selectedSegments.AddRange(newSelectionInfo.SegmentIndices);
 					}
-					else
+					else if (CurrentSelectionInfo.SegmentIndices != null)
 					{
 						for (int i = 0; i < CurrentSelectionInfo.SegmentIndices.Length; i++)
 						{
