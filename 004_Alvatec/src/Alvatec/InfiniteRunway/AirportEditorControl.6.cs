@@ -117,13 +117,14 @@ namespace Alvatec.InfiniteRunway
                     }
 
                     var newObjectID = AddObject(modelObj.ModelName, newLat, newLong, obj.Altitude, modelObj.Orientation, name);
-                    newSelection.Add(newObjectID);
+                    if (newObjectID != -1)
+                        newSelection.Add(newObjectID);
 
                     // The clone is fetched back by its new ID because AddObject only takes
                     // position, orientation and name; animations and scale have to be copied onto
                     // the stored item afterwards.
                     var newObj = SceneryDataModel.GetObjectInfo(newObjectID) as SceneryManagerModelItem;
-                    if (modelObj.Animations != null)
+                    if (newObj != null && modelObj.Animations != null)
                     {
                         // Each AnimationState is rebuilt field by field so the copy gets its own
                         // array and entries rather than sharing the source's.
@@ -138,7 +139,8 @@ namespace Alvatec.InfiniteRunway
                             };
                         }
                     }
-                    newObj.Scale = modelObj.Scale;
+                    if (newObj != null)
+                        newObj.Scale = modelObj.Scale;
                 }
                 else if (obj is SceneryManagerProceduralBuildingItem)
                 {
