@@ -180,15 +180,28 @@ namespace Alvatec.InfiniteRunway
                     var filePath = Alvatec.Framework.FileSystem.FixPathForPlatform(Path.Combine(Alvatec.Framework.FileSystem.ContentRoot, "Content/Airport Autosaves/", fileInfo.FileName));
 
                     // The current model is destroyed before the autosave loads, so a failed Load
-                    // leaves the editor with an already destroyed model and only the alert below.
+                    // reloads the airport from the database before the alert below.
                     SceneryDataModel.Destroy();
 
                     // FileSource is a static switch on AirportPackageDataModel, so it is set to
-                    // FileSystem only for this Load and put back to Database afterwards; if Load
-                    // throws, the catch below leaves it at FileSystem.
+                    // FileSystem only for this Load and put back to Database afterwards, also
+                    // when Load throws.
                     AirportPackageDataModel.FileSource = AirportPackageDataModel.AirportFileSource.FileSystem;
-                    SceneryDataModel.Load(filePath, SceneryEditor.CurrentAirport, double.MinValue);
-                    AirportPackageDataModel.FileSource = AirportPackageDataModel.AirportFileSource.Database;
+                    try
+                    {
+                        SceneryDataModel.Load(filePath, SceneryEditor.CurrentAirport, double.MinValue);
+                    }
+                    catch (Exception)
+                    {
+                        AirportPackageDataModel.FileSource = AirportPackageDataModel.AirportFileSource.Database;
+                        SceneryDataModel.Destroy();
+                        SceneryDataModel.Load(icao, SceneryEditor.CurrentAirport, double.MinValue);
+                        throw;
+                    }
+                    finally
+                    {
+                        AirportPackageDataModel.FileSource = AirportPackageDataModel.AirportFileSource.Database;
+                    }
                 }
             }
             catch (Exception)
