@@ -492,6 +492,11 @@ namespace Alvatec.InfiniteRunway
                 {
                     SQLitePCL.raw.sqlite3_step(deleteOldStatement);
                     CheckResult(SQLitePCL.raw.sqlite3_reset(deleteOldStatement));
+                    if (SQLitePCL.raw.sqlite3_changes(writeConnection) == 0)
+                    {
+                        // Nothing left to remove, so the size cannot shrink further.
+                        break;
+                    }
 
                     // This is because sqlite does not free space.
                     int nLog = 0, nCkpt = 0;
