@@ -282,6 +282,7 @@ namespace Alvatec.InfiniteRunway
             // taken earlier would point into the old one.
             ref Command command = ref commands.array[commands.count++];
             command.type = type;
+            command.cachedWorldPosition = Vector3.Zero;
             command.latitude = latitude;
             command.longitude = longitude;
             feature.commandCount++;
@@ -1122,10 +1123,9 @@ namespace Alvatec.InfiniteRunway
                 float ax = dz;
                 float ay = 0.0f;
                 float az = -dx;
-                float axisLengthSquared = ax * ax + ay * ay;
+                float axisLengthSquared = ax * ax + az * az;
                 // When the facing direction is nearly straight up or down the horizontal axis
-                // collapses. The check uses ax and ay only, and ay is always zero here, so it
-                // tests ax alone.
+                // collapses. The check uses the horizontal components ax and az.
                 if (axisLengthSquared < 1e-9)
                 {
                     ax = 0.0f;
