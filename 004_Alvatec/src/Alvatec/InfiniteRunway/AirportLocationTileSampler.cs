@@ -162,7 +162,7 @@ namespace Alvatec.InfiniteRunway
                         dy -= 180;
 
 
-                    var distance = Math.Sqrt((dy * dy) + (dx * dx)) / 2;
+                    var distance = Math.Sqrt((dy * dy) + (dx * dx));
 
                     if (distance < radiusDegrees)
                     {
