@@ -189,7 +189,7 @@ namespace Alvatec.InfiniteRunway
                     // KML coordinate tuples are separated by whitespace, and each tuple is
                     // "longitude,latitude,altitude"; only tuples with exactly three parts are
                     // kept, with longitude and latitude swapped into Position order.
-                    var splitted = cleanedString.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    var splitted = cleanedString.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 
                     // A Placemark with a single tuple, such as a point, is skipped, so only lines
                     // with two or more tuples become features.
