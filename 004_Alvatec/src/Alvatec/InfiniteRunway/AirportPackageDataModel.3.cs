@@ -39,11 +39,11 @@ namespace Alvatec.InfiniteRunway
             if (modelInfo.Helper && CloudService.SceneryEditor)
             {
                 AircraftDataModel aircraftData = AircraftManager.AircraftDataModels.Where(x => x.ShortName == modelInfo.ModelRefName).FirstOrDefault();
-                string path = Path.Combine(aircraftData.Path, "AircraftConfiguration");
+                string path = Path.Combine(aircraftData?.Path ?? string.Empty, "AircraftConfiguration");
                 path = Path.Combine(FileSystem.ContentRoot, path);
                 string fsPath = path + ".json";
                 fsPath = FileSystem.FixPathForPlatform(fsPath);
-                if (FileSystem.FileExists(fsPath))
+                if (aircraftData != null && FileSystem.FileExists(fsPath))
                 {
                     var aircraftConfig = Serializer.DeserializeJsonFromFile<Alvatec.InfiniteRunway.Core.AircraftConfiguration>(fsPath);
 
