@@ -1,6 +1,7 @@
 namespace Alvatec.InfiniteRunway {
 	using System;
 	using System.Collections.Generic;
+	using System.Globalization;
 	using System.IO;
 	using System.Linq;
 	using GeoJSON.Net.Feature;
@@ -626,7 +627,8 @@ namespace Alvatec.InfiniteRunway {
 				} else if (value2 is double value3) {
 					value = (float)value3;
 				} else {
-					if (float.TryParse((string)value2, out value)) {
+					if (float.TryParse((string)value2, NumberStyles.Float | NumberStyles.AllowThousands,
+						    CultureInfo.InvariantCulture, out value)) {
 						return true;
 					}
 
