@@ -269,8 +269,10 @@ namespace Alvatec.InfiniteRunway
 						// A GeoJSON polygon ring needs at least four positions, with the last
 						// equal to the first. A ring shorter than four gets its first position
 						// appended, so a triangle of 3 points becomes a closed ring of 4. Rings of
-						// four or more are left as they are.
-						if (positions.Count < 4)
+						// four or more get it appended only when they are not already closed.
+						if (positions.Count < 4
+							|| positions[0].Latitude != positions[positions.Count - 1].Latitude
+							|| positions[0].Longitude != positions[positions.Count - 1].Longitude)
 							positions.Add(positions[0]);
 
 						// A ring that started with 1 or 2 points still has fewer than four after
