@@ -275,13 +275,23 @@ namespace Alvatec.InfiniteRunway
         {
             if (capacity > instanceIDtoPackedModelIDs.Length)
             {
+                int oldSize = instanceIDtoPackedModelIDs.Length;
                 int newSize = (int)Math.Max(capacity, instanceIDtoPackedModelIDs.Length * 1.5);
                 Array.Resize(ref instanceIDtoPackedModelIDs, newSize);
+                for (int i = oldSize; i < newSize; i++)
+                {
+                    instanceIDtoPackedModelIDs[i] = -1;
+                }
             }
             if (capacity > instanceIDtoLocalBuildingIDs.Length)
             {
+                int oldSize = instanceIDtoLocalBuildingIDs.Length;
                 int newSize = (int)Math.Max(capacity, instanceIDtoLocalBuildingIDs.Length * 1.5);
                 Array.Resize(ref instanceIDtoLocalBuildingIDs, newSize);
+                for (int i = oldSize; i < newSize; i++)
+                {
+                    instanceIDtoLocalBuildingIDs[i] = -1;
+                }
             }
         }
 
@@ -635,7 +645,7 @@ namespace Alvatec.InfiniteRunway
                 {
                     serverManifest.LastUploaded = DateTime.UtcNow - TimeSpan.FromDays(30);
                 }
-                var zip = System.IO.Compression.ZipFile.OpenRead(filename);
+                using (var zip = System.IO.Compression.ZipFile.OpenRead(filename))
                 foreach (var entry in zip.Entries)
                 {
                     // Entries are matched by suffix only. The geojson goes under the ICAO key and
@@ -684,8 +694,7 @@ namespace Alvatec.InfiniteRunway
 
         /// <summary>
         /// Writes an empty FeatureCollection and a "Local Only" manifest into the content airport
-        /// files folder, then loads it back. Load only reads a file by that name when FileSource is
-        /// not Database.
+        /// files folder, then loads it back straight from the written geojson file.
         /// </summary>
         public static AirportPackageDataModel CreateAirportFile(Airport airport)
         {
@@ -706,7 +715,8 @@ namespace Alvatec.InfiniteRunway
             }
             Serializer.SerializeJsonToFile_NewtonSoft(manifestFilename, airportFileManifest);
             AirportPackageDataModel airportPackageDataModel = new AirportPackageDataModel();
-            if (!airportPackageDataModel.Load(airport.Definition.ICAO, airport))
+            airportPackageDataModel.Airport = airport;
+            if (!airportPackageDataModel.LoadJson(geojsonFilename))
             {
                 throw new Exception("Error loading geojson file");
             }
