@@ -85,6 +85,7 @@ namespace Alvatec.InfiniteRunway
 				tracker.Send(new TransactionBuilder()
 					.SetTransactionId(transactionId)
 					.SetAffiliation(affiliation)
+					.SetRevenue(productPrice * quantity)
 					.SetCurrencyCode(currencyCode)
 					.Build());
 
