@@ -136,7 +136,7 @@ namespace Alvatec.InfiniteRunway
           if(response.ErrorCode == ErrorCode.ExpiredToken)
           {
             // if the refresh token has expired, we attempt to reauthenticate
-            Reauthenticate();
+            await Reauthenticate();
           }
           else
           {
