@@ -98,8 +98,9 @@ namespace Alvatec.InfiniteRunway
             StateManager.Unregister(name + "/on");
             StateManager.Unregister(name + "/page");
 
-            // Resetting the shared handles affects every panel of this type. Because lcd is not
-            // reset, the lookup block in Update does not run again after this.
+            // Resetting the shared handles affects every panel of this type. Because lcd is
+            // reset too, the lookup block in Update runs again on the next frame.
+            lcd = 0;
             autopilotAltitudeTargetState = StateHandle.Invalid;
             autopilotHeadingTargetState = StateHandle.Invalid;
             autopilotHeadingOnState = StateHandle.Invalid;
@@ -321,10 +322,10 @@ namespace Alvatec.InfiniteRunway
                     StateManager.GetValue(autopilotAltitudeTargetState, out autopilotAltitudeTarget);
                 }
 
-                if (autopilotAltitudeOnState != StateHandle.Invalid)
+                if (autopilotOnState != StateHandle.Invalid)
                 {
-                    // The AP annunciator lights from alt/on.
-                    StateManager.GetValue(autopilotAltitudeOnState, out state.EnableAP);
+                    // The AP annunciator lights from the master autopilot on flag.
+                    StateManager.GetValue(autopilotOnState, out state.EnableAP);
                 }
 
 
