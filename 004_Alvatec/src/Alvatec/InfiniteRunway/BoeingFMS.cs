@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
@@ -281,9 +282,9 @@ namespace Alvatec.InfiniteRunway
             rc.DrawString(stringBuilder, gps2.X, gps2.Y + 44, 292, 15, font, InstrumentUtils.GarminGreen, TextFormatFlags.HorizontalCenter | TextFormatFlags.Top);
 
             stringBuilder.Clear();
-            // The short time pattern depends on culture, and the seconds are appended with two
+            // Hours and minutes are shown in 24-hour form, and the seconds are appended with two
             // digits. For example, "14:05" becomes "14:05:07".
-            stringBuilder.Append(time.ToShortTimeString());
+            stringBuilder.Append(time.ToString("HH:mm", CultureInfo.InvariantCulture));
             stringBuilder.Append(":");
             stringBuilder.AppendDecimal(time.Second, 2);
             rc.DrawString("UTC", gps1.X, gps1.Y + 31, 292, 9, font9, Color.White, TextFormatFlags.Top | TextFormatFlags.Right);
