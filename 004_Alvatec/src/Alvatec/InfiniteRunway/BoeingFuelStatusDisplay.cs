@@ -193,7 +193,7 @@ namespace Alvatec.InfiniteRunway
 
             // A missing tank or total state shows as 0.0.
             var remainingFuel = 0f;
-            if (fuelTankRemainingState[tankidx] != StateHandle.Invalid)
+            if (tankidx >= 0 && tankidx < fuelTankRemainingState.Length && fuelTankRemainingState[tankidx] != StateHandle.Invalid)
             {
                 StateManager.GetValue(fuelTankRemainingState[tankidx], out remainingFuel);
             }
