@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway.Core;
@@ -771,10 +772,10 @@ namespace Alvatec.InfiniteRunway
 						var name = routeNames[i];
 						var pos = fplPositions[i].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 						// Each coordinate entry must hold two comma-separated parts. A part that
-						// fails to parse leaves 0 for that value. Parsing follows the current
+						// fails to parse leaves 0 for that value. Parsing uses the invariant
 						// culture.
-						double.TryParse(pos[0], out fplLatitudes[i]);
-						double.TryParse(pos[1], out fplLongitudes[i]);
+						double.TryParse(pos[0], NumberStyles.Float, CultureInfo.InvariantCulture, out fplLatitudes[i]);
+						double.TryParse(pos[1], NumberStyles.Float, CultureInfo.InvariantCulture, out fplLongitudes[i]);
 						fplNames[i] = name;
 					}
 				}
