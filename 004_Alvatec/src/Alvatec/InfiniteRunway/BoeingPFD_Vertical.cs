@@ -1656,8 +1656,8 @@ namespace Alvatec.InfiniteRunway
 				{
 					fullScale = 560f;
 					// GPS deviation is cross-track metres over 560, times 100 px, clamped to
-					// -100..60. A 280 m cross-track gives -50 px.
-					deviation = Math.Max(-100f, Math.Min(60f, (-crossTrackDistance / fullScale) * 100f));
+					// ±100. A 280 m cross-track gives -50 px.
+					deviation = Math.Max(-100f, Math.Min(100f, (-crossTrackDistance / fullScale) * 100f));
 				}
 				else
 				{
