@@ -33,6 +33,14 @@ namespace Alvatec.InfiniteRunway
             }
             catch (Exception)
             {
+                try
+                {
+                    if (udp != null)
+                        udp.BeginReceive(new AsyncCallback(Receive), new object());
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 
