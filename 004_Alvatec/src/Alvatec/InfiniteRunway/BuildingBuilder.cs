@@ -774,7 +774,7 @@ namespace Alvatec.InfiniteRunway
             double nrIterations = 0, distanceYStep = 0;
 
             // if we actually have space,
-            if (requisitedHeight >= 0)
+            if (requisitedHeight >= 0 && repeatingHeight > 0)
             {
                 double available = height - requisitedHeight;
                 // The repeat count is rounded, and the step then stretches to fill the leftover
