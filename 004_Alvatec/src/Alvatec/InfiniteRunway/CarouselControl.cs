@@ -164,15 +164,13 @@ namespace Alvatec.InfiniteRunway
 			// A manual move resets the timer, so the next auto-advance waits a full interval
 			// again.
 			MoveToPrevious();
-			timer.Stop();
-			timer.Reset();
+			timer.Restart();
 		}
 
 		void NextButton_ButtonClicked(object sender, EventArgs e)
 		{
 			MoveToNext();
-			timer.Stop();
-			timer.Reset();
+			timer.Restart();
 		}
 
 		public void MoveToPrevious()
@@ -233,12 +231,11 @@ namespace Alvatec.InfiniteRunway
 			Vector2 delta = new Vector2(fingerDownPosition.X - p2.X, TransformedBounds.Center.Y - p2.Y);
 
 			// Moves of 5 pixels or less are treated as jitter and neither drag the content nor
-			// stop the timer.
+			// restart the timer.
 			if (movedDistance > 5)
 			{
 				FingerOffset = delta; ;
-				timer.Stop();
-				timer.Reset();
+				timer.Restart();
 			}
 			
 			base.OnFingerMoved(e);
