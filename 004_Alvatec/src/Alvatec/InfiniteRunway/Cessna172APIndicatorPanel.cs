@@ -125,6 +125,7 @@ namespace Alvatec.InfiniteRunway
             CheckPowerStatus(ref state);
 
             StateManager.SetValue(state.IsOnState, state.IsOn);
+            StateManager.SetValue(state.IsBootedState, state.IsBooted);
 
             if (selectedNavSourceState == StateHandle.Invalid)
             {
