@@ -141,6 +141,7 @@ namespace Alvatec.InfiniteRunway
             CheckPowerStatus(ref state);
 
             StateManager.SetValue(state.IsOnState, state.IsOn);
+            StateManager.SetValue(state.IsBootedState, state.IsBooted);
 
             // These handles are resolved on the first Update and shared by every panel instance,
             // because they are static. Destroy resets them, so the next Update looks them up
