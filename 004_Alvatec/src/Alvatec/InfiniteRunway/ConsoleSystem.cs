@@ -129,7 +129,7 @@ namespace Alvatec.InfiniteRunway
 			else
 				InputService.Instance.DisableCommands = false;
 
-			if (InputService.Instance.Keyboard.GetKeyState(Key.Return) == eButtonState.Pressed || InputService.Instance.Keyboard.GetKeyState(Key.Enter) == eButtonState.Pressed)
+			if (visible && (InputService.Instance.Keyboard.GetKeyState(Key.Return) == eButtonState.Pressed || InputService.Instance.Keyboard.GetKeyState(Key.Enter) == eButtonState.Pressed))
 			{
 				ExecuteCommand();
 			}
