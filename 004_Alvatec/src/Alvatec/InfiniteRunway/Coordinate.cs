@@ -55,7 +55,7 @@ namespace Alvatec.InfiniteRunway
 
 		public override int GetHashCode () 
 		{
-			return Longitude.GetHashCode () ^ Latitude.GetHashCode() ^ Altitude.GetHashCode();
+			return Longitude.GetHashCode () ^ Latitude.GetHashCode();
 		}
 
 		public override bool Equals(object obj)
