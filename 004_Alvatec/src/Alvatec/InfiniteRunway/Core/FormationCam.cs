@@ -733,9 +733,12 @@ namespace Alvatec.InfiniteRunway.Core
 						this.localPosition = local;
 					}
 
-					// This path depends on CurrentAircraft being non-null whenever
-					// airplaneRelative is set.
-					this.Transform = final1 * InfiniteRunwayCore.Instance.CurrentAircraft.TransformationD;
+					// Without a current aircraft the camera keeps its last transform.
+					var currentAircraft = InfiniteRunwayCore.Instance.CurrentAircraft;
+					if (currentAircraft != null && !currentAircraft.IsDisposed)
+					{
+						this.Transform = final1 * currentAircraft.TransformationD;
+					}
 				}
 
 				base.Update(dt);
