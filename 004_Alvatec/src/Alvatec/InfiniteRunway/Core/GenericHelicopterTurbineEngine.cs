@@ -377,7 +377,10 @@ namespace Alvatec.InfiniteRunway.Core
                 Forces[0].Position.X = Position.X;
                 Forces[0].Position.Y = Position.Y;
                 Forces[0].Position.Z = Position.Z;
+                Forces[0].Value.X = 0;
+                Forces[0].Value.Y = 0;
                 Forces[0].Value.Z = 0;
+                Forces[1].Value.Z = 0;
 
             }
 
