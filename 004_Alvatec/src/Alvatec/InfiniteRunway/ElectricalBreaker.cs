@@ -46,18 +46,19 @@ namespace Alvatec.InfiniteRunway
             // StateManager modify this struct directly.
             StateManager.Register(name + "/state", () => states[(int)handle].BreakerState, (value) => states[(int)handle].BreakerState = value);
             StateManager.Register(name + "/voltage", () => states[(int)handle].Voltage, (value) => states[(int)handle].Voltage = value);
-            // Writing amp_draw adds the new value onto every input's amp_draw, passing the load
-            // upstream; callers must write once per frame after BeginUpdate clears it, or the
-            // upstream total counts it again.
+            // Writing amp_draw adds the change from the previous value onto every input's amp_draw,
+            // passing the load upstream; BeginUpdate clears it at the start of each frame so the
+            // upstream total is rebuilt.
             StateManager.Register(name + "/amp_draw", () => states[(int)handle].AmpDraw, (value) =>
             {
                 ref var state = ref states[(int)handle];
+                var delta = value - state.AmpDraw;
                 state.AmpDraw = value;
 
                 for (var i = 0; i < state.InputAmpDrawHandle.Length; i++)
                 {
                     StateManager.GetValue(state.InputAmpDrawHandle[i], out float ampDraw);
-                    ampDraw += state.AmpDraw;
+                    ampDraw += delta;
                     StateManager.SetValue(state.InputAmpDrawHandle[i], ampDraw);
                 }
             });
