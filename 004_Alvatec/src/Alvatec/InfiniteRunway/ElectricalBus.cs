@@ -43,17 +43,18 @@ namespace Alvatec.InfiniteRunway
         {
             states[(int)handle].Name = name;
             StateManager.Register(name + "/voltage", () => states[(int)handle].Voltage, (value) => states[(int)handle].Voltage = value);
-            // Each write adds the whole current value to every input, so a bus fed by two sources
+            // Each write adds the change in load to every input, so a bus fed by two sources
             // reports the full load on both.
             StateManager.Register(name + "/amp_draw", () => states[(int)handle].AmpDraw, (value) =>
             {
                 ref var state = ref states[(int)handle];
+                var delta = value - state.AmpDraw;
                 state.AmpDraw = value;
 
                 for (var i = 0; i < state.InputAmpDrawHandle.Length; i++)
                 {
                     StateManager.GetValue(state.InputAmpDrawHandle[i], out float ampDraw);
-                    ampDraw += state.AmpDraw;
+                    ampDraw += delta;
                     StateManager.SetValue(state.InputAmpDrawHandle[i], ampDraw);
                 }
             });
