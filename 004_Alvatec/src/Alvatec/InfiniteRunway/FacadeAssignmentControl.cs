@@ -60,6 +60,7 @@ namespace Alvatec.InfiniteRunway
                             this.facadeListbox.SelectedItem = value;
                             this.ignoreChange = false;
                             building.FacadeDefinition = value;
+                            this.facade = value;
                             // Assignments index into the previous set's Facades, so they are
                             // cleared whenever the set changes.
                             building.FacadeAssignmemts = new FacadeAssignmentItem[] { };
@@ -86,6 +87,7 @@ namespace Alvatec.InfiniteRunway
                                         this.facadeListbox.SelectedItem = value;
                                         this.ignoreChange = false;
                                         building.FacadeDefinition = value;
+                                        this.facade = value;
                                         building.FacadeAssignmemts = new FacadeAssignmentItem[] { };
                                         this.Reset();
                                         Core.InfiniteRunwayCore.Instance.AirportManager.InvalidateBuildings();
@@ -114,6 +116,7 @@ namespace Alvatec.InfiniteRunway
                     this.ignoreChange = true;
                     this.facadeListbox.SelectedItem = value;
                     this.ignoreChange = false;
+                    this.facade = value;
 
                     // ObjectIDs[0] is read without a length check, so this path needs at least one
                     // selected object.
