@@ -234,6 +234,9 @@ namespace Alvatec.InfiniteRunway
             Facade = facade;
             Section = section;
 
+            if (Facade == null || Facade.Albedo == null)
+                return;
+
             var tex = Facade.Albedo;
             float width = Facade.Albedo.Width;
             float height = Facade.Albedo.Height;
@@ -270,6 +273,9 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         private void UpdateTop()
         {
+            if (Facade == null || Section == null || Facade.Albedo == null)
+                return;
+
             float value = topJogControl.Value;
 
             var tex = Facade.Albedo;
@@ -278,7 +284,6 @@ namespace Alvatec.InfiniteRunway
 
             float oldY = Section.uvY;
 
-            // Requires a section to be chosen; before that Facade and Section are null.
             Section.uvY = value / height;
 
             var yDelta = Section.uvY - oldY;
@@ -295,6 +300,9 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         private void UpdateBottom()
         {
+            if (Facade == null || Section == null || Facade.Albedo == null)
+                return;
+
             float value = bottomJogControl.Value;
 
             var tex = Facade.Albedo;
@@ -329,7 +337,7 @@ namespace Alvatec.InfiniteRunway
         {
             context.DrawRectangle(TransformedBounds, Color.Black, Color.Transparent, 1, 0);
 
-            if (Facade != null)
+            if (Facade != null && Facade.Albedo != null)
             {
                 float width = Facade.Albedo.Width;
                 float height = Facade.Albedo.Height;
