@@ -99,7 +99,9 @@ namespace Alvatec.InfiniteRunway
 
 
             // Autopilot Heading Chevron
-            int ah = ToPixel(Math.Min(endHdg, FlightSimUtils.ConvertTrueToMagneticHeading(SimInterface.Instance.Aircraft.Systems.Autopilot.TargetHeading)));
+            float tgt = FlightSimUtils.ConvertTrueToMagneticHeading(SimInterface.Instance.Aircraft.Systems.Autopilot.TargetHeading);
+            tgt -= (float)Math.Round((tgt - aircraft.HeadingMagnetic) / 360) * 360;
+            int ah = ToPixel(Math.Max(startHdg, Math.Min(endHdg, tgt)));
 
             
 
