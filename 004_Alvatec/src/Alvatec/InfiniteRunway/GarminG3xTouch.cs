@@ -1392,11 +1392,10 @@ namespace Alvatec.InfiniteRunway
                 StateManager.GetValue(gpsLatitudeState, out waypointLatitude);
                 StateManager.GetValue(gpsETEToNextState, out eta);
                 // Bearing from the aircraft position to the waypoint, converted from true to
-                // magnetic. The aircraft coordinates are converted to radians; the waypoint
-                // coordinates are passed as read.
+                // magnetic. The aircraft and waypoint coordinates are both passed as read.
                 bearing = MathHelper.ToRadians(
                     (float)FlightSimUtils.ConvertTrueToMagneticHeading(
-                        (float)Geodesy.Bearing(MathHelperD.ToRadians(latitude), MathHelperD.ToRadians(longitude), waypointLatitude, waypointLongitude)));
+                        (float)Geodesy.Bearing(latitude, longitude, waypointLatitude, waypointLongitude)));
             }
 
             // An empty waypoint name means no active route. Every field then shows underscores
@@ -1434,7 +1433,7 @@ namespace Alvatec.InfiniteRunway
             stringBuilder.Clear();
             if (hasData)
             {
-                stringBuilder.AppendFixedPoint((long)FlightSimUtils.ConvertMetersToNauticalMiles((float)distance), 1);
+                stringBuilder.AppendFixedPoint((double)FlightSimUtils.ConvertMetersToNauticalMiles((float)distance), 1);
             }
             else
             {
@@ -2031,11 +2030,6 @@ namespace Alvatec.InfiniteRunway
 
             bool backCourse = true;
 
-            if (Math.Abs(bearingDifference) > Math.PI / 2)
-            {
-                backCourse = false;
-            }
-
             bool hasBearing1 = false;
             if (state.BearingPointers[0] == NavSource.GPS)
             {
@@ -2176,6 +2170,11 @@ namespace Alvatec.InfiniteRunway
                 StateManager.GetValue(navHasGlideSlopeState[state.NavIndex], out hasGlideslope);
                 StateManager.GetValue(navBearingToState[state.NavIndex], out bearing);
                 bearing = MathHelper.ToRadians((float)(FlightSimUtils.ConvertTrueToMagneticHeading((float)MathHelperD.ToDegrees(bearing))));
+            }
+
+            if (Math.Abs(bearingDifference) > Math.PI / 2)
+            {
+                backCourse = false;
             }
 
             if (validNav)
