@@ -251,9 +251,9 @@ namespace Alvatec.InfiniteRunway
                 vnoState = StateManager.GetHandle("aircraft/0/configuration/vno");
                 vneState = StateManager.GetHandle("aircraft/0/configuration/vne");
                 bestglideState = StateManager.GetHandle("aircraft/0/configuration/bestglide");
-                vfeState = StateManager.GetHandle("aircraft/0/configuration/vmo");
-                vxState = StateManager.GetHandle("aircraft/0/configuration/vmo");
-                vyState = StateManager.GetHandle("aircraft/0/configuration/vmo");
+                vfeState = StateManager.GetHandle("aircraft/0/configuration/vfe");
+                vxState = StateManager.GetHandle("aircraft/0/configuration/vx");
+                vyState = StateManager.GetHandle("aircraft/0/configuration/vy");
                 autopilotAltitudeTargetState = StateManager.GetHandle("aircraft/0/systems/autopilot/alt/target");
                 autopilotHeadingTargetState = StateManager.GetHandle("aircraft/0/systems/autopilot/hdg/target");
                 autopilotAltitudeOnState = StateManager.GetHandle("aircraft/0/systems/autopilot/alt/on");
@@ -738,6 +738,10 @@ namespace Alvatec.InfiniteRunway
                         while (v < 0)
                         {
                             v = 360 + v;
+                        }
+                        while (v >= 360)
+                        {
+                            v = v - 360;
                         }
                         stringBuilder.Clear();
                         stringBuilder.AppendDecimal((int)v, 3);
