@@ -340,6 +340,7 @@ namespace Alvatec.InfiniteRunway
             {
                 state.IsOn = false;
                 state.IsBooted = false;
+                state.AmpDraw = 0.0f;
                 StateManager.SetValue(state.IsBootedState, state.IsBooted);
             }
             else
@@ -351,8 +352,8 @@ namespace Alvatec.InfiniteRunway
                     state.BootTime = 0;
                     state.IsOn = true;
                 }
-                // AmpDraw is only set while powered and is not cleared on power loss, so the last
-                // value keeps being added by EndUpdate after the unit goes off.
+                // AmpDraw is set while powered and cleared on power loss, so EndUpdate adds
+                // nothing after the unit goes off.
                 state.AmpDraw = 2.0f;
             }
 
