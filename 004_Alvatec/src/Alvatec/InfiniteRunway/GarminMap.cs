@@ -127,8 +127,10 @@ namespace Alvatec.InfiniteRunway
 
                             // A value that fails to parse becomes 0 through TryParse, and its
                             // waypoint is then drawn as if at 0 degrees.
-                            double.TryParse(coordsWpt[0], out fplLatitudes[i]);
-                            double.TryParse(coordsWpt[1], out fplLongitudes[i]);
+                            if (coordsWpt.Length > 0)
+                                double.TryParse(coordsWpt[0], out fplLatitudes[i]);
+                            if (coordsWpt.Length > 1)
+                                double.TryParse(coordsWpt[1], out fplLongitudes[i]);
                             fplNames[i] = name;
                         }
                     }
