@@ -640,9 +640,8 @@ namespace Alvatec.InfiniteRunway
                         float[] fromalt;
                         float[] fromscale;
                         float[] fromroof;
-                        Dictionary<int, Vector3D[]> pointPos = null;
-                        // pointPos is passed as null and not as an out, so ToPointPositions stays
-                        // null.
+                        // GetItemStates fills pointPos with the path items' final point positions.
+                        Dictionary<int, Vector3D[]> pointPos = new Dictionary<int, Vector3D[]>();
                         SceneryEditor.GetItemStates(CurrentSelectionInfo.ObjectIDs,
                             out fromPos, out fromorien,
                             out fromloc, out fromalt, out fromscale,

@@ -44,8 +44,8 @@ namespace Alvatec.InfiniteRunway
                 objectInfo.longitude = ToLocation[i].Longitude;
                 objectInfo.Altitude = ToAltitude[i];
 
-                // Scale and orientation only apply to model items; other kinds only get their
-                // position and altitude set.
+                // Scale and orientation only apply to model items; other kinds get their
+                // position and altitude set, and path-based items also get their points placed.
                 if (objectInfo is SceneryManagerModelItem)
                 {
                     var modelInfo = (SceneryManagerModelItem)objectInfo;
@@ -53,6 +53,23 @@ namespace Alvatec.InfiniteRunway
                     modelInfo.Orientation = ToOrientation[i];
                     
                     SceneryEditor.CurrentAirport.sceneryDataModel.UpdateTransform(modelInfo.ID);
+                }
+                else if (objectInfo is PathBasedSceneryItem)
+                {
+                    var pathBasedSceneryItem = objectInfo as PathBasedSceneryItem;
+                    Vector3D[] points;
+                    if (this.ToPointPositions != null && this.ToPointPositions.TryGetValue(objectInfo.ID, out points))
+                    {
+                        for (int pointIndex = 0; pointIndex < pathBasedSceneryItem.Coordinates.Count; pointIndex++)
+                        {
+                            var position = points[pointIndex];
+                            double lat = 0, lon = 0, h = 0;
+                            Geodesy.WorldToLatLon(Ellipsoid.Default, ref position, out lat, out lon, out h);
+                            pathBasedSceneryItem.Coordinates[pointIndex].Location = new Coordinate(MathHelperD.ToDegrees(lon), MathHelperD.ToDegrees(lat), h);
+                        }
+
+                        SceneryUtils.UpdateObjectShape(pathBasedSceneryItem);
+                    }
                 }
                 
             }
@@ -370,23 +387,24 @@ namespace Alvatec.InfiniteRunway
                 // Indices are sorted ascending so each removal only shifts later indices; for
                 // example deleting {5, 2} becomes 2 then 5, and 5 is turned into 4 once 2 is gone.
                 this.PointIndices = PointIndices.OrderBy(x => x).ToArray();
+                var pointIndices = this.PointIndices.ToArray();
 
                
                 // Work starts from the snapshot taken at construction, not the item's live
                 // coordinates, so running Execute again after Undo gives the same result.
                 CopyCoordinates(FromCoordinates, preVerticiesList);
+                this.ToFacadeAssignments = FromFacadeAssignments;
 
-                for (int i = 0; i < PointIndices.Length; i++)
+                for (int i = 0; i < pointIndices.Length; i++)
                 {
-                    var pointId = PointIndices[i];
+                    var pointId = pointIndices[i];
 
                     var newFacedeAssignmentItems = new List<FacadeAssignmentItem>();
-                    // Each pass rebuilds the assignments from FromFacadeAssignments, the state
-                    // before any point was removed, so with several indices only the last removed
-                    // point is reflected in ToFacadeAssignments.
+                    // Each pass rebuilds the assignments from ToFacadeAssignments, the result of
+                    // the passes before, so every removed point is reflected in ToFacadeAssignments.
                     if (FromFacadeAssignments != null)
                     {
-                        foreach (var assingnment in FromFacadeAssignments)
+                        foreach (var assingnment in ToFacadeAssignments)
                         {
                             var newAssingment = new FacadeAssignmentItem()
                             {
@@ -445,9 +463,9 @@ namespace Alvatec.InfiniteRunway
 
                     // Later indices are shifted down by one because the removal moved every
                     // following point one place earlier.
-                    for (int j = i + 1; j < PointIndices.Length; j++)
+                    for (int j = i + 1; j < pointIndices.Length; j++)
                     {
-                        PointIndices[j] -= 1;
+                        pointIndices[j] -= 1;
                     }
                    
                 }
