@@ -41,8 +41,8 @@ namespace Alvatec.InfiniteRunway
             {
                 _itemsSource = value;
                 // Only a List<GroupedFlowGroup> is laid out; any other source type leaves
-                // internalItems null.
-                internalItems = _itemsSource as List<GroupedFlowGroup>;
+                // internalItems empty.
+                internalItems = _itemsSource as List<GroupedFlowGroup> ?? new List<GroupedFlowGroup>();
                 SelectedItem = null;
                 SelectedItemChanged?.Invoke(this, EventArgs.Empty);
             }
@@ -122,7 +122,7 @@ namespace Alvatec.InfiniteRunway
 
                 groupY = groupBounds.Bottom;
 
-                Rectangle itemBounds = new Rectangle();
+                Rectangle itemBounds = new Rectangle(0, groupY, 0, 0);
                 for (int i = 0; i < group.Items.Count; i++)
                 {
                     var item = group.Items[i];
