@@ -224,9 +224,8 @@ namespace Alvatec.InfiniteRunway
 
                         if (itemBounds.Intersects(groupHeaderRectangle))
                         {
-                            // This uses the absolute screen Y (25 px), not a position relative to
-                            // the list bounds.
-                            if (item.IsGroupHeader && itemBounds.Y <= 25)
+                            // This uses a position (25 px) relative to the top of the list bounds.
+                            if (item.IsGroupHeader && itemBounds.Y - TransformedBounds.Y <= 25)
                             {
                                 GroupHeaderString = item.Item as string;
                             }
