@@ -760,6 +760,7 @@ namespace Alvatec.InfiniteRunway
             insetUiGrid.DataContext = InfiniteRunwayCore.Instance.CurrentSituation.FlightPlan;
 
             Button navaidsButton = new Button();
+            insetNavaidsButton = navaidsButton;
             navaidsButton.Text = "VORS";
             navaidsButton.ButtonClicked += new EventHandler((object param0, EventArgs param1) =>
             {
@@ -1704,7 +1705,7 @@ namespace Alvatec.InfiniteRunway
 
             // Writes the override back into the slider each tick so the slider follows throttle
             // changes that come from other inputs.
-            throttleSlider.Value = SimInterface.Instance.InputService.FlightCommands.ThrottleAxis.OverrideValue;
+            throttleSlider.Value = -SimInterface.Instance.InputService.FlightCommands.ThrottleAxis.OverrideValue;
             hdgButton.Checked = SimInterface.Instance.Aircraft.Systems.Autopilot.EnableHeading;
             vsButton.Checked = SimInterface.Instance.Aircraft.Systems.Autopilot.EnableClimbRate;
             altButton.Checked = SimInterface.Instance.Aircraft.Systems.Autopilot.EnableAltitude;
@@ -1776,7 +1777,7 @@ namespace Alvatec.InfiniteRunway
                 showInset = value;
                 insetUiGrid.Visibility = showInset;
                 showInsetButton.Checked = showInset;
-                navaidsButton.Visibility = showInset;
+                insetNavaidsButton.Visibility = showInset;
                 insetMapDirectToButton.Visibility = showInset;
             }
         }
@@ -1853,6 +1854,7 @@ namespace Alvatec.InfiniteRunway
         private MapControl insetMap;
         private Button insetMapButton;
         private Button navaidsButton;
+        private Button insetNavaidsButton;
         private Button showInsetButton;
         private Button nextSubCameraButton;
         private Canvas buttonsCanvas;
