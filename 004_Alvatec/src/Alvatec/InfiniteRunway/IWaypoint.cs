@@ -8,7 +8,7 @@ namespace Alvatec.InfiniteRunway
     [ProtoContract]
     public interface IWaypoint
     {
-        [ProtoMember(0)] Coordinate Location { get; set; }
+        [ProtoMember(3)] Coordinate Location { get; set; }
         [ProtoMember(1)] string ICAO { get; set; }
         [ProtoMember(2)] string Name { get; set; }
     }
