@@ -151,8 +151,8 @@ namespace Alvatec.InfiniteRunway
 
             bool captured = false;
             Vector2 pressedPosition = new Vector2();
-            // Any touch that pressed inside the bounds captures the slider. Its last move
-            // position, even outside the bounds, sets the value.
+            // Any touch that pressed inside the bounds captures the slider. Its press position,
+            // or its last move position even outside the bounds, sets the value.
             foreach (var kvp in actionsByID)
             {
                 foreach (var action in kvp.Value)
@@ -162,6 +162,7 @@ namespace Alvatec.InfiniteRunway
                         if (bounds.Contains(action.Position))
                         {
                             captured = true;
+                            pressedPosition = action.Position;
                         }
                     }
                     if (captured && action.State == TouchLocationState.Moved)
@@ -174,8 +175,8 @@ namespace Alvatec.InfiniteRunway
             float range = max - min;
             if (state == ImmediateControlState.Down)
             {
-                // If no move has happened yet, pressedPosition stays at (0,0), so a press without
-                // dragging sets the value from X = 0, which clamps to min.
+                // If no move has happened yet, pressedPosition holds the press position, so a
+                // press without dragging sets the value from the tapped point.
                 float p = (pressedPosition.X - bounds.X) / (float)(bounds.Width);
                 value = min + p * range;
                 // The result is clamped to [min, max].
@@ -507,7 +508,7 @@ namespace Alvatec.InfiniteRunway
                 }
             }
 
-            if (current != null)
+            if (current != null && string.IsNullOrEmpty(id) == false)
             {
                 // A block that goes from editable to read-only while updated writes its edited
                 // text back to the caller once.
@@ -644,9 +645,9 @@ namespace Alvatec.InfiniteRunway
             }
             else
             {
-                context.DrawString(current.currentText, x, y, width, height, font, color, textFormatFlags);
+                context.DrawString(value, x, y, width, height, font, color, textFormatFlags);
             }
-            return current.updated;
+            return current?.updated == true;
 
 
         }
