@@ -17,7 +17,7 @@ namespace Alvatec.InfiniteRunway
             freeIndices = new Stack<int>(size);
             // Pushing size-1 down to 0 leaves 0 on top, so the first Rent returns 0, then 1.
             // Example: size 3 pushes 2, 1, 0.
-            for (ushort indice = 0; indice < size; indice++)
+            for (int indice = 0; indice < size; indice++)
             {
                 freeIndices.Push((size - indice) - 1);
             }
