@@ -150,8 +150,8 @@ namespace Alvatec.InfiniteRunway
 
         /// <summary>
         /// Returns the existing handle when the name is taken. If the model is unknown, -1 is
-        /// returned as the handle. When TryPack fails, the value left by the failed lookup is
-        /// returned. Inputs must not be null.
+        /// returned as the handle. When TryPack fails, -1 is also returned. Inputs must not be
+        /// null.
         /// </summary>
         public static InstrumentHandle Create(string model, string name, string[] inputs)
         {
@@ -161,6 +161,8 @@ namespace Alvatec.InfiniteRunway
 
             if (!instrumentByName.TryGetValue(name, out handle))
             {
+                handle = -1;
+
                 int instrumentId;
                 if (instrumentDescriptionByModel.TryGetValue(model, out instrumentId))
                 {
@@ -228,7 +230,15 @@ namespace Alvatec.InfiniteRunway
                         // itself up by name.
                         instrumentByName.Add(name, handle);
 
-                        instrumentDesc.Create((InstrumentHandle)handle, name, inputs);
+                        try
+                        {
+                            instrumentDesc.Create((InstrumentHandle)handle, name, inputs);
+                        }
+                        catch
+                        {
+                            stateLock.ExitWriteLock();
+                            throw;
+                        }
 
                         // The instance is marked initialized only after Create returns without
                         // throwing. Update skips instances that are not initialized.
@@ -243,18 +253,23 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// The handles argument is not read, and this behaves the same as DestroyAll(). Slot names
-        /// are not cleared, so lookups by slot still see old data until a slot is overwritten.
+        /// The handles argument is not read, and this behaves the same as DestroyAll(). Slots
+        /// are cleared, so they can be reused by later Create calls.
         /// </summary>
         public static void DestroyAll(StateHandle[] handles)
         {
             stateLock.EnterWriteLock();
 
-            for (int i = 0; i < instrumentCount; i++)
+            for (int i = 0; i <= instrumentCount; i++)
             {
                 int instrumentId = instruments[i].DescriptionIndex;
 
-                instrumentDescriptions[instrumentId].Destroy?.Invoke((InstrumentHandle)i);
+                if (instruments[i].Name != null)
+                {
+                    instrumentDescriptions[instrumentId].Destroy?.Invoke((InstrumentHandle)i);
+                }
+
+                instruments[i] = default;
             }
 
             instrumentByName.Clear();
@@ -270,11 +285,16 @@ namespace Alvatec.InfiniteRunway
         {
             stateLock.EnterWriteLock();
 
-            for (int i = 0; i < instrumentCount; i++)
+            for (int i = 0; i <= instrumentCount; i++)
             {
                 int instrumentId = instruments[i].DescriptionIndex;
 
-                instrumentDescriptions[instrumentId].Destroy?.Invoke((InstrumentHandle)i);
+                if (instruments[i].Name != null)
+                {
+                    instrumentDescriptions[instrumentId].Destroy?.Invoke((InstrumentHandle)i);
+                }
+
+                instruments[i] = default;
             }
 
             instrumentByName.Clear();
@@ -287,10 +307,14 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// Releases the slot for reuse by clearing Name. The packer region is not returned.
+        /// Releases the slot for reuse by clearing Name. The packer region is not returned. The
+        /// invalid handle that Create returns for an unknown model has no slot.
         /// </summary>
         public static void Destroy(InstrumentHandle handle)
         {
+            if (handle == InstrumentHandle.Invalid)
+                return;
+
             stateLock.EnterWriteLock();
 
             ref Instrument instrument = ref instruments[(int)handle];
@@ -304,11 +328,11 @@ namespace Alvatec.InfiniteRunway
                 instrumentByName.Remove(instrument.Name);
             }
 
-            // A freed slot falls back to description 0. Update still runs BeginUpdate/EndUpdate
-            // for it only if Initialized is still set.
+            // A freed slot falls back to description 0, and Update skips it as not initialized.
             instrument.DescriptionIndex = 0;
             instrument.Name = null;
             instrument.Viewport = default;
+            instrument.Initialized = false;
 
             stateLock.ExitWriteLock();
         }
@@ -374,21 +398,26 @@ namespace Alvatec.InfiniteRunway
 
             stateLock.EnterReadLock();
 
-            for (int i = 0; i < instrumentCount + 1; i++)
+            try
             {
-                ref Instrument instrument = ref instruments[i];
-
-                int instrumentId = instrument.DescriptionIndex;
-
-                ref InstrumentDescription instrumentDesc = ref instrumentDescriptions[instrumentId];
-
-                if (instrumentDesc.BeginUpdate != null && instrument.Initialized)
+                for (int i = 0; i < instrumentCount + 1; i++)
                 {
-                    instrumentDesc.BeginUpdate((InstrumentHandle)i, gameTime);
+                    ref Instrument instrument = ref instruments[i];
+
+                    int instrumentId = instrument.DescriptionIndex;
+
+                    ref InstrumentDescription instrumentDesc = ref instrumentDescriptions[instrumentId];
+
+                    if (instrumentDesc.BeginUpdate != null && instrument.Initialized)
+                    {
+                        instrumentDesc.BeginUpdate((InstrumentHandle)i, gameTime);
+                    }
                 }
             }
-
-            stateLock.ExitReadLock();
+            finally
+            {
+                stateLock.ExitReadLock();
+            }
 
             stateLock.EnterReadLock();
 
@@ -481,21 +510,26 @@ namespace Alvatec.InfiniteRunway
 
             stateLock.EnterReadLock();
 
-            for (int i = 0; i < instrumentCount + 1; i++)
+            try
             {
-                ref Instrument instrument = ref instruments[i];
-
-                int instrumentId = instrument.DescriptionIndex;
-
-                ref InstrumentDescription instrumentDesc = ref instrumentDescriptions[instrumentId];
-
-                if (instrumentDesc.EndUpdate != null && instrument.Initialized)
+                for (int i = 0; i < instrumentCount + 1; i++)
                 {
-                    instrumentDesc.EndUpdate((InstrumentHandle)i, gameTime);
+                    ref Instrument instrument = ref instruments[i];
+
+                    int instrumentId = instrument.DescriptionIndex;
+
+                    ref InstrumentDescription instrumentDesc = ref instrumentDescriptions[instrumentId];
+
+                    if (instrumentDesc.EndUpdate != null && instrument.Initialized)
+                    {
+                        instrumentDesc.EndUpdate((InstrumentHandle)i, gameTime);
+                    }
                 }
             }
-
-            stateLock.ExitReadLock();
+            finally
+            {
+                stateLock.ExitReadLock();
+            }
         }
 
         internal static void BuildHierarchy()
