@@ -206,6 +206,7 @@ namespace Alvatec.InfiniteRunway
 				else
 				{
 					listTitleTextBlock.Text = string.Format(AppResources.ItemSearchControl_NoResultsFor, search);
+					listTitleTextBlock.Visibility = true;
 				}
 			}
 		}
