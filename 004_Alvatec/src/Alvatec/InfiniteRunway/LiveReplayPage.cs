@@ -627,9 +627,12 @@ namespace Alvatec.InfiniteRunway
 
 			// After a seek the replay sends a full state snapshot, which overwrites the cached
 			// values for every listed ID.
-			for (int i = 0; i < e.AircraftStateUpdateList.StateUpdates.Length; i++)
+			lock (currentAircraftStateInfos)
 			{
-				currentAircraftStateInfos[(StateHandle)e.AircraftStateUpdateList.StateUpdates[i].ID] = e.AircraftStateUpdateList.StateUpdates[i];
+				for (int i = 0; i < e.AircraftStateUpdateList.StateUpdates.Length; i++)
+				{
+					currentAircraftStateInfos[(StateHandle)e.AircraftStateUpdateList.StateUpdates[i].ID] = e.AircraftStateUpdateList.StateUpdates[i];
+				}
 			}
 		}
 
@@ -1061,7 +1064,7 @@ namespace Alvatec.InfiniteRunway
 						if (state.ID == 14)
 						{
 							var data = state.Value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-							for (int n = 0; n < data.Length; n += 2)
+							for (int n = 0; n + 1 < data.Length; n += 2)
 							{
 								var handle = int.Parse(data[n]);
 								var name = data[n + 1];
