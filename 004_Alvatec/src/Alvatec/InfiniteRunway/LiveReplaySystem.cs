@@ -325,6 +325,9 @@ namespace Alvatec.InfiniteRunway
 		public static void StartRecording(Guid userID, Guid sessionID, string userName, double latitude, double longitude, RecordingType recordingType, Guid aircraftID, Guid liveryID, FileStream fileStream)
 		{
 			Mode = LiveReplayMode.Recording;
+			// A writer thread from a stopped recording must finish closing its stream first.
+			if (writeThread != null && !active)
+				writeThread.Join();
 			currentStream = fileStream;
 
 			manifest = new RecorderFileManifest()
@@ -1391,13 +1394,20 @@ namespace Alvatec.InfiniteRunway
 			}
 			catch
 			{
-				// On an unreadable timestamp, reading restarts at a fixed absolute offset from the
-				// file start, whatever the current position was.
-				stream.Seek(863, SeekOrigin.Begin);
-				stream.Read(dataSizeBuffer, 0, 4);
-				stream.Read(timeStampBuffer, 0, 8);
-				val = BitConverter.ToInt64(timeStampBuffer, 0);
-				timestamp = DateTime.FromFileTimeUtc(val);
+				// On an unreadable timestamp before a fixed absolute offset, reading restarts at
+				// that offset. Later in the file the position is kept and the time is MinValue.
+				if (stream.Position - 12 < 863)
+				{
+					stream.Seek(863, SeekOrigin.Begin);
+					stream.Read(dataSizeBuffer, 0, 4);
+					stream.Read(timeStampBuffer, 0, 8);
+					val = BitConverter.ToInt64(timeStampBuffer, 0);
+					timestamp = DateTime.FromFileTimeUtc(val);
+				}
+				else
+				{
+					timestamp = DateTime.MinValue;
+				}
 			}
 			long position = stream.Position;
 			stream.Read(dataSizeBuffer, 0, 4);
