@@ -205,6 +205,7 @@ namespace Alvatec.InfiniteRunway
             if (!InfiniteRunwayGame.Instance.CloudService.CheckNetworkAvailability())
             {
                 InfiniteRunwayGame.Instance.AuthManager.HandleErrorMessage(ErrorCode.NetworkError, false, null);
+                ShowMainScreen();
                 return;
             }
 
