@@ -160,6 +160,7 @@ namespace Alvatec.InfiniteRunway
             {
 
                 loggedInTextBlock.Text = string.Format("Logged in as {0}", InfiniteRunwayGame.Instance.CloudService.User.Username);
+                loggedInGrid.Visibility = true;
                 loggedOutGrid.Visibility = false;
                 logoutButton.Visibility = true;
                 closeButton.Visibility = true;
