@@ -137,7 +137,7 @@ namespace Alvatec.InfiniteRunway
                 if (airportDefinition != null)
                 {
                     airport = InfiniteRunwayCore.Instance.AirportManager.GetAirport(airportDefinition);
-                    airportDataModel = airport.sceneryDataModel;
+                    airportDataModel = airport?.sceneryDataModel;
                 }
             }
             else if (UserAircraft.Instance != null && UserAircraft.Instance.State != null && UserAircraft.Instance.State.NearestAirport != null)
@@ -407,6 +407,7 @@ namespace Alvatec.InfiniteRunway
                                     if (first)
                                     {
                                         lineGeometryContext.MoveTo(worldStart.X, worldStart.Y, worldStart.Z);
+                                        lineGeometryContext.LineTo(worldEnd.X, worldEnd.Y, worldEnd.Z);
                                         first = false;
                                     }
                                     else
