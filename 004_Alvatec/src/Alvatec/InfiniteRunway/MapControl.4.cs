@@ -123,6 +123,10 @@ namespace Alvatec.InfiniteRunway
                         }
 
                         var path = dataModel.GetPath(points, 100, category);
+                        if (path == null || !path.Any())
+                        {
+                            return;
+                        }
 
                         lock (paths)
                         {
@@ -702,8 +706,8 @@ namespace Alvatec.InfiniteRunway
                     var targetAltDiff = Math.Abs(InfiniteRunwayCore.Instance.CurrentAircraft.Systems.Autopilot.TargetAltitude -
                                                  InfiniteRunwayCore.Instance.CurrentAircraft.State.AltitudeMSL);
 
-                    // When vertical speed is zero this divides by zero and yields infinity, which
-                    // carries through the smoothing above. The comparison just below then decides
+                    // When vertical speed is zero this divides by zero and yields infinity, and
+                    // that frame's estimate is left out of the smoothing. The comparison then decides
                     // whether anything is drawn.
                     var minutesRequiredToReachTarget = targetAltDiff / Math.Abs(vertSpeedFeet);
 
@@ -715,7 +719,10 @@ namespace Alvatec.InfiniteRunway
                     // Exponential smoothing toward the new estimate, moving 1.6% of the gap per
                     // frame, so the arc glides instead of jumping when vertical speed changes.
                     // From 0 toward 10,000 m the first frame gives 160 m.
-                    altitudeReachPointDistance += (distanceToAltitude - altitudeReachPointDistance) * 0.016f;
+                    if (!float.IsInfinity(distanceToAltitude) && !float.IsNaN(distanceToAltitude))
+                    {
+                        altitudeReachPointDistance += (distanceToAltitude - altitudeReachPointDistance) * 0.016f;
+                    }
 
                     // Nothing is drawn when the smoothed distance is 500 m or less, or when the
                     // aircraft is within 100 ft of the target altitude.
