@@ -452,6 +452,7 @@ namespace Alvatec.InfiniteRunway
 
                     // This Stroke and Restore run once for each filtered procedure in the label
                     // pass, even though this pass does not add any line geometry.
+                    lineGeometryContext.Save();
                     lineGeometryContext.Stroke();
                     lineGeometryContext.Restore();
                 }
