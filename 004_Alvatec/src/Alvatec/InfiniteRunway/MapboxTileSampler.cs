@@ -39,7 +39,7 @@ namespace Alvatec.InfiniteRunway
 
             // The map id and token are fixed here; {0}/{1}/{2} stay in the format for level, x and
             // y.
-            mapboxUriFormat = string.Format("http://a.tiles.mapbox.com/v4/{0}", mapboxMapId) + "/{0}/{1}/{2}.png?access_token=" + mapboxAccessToken;
+            mapboxUriFormat = string.Format("https://a.tiles.mapbox.com/v4/{0}", mapboxMapId) + "/{0}/{1}/{2}.png?access_token=" + mapboxAccessToken;
 
             mapboxLocalPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), Path.GetFileNameWithoutExtension(System.AppDomain.CurrentDomain.FriendlyName));
         }
