@@ -212,11 +212,11 @@ namespace Alvatec.InfiniteRunway
 				MidContinent_MD302.vnoState = StateManager.GetHandle( "aircraft/0/configuration/vno" );
 				MidContinent_MD302.vneState = StateManager.GetHandle( "aircraft/0/configuration/vne" );
 				MidContinent_MD302.bestglideState = StateManager.GetHandle( "aircraft/0/configuration/bestglide" );
-				// vfe, vx and vy are read from the vmo key here. On the air-data page, vfe bounds
+				// vfe, vx and vy are read from their own keys here. On the air-data page, vfe bounds
 				// the white band drawn in RenderAirspeed.
-				MidContinent_MD302.vfeState = StateManager.GetHandle( "aircraft/0/configuration/vmo" );
-				MidContinent_MD302.vxState = StateManager.GetHandle( "aircraft/0/configuration/vmo" );
-				MidContinent_MD302.vyState = StateManager.GetHandle( "aircraft/0/configuration/vmo" );
+				MidContinent_MD302.vfeState = StateManager.GetHandle( "aircraft/0/configuration/vfe" );
+				MidContinent_MD302.vxState = StateManager.GetHandle( "aircraft/0/configuration/vx" );
+				MidContinent_MD302.vyState = StateManager.GetHandle( "aircraft/0/configuration/vy" );
 			}
 
 			// A font id of 0 is taken to mean not loaded yet. All twelve fonts are fetched
