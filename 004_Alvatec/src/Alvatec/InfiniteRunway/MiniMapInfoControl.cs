@@ -387,7 +387,8 @@ namespace Alvatec.InfiniteRunway
                     userDetailsRequestPending = true;
                     Log.Debug("Requesting User Details: {0}", plane.ID);
                     var details = await InfiniteRunwayGame.Instance.CloudService.GetUserDetails(plane.ID, false);
-                    userDetails = details;
+                    if (SelectedObject == plane)
+                        userDetails = details;
                     userDetailsRequestPending = false;
                 }
             }
