@@ -106,15 +106,18 @@ namespace Alvatec.InfiniteRunway
 			for (int i = 0; i < Models.Count; i++)
 			{
 				ModelInfo info = Models[i];
-				int index;
-				if(objects.TryGetValue(info.ModelPath, out index))
+				int index = 0;
+				if(info.ModelPath != null && objects.TryGetValue(info.ModelPath, out index))
 					index++;
 				// A later entry with the same ref name or path replaces the earlier one in the
 				// lookup tables.
-				modelsByRef[info.ModelRefName] = info;
-				modelsByPath[info.ModelPath] = info;	
+				if(info.ModelRefName != null)
+					modelsByRef[info.ModelRefName] = info;
+				if(info.ModelPath != null)
+					modelsByPath[info.ModelPath] = info;	
 				info.SkinID = index;
-				objects[info.ModelPath] = index++;
+				if(info.ModelPath != null)
+					objects[info.ModelPath] = index++;
 			}
 			
 			// add any content packages as virtual models
@@ -298,7 +301,7 @@ namespace Alvatec.InfiniteRunway
 		}
 
 		/// <summary>
-		/// A failed or cancelled download returns at once and leaves State at Pending.
+		/// A failed or cancelled download sets State to Failed and offers a retry.
 		/// </summary>
 		private static void DownloadClient_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
 		{
@@ -306,6 +309,8 @@ namespace Alvatec.InfiniteRunway
 			
 			if(e.Error != null || e.Cancelled)
 			{
+				State = DownloadState.Failed;
+				DatabaseErrorMessage("Download Error", "An error occured while downloading a required component. Please check your internet connectivity");
 				return;
 			}
 
@@ -378,10 +383,13 @@ namespace Alvatec.InfiniteRunway
 				// rather than the real length.
 				int progress = Math.Min(100, (int)(e.BytesReceived / (float)fileLength * 100));
 
-				if(WindowContainer.Instance.CurrentPage.GetType() == typeof(SplashScreenPage))
+				Dispatcher.BeginInvoke(() =>
 				{
-					(WindowContainer.Instance.CurrentPage as SplashScreenPage).ShowLoadingText(string.Format("{0} {1}%", AppResources.SplashScreen_DownloadingAirportData, progress));
-				}
+					if(WindowContainer.Instance.CurrentPage.GetType() == typeof(SplashScreenPage))
+					{
+						(WindowContainer.Instance.CurrentPage as SplashScreenPage).ShowLoadingText(string.Format("{0} {1}%", AppResources.SplashScreen_DownloadingAirportData, progress));
+					}
+				});
 			}
 
 		}
