@@ -123,7 +123,7 @@ namespace Alvatec.InfiniteRunway
             StateManager.Register(string.Format(rootPath + "systems/nav_sources/{0}/{1}/frequency", type, i + 1), () => this.Frequencies[navIndex], (value) =>
             {
                 this.Frequencies[navIndex] = value;
-                // Writing a frequency searches only for VORs near the aircraft. Name and location
+                // Writing a frequency searches only for VORs and NDBs near the aircraft. Name and location
                 // are kept if nothing matches, but Tuned is cleared.
                 this.UpdateNavaidByFrequency(navIndex);
             });
@@ -312,8 +312,8 @@ namespace Alvatec.InfiniteRunway
 
                     this.RelativeBearing[i] = (float)relativeBearing;
 
-                    // Only ILS slots have a glide path. HasGlideSlope is forced true here whatever
-                    // SetILSFrequency stored.
+                    // Only ILS slots have a glide path. HasGlideSlope follows the glide path's own
+                    // flag.
                     if (this.GlidePaths[i] != null)
                     {
                         this.GlidePaths[i].ComputeAngles(true);
@@ -323,7 +323,7 @@ namespace Alvatec.InfiniteRunway
                         this.DistanceToGlidePath[i] = this.GlidePaths[i].DistanceToGlidePath;
                         this.DistanceToLandingPath[i] = this.GlidePaths[i].DistanceToLandingPath;
                         this.DistanceToLocalizer[i] = this.GlidePaths[i].DistanceToLoalizer;
-                        this.HasGlideSlope[i] = true;
+                        this.HasGlideSlope[i] = this.GlidePaths[i].HasGlideSlope;
                     }
                 }
             }
@@ -455,7 +455,7 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// Looks for a VOR on the current frequency within a box about 50 km from the aircraft
+        /// Looks for a VOR or NDB on the current frequency within a box about 50 km from the aircraft
         /// toward NW and SE. This covers roughly ±35 km in each direction.
         /// </summary>
         private void UpdateNavaidByFrequency(int i)
@@ -480,6 +480,9 @@ namespace Alvatec.InfiniteRunway
             // Cleared before the search, so the radio stays untuned unless a match is found. If
             // several match, the last one in list order wins.
             this.Tuned[i] = false;
+            this.GlidePaths[i] = null;
+            this.HasGlideSlope[i] = false;
+            this.HasLocalizer[i] = false;
 
             for (int j = 0; j < navaids.Count; j++)
             {
@@ -493,6 +496,19 @@ namespace Alvatec.InfiniteRunway
                         this.Location[i] = vor.Location;
                         this.Name[i] = vor.Identifier;
                         this.FullName[i] = vor.Name;
+                        this.Tuned[i] = true;
+                    }
+                }
+
+                if (item is NDB)
+                {
+                    NDB ndb = item as NDB;
+
+                    if (((NavaidBase)ndb).Frequency == frequency)
+                    {
+                        this.Location[i] = ndb.Location;
+                        this.Name[i] = ndb.Identifier;
+                        this.FullName[i] = ndb.Name;
                         this.Tuned[i] = true;
                     }
                 }
