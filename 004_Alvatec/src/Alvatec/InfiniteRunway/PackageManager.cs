@@ -706,10 +706,11 @@ namespace Alvatec.InfiniteRunway
                 Tasks.TryDequeue(out dummyTask);
                 CurrentTask.Status = PackageStatus.Failed;
 
-                // The event must be set before CurrentTask is nulled, because the worker waits on
-                // the event held by this same task.
-                CurrentTask.EventSet.Set();
+                // The event is taken from this task before CurrentTask is nulled and is set after,
+                // because the worker waits on it and checks CurrentTask once it wakes.
+                AutoResetEvent eventSet = CurrentTask.EventSet;
                 CurrentTask = null;
+                eventSet.Set();
 
                 // Are we loading? We have to abort this
                 if (InfiniteRunwayCore.Instance.GameState == GameState.Loading)
