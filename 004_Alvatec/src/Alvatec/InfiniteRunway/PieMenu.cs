@@ -59,11 +59,12 @@ namespace Alvatec.InfiniteRunway
         {
           var m = this.menuItems[menuIndex++];
 
-          // Each item's region runs between this spoke and the previous one. For the first item
-          // the previous points are still zero vectors.
+          // Each item's region runs between this spoke and the next one, matching its label.
+          Vector2 nextPos = new Vector2(this.TransformedBounds.Center.X + (float)Math.Cos(MathHelper.ToRadians(i + menuSize - 90)) * this.TransformedBounds.Width / 2, this.TransformedBounds.Center.Y + (float)Math.Sin(MathHelper.ToRadians(i + menuSize - 90)) * this.TransformedBounds.Width / 2);
+          Vector2 nextInnerPos = new Vector2(this.TransformedBounds.Center.X + (float)Math.Cos(MathHelper.ToRadians(i + menuSize - 90)) * this.TransformedBounds.Width / 6, this.TransformedBounds.Center.Y + (float)Math.Sin(MathHelper.ToRadians(i + menuSize - 90)) * this.TransformedBounds.Width / 6);
           m.Region = new Region()
           {
-            Points = new List<Vector2>() { innerPos, pos, prevPos, prevInnerPos }
+            Points = new List<Vector2>() { innerPos, pos, nextPos, nextInnerPos }
           };
 
 
