@@ -166,6 +166,7 @@ namespace Alvatec.InfiniteRunway
             var tileSize        = elevationSampler.TileSize;
 
             elevationQueryTileData[resourceIndex] = new float[tileSize * tileSize];
+            elevationQueryTileKey[resourceIndex]  = default(TileKey);
 
             return result;
         }
@@ -237,11 +238,11 @@ namespace Alvatec.InfiniteRunway
                     int size    = elevationSampler.TileSize;
 
                     // Get the floating point location in the tile.
-                    double sampleRangeX = 0.5 * border + fracX * (size - 1 - 2 * border);
+                    double sampleRangeX = border + fracX * (size - 1 - 2 * border);
                     // Tiles carry a 2-sample border, and the interior spans size - 1 - 2 * border
-                    // steps. With size 64 this is 59 steps, so fracX = 0.5 maps to 1 + 0.5 * 59 =
-                    // 30.5.
-                    double sampleRangeY = 0.5 * border + fracY * (size - 1 - 2 * border);
+                    // steps. With size 64 this is 59 steps, so fracX = 0.5 maps to 2 + 0.5 * 59 =
+                    // 31.5.
+                    double sampleRangeY = border + fracY * (size - 1 - 2 * border);
 
                     // Sample the tile.
                     {
@@ -283,7 +284,7 @@ namespace Alvatec.InfiniteRunway
             TileKey tileKey = new TileKey(face, maxLevel, sampleX, sampleY);
 
             // Try to fetch from the cache, this will update the query key to our requested key.
-            if (elevationSampler.Fetch(tileKey, tileData))
+            if (tileData != null && elevationSampler.Fetch(tileKey, tileData))
             {
                 // The key only advances when the fetch succeeds. If the fetch fails, the old key
                 // stays, and the next QueryElevation sees a mismatch and queues another attempt.
@@ -744,7 +745,7 @@ namespace Alvatec.InfiniteRunway
         private bool FetchGroundMesh(TileKey tileKey)
         {
             // Queue off the tile to be run through the ground physics cache.
-            if (!bepuTileCache.Read(tileKey, null))
+            if (!bepuTileCache.Read(tileKey, null) || groundPhysicsWorkingSet.ContainsKey(tileKey))
             {
                 updateCacheMissCount++;
                 /// Throw a job on the ground physics worker to fix this state.
