@@ -132,8 +132,8 @@ namespace Alvatec.InfiniteRunway
 
         static void LoadFacadeDefinitions()
         {
-            // Paths are written with backslashes and converted for the platform here;
-            // SaveFacadeDefinitions joins them without that conversion.
+            // Paths are written with backslashes and converted for the platform here and in
+            // SaveFacadeDefinitions.
             string todcDirectory = FileSystem.FixPathForPlatform(FileSystem.ContentRoot + "\\Content\\Airport Assets\\Facades\\");
             if (System.IO.Directory.Exists(todcDirectory))
             {
@@ -172,7 +172,7 @@ namespace Alvatec.InfiniteRunway
 
         public static void SaveFacadeDefinitions()
         {
-            string todcDirectory = FileSystem.ContentRoot + "\\Content\\Airport Assets\\Facades\\";
+            string todcDirectory = FileSystem.FixPathForPlatform(FileSystem.ContentRoot + "\\Content\\Airport Assets\\Facades\\");
             foreach (var definition in objectDefinitions)
             {
                 // Re-registers each definition under its current RefName, so definitions renamed
@@ -363,8 +363,8 @@ namespace Alvatec.InfiniteRunway
                 // pavement pass and again before the taxiway pass.
                 atReferencePoint = false;
 
-                // The old pavement builder is disposed even when pavements are hidden; Render
-                // still calls Draw on it in that case.
+                // The old pavement builder is disposed and replaced even when pavements are
+                // hidden; Render then draws an empty builder.
                 pavementBuilder?.Dispose();
                 if (SceneryEditor.ShowPavements == SceneryEditor.ShowMode.On)
                 {
@@ -387,6 +387,12 @@ namespace Alvatec.InfiniteRunway
                         }
                         pavementBuilder.BuildPavements(pavment);
                     }
+                    pavementBuilder.Build();
+                }
+                else
+                {
+                    pavementBuilder = new TaxiwayBuilder();
+                    pavementBuilder.Begin();
                     pavementBuilder.Build();
                 }
 
