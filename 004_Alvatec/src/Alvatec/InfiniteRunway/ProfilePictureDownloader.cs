@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Text;
 
@@ -44,10 +45,10 @@ namespace Alvatec.InfiniteRunway
 
 							var wc = new WebClient ();
 
-							// The handler writes to Filename, so a second Download before
-							// completion redirects the write.
+							// The target path is passed as user state, so a second Download before
+							// completion does not redirect the write.
 							wc.OpenReadCompleted += DownloadFileCompleted;
-							wc.OpenReadAsync (new Uri (fileUri));
+							wc.OpenReadAsync (new Uri (fileUri), Filename);
 						}
 					}
 				}
@@ -59,15 +60,18 @@ namespace Alvatec.InfiniteRunway
 
 		private void DownloadFileCompleted (object sender, OpenReadCompletedEventArgs e)
 		{
-			// OpenReadAsync is called without user state, so this callback is null here.
+			// OpenReadAsync is called with the target path as user state, so this callback is null here.
 			var finishedCallback = e.UserState as System.Action;
+			var target = e.UserState as string ?? Filename;
 
 			try
 			{
 				if (e.Error == null)
 				{
-					var stream = Framework.FileSystem.CreateFile (Filename);
-					e.Result.CopyTo (stream);
+					var buffer = new MemoryStream ();
+					e.Result.CopyTo (buffer);
+					var stream = Framework.FileSystem.CreateFile (target);
+					buffer.WriteTo (stream);
 					stream.Dispose ();
 
 					Available = true;
