@@ -513,7 +513,7 @@ namespace Alvatec.InfiniteRunway
                 {
                     ItemClicked(this, new ItemClickedEventArgs
                     {
-                        Data = items[0],
+                        Data = items[this.SelectedIndex],
                         Position = this.lastTouchActionEventArgs.Position,
                     });
                 }
@@ -1224,9 +1224,9 @@ namespace Alvatec.InfiniteRunway
                             {
                                 if (ImmediateRenderer.TextBlock(strbdr, context, itemBounds.X + (int)segmentOneWidth, itemBounds.Y, (int)segmentTwoWidth - wheelPadding, itemBounds.Height, font, Color.White, TextFormatFlags.WordBreak | TextFormatFlags.VerticalCenter, data.Path, selected, ImmediateRenderer.KeyboardType.Text))
                                 {
-                                    // A string edit is applied to every listed row that uses the
-                                    // same PropertyInfo, so all selected objects receive the text.
-                                    this.currentDataItem = this.GetMatchingProperties(data);
+                                    // A string edit is applied to the models of this row, so all
+                                    // selected objects receive the text.
+                                    this.currentDataItem = dataModels;
 
                                     this.UpdateText(strbdr.ToString());
                                 }
@@ -1404,12 +1404,19 @@ namespace Alvatec.InfiniteRunway
 
                 if (this.currentDataItem[0].ValueConverter != null)
                 {
-                    // The converter's result is written to all models. An exception from
-                    // ConvertFrom is not caught here.
-                    var ft = this.currentDataItem[0].ValueConverter.ConvertFrom(value);
+                    // The converter's result is written to all models. Text the converter
+                    // cannot read is treated as an invalid value.
+                    try
+                    {
+                        var ft = this.currentDataItem[0].ValueConverter.ConvertFrom(value);
 
-                    for (int i = 0; i < this.currentDataItem.Length; i++)
-                        this.currentDataItem[i].Property.SetValue(this.currentDataItem[i].Instance, ft);
+                        for (int i = 0; i < this.currentDataItem.Length; i++)
+                            this.currentDataItem[i].Property.SetValue(this.currentDataItem[i].Instance, ft);
+                    }
+                    catch (Exception)
+                    {
+                        innvalidValue = true;
+                    }
                 }
                 else if (this.currentDataItem[0].Property.PropertyType == typeof(float))
                 {
@@ -1456,6 +1463,23 @@ namespace Alvatec.InfiniteRunway
                 else if (this.currentDataItem[0].Property.PropertyType == typeof(String[]))
                 {
                     this.SetPropertyValue(this.currentDataItem, value);
+                }
+                else if (this.currentDataItem[0].Property.PropertyType.IsArray && this.currentDataItem[0].Property.PropertyType.GetElementType().IsPrimitive)
+                {
+                    try
+                    {
+                        var elementValue = Convert.ChangeType(value, this.currentDataItem[0].Property.PropertyType.GetElementType());
+
+                        for (int i = 0; i < this.currentDataItem.Length; i++)
+                        {
+                            var arrayValues = this.currentDataItem[i].Property.GetValue(this.currentDataItem[i].Instance, null) as Array;
+                            arrayValues.SetValue(elementValue, this.currentDataItem[i].ArrayIndex);
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        innvalidValue = true;
+                    }
                 }
                 else
                 {
