@@ -47,10 +47,10 @@ namespace Alvatec.InfiniteRunway
                 string[] parts = (value as string).Trim().Split(',');
                 if (parts.Length == 3)
                 {
-                    // float.Parse uses the current culture here, not the culture argument, so in a
-                    // culture whose decimal separator is a comma "1,5" splits into extra parts and
-                    // the value is rejected.
-                    return new Vector3(float.Parse(parts[0].Replace("f", "").Trim()), float.Parse(parts[1].Replace("f", "").Trim()), float.Parse(parts[2].Replace("f", "").Trim()));
+                    // float.Parse uses the invariant culture here, not the culture argument, because
+                    // commas separate the components; "1,5" splits into extra parts and the value is
+                    // rejected.
+                    return new Vector3(float.Parse(parts[0].Replace("f", "").Trim(), CultureInfo.InvariantCulture), float.Parse(parts[1].Replace("f", "").Trim(), CultureInfo.InvariantCulture), float.Parse(parts[2].Replace("f", "").Trim(), CultureInfo.InvariantCulture));
                 }
             }
             catch (Exception) { }
