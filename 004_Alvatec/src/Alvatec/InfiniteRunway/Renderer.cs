@@ -548,9 +548,9 @@ namespace Alvatec.InfiniteRunway
             {
                 device.RasterizerState = RasterizerState.CullCounterClockwise;
                 device.BlendState = shading.AlphaBlendState;
-                // Transparent calls neither test nor write depth. The sorted order alone decides
-                // what ends up on top.
-                device.DepthStencilState = DepthStencilState.None;
+                // Transparent calls test depth but do not write it. The sorted order decides
+                // which transparent ends up on top.
+                device.DepthStencilState = DepthStencilState.DepthRead;
                 transparentCalls.Cull();
                 transparentCalls.Sort();
                 transparentCalls.Draw(shading.RenderProj, currentFrame, 0, transparentCalls.sortedKeyCount, false);
