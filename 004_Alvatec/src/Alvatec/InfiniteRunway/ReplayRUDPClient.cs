@@ -90,10 +90,13 @@ namespace Alvatec.InfiniteRunway
 
 			// The stopwatch is restarted before ResetTime is set, so playback resumes from the new
 			// time and not from the old elapsed time.
-			this.packetStopwatch = Stopwatch.StartNew();
-			ResetTime = e.NewTime;
-			LastPacketTime = ResetTime;
-			LiveReplaySystem.Paused = false;
+			lock (this) {
+				currentPacket = null;
+				this.packetStopwatch = Stopwatch.StartNew();
+				ResetTime = e.NewTime;
+				LastPacketTime = ResetTime;
+				LiveReplaySystem.Paused = false;
+			}
 		}
 
 		private void ProcessPackets()
@@ -146,12 +149,16 @@ namespace Alvatec.InfiniteRunway
 								countingTime+= TimeSpan.FromMilliseconds(timeCounter.Elapsed.TotalMilliseconds * LiveReplaySystem.TimeScale);
 								CurrentTime = countingTime;
 								timeCounter.Restart();
+								ResetTime = countingTime;
+								packetStopwatch.Restart();
 							}
 							else
 							{
 								// At normal speed, time comes from the reset time plus the
 								// stopwatch, so no rounding error builds up.
 								CurrentTime = ResetTime + packetStopwatch.Elapsed;
+								countingTime = CurrentTime;
+								timeCounter.Restart();
 							}
 
 							// Playback time is clamped to the end of the recording, and playback
