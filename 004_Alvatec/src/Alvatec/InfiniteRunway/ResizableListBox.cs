@@ -188,7 +188,7 @@ namespace Alvatec.InfiniteRunway
 		/// </summary>
 		protected virtual void RenderItem(RenderingContext context, int yIndex, object item, Rectangle itemBounds, Color foregroundColor)
         {
-			string str = item.ToString();
+			string str = item?.ToString();
 			if (string.IsNullOrEmpty(str)) str = string.Empty;
 
 			Vector2 size = context.MeasureString(Font, str);
