@@ -272,7 +272,7 @@ namespace Alvatec.InfiniteRunway
 
             selectionInfo = new SelectionInfo();
             // First check to see if we hit a control node
-            if (currentSelectionInfo != null && (CurrentMode == EditorMode.ShapeEditing || CurrentMode == EditorMode.BuildingTexturing))
+            if (currentSelectionInfo != null && currentSelectionInfo.ObjectIDs?.Length > 0 && (CurrentMode == EditorMode.ShapeEditing || CurrentMode == EditorMode.BuildingTexturing))
             {
                 // Only the first selected object is tested for handles.
                 var objectInfo = CurrentAirport.GetObjectInfo(currentSelectionInfo.ObjectIDs[0]);
