@@ -133,6 +133,8 @@ namespace Alvatec.InfiniteRunway
                 contentManager.Dispose();
                 contentManager = null;
             }
+            modelPathToModelIndexMap.Clear();
+            rebuilt.Clear();
         }
 
         /// <summary>
@@ -147,11 +149,15 @@ namespace Alvatec.InfiniteRunway
             if (Interlocked.Decrement(ref modelReferenceCounts[modelIndex]) == 0)
             {
                 SceneryModel model = models[modelIndex];
-                contentManager.Unload(model.FullPath);
+                int mappedIndex;
+                if (modelPathToModelIndexMap.TryGetValue(model.Filename, out mappedIndex) && mappedIndex == modelIndex)
+                {
+                    contentManager.Unload(model.FullPath);
+                    modelPathToModelIndexMap.Remove(model.Filename);
+                }
                 rebuilt.Remove(model.Model);
                 model.Destroy();
                 models[modelIndex] = null;
-                modelPathToModelIndexMap.Remove(model.Filename);
                 modelIndexPool.Return(modelIndex);
             }
             else
@@ -316,7 +322,8 @@ namespace Alvatec.InfiniteRunway
         {
             ref var modelInstanceData = ref modelInstances[modelInstanceId];
             modelInstanceData.skeleton.SetTransform(boneIndex, ref transform);
-            updatedModelInstances[updatedModelInstanceCount++] = modelInstanceId;
+            if (updatedModelInstanceCount < updatedModelInstances.Length && Array.IndexOf(updatedModelInstances, modelInstanceId, 0, updatedModelInstanceCount) < 0)
+                updatedModelInstances[updatedModelInstanceCount++] = modelInstanceId;
         }
 
         public static string[] GetMeshNames(int modelInstanceId)
@@ -534,6 +541,7 @@ namespace Alvatec.InfiniteRunway
 
         private static int submittedInstanceCount = 0;
         private static int shadowCount = 0;
+        private static readonly object submitLock = new object();
 
         public static int updatedModelInstanceCount = 0;
         public static int[] updatedModelInstances = new int[2048];
@@ -576,8 +584,8 @@ namespace Alvatec.InfiniteRunway
 
 
         /// <summary>
-        /// Several callers can reserve disjoint slot ranges at once through Interlocked.Add. Each
-        /// one then writes only its own range.
+        /// Several callers may call this at once. Each reserves a disjoint slot range through
+        /// Interlocked.Add and writes only its own range while holding a lock.
         /// </summary>
         public static void Submit(
             int[] modelInstanceIds,
@@ -590,6 +598,8 @@ namespace Alvatec.InfiniteRunway
                 return;
             }
 
+            lock (submitLock)
+            {
             int itemOffset = Interlocked.Add(ref submittedInstanceCount, count) - count;
             EnsureCapacity(submittedInstanceCount);
 
@@ -627,6 +637,7 @@ namespace Alvatec.InfiniteRunway
                 submittedInstances[i] = modelInstanceId;
                 submittedGroundElevations[i] = groundElevations[j];
                 boundingBoxes[i] = modelInstances[modelInstanceId].BoundingBox;
+            }
             }
         }
 
