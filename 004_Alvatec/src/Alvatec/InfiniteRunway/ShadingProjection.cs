@@ -120,15 +120,18 @@ namespace Alvatec.InfiniteRunway
             if (viewNative)
             {
                 // With viewNative the full products are inverted; otherwise the inverse is
-                // composed from the projection inverse and the given view matrices, which the
-                // caller must supply accordingly.
+                // composed from the projection inverse and the inverses of the given view
+                // matrices.
                 MatrixD.Invert(ref viewProjectionD, out viewProjectionInverseD);
                 MatrixD.Invert(ref cameraSpaceViewProjectionD, out cameraSpaceViewProjectionInverseD);
             }
             else
             {
-                MatrixD.Multiply(ref projectionInverseD, ref view, out viewProjectionInverseD);
-                MatrixD.Multiply(ref projectionInverseD, ref cameraSpaceView, out cameraSpaceViewProjectionInverseD);
+                MatrixD viewInverse, cameraSpaceViewInverse;
+                MatrixD.Invert(ref view, out viewInverse);
+                MatrixD.Invert(ref cameraSpaceView, out cameraSpaceViewInverse);
+                MatrixD.Multiply(ref projectionInverseD, ref viewInverse, out viewProjectionInverseD);
+                MatrixD.Multiply(ref projectionInverseD, ref cameraSpaceViewInverse, out cameraSpaceViewProjectionInverseD);
             }
 
             // Single-precision copies are taken only after all double-precision matrices are
