@@ -73,8 +73,8 @@ namespace Alvatec.InfiniteRunway
             grid.ItemsSource = new List<LogbookEntryDataModel>(){new LogbookEntryDataModel(){
             Entry=lastentry}
             };
-            // Selects the index of the last logbook entry, though the grid itself holds one item.
-            grid.SelectedIndex = ApplicationSettings.Instance.Statistics.LogbookEntries.Count - 1;
+            // Selects the single item the grid holds, which is the last logbook entry.
+            grid.SelectedIndex = 0;
             grid.BringSelectedItemIntoView();
 
 
