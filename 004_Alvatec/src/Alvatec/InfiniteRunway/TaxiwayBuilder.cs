@@ -108,16 +108,16 @@ namespace Alvatec.InfiniteRunway
 			// marking.
 			LineWidth = 0.3f;
 			StrokeStyleScaleX = 3000.0f;
-			StrokeStyleScaleY = (1.0f / 2048.0f);
-			StrokeStyleOffsetY = 28.0f / 2048.0f;
+			StrokeStyleScaleY = (28.0f / 2048.0f);
+			StrokeStyleOffsetY = 0.0f;
 
 			switch (lineType)
 			{
 				case LineType.SingleDashedYellow:
 					LineWidth = 0.3f;
 					StrokeStyleScaleX = 3000.0f;
-					StrokeStyleScaleY = (1.0f / 2048.0f) * 1.0f;
-					StrokeStyleOffsetY = (28.0f / 2048.0f) * 1.0f;
+					StrokeStyleScaleY = (28.0f / 2048.0f) * 1.0f;
+					StrokeStyleOffsetY = 0.0f;
 					break;
 				case LineType.SingleDashedWhiteStopBar:
 					LineWidth = 0.6f;
@@ -454,10 +454,10 @@ namespace Alvatec.InfiniteRunway
 			int n = pathCoords.Length;
 			closedLoop = false;
 
-			// With n = 4, this reserves 16 vertices and 24 indices even though only 4 vertices and
-			// 6 indices are written. The extra space only counts toward the command's totals.
-			int vertCount = n * 4;
-			int idxCount = n * 6;
+			// With n = 4, this reserves the 4 vertices and 6 indices that are written for the
+			// tile's two triangles.
+			int vertCount = n;
+			int idxCount = 6;
 			int startVertex = EnsureDrawCommand(PrimitiveType.TriangleList, vertCount, idxCount, currentSatelliteTile, markingsTexturePBR, markingsTextureEmissive, 255, EffectFeature.Output.ColorPBR);
 			drawCommands[drawCommandCount - 1].TransformToWorld = state.Transform;
 
@@ -735,6 +735,8 @@ namespace Alvatec.InfiniteRunway
 					}
 				}
 
+				numPoints = pointCount - start;
+
 				double miterLength = 0.0; // Total length of all strokes
 
 				{
@@ -857,7 +859,7 @@ namespace Alvatec.InfiniteRunway
 						maxZ = Math.Max(tess_arrayPoints[prevIndex].Position.Z, maxZ);
 
 						prevIndex = nextIndex;
-						nextIndex = (nextIndex + 1) % arrayPoints.Length;
+						nextIndex = (nextIndex + 1) % numPoints;
 					}
 
 					tess.AddContour(tess_arrayPoints);
