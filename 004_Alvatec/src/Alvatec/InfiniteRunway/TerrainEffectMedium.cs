@@ -46,8 +46,25 @@ namespace Alvatec.InfiniteRunway
         ///
         /// <param name="cloneSource">The source of which to clone.</param>
         protected TerrainEffectMedium(TerrainEffectMedium cloneSource)
-            : this((Effect)cloneSource)
+            : base(cloneSource)
         {
+            sunDirectionParam = Parameters["u_v3Light0_Vector"];
+            color0Param = Parameters["Color0"];
+            color1Param = Parameters["Color1"];
+            lfoNormalTextureParam = Parameters["LFONormalSampler"];
+            lfoNormalScale12Param = Parameters["LFONormalScale12"];
+            lfoNormalOffset12Param = Parameters["LFONormalOffset12"];
+            hfoNormalTextureParam = Parameters["HFONormalSampler"];
+            hfoNormalScale12Param = Parameters["HFONormalScale12"];
+            hfoNormalOffset12Param = Parameters["HFONormalOffset12"];
+            windSpeedParam = Parameters["WindSpeed"];
+            invFadeDistanceParam = Parameters["InvFadeDistance"];
+            fadePowerParam = Parameters["FadePower"];
+            fresEnvRefrParam = Parameters["FresEnvRefr"];
+            sunColorParam = Parameters["SunColor"];
+            lutTextureParam = Parameters["LutSampler"];
+            lutRangeParam = Parameters["LutRange"];
+            specularExponentParam = Parameters["u_fSpecularExponent"];
         }
         /// <summary>
         /// Creates a clone of the current TerrainEffectMedium instance.
@@ -58,8 +75,8 @@ namespace Alvatec.InfiniteRunway
         /// </returns>
         public override Effect Clone()
         {
-            // Runs the parameter lookups again on the copy; fields kept only in the base are not
-            // copied by this path.
+            // Runs the parameter lookups again on the copy; fields kept only in the base are
+            // copied by the base copy constructor.
             return new TerrainEffectMedium(this);
         }
         /// <summary>
