@@ -165,7 +165,7 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
                     {
                         Fix fix = new Fix();
                         fix.Name = items[2];
-                        fix.Location = new Coordinate(double.Parse(items[1]), double.Parse(items[0]));
+                        fix.Location = new Coordinate(double.Parse(items[1], CultureInfo.InvariantCulture), double.Parse(items[0], CultureInfo.InvariantCulture));
 
                         List<Fix> fixes;
 
@@ -215,12 +215,12 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
                 {
                     Airway airway = new Airway();
                     airway.StartID = items[0];
-                    airway.StartLocation = new Coordinate(float.Parse(items[2]), float.Parse(items[1]));
+                    airway.StartLocation = new Coordinate(float.Parse(items[2], CultureInfo.InvariantCulture), float.Parse(items[1], CultureInfo.InvariantCulture));
                     airway.EndID = items[3];
-                    airway.EndLocation = new Coordinate(float.Parse(items[5]), float.Parse(items[4]));
+                    airway.EndLocation = new Coordinate(float.Parse(items[5], CultureInfo.InvariantCulture), float.Parse(items[4], CultureInfo.InvariantCulture));
                     airway.Type = (AirwayType)Enum.Parse(typeof(AirwayType), items[6]);
-                    airway.MaxAltitude = float.Parse(items[7]) * 100.0f;
-                    airway.MaxAltitude = float.Parse(items[8]) * 100.0f;
+                    airway.MaxAltitude = float.Parse(items[7], CultureInfo.InvariantCulture) * 100.0f;
+                    airway.MaxAltitude = float.Parse(items[8], CultureInfo.InvariantCulture) * 100.0f;
                     // The last field may list several names joined by '-'. The first one becomes
                     // Name.
                     string[] names = items[9].Split('-');
@@ -369,7 +369,10 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
                     // Clearing the airport after any error makes the rest of that airport's rows
                     // fall through ProcessLine unread. One bad row drops the remainder of the
                     // airport, not just the row.
-                    parserState.DismissLine();
+                    if (!(e is DuplicateBoundariesException))
+                    {
+                        parserState.DismissLine();
+                    }
                     parserState.Airport = null;
                 }
                 catch (Exception e)
@@ -494,7 +497,7 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
         {
             VOR airportNavaid = new VOR();
             ReadNavaidCommonData(items, airportNavaid);
-            airportNavaid.SlavedVariation = float.Parse(items[6]);
+            airportNavaid.SlavedVariation = float.Parse(items[6], CultureInfo.InvariantCulture);
             airportNavaid.Identifier = items[7];
 
             airportNavaid.Name = PackEnd(items, 8);
@@ -505,7 +508,7 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
         {
             Localizer airportNavaid = new Localizer();
             ReadNavaidCommonData(items, airportNavaid);
-            airportNavaid.Bearing = float.Parse(items[6]);
+            airportNavaid.Bearing = float.Parse(items[6], CultureInfo.InvariantCulture);
             airportNavaid.Identifier = items[7];
             airportNavaid.ICAO = items[8];
             airportNavaid.Runway = items[9];
@@ -521,8 +524,8 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
             // bearing into the rest. For example, "300090.5" gives angle 300 / 100 = 3.00 and
             // bearing 90.5. The field must be at least three characters long.
             string realGlidelslopeBearing = items[6].Substring(0, 3);
-            airportNavaid.GlideSlopeAngle = float.Parse(realGlidelslopeBearing) / 100.0f;
-            airportNavaid.Bearing = float.Parse(items[6].Substring(3, items[6].Length - 3));
+            airportNavaid.GlideSlopeAngle = float.Parse(realGlidelslopeBearing, CultureInfo.InvariantCulture) / 100.0f;
+            airportNavaid.Bearing = float.Parse(items[6].Substring(3, items[6].Length - 3), CultureInfo.InvariantCulture);
             airportNavaid.Identifier = items[7];
             airportNavaid.ICAO = items[8];
             airportNavaid.Runway = items[9];
@@ -534,16 +537,18 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
         {
             Marker airportNavaid = new Marker();
             ReadNavaidCommonData(items, airportNavaid);
-            airportNavaid.Bearing = float.Parse(items[6]);
+            airportNavaid.Bearing = float.Parse(items[6], CultureInfo.InvariantCulture);
             airportNavaid.ICAO = items[8];
             airportNavaid.Runway = items[9];
             airportNavaid.Name = PackEnd(items, 10);
             airportNavaid.Type = (MarkerType)int.Parse(items[0]);
+            airportNavaid.Identifier = items[7];
+            airportNavaids.Add(airportNavaid);
         }
 
         private void ReadNavaidCommonData(string[] items, NavaidBase navaid)
         {
-            navaid.Location = new Coordinate(float.Parse(items[2]), float.Parse(items[1]));
+            navaid.Location = new Coordinate(float.Parse(items[2], CultureInfo.InvariantCulture), float.Parse(items[1], CultureInfo.InvariantCulture));
             navaid.Elevation = int.Parse(items[3]);
             navaid.Frequency = int.Parse(items[4]);
             navaid.ReceptionRange = int.Parse(items[5]);
@@ -588,7 +593,7 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
         private void ReadWindsock(ParserState parserState, string[] items)
         {
             WindSock windSock = new WindSock();
-            windSock.Location = new Coordinate(float.Parse(items[2]), float.Parse(items[1]));
+            windSock.Location = new Coordinate(float.Parse(items[2], CultureInfo.InvariantCulture), float.Parse(items[1], CultureInfo.InvariantCulture));
             windSock.Lighted = (int.Parse(items[3]) == 1);
             parserState.Airport.Windsocks.Add(windSock);
         }
@@ -596,7 +601,7 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
         private void ReadBeacon(ParserState parserState, string[] items)
         {
             Beacon beacon = new Beacon();
-            beacon.Location = new Coordinate(float.Parse(items[2]), float.Parse(items[1]));
+            beacon.Location = new Coordinate(float.Parse(items[2], CultureInfo.InvariantCulture), float.Parse(items[1], CultureInfo.InvariantCulture));
             beacon.Type = verifyEnumInt<BeconType>(parserState, items, 3);
             parserState.Airport.Beacon = beacon;
         }
@@ -608,13 +613,13 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
             shape.SurfaceType = verifyEnumInt<SurfaceType>(parserState, items, 10);
             shape.Name = items[3];
 
-            Coordinate startPosition = new Coordinate(float.Parse(items[2]), float.Parse(items[1]));
+            Coordinate startPosition = new Coordinate(float.Parse(items[2], CultureInfo.InvariantCulture), float.Parse(items[1], CultureInfo.InvariantCulture));
 
-            float direction = float.Parse(items[4]);
+            float direction = float.Parse(items[4], CultureInfo.InvariantCulture);
             // Lengths in old-style rows are in feet. Each half length is laid out from the centre,
             // in the given direction and in the opposite one.
-            float length = FlightSimUtils.ConvertFeetToMeters(float.Parse(items[5]));
-            float width = FlightSimUtils.ConvertFeetToMeters(float.Parse(items[8]));
+            float length = FlightSimUtils.ConvertFeetToMeters(float.Parse(items[5], CultureInfo.InvariantCulture));
+            float width = FlightSimUtils.ConvertFeetToMeters(float.Parse(items[8], CultureInfo.InvariantCulture));
 
             var point1 = GetCoordinate(ref startPosition, direction, (length * 0.5f));
             var point2 = GetCoordinate(ref startPosition, (180.0f + direction) % 360.0f, (length * 0.5f));
@@ -706,7 +711,7 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
         {
             ShapeData<Coordinate> shape = new ShapeData<Coordinate>();
             shape.SurfaceType = verifyEnumInt<SurfaceType>(parserState, items, 1);
-            shape.TextureGrainOrientation = float.Parse(items[3]);
+            shape.TextureGrainOrientation = float.Parse(items[3], CultureInfo.InvariantCulture);
 
             if (items.Length > 4)
             {
@@ -772,7 +777,7 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
                     break;
                 }
 
-                Coordinate coord = new Coordinate(double.Parse(items[2]), double.Parse(items[1]));
+                Coordinate coord = new Coordinate(double.Parse(items[2], CultureInfo.InvariantCulture), double.Parse(items[1], CultureInfo.InvariantCulture));
 
                 PathNode<Coordinate> pathNode = new PathNode<Coordinate>();
                 pathNode.Location = coord;
@@ -812,12 +817,12 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
                         pathNode.LightsType = (TaxiwayLightType)Enum.Parse(typeof(TaxiwayLightType), items[6]);
                     }
 
-                    Coordinate ctrlPnt = new Coordinate(double.Parse(items[4]), double.Parse(items[3]));
+                    Coordinate ctrlPnt = new Coordinate(double.Parse(items[4], CultureInfo.InvariantCulture), double.Parse(items[3], CultureInfo.InvariantCulture));
                     pathNode.ControlPoint = ctrlPnt;
                 }
                 else if(string.Compare(items[0], "116") == 0)
                 {
-                    Coordinate ctrlPnt = new Coordinate(double.Parse(items[4]), double.Parse(items[3]));
+                    Coordinate ctrlPnt = new Coordinate(double.Parse(items[4], CultureInfo.InvariantCulture), double.Parse(items[3], CultureInfo.InvariantCulture));
                     pathNode.ControlPoint = ctrlPnt;
                     break;
                 }
@@ -864,8 +869,8 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
         private void ReadStartLocation(ParserState parserState, string[] items)
         {
             StartLocation startLocation = new StartLocation();
-            startLocation.Location = new Coordinate(float.Parse(items[2]), float.Parse(items[1]));
-            startLocation.Orientation = float.Parse(items[3]);
+            startLocation.Location = new Coordinate(float.Parse(items[2], CultureInfo.InvariantCulture), float.Parse(items[1], CultureInfo.InvariantCulture));
+            startLocation.Orientation = float.Parse(items[3], CultureInfo.InvariantCulture);
             startLocation.Name = PackEnd(items, 4);
 
             AddStartLocation(parserState, startLocation);
@@ -883,8 +888,8 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
             }
 
             StartLocation startLocation = new StartLocation();
-            startLocation.Location = new Coordinate(float.Parse(items[2]), float.Parse(items[1]));
-            startLocation.Orientation = float.Parse(items[3]);
+            startLocation.Location = new Coordinate(float.Parse(items[2], CultureInfo.InvariantCulture), float.Parse(items[1], CultureInfo.InvariantCulture));
+            startLocation.Orientation = float.Parse(items[3], CultureInfo.InvariantCulture);
             startLocation.StartType = (RampStartType)Enum.Parse(typeof(RampStartType), items[4], true);
             startLocation.EquipmentTypes = equipmentType;
             startLocation.Name = PackEnd(items, 6);
@@ -959,7 +964,7 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
         {
             Viewpoint viewpoint = new Viewpoint();
             // Height is given in feet and stored in metres.
-            viewpoint.Location = new Coordinate(float.Parse(items[2]), float.Parse(items[1]), float.Parse(items[3]) * 0.3048f);
+            viewpoint.Location = new Coordinate(float.Parse(items[2], CultureInfo.InvariantCulture), float.Parse(items[1], CultureInfo.InvariantCulture), float.Parse(items[3], CultureInfo.InvariantCulture) * 0.3048f);
             // Only the single word at index 5 is kept as the name.
             viewpoint.Name = items.Length >= 6 ? items[5] : string.Empty;
             parserState.Airport.LoadedViewpoint = viewpoint;
@@ -968,10 +973,10 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
         private void ReadLightingObject(ParserState parserState, string[] items)
         {
             LightingObject lightingObject = new LightingObject();
-            lightingObject.Location = new Coordinate(float.Parse(items[2]), float.Parse(items[1]));
+            lightingObject.Location = new Coordinate(float.Parse(items[2], CultureInfo.InvariantCulture), float.Parse(items[1], CultureInfo.InvariantCulture));
             lightingObject.LightingObjectType = verifyEnumInt<LightingObjectType>(parserState, items, 3);
-            lightingObject.Orientation = float.Parse(items[4]);
-            lightingObject.GlideSlope = float.Parse(items[5]);
+            lightingObject.Orientation = float.Parse(items[4], CultureInfo.InvariantCulture);
+            lightingObject.GlideSlope = float.Parse(items[5], CultureInfo.InvariantCulture);
             // Eight fields carry a runway identifier and a description. Seven carry only a
             // description. Fewer give empty strings.
             lightingObject.RunwayIdentifier = (items.Length == 8 ? items[6] : string.Empty);
@@ -993,7 +998,7 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
                 runwayEnd.Identifier = runwayEnd.Identifier.Remove(0, 1);
             }
 
-            runwayEnd.Location = new Coordinate(float.Parse(items[offset + 2]), float.Parse(items[offset + 1]));
+            runwayEnd.Location = new Coordinate(float.Parse(items[offset + 2], CultureInfo.InvariantCulture), float.Parse(items[offset + 1], CultureInfo.InvariantCulture));
 
             if (runwayEnd.Location.Latitude > 90 || runwayEnd.Location.Latitude < -90 ||
                 runwayEnd.Location.Longitude > 180 || runwayEnd.Location.Longitude < -180)
@@ -1001,8 +1006,8 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
                 throw new RunwayParsingException(parserState, string.Format("Invalid runway end coordinates for {0} (lat < -90 || lat > 90 || lon < -180 || lon > 180)", runwayEnd.Identifier));
             }
 
-            runwayEnd.DisplacedThreshold = float.Parse(items[offset + 3]);
-            runwayEnd.Overrun = float.Parse(items[offset + 4]);
+            runwayEnd.DisplacedThreshold = float.Parse(items[offset + 3], CultureInfo.InvariantCulture);
+            runwayEnd.Overrun = float.Parse(items[offset + 4], CultureInfo.InvariantCulture);
             runwayEnd.Markings = verifyEnumInt<RunwayMarkingType>(parserState, items, offset + 5);
             runwayEnd.Lights = verifyEnumInt<RunwayLightType>(parserState, items, offset + 6);
             runwayEnd.TouchdownLighting = (items[offset + 7] != "0");
@@ -1041,7 +1046,7 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
 
             runway.RunwayEnds = new RunwayEndDefinition[2];
 
-            runway.Width = (float.Parse(items[1]));
+            runway.Width = (float.Parse(items[1], CultureInfo.InvariantCulture));
             runway.Surface = verifyEnumInt<SurfaceType>(parserState, items, 2);
             runway.ShoulderSurface = verifyEnumInt<ShoulderSurfaceType>(parserState, items, 3);
             runway.HasCenterlineLights = (items[5] != "0");
@@ -1180,7 +1185,7 @@ namespace Alvatec.InfiniteRunway.Tools.AirportParser
             private void LoadFile()
             {
                 nextLine = null;
-                fileStream = new FileStream(Filename, FileMode.Open);
+                fileStream = new FileStream(Filename, FileMode.Open, FileAccess.Read, FileShare.Read);
                 reader = new StreamReader(fileStream);
                 LineNumber = 0;
 
