@@ -758,7 +758,7 @@ namespace Alvatec.InfiniteRunway
           {
             // Equal features, primitive and textures allow the next key to join the current run.
             // Any difference closes the run at this key.
-            ref readonly UberKey nextKey = ref sortedKeys[key + 1];
+            ref readonly UberKey nextKey = ref sortedKeys[revert ? ranking - 1 : ranking + 1];
             if (nextKey.features != currentKey.features ||
                 nextKey.primitive != currentKey.primitive ||
                 nextKey.textures != currentKey.textures)
@@ -826,8 +826,10 @@ namespace Alvatec.InfiniteRunway
           currentNormal = default;
           currentGlossOcclusionMetal = default;
           currentAlbedoColor = default;
+          currentEmissiveColor = default;
           currentAerial = default;
           currentAttenuation = default;
+          currentReflectanceFactor = default;
           currentGlossOcclusionMetalFactor = default;
           // Zero can never equal a resolved scale, because a zero scale is replaced by One, so the
           // first material always uploads its scale.
