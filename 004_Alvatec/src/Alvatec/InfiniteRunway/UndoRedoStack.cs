@@ -27,6 +27,7 @@ namespace Alvatec.InfiniteRunway
 		public static void Push(ActionBase action)
 		{
 			stack.Push(action);
+			redoStack.Clear();
 		}
 
 		public static void Undo()
