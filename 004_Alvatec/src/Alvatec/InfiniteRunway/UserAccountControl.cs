@@ -393,7 +393,7 @@ namespace Alvatec.InfiniteRunway
         public void Resize(int width, int height)
         {
             boundsSet = false;
-            descriptionFieldWidth = Bounds.Width - UIUtils.ScaleForCurrentDPI(350);
+            descriptionFieldWidth = width - UIUtils.ScaleForCurrentDPI(350);
 
             UpdateAuthData();
         }
