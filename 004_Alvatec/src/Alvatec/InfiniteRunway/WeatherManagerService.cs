@@ -261,8 +261,8 @@ namespace Alvatec.InfiniteRunway
         {
             ApiCall.GetMetars((Stream originalStream) =>
             {
-                // The write lock is held for the whole callback, from replacing the file through
-                // re-queuing reports and ApplyWeather, and is released at the end.
+                // The write lock is held for the whole callback, from replacing the file to the
+                // end. Reports are re-queued and weather applied through Dispatcher.
                 // DownloadWeatherUpdatesQueue takes the same lock before it seeks in the reader.
                 fileLock.EnterWriteLock();
 
@@ -325,19 +325,22 @@ namespace Alvatec.InfiniteRunway
                     weatherFileAvailable = true;
 
                     //Find any requests to the first file, and update those reports.
-                    foreach (var report in this.weatherReportsByID.Values)
+                    Dispatcher.BeginInvoke(() =>
                     {
-                        if (report.Status == WeatherReportStatus.Available)
+                        foreach (var report in this.weatherReportsByID.Values)
                         {
-                            report.Status = WeatherReportStatus.Downloading;
-                            this.GetWeatherReportInternal(report);
+                            if (report.Status == WeatherReportStatus.Available)
+                            {
+                                report.Status = WeatherReportStatus.Downloading;
+                                this.GetWeatherReportInternal(report);
+                            }
                         }
-                    }
+                    });
                 }
-                // Weather is applied immediately only when the ATC manager exists, because
-                // ApplyWeather reads its nearest-airport list.
+                // Weather is applied only when the ATC manager exists, because ApplyWeather reads
+                // its nearest-airport list.
                 if (InfiniteRunwayCore.Instance.ATCManager != null)
-                    ApplyWeather();
+                    Dispatcher.BeginInvoke(ApplyWeather);
 
                 SystemStatusService.Instance.SetSystemStatus(SystemStatusType.Weather, SystemStatus.OK);
                 // This restarts the 600 s countdown that UpdateWeather checks.
@@ -419,6 +422,8 @@ namespace Alvatec.InfiniteRunway
                 if (reports.Any())
                 {
                     fileLock.EnterWriteLock();
+                    try
+                    {
 
                     foreach (var report in reports)
                     {
@@ -633,7 +638,11 @@ namespace Alvatec.InfiniteRunway
                             report.Status = WeatherReportStatus.Unknown;
                         }
                     });
-                    fileLock.ExitWriteLock();
+                    }
+                    finally
+                    {
+                        fileLock.ExitWriteLock();
+                    }
                 }
             });
         }
@@ -670,6 +679,7 @@ namespace Alvatec.InfiniteRunway
                 distances.Clear();
 
                 double weightSum = 0;
+                var airportDistances = new List<double>();
 
                 if (nearestAirports.Any())
                 {
@@ -693,7 +703,7 @@ namespace Alvatec.InfiniteRunway
                         // count as 0.
                         double distanceFromAirport = Math.Max(0, FlightSimUtils.DistanceBetweenCoordinates(a.Location, entityLocation) - runwayLength);
 
-                        distances.Add(distanceFromAirport);
+                        airportDistances.Add(distanceFromAirport);
                         weightSum += distanceFromAirport;
                     }
 
@@ -721,6 +731,7 @@ namespace Alvatec.InfiniteRunway
                                     foundAirports.Add(a);
                                     foundReports.Add(airportWeather);
                                     weights.Add(normalizedDistanceFromAirport);
+                                    distances.Add(airportDistances[i]);
                                 }
                             }
                         }
