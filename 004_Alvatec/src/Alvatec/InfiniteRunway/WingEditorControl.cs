@@ -314,7 +314,7 @@ namespace Alvatec.InfiniteRunway
                 
                 if (currentMode == ModifierMode.MoveY)
                 {
-                    Vector2 startWindow = ToWindow(ais, ref insideRectangle);
+                    Vector2 startWindow = ToWindow(fingerDownPosition, ref insideRectangle);
                     Vector2 endWindow = ToWindow(e.Position, ref insideRectangle);
                     var offset = startWindow - endWindow;
                     for (int i = 0; i < Parameters.Values.Length; i++)
@@ -323,7 +323,7 @@ namespace Alvatec.InfiniteRunway
                 }
                 else
                 {
-                    Vector2 startWindow = ToWindow(ais, ref insideRectangle);
+                    Vector2 startWindow = ToWindow(fingerDownPosition, ref insideRectangle);
                     Vector2 endWindow = ToWindow(e.Position, ref insideRectangle);
                     var offset = startWindow - endWindow;
                     XRange.Max += offset.X * 0.01f;
