@@ -46,9 +46,8 @@ namespace Alvatec.InfiniteRunway
                 values[off] = r;
                 values[off + 1] = rgb.values[off + 1];
                 values[off + 2] = rgb.values[off + 2];
-                // Alpha is divided by the red channel, floored at 0.0001 so a zero red never
-                // divides by zero; alpha is read from the first channel of the alpha table.
-                values[off + 3] = a.values[off] / Math.Max(0.0001, r);
+                // Alpha is copied as is; alpha is read from the first channel of the alpha table.
+                values[off + 3] = a.values[off];
             }
         }
 
