@@ -106,7 +106,7 @@ namespace RenleLix.Cloud.Multiplayer.Shared {
         }
 
         public override void Sending() {
-            this.AirplanePosition = ATCUtilities.GetAirplanePositioningFromClosestAirport(Receiver as ATCEntity);
+            this.AirplanePosition = ATCUtilities.GetAirplanePositioningFromClosestAirport(Emitter as ATCEntity);
             base.Sending();
         }
 
