@@ -104,6 +104,8 @@ namespace RenleLix.Cloud.Multiplayer.Shared
             TotalPacketsReceived = entityStats.TotalPacketsReceived;
             TotalPacketsSent = entityStats.TotalPacketsSent;
             IPAddress = entityStats.IPAddress;
+            ID = entityStats.ID;
+            Name = entityStats.Name;
         }
 
     }
