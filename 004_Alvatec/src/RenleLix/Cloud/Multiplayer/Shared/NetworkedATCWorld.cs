@@ -211,6 +211,8 @@ namespace RenleLix.Cloud.Multiplayer.Shared
                     }
                     else
                     {
+                        senderThreadActive = false;
+                        DisposeUDPClient();
                         ConnectionFailed(this, EventArgs.Empty);
                         ConnectionState = ConnectionState.Offline;
                     }
@@ -220,6 +222,7 @@ namespace RenleLix.Cloud.Multiplayer.Shared
                     // Any failure during setup tears down the client, so a later Connect starts
                     // from a null UDPClient.
                     StopDataCounterTimer();
+                    senderThreadActive = false;
 
                     DisposeUDPClient();
                     ConnectionFailed(this, EventArgs.Empty);
@@ -813,6 +816,7 @@ namespace RenleLix.Cloud.Multiplayer.Shared
             }
 
             memoryStreamPool1.Dispose();
+            senderThreadActive = false;
             DisposeUDPClient();
             instance = null;
             StopDataCounterTimer();
