@@ -17,8 +17,8 @@ namespace RenleLix.Cloud.Multiplayer.Shared
         SynchronizationContext synchronizationContext;
 
         /// <summary>
-        /// This hides the base event. Subscribers to RUDPClient.MessageReceived are not raised by
-        /// the base OnMessageReceived, which invokes the base event.
+        /// This hides the base event. Subscribers to RUDPClient.MessageReceived are raised alongside
+        /// the base event when a message is dispatched.
         /// </summary>
         public new event EventHandler<RUDPMessageReceivedEventArgs> MessageReceived = delegate { };
 
@@ -140,7 +140,9 @@ namespace RenleLix.Cloud.Multiplayer.Shared
         private void DeserializeAndDispatch(NetIncomingMessage msg, MemoryStream stream, int length)
         {
             PacketBase message = Serializer.Deserialize<PacketBase>(stream,length);
-            OnMessageReceived(new RUDPMessageReceivedEventArgs { Message = message, DataSize = msg.LengthBytes });
+            var receivedArgs = new RUDPMessageReceivedEventArgs { Message = message, DataSize = msg.LengthBytes };
+            OnMessageReceived(receivedArgs);
+            MessageReceived(this, receivedArgs);
             // The stream is rewound after dispatch so recording starts from the beginning of the
             // decompressed bytes.
             stream.Seek(0, SeekOrigin.Begin);
@@ -167,12 +169,13 @@ namespace RenleLix.Cloud.Multiplayer.Shared
         /// </summary>
         /// <param name="hostname">Hostname of the server to connect to.</param>
         /// <param name="port">Port of the server to connect to.</param>
-        /// <param name="connectionTimeout">How long to try before timing out (milliseconds).</param>
+        /// <param name="connectionTimeout">How long to try before timing out (seconds).</param>
         /// <returns></returns>
         public override async Task<bool> ConnectAsync(string hostname, int port, int connectionTimeout, int MTU)
         {
 
             totalActiveRUDPClients++;
+            connectionCompletedEvent.Reset();
             // The connect call only starts the handshake. Completion arrives through the
             // StatusChanged callback.
             await Task.Run(() =>
@@ -188,8 +191,7 @@ namespace RenleLix.Cloud.Multiplayer.Shared
 
             });
             // Blocks the calling thread until the callback signals either Connected or
-            // Disconnected. The event is never reset, so it only works for one connect per
-            // instance.
+            // Disconnected. The event is reset at the start of each connect attempt.
             connectionCompletedEvent.WaitOne();
 
             return IsConnected;
