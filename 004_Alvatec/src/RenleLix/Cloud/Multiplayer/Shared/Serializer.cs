@@ -57,7 +57,7 @@ namespace RenleLix.Cloud.Multiplayer.Shared
             try
             {
                 filename = Path.ChangeExtension(filename, defaultExtension);
-                Stream fileStream = null;
+                Stream fileStream = File.Create(filename);
                 Serializer.Serialize(fileStream, instance);
                 fileStream.Close();
             }
@@ -87,7 +87,7 @@ namespace RenleLix.Cloud.Multiplayer.Shared
                 // Turns Windows-style backslashes into this platform's separator, so stored paths
                 // work on Android as well.
                 filename = filename.Replace('\\', Path.DirectorySeparatorChar);
-                Stream fileStream = null;
+                Stream fileStream = File.OpenRead(filename);
 
                 T result = Deserialize<T>(fileStream);
                 fileStream.Close();
