@@ -137,8 +137,9 @@ namespace RenleLix.Cloud.Multiplayer.Shared
 
                 var Magnetic_Variation = ATCAviationDataManager.AviationDataManger.GetMagneticVariation(Receiver.LastPosition.Location);
                 // Subtracting the variation turns the true bearing into a magnetic one. The result
-                // can fall below 0 or above 360, because it is not wrapped again here.
+                // is wrapped again into the 0 to 360 degree range.
                 dir -= Magnetic_Variation;
+                dir = ((dir % 360) + 360) % 360;
 
                 // Values are rounded to whole numbers, so ToString prints, for example, "12" and
                 // not "12.4".
