@@ -114,8 +114,13 @@ namespace Alvatec.InfiniteRunway.ATC
                             {
                                 newFlightPlan = true;
                             }
+                        }
+                        else
+                        {
+                            newFlightPlan = true;
+                        }
 
-                            if (flightStrip.FlightPlan.Waypoints != null)
+                            if (flightStrip.FlightPlan != null && flightStrip.FlightPlan.Waypoints != null)
                             {
                                 // A plan that has waypoints but no items gets one item per
                                 // waypoint name, so FlightPlanItems is filled whenever the plan is
@@ -132,11 +137,6 @@ namespace Alvatec.InfiniteRunway.ATC
                                     newFlightPlan = true;
                                 }
                             }
-                                }
-                        else
-                        {
-                            newFlightPlan = true;
-                        }
 
                         
 
