@@ -485,7 +485,7 @@ namespace Alvatec.InfiniteRunway.ATC
             var name = frequencyDefinition.Name.ToLower();
             //lets add missing things
             if (!name.Contains("approach") && !name.Contains("arrival"))
-                name = name.Replace("appr", "approach").Replace("app", "approach").Replace(" arr", " approach");
+                name = name.Replace("appr", "app").Replace("app", "approach").Replace(" arr", " approach");
             if (!name.Contains("departure"))
                 name = name.Replace("dep", "departure");
             if (frequencyDefinition.Type == ATCEntityType.Center && !name.Contains("center"))
