@@ -34,6 +34,7 @@ namespace Alvatec.InfiniteRunway.ATC
         option.MessageGroup = 0;
       }
 
+      this.MessageOptions.Clear();
       this.MessageOptions.AddRange(options);
 
       base.UpdateMessageOptions();
