@@ -27,6 +27,7 @@ namespace Alvatec.InfiniteRunway.ATC
                 option.MessageGroup = EntityState.CurrentRunway;
             }
 
+            MessageOptions.Clear();
             MessageOptions.AddRange(options);
         }
 
