@@ -23,6 +23,12 @@ namespace Alvatec.InfiniteRunway.ATC
             this.Pitch = from.Pitch;
             this.Bank = from.Bank;
             this.TimeStamp = from.TimeStamp;
+            this.XVelocity = from.XVelocity;
+            this.YVelocity = from.YVelocity;
+            this.ZVelocity = from.ZVelocity;
+            this.XAcceleration = from.XAcceleration;
+            this.YAcceleration = from.YAcceleration;
+            this.ZAcceleration = from.ZAcceleration;
             if (from.FlightCommandStates != null)
             {
                 this.FlightCommandStates = new float[from.FlightCommandStates.Length];
