@@ -151,6 +151,7 @@ namespace Alvatec.InfiniteRunway
 		public override async Task<bool> ConnectAsync(string hostname, int port, int connectionTimeout, int MTU)
 		{
             totalActiveRUDPClients++;
+            connectionCompletedEvent.Reset();
 
             await Task.Run(() =>
 			{
