@@ -69,6 +69,7 @@ namespace Alvatec.InfiniteRunway {
 			IsConnected = true;
 
 			packetStopwatch = System.Diagnostics.Stopwatch.StartNew();
+			timeCounter.Restart();
 
 			var task = Task.Factory.StartNew(() => {
 				ProcessPackets();
@@ -159,6 +160,8 @@ namespace Alvatec.InfiniteRunway {
 								timeCounter.Restart();
 							} else {
 								CurrentTime = ResetTime + packetStopwatch.Elapsed;
+								countingTime = CurrentTime;
+								timeCounter.Restart();
 							}
 
 							// Clamped so the clock never runs past the end of the recording, and
