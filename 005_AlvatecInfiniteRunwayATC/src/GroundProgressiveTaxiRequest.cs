@@ -103,7 +103,7 @@ namespace Alvatec.InfiniteRunway.ATC
 
             if (SelectedOptions[0].Code == CrossRunway)
             {
-                if (SelectedOptions.Count > 1 && SelectedOptions[2] != null && SelectedOptions[2].Code == ContinueAhead)
+                if (SelectedOptions.Count > 2 && SelectedOptions[2] != null && SelectedOptions[2].Code == ContinueAhead)
                     second = $", {SelectedOptions[2].ToString(synth)}";
 
                 return $"{Receiver.ToString(synth)}, cross {SelectedOptions[1].ToString(synth)}{second}";
