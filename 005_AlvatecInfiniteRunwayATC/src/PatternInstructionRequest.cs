@@ -678,7 +678,7 @@ namespace Alvatec.InfiniteRunway.ATC
         {
             var flightStrip = ATCFlightStripsManager.GetFlightStrip(Emitter.ID);
             string str;
-            if(flightStrip.State.TryGetValue(EntityState.PatternPosition, out str))
+            if(flightStrip != null && flightStrip.State.TryGetValue(EntityState.PatternPosition, out str))
             {
                 // Enum.Parse throws if the stored string is not a PatternStage name.
                 var patternstagestringConversion = (PatternStage)System.Enum.Parse(typeof(PatternStage), str);
