@@ -14,42 +14,42 @@ namespace Alvatec.InfiniteRunway.ATC
         /// Precipitation may be present, but type is unknown.
         /// </summary>
         [ProtoMember(1)]
-        [DataMember]
+        [EnumMember]
         Unknown,
 
         /// <summary>
         /// Having lightning and thunder.
         /// </summary>
         [ProtoMember(1)]
-        [DataMember]
+        [EnumMember]
         Thunderstorms,
 
         /// <summary>
         /// Water falling in drops or solidly over a wide area.
         /// </summary>
         [ProtoMember(1)]
-        [DataMember]
+        [EnumMember]
         Rain,
 
         /// <summary>
         /// Frozen vapor of small, thin, six-sided crystals.
         /// </summary>
         [ProtoMember(1)]
-        [DataMember]
+        [EnumMember]
         Snow,
 
         /// <summary>
         /// Small masses of ice.
         /// </summary>
         [ProtoMember(1)]
-        [DataMember]
+        [EnumMember]
         Hail,
 
         /// <summary>
         /// Tiny water droplets covering the ground.
         /// </summary>
         [ProtoMember(1)]
-        [DataMember]
+        [EnumMember]
         Fog
     }
 }
