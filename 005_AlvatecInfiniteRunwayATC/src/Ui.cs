@@ -7,28 +7,27 @@ namespace Alvatec.InfiniteRunway.ATC
     public class DisconnectionEventArgs : EventArgs
     {
         /// <summary>
-        /// The getter is private, so handlers outside this class can set Reason but cannot read it
-        /// back.
+        /// Handlers outside this class can set Reason and read it back.
         /// </summary>
-        public ConnectionClosedReason Reason { set; private get; }
+        public ConnectionClosedReason Reason { get; set; }
     }
 
     public class ATCMessageSentEventArgs : EventArgs
     {
-        public MessageBase Message { set; private get; }
-        public WorldEntity Emitter { set; private get; }
-        public WorldEntity Receiver { set; private get; }
+        public MessageBase Message { get; set; }
+        public WorldEntity Emitter { get; set; }
+        public WorldEntity Receiver { get; set; }
     }
 }
 
 namespace Alvatec.InfiniteRunway.ATC.Logging
 {
     /// <summary>
-    /// Entry and Level are write-only to other classes; only this class can read them.
+    /// Entry and Level can be written and read by other classes.
     /// </summary>
     public class LogEntryEventArgs : EventArgs
     {
-        public string Entry { set; private get; }
-        public Log.eLogLevel Level { set; private get; }
+        public string Entry { get; set; }
+        public Log.eLogLevel Level { get; set; }
     }
 }
