@@ -29,6 +29,7 @@ namespace Alvatec.InfiniteRunway
             public string Name;
             public bool IsOn;
             public double BootTime;
+            public double BootDuration;
             public bool IsBooted;
 
             public StateHandle IsOnState;
@@ -86,10 +87,12 @@ namespace Alvatec.InfiniteRunway
             states[2].Name = "AP1 ELECTRICS" + " " + handle.Name;
             states[3].Name = "AP2 ELECTRICS" + " " + handle.Name;
 
-            // Only the AP units wait to boot. The CCP units keep BootTime 0, so they count as
+            // Only the AP units wait to boot. The CCP units keep BootDuration 0, so they count as
             // booted as soon as they have power.
             states[2].BootTime = 2.0f;
             states[3].BootTime = 2.0f;
+            states[2].BootDuration = 2.0f;
+            states[3].BootDuration = 2.0f;
 
 
             for (int i = 0; i < states.Length; i++)
@@ -140,7 +143,7 @@ namespace Alvatec.InfiniteRunway
 
         /// <summary>
         /// Order matters: the title and values are drawn before the status pass, and the status
-        /// pass is what refreshes the AP voltages.
+        /// pass is what refreshes the unit voltages.
         /// </summary>
         public static void Render(InstrumentHandle handle, GameTime gameTime, RenderingContext rc, int width, int height)
         {
@@ -309,15 +312,14 @@ namespace Alvatec.InfiniteRunway
             // capped at 1000, moved 100 away from zero and rounded to hundreds. For example, 1200
             // is capped to 1000 and gives 1100.
             rc.DrawText(fontB61210, orange, 252, 50, (isVSEnabled ? targetVS.ToString() : "" + (targetVS > 0 ? 
-                Math.Round((targetDiffVS > 1000 ? 1000 : targetDiffVS) + 100.0,-2) 
-                : Math.Round((targetDiffVS > 1000 ? -1000 : -targetDiffVS) - 100.0,-2))).PadRight(6));
+                Math.Round(((targetDiffVS > 1000 ? 1000 : targetDiffVS) + 100.0) / 100.0) * 100.0 
+                : Math.Round(((targetDiffVS > 1000 ? -1000 : -targetDiffVS) - 100.0) / 100.0) * 100.0)).PadRight(6));
         }
 
         private static void DrawStatusIndicators(RenderingContext rc)
         {
-            // Only the AP units get fresh voltage and current readings. The CCP units keep their
-            // last values.
-            for(int i = 2; i < 4; i++)
+            // Every unit gets fresh voltage and current readings.
+            for(int i = 0; i < 4; i++)
             {
                 // The first handle of each source is the only one that is read.
                 if (states[i].InputVoltageHandle.Length != 0 && states[i].InputAmpDrawHandle.Length != 0)
@@ -327,7 +329,7 @@ namespace Alvatec.InfiniteRunway
                 }
             }
 
-            // Power is checked again after the refresh, so the AP units see this frame's voltage.
+            // Power is checked again after the refresh, so the units see this frame's voltage.
             for (int i = 0; i < states.Length; i++)
             {
                 CheckPowerStatus(ref states[i]);
@@ -355,7 +357,7 @@ namespace Alvatec.InfiniteRunway
             if (state.IsOn = ((state.InputVoltageHandle.Length > 0 && state.InputAmpDrawHandle.Length > 0) ? state.IsOnState.AsBoolean &&
                 state.Voltage > 10 && state.AmpDraw > 0 : state.IsOnState.AsBoolean))
             {
-                if (state.BootTime > 0)
+                if (state.BootDuration > 0)
                 {
                     // Booting finishes once game time passes the stored deadline.
                     state.IsBooted = YapGame.GameTime.TotalGameTime.TotalSeconds > state.BootTime;
@@ -367,9 +369,9 @@ namespace Alvatec.InfiniteRunway
             }
             else
             {
-                // While unpowered, the deadline becomes the current time plus the stored value.
-                // For example, BootTime 2 at t = 10 s gives 12.
-                state.BootTime = YapGame.GameTime.TotalGameTime.TotalSeconds + state.BootTime;
+                // While unpowered, the deadline becomes the current time plus the boot duration.
+                // For example, BootDuration 2 at t = 10 s gives 12.
+                state.BootTime = YapGame.GameTime.TotalGameTime.TotalSeconds + state.BootDuration;
                 state.IsBooted = false;
             }
         }
