@@ -20,6 +20,7 @@ namespace Alvatec.InfiniteRunway
             public string Name;
             public bool IsOn;
             public double BootTime;
+            public double BootDelay;
             public bool IsBooted;
 
             public StateHandle IsOnState;
@@ -77,9 +78,9 @@ namespace Alvatec.InfiniteRunway
             }
             else
             {
-                // While unpowered, the deadline becomes now plus the stored value. For example, 2
+                // While unpowered, the deadline becomes now plus the boot delay. For example, 2
                 // at t = 30 s gives 32.
-                state.BootTime = YapGame.GameTime.TotalGameTime.TotalSeconds + state.BootTime;
+                state.BootTime = YapGame.GameTime.TotalGameTime.TotalSeconds + state.BootDelay;
                 state.IsBooted = false;
             }
         }
@@ -101,6 +102,7 @@ namespace Alvatec.InfiniteRunway
             states = new State[1];
             states[0].Name = "BACKUP HSI ELECTRICS" + " " + handle.Name;
             states[0].BootTime = 2.0f;
+            states[0].BootDelay = 2.0f;
 
             // inputs[0] names the switch, so the caller must supply at least one input.
             states[0].IsOnState = StateStore.GetStateHandle(states[0].Name, inputs[0]);
