@@ -29,6 +29,7 @@ namespace Alvatec.InfiniteRunway
             public string Name;
             public bool IsOn;
             public double BootTime;
+            public double BootDuration;
             public bool IsBooted;
 
             public StateHandle IsOnState;
@@ -161,6 +162,7 @@ namespace Alvatec.InfiniteRunway
             states = new State[1];
             states[0].Name = "ECAM ELECTRICS" + " " + handle.Name;
             states[0].BootTime = 2.0;
+            states[0].BootDuration = states[0].BootTime;
 
             // inputs[0] is required, because it names the power switch state.
             states[0].IsOnState = StateStore.GetStateHandle(states[0].Name, inputs[0]);
@@ -300,8 +302,7 @@ namespace Alvatec.InfiniteRunway
 
         private static void DrawStatusPage(ref State state, RenderingContext rc, GameTime gameTime, int width, int height)
         {
-            // Voltage and current are refreshed only here, so CheckPowerStatus sees the values
-            // from the last booted frame.
+            // Voltage and current are also refreshed in CheckPowerStatus every frame.
             if (state.InputVoltageHandle.Length != 0 && state.InputAmpDrawHandle.Length != 0)
             {
                 state.Voltage = state.InputVoltageHandle[0].AsFloat;
@@ -319,6 +320,11 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         private static void CheckPowerStatus(ref State state)
         {
+            if (state.InputVoltageHandle.Length != 0 && state.InputAmpDrawHandle.Length != 0)
+            {
+                state.Voltage = state.InputVoltageHandle[0].AsFloat;
+                state.AmpDraw = state.InputAmpDrawHandle[0].AsFloat;
+            }
             if (state.IsOn = ((state.InputVoltageHandle.Length > 0 && state.InputAmpDrawHandle.Length > 0) ? state.IsOnState.AsBoolean &&
                 state.Voltage > 10 && state.AmpDraw > 0 : state.IsOnState.AsBoolean))
             {
@@ -334,9 +340,9 @@ namespace Alvatec.InfiniteRunway
             }
             else
             {
-                // While unpowered, the deadline becomes now plus the stored value. For example, 2
+                // While unpowered, the deadline becomes now plus the boot duration. For example, 2
                 // at t = 5 s gives 7.
-                state.BootTime = YapGame.GameTime.TotalGameTime.TotalSeconds + state.BootTime;
+                state.BootTime = YapGame.GameTime.TotalGameTime.TotalSeconds + state.BootDuration;
                 state.IsBooted = false;
             }
         }
