@@ -21,6 +21,7 @@ namespace Alvatec.InfiniteRunway
             public bool IsOn;
             public bool IsBooted;
             public double BootTime;
+            public double BootDelay;
 
             public StateHandle IsOnState;
             public StateHandle IsBootedState;
@@ -68,6 +69,7 @@ namespace Alvatec.InfiniteRunway
             states = new State[1];
             states[0].Name = "FMS ELECTRICS" + " " + handle.Name;
             states[0].BootTime = 2.0f;
+            states[0].BootDelay = 2.0f;
 
             // inputs[0] is required, because it names the power switch state.
             states[0].IsOnState = StateStore.GetStateHandle(states[0].Name, inputs[0]);
@@ -117,9 +119,9 @@ namespace Alvatec.InfiniteRunway
             }
             else
             {
-                // While unpowered, the deadline becomes now plus the stored value. For example, 2
+                // While unpowered, the deadline becomes now plus the boot delay. For example, 2
                 // at t = 8 s gives 10.
-                state.BootTime = YapGame.GameTime.TotalGameTime.TotalSeconds + state.BootTime;
+                state.BootTime = YapGame.GameTime.TotalGameTime.TotalSeconds + state.BootDelay;
                 state.IsBooted = false;
             }
         }
