@@ -52,7 +52,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         private void World_ActiveATCListReceived(object sender, ActiveATCListEventArgs e)
         {
-            if (e.ActiveATCCount > currentFacilities.Frequencies.Length)
+            if (currentFacilities == null || e.ActiveATCCount > currentFacilities.Frequencies.Length)
             {
                 this.currentFacilities = (ATC.ActiveATCList2)e.List.Clone();
                 Dispatcher.BeginInvoke(() =>
