@@ -83,13 +83,13 @@ namespace Alvatec.InfiniteRunway
 			// press show it; wider screens toggle freely.
 			if (InfiniteRunwayUI.Instance.settings.screenResolution.X < 800)
 			{
-				DoubleTapCommand = (x) => { if (SideBarVisible) { InfiniteRunwayUI.Instance.UI.ToggleSideBar.Invoke(); InfiniteRunwayUI.Instance.UI.ToggleSideBar(); } };
-				LongPressCommand = (x) => { if (!SideBarVisible) InfiniteRunwayUI.Instance.UI.ToggleSideBar.Invoke(); InfiniteRunwayUI.Instance.UI.ToggleSideBar();};
+				DoubleTapCommand = (x) => { if (SideBarVisible) { InfiniteRunwayUI.Instance.UI.ToggleSideBar.Invoke(); } };
+				LongPressCommand = (x) => { if (!SideBarVisible) InfiniteRunwayUI.Instance.UI.ToggleSideBar.Invoke(); };
 			}
 			else
 			{
-				DoubleTapCommand = (x) => { InfiniteRunwayUI.Instance.UI.ToggleSideBar.Invoke(); InfiniteRunwayUI.Instance.UI.ToggleSideBar(); };
-				LongPressCommand = (x) => { if (SideBarVisible || !mapControl.Visible) return; InfiniteRunwayUI.Instance.UI.ToggleSideBar.Invoke(); InfiniteRunwayUI.Instance.UI.ToggleSideBar(); };
+				DoubleTapCommand = (x) => { InfiniteRunwayUI.Instance.UI.ToggleSideBar.Invoke(); };
+				LongPressCommand = (x) => { if (SideBarVisible || !mapControl.Visible) return; InfiniteRunwayUI.Instance.UI.ToggleSideBar.Invoke(); };
 			}
 
 			RecordingCallbacks.Instance.SaveCallback += () =>
@@ -301,11 +301,10 @@ namespace Alvatec.InfiniteRunway
 
 			menuButton = new Button { Bounds = new Rectangle(0, 0, 35, 35), Margin = new Rectangle(18, 5), HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Top, Content = "Menu", ForegroundColor = Colors.White };
 			menuButton.ButtonClicked += new UI.MenuLauncher(menuButton, () => new MenuPage(pauseStateToRestore, SetPauseState)).Launch;
-			// This handler and the one added later both run on each toggle, so the second one
-			// decides the final visibility.
+			// This handler and the one added later both run on each toggle; the second one
+			// changes the visibility.
 			InfiniteRunwayUI.Instance.UI.ToggleSideBar += () =>
             {
-                sideBarGrid.Visible = !sideBarGrid.Visible;
                 SideBarVisible = sideBarGrid.Visible;
             };
 
@@ -505,13 +504,13 @@ namespace Alvatec.InfiniteRunway
 							DateTime time;
 							try
 							{
-								time = DateTime.UtcNow.LocalTime(InfiniteRunwayUI.Instance.Services.World.UserAircraft.Zulu.Location);
+								time = DateTime.UtcNow;
 								activeTransceiverMessage = time.ToString("dd") + " " + ((MonthOfYear)time.Month) + " " +
 															time.Year.ToString().PadLeft(4, '0') + hourOffset + " | " + week[(int)time.DayOfWeek];
 							}
 							catch
 							{
-								time = DateTime.UtcNow.ToLocalTime();
+								time = DateTime.UtcNow;
 								activeTransceiverMessage = time.ToString("dd") + " " + ((MonthOfYear)time.Month) + " " +
 															time.Year.ToString().PadLeft(4, '0') + hourOffset + " | " + week[(int)time.DayOfWeek];
 							}
@@ -867,7 +866,9 @@ namespace Alvatec.InfiniteRunway
 
 			mapControl.Update(0);
 			mapControl.Draw();
-			mapControl.Render(new RenderingContext(new Microsoft.Xna.Framework.Graphics.GraphicsDevice(InfiniteRunwayUI.Static.xnaGameInstance.GraphicsDevice.GraphicsDeviceService, new Microsoft.Xna.Framework.Graphics.PresentationParameters()), new Microsoft.Xna.Framework.Graphics.SpriteBatch(InfiniteRunwayUI.Static.xnaGameInstance.GraphicsDevice)));
+			using (var renderDevice = new Microsoft.Xna.Framework.Graphics.GraphicsDevice(InfiniteRunwayUI.Static.xnaGameInstance.GraphicsDevice.GraphicsDeviceService, new Microsoft.Xna.Framework.Graphics.PresentationParameters()))
+			using (var renderSpriteBatch = new Microsoft.Xna.Framework.Graphics.SpriteBatch(InfiniteRunwayUI.Static.xnaGameInstance.GraphicsDevice))
+				mapControl.Render(new RenderingContext(renderDevice, renderSpriteBatch));
 			if (!SideBarVisible)
 				UI.hudControl.Visible = !mapControl.Visible;
 			else
@@ -1188,9 +1189,8 @@ namespace Alvatec.InfiniteRunway
 			{
 				UI.SideBarVisible = !UI.SideBarVisible;
 				sideBarGrid.Visible = UI.SideBarVisible;
-				// Stores the new visibility under AlwaysHideSidebar, so the saved flag is true
-				// when the side bar is shown.
-				Settings.Instance.AlwaysHideSidebar = UI.SideBarVisible;
+				// Stores under AlwaysHideSidebar whether the side bar is now hidden.
+				Settings.Instance.AlwaysHideSidebar = !UI.SideBarVisible;
 			}
 			UpdateHudStatus();
 
@@ -1198,15 +1198,15 @@ namespace Alvatec.InfiniteRunway
 			// message log.
 			var messageSource = ATC.RecordingSystem.Instance.AvailableData.Contains(ATC.RecordingDataType.ATC) == false ? InfiniteRunwayUI.Instance.Services.LiveReplaySystem.LiveReplaySystemData.MessageLog : ATC.RecordingSystem.Instance.ATCMessages.ToList();
 
-			var toRemove = from item in messagesListBox.Items from atcMessage in messageSource where item.Tag as ATC.ATCMessage != null && (item.Tag as ATC.ATCMessage) != null && item.Tag as ATC.ATCMessage != atcMessage select item;
+			var toRemove = (from item in messagesListBox.Items where item.Tag as ATC.ATCMessage != null && !messageSource.Contains(item.Tag as ATC.ATCMessage) select item).ToList();
 
 			bool updated = false;
 			foreach (var item in toRemove)
 			{
 				foreach (var pair in Messengers)
 				{
-					// Removing from the collection while iterating it throws if a match is found.
-					foreach (MessengerMessage message in Messengers[pair.Key].withOutgoing.Messages)
+					// Iterates a copy so matching messages can be removed from the collection.
+					foreach (MessengerMessage message in Messengers[pair.Key].withOutgoing.Messages.ToList())
 					{
 						if (message.Message == item.Text)
 							Messengers[pair.Key].RemoveMessage(message);
@@ -1232,7 +1232,7 @@ namespace Alvatec.InfiniteRunway
 					messagesListBox.Visible = true;
 					fullMessagesListBox.Visible = false;
 				}
-				foreach (MessengerMessage message in Messengers.SelectMany(messenger => messenger.Value.withOutgoing.Messages).Where(obj => messageSource.Contains(obj.AtcMessage) == false))
+				foreach (MessengerMessage message in Messengers.SelectMany(messenger => messenger.Value.withOutgoing.Messages).Where(obj => messageSource.Contains(obj.AtcMessage) == false).ToList())
 				{
 					var messenger = Messengers.Where(x => ATC.ATCVoiceManager.GetTransceiverFromMessage(message.AtcMessage) == x.Key).First();
 					messenger.Value.RemoveMessage(message);
@@ -1244,7 +1244,8 @@ namespace Alvatec.InfiniteRunway
 			if (Services.LiveReplaySystem.LiveReplaySystemData.SelectedCamera != null && hudControl.HUDView.Target?.FlightPlanItem.Callsign != Services.LiveReplaySystem.LiveReplaySystemData.SelectedCamera.TargetCallsign.Callsign)
 			{
 				hudControl.HUDView.Target = InfiniteRunwayUI.Instance.Services.World.FindAircraft(Services.LiveReplaySystem.LiveReplaySystemData.SelectedCamera.TargetCallsign).FirstOrDefault();
-				InfiniteRunwayUI.Instance.Services.World.CoreData.SelectedCamera = Services.LiveReplaySystem.LiveReplaySystemData.SelectedCamera.Cameras.First();
+				if (Services.LiveReplaySystem.LiveReplaySystemData.SelectedCamera.Cameras.Any())
+					InfiniteRunwayUI.Instance.Services.World.CoreData.SelectedCamera = Services.LiveReplaySystem.LiveReplaySystemData.SelectedCamera.Cameras.First();
 			}
 
 			if (Services.World.CoreData.SelectedCamera == null)
