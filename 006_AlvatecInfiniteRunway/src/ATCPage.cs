@@ -118,9 +118,13 @@ namespace Alvatec.InfiniteRunway
 				TabPageControl.TabButtons[UIUtilities.MainPage].ButtonClick(this,EventArgs.Empty);
 			};
 			var checkboxPannel = new StackPanel{VerticalAlignment=VerticalAlignment.Stretch,StackOrientation=StackOrientation.Vertical};
+			checkboxPannel.Children.Add (follow);
 			row1Grid.Children.Add(checkboxPannel,0,1,2,1);
 			aircraftListStackPanel.Children.Add (aircraftList);
+			aircraftListStackPanel.Children.Add (networkStatisticsTextBlock);
 			Children.Add (aircraftListStackPanel);
+			ATCManager.Current.AircraftAdded+=ATCManager_AircraftAdded;
+			ATCManager.Current.AircraftRemoved+=ATCManager_AircraftRemoved;
 		}
 
 		void Connect ()
@@ -147,6 +151,13 @@ namespace Alvatec.InfiniteRunway
 						ATCManager.Current.World=World.Deserialize (ATCManager.DefaultWorldXmlSettingsCodec.Decompress (System.IO.File.ReadAllBytes (UIUtilities.BuildPath(UIUtilities.SettingsPath,"DefaultWorldSettings.xml"))));
 						Log ("Connecting to {0}:{1}", ATCManager.Current.World.Address, ATCManager.Current.World.Port);
 						World_MessageReceived (null, new ATCMessageReceivedEventArgs (new LogMessage("Welcome to the network. Please stand by as we try to connect you....",LogMessageType.Information)));
+						ATCManager.Current.World.MessageReceived+=World_MessageReceived;
+						ATCManager.Current.World.MessageSent+=World_MessageSent;
+						ATCManager.Current.World.DisconnectedEntitiesListReceived+=World_DisconnectedEntitiesListReceived;
+						ATCManager.Current.World.EntityInfoUpdateListReceived+=World_EntityInfoUpdateListReceived;
+						ATCManager.Current.World.TextMessageReceived+=World_TextMessageReceived;
+						ATCManager.Current.World.WelcomePacketReceived+=World_WelcomePacketReceived;
+						ATCManager.Current.World.ServerStatisticsReceived+=World_ServerStatisticsReceived;
 						ATCManager.Current.World.ConnectionEstablished+=World_ConnectionEstablished;
 						ATCManager.Current.World.ConnectionFailed+=World_ConnectionFailed;
 						ATCManager.Current.World.Connect (true);
