@@ -354,7 +354,7 @@ namespace Alvatec.InfiniteRunway
 			var serverLocation = new Coordinate(frequency.Latitude, frequency.Longitude, (float)frequency.Altitude);
 		    var madeMistakes = frequency.MadeMistakes;
 			var entityControl = new ATCEntityControl(world, frequency.ID, frequency.Type, name, callsign,
-                NavigationPage.GetTexture(null), serverLocation, this.entity == null || this.entity == entity, madeMistakes);
+                NavigationPage.GetTexture(null), serverLocation, this.entity == null || Frequency.IDFromEntityZone(this.entity, frequency.Zone) == frequency.ID, madeMistakes);
 
 			atcEntityControls.Add(entityControl);
 			atcTabControl.Add(entityControl);
