@@ -128,9 +128,9 @@ namespace Alvatec.InfiniteRunway
                             // A value that fails to parse becomes 0 through TryParse, and its
                             // waypoint is then drawn as if at 0 degrees.
                             if (coordsWpt.Length > 0)
-                                double.TryParse(coordsWpt[0], out fplLatitudes[i]);
+                                double.TryParse(coordsWpt[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fplLatitudes[i]);
                             if (coordsWpt.Length > 1)
-                                double.TryParse(coordsWpt[1], out fplLongitudes[i]);
+                                double.TryParse(coordsWpt[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fplLongitudes[i]);
                             fplNames[i] = name;
                         }
                     }
