@@ -68,7 +68,13 @@ namespace Alvatec.Framework.Networking
 		private int ReadInt(NetworkStream networkStream)
 		{
 			byte[] bytei = new byte[4];
-			networkStream.Read (bytei, 0, 4);
+			int offset = 0;
+			while (offset < 4) {
+				int read = networkStream.Read (bytei, offset, 4 - offset);
+				if (read == 0)
+					return 0;
+				offset += read;
+			}
 			return BitConverter.ToInt32 (bytei, 0);
 		}
 	}
