@@ -38,5 +38,18 @@ namespace InfiniteRunway.Tests
             Assert.Equal(0xA0000001u, airport.Id);
             Assert.Null(AirportDefinition.GetById(database, 0xA0000002));
         }
+
+        // A record holds each frequency twice, in thousandths and in MHz; the MHz value, read last, gives 128.010 back.
+        [Fact]
+        public void AnAirportRecordsFrequencyIsReadAsStored()
+        {
+            var airport = new AirportDefinition { ICAO = "LSZH", Name = "Zurich" };
+            airport.Frequencies.Add(new Frequency(128010, FrequencyType.Tower, "Zurich Tower"));
+            var record = new MemoryStream();
+            ProtoBuf.Serializer.Serialize(record, airport);
+            record.Position = 0;
+
+            Assert.Equal(128010, ProtoBuf.Serializer.Deserialize<AirportDefinition>(record).Frequencies[0].IntegerFrequency);
+        }
     }
 }
