@@ -121,6 +121,28 @@ namespace InfiniteRunway.Tests
                 editor.Dispose();
             });
         }
+
+        [Fact]
+        public void ANodeAddedToALinePickedFromTheListIsSelected()
+        {
+            start.AsUIThread(() =>
+            {
+                string icao = "C" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant();
+                var editor = OpenEditor(icao);
+                var nodes = new List<PathNode<Coordinate>>
+                {
+                    new PathNode<Coordinate> { Location = new Coordinate(8.550, 47.460), NodeType = NodeType.SimpleLine },
+                    new PathNode<Coordinate> { Location = new Coordinate(8.552, 47.460), NodeType = NodeType.OpenLineEnd }
+                };
+                int line = AirportEditorControl.SceneryDataModel.AddTaxiwayLine(nodes, "A");
+                // The line is picked in the item list, which selects no node, then a node is added with the Add modifier.
+                editor.SelectItems(new SelectionInfo { ObjectIDs = new[] { line }, Type = SelectionType.Object });
+                editor.SelectItems(new SelectionInfo { ObjectIDs = new[] { line }, PointIndices = new[] { 1 }, Type = SelectionType.Point }, AirportEditorControl.SelectionModifiers.Add);
+
+                Assert.Equal(new[] { 1 }, AirportEditorControl.CurrentSelectionInfo.PointIndices);
+                editor.Dispose();
+            });
+        }
     
         [Fact]
         public void UploadInTheFileManagerSendsThePackageWithItsChangelogToTheCloud()
