@@ -248,5 +248,40 @@ namespace InfiniteRunway.Tests
                 editor.Dispose();
             });
         }
+
+        [Fact]
+        public void DownloadOsmKeepsADecimalBuildingHeightUnderACommaDecimalCulture()
+        {
+            start.AsUIThread(() =>
+            {
+                var culture = System.Globalization.CultureInfo.CurrentCulture;
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try
+                {
+                    start.Server.OsmMap = "<osm version=\"0.6\">" +
+                        "<node id=\"1\" lat=\"47.4600\" lon=\"8.5500\"/><node id=\"2\" lat=\"47.4604\" lon=\"8.5500\"/><node id=\"3\" lat=\"47.4604\" lon=\"8.5506\"/><node id=\"4\" lat=\"47.4600\" lon=\"8.5506\"/>" +
+                        "<way id=\"10\"><nd ref=\"1\"/><nd ref=\"2\"/><nd ref=\"3\"/><nd ref=\"4\"/><nd ref=\"1\"/><tag k=\"building\" v=\"hangar\"/><tag k=\"height\" v=\"12.5\"/></way></osm>";
+                    var editor = OpenEditor("G" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant());
+                    TapField(editor, "fileButton");
+                    TapText((ContainerControl)typeof(AirportEditorControl).GetField("fileMenuPage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor), "Download OSM");
+                    for (int i = 0; i < 200 && editor.osmDownloadStringBuilder.ToString().StartsWith("Downloading"); i++)
+                    {
+                        System.Threading.Thread.Sleep(50);
+                        Dispatcher.ExecuteInvokes();
+                    }
+
+                    var model = AirportEditorControl.SceneryDataModel;
+                    var building = Assert.Single(model.Objects.Select(id => model.GetObjectInfo(id)).OfType<SceneryManagerProceduralBuildingItem>());
+                    // The dot is the decimal point, not a thousands separator: 12.5 m, not 125.
+                    Assert.Equal(12.5f, building.Height);
+                    start.Server.OsmMap = "<osm version=\"0.6\"/>";
+                    editor.Dispose();
+                }
+                finally
+                {
+                    System.Globalization.CultureInfo.CurrentCulture = culture;
+                }
+            });
+        }
     }
 }
