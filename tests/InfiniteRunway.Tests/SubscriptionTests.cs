@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
@@ -52,6 +53,30 @@ namespace InfiniteRunway.Tests
                 Assert.True(purchase.Enabled);
                 PageNavigationTests.Tap(page.UIManager.FindControl("actionButton"));
 
+                PageNavigationTests.Tap(page.UIManager.FindControl("backButton"));
+                Assert.Same(below, container.CurrentPage);
+            });
+        }
+
+        // After a tap on the carousel's next arrow, the carousel goes on advancing by itself a full interval later.
+        [Fact]
+        public void TheSubscriptionCarouselAdvancesByItselfAgainAfterATapOnItsArrow()
+        {
+            start.AsUIThread(() =>
+            {
+                var container = WindowContainer.Instance;
+                var below = container.CurrentPage;
+                var page = new LoginSubscriptionPage();
+                container.Navigate(page);
+                var carousel = (CarouselControl)page.UIManager.FindControl("carouselControl");
+                carousel.TimerDuration = 100;
+                carousel.Update(0.016f);
+                PageNavigationTests.Tap(carousel.Children.OfType<Button>().Last());
+                Assert.Equal(1, carousel.SelectedIndex);
+
+                System.Threading.Thread.Sleep(150);
+                carousel.Update(0.016f);
+                Assert.Equal(2, carousel.SelectedIndex);
                 PageNavigationTests.Tap(page.UIManager.FindControl("backButton"));
                 Assert.Same(below, container.CurrentPage);
             });
