@@ -46,17 +46,18 @@ namespace Alvatec.InfiniteRunway
             states[(int)handle].SwitchState = (int)SwitchState.Off;
             StateManager.Register(name + "/state", () => states[(int)handle].SwitchState, (value) => states[(int)handle].SwitchState = value);
             StateManager.Register(name + "/voltage", () => states[(int)handle].Voltage, (value) => states[(int)handle].Voltage = value);
-            // Load written here is added onto each input's amp_draw, so upstream totals include
-            // this switch's consumers.
+            // The change in load written here is added onto each input's amp_draw, so upstream
+            // totals include this switch's consumers.
             StateManager.Register(name + "/amp_draw", () => states[(int)handle].AmpDraw, (value) =>
             {
                 ref var state = ref states[(int)handle];
+                var delta = value - state.AmpDraw;
                 state.AmpDraw = value;
 
                 for (var i = 0; i < state.InputAmpDrawHandle.Length; i++)
                 {
                     StateManager.GetValue(state.InputAmpDrawHandle[i], out float ampDraw);
-                    ampDraw += state.AmpDraw;
+                    ampDraw += delta;
                     StateManager.SetValue(state.InputAmpDrawHandle[i], ampDraw);
                 }
             });
