@@ -896,8 +896,10 @@ namespace Alvatec.InfiniteRunway
 						var g2 = tCoordinates[i].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
 						// A coordinate that fails to parse stays 0.
-						double.TryParse(g2[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fplLatitudes[i]);
-						double.TryParse(g2[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fplLongitudes[i]);
+						if (g2.Length > 0)
+							double.TryParse(g2[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fplLatitudes[i]);
+						if (g2.Length > 1)
+							double.TryParse(g2[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fplLongitudes[i]);
 						fplNames[i] = g;
 					}
 				}
