@@ -771,11 +771,13 @@ namespace Alvatec.InfiniteRunway
 					{
 						var name = routeNames[i];
 						var pos = fplPositions[i].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-						// Each coordinate entry must hold two comma-separated parts. A part that
-						// fails to parse leaves 0 for that value. Parsing uses the invariant
-						// culture.
-						double.TryParse(pos[0], NumberStyles.Float, CultureInfo.InvariantCulture, out fplLatitudes[i]);
-						double.TryParse(pos[1], NumberStyles.Float, CultureInfo.InvariantCulture, out fplLongitudes[i]);
+						// Each coordinate entry holds two comma-separated parts. A part that is
+						// missing or fails to parse leaves 0 for that value. Parsing uses the
+						// invariant culture.
+						if (pos.Length > 0)
+							double.TryParse(pos[0], NumberStyles.Float, CultureInfo.InvariantCulture, out fplLatitudes[i]);
+						if (pos.Length > 1)
+							double.TryParse(pos[1], NumberStyles.Float, CultureInfo.InvariantCulture, out fplLongitudes[i]);
 						fplNames[i] = name;
 					}
 				}
