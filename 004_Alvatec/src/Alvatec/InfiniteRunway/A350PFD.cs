@@ -2831,11 +2831,13 @@ namespace Alvatec.InfiniteRunway
 						{
 							var designation = designations[i];
 							
-							// Each coordinate entry must hold latitude and longitude separated by
-							// a comma. A value that fails to parse becomes 0.
+							// Each coordinate entry holds latitude and longitude separated by a
+							// comma. A value that is missing or fails to parse becomes 0.
 							var cSplit = coordinates[i].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-							double.TryParse(cSplit[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fplLatitudes[i]);
-							double.TryParse(cSplit[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fplLongitudes[i]);
+							if (cSplit.Length > 0)
+								double.TryParse(cSplit[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fplLatitudes[i]);
+							if (cSplit.Length > 1)
+								double.TryParse(cSplit[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fplLongitudes[i]);
 							fplNames[i] = designation;
 						}
 					}
