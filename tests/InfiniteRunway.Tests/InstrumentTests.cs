@@ -31,6 +31,11 @@ namespace InfiniteRunway.Tests
             InstrumentManager.Create("battery", "test/systems/battery/0", new string[0]);
             string name = "test/systems/boeing_transponder_display/0";
             Assert.NotEqual(InstrumentHandle.Invalid, InstrumentManager.Create("boeing_transponder_display", name, new[] { "test/systems/battery/0" }));
+            // A model that nothing registered gets no slot: the invalid handle, not another instrument's, and
+            // destroying it (as an aircraft does with all of its instruments) leaves the others be.
+            InstrumentHandle unknown = InstrumentManager.Create("test_unknown", "test/systems/test_unknown/0", new string[0]);
+            Assert.Equal(InstrumentHandle.Invalid, unknown);
+            InstrumentManager.Destroy(unknown);
             InstrumentManager.Update(new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1)), rc);
 
             InstrumentManager.GetInstrumentSize(name, out int width, out int height);
