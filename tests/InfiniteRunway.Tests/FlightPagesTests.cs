@@ -251,6 +251,19 @@ namespace InfiniteRunway.Tests
             }, "KSFO");
         }
 
+        // The Trainer's throttle slider shows its throttle: idle (the throttle axis at 1000) at the slider's bottom.
+        [Fact]
+        public void TheTrainersThrottleSliderShowsIdleAtItsBottom()
+        {
+            InPausedFlight(game =>
+            {
+                PageNavigationTests.Tap(((ContainerControl)game.UIManager.FindControl("inGameMenuGrid")).FindControl("menuButton"));
+                start.Game.RunOneFrame();
+                Assert.Equal(1000, InfiniteRunwayCore.Instance.Aircraft.FlightCommands.ThrottleAxis.OverrideValue);
+                Assert.Equal(-1000, ((Slider)game.UIManager.FindControl("throttleSlider")).Value);
+            }, "KSFO");
+        }
+
         // The Trainer has no spoilers: its HUD has no Spoilers toggle, which showing the flight's buttons would show.
         [Fact]
         public void TheTrainersHudHasNoSpoilersToggle()
