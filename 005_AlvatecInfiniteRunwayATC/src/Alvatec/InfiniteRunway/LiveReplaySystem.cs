@@ -322,6 +322,9 @@ namespace Alvatec.InfiniteRunway
         public static void StartRecording(Guid userID, Guid sessionID, string userName, double latitude, double longitude, RecordingType recordingType, Guid aircraftID, Guid liveryID, FileStream fileStream)
 		{
 			Mode = LiveReplayMode.Recording;
+			// A writer thread from a stopped recording must finish closing its stream first.
+			if (writeThread != null && !active)
+				writeThread.Join();
 			currentStream = fileStream;
 
             manifest = new RecorderFileManifest
@@ -1601,18 +1604,23 @@ namespace Alvatec.InfiniteRunway
             stream.Read(timeStampBuffer, 0, 8);
 
 			long uniTimestamp = BitConverter.ToInt64(timeStampBuffer, 0);
-			// If the 8 bytes are not a valid file time, FromFileTimeUtc throws. The catch re-reads
-			// a header from a fixed absolute offset instead, so the stream position jumps
-			// backwards and the returned timestamp belongs to that record.
+			// If the 8 bytes are not a valid file time, FromFileTimeUtc throws. Before a fixed
+			// absolute offset the catch re-reads a header from that offset instead, and the
+			// returned timestamp belongs to that record. Later in the file the position is kept
+			// and the time is MinValue.
 			try {
 				timestamp = DateTime.FromFileTimeUtc(uniTimestamp);
 			}
 			catch {
-				stream.Seek(863, SeekOrigin.Begin);
-				stream.Read(dataSizeBuffer, 0, 4);
-				stream.Read(timeStampBuffer, 0, 8);
-				uniTimestamp = BitConverter.ToInt64(timeStampBuffer, 0);
-				timestamp = DateTime.FromFileTimeUtc(uniTimestamp);
+				if (stream.Position - 12 < 863) {
+					stream.Seek(863, SeekOrigin.Begin);
+					stream.Read(dataSizeBuffer, 0, 4);
+					stream.Read(timeStampBuffer, 0, 8);
+					uniTimestamp = BitConverter.ToInt64(timeStampBuffer, 0);
+					timestamp = DateTime.FromFileTimeUtc(uniTimestamp);
+				}
+				else
+					timestamp = DateTime.MinValue;
 			}
 			var fileLoc = stream.Position;
 
