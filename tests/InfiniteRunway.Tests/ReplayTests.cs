@@ -58,6 +58,19 @@ namespace InfiniteRunway.Tests
         }
 
         [Fact]
+        public void ARecordingStartedRightAfterAnotherClosesTheFirstFile()
+        {
+            var first = new FileStream(Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName, "flight.trk"), FileMode.Create, FileAccess.Write, FileShare.Read);
+            LiveReplaySystem.StartRecording(userID, Guid.NewGuid(), "pilot", 37.6, -122.4, LiveReplaySystem.RecordingType.Solo, Guid.NewGuid(), Guid.NewGuid(), first);
+            LiveReplaySystem.StopRecording(37.7, -122.5);
+
+            var path = Record(new WelcomePacket { ProtocolVersion = "2.1", ConnectedUserCount = 7 }, new TextMessage { Text = "hello" });
+
+            Assert.False(first.CanWrite);
+            Assert.Equal(2 * (4 + 8 + 4 + 10), new FileInfo(path).Length);
+        }
+
+        [Fact]
         public void RecordingPlaysBackThroughTheWorld()
         {
             var path = Record(new TextMessage { Text = "hello" }, new WelcomePacket { ProtocolVersion = "2.1", ConnectedUserCount = 7 });
