@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Alvatec.InfiniteRunway;
@@ -69,6 +70,24 @@ namespace InfiniteRunway.Tests
             // The airport sits at the mean of the four runway ends: (10 + 10.01 + 0 + 0) / 4.
             Assert.Equal(5.0025, airport.Location.Latitude, 4);
             Assert.Equal(25.0025, airport.Location.Longitude, 4);
+        }
+
+        // A user whose language writes decimal commas still gets the file's dot decimals.
+        [Fact]
+        public void ACommaDecimalLanguageReadsTheSameRunwayEnds()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var end = Parse().Runways[0].RunwayEnds[1];
+                Assert.Equal(10.01, end.Location.Latitude, 5);
+                Assert.Equal(20.0, end.Location.Longitude, 5);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
