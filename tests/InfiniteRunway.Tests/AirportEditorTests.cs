@@ -283,5 +283,27 @@ namespace InfiniteRunway.Tests
                 }
             });
         }
+
+        class RecordedAction : ActionBase
+        {
+            public List<string> Done;
+            public override void Execute() { Done.Add(Name); }
+            public override void Undo() { Done.Add("undo " + Name); }
+        }
+
+        // An edit made after an undo ends the redo history, so Redo does not bring the undone edit back.
+        [Fact]
+        public void RedoAfterANewEditLeavesTheUndoneEditUndone()
+        {
+            start.AsUIThread(() =>
+            {
+                var done = new List<string>();
+                UndoRedoStack.Push(new RecordedAction { Name = "first", Done = done });
+                UndoRedoStack.Undo();
+                UndoRedoStack.Push(new RecordedAction { Name = "second", Done = done });
+                UndoRedoStack.Redo();
+                Assert.Equal(new[] { "undo first" }, done);
+            });
+        }
     }
 }
