@@ -25,10 +25,9 @@ namespace RenleLix.Cloud.Multiplayer.Shared
         /// </summary>
         public override void MessageSent()
         {
-           // The flight strip is used without a null check. An emitter with no strip throws here.
            var sendee = ATCFlightStripsManager.GetFlightStrip(Emitter.ID);
            string currentstage = string.Empty;
-           if (sendee.State.TryGetValue(EntityState.PatternPosition, out currentstage)) {
+           if (sendee != null && sendee.State.TryGetValue(EntityState.PatternPosition, out currentstage)) {
                 var ps = (PatternStage)Enum.Parse(typeof(PatternStage), currentstage);
                 // Any stage not listed in the switch, including Unknown, becomes Final.
                 var applied = PatternStage.Final;
