@@ -12,22 +12,22 @@ namespace Alvatec.InfiniteRunway.ATC
         /// Every member shares ProtoMember(1); the attribute has no effect on enum values, which
         /// serialize by their ordinal, so reordering members changes the wire data.
         /// </summary>
-        [DataMember]
+        [EnumMember]
         [ProtoMember(1)]
         Unknown,
-        [DataMember]
+        [EnumMember]
         [ProtoMember(1)]
         Thunderstorms,
-        [DataMember]
+        [EnumMember]
         [ProtoMember(1)]
         Rain,
-        [DataMember]
+        [EnumMember]
         [ProtoMember(1)]
         Snow,
-        [DataMember]
+        [EnumMember]
         [ProtoMember(1)]
         Hail,
-        [DataMember]
+        [EnumMember]
         [ProtoMember(1)]
         Fog
     }
