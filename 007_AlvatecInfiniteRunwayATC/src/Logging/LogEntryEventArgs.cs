@@ -7,8 +7,8 @@ namespace Alvatec.InfiniteRunway.ATC.Logging
 		/// <summary>
 		/// Level lets listeners filter the entry without parsing its text.
 		/// </summary>
-		public String Entry { set; private get; }
-		public Log.eLogLevel Level { set; private get; }
+		public String Entry { get; set; }
+		public Log.eLogLevel Level { get; set; }
 
 		public LogEntryEventArgs() { }
 	}
