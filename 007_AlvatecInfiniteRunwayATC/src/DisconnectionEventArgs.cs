@@ -4,11 +4,7 @@ namespace Alvatec.InfiniteRunway.ATC
 {
 	public class DisconnectionEventArgs: EventArgs
 	{
-		/// <summary>
-		/// Reason is write-only to subscribers, so handlers learn of the disconnection but cannot
-		/// read why from this object.
-		/// </summary>
-		public ConnectionClosedReason Reason { set; private get; }
+		public ConnectionClosedReason Reason { get; set; }
 
 		public DisconnectionEventArgs() { }
 	}
