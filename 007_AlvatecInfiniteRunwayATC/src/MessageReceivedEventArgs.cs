@@ -17,9 +17,9 @@ namespace Alvatec.InfiniteRunway.ATC
 
 	public class ATCMessageSentEventArgs: EventArgs
 	{
-		public MessageBase Message { set; private get; }
-		public WorldEntity Emitter { set; private get; }
-		public WorldEntity Receiver { set; private get; }
+		public MessageBase Message { get; set; }
+		public WorldEntity Emitter { get; set; }
+		public WorldEntity Receiver { get; set; }
 
 		public ATCMessageSentEventArgs() { }
 	}
