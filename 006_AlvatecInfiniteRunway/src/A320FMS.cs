@@ -104,6 +104,11 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         private static void CheckPowerStatus(ref State state)
         {
+            if (state.InputVoltageHandle.Length != 0 && state.InputAmpDrawHandle.Length != 0)
+            {
+                state.Voltage = state.InputVoltageHandle[0].AsFloat;
+                state.AmpDraw = state.InputAmpDrawHandle[0].AsFloat;
+            }
             if (state.IsOn = ((state.InputVoltageHandle.Length > 0 && state.InputAmpDrawHandle.Length > 0) ? state.IsOnState.AsBoolean &&
                 state.Voltage > 10 && state.AmpDraw > 0 : state.IsOnState.AsBoolean))
             {
