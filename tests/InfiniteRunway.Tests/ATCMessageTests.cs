@@ -90,6 +90,24 @@ namespace InfiniteRunway.Tests
             Assert.Equal(new[] { typeof(GroundPushbackResponse), typeof(RogerRequest), typeof(WilcoRequest), typeof(UnableRequest), typeof(GroundTaxiResponse) }, menu);
         }
 
+        class AviationDataWithApproach : AviationData
+        {
+            public override ATCFrequencyDefinition[] GetActiveFrequencies(Coordinate coordinate)
+            {
+                return new[] { new ATCFrequencyDefinition { FrequencyID = Guid.NewGuid(), Name = "NorCal Appr", Type = ATCEntityType.Approach, IntegerFrequency = 13510 } };
+            }
+        }
+
+        [Fact]
+        public void HandoffSpellsOutAnAbbreviatedApproachFrequencyOnce()
+        {
+            ATCAviationDataManager.AviationDataManger = new AviationDataWithApproach();
+
+            var handoff = ground.GetCurrentMessages(plane).OfType<ContactOtherFrequencyRequest>().Single();
+
+            Assert.Equal("Norcal Approach on " + (13510 / 100f).ToString("#0.00"), handoff.MessageOptions[0].Label);
+        }
+
         [Fact]
         public void MessageSurvivesProtobufRoundTripThroughPacketBase()
         {
