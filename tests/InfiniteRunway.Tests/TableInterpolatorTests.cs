@@ -19,6 +19,16 @@ namespace InfiniteRunway.Tests
         }
 
         [Fact]
+        public void ValueTableLongerThanTheKeysHoldsThePairedEnd()
+        {
+            // Extra values past the last key are not paired with any key.
+            var table = new TableInterpolator(new float[] { 0, 10, 20 }, new float[] { 0, 100, 300, 900 });
+
+            Assert.Equal(300, table.GetValue(25), 3);
+            Assert.Equal(0, table.GetValue(-5), 3);
+        }
+
+        [Fact]
         public void LiftTableIndexesWholeDegreesFromMinus90()
         {
             var aoa = new double[181];
