@@ -43,6 +43,10 @@ namespace InfiniteRunway.Tests
                 var below = container.CurrentPage;
                 var page = new LoginSubscriptionPage();
                 container.Navigate(page);
+                // A tap opens the page within a frame's Update, so it is drawn before its carousel's first Update.
+                start.Game.RenderingContext.Begin();
+                container.Render(start.Game.RenderingContext);
+                start.Game.RenderingContext.End();
                 var purchase = (Button)page.UIManager.FindControl("purchaseButton");
                 Assert.Equal("Pricing $9.99", purchase.Text);
 

@@ -292,6 +292,11 @@ namespace Alvatec.InfiniteRunway
 
         public override void Render(RenderingContext context)
         {
+            // A tap opens this page within a frame's Update, so it can be drawn before its
+            // carousel's first Update has selected an item; that frame is not drawn.
+            if (carousel.SelectedIndex < 0)
+                return;
+
             // This indexes backgroundImages by carousel position, so the array length must match
             // carousel.Items. LoadImages sizes it from Items.Count.
             if (backgroundImages[carousel.SelectedIndex] != null)
