@@ -56,20 +56,9 @@ namespace Alvatec.InfiniteRunway
                 }
                 else if (objectInfo is PathBasedSceneryItem)
                 {
-                    var pathBasedSceneryItem = objectInfo as PathBasedSceneryItem;
                     Vector3D[] points;
                     if (this.ToPointPositions != null && this.ToPointPositions.TryGetValue(objectInfo.ID, out points))
-                    {
-                        for (int pointIndex = 0; pointIndex < pathBasedSceneryItem.Coordinates.Count; pointIndex++)
-                        {
-                            var position = points[pointIndex];
-                            double lat = 0, lon = 0, h = 0;
-                            Geodesy.WorldToLatLon(Ellipsoid.Default, ref position, out lat, out lon, out h);
-                            pathBasedSceneryItem.Coordinates[pointIndex].Location = new Coordinate(MathHelperD.ToDegrees(lon), MathHelperD.ToDegrees(lat), h);
-                        }
-
-                        SceneryUtils.UpdateObjectShape(pathBasedSceneryItem);
-                    }
+                        PlacePoints(objectInfo as PathBasedSceneryItem, points);
                 }
                 
             }
@@ -101,27 +90,29 @@ namespace Alvatec.InfiniteRunway
                     }
                     else if (objectInfo is PathBasedSceneryItem)
                     {
-                        var pathBasedSceneryItem = objectInfo as PathBasedSceneryItem;
                         Vector3D[] points;
                         if (this.FromPointPositions.TryGetValue(objectInfo.ID, out points))
-                        {
-                            for (int pointIndex = 0; pointIndex < pathBasedSceneryItem.Coordinates.Count; pointIndex++)
-                            {
-                                var position = points[pointIndex];
-                                double lat = 0, lon = 0, h = 0;
-                                // WorldToLatLon returns radians, which are converted to degrees
-                                // before building the Coordinate with longitude first.
-                                Geodesy.WorldToLatLon(Ellipsoid.Default, ref position, out lat, out lon, out h);
-                                pathBasedSceneryItem.Coordinates[pointIndex].Location = new Coordinate(MathHelperD.ToDegrees(lon), MathHelperD.ToDegrees(lat), h);
-                            }
-
-                            SceneryUtils.UpdateObjectShape(pathBasedSceneryItem);
-                        }
+                            PlacePoints(objectInfo as PathBasedSceneryItem, points);
                     }
                 }
             }
 
             SceneryEditor.CurrentAirport.sceneryDataModel.Invalidate();
+        }
+
+        static void PlacePoints(PathBasedSceneryItem pathBasedSceneryItem, Vector3D[] points)
+        {
+            for (int pointIndex = 0; pointIndex < pathBasedSceneryItem.Coordinates.Count; pointIndex++)
+            {
+                var position = points[pointIndex];
+                double lat = 0, lon = 0, h = 0;
+                // WorldToLatLon returns radians, which are converted to degrees
+                // before building the Coordinate with longitude first.
+                Geodesy.WorldToLatLon(Ellipsoid.Default, ref position, out lat, out lon, out h);
+                pathBasedSceneryItem.Coordinates[pointIndex].Location = new Coordinate(MathHelperD.ToDegrees(lon), MathHelperD.ToDegrees(lat), h);
+            }
+
+            SceneryUtils.UpdateObjectShape(pathBasedSceneryItem);
         }
     }
 

@@ -487,28 +487,15 @@ namespace Alvatec.InfiniteRunway
             for (int j = 0; j < navaids.Count; j++)
             {
                 var item = navaids[j];
-                if (item is VOR)
+                if (item is VOR || item is NDB)
                 {
-                    VOR vor = item as VOR;
+                    NavaidBase navaid = item as NavaidBase;
 
-                    if (((NavaidBase)vor).Frequency == frequency)
+                    if (navaid.Frequency == frequency)
                     {
-                        this.Location[i] = vor.Location;
-                        this.Name[i] = vor.Identifier;
-                        this.FullName[i] = vor.Name;
-                        this.Tuned[i] = true;
-                    }
-                }
-
-                if (item is NDB)
-                {
-                    NDB ndb = item as NDB;
-
-                    if (((NavaidBase)ndb).Frequency == frequency)
-                    {
-                        this.Location[i] = ndb.Location;
-                        this.Name[i] = ndb.Identifier;
-                        this.FullName[i] = ndb.Name;
+                        this.Location[i] = navaid.Location;
+                        this.Name[i] = navaid.Identifier;
+                        this.FullName[i] = navaid.Name;
                         this.Tuned[i] = true;
                     }
                 }
