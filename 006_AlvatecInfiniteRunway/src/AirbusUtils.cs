@@ -65,7 +65,9 @@ namespace Alvatec.InfiniteRunway
                 {
                     // Bands given high-to-low are swapped in place so each start is the lower
                     // value.
-                    if(info.StartValues[i] > info.EndValues[i])
+                    if(info.StartValues != null && info.EndValues != null
+                        && i < info.StartValues.Length && i < info.EndValues.Length
+                        && info.StartValues[i] > info.EndValues[i])
                     {
                         var buffer = info.EndValues[i];
                         info.EndValues[i] = info.StartValues[i];
@@ -76,13 +78,12 @@ namespace Alvatec.InfiniteRunway
                 info.Colors = new Color[1];
 
             int buffer2 = info.Precision;
-            // Example: min 0, max 100, precision 2 → 100 ≥ 20, so the loop stops at buffer2 = 11,
-            // the first value where 10·buffer2 exceeds 100.
+            // Example: min 0, max 100, precision 2 → 100 ≥ 20, so the loop lowers buffer2 to 0;
+            // it never exceeds the given precision.
             if(info.MaxValue - info.MinValue >= 10*buffer2 && info.Labels == null)
             {
-                buffer2 = 0;
-                while(info.MaxValue - info.MinValue >= 10*buffer2)
-                    buffer2++;
+                while(buffer2 > 0 && info.MaxValue - info.MinValue >= 10*buffer2)
+                    buffer2--;
             }
 
             // Four arcs of decreasing width with rising depth bias stack into a bevelled track.
@@ -164,7 +165,7 @@ namespace Alvatec.InfiniteRunway
             }
 
             // The value is written with the decimal count worked out above.
-            stringBuilder.AppendNumber(info.Value, buffer2);
+            stringBuilder.Clear().AppendNumber(info.Value, buffer2);
             Vector2 textOffset = new Vector2((float)(info.StartAngle + info.EndAngle), 0)*123;
             rc.DrawOutlinedText(stringBuilder, info.largeFont, new Vector2(instrumentBounds.Right - textOffset.X, instrumentBounds.Center.Y + 3.5f), Color.White, Color.Black, size*0.1f, TextAlignment.Right);
             
@@ -294,7 +295,7 @@ namespace Alvatec.InfiniteRunway
 
             // AppendLine ends every item with a newline, so Split gives a trailing empty string
             // that still takes a row.
-            var strings = stringBuilder.ToString().Split('\n');
+            var strings = stringBuilder.ToString().Replace("\r", "").Split('\n');
             for(int i = 0; i < strings.Length; i++)
             {
                 DrawOutlinedText(rc, stringBuilder.Clear().Append(strings[i]), font, Color.White, Color.Black, new Vector2(bounds.X, memoBounds.Bottom - 2 + i * 20));
