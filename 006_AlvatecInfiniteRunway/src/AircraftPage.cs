@@ -172,7 +172,7 @@ namespace Alvatec.InfiniteRunway
 
 			// Without a selection, index 5 is requested; on a shorter list the ListBox ignores it.
 			if (selectedItem != null)
-				aircraftsListbox.SelectedItem = selectedItem;
+				aircraftsListbox.SelectedItem = selectedItem.Name;
 			else
 				aircraftsListbox.SelectedIndex = 5;
 		}
@@ -257,7 +257,8 @@ namespace Alvatec.InfiniteRunway
 			// Any label containing the localized custom text is shown as that text alone.
 			aircraftNameTextBlock.Text = CurrentLivery.Label.Contains(Localizer.Instance.GetString("$lcl_liveryProvider_custom")) ? Localizer.Instance.GetString("$lcl_liveryProvider_custom") : CurrentLivery.Label;
 
-            LoadThumbnail(CurrentLivery.ThumbnailFilename);
+            string cachedThumbnail = Path.Combine(FileSystem.AppDataRoot, "Liveries", CurrentLivery.ThumbnailFilename);
+            LoadThumbnail(File.Exists(cachedThumbnail) ? cachedThumbnail : CurrentLivery.ThumbnailFilename);
         }
 
 		/// <summary>
@@ -392,7 +393,7 @@ namespace Alvatec.InfiniteRunway
 				}
 
 				if (showLegacyAircraftButton.Checked)
-					availableAircrafts = InfiniteRunway.Instance.Airplanes.Where(x => x.GroupName == "Legacy").ToArray();
+					availableAircrafts = InfiniteRunway.Instance.Airplanes.Where(x => x.Level == "Legacy").ToArray();
 				else if (showProAircraftButton.Checked)
 					availableAircrafts = InfiniteRunway.Instance.Airplanes.Where(x => x.Level == "Pro").ToArray();
 				else
@@ -407,6 +408,8 @@ namespace Alvatec.InfiniteRunway
 				// texture slot was already cleared.
 				if (selectedItem == null)
 					return;
+
+				previousSelectedAirplane = selectedItem;
 
 				InfiniteRunway.Instance.DispatchOnMainThread(() =>
 				{
@@ -495,10 +498,9 @@ namespace Alvatec.InfiniteRunway
                     nextLiveryButton.IsHidden               = false;
                     liverySelectButton.IsHidden             = false;
                     descriptionTextBlock.Opacity            = 0.4f;
+                    descriptionTextBlock.OpacityAnimation   = new FloatRange(0.4f, 1.0f, 0.8f);
                     previousSelectedInt                     = 1;
                 }
-
-                descriptionTextBlock.OpacityAnimation = new FloatRange(0.4f, 1.0f, 0.8f);
             }
             
 
