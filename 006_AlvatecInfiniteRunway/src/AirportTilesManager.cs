@@ -51,7 +51,7 @@ namespace Alvatec.InfiniteRunway
             }
 
             /// <summary>
-            /// Writes one quad into vertex slots 0–3 and index slots 0–5. The indices, however, are
+            /// Appends one quad after the current VertexCount and IndexCount. The indices are
             /// offset by VertexCount, forming triangles (0,1,2) and (2,3,0). UV1.x holds −height/2
             /// on the top edge and +height/2 on the bottom edge.
             /// </summary>
@@ -85,20 +85,20 @@ namespace Alvatec.InfiniteRunway
 
                 currentItem = 0;
 
-                Vertices[0] = v0;
-                Vertices[1] = v1;
-                Vertices[2] = v2;
-                Vertices[3] = v3;
+                Vertices[VertexCount + 0] = v0;
+                Vertices[VertexCount + 1] = v1;
+                Vertices[VertexCount + 2] = v2;
+                Vertices[VertexCount + 3] = v3;
 
                 // Cast to short: a VertexCount above 32767 wraps to negative indices.
                 short idx = (short)VertexCount;
 
-                Indices[0] = (short)(idx + 0);
-                Indices[1] = (short)(idx + 1);
-                Indices[2] = (short)(idx + 2);
-                Indices[3] = (short)(idx + 2);
-                Indices[4] = (short)(idx + 3);
-                Indices[5] = (short)(idx + 0);
+                Indices[IndexCount + 0] = (short)(idx + 0);
+                Indices[IndexCount + 1] = (short)(idx + 1);
+                Indices[IndexCount + 2] = (short)(idx + 2);
+                Indices[IndexCount + 3] = (short)(idx + 2);
+                Indices[IndexCount + 4] = (short)(idx + 3);
+                Indices[IndexCount + 5] = (short)(idx + 0);
 
                 // Counts grow by 4 vertices and 6 indices per call, while currentItem is reset to
                 // 0.
@@ -237,7 +237,7 @@ namespace Alvatec.InfiniteRunway
             /// <param name="c">Third triangle position (Vector2D)</param>
             /// <param name="p">Point in triangle space to convert (Vector2D)</param>
             /// <param name="barycentric">Output barycentric coordinates (Vector3D)</param>
-            void Barycentric(Vector2D a, Vector2D b, Vector2D c, Vector2D p, out Vector3D barycentric) { }
+            void Barycentric(Vector2D a, Vector2D b, Vector2D c, Vector2D p, out Vector3D barycentric) { barycentric = default(Vector3D); }
 
             /// <summary>
             /// Renders the Arrow markings for a given tile
