@@ -4,7 +4,7 @@ namespace Alvatec.InfiniteRunway
 {
     /// <summary>
     /// Fog and scattering values that saved data can set through DataContract members. Every
-    /// property is write-only, so no value can be read back through this type.
+    /// property stores its value in its private field and reads it back from there.
     /// </summary>
     [DataContract]
     public class FogConfiguration
@@ -12,40 +12,50 @@ namespace Alvatec.InfiniteRunway
         [DataMember]
         public float GroundFogAltitude
         {
+            get { return groundFogAltitude; }
             set
             {
+                groundFogAltitude = value;
             }
         }
 
         [DataMember]
         public float GroundFogAltitudeFalloff
         {
+            get { return groundFogAltitudeFalloff; }
             set
             {
+                groundFogAltitudeFalloff = value;
             }
         }
 
         [DataMember]
         public float GroundFogDistanceFalloff
         {
+            get { return groundFogDistanceFalloff; }
             set
             {
+                groundFogDistanceFalloff = value;
             }
         }
 
         [DataMember]
         public float GroundFogHeightFalloff
         {
+            get { return groundFogHeightFalloff; }
             set
             {
+                groundFogHeightFalloff = value;
             }
         }
 
         [DataMember]
         public float SkyThickness
         {
+            get { return skyThickness; }
             set
             {
+                skyThickness = value;
             }
         }
 
@@ -56,112 +66,140 @@ namespace Alvatec.InfiniteRunway
         [DataMember]
         public float MieForwardLobeWidth
         {
+            get { return mieForwardLobeWidth; }
             set
             {
+                mieForwardLobeWidth = value;
             }
         }
 
         [DataMember]
         public float LinSkyVisibility
         {
+            get { return linSkyVisibility; }
             set
             {
+                linSkyVisibility = value;
             }
         }
 
         [DataMember]
         public float LinThickness
         {
+            get { return linThickness; }
             set
             {
+                linThickness = value;
             }
         }
 
         [DataMember]
         public float LinFalloff
         {
+            get { return linFalloff; }
             set
             {
+                linFalloff = value;
             }
         }
 
         [DataMember]
         public float ExpSkyVisibility
         {
+            get { return expSkyVisibility; }
             set
             {
+                expSkyVisibility = value;
             }
         }
 
         [DataMember]
         public float ExpThickness
         {
+            get { return expThickness; }
             set
             {
+                expThickness = value;
             }
         }
 
         [DataMember]
         public float ExpFalloff
         {
+            get { return expFalloff; }
             set
             {
+                expFalloff = value;
             }
         }
 
         [DataMember]
         public float HeightSkyVisibility
         {
+            get { return heightSkyVisibility; }
             set
             {
+                heightSkyVisibility = value;
             }
         }
 
         [DataMember]
         public float HeightThickness
         {
+            get { return heightThickness; }
             set
             {
+                heightThickness = value;
             }
         }
 
         [DataMember]
         public float HeightFalloff
         {
+            get { return heightFalloff; }
             set
             {
+                heightFalloff = value;
             }
         }
 
         [DataMember]
         public float HeightAltitudeThickness
         {
+            get { return heightAltitudeThickness; }
             set
             {
+                heightAltitudeThickness = value;
             }
         }
 
         [DataMember]
         public float GroundFalloff
         {
+            get { return groundFalloff; }
             set
             {
+                groundFalloff = value;
             }
         }
 
         [DataMember]
         public float GroundThickness
         {
+            get { return groundThickness; }
             set
             {
+                groundThickness = value;
             }
         }
 
         [DataMember]
         public float GroundAltitudeThickness
         {
+            get { return groundAltitudeThickness; }
             set
             {
+                groundAltitudeThickness = value;
             }
         }
 
@@ -191,8 +229,7 @@ namespace Alvatec.InfiniteRunway
     }
 
     /// <summary>
-    /// Contract holding only the Mie forward lobe width. It is write-only like the members of
-    /// FogConfiguration.
+    /// Contract holding only the Mie forward lobe width. It is write-only.
     /// </summary>
     [DataContract]
     public class CoefficientConfiguration
