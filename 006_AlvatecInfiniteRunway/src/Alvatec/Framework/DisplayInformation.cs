@@ -47,6 +47,7 @@ namespace Alvatec.Framework
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
+                xdpi = value;
             }
         }
 
@@ -55,6 +56,7 @@ namespace Alvatec.Framework
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
+                ydpi = value;
             }
         }
 
