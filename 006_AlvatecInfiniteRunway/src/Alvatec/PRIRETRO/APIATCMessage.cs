@@ -17,11 +17,15 @@ namespace Alvatec.PRIRETRO
 		private string message;
 		private string synthesizableMessage;
 		private string frequencyName;
+		private Guid emitterID;
+		private Guid frequencyID;
 
 		[DataMember]
 		public bool Received {
+			get { return received; }
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			set {
+				received = value;
 			}
 		}
 
@@ -30,29 +34,37 @@ namespace Alvatec.PRIRETRO
 		/// </summary>
 		[DataMember]
 		public Guid EmitterID {
+			get { return emitterID; }
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			set {
+				emitterID = value;
 			}
 		}
 
 		[DataMember]
 		public string EmitterUserName {
+			get { return emitterUserName; }
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			set {
+				emitterUserName = value;
 			}
 		}
 
 		[DataMember]
 		public string EmitterCallsign {
+			get { return emitterCallsign; }
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			set {
+				emitterCallsign = value;
 			}
 		}
 
 		[DataMember]
 		public string Message {
+			get { return message; }
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			set {
+				message = value;
 			}
 		}
 
@@ -62,8 +74,10 @@ namespace Alvatec.PRIRETRO
 		/// </summary>
 		[DataMember]
 		public string SynthesizableMessage {
+			get { return synthesizableMessage; }
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			set {
+				synthesizableMessage = value;
 			}
 		}
 
@@ -73,15 +87,19 @@ namespace Alvatec.PRIRETRO
 		/// </summary>
 		[DataMember]
 		public Guid FrequencyID {
+			get { return frequencyID; }
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			set {
+				frequencyID = value;
 			}
 		}
 
 		[DataMember]
 		public string FrequencyName {
+			get { return frequencyName; }
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			set {
+				frequencyName = value;
 			}
 		}
 	}
