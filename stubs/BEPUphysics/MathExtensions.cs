@@ -28,6 +28,14 @@ namespace BEPUphysics.MathExtensions
                 v.X * m.M12 + v.Y * m.M22 + v.Z * m.M32,
                 v.X * m.M13 + v.Y * m.M23 + v.Z * m.M33);
         }
+
+        public static void TransformTranspose(ref Vector3 v, ref Matrix3X3 m, out Vector3 result)
+        {
+            result = new Vector3(
+                v.X * m.M11 + v.Y * m.M12 + v.Z * m.M13,
+                v.X * m.M21 + v.Y * m.M22 + v.Z * m.M23,
+                v.X * m.M31 + v.Y * m.M32 + v.Z * m.M33);
+        }
     }
 
     public struct AffineTransform

@@ -126,8 +126,9 @@ namespace Alvatec.Physics.BEPU
         }
 
         /// <summary>
-        /// The point is passed to GetVelocityOfPoint as given, and the velocity it returns is
-        /// multiplied by the orientation matrix before it is handed back.
+        /// The local point is rotated into world space and offset by the body position before it
+        /// is passed to GetVelocityOfPoint, and the world velocity it returns is rotated back into
+        /// body space by the inverse orientation before it is handed back.
         /// </summary>
         public void GetLocalPointVelocity(ref Microsoft.Xna.Framework.Vector3 position, out Vector3 result)
         {
@@ -137,9 +138,10 @@ namespace Alvatec.Physics.BEPU
                 return;
             }
 
-            _mainBody.GetVelocityOfPoint(new Vector3(position.X, position.Y, position.Z), out Vector3 vector);
             Matrix3X3 orientationMatrix = _mainBody.OrientationMatrix;
-            Matrix3X3.Transform(ref vector, ref orientationMatrix, out result);
+            Matrix3X3.Transform(ref position, ref orientationMatrix, out Vector3 worldPoint);
+            _mainBody.GetVelocityOfPoint(worldPoint + _mainBody.Position, out Vector3 vector);
+            Matrix3X3.TransformTranspose(ref vector, ref orientationMatrix, out result);
         }
         
         /// <summary>
@@ -552,7 +554,7 @@ namespace Alvatec.Physics.BEPU
         /// Resets the position and speed
         /// </summary>
         /// <param name="position"></param>
-        /// <param name="at">Where to point to</param>
+        /// <param name="at">The direction to point the nose along</param>
         /// <param name="speed"></param>
         public void ResetPosition(Vector3 position, Vector3 at, float speed)
         {
@@ -565,6 +567,17 @@ namespace Alvatec.Physics.BEPU
             if (speed <= 0)
             {
                 _vehicle.Body.LinearVelocity = Vector3.Zero;
+            }
+            _vehicle.Body.Position = position;
+            Vector3 direction = at;
+            if (direction.LengthSquared() > 0)
+            {
+                direction.Normalize();
+                _vehicle.Body.Orientation = Quaternion.CreateFromRotationMatrix(Matrix.CreateWorld(Vector3.Zero, direction, Vector3.Up));
+                if (speed > 0)
+                {
+                    _vehicle.Body.LinearVelocity = direction * speed;
+                }
             }
             _vehicle.Body.AngularVelocity = default;
             _vehicle.Body.ActivityInformation.Activate();
