@@ -25,28 +25,28 @@ namespace Alvatec.InfiniteRunway
         public float Far { set { far = value; } }
 
         [DataMember()]
-        public int Options { set {  } }
+        public int Options { get { return options; } set {  } }
 
         [DataMember()]
-        public float CamAtmHeightInvScale { set {  } }
+        public float CamAtmHeightInvScale { get { return camAtmHeightInvScale; } set {  } }
 
         [DataMember()]
-        public float SunIntensity { set {  } }
+        public float SunIntensity { get { return sunIntensity; } set {  } }
 
         [DataMember()]
-        public float GroundReflectance { set {  } }
+        public float GroundReflectance { get { return groundReflectance; } set {  } }
 
         [DataMember()]
-        public float Exposure { set {  } }
+        public float Exposure { get { return exposure; } set {  } }
 
         /// <summary>
         /// The members fog and coefficients are lowercase, and because no Name is given, their data
         /// contract names are lowercase too.
         /// </summary>
         [DataMember()]
-        public FogConfiguration fog { set {  } }
+        public FogConfiguration fog { get { return fogConfiguration; } set {  } }
 
         [DataMember()]
-        public CoefficientConfiguration coefficients { set {  } }
+        public CoefficientConfiguration coefficients { get { return coefficientConfiguration; } set {  } }
     }
 }
