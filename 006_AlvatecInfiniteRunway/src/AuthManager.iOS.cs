@@ -60,6 +60,7 @@ namespace Alvatec.InfiniteRunway
             [ProtoMember(1)]
             public string Token
             {
+                get { return token; }
                 set { token = value; }
             }
 
@@ -68,6 +69,7 @@ namespace Alvatec.InfiniteRunway
             [ProtoMember(2)]
             public string UserID
             {
+                get { return userID; }
                 set { userID = value; }
             }
 
@@ -76,6 +78,7 @@ namespace Alvatec.InfiniteRunway
             [ProtoMember(3)]
             public string AdditionalToken
             {
+                get { return additionalToken; }
                 set { additionalToken = value; }
             }
 
@@ -84,6 +87,7 @@ namespace Alvatec.InfiniteRunway
             [ProtoMember(4)]
             public AuthProvider Provider
             {
+                get { return provider; }
                 set { provider = value; }
             }
 
@@ -92,6 +96,7 @@ namespace Alvatec.InfiniteRunway
             [ProtoMember(5)]
             public string Email
             {
+                get { return email; }
                 set { email = value; }
             }
 
@@ -100,6 +105,7 @@ namespace Alvatec.InfiniteRunway
             [ProtoMember(6)]
             public string Password
             {
+                get { return password; }
                 set { password = value; }
             }
         }
