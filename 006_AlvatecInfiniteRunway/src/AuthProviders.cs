@@ -340,20 +340,31 @@ namespace Alvatec.InfiniteRunway
             {
                 //User successfully signed in with Apple
                 var socialLinkRequest = (new SocialLinkRequest() { SocialProvider = "apple", Token = new NSString(appleIdCredential.IdentityToken, NSStringEncoding.UTF8).ToString() });
-                var result = Task.Run(() => ClientApplication.Instance.MyAccount.LinkSocialAccountAsync(socialLinkRequest)).Result;
-                if (result)
+                Task.Run(async () =>
                 {
-                    Debug.WriteLine($"User succeded {nameof(DidComplete)}");
-                }
-                else if (!result)
-                {
-                    UIApplication.SharedApplication.BeginInvokeOnMainThread(() =>
+                    bool result = false;
+                    try
                     {
-                        AuthProviderLoginFailed?.Invoke(null, EventArgs.Empty);
-                    });
-                    Debug.WriteLine($"User failed {nameof(DidComplete)}");
-                    Logout();
-                }
+                        result = await ClientApplication.Instance.MyAccount.LinkSocialAccountAsync(socialLinkRequest);
+                    }
+                    catch (Exception ex)
+                    {
+                        Debug.WriteLine(ex.ToString());
+                    }
+                    if (result)
+                    {
+                        Debug.WriteLine($"User succeded {nameof(DidComplete)}");
+                    }
+                    else if (!result)
+                    {
+                        UIApplication.SharedApplication.BeginInvokeOnMainThread(() =>
+                        {
+                            AuthProviderLoginFailed?.Invoke(null, EventArgs.Empty);
+                        });
+                        Debug.WriteLine($"User failed {nameof(DidComplete)}");
+                        Logout();
+                    }
+                });
             }
         }
         [Export("authorizationController:didCompleteWithError:")]
