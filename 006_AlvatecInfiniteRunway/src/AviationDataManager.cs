@@ -97,11 +97,12 @@ namespace Alvatec.InfiniteRunway
 
                 // The names block starts with an int that becomes the new cursor, followed by an
                 // int entry count and then one uint id per entry.
-                startId = dataSource.Read<int>(ref startId, namesArray, (ulong) 0);
-                var count = dataSource.Read<int>(ref startId, namesArray, (ulong) 0);
+                long cursor = startId;
+                cursor = dataSource.Read<int>(ref cursor, namesArray, (ulong) 0);
+                var count = dataSource.Read<int>(ref cursor, namesArray, (ulong) 0);
 
                 for (int i = 0; i < count; ++i) {
-                    var id = dataSource.Read<uint>(ref startId, namesArray, (ulong) 0);
+                    var id = dataSource.Read<uint>(ref cursor, namesArray, (ulong) 0);
                     if (!cache.Get(id, out waypoint)) {
                         // Ids whose top four bits equal 0xA are loaded as airports; every other id
                         // is loaded as an airspace.
