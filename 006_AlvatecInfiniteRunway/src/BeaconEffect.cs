@@ -20,6 +20,10 @@ namespace Alvatec.InfiniteRunway
         {
             // Cloned so that changing Alpha does not touch the effect shared with other meshes.
             this.effect = (BasicEffect)effect.Clone();
+            foreach (ModelMeshPart part in mesh.MeshParts)
+            {
+                part.Effect = this.effect;
+            }
 
             this.interpolator = new TableInterpolator(TableType.Interpolate1, 0, 0.5f, 1f, 4f, 0, 0, 0, 0.8f);
         }
