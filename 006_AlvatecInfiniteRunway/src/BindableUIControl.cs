@@ -122,9 +122,10 @@ namespace Alvatec.InfiniteRunway
                 if (this.bindingExpression[index] == '.')
                 {
                     var member = this.bindingExpression.Substring(index + 1);
-                    if (members.Count > 1)
+                    var next = this.bindingExpression.IndexOf('.', index + 1);
+                    if (next >= 0)
                     {
-                        member = this.bindingExpression.Substring(index + 1, members.Count - 1);
+                        member = this.bindingExpression.Substring(index + 1, next - index - 1);
                     }
 
                     var type = current.GetType();
@@ -147,7 +148,7 @@ namespace Alvatec.InfiniteRunway
             for (int i = members.Count - 1; i > 0; i--)
             {
                 var type = members[i - 1].GetType();
-                var member = type.GetProperty(this.bindingExpression.Substring(type.Name.Length + 1));
+                var member = type.GetProperty(this.bindingExpression.Split('.')[i]);
                 if (member != null)
                 {
                     var resolved = UIControlBindingResolver.Resolve(members[i - 1], member, this._stateBindingHandle);
