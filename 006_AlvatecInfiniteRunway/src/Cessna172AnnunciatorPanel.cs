@@ -56,6 +56,7 @@ namespace Alvatec.InfiniteRunway {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Create(InstrumentHandle handle, string name, string[] inputs) {
+            if ((int)handle >= states.Length) System.Array.Resize(ref states, (int)handle + 1);
             var state = handle == InstrumentHandle.Invalid ? new State() : states[(int)handle];
 
             state.Name = name;
@@ -188,6 +189,8 @@ namespace Alvatec.InfiniteRunway {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         static Cessna172AnnunciatorPanel() {
+            states = new State[0];
+            stopwatch = new Stopwatch();
         }
     }
 }
