@@ -17,18 +17,18 @@ namespace Alvatec.InfiniteRunway.Cloud
         private bool enabled;
 
         [DataMember]
-        public AirportClassification Class { set { airportClass = value; } }
+        public AirportClassification Class { get { return airportClass; } set { airportClass = value; } }
 
         [DataMember]
-        public float MinValue { set { minValue = value; } }
+        public float MinValue { get { return minValue; } set { minValue = value; } }
 
         [DataMember]
-        public float MinStanding { set { minStanding = value; } }
+        public float MinStanding { get { return minStanding; } set { minStanding = value; } }
 
         [DataMember]
-        public AircraftClass MaxAirplaneClass { set { maxAirplaneClass = value; } }
+        public AircraftClass MaxAirplaneClass { get { return maxAirplaneClass; } set { maxAirplaneClass = value; } }
 
         [DataMember]
-        public bool Enabled { set { enabled = value; } }
+        public bool Enabled { get { return enabled; } set { enabled = value; } }
     }
 }
