@@ -10,15 +10,15 @@ namespace Alvatec.InfiniteRunway.Cloud
         private int altitude;
 
         [DataMember]
-        public double Latitude { set { latitude = value; } }
+        public double Latitude { get { return latitude; } set { latitude = value; } }
 
         [DataMember]
-        public double Longitude { set { longitude = value; } }
+        public double Longitude { get { return longitude; } set { longitude = value; } }
 
         /// <summary>
         /// An int, so the caller must round or drop any fractional altitude.
         /// </summary>
         [DataMember]
-        public int Altitude { set { altitude = value; } }
+        public int Altitude { get { return altitude; } set { altitude = value; } }
     }
 }
