@@ -19,10 +19,10 @@ namespace Alvatec.InfiniteRunway.Cloud
         private string userId;
 
         [DataMember]
-        public string Message { set { message = value; } }
+        public string Message { get { return message; } set { message = value; } }
 
         [DataMember]
-        public string Version { set { version = value; } }
+        public string Version { get { return version; } set { version = value; } }
 
         /// <summary>
         /// Private getter, unlike the field-backed members.
@@ -31,12 +31,12 @@ namespace Alvatec.InfiniteRunway.Cloud
         public DateTime Time { private get; set; }
 
         [DataMember]
-        public string LastLog { set { lastLog = value; } }
+        public string LastLog { get { return lastLog; } set { lastLog = value; } }
 
         [DataMember]
-        public string Device { set { device = value; } }
+        public string Device { get { return device; } set { device = value; } }
 
         [DataMember]
-        public string UserID { set { userId = value; } }
+        public string UserID { get { return userId; } set { userId = value; } }
     }
 }
