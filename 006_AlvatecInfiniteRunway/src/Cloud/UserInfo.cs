@@ -24,6 +24,7 @@ namespace Alvatec.InfiniteRunway.Cloud
         [DataMember(Name="virtualOrganization")]
         public string VirtualOrganization
         {
+            get { return virtualOrganization; }
             set
             {
                 virtualOrganization = value;
@@ -42,6 +43,7 @@ namespace Alvatec.InfiniteRunway.Cloud
         [DataMember(Name="discourseUsername")]
         public string DiscourseUsername
         {
+            get { return discourseUsername; }
             set
             {
                 discourseUsername = value;
@@ -51,6 +53,7 @@ namespace Alvatec.InfiniteRunway.Cloud
         [DataMember(Name="errorCode")]
         public ErrorCode ErrorCode
         {
+            get { return errorCode; }
             set
             {
                 errorCode = value;
