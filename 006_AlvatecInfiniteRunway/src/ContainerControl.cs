@@ -164,7 +164,7 @@ namespace Alvatec.InfiniteRunway
                 T obj = item as T;
                 if ((object)obj != null)
                     found.Add(obj);
-                if (item is ContainerControl)
+                if (item is ContainerControl && ((ContainerControl)item).Children != null)
                 {
                     this.FindControls<T>((IEnumerable<UIControl>)((ContainerControl)item).Children, found);
                 }
