@@ -86,7 +86,7 @@ namespace Alvatec.InfiniteRunway.Core
             if (maxScreenDistance == 0)
                 return;
 
-            targetManualFovOffset += (0 - targetManualFovOffset) * 0.75;
+            targetManualFovOffset += ((1 - currentDiff / maxScreenDistance) * maxFov - targetManualFovOffset) * 0.75;
         }
 
         public override void Update(double dt)
