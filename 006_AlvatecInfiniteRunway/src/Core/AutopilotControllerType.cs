@@ -32,6 +32,7 @@ namespace Alvatec.InfiniteRunway.Core
         Localizer,
         [EnumMember, ProtoEnum]
         LNAV,
+        [EnumMember, ProtoEnum]
         VNAV,
     }
 }
