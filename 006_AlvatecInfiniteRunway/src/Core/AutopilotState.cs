@@ -12,24 +12,31 @@ namespace Alvatec.InfiniteRunway.Core
 	public class AutopilotState
 	{
 		[ProtoMember(1, IsRequired = true)]
+		[DataMember]
 		public bool EnableBankAngle { get; set; }
 
 		[ProtoMember(2, IsRequired = true)]
+		[DataMember]
 		public bool EnableHeading { get; set; }
 
 		[ProtoMember(3, IsRequired = true)]
+		[DataMember]
 		public bool EnableClimbRate { get; set; }
 
 		[ProtoMember(4, IsRequired = true)]
+		[DataMember]
 		public bool EnableAltitude { get; set; }
 
 		[ProtoMember(5, IsRequired = true)]
+		[DataMember]
 		public bool EnableSpeed { get; set; }
 
 		[ProtoMember(6, IsRequired = true)]
+		[DataMember]
 		public float TargetHeading { get; set; }
 
 		[ProtoMember(7, IsRequired = true)]
+		[DataMember]
 		public float TargetClimbRate { get; set; }
 
 		/// <summary>
@@ -37,12 +44,15 @@ namespace Alvatec.InfiniteRunway.Core
 		/// their defaults.
 		/// </summary>
 		[ProtoMember(8, IsRequired = false)]
+		[DataMember]
 		public float TargetAltitude { get; set; }
 
 		[ProtoMember(9, IsRequired = false)]
+		[DataMember]
 		public bool Enabled { get; set; }
 
 		[ProtoMember(10, IsRequired = false)]
+		[DataMember]
 		public float TargetSpeed { get; set; }
 
 		/// <summary>
@@ -50,39 +60,51 @@ namespace Alvatec.InfiniteRunway.Core
 		/// without a jump.
 		/// </summary>
 		[ProtoMember(11, IsRequired = false)]
+		[DataMember]
 		public PIDState[] PIDState { get; set; }
 
 		[ProtoMember(12, IsRequired = true)]
+		[DataMember]
 		public bool EnableApproach { get; set; }
 
 		[ProtoMember(13)]
+		[DataMember]
 		public bool EnableVNav { get; set; }
 
 		[ProtoMember(14)]
+		[DataMember]
 		public bool EnableLNAV { get; set; }
 
 		[ProtoMember(15)]
+		[DataMember]
 		public bool AutoVerticalSpeed { get; set; }
 
 		[ProtoMember(16)]
+		[DataMember]
 		public SpeedHoldMode SpeedHoldMode { get; set; }
 
 		[ProtoMember(17)]
+		[DataMember]
 		public int OriginalTargetWaypointAltitude { get; set; }
 
 		[ProtoMember(18)]
+		[DataMember]
 		public float TargetVNavVS { get; set; }
 
 		[ProtoMember(19)]
+		[DataMember]
 		public float StartVNavVS { get; set; }
 
 		[ProtoMember(20)]
+		[DataMember]
 		public float EaseInTime { get; set; }
 
 		[ProtoMember(21)]
+		[DataMember]
 		public Autopilot.VNAVMode VNavMode { get; set; }
 
 		[ProtoMember(22)]
+		[DataMember]
 		public float TargetBankAngle { get; set; }
 	}
 
@@ -91,9 +113,11 @@ namespace Alvatec.InfiniteRunway.Core
 	public class PIDState
 	{
 		[ProtoMember(1, IsRequired = true)]
+		[DataMember]
 		public float I { get; set; }
 
 		[ProtoMember(2, IsRequired = true)]
+		[DataMember]
 		public float PreviousError { get; set; }
 	}
 }
