@@ -26,7 +26,7 @@ namespace Alvatec.InfiniteRunway.Core
         public float AmpsHr
         {
             get { return _ampsHr; }
-            set { _ampsHr = value; }
+            set { _ampsHr = value; _remaining = value * 3600; }
         }
 
         public float PercentageRemaining
