@@ -201,20 +201,20 @@ namespace Alvatec.InfiniteRunway.Core
                             // leaves the target unchanged.
                             switch(this.fc.ActualFlapsAmount){
                                 case 0:{
-                                    // The target is negated every frame and then lerped a fraction
-                                    // dt*10 toward the flap position. At dt 0.016 that fraction is
+                                    // The target is lerped a fraction dt*10 toward the flap
+                                    // position each frame. At dt 0.016 that fraction is
                                     // 0.16.
-                                    controlSurface.AileronAngle = (float)MathHelper.Lerp(controlSurface.TargetAileronAngle * -1.0f, 0.0f, (float)dt * 10.0f);
+                                    controlSurface.AileronAngle = (float)MathHelper.Lerp(controlSurface.TargetAileronAngle, 0.0f, (float)dt * 10.0f);
                                     break;
                                 }
 
                                     case 1:{
-                                    controlSurface.AileronAngle = (float)MathHelper.Lerp(controlSurface.TargetAileronAngle * -1.0f, -0.564f, (float)dt * 10.0f);
+                                    controlSurface.AileronAngle = (float)MathHelper.Lerp(controlSurface.TargetAileronAngle, -0.564f, (float)dt * 10.0f);
                                     break;
                                     }
 
                                 case 2:{
-                                    controlSurface.AileronAngle = (float)MathHelper.Lerp(controlSurface.TargetAileronAngle * -1.0f, -0.82f, (float)dt * 10.0f);
+                                    controlSurface.AileronAngle = (float)MathHelper.Lerp(controlSurface.TargetAileronAngle, -0.82f, (float)dt * 10.0f);
                                     break;
                                 }
                             }
