@@ -180,7 +180,10 @@ namespace Alvatec.InfiniteRunway.Core
             if (Settings.IsVR)
             {
                 SphereVR.SetFaceTexture(2, InRunway.Instance.Bridge.SkyPalette.FormationCam);
-                InRunway.Instance.SkySphere.Texture = SphereVR.Instance.VRTexture;
+                if (InRunway.Instance.SkySphere != null)
+                {
+                    InRunway.Instance.SkySphere.Texture = SphereVR.Instance.VRTexture;
+                }
                 sceneSun.azimuth = MathHelper.PiOver2 * -1;
                 value = Matrix.CreateRotationZ(MathHelper.Pi / 64);
                 SphereVR.Instance.Transform = value;
@@ -190,7 +193,10 @@ namespace Alvatec.InfiniteRunway.Core
             {
                 //for formation cam - default offset of 5 degrees
                 value = Matrix.CreateRotationZ(MathHelper.ToRadians(5));
-                InRunway.Instance.SkySphere.Transform = value;
+                if (InRunway.Instance.SkySphere != null)
+                {
+                    InRunway.Instance.SkySphere.Transform = value;
+                }
                 scenePlanet.azimuth = 0;
             }
             if (InRunway.Instance.SkySphere != null)
@@ -380,6 +386,8 @@ namespace Alvatec.InfiniteRunway.Core
 
         public override void Update(double dt)
         {
+            base.Update(dt);
+
             //Reset rotation when user select a new camera
             if (TargetAircraft != null && TargetAircraft != lastTarget)
             {
@@ -394,6 +402,8 @@ namespace Alvatec.InfiniteRunway.Core
 
             //Save to use when target changes
             lastTarget = TargetAircraft;
+
+            UpdateTransform();
         }
 
         public string CameraName
