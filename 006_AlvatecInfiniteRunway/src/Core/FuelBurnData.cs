@@ -13,6 +13,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(1)]
         public float[] Altitudes
         {
+            get
+            {
+                return this.altitudes;
+            }
             set
             {
                 this.altitudes = value;
@@ -23,6 +27,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(2)]
         public float[] N1
         {
+            get
+            {
+                return this.n1;
+            }
             set
             {
                 this.n1 = value;
@@ -37,6 +45,10 @@ namespace Alvatec.InfiniteRunway.Core
         [DataMember, ProtoMember(3)]
         public float[][] Data
         {
+            get
+            {
+                return this.data;
+            }
             set
             {
                 this.data = value;
