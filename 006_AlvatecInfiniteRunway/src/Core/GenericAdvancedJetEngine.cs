@@ -197,6 +197,7 @@ namespace Alvatec.InfiniteRunway.Core
             if (shutDownSequenceStopwatch.Elapsed.TotalSeconds >= 3f && shutDownSequenceStopwatch.IsRunning)
             {
                 shutDownSequenceStopwatch.Stop();
+                _state = EngineState.Off;
                 SetState(EngineState.Off);
             }
         }
