@@ -51,6 +51,12 @@ namespace Alvatec.InfiniteRunway.Core
                     {
                         rigNode = item.RigNode;
                         lightProperties = item.LightProperties;
+                        if (isOn)
+                        {
+                            foreach (NativeLight oldLight in lightProperties.NativeLights)
+                                NativeUserAircraft.Instance.DeleteLight(oldLight);
+                            lightProperties.NativeLights.Clear();
+                        }
                         foreach (LightAsset asset in lightProperties.Assets)
                             {
                             if (isOn)
@@ -78,10 +84,11 @@ namespace Alvatec.InfiniteRunway.Core
                                                 {
                                                 position = (Vector3)(rigNode.Position * 0.01f);
                                                 rotation = Matrix.CreateRotationX(((float)rigNode.Rotation.X) * (float)Math.PI / 180f) * Matrix.CreateRotationZ(((float)(-(float)rigNode.Rotation.Y)) * (float)Math.PI / 180f) * Matrix.CreateRotationY(((float)(-(float)rigNode.Rotation.Z)) * (float)Math.PI / 180);
-                                                light = NativeUserAircraft.Instance.AddLight((NativeLightVariant)asset2.Variant, position, rotation, lightType.ToNativeLightType());
-                                                light.IntensityHint = 1f;
-                                                light.LampMesh = lightProperties.LampMesh;
-                                                light.Enabled = isOn;
+                                                NativeLight light2 = NativeUserAircraft.Instance.AddLight((NativeLightVariant)asset2.Variant, position, rotation, lightType.ToNativeLightType());
+                                                light2.IntensityHint = 1f;
+                                                light2.LampMesh = lightProperties.LampMesh;
+                                                light2.Enabled = isOn;
+                                                item.LightProperties.NativeLights.Add(light2);
                                             }
                                         }
                                         break;
@@ -109,7 +116,7 @@ namespace Alvatec.InfiniteRunway.Core
                                     var dx = 1.57079637 * -Math.Sign(vector3D.X) + vector3D.Z;
                                     var dy = 1.57079637 * -Math.Sign(vector3D.Y) + vector3D.Z;
                                     var dz = 1.57079637 * -Math.Sign(vector3D.Z) + vector3D.X;
-                                    var position2 = rigNode.Position * 0.1f;
+                                    var position2 = rigNode.Position * 0.01f;
 
                                     Matrix rotation2 = Matrix.CreateRotationX((float)(dy)) * Matrix.CreateRotationZ((float)(-dx)) * Matrix.CreateRotationY((float)(-dz));
                                     var intensity = (LightIntensity)AircraftVariables.Get(AircraftVariables.Variable.SIM_LIGHT_LANDING_INTENSITY);
