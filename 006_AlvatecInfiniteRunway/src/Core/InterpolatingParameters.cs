@@ -76,7 +76,7 @@ namespace Alvatec.InfiniteRunway.Core
                 maxX = double.MinValue;
                 minX = double.MaxValue;
 
-                // Walks X's length and assumes Y is at least as long. For example, X {0, 10, 5}
+                // Walks X's length and skips indices past the end of Y. For example, X {0, 10, 5}
                 // gives minX 0 and maxX 10.
                 for (var i = 0; i < _X.Length; i++)
                 {
@@ -86,10 +86,10 @@ namespace Alvatec.InfiniteRunway.Core
                     if (_X[i] < minX)
                         minX = _X[i];
 
-                    if (_Y[i] > maxY)
+                    if (i < _Y.Length && _Y[i] > maxY)
                         maxY = _Y[i];
 
-                    if (_Y[i] < minY)
+                    if (i < _Y.Length && _Y[i] < minY)
                         minY = _Y[i];
                 }
             }
