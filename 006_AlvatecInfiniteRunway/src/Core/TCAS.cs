@@ -62,7 +62,7 @@ namespace Alvatec.InfiniteRunway.Core
                         func("Lat", pitch);
                         func("VSI", verticalSpeed);
                         double num4 = InstrumentUtilities.CalculateTCASRelativeAltitude(this, traffic2);
-                        float value = (float)Math.Floor(InstrumentUtilities.RoundTo(Math.Abs(num4), 100.0) / 100.0) * -400f;
+                        float value = (float)Math.Floor(InstrumentUtilities.RoundTo(Math.Abs(num4), 100.0) / 100.0) * -400f * Math.Sign(num4);
                         func("Vert", value);
                     }
                 }
