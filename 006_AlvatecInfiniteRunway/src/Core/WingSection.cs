@@ -267,9 +267,9 @@ namespace Alvatec.InfiniteRunway.Core
             // points along Z.
             Vector2 refToWindVelo = new Vector2(zeroSteerVelocity.Z, -zeroSteerVelocity.Y);
 
-            // A zero velocity normalizes to NaN, so the angle of attack becomes NaN when the
-            // section has no airflow.
-            Vector2 refVelocity2DNormal = Vector2.Normalize(refToWindVelo);
+            // A zero velocity is kept as zero, so the angle of attack is zero when the section
+            // has no airflow.
+            Vector2 refVelocity2DNormal = refToWindVelo == Vector2.Zero ? Vector2.Zero : Vector2.Normalize(refToWindVelo);
             float fRefAoA = (float)(Math.Atan2(refVelocity2DNormal.Y, refVelocity2DNormal.X));
             // Wraps the angle into the range -180..180; for example, 190 becomes -170.
             float fRefAoADeg = MathUtils.AngleMod((float)(fRefAoA * MathUtils.ToDeg), -180, 180);
@@ -393,6 +393,7 @@ namespace Alvatec.InfiniteRunway.Core
 
                     // Drag is summed twice: once at a multiplier of 1, and once at the flap drag
                     // multiplier set next.
+                    tparameters.Multiplier = 1.0f;
                     TotalDragForce += GetDragCoefficient(tparameters);
 
 
