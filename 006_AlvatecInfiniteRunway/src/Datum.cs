@@ -186,12 +186,12 @@ namespace Alvatec.InfiniteRunway
             SemiMinorAxisSquared = semiMinorAxis * semiMinorAxis;
             Flattening = (semiMajorAxis - semiMinorAxis) / semiMajorAxis;
             InverseFlattening = semiMajorAxis / (semiMajorAxis - semiMinorAxis);
-            FirstEccentricity = (semiMajorAxis - semiMinorAxis) / semiMajorAxis;
+            FirstEccentricity = Math.Sqrt(semiMajorAxis * semiMajorAxis - semiMinorAxis * semiMinorAxis) / semiMajorAxis;
             // e² = (a² - b²) / a²; for the Wgs84 axes this comes to about 0.00669.
             FirstEccentricitySquared = (semiMajorAxis * semiMajorAxis - semiMinorAxis * semiMinorAxis) / (semiMajorAxis * semiMajorAxis);
-            SecondEccentricity = (semiMajorAxis - semiMinorAxis) / semiMinorAxis;
+            SecondEccentricity = Math.Sqrt(semiMajorAxis * semiMajorAxis - semiMinorAxis * semiMinorAxis) / semiMinorAxis;
             SecondEccentricitySquared = (semiMajorAxis * semiMajorAxis - semiMinorAxis * semiMinorAxis) / (semiMinorAxis * semiMinorAxis);
-            MeanRadius = semiMinorAxis / semiMajorAxis;
+            MeanRadius = (2.0 * semiMajorAxis + semiMinorAxis) / 3.0;
         }
 
         /// <summary>
@@ -253,7 +253,7 @@ namespace Alvatec.InfiniteRunway
             coordinateLLA.Longitude = ((Math.Atan2(coordinateECEF.y, coordinateECEF.x)) * 180.0) / Math.PI;
             // Calculate Height
             double Radius = Math.Sqrt((coordinateECEF.x * coordinateECEF.x) + (coordinateECEF.y * coordinateECEF.y));
-            double Ψ = Math.Atan2(coordinateECEF.z, (Radius * (1.0 - FirstEccentricitySquared)));
+            double Ψ = Math.Atan2(coordinateECEF.z, (Radius * Math.Sqrt(1.0 - FirstEccentricitySquared)));
             double SineΨ = Math.Sin(Ψ);
             double CosineΨ = Math.Cos(Ψ);
             double Φ = Math.Atan2(
@@ -283,7 +283,7 @@ namespace Alvatec.InfiniteRunway
                 destinationLLA[i].Longitude = ((Math.Atan2(sourceECEF[i].y, sourceECEF[i].x)) * 180.0) / Math.PI;
                 // Calculate Height
                 double Radius = Math.Sqrt((sourceECEF[i].x * sourceECEF[i].x) + (sourceECEF[i].y * sourceECEF[i].y));
-                double Ψ = Math.Atan2(sourceECEF[i].z, (Radius * (1.0 - FirstEccentricitySquared)));
+                double Ψ = Math.Atan2(sourceECEF[i].z, (Radius * Math.Sqrt(1.0 - FirstEccentricitySquared)));
                 double SineΨ = Math.Sin(Ψ);
                 double CosineΨ = Math.Cos(Ψ);
                 double Φ = Math.Atan2(
