@@ -24,10 +24,10 @@ namespace Alvatec.InfiniteRunway
 			this.stopText = "Master";
 			this.startText = "Master";
 			this.builder = new StringBuilder(50);
-			// Since this starts as Off, an engine already Off keeps the initial button content
-			// until its state first changes.
+			// The initial content is set here; Render refreshes it when the state changes.
 			this.lastEngineState = EngineState.Off;
 			this.engine = engine;
+			this.SetContent(engine.SerialNo.ToString() + ": " + engine.State.ToString());
 			base.ButtonClicked += new EventHandler(this.startStopButton_ButtonClicked);
 			base.ContentAlign = HorizontalAlignment.Middle;
 		}
