@@ -1,7 +1,7 @@
 namespace Alvatec.InfiniteRunway
 {
 	/// <summary>
-	/// Row model for the event table. The properties can only be written; the values are kept in
+	/// Row model for the event table. The properties can be read and written; the values are kept in
 	/// private fields.
 	/// </summary>
 	public class FlightEventDataModel
@@ -9,16 +9,19 @@ namespace Alvatec.InfiniteRunway
 
 		private string date;
 		public string Date {
+			get { return date; }
 			set { date = value; }
 		}
 
 		private string eventType;
 		public string EventType {
+			get { return eventType; }
 			set { eventType = value; }
 		}
 
 		private string details;
 		public string Details { 
+			get { return details; }
 			set { details = value; }
 		}
 
