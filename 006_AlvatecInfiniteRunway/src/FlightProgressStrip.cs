@@ -55,11 +55,11 @@ namespace Alvatec.InfiniteRunway
             // The airport comes from the last route leg when To equals the STAR, or from the next
             // leg when it equals the SID. A four-letter waypoint is looked up as an airport code,
             // anything else by nearest airport within 25.
-            var airport = (aircraft.To ?? "").ToLowerInvariant() == (!string.IsNullOrEmpty(aircraft.Star) ? aircraft.Star : "")
+            var airport = (aircraft.To ?? "").ToLowerInvariant() == (!string.IsNullOrEmpty(aircraft.Star) ? aircraft.Star : "").ToLowerInvariant()
 		        ? (lastLeg == null ? null : lastLeg.Waypoint.Name.Length == 4
 		            ? Airports.Find(lastLeg.Waypoint.Name)
 		            : Airports.NearestWithinRange(lastLeg.Waypoint.Latitude, lastLeg.Waypoint.Longitude, 25))
-		        : (aircraft.To ?? "").ToLowerInvariant() == (!string.IsNullOrEmpty(aircraft.Sid) ? aircraft.Sid : "")
+		        : (aircraft.To ?? "").ToLowerInvariant() == (!string.IsNullOrEmpty(aircraft.Sid) ? aircraft.Sid : "").ToLowerInvariant()
                     ? (nextLeg == null ? null : nextLeg.Waypoint.Name.Length == 4
                         ? Airports.Find(nextLeg.Waypoint.Name)
                         : Airports.NearestWithinRange(nextLeg.Waypoint.Latitude, nextLeg.Waypoint.Longitude, 25))
