@@ -65,13 +65,14 @@ namespace Alvatec.InfiniteRunway
 		}
 
 		/// <summary>
-		/// Removes every strip control from the canvas and re-adds only the one matching the strip,
+		/// Removes the strip control matching the strip from the canvas and re-adds it,
 		/// so that control ends up last in the child list.
 		/// </summary>
 		public void BringStripToTop(FlightProgressStrip strip)
 		{
 			foreach (var q in controls)
-				canvas.ChildControls.Remove(q);
+				if (q.flightProgressStrip == strip)
+					canvas.ChildControls.Remove(q);
 
 			foreach (var q in controls)
 				if (q.flightProgressStrip == strip)
@@ -205,9 +206,9 @@ namespace Alvatec.InfiniteRunway
 				{
 					if (flightProgressStripControl.flightProgressStrip.Owner != null)
 					{
-						// Every strip gets the same bounds with a 2-pixel side inset and a 1-pixel
+						// Each strip sits at its list slot with a 2-pixel side inset and a 1-pixel
 						// gap below it.
-						flightProgressStripControl.Bounds = new Rectangle(2, 0, Bounds.Size.Width - 4, ItemHeight - 1);
+						flightProgressStripControl.Bounds = new Rectangle(2, controls.IndexOf(flightProgressStripControl) * ItemHeight, Bounds.Size.Width - 4, ItemHeight - 1);
 						flightProgressStripControl.RefreshText();
 					}
 					else
@@ -218,6 +219,7 @@ namespace Alvatec.InfiniteRunway
 					}
 				}
 			}
+			RefreshBounds();
 		}
 	}
 }
