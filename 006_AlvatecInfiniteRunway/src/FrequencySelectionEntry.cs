@@ -56,9 +56,16 @@ namespace Alvatec.InfiniteRunway
             {
                 active = value;
                 // The marker is put in front of the current Text, so Active must be set after the
-                // label. Setting it twice puts two markers in front, and setting it to false still
-                // adds one.
-                Text = "üü¢ " + Text;
+                // label. Setting it again keeps a single marker, and setting it to false removes it.
+                string marker = "üü¢ ";
+                if (Text != null && Text.StartsWith(marker, StringComparison.Ordinal))
+                {
+                    Text = Text.Substring(marker.Length);
+                }
+                if (active)
+                {
+                    Text = marker + Text;
+                }
             }
         }
         public Guid EntityID
