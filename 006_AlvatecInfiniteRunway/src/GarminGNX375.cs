@@ -346,8 +346,8 @@ namespace Alvatec.InfiniteRunway
 
         /// <summary>
         /// Draws the compass lines and labels around the centre of drawBounds, rotated by the
-        /// magnetic deviation. Cardinal letters and bearing numbers are appended to the shared
-        /// builder, which this method never clears.
+        /// magnetic deviation. Cardinal letters and bearing numbers are written to the shared
+        /// builder, which this method clears before each label.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void RenderCompass(ref State state, RenderingContext rc, ref Rectangle drawBounds, float heading, StringBuilder stringBuilder)
@@ -374,6 +374,7 @@ namespace Alvatec.InfiniteRunway
                 // Adding 360 before the modulo keeps the result in 0..359 when the deviation is
                 // negative.
                 int cardinal = (int)(variationDirection + i * inc + 360) % 360;
+                stringBuilder.Clear();
 
                 if (cardinal == 0)
                 {
