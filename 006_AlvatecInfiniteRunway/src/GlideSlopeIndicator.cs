@@ -26,11 +26,15 @@ namespace Alvatec.InfiniteRunway
 		public override void Update(float p)
 		{
 			base.Update(p);
-			// The indicator is only hidden here; nothing in this class shows it again once a
+			// The indicator is hidden while no waypoint is selected and shown again once a
 			// waypoint is selected.
 			if (FlightPlanManager.Current.SelectedWaypoint == null)
 			{
 				Visibility=false;
+			}
+			else
+			{
+				Visibility=true;
 			}
 
 
