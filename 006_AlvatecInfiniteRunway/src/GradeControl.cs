@@ -54,6 +54,7 @@ namespace Alvatec.InfiniteRunway
 			dataGridGrid.AddColumnDefinition(new ColumnDefinition(GridUnit.Relative, 1.0f));
 			dataGridGrid.AddRowDefinition(new RowDefinition(GridUnit.Auto));
 			dataGridGrid.AddRowDefinition(new RowDefinition(GridUnit.Relative, 1.0f));
+			dataGridGrid.AddRowDefinition(new RowDefinition(GridUnit.Auto));
 
 			// The reports grid and reportsRectangle both sit in cell (0, 1).
 			reportsGrid = new DataGrid()
