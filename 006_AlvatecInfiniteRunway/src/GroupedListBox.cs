@@ -93,6 +93,8 @@ namespace Alvatec.InfiniteRunway
 				int index = 0;
 				// Indexes count over the source items, not internalList, and the first match by
 				// reference wins. No match leaves the selection unchanged.
+				if (_itemsSource == null)
+					return;
 				foreach (object item in (IEnumerable)_itemsSource)
 				{
 					if (ReferenceEquals(item, value))
@@ -205,6 +207,7 @@ namespace Alvatec.InfiniteRunway
 							--i;
 						} else {
 							runningItemCount += 1;
+							--i;
 						}
 						--itemsBefore;
 					}
