@@ -23,10 +23,9 @@ namespace Alvatec.InfiniteRunway
         public HudGauge()
             : base()
         {
-            // Every engine is cast to JetEngine, so a non-jet engine in the list throws here
-            // during construction.
-            engines = Game.Aircraft.Dynamics.Engines.Select(e => (JetEngine)e).ToArray();
-            firstEngine = (JetEngine)Game.Aircraft.Dynamics.Engines.FirstOrDefault();
+            // Only jet engines are kept, so a non-jet engine leaves the gauge empty.
+            engines = Game.Aircraft.Dynamics.Engines.OfType<JetEngine>().ToArray();
+            firstEngine = Game.Aircraft.Dynamics.Engines.FirstOrDefault() as JetEngine;
             // Rows, columns and text blocks are only created for a throttled jet engine, so for
             // any other aircraft the gauge stays empty.
             if(firstEngine != null && firstEngine.Type == JetEngineType.Throttled)
@@ -71,14 +70,14 @@ namespace Alvatec.InfiniteRunway
 
         public override void Render(RenderingContext context)
         {
-            if (firstEngine != null && engines.Length > 0)
+            if (firstEngine != null && engines.Length > 0 && labelTextBlock != null)
             {
                 // The text is rebuilt only when the thrust limit changes, so N1 shown here can lag
                 // while the limit holds steady.
                 if (lastValue != (double)firstEngine.ThrustLimitState)
                 {
                     labelTextBlock.Text = string.Format("{0:F1}", firstEngine.ThrustLimitState);
-                    valueTextBlock.Text = string.Format("{0:F0:000.}", engines[0].N1);
+                    valueTextBlock.Text = string.Format("{0:F0}", engines[0].N1);
                     // The first pass always redraws because lastValue starts at 0.0, unless the
                     // limit is also 0.
                     lastValue = firstEngine.ThrustLimitState;
