@@ -809,7 +809,7 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public bool ShowCursor
         {
-            set => graphics.HardwareModeSwitch = !value;
+            set => IsMouseVisible = value;
         }
 
         /// <summary>
