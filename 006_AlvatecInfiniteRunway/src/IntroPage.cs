@@ -146,13 +146,13 @@ namespace Alvatec.InfiniteRunway
                     button.Position = new Vector2(5f, 369f);
                     button.Text = "Developer\nYouTube";
                 }
-                else if (socialNetwork.Name == "yt")
+                else if (socialThreeButton == null)
                 {
                     socialThreeButton = button;
                     button.Position = new Vector2(177f, 487f);
                     button.Text = "Track My IF\nFlights";
                 }
-                else if (socialNetwork.Name == "yt")
+                else if (socialFourButton == null)
                 {
                     socialFourButton = button;
                 }
