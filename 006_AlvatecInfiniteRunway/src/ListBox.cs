@@ -232,9 +232,9 @@ namespace Alvatec.InfiniteRunway
 
             if (IsFocused)
             {
-                // While focused, keeps two rows above and below the selection in view; index 1
-                // gives topIndex -1 and a positive offset.
-                var topIndex      = SelectedIndex - 2;
+                // While focused, keeps two rows above and below the selection in view; topIndex
+                // is kept at zero or above so the offset never turns positive.
+                var topIndex      = Math.Max(0, SelectedIndex - 2);
                 var bottomIndex   = SelectedIndex + 2;
                 var bottomPixels  = (bottomIndex * ItemHeight) - bounds.Bottom;
 
