@@ -170,6 +170,8 @@ namespace Alvatec.InfiniteRunway
 
                 float longitude = value.Longitude, latitude = value.Latitude, x, y;
                 ToMapFast(longitude, latitude, out x, out y);
+                centerX += (x - InfiniteRunwayGame.Instance.MainRenderTargetWidth * 0.5f) / (2.0f * height);
+                centerY -= (y - InfiniteRunwayGame.Instance.MainRenderTargetHeight * 0.5f) / (2.0f * height);
             }
         }
 
