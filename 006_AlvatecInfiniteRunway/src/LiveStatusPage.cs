@@ -48,6 +48,9 @@ namespace Alvatec.InfiniteRunway
 			authenticationTextBlock = ((TextBlock)GetElementById("AuthenticationTextBlock"));
 			totalTimeTextBlock = ((TextBlock)GetElementById("TotalTimeTextBlock"));
 			connectingGrid = ((Grid)GetElementById("ConnectingGrid"));
+			mainTabControl = ((TabControl)GetElementById("MainTabControl"));
+			serversDataGrid = ((DataGrid)GetElementById("ServersDataGrid"));
+			descriptionTextBlock = ((TextBlock)GetElementById("DescriptionTextBlock"));
 
 			resultsDataGrid = ((DataGrid)GetElementById("ResultsDataGrid"));
 			// The grid is bound to the live session list itself, so clearing or refilling that
@@ -79,8 +82,7 @@ namespace Alvatec.InfiniteRunway
 					throw new Exception("No pages are in the navigation stack to return to.");
 			}
 
-			// Attaching in the constructor means every new instance adds another handler to the
-			// shared cloud service.
+			// Attached to the shared cloud service here; Destroy detaches it.
 			Game.CloudService.SessionListUpdated += CloudService_SessionListUpdated;
 
 			SetupTabControl();	
@@ -148,6 +150,7 @@ namespace Alvatec.InfiniteRunway
 
 		public override void Destroy()
 		{
+			Game.CloudService.SessionListUpdated -= CloudService_SessionListUpdated;
 			base.Destroy();
 		}
 
