@@ -92,7 +92,7 @@ namespace Alvatec.InfiniteRunway
 						// provider button is pressed.
 						ShowMainScreen();
 
-            // These are static events, so each instance stays subscribed to them after it is left.
+            // These are static events, so each instance unsubscribes from them in Destroy.
             AuthManager.AuthProviderLoginSucceeded += AuthManager_AuthProviderLoginSucceeded;
             AuthManager.AuthProviderLoginFailed += AuthManager_AuthProviderLoginFailed;
         }
@@ -297,19 +297,21 @@ namespace Alvatec.InfiniteRunway
 				private void AuthManager_AuthProviderLoginFailed(object sender, EventArgs e)
 				{
 						System.Diagnostics.Debug.WriteLine("AuthManager_AuthProviderLoginFailed");
-						// This handler also reads CurrentUser, so that user must exist even when
-						// the login failed.
-						GoogleAnalyticsIOS.TrackEvent(AuthLoginEvent, "loginFailed",
-								Game.CloudService.CurrentUser.NetworkIdType, Game.CloudService.CurrentUser.Callsign);
+						// CurrentUser may be missing when the login failed, so it is tracked only
+						// when present.
+						if (Game.CloudService.CurrentUser != null)
+								GoogleAnalyticsIOS.TrackEvent(AuthLoginEvent, "loginFailed",
+										Game.CloudService.CurrentUser.NetworkIdType, Game.CloudService.CurrentUser.Callsign);
 
 						 
 						waitGridTextBlock.InvokeOnMainThread(() =>
 						{
-								// With platform info present the error text is shown and the wait
-								// grid stays visible; otherwise the buttons return.
+								// With platform info present the error text is shown as well; in
+								// both cases the buttons return.
 								if (Platform.AlvatecPlatformInfo != null)
 								{
 										messageTextblock.Text = AuthManager.ErrorMessage;
+										ShowMainScreen();
 								}
 								else
 								{
@@ -320,6 +322,8 @@ namespace Alvatec.InfiniteRunway
 
 				public override void Destroy()
 				{
+						AuthManager.AuthProviderLoginSucceeded -= AuthManager_AuthProviderLoginSucceeded;
+						AuthManager.AuthProviderLoginFailed -= AuthManager_AuthProviderLoginFailed;
 						base.Destroy();
 				}
 		}
