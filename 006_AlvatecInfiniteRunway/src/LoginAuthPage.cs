@@ -146,28 +146,36 @@ namespace Alvatec.InfiniteRunway
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async void Authenticate()
         {
-            // The wait screen stays up until AuthenticationCompleted or AuthenticationFailed calls
-            // ShowMainScreen.
+            // The wait screen stays up until AuthenticationCompleted, AuthenticationFailed or the
+            // exception handler below calls ShowMainScreen.
             ShowWaitScreen("Please wait...");
 
-            var authResponse = await this.runway.CloudService.Authenticate(Flurry.GetAgentVersion(), RenleLix.SimConnect.Keys.Version);
-            if (authResponse.ResultCode == ResultCodes.Ok)
+            try
             {
-                // An Ok authentication is not enough. If the subscription cannot play, the user is
-                // sent to the failure path with result Ok, which lands on the default branch and
-                // the intro page.
-                if (this.runway.CloudService.Subscription.CanPlay())
+                var authResponse = await this.runway.CloudService.Authenticate(Flurry.GetAgentVersion(), RenleLix.SimConnect.Keys.Version);
+                if (authResponse.ResultCode == ResultCodes.Ok)
                 {
-                    AuthenticationCompleted(this, new AuthenticationEventArgs { Result = authResponse.ResultCode });
+                    // An Ok authentication is not enough. If the subscription cannot play, the user is
+                    // sent to the failure path with result Ok, which lands on the default branch and
+                    // the intro page.
+                    if (this.runway.CloudService.Subscription.CanPlay())
+                    {
+                        AuthenticationCompleted(this, new AuthenticationEventArgs { Result = authResponse.ResultCode });
+                    }
+                    else
+                    {
+                        AuthenticationFailed(this, new AuthenticationEventArgs { Result = authResponse.ResultCode });
+                    }
                 }
                 else
                 {
                     AuthenticationFailed(this, new AuthenticationEventArgs { Result = authResponse.ResultCode });
                 }
             }
-            else
+            catch (Exception ex)
             {
-                AuthenticationFailed(this, new AuthenticationEventArgs { Result = authResponse.ResultCode });
+                new ModalAlert(AlertStyle.Ok, "Exception: " + CommonNetworkTypes.FormatException(ex));
+                ShowMainScreen();
             }
         }
 
