@@ -162,6 +162,10 @@ namespace Alvatec.InfiniteRunway
             }
             catch (Exception ex)
             {
+                if (waitGrid != null)
+                {
+                    ShowMainScreen();
+                }
                 new ModalAlert(AlertStyle.Ok, "Exception: " + CommonNetworkTypes.FormatException(ex));
             }
         }
@@ -269,6 +273,7 @@ namespace Alvatec.InfiniteRunway
             }
             catch (Exception ex)
             {
+                ShowMainScreen();
                 new ModalAlert(AlertStyle.Ok, "Exception: " + CommonNetworkTypes.FormatException(ex));
             }
         }
