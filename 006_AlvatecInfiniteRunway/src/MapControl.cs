@@ -274,9 +274,9 @@ namespace Alvatec.InfiniteRunway
             /// Value, not the m_ fields.
             /// </summary>
             [DataMember]
-            public string Name { set { m_Name = value; } }
+            public string Name { get { return m_Name; } set { m_Name = value; } }
             [DataMember]
-            public string Value { set { m_Value = value; } }
+            public string Value { get { return m_Value; } set { m_Value = value; } }
         }
         /// <summary>
         /// Holds the extended options
@@ -293,7 +293,7 @@ namespace Alvatec.InfiniteRunway
             /// Gets or sets the items array
             /// </summary>
             [DataMember]
-            public SettingExItem[] Items { set { m_Items = value; } }
+            public SettingExItem[] Items { get { return m_Items; } set { m_Items = value; } }
         }
         #endregion
 
