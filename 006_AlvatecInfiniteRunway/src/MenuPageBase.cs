@@ -118,12 +118,15 @@ namespace Alvatec.InfiniteRunway
                 };
             }
             
-            okButton = (Button)GetElementById("OkButton");
+            okButton = GetElementById("OkButton") as Button;
             // Both the property and SetVisible with a zero duration are set, so the button is
             // hidden at once.
-            okButton.Visible = false;
+            if (okButton != null)
+            {
+                okButton.Visible = false;
 
-            okButton.SetVisible(false, 0f);
+                okButton.SetVisible(false, 0f);
+            }
 
             // An already selected non-live situation starts the flight straight from the
             // constructor.
@@ -208,7 +211,7 @@ namespace Alvatec.InfiniteRunway
             {
                 if (Game.CloudService.IsLive)
                 {
-                    if (IsLiveScenario == false)
+                    if (IsLiveScenario == false && okButton != null)
                     {
                         okButton.Visible = false;
                     }
