@@ -212,9 +212,9 @@ namespace Alvatec.InfiniteRunway
             // Nothing happens while the stage is None or no messages exist.
             if (currentStage != ATCSelectionStage.None && world.Messages != null && world.Messages.Count > 0)
             {
-                // Find returns null when no entity matches, and the next call would then throw.
+                // Find returns null when no entity matches, and no frequency is then tuned.
                 currentEntity = world.AllEntities.Find(x => x.EntityID == world.Messages[0].ATCEntityID);
-                FrequencyInfo[] freqs = currentEntity.GetFrequenciesForAgent(world.Agent);
+                FrequencyInfo[] freqs = currentEntity?.GetFrequenciesForAgent(world.Agent);
                 if (freqs != null && freqs.Length > 0 && freqs[0].Frequency != null)
                 {
                     TuneFrequency(new FrequencySelectionEntry() { Frequency = freqs[0].Frequency });
@@ -273,7 +273,7 @@ namespace Alvatec.InfiniteRunway
 
             // The aircraft counts as on the ground only while its entity has an airport. This runs
             // before the switch, so NUMBER_UPDATE sees the same value.
-            isOnGround = e.Entity.Airport != null;
+            isOnGround = e.Entity?.Airport != null;
             // This records the count from before this message changes it.
             lastAutoSwitchMessageID = messagesSinceLastChange;
             switch (e.Message.Code)
@@ -475,7 +475,7 @@ namespace Alvatec.InfiniteRunway
                 if (currentFrequencies[i] == null)
                     continue;
 
-                ATCFrequency activeFreq = Array.Find(currentActiveFreqs, currentFrequencies[i].FrequencyID.Equals);
+                ATCFrequency activeFreq = Array.Find(currentActiveFreqs, x => object.Equals(x.FrequencyID, currentFrequencies[i].FrequencyID));
                 if (activeFreq == null)
                 {
                     currentFrequencies[i].ConnectToFrequency(currentFrequencies);
@@ -618,11 +618,11 @@ namespace Alvatec.InfiniteRunway
                         if (entry is MessageOptionSelectionEntry)
                         {
                             var msgOption = (MessageOptionSelectionEntry)entry;
-                            // The row is found by matching Text, so two options with the same
-                            // label always map to the first one. The index is then used on
-                            // currentMessageOptions, which assumes entries and options are in the
-                            // same order.
-                            var idx = entries.FindIndex(x => x.Text == msgOption.Text);
+                            // The row's option is found in currentMessageOptions by reference,
+                            // and its index is used for the message and the selection.
+                            var idx = currentMessageOptions.FindIndex(x => x == msgOption.MessageOption);
+                            if (idx < 0)
+                                break;
                             currentMessage = currentMessageOptions[idx].Index;
                             SelectedIndex = idx;
                         }
@@ -902,7 +902,7 @@ namespace Alvatec.InfiniteRunway
             }
 
             bool freqEntriesChanged = false;
-            if (world != null && world.Agent != null)
+            if (world != null && world.Agent != null && world.Agent.Flight != null)
             {
                 FrequencyInfo[] freqs = world.Agent.Flight.ActiveFrequencies;
                 // A rebuild happens only when the active frequencies differ from the last copy, or

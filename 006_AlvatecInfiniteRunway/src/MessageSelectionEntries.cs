@@ -44,6 +44,7 @@ namespace Alvatec.InfiniteRunway
 
         public MessageOption MessageOption
         {
+            get { return msgOption; }
             set 
             {
                 msgOption = value;
