@@ -75,18 +75,17 @@ namespace Alvatec.InfiniteRunway
 
 			var name = ATCMessageFormat.FormattedMessageString(msgClone.MessageString);
 
-			// Lookup is by name and Manual flag, but the dictionary key is the name alone, so a
-			// manual and an automatic entry with the same name overwrite one key.
+			// Lookup is by name and Manual flag, and the dictionary key combines both, so a
+			// manual and an automatic entry with the same name are kept apart.
 			var shortcut = shortcutMessages.FirstOrDefault(x=>x.Value.Name == name && x.Value.Manual == manual).Value;
 			if (shortcut == null) 
 			{
 				shortcut = new ShortcutEntry ();
-				shortcutMessages[name] = shortcut;
+				shortcutMessages[(manual ? "manual:" : "auto:") + name] = shortcut;
 			}
 
-			// The message is kept only when the manager resolves an entity for the shortcut's
-			// current message; a new entry still has a null message here.
-			if (ATCManager.GetEntity (shortcut.Message) != null)
+			// The message is kept only when the manager resolves an entity for the new message.
+			if (ATCManager.GetEntity (msgClone) != null)
 				shortcut.Message = msgClone;
 
 			shortcut.Name = name;
