@@ -429,17 +429,17 @@ namespace Alvatec.InfiniteRunway
                     float y = transVec.Y + (bounds.Height / 2);
                     var size = new Vector2(boxSize);
 
-                    // Rows where u is not exactly 0 keep only columns 0 to 6. Only an exact-zero
-                    // row draws the full width.
-                    if (Math.Abs(u - 0) > 0 && column >= 7)
+                    // Rows where u is not within 0.0001 of 0 keep only columns 0 to 6. Only the
+                    // zero row draws the full width.
+                    if (Math.Abs(u - 0) > 0.0001f && column >= 7)
                     {
                         continue;
                     }
 
-                    // A primary line needs chosen in primary and u exactly 0. A secondary line
+                    // A primary line needs chosen in primary and u within 0.0001 of 0. A secondary line
                     // needs chosen in secondary and u within 0.0001 of 0.2. Both can hold for the
                     // same chosen, but not on the same row.
-                    bool primaryLine = primary.Any(v => v == chosen) && u == 0;
+                    bool primaryLine = primary.Any(v => v == chosen) && Math.Abs(u) < 0.0001f;
                     bool secondaryLine = secondary.Any(v => v == chosen) && Math.Abs(u - 0.2f) < 0.0001f;
 
                     var shader = rc.SpriteRenderer.Line(
