@@ -96,8 +96,8 @@ namespace Alvatec.InfiniteRunway
                     manufacturer = manufacturer,
                 };
 
-            // This single-dependency array is replaced at the end of every loop pass, so only the
-            // last livery's tree stays attached.
+            // This array starts with the shared package, and every loop pass appends its model
+            // tree to it.
             airplaneModelPackage.dependentPackages = new Package[1] {
                     sharedPackage,
                 };
@@ -216,7 +216,7 @@ namespace Alvatec.InfiniteRunway
                     };
 
                 // Add to main airplane package
-                airplaneModelPackage.dependentPackages = new Package[1]{newModelPackage};
+                airplaneModelPackage.dependentPackages = new List<Package>(airplaneModelPackage.dependentPackages) { newModelPackage }.ToArray();
             }
         }
 
@@ -319,8 +319,7 @@ namespace Alvatec.InfiniteRunway
 
         public void MarkThumbnailRequestNoLongerPending(Package package)
         {
-            // Throws if pendingThumbnailRequests was never assigned; the constructor does not
-            // create it.
+            // pendingThumbnailRequests is created when the manager is constructed.
             pendingThumbnailRequests[package.Guid] = false;
         }
 
@@ -353,7 +352,7 @@ namespace Alvatec.InfiniteRunway
             return false;
         }
 
-        Dictionary<string, bool> pendingThumbnailRequests;
+        Dictionary<string, bool> pendingThumbnailRequests = new Dictionary<string, bool>();
     }
 
     /// <summary>
