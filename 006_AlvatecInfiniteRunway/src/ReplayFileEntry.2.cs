@@ -31,9 +31,10 @@ namespace Alvatec.InfiniteRunway
         string details;
         string aircraft;
         /// <summary>
-        /// Nothing here assigns this value, so TotalTime returns null unless it is set elsewhere.
+        /// Computed from the date and the end time when either is set.
         /// </summary>
         string totalTime;
+        private DateTime startTime;
         string filesize;
         string sessionType;
         bool favorite;
@@ -67,6 +68,8 @@ namespace Alvatec.InfiniteRunway
             set
             {
                 this.date = value.ToString();
+                this.startTime = value;
+                this.totalTime = (this.endTime - value).ToString();
             }
         }
 
@@ -133,6 +136,7 @@ namespace Alvatec.InfiniteRunway
             set
             {
                 this.endTime = value;
+                this.totalTime = (value - this.startTime).ToString();
             }
         }
 
