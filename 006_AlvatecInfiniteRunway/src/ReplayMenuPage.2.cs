@@ -175,7 +175,7 @@ namespace Alvatec.InfiniteRunway
                             }
                         }
                     };
-                    MenuPage.Transition.Dismiss(listImport);
+                    MenuPage.Transition.Present(listImport);
                 }
             };
       
