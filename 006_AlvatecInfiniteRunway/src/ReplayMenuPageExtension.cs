@@ -37,7 +37,7 @@ namespace Alvatec.InfiniteRunway
                 IRColors.Error,
                 250, 0, true, Color.White));
             editButton = new ImageButtonItem("Edit Comment", "\uEDA7", EditButton_ButtonClicked, GlyphProvider.Default.FontTitle, IRColors.Primary);
-            items.Add(editButton);
+            items.Add((ImageButtonItem)editButton);
             shareSelectedButton = new ImageButtonItem("Share", "\uEE35", ShareSelectedButton_ButtonClicked, GlyphProvider.Default.FontTitle, IRColors.Primary, 250, 0, true);
 
             items.Add(shareSelectedButton);
