@@ -287,16 +287,16 @@ namespace Alvatec.InfiniteRunway
             }
 
             string fileDir = AlvatecContext.Current.Engine.AlvatecLogDirectory;
-            // Both FileInfo objects point to the same path.
+            // newFile points to the same file name in the log directory.
             var oldFile = new FileInfo(importedFile);
-            var newFile = new FileInfo(importedFile);
+            var newFile = new FileInfo(Path.Combine(fileDir, filename));
             if (newFile.Extension == ReplayFileCore.DOT_RPL_FILE_EXTENSION)
             {
                 var md5Old = md5(oldFile.FullName);
-                var md5New = md5(newFile.FullName);
-                // Both hashes come from the same file, so they are equal and .rpl imports return
+                var md5New = newFile.Exists ? md5(newFile.FullName) : default;
+                // An existing file in the log directory with the same content stops the import
                 // at this point.
-                if (md5Old == md5New)
+                if (newFile.Exists && md5Old == md5New)
                 {
                     AlertUtil.ShowAlertWithMultipleButtons(
                         "Duplicate File",
