@@ -148,11 +148,12 @@ namespace Alvatec.InfiniteRunway {
                     if (!hideSeparatorLines) {
                         context.DrawRectangle(new Rectangle(0, lineBounds.Bottom, lineBounds.Width, 1), RenderingForeground.WithAlpha(0x10));
                     }
-                    // startY does not advance for items that are skipped above the top edge.
+                    // startY also advances for items that are skipped above the top edge.
                     startY = endY;
                 }
                 else {
                     FirstVisibleIndex = i + 1;
+                    startY = endY;
                 }
             }
             context.Pop();
@@ -161,7 +162,7 @@ namespace Alvatec.InfiniteRunway {
             // Keeps FirstVisibleIndex below LastVisibleIndex for the Update pass.
             if (FirstVisibleIndex >= LastVisibleIndex)
             {
-                FirstVisibleIndex = LastVisibleIndex - 1;
+                FirstVisibleIndex = Math.Max(0, LastVisibleIndex - 1);
             }
         }
 
