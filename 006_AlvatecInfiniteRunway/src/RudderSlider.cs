@@ -32,7 +32,7 @@ namespace Alvatec.InfiniteRunway
                 // sliderRange 2 the top edge gives +1. The clamped deflection is halved and
                 // shifted, so +1 reports 1.0 and -1 reports 0.0.
                 if (RudderPositionChanged != null)
-                    RudderPositionChanged(this, new SliderPositionChangedEventArgs(Math.Min(1.0f, 0.5f + ((lastRudderPosition = Math.Max(-1.0f, Math.Min(1.0f, (float)(-((point.Y * (1 / rect.Height)) - 0.5) * sliderRange)))) / 2), minimumValue, maximumValue)));
+                    RudderPositionChanged(this, new SliderPositionChangedEventArgs(Math.Min(1.0f, 0.5f + ((lastRudderPosition = Math.Max(-1.0f, Math.Min(1.0f, (float)(-((point.Y * (1.0f / rect.Height)) - 0.5) * sliderRange)))) / 2), minimumValue, maximumValue)));
 
                 IsMouseOver = true;
             }
@@ -56,7 +56,7 @@ namespace Alvatec.InfiniteRunway
             if (rect.Contains((int)point.X, (int)point.Y))
             {
                 if (RudderPositionChanged != null)
-                    RudderPositionChanged(this, new SliderPositionChangedEventArgs(Math.Min(1.0f, 0.5f + ((lastRudderPosition = Math.Max(-1.0f, Math.Min(1.0f, (float)(-((point.Y * (1 / rect.Height)) - 0.5) * sliderRange)))) / 2), minimumValue, maximumValue)));
+                    RudderPositionChanged(this, new SliderPositionChangedEventArgs(Math.Min(1.0f, 0.5f + ((lastRudderPosition = Math.Max(-1.0f, Math.Min(1.0f, (float)(-((point.Y * (1.0f / rect.Height)) - 0.5) * sliderRange)))) / 2), minimumValue, maximumValue)));
 
                 IsMouseOver = true;
             }
