@@ -40,7 +40,7 @@ namespace Alvatec.InfiniteRunway
 						snapTo = i;
 					else
 					{
-						if (Value <= (snaps[i + 1] - snaps[i]) / 2)
+						if (Value <= (snaps[i + 1] + snaps[i]) / 2)
 							snapTo = i;
 						else
 							snapTo = i + 1;
@@ -49,14 +49,14 @@ namespace Alvatec.InfiniteRunway
 
 				float difference = Math.Abs(snaps[snapTo] - Value);
 
-				// Values are eased toward the chosen stop only while no finger is pressed, at 8
-				// times the remaining distance per second.
+				// Values are eased toward the chosen stop, on that stop's pass, only while no
+				// finger is pressed, at 8 times the remaining distance per second.
 				if (mouseButtonPressed == false)
 				{
 					if (Value > (snaps[snapTo] + snaps[i]) / 2 && snapTo == i)
-						Value += difference * 8f * dt;
-					else if (Value < (snaps[snapTo] + snaps[i]) / 2 && snapTo != i)
 						Value -= difference * 8f * dt;
+					else if (Value < (snaps[snapTo] + snaps[i]) / 2 && snapTo == i)
+						Value += difference * 8f * dt;
 				}
 
 				if (difference < 0.0001f)
