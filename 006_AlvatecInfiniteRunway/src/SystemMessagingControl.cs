@@ -57,13 +57,9 @@ namespace Alvatec.InfiniteRunway
                 { MessageType.Error, errorColor }
             };
 
-            // Events are wired only when no modal dialog is open at construction, and Dispose
-            // unsubscribes them either way.
-            if (UIManager.Instance.ModalDialogResult == DialogResult.None)
-            {
-                Framework.Application.VirtualCockpit.SystemMessasing.NewMessage += SystemMessaging_NewMessage;
-                Framework.Application.VirtualCockpit.SystemMessasing.MessageDeleted += SystemMessaging_MessageDeleted;
-            }
+            // Events are wired at construction, and Dispose unsubscribes them.
+            Framework.Application.VirtualCockpit.SystemMessasing.NewMessage += SystemMessaging_NewMessage;
+            Framework.Application.VirtualCockpit.SystemMessasing.MessageDeleted += SystemMessaging_MessageDeleted;
 
             InitializeExtendedPanel();
         }
@@ -125,6 +121,7 @@ namespace Alvatec.InfiniteRunway
                 {
                     ID = message.Message,
                     Message = message.Message.Trim(),
+                    Title = message.Title,
                 };
 
                 screenPanel.Add(new ExtendedContentItem() { Content = messageItem });
