@@ -163,7 +163,7 @@ namespace Alvatec.InfiniteRunway {
             statusButton.VerticalAlignment = VerticalAlignment.Center;
 
             // The first row is sized from the button height before it has any text, plus 24.
-            infoGrid.SetRowDefinitions(Length.Fixed(statusButton.Height + 24));
+            infoGrid.SetRowDefinitions(Length.Fixed(statusButton.Height + 24), Length.Auto(), Length.Auto());
 			infoGrid.Add(statusButton, 0, 0);
             
             infoTextBlock = new TextBlock();
@@ -179,6 +179,8 @@ namespace Alvatec.InfiniteRunway {
 			itemDescriptionTextBlock.Text = "Description ";
 			itemDescriptionTextBlock.VerticalAlignment = VerticalAlignment.Top;
 			itemDescriptionTextBlock.SetPadding(0, 0);
+            infoGrid.Add(infoTextBlock, 0, 1);
+            infoGrid.Add(itemDescriptionTextBlock, 0, 2);
             Add(infoGrid);
             
             var list = new List <SystemStatusItem > ();
@@ -221,11 +223,7 @@ namespace Alvatec.InfiniteRunway {
 
         void backgroundRectangle_Clicked (object sender, EventArgs e)
         {
-            // The detail rows are added here on each background click, so repeated clicks add them
-            // again.
-            infoGrid.SetRowDefinitions(Length.Auto(), Length.Auto(), Length.Auto());
-            infoGrid.Add(infoTextBlock, 0, 1);
-            infoGrid.Add(itemDescriptionTextBlock, 0, 2);
+            // Clicking the background hides the detail panel.
             infoGrid.Opacity = 0;
             listControl.FindAncestor<Control>().IsSelectable = true;
         }
@@ -235,8 +233,7 @@ namespace Alvatec.InfiniteRunway {
             var control = sender as SystemStatusControlItem;
             if (control != null) {
                 selectedItem = control.Item;
-                // The detail button uses 6-unit margins; the list rows use 12. Connecting has no
-                // case here.
+                // The detail button uses 6-unit margins; the list rows use 12.
                 switch (selectedItem.Status) {
                     case SystemStatus.Unknown:
                         statusButton.Text = SystemStatusControlItem.unknown;
@@ -247,6 +244,12 @@ namespace Alvatec.InfiniteRunway {
                     case SystemStatus.Ok:
                         statusButton.Text = SystemStatusControlItem.ok;
                         statusButton.Foreground = IRColors.Success;
+                        statusButton.BackgroundColor = IRColors.ControlBackgroundTransparent;
+                        statusButton.SetMargin(6, 6);
+                        break;
+                    case SystemStatus.Connecting:
+                        statusButton.Text = SystemStatusControlItem.connecting;
+                        statusButton.Foreground = IRColors.Warning;
                         statusButton.BackgroundColor = IRColors.ControlBackgroundTransparent;
                         statusButton.SetMargin(6, 6);
                         break;
