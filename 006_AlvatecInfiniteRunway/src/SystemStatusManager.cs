@@ -57,11 +57,13 @@ namespace Alvatec.InfiniteRunway
 
         [DataMember]
         public string Name {
+            private get { return name; }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set { name = value;  }
         }
         [DataMember]
         public int MinTime {
+            private get { return minTime; }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set { minTime = value; }
         }
@@ -69,6 +71,7 @@ namespace Alvatec.InfiniteRunway
         [DataMember]
         public int MaxTime
         {
+            private get { return maxTime; }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set { maxTime = value; }
         }
@@ -76,6 +79,7 @@ namespace Alvatec.InfiniteRunway
         [DataMember]
         public int Average
         {
+            private get { return average; }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set { average = value; }
         }
@@ -83,6 +87,7 @@ namespace Alvatec.InfiniteRunway
         [DataMember]
         public int CallCount
         {
+            private get { return callCount; }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set { callCount = value; }
         }
