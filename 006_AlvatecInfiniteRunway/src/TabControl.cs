@@ -148,9 +148,13 @@ namespace Alvatec.InfiniteRunway
         internal void RemoveTab(TabItem tabItem)
         {
             // Assumes the tab is present; IndexOf returns -1 otherwise, and RemoveAt then throws.
-            // Later tabs keep their old Index values.
+            // Later tabs are renumbered to match their new positions.
             var index = tabs.IndexOf(tabItem);
             tabs.RemoveAt(index);
+            for (var i = index; i < tabs.Count; i++)
+            {
+                tabs[i].Index = i;
+            }
             containerGrid.Children.RemoveRange(index, 1);
             buttonsGrid.Children.RemoveRange(index,1);
         }
@@ -167,9 +171,12 @@ namespace Alvatec.InfiniteRunway
             };
             var column = buttonsGrid.ColumnDefinitions[tabs.Count];
             tabs.Add(tabItem);
-            // Each new column's size is 200 divided by the new tab count, e.g. the third tab's
-            // column gets 66. Columns added earlier keep their sizes.
-            column.Size = 200/ tabs.Count;
+            // Every used column's size is 100 divided by the new tab count, e.g. with three tabs
+            // each column gets 33.
+            for (var i = 0; i < tabs.Count; i++)
+            {
+                buttonsGrid.ColumnDefinitions[i].Size = 100 / tabs.Count;
+            }
             // A strip at a side stacks its tabs, each a row as high as the strip is wide.
             if (tabStripPlacement == Dock.Left || tabStripPlacement == Dock.Right)
             {
