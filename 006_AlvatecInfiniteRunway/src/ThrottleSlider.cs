@@ -57,9 +57,9 @@ namespace Alvatec.InfiniteRunway
         {
             set
             {
-                // Formatting only happens when the text holds a '<'; plain text like "Throttles"
+                // Formatting only happens when the text holds a '{'; plain text like "Throttles"
                 // is never formatted.
-                if (flyoutText.IndexOf("<") != -1)
+                if (flyoutText.IndexOf("{") != -1)
                 {
                     FlyoutText = string.Format(flyoutText, value);
                 }
@@ -183,9 +183,7 @@ namespace Alvatec.InfiniteRunway
                         goalWidth = originalWidth;
                         break;
                     default:
-                        // The vertical case flips Value around 1 every frame, so the stored value
-                        // alternates between frames.
-                        Value = 1-Value;
+                        // The vertical case leaves Value as stored; the width formula below inverts it.
                         if (((Core.AircraftDynamics)(Game.Aircraft.Dynamics)).ReverseThrottle)
                             goalWidth = (int)(70 * sizeProporton);
                         else if (Value < 0)
