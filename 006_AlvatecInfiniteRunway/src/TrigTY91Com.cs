@@ -142,6 +142,15 @@ namespace Alvatec.InfiniteRunway
         {
             fixed (State* state = &states[handle.Instance])
             {
+                CheckPowerStatus(ref *state);
+
+                float voltage = 0f;
+                for (int i = 0; i < state->InputVoltageHandle.Length; i++)
+                {
+                    voltage = System.Math.Max(voltage, (float)state->InputVoltageHandle[i].Update().Double);
+                }
+                state->Voltage = voltage;
+
                 // Render
                 {
                     rc.SpriteRenderer.Begin(blendState: BlendState.Additive);
