@@ -71,8 +71,8 @@ namespace Alvatec.InfiniteRunway
             try
             {
                 var ym = (int)Values[yawDampenerLevel];
-                // With an empty stops array the level becomes -1.
-                if (ym >= stops.Length) ym = stops.Length - 1;
+                // With an empty stops array the level is kept as read.
+                if (stops.Length > 0 && ym >= stops.Length) ym = stops.Length - 1;
                 Game.Aircraft.YawDampener = ym;
             }
             catch (Exception ex)
