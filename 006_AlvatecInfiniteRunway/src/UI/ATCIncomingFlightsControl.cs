@@ -76,7 +76,15 @@ namespace Alvatec.InfiniteRunway.UI
         {
             // The grid is cleared only after this request returns. The previous rows stay visible
             // while it runs and remain if it throws.
-            WorldFlightArrival[] arrivals = await Singletons.Instance.Client.GetWorldFlightArrivals();
+            WorldFlightArrival[] arrivals;
+            try
+            {
+                arrivals = await Singletons.Instance.Client.GetWorldFlightArrivals();
+            }
+            catch (Exception)
+            {
+                return;
+            }
 
             incomingFlightsDataGrid.ItemSource.Clear();
 
