@@ -157,6 +157,8 @@ namespace Alvatec.InfiniteRunway.UI
 
         ListBox centerList;
         TextBlock centerStatusTextBlock;
+        object centerRenderedItem;
+        List<TextBlock> centerItemBlocks = new List<TextBlock>();
 
         public ATCJobBoardControl()
         {
@@ -240,6 +242,14 @@ namespace Alvatec.InfiniteRunway.UI
         {
             List<ActiveATCFacility> facilities = (List<ActiveATCFacility>)item;
 
+            // Text blocks are built once per item; later frames reuse them.
+            if (item == centerRenderedItem)
+                return;
+            centerRenderedItem = item;
+            foreach (var old in centerItemBlocks)
+                (this.centerList as IList).Remove(old);
+            centerItemBlocks.Clear();
+
             foreach(var facility in facilities)
             {
                 TextBlock t = new TextBlock();
@@ -251,6 +261,7 @@ namespace Alvatec.InfiniteRunway.UI
                 t.Color = ATCUITheme.ONLINEGreen;
                 t.VerticalAlignment = VerticalAlignment.Center;
                 (this.centerList as IList).Add(t);
+                centerItemBlocks.Add(t);
             }
 
             // With no Center facility online, a gray "----" line stands in for frequencies.
@@ -265,6 +276,7 @@ namespace Alvatec.InfiniteRunway.UI
                 t.Color = Color.Gray;
                 t.VerticalAlignment = VerticalAlignment.Center;
                 (this.centerList as IList).Add(t);
+                centerItemBlocks.Add(t);
             }
 
         }
@@ -446,7 +458,7 @@ namespace Alvatec.InfiniteRunway.UI
 
                             try
                             {
-                                regionEntry = textureColor[(int)((session.Location.Latitude + 90d) * regionTexture.Width) + (int)((session.Location.Longitude + 180d) / 360d * regionTexture.Width)].R;
+                                regionEntry = textureColor[(int)((session.Location.Latitude + 90d) / 180d * regionTexture.Height) * regionTexture.Width + (int)((session.Location.Longitude + 180d) / 360d * regionTexture.Width)].R;
                             }
                             catch (Exception err)
                             {
@@ -492,6 +504,7 @@ namespace Alvatec.InfiniteRunway.UI
                     // The button reappears only when sessions came back; on a null reply it keeps
                     // the state set above.
                     refreshButton.Hidden = false;
+                    refreshButton.IsEnabled = true;
                 }
 
                 updatePending = false;
