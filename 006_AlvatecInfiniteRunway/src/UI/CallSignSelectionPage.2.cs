@@ -326,11 +326,12 @@ this Callsign in that app as well.")
                         var i = orderedMatches.IndexOf(telephony);
                         // Takes the key just before the selected one in hex order and picks the
                         // first Global entry that matches it. Its start range then sets the
-                        // suffixes. When the selected key comes first, i - 1 is -1 and the indexer
-                        // throws.
-                        selectaedCallSign = entries.Where(s => (s.Callsign == orderedMatches[i - 1] || (s.List.ContainsKey(orderedMatches[i - 1]) && s.List[orderedMatches[i - 1]].Length > 0))) //callsign and callsign variants
+                        // suffixes. When the selected key comes first, or no Global entry matches,
+                        // the selected entry's own start range is kept.
+                        if (i > 0)
+                            selectaedCallSign = entries.Where(s => (s.Callsign == orderedMatches[i - 1] || (s.List.ContainsKey(orderedMatches[i - 1]) && s.List[orderedMatches[i - 1]].Length > 0))) //callsign and callsign variants
                                   .Where(s => s.Global == true)
-                                  .FirstOrDefault();
+                                  .FirstOrDefault() ?? selectaedCallSign;
                     }
 
                     suffRange = selectaedCallSign.SuffixStartRange;
@@ -449,9 +450,10 @@ this Callsign in that app as well.")
 
                         var i = orderedMatches.IndexOf(gaTelephonyCodesListbox.Items[gaTelephonyCodesListbox.SelectedIndex].Text);
 
-                        selectaedCallSign = entries.Where(s => (s.Callsign == orderedMatches[i - 1] || (s.List.ContainsKey(orderedMatches[i - 1]) && s.List[orderedMatches[i - 1]].Length > 0))) //callsign and callsign variants
+                        if (i > 0)
+                            selectaedCallSign = entries.Where(s => (s.Callsign == orderedMatches[i - 1] || (s.List.ContainsKey(orderedMatches[i - 1]) && s.List[orderedMatches[i - 1]].Length > 0))) //callsign and callsign variants
                                   .Where(s => s.Global == true)
-                                  .FirstOrDefault();
+                                  .FirstOrDefault() ?? selectaedCallSign;
                     }
 
                     suffRange = selectaedCallSign.SuffixStartRange;
