@@ -74,9 +74,8 @@ namespace Alvatec.InfiniteRunway.UI
                 {
                     if (res == ModalAlert.ModalAlertResult.Yes)
                     {
-                        // This picks array index 3333, not the entry whose doc_id is "3333"; the
-                        // database needs at least 3334 entries.
-                        this.selectCallsign(this.database[3333]);
+                        // This picks the entry that belongs to the confirmed row.
+                        this.selectCallsign(i);
                         this.updateCallSign(this.telephonyCodesListbox, null);
                     }
                 }, this);
