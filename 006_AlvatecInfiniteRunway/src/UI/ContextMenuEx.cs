@@ -83,9 +83,9 @@ namespace Alvatec.InfiniteRunway.UI
 
         public override void Render(RenderingContext context)
         {
-            // Text must be non-null by the first render because ToUpper runs every frame: "Sign
-            // in" shows as "SIGN IN".
-            infoTextBlock.Text = infoTextBlock.Text.ToUpper();
+            // ToUpper runs every frame on a non-null Text: "Sign in" shows as "SIGN IN".
+            if (infoTextBlock.Text != null)
+                infoTextBlock.Text = infoTextBlock.Text.ToUpper();
 
             if (DataTemplate != null)
             {
