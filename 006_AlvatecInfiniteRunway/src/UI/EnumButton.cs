@@ -75,7 +75,7 @@ namespace Alvatec.InfiniteRunway.UI
                 ApplicationViewController.FrameSize.Height);
             contextMenu.SelectedItem = null;
             // Lazy query; matches are ordered by Index.
-            var selValues = from value in values where object.Equals(value.value, selected) orderby value.Index ascending select value;
+            var selValues = from value in values where IsSet(value.value, selected) orderby value.Index ascending select value;
             if (boundEnum.IsDefined(typeof(FlagsAttribute), false))
             {
                 foreach (var i in values)
@@ -103,12 +103,12 @@ namespace Alvatec.InfiniteRunway.UI
                         contextMenu.AddItem(new ListBoxItem(-1, true, this, true, ListBoxAlignment.Center, ""), true);
                     }
                     gc = s;
-                    contextMenu.AddItem(new ListBoxItem(i.Index, true, i.value, true, ListBoxAlignment.Right, i.Name.Replace('_', ' ')), true);
+                    var row = new ListBoxItem(i.Index, true, i.value, true, ListBoxAlignment.Right, i.Name.Replace('_', ' '));
+                    contextMenu.AddItem(row, true);
                     if (object.Equals(i.value, selected))
                     {
-                        var items = contextMenu.Elements;
-                        ((ListBoxItem)items[i.Index + 3]).IgnoreSelection = true;
-                        ((ListBoxItem)items[i.Index + 3]).IsSelected = true;
+                        row.IgnoreSelection = true;
+                        row.IsSelected = true;
                     }
                     s = 2 - i.Index;
                 }
@@ -171,7 +171,7 @@ namespace Alvatec.InfiniteRunway.UI
                 }
                 else
                 {
-                    var me = from value in values where object.Equals(value.value, selected) select value.Name.Replace('_', ' ');
+                    var me = from value in values where IsSet(value.value, selected) select value.Name.Replace('_', ' ');
                     Title.Text = string.Join(", ", me.ToArray());
                 }
             }
@@ -182,6 +182,13 @@ namespace Alvatec.InfiniteRunway.UI
             }
 
             this.Update();
+        }
+
+        static bool IsSet(object value, object selected)
+        {
+            var v = Convert.ToInt64(value);
+            var s = Convert.ToInt64(selected);
+            return v == 0 ? s == 0 : (s & v) == v;
         }
 
         public override void Dispose()
