@@ -2,6 +2,7 @@ using Alvatec.Framework;
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 
 namespace Alvatec.InfiniteRunway.UI
@@ -66,8 +67,8 @@ namespace Alvatec.InfiniteRunway.UI
             ModalListBox listbox = new ModalListBox();
             // Header rows use index -1 with IgnoreSelection, so tapping them does nothing.
             listbox.AddItem(new ListBoxItem("Notam for these regions", -1, null) { IgnoreSelection = true });
-            // Tags must hold at least two entries, because index 1 is shown as the regions line.
-            listbox.AddItem(new ListBoxItem(notam.Tags[1], -1, null) { IgnoreSelection = true });
+            // Index 1 of Tags is shown as the regions line, or an empty line when there is none.
+            listbox.AddItem(new ListBoxItem(notam.Tags?.ElementAtOrDefault(1) ?? string.Empty, -1, null) { IgnoreSelection = true });
             listbox.AddItem(new ListBoxItem("Published on", -1, null) { IgnoreSelection = true });
             listbox.AddItem(new ListBoxItem(notam.Created.ToString(), -1, null) { IgnoreSelection = true });
 
