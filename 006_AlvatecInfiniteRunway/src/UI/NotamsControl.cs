@@ -167,6 +167,16 @@ namespace Alvatec.InfiniteRunway.UI
                     eventsNotams.Sort((x, y) => { return y.Created.CompareTo(x.Created); });
                     allNotams.Sort((x, y) => { return y.Created.CompareTo(x.Created); });
 
+                    // Rebuild the list box so every fetch starts from an empty list.
+                    if (notamsListBox != null)
+                        notamsListBox.Dispose();
+                    notamsListBox = Grid.Create<ControlsListBox>(this, s =>
+                    {
+                        s.Size = new SizeF(Size.Width, Size.Height);
+                        s.HideScrollbar = true;
+                        s.PanControlOrientation = ScrollDirectionMode.Vertical;
+                    });
+
                     // PINNED NOTAMS 
                     {
                         notamsListBox.AddElement<NotamDividerControl>(divider =>
