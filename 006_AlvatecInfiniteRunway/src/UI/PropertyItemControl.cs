@@ -120,7 +120,7 @@ namespace Alvatec.InfiniteRunway.UI
 					// Only the "contextmenu" style copies the picked item's text onto the button.
 					// Other styles show the value through the ValueString binding.
 					case "contextmenu":
-						((Button)customSelectionButton.Content).Text = contextMenu.SelectedItem.Text;
+						customSelectionButton.Text = contextMenu.SelectedItem.Text;
 						break;
 				}
 			}
@@ -227,10 +227,10 @@ namespace Alvatec.InfiniteRunway.UI
 				
 			}, delegate(Framework.UI.ModalAlert.ModalAlertResult res)
 			{
-				lastSetting = (bool)dataModel.Value;
+				if (dataModel.Value is bool) lastSetting = (bool)dataModel.Value;
 				propertyGrid.descLabel.Text = (string)dataModel.DisableWarning;
 
-				checkBox.Toggled = (bool)dataModel.Value;
+				if (dataModel.Value is bool) checkBox.Toggled = (bool)dataModel.Value;
 				// A CurrentIndex of -1 stops here, so no warning message is sent.
 				if (dataModel.CurrentIndex == -1) return;
 				if (dataModel.Value is bool)
