@@ -182,9 +182,9 @@ namespace Alvatec.InfiniteRunway
 			set 
 			{
                 this.touchBoundsOffsetX = value;
-                // Changing an offset only marks the touch rectangle dirty. TouchBounds keeps the
-                // old offset until the bounds change again.
+                // Changing an offset marks the touch rectangle dirty and rebuilds it at once.
                 this.touchBoundsDirty = true;
+                this.UpdateTouchBounds();
 			}
 		}
 	
@@ -194,6 +194,7 @@ namespace Alvatec.InfiniteRunway
 			{
                 this.touchBoundsOffsetY = value;
                 this.touchBoundsDirty = true;
+                this.UpdateTouchBounds();
 			}
 		}
 	
