@@ -135,8 +135,8 @@ namespace Alvatec.InfiniteRunway
                 var width = 0;
                 var height = 0;
 
-                // When preserveImageAspectRatio is false the ratio stays 0, so the computed size
-                // is 0x0.
+                // When preserveImageAspectRatio is false the ratio stays 0, and the image is
+                // sized to fill bounds.
                 var ratio = 0.0f;
 
                 if (preserveImageAspectRatio)
@@ -149,8 +149,8 @@ namespace Alvatec.InfiniteRunway
                         ratio = bounds.Height / (float)image.Height;
                 }
 
-                width = (int)(image.Width * ratio);
-                height = (int)(image.Height * ratio);
+                width = preserveImageAspectRatio ? (int)(image.Width * ratio) : bounds.Width;
+                height = preserveImageAspectRatio ? (int)(image.Height * ratio) : bounds.Height;
 
                 width = (int)(width * imageScale);
                 height = (int)(height * imageScale);
