@@ -151,7 +151,7 @@ namespace Alvatec.InfiniteRunway
             t.Text = "";
             // The handler is empty, so tapping the footer has no effect.
             t.Tapped += standingTextBlock_Clicked;
-            sb = new StringBuilder();
+            sb = null;
             control = new GradeControl()
             {
                 Margin = new Thickness(15, ConvertY(376), 0, 0)
