@@ -62,6 +62,7 @@ namespace Alvatec.InfiniteRunway
 
             SetColumn(profileButton, 5);
             SetColumnSpan(profileButton, 2);
+            profileButton.Activated += (a, b) => OpenAccountPage();
 
             titleTextBlock = new TextBlock(this, "Invalid Account");
             titleTextBlock.FontSize = AppConfiguration.TitleFontSize;
