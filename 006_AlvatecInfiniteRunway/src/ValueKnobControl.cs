@@ -319,10 +319,10 @@ namespace Alvatec.InfiniteRunway
 
         protected virtual void UpdateValue(float newInterval)
         {
-            if (CurrentItem != null)
+            if (currentItem != null)
             {
                 // Item IDs must parse as floats; UpdateItems makes them so.
-                currentValue = float.Parse((string)CurrentItem.ID);
+                currentValue = float.Parse((string)currentItem.ID);
                 sb.Clear();
                 sb.Append(currentValue.ToString("#0"));
                 ((GridTextItem)gridItem.Item).Text = sb.ToString();
