@@ -169,14 +169,14 @@ namespace Alvatec.InfiniteRunway
 
             context.DrawString(
                 context.Resources.CalendarFont,
-                ((int)GetRenderableBounds().Height).ToString(),
-                new Vector2((int)size.X, (int)GetRenderableBounds().Width),
+                ((int)currentMin).ToString(),
+                new Vector2((int)size.X, (int)GetRenderableBounds().Height - 4),
                 new Color(150, 150, 150, 255),
                 drawBorder: true
             );
             context.DrawString(
                 context.Resources.CalendarFont,
-                ((int)GetRenderableBounds().Height).ToString(),
+                ((int)currentMax).ToString(),
                 new Vector2((int)size.X, 0),
                 new Color(150, 150, 150, 255),
                 drawBorder: true
@@ -236,14 +236,14 @@ namespace Alvatec.InfiniteRunway
                 var size2 = context.Resources.CalendarFont.MeasureString("0000000");
 
                 context.DrawLine(
-                    new Vector2(0, (float)((Bounds.Height-4f) * ((currentMax - (currentMax % (interval * 6)) + i) / (currentMax - currentMin))) - 4),
-                    new Vector2(Bounds.Height, (float)((Bounds.Height - 4f) * ((currentMax - (currentMax % (interval * 6)) + i) / (currentMax - currentMin))) - 4),
+                    new Vector2(0, (float)((Bounds.Height-4f) * (((currentMax % (interval * 6)) + i) / (currentMax - currentMin))) - 4),
+                    new Vector2(Bounds.Height, (float)((Bounds.Height - 4f) * (((currentMax % (interval * 6)) + i) / (currentMax - currentMin))) - 4),
                     new Color(200, 200, 200, 150),
                     regionStyle.ItemHeight);
 
                 context.DrawLine(
-                    new Vector2(size2.X * 1.5f, (float)((Bounds.Height-4f) * ((currentMax - (currentMax % (interval * 6)) + i) / (currentMax - currentMin))) - 4),
-                    new Vector2(Bounds.Height, (float)((Bounds.Height - 4f) * ((currentMax - (currentMax % (interval * 6)) + i) / (currentMax - currentMin))) - 4),
+                    new Vector2(size2.X * 1.5f, (float)((Bounds.Height-4f) * (((currentMax % (interval * 6)) + i) / (currentMax - currentMin))) - 4),
+                    new Vector2(Bounds.Height, (float)((Bounds.Height - 4f) * (((currentMax % (interval * 6)) + i) / (currentMax - currentMin))) - 4),
                     new Color(200, 200, 200, 150),
                     regionStyle.ItemHeight);
             }
