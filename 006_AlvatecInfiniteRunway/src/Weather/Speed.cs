@@ -75,7 +75,17 @@ namespace Alvatec.InfiniteRunway.Weather
         /// <summary>
         /// The first unit, inches of mercury, is stored without conversion.
         /// </summary>
-        private static Conversion[] cnvDelegates = { null, new Conversion(UnitConvert.Mb2H), new Conversion(UnitConvert.Mb2A) };
+        private static Conversion[] cnvDelegates = { null, new Conversion(H2Mb), new Conversion(H2A) };
+
+        private static double H2Mb(double value, int toUnit)
+        {
+            return value * mBPerInHg;
+        }
+
+        private static double H2A(double value, int toUnit)
+        {
+            return value * atmPerInHg;
+        }
 
         public Pressure() : base(unitStr, cnvDelegates)
         {
