@@ -17,7 +17,7 @@ namespace Alvatec.InfiniteRunway
 		    }
 
 		    DirectoryInfo di = Directory.CreateDirectory(destinationDirectoryName);
-		    string destinationDirectoryFullPath = di.FullName;
+		    string destinationDirectoryFullPath = di.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 		    foreach (ZipArchiveEntry file in archive.Entries)
 		    {
 			    string completeFileName = Path.GetFullPath(Path.Combine(destinationDirectoryFullPath, file.FullName));
@@ -33,6 +33,7 @@ namespace Alvatec.InfiniteRunway
                     Directory.CreateDirectory(Path.GetDirectoryName(completeFileName));
                     continue;
                 }
+                Directory.CreateDirectory(Path.GetDirectoryName(completeFileName));
                 file.ExtractToFile(completeFileName, overwrite);
             }
         }
