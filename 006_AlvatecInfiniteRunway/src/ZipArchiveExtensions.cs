@@ -20,6 +20,10 @@ namespace Alvatec.InfiniteRunway
 
             DirectoryInfo di = Directory.CreateDirectory(destinationDirectoryName);
             string destinationDirectoryFullPath = di.FullName;
+            if (!destinationDirectoryFullPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
+            {
+                destinationDirectoryFullPath += Path.DirectorySeparatorChar;
+            }
 
             foreach (ZipArchiveEntry file in archive.Entries)
             {
