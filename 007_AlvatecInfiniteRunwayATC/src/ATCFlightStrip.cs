@@ -76,36 +76,36 @@ namespace Alvatec.InfiniteRunway.ATC
 		}
 
 		/// <summary>
-		/// The getter throws KeyNotFoundException when the key is absent from State, and once
-		/// cached a later State change is not seen.
+		/// The getter throws KeyNotFoundException when the key is absent from State, unless a
+		/// value was set through the property.
 		/// </summary>
 		public string AirspeedRequirement {
-			get { return airspeedReq = airspeedReq ?? state [EntityState.AirspeedRequirement]; }
+			get { return airspeedReq ?? state [EntityState.AirspeedRequirement]; }
 			set { airspeedReq = value; }
 		}
 
 		public string AssignedAirspeed {
-			get { return assignedAirspeed = assignedAirspeed ?? state [EntityState.AssignedAirspeed]; }
+			get { return assignedAirspeed ?? state [EntityState.AssignedAirspeed]; }
 			set { assignedAirspeed = value; }
 		}
 
 		public string AssignedAltitude {
-			get { return assignedAltitude = assignedAltitude ?? state [EntityState.AssignedAltitude]; }
+			get { return assignedAltitude ?? state [EntityState.AssignedAltitude]; }
 			set { assignedAltitude = value; }
 		}
 
 		public string PatternHand {
-			get { return patternHand = patternHand ?? state [EntityState.PatternHand]; }
+			get { return patternHand ?? state [EntityState.PatternHand]; }
 			set { patternHand = value; }
 		}
 
 		public string CurrentRunway {
-			get { return currentRunway = currentRunway ?? state [EntityState.CurrentRunway]; }
+			get { return currentRunway ?? state [EntityState.CurrentRunway]; }
 			set { currentRunway = value; }
 		}
 
 		public string AssignedHeading {
-			get { return assignedHeading = assignedHeading ?? state [EntityState.AssignedHeading]; }
+			get { return assignedHeading ?? state [EntityState.AssignedHeading]; }
 			set { assignedHeading = value; }
 		}
 
