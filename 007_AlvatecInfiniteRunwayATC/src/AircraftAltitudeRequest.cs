@@ -25,8 +25,7 @@ namespace Alvatec.InfiniteRunway.ATC
             ATCFacilityDefinition facility = SimulationWorld.SharedWorld.GetActiveATCFacility(ToFacilityID);
             if (facility != null)
             {
-                // fpl may be null; the later branches guard it, but the parent lookup at 1230 and
-                // 1238 reads it unchecked.
+                // fpl may be null; the later branches guard it.
                 FlightPlanItem fpl = facility.SelectedFlightPlanItem;
 
                 // Descent builds one option set; every other value of Climb builds the climb set.
@@ -156,7 +155,7 @@ namespace Alvatec.InfiniteRunway.ATC
                                             {
                                                 parentDefinition = controlling;
                                             }
-                                            else if (parentParent != null)
+                                            else if (parentParent != null && fpl != null)
                                             {
                                                 // Under a Center, a Departure serving the flight's
                                                 // departure, or an Approach serving its destination,
