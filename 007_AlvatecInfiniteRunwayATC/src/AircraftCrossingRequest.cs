@@ -42,7 +42,7 @@ namespace Alvatec.InfiniteRunway.ATC
                     Options.Remove(
                         AtcOptionsLibrary.AircraftCrossingOptions[0]);
                     Options.Remove(
-                        AtcOptionsLibrary.AircraftCrossingOptions[1].SubOptions[
+                        AtcOptionsLibrary.AircraftCrossingOptions[0].SubOptions[
                             0]);
                     break;
                 default:
