@@ -62,15 +62,15 @@ namespace Alvatec.InfiniteRunway.ATC
                         }
                     }
 
-                    // Spaces are stripped for the replacement text, while the parse below tests
-                    // newText with its spaces kept.
-                    string convertedText = newText.Replace(" ", "");
+                    // Spaces and commas are stripped for the replacement text, and the parse below
+                    // tests that stripped text.
+                    string convertedText = newText.Replace(" ", "").Replace(",", "");
                     
                     int newNum;
 
                     // When the text parses as a number, the return inside the loop means only the
                     // first option is rewritten.
-                    if (Int32.TryParse(newText, out newNum))
+                    if (Int32.TryParse(convertedText, out newNum))
                     {
                         foreach (MessageOption m in MessageOptions)
                         {
