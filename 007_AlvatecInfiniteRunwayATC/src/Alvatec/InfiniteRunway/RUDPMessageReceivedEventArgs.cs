@@ -6,11 +6,10 @@ namespace Alvatec.InfiniteRunway
 	public class RUDPMessageReceivedEventArgs: EventArgs
 	{
 		/// <summary>
-		/// Set-only from outside: a handler cannot read these back, only the raising code fills
-		/// them.
+		/// Filled by the raising code and read by the handlers of the event.
 		/// </summary>
-		public RUDPClientBase Client { set; private get; }
-		public PacketBase Message { set; private get; }
+		public RUDPClientBase Client { get; set; }
+		public PacketBase Message { get; set; }
 		public int DataSize { get; internal set; }
 
 		public RUDPMessageReceivedEventArgs() { }
