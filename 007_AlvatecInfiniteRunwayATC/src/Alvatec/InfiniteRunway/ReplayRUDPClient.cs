@@ -80,10 +80,11 @@ namespace Alvatec.InfiniteRunway
 
                         if (!reachedEnd)
                         {
-                            // The stream is not returned to the pool after a packet is raised, so
-                            // every raised packet takes one stream out of memoryStreamPool1 for
-                            // good.
+                            // The packet bytes are copied out, so the stream is cleared and goes
+                            // back to memoryStreamPool1 once the packet is raised.
                             OnMessageReceived(new RUDPMessageReceivedEventArgs(stream.ToArray()));
+                            stream.SetLength(0);
+                            memoryStreamPool1.Add(stream);
                             LastPacketTime = LiveReplaySystem.CurrentUAWSPacketTime;
                         }
                         else
@@ -114,10 +115,11 @@ namespace Alvatec.InfiniteRunway
 
         public void Resume()
         {
-            // Resume only has an effect once a packet has been loaded; before that it does
+            // Resume only has an effect once playback has started; before that it does
             // nothing.
-            if (currentPacket != null)
+            if (timeCounter != null)
             {
+                timeCounter.Start();
                 packetStopwatch.Restart();
 
                 Task.Run(RunPlayback);
@@ -127,7 +129,7 @@ namespace Alvatec.InfiniteRunway
         public void Pause()
         {
             // Throws if called before ProcessPackets has created the stopwatch.
-            packetStopwatch.Stop();
+            timeCounter.Stop();
         }
 
         internal override void Send(byte[] data, NetDeliveryMethod deliveryMethod = NetDeliveryMethod.ReliableOrdered, int sequenceChannel = 0)
