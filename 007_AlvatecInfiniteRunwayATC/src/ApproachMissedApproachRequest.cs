@@ -109,12 +109,11 @@ namespace Alvatec.InfiniteRunway.ATC
 
         public override void Sending()
         {
-            // Direction is kept for heading-and-altitude, heading-only and resume-own-nav;
-            // altitude-only sends NotSelected.
+            // Direction is kept for heading-and-altitude and heading-only;
+            // altitude-only and resume-own-nav send NotSelected.
             TurnDirection applyDirection =
                 Options[0].Selected == HeadingAndAlt ||
-                Options[0].Selected == HeadingOnly ||
-                Options[0].Selected == ResumeOwnNav
+                Options[0].Selected == HeadingOnly
                     ? direction
                     : TurnDirection.NotSelected;
 
