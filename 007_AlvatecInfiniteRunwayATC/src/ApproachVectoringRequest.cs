@@ -66,9 +66,9 @@ namespace Alvatec.InfiniteRunway.ATC
             {
                 climb = value;
 
-                // Slots 2 to 4 follow the climb choice; only slot 3 also adds or removes the fixed
+                // Slots 2 and 3 follow the climb choice; only slot 3 also adds or removes the fixed
                 // maintain-altitude entry.
-                for (int i = 2; i < 5; i++)
+                for (int i = 2; i < 4; i++)
                 {
                     if (Options[i].OptionText[0] !=
                         ResumeOwnNav.ToString())
@@ -378,7 +378,8 @@ namespace Alvatec.InfiniteRunway.ATC
                     vig => !vig.Equals(Option.CommaSupplement)));
 
             if (Options[2].OptionText[0].Contains(mlResourcesProxy.Instance.GetString("ML_Climb"))
-                                && Options[2].SelectedOptions[0] != 0)
+                                && Options[2].SelectedOptions[0] != 0
+                                && !responsePhrase.Contains(Options[2].OptionText[0] + " " + Options[0].OptionText[0]))
             {
                 responsePhrase.Add(Options[2].OptionText[0] + " " +
                                    Options[0].OptionText[0]);
