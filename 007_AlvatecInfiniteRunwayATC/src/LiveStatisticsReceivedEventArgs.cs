@@ -7,14 +7,14 @@ namespace Alvatec.InfiniteRunway.ATC
 		/// <summary>
 		/// Carries the reply to a ping, raised once per Pong packet.
 		/// </summary>
-		public Pong Packet { set; private get; }
+		public Pong Packet { set; get; }
 
 		public PongReceivedEventArgs() { }
 	}
 
 	public class LiveStatisticsReceivedEventArgs : EventArgs
 	{
-		public LiveStatisticsResponse Packet { set; private get; }
+		public LiveStatisticsResponse Packet { set; get; }
 
 		public LiveStatisticsReceivedEventArgs() { }
 	}
