@@ -38,9 +38,9 @@ namespace Alvatec.InfiniteRunway.ATC
         {
             var atcMethods = new ATCMethods();
 
-            // The new instance gets the singleton, but registration below fills this object's
-            // dictionaries, not the instance's.
-            instance = new ATCMessageManager();
+            // This object becomes the singleton, so registration below fills the instance's
+            // dictionaries.
+            instance = this;
             RegisterATCMessage(typeof(UpdateGround));
 
             // The same type is registered 16 times; after the first call each one finds the
