@@ -173,7 +173,13 @@ namespace Alvatec.InfiniteRunway.ATC {
 			if (buffer == null || incomingDataSize > buffer.Length)
 				return;
 
-			networkStream.Read(buffer, 0, incomingDataSize);
+			var bytesRead = 0;
+			while (bytesRead < incomingDataSize) {
+				var read = networkStream.Read(buffer, bytesRead, incomingDataSize - bytesRead);
+				if (read == 0)
+					return;
+				bytesRead += read;
+			}
 		}
 		
 		using (var stream = new MemoryStream(buffer, 0, incomingDataSize)) {
@@ -190,11 +196,15 @@ namespace Alvatec.InfiniteRunway.ATC {
 
 	private void ReadNetworkData(NetworkStream networkStream) {
 		Task.Run(async () => {
+			try {
 			bool readingCompleted = false;
 			var packetSizeBytes = new byte[4];
 
 			while (!readingCompleted) {
-				var totalBytesRead = await networkStream.ReadAsync(packetSizeBytes, 0, 4);
+				var totalBytesRead = 0;
+				int headerRead;
+				while (totalBytesRead < 4 && (headerRead = await networkStream.ReadAsync(packetSizeBytes, totalBytesRead, 4 - totalBytesRead)) > 0)
+					totalBytesRead += headerRead;
 
 				if (totalBytesRead == 0) {
 					readingCompleted = true;
@@ -212,6 +222,10 @@ namespace Alvatec.InfiniteRunway.ATC {
 				totalPacketsReceived++;
 
 				ReadBytes(networkStream, totalSize);
+			}
+			} catch (Exception) {
+				if (Disconnected != null)
+					Disconnected(this, new DisconnectionEventArgs(ConnectionClosedReason.RemoteEnded));
 			}
 		});
 	}
