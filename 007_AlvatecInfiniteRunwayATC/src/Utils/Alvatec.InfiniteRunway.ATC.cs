@@ -665,16 +665,16 @@ namespace Alvatec.InfiniteRunway.ATC
 	[ProtoBuf.ProtoContractAttribute]
 	public enum DisciplinaryActionType
 	{
-		[System.Runtime.Serialization.DataMemberAttribute]
+		[System.Runtime.Serialization.EnumMemberAttribute]
 		[ProtoBuf.ProtoEnumAttribute]
 		Level3 = 0,
-		[System.Runtime.Serialization.DataMemberAttribute]
+		[System.Runtime.Serialization.EnumMemberAttribute]
 		[ProtoBuf.ProtoEnumAttribute]
 		Level2 = 1,
-		[System.Runtime.Serialization.DataMemberAttribute]
+		[System.Runtime.Serialization.EnumMemberAttribute]
 		[ProtoBuf.ProtoEnumAttribute]
 		Level1 = 2,
-		[System.Runtime.Serialization.DataMemberAttribute]
+		[System.Runtime.Serialization.EnumMemberAttribute]
 		[ProtoBuf.ProtoEnumAttribute]
 		Level0 = 3,
 	}
