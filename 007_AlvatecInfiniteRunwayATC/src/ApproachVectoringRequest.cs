@@ -235,12 +235,11 @@ namespace Alvatec.InfiniteRunway.ATC
         {
             base.Sending();
 
-            // Same rules as the missed approach: direction only with a heading or resume choice,
+            // Same rules as the missed approach: direction only with a heading choice,
             // climb only with an altitude choice.
             TurnDirection applyDirection =
                 Options[0].Selected == HeadingAndAlt ||
-                Options[0].Selected == HeadingOnly ||
-                Options[0].Selected == ResumeOwnNav
+                Options[0].Selected == HeadingOnly
                     ? direction
                     : TurnDirection.NotSelected;
 
