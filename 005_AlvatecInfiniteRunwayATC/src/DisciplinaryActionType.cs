@@ -13,19 +13,19 @@ namespace Alvatec.InfiniteRunway.ATC
     public enum DisciplinaryActionType
     {
         [ProtoEnum]
-        [DataMember]
+        [EnumMember]
         Level3 = 0,
 
         [ProtoEnum]
-        [DataMember]
+        [EnumMember]
         Level2 = 1,
 
         [ProtoEnum]
-        [DataMember]
+        [EnumMember]
         Level1 = 2,
 
         [ProtoEnum]
-        [DataMember]
+        [EnumMember]
         Level0 = 3
     }
 }

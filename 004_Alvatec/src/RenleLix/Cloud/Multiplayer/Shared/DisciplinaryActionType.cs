@@ -10,16 +10,16 @@ namespace RenleLix.Cloud.Multiplayer.Shared
     [ProtoContract]
     public enum DisciplinaryActionType
     {
-        [DataMember]
+        [EnumMember]
         [ProtoEnum]
         Level3,
-        [DataMember]
+        [EnumMember]
         [ProtoEnum]
         Level2,
-        [DataMember]
+        [EnumMember]
         [ProtoEnum]
         Level1,
-        [DataMember]
+        [EnumMember]
         [ProtoEnum]
         Level0
     }
