@@ -8,9 +8,9 @@ namespace Alvatec.InfiniteRunway.ATC
 		/// Emitter and Receiver are world entities, so either side may be a controller or an
 		/// aircraft.
 		/// </summary>
-		public MessageBase Message { set; private get; }
-		public WorldEntity Emitter { set; private get; }
-		public WorldEntity Receiver { set; private get; }
+		public MessageBase Message { get; set; }
+		public WorldEntity Emitter { get; set; }
+		public WorldEntity Receiver { get; set; }
 
 		public ATCMessageReceivedEventArgs() { }
 	}
