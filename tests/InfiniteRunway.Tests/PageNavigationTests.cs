@@ -142,5 +142,39 @@ namespace InfiniteRunway.Tests
                 server.Stop();
             }
         }
+
+        // A general aviation code with a suffix start range and no variants comes first in its
+        // own order: picking it offers suffixes from its own start range.
+        [Fact]
+        public void AGeneralAviationCodeWithAStartRangeOffersItsSuffixes()
+        {
+            using var graphics = new UIGraphics();
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var server = new InfiniteRunway.Server.CloudServer(port);
+            server.CallsignManifest = @"{ ""airline"": [], ""ga"": [ { ""countryName"": ""Germany"", ""format"": ""D-####"", ""prefix"": ""D"", ""validationString"": ""^D-[A-Z]{4}$"" } ],
+                ""data"": [ { ""callsign"": ""D"", ""list"": {}, ""suffixStartRange"": 11, ""global"": true, ""aithrContent"": false } ] }";
+            server.Start();
+            try
+            {
+                ApplicationSettings.Instance = new ApplicationSettings() { CloudServer = server.Address };
+                var container = new WindowContainer(1280, 720, new WindowContainer.PaddingRectangle());
+                container.Pages = new Stack<PageBase>(new PageBase[] { new SettingsPage(0) });
+                var page = new Alvatec.InfiniteRunway.UI.CallSignSelectionPage();
+                container.Navigate(page);
+                object Field(string name) => typeof(Alvatec.InfiniteRunway.UI.CallSignSelectionPage).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+
+                ((ListBox)Field("gaTelephonyCodesListbox")).SelectedIndex = 0;
+
+                Assert.Equal("D#011", ((TextBlock)Field("gaCallSignTextBlock")).Text);
+                Assert.Equal("011", ((ListBox)Field("gaSuffixListbox")).Items[0].Text);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
     }
 }
