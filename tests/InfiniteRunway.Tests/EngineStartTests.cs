@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;
@@ -81,6 +82,15 @@ namespace InfiniteRunway.Tests
             AircraftTests.Run(physics, aircraft, 0.1f);
             Assert.Equal(EngineState.Stopped, jet.EngineState);
             Assert.Equal(0f, jet.FuelFlow);
+
+            // A start stopped part-way runs down after its three-second grace (on the clock)
+            // rather than going on to run.
+            commands.StartEngine.Execute();
+            AircraftTests.Run(physics, aircraft, 5);
+            commands.StopEngine.Execute();
+            Thread.Sleep(3100);
+            AircraftTests.Run(physics, aircraft, 30);
+            Assert.Equal(EngineState.Stopped, jet.EngineState);
         }
     }
 }
