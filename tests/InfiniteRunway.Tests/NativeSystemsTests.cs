@@ -55,6 +55,7 @@ namespace InfiniteRunway.Tests
             aircraft.State.AltitudeMSL = 3000;
             aircraft.Traffic.Traffic.Add(new Dictionary<string, double> { ["heading"] = 90, ["relative-position"] = 0.3, ["relative-vertical-speed"] = -500, ["relative-position2"] = 1, ["altitude"] = 3520 });
             aircraft.Traffic.Traffic.Add(new Dictionary<string, double> { ["heading"] = 180 });
+            aircraft.Traffic.Traffic.Add(new Dictionary<string, double> { ["heading"] = 270, ["relative-position"] = 0.3, ["relative-vertical-speed"] = 500, ["relative-position2"] = 1, ["altitude"] = 2480 });
             TCAS tcas = new TCAS { AircraftSystems = new GenericAircraftSystems(new AircraftConfiguration(), aircraft) };
             tcas.Update(0.1f);
             // 520 ft above rounds to 500: five 100 ft bands, -400 each.
@@ -62,6 +63,8 @@ namespace InfiniteRunway.Tests
             Assert.Equal(90f, NativeUserAircraft.Instance.GetVariable("VC_TCAS[1].Hdg").Value);
             Assert.Equal(-2000f, NativeUserAircraft.Instance.GetVariable("VC_TCAS[1].Vert").Value);
             Assert.Equal(0f, NativeUserAircraft.Instance.GetVariable("VC_TCAS[2].Active").Value);
+            // 520 ft below takes the same five bands the other way.
+            Assert.Equal(2000f, NativeUserAircraft.Instance.GetVariable("VC_TCAS[3].Vert").Value);
             Assert.Equal(0f, NativeUserAircraft.Instance.GetVariable("VC_TCAS[9].Active").Value);
         }
     }
