@@ -230,8 +230,8 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// The wait screen stays up until the end of this method. If an await throws,
-        /// ShowMainScreen is never reached.
+        /// The wait screen stays up until the end of this method. If the store or the cloud
+        /// throws, the error is shown and the page goes on as with no account found.
         /// </summary>
         async void LookupAccount()
         {
@@ -242,14 +242,22 @@ namespace Alvatec.InfiniteRunway
 
             // Update purchase list
             var purchaseManager = Core.InfiniteRunwayCore.Instance.InAppPurchaseManager as PlayStoreManager;
-            // Purchases are restored from the store before they are read, so GetAllPurchases sees
-            // the device's current purchases and not an earlier cached list.
-            await purchaseManager.RestorePurchasedProducts();
+            CheckSubscriptionExLoginResponse registerSubResult = null;
+            try
+            {
+                // Purchases are restored from the store before they are read, so GetAllPurchases sees
+                // the device's current purchases and not an earlier cached list.
+                await purchaseManager.RestorePurchasedProducts();
 
-            // With nobody signed in, a null user ID is passed, so the purchase list is not tied to
-            // any account.
-            var purchases = purchaseManager.GetAllPurchases(InfiniteRunwayGame.Instance.AuthManager.CurrentUser != null ? InfiniteRunwayGame.Instance.AuthManager.CurrentUser.UserID : null);
-            var registerSubResult = await InfiniteRunwayGame.Instance.CloudService.RegisterPurchaseEx(purchases);
+                // With nobody signed in, a null user ID is passed, so the purchase list is not tied to
+                // any account.
+                var purchases = purchaseManager.GetAllPurchases(InfiniteRunwayGame.Instance.AuthManager.CurrentUser != null ? InfiniteRunwayGame.Instance.AuthManager.CurrentUser.UserID : null);
+                registerSubResult = await InfiniteRunwayGame.Instance.CloudService.RegisterPurchaseEx(purchases);
+            }
+            catch (Exception)
+            {
+                InfiniteRunwayGame.Instance.AuthManager.HandleErrorMessage(ErrorCode.NetworkError, false, null);
+            }
 
             // A null reply from RegisterPurchaseEx counts as UnknownError. Only an OK code leads
             // to the account-found layout; any other code shows the subscribe layout.
