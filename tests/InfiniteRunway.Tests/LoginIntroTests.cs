@@ -43,5 +43,39 @@ namespace InfiniteRunway.Tests
                 Assert.Same(intro, container.CurrentPage);
             });
         }
+
+        // With the cloud not answering, the account lookup fails: the page says so in an alert and
+        // shows its buttons again, offering the subscription; Back returns to the intro page.
+        [Fact]
+        public void WithoutTheCloudTheLoginIntroShowsTheErrorAndItsButtonsAgain()
+        {
+            start.AsUIThread(() =>
+            {
+                string cloud = ApplicationSettings.Instance.CloudServer;
+                ApplicationSettings.Instance.CloudServer = "http://127.0.0.1:1/";
+                try
+                {
+                    var container = WindowContainer.Instance;
+                    var intro = Assert.IsType<IntroPage>(container.CurrentPage);
+                    typeof(PageBase).GetMethod("GoToPage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(intro, new object[] { ApplicationPage.LoginIntroPage });
+                    var page = Assert.IsType<LoginIntroPage>(container.CurrentPage);
+
+                    var waitGrid = page.UIManager.FindControl("waitGrid");
+                    var otherAccountButton = (Button)page.UIManager.FindControl("alreadyHaveASubButton");
+                    LogbookTests.WaitFor(() => page.UIManager.FindControl("mainActionButton") != null, () => start.Game.RunOneFrame());
+                    PageNavigationTests.Tap(page.UIManager.FindControl("mainActionButton"));
+
+                    Assert.False(waitGrid.Visibility);
+                    Assert.Equal("I already have an account", otherAccountButton.Text);
+
+                    PageNavigationTests.Tap(page.UIManager.FindControl("backButton"));
+                    Assert.Same(intro, container.CurrentPage);
+                }
+                finally
+                {
+                    ApplicationSettings.Instance.CloudServer = cloud;
+                }
+            });
+        }
     }
 }
