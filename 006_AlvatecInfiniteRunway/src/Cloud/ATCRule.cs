@@ -17,18 +17,18 @@ namespace Alvatec.InfiniteRunway.Cloud
         private bool enabled;
 
         [DataMember]
-        public string Name { set { name = value; } }
+        public string Name { get { return name; } set { name = value; } }
 
         [DataMember]
-        public float Scale { set { scale = value; } }
+        public float Scale { get { return scale; } set { scale = value; } }
 
         [DataMember]
-        public float StandingHit { set { standingHit = value; } }
+        public float StandingHit { get { return standingHit; } set { standingHit = value; } }
 
         [DataMember]
-        public float Time { set { time = value; } }
+        public float Time { get { return time; } set { time = value; } }
 
         [DataMember]
-        public bool Enabled { set { enabled = value; } }
+        public bool Enabled { get { return enabled; } set { enabled = value; } }
     }
 }

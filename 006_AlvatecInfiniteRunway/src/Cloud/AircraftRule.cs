@@ -4,8 +4,7 @@ using System.Runtime.Serialization;
 namespace Alvatec.InfiniteRunway.Cloud
 {
     /// <summary>
-    /// Pairs an aircraft class with a minimum value. Properties are write-only, so callers can only
-    /// set them.
+    /// Pairs an aircraft class with a minimum value.
     /// </summary>
     [DataContract]
     public class AircraftRule
@@ -14,9 +13,9 @@ namespace Alvatec.InfiniteRunway.Cloud
         private float minValue;
 
         [DataMember]
-        public AircraftClass Class { set { aircraftClass = value; } }
+        public AircraftClass Class { get { return aircraftClass; } set { aircraftClass = value; } }
 
         [DataMember]
-        public float MinValue { set { minValue = value; } }
+        public float MinValue { get { return minValue; } set { minValue = value; } }
     }
 }
