@@ -22,6 +22,7 @@ namespace Alvatec.InfiniteRunway
         struct State
         {
             public string Name;
+            public InstrumentHandle Handle;
             public bool IsOn;
             public bool IsBooted;
             public double BootTime;
@@ -154,6 +155,7 @@ namespace Alvatec.InfiniteRunway
             // one. Removing the last instance copies it onto itself. On an empty array this
             // indexes at -1 and throws.
             states[handle.Instance] = states[states.Length - 1];
+            states[handle.Instance].Handle.Instance = handle.Instance;
             System.Array.Resize(ref states, states.Length - 1);
         }
 
@@ -170,6 +172,7 @@ namespace Alvatec.InfiniteRunway
             fixed (State* state = &states[states.Length - 1])
             {
                 state->Name = name;
+                state->Handle = handle;
 
                 // inputs[0] is the power switch. Each later entry is a source that supplies
                 // "/Volts" and "/Amps" ports. An empty inputs array throws here. A single entry

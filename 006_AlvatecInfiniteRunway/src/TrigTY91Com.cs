@@ -17,6 +17,7 @@ namespace Alvatec.InfiniteRunway
         struct State
         {
             public string Name;
+            public InstrumentHandle Handle;
             public bool IsOn;
             public double BootTime;
             public bool IsBooted;
@@ -101,6 +102,7 @@ namespace Alvatec.InfiniteRunway
         {
             // Swap-remove. The last instance takes the freed index. An empty array throws.
             states[handle.Instance] = states[states.Length - 1];
+            states[handle.Instance].Handle.Instance = handle.Instance;
             Array.Resize(ref states, states.Length - 1);
         }
 
@@ -115,6 +117,7 @@ namespace Alvatec.InfiniteRunway
             fixed (State* state = &states[states.Length - 1])
             {
                 state->Name = name;
+                state->Handle = handle;
 
                 // inputs[0] is the power switch. Each later entry supplies "/Volts" and "/Amps"
                 // ports. An empty inputs array throws.
