@@ -229,7 +229,7 @@ namespace Alvatec.InfiniteRunway
     }
 
     /// <summary>
-    /// Contract holding only the Mie forward lobe width. It is write-only.
+    /// Contract holding only the Mie forward lobe width.
     /// </summary>
     [DataContract]
     public class CoefficientConfiguration
@@ -237,8 +237,10 @@ namespace Alvatec.InfiniteRunway
         [DataMember]
         public float MieForwardLobeWidth
         {
+            get { return mieForwardLobeWidth; }
             set
             {
+                mieForwardLobeWidth = value;
             }
         }
 
