@@ -89,6 +89,38 @@ namespace InfiniteRunway.Tests
             Assert.True(Array.FindAll(pixels, c => c.R > 128).Length > 20);
         }
 
+        // The HUD's airspeed scale (200 x 50, 0 to 60 kt in steps of 10) draws its minor ticks within its height, right
+        // of its marks, and writes its edge labels at its own edges, with nothing far below it (its ticks once ran down
+        // to twice its height, and its bottom label stood as far down as the scale is wide).
+        [Fact]
+        public void TheHudScaleDrawsItsTicksAndLabelsWithinItself()
+        {
+            using var game = new Game();
+            var graphics = new GraphicsDeviceManager(game);
+            ((IGraphicsDeviceManager)graphics).CreateDevice();
+            GraphicsDevice device = game.GraphicsDevice;
+            var rc = (RenderingContext)Activator.CreateInstance(typeof(RenderingContext), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { null, device, null }, null);
+            var scale = new ValueScaleControl { Bounds = new Rectangle(0, 0, 200, 50), Min = 0, Max = 60, Interval = 10, VisibleExtends = 301, SmallTicks = 2, Value = 0 };
+            scale.Update(0);
+            var target = new RenderTarget2D(device, 256, 256);
+            device.SetRenderTarget(target);
+            device.Clear(Color.Black);
+            rc.Begin();
+            scale.Render(rc);
+            rc.End();
+            device.SetRenderTarget(null);
+            var pixels = new Color[256 * 256];
+            target.GetData(pixels);
+            // Its marks and labels show at the top; from 150 px down (the marks end near 110) nothing is drawn, nor
+            // below its height right of its marks (which end at x 150), where the ticks are.
+            Assert.True(Array.FindAll(pixels, c => c.R > 100).Length > 100);
+            Assert.Empty(Array.FindAll(pixels[(150 * 256)..], c => c != Color.Black));
+            for (int y = 52; y < 150; y++)
+            {
+                Assert.Empty(Array.FindAll(pixels[(y * 256 + 152)..(y * 256 + 256)], c => c != Color.Black));
+            }
+        }
+
         [Fact]
         public void PackedSlotsStayInsideTheTargetAndNeverOverlap()
         {
