@@ -127,6 +127,47 @@ namespace InfiniteRunway.Tests
             });
         }
 
+        // A tier button lists the tapped aircraft's group again; the aircraft tapped stays the list's selection, though
+        // its row moves down when the Pro aircraft of its group are listed.
+        [Fact]
+        public void TheAircraftTappedStaysSelectedWhenATierButtonListsItsGroup()
+        {
+            start.AsUIThread(() =>
+            {
+                var catalogue = AircraftManager.AircraftDataModels;
+                var situation = InfiniteRunwayCore.Instance.RunSituation;
+                InfiniteRunwayCore.Instance.RunSituation = new Situation();
+                InfiniteRunwayCore.Instance.ResetWeatherAndTimeConditions();
+                AircraftManager.AircraftDataModels = new List<AircraftDataModel>
+                {
+                    new AircraftDataModel { Name = "Jet", GroupName = "Experimental", IsProOnly = true },
+                    new AircraftDataModel { Name = "Cub", GroupName = "Experimental" },
+                    new AircraftDataModel { Name = "Beaver", GroupName = "Experimental" }
+                };
+                var container = WindowContainer.Instance;
+                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
+                var menu = Assert.IsType<MenuPageBase>(container.CurrentPage);
+
+                PageNavigationTests.Tap(menu.UIManager.FindControl("aircraftButton"));
+                var page = Assert.IsType<AircraftPage>(container.CurrentPage);
+                var list = (GroupedListBox)page.UIManager.FindControl("aircraftsListbox");
+                start.Game.RunOneFrame();
+                list.Update(0);
+                PageNavigationTests.Tap(list, new Vector2(list.Bounds.Center.X, list.Bounds.Top + list.ListItemHeight * 3 / 2));
+                Assert.Equal("Beaver", list.SelectedItem);
+
+                PageNavigationTests.Tap(page.UIManager.FindControl("showProAircraftButton"));
+                Assert.Equal(3, ((List<GroupedListBox.ListItem>)list.ItemsSource).Count);
+                Assert.Equal("Beaver", list.SelectedItem);
+
+                PageNavigationTests.Tap(page.UIManager.FindControl("backButton"));
+                Assert.Same(menu, container.CurrentPage);
+                container.GoBack();
+                AircraftManager.AircraftDataModels = catalogue;
+                InfiniteRunwayCore.Instance.RunSituation = situation;
+            });
+        }
+
         // A new user's flight menu names the session the stand-in's live server holds; the server button lists it with
         // its region and users, the row tapped is the chosen and preferred session, and a flight joins its server.
         [Fact]
