@@ -81,6 +81,21 @@ namespace InfiniteRunway.Tests
         }
 
         [Fact]
+        public void TabControlGivesEachOfItsTabsTheSameWidth()
+        {
+            // As the settings page's strip: a tab is as wide as the others, whatever its place.
+            using var graphics = new UIGraphics();
+            var tabs = new TabControl();
+            foreach (var name in new[] { "General", "Multiplayer", "Controls" })
+                tabs.AddTab(name, new Grid());
+            tabs.Bounds = new Rectangle(0, 0, 1280, 720);
+            tabs.Update(0);
+            var widths = tabs.Children.OfType<Grid>().First().Children.OfType<TabItem>().Select(t => t.Bounds.Width).ToList();
+            Assert.Equal(3, widths.Count);
+            Assert.All(widths, w => Assert.Equal(widths[0], w));
+        }
+
+        [Fact]
         public void CarouselStandsItsArrowsAtItsEnds()
         {
             using var graphics = new UIGraphics();
