@@ -12,15 +12,20 @@ namespace InfiniteRunway.Tests
     [Collection("Instruments")]
     public class InstrumentTests
     {
+        // The game's graphics device, made here, and a rendering context drawing on it.
+        static RenderingContext CreateRenderingContext(Game game, out GraphicsDevice device)
+        {
+            ((IGraphicsDeviceManager)new GraphicsDeviceManager(game)).CreateDevice();
+            device = game.GraphicsDevice;
+            return (RenderingContext)Activator.CreateInstance(typeof(RenderingContext), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { null, device, null }, null);
+        }
+
         // Needs a display: the tests run under xvfb-run (Mesa's software OpenGL).
         [Fact]
         public void InstrumentCreatedByModelNameDrawsIntoItsSlot()
         {
             using var game = new Game();
-            var graphics = new GraphicsDeviceManager(game);
-            ((IGraphicsDeviceManager)graphics).CreateDevice();
-            GraphicsDevice device = game.GraphicsDevice;
-            var rc = (RenderingContext)Activator.CreateInstance(typeof(RenderingContext), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { null, device, null }, null);
+            var rc = CreateRenderingContext(game, out GraphicsDevice device);
 
             InstrumentManager.Initialize(device, 512, 512);
             // An instrument that fails while drawing is skipped without keeping the others from drawing
@@ -68,10 +73,7 @@ namespace InfiniteRunway.Tests
         public void TextDrawnTurnedShows()
         {
             using var game = new Game();
-            var graphics = new GraphicsDeviceManager(game);
-            ((IGraphicsDeviceManager)graphics).CreateDevice();
-            GraphicsDevice device = game.GraphicsDevice;
-            var rc = (RenderingContext)Activator.CreateInstance(typeof(RenderingContext), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { null, device, null }, null);
+            var rc = CreateRenderingContext(game, out GraphicsDevice device);
             var target = new RenderTarget2D(device, 64, 64);
             device.SetRenderTarget(target);
             device.Clear(Color.Black);
@@ -96,10 +98,7 @@ namespace InfiniteRunway.Tests
         public void TheHudScaleDrawsItsTicksAndLabelsWithinItself()
         {
             using var game = new Game();
-            var graphics = new GraphicsDeviceManager(game);
-            ((IGraphicsDeviceManager)graphics).CreateDevice();
-            GraphicsDevice device = game.GraphicsDevice;
-            var rc = (RenderingContext)Activator.CreateInstance(typeof(RenderingContext), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { null, device, null }, null);
+            var rc = CreateRenderingContext(game, out GraphicsDevice device);
             var scale = new ValueScaleControl { Bounds = new Rectangle(0, 0, 200, 50), Min = 0, Max = 60, Interval = 10, VisibleExtends = 301, SmallTicks = 2, Value = 0 };
             scale.Update(0);
             var target = new RenderTarget2D(device, 256, 256);

@@ -1,3 +1,4 @@
+using System;
 using System.Reflection;
 using System.Threading;
 using Alvatec.Framework;
@@ -16,32 +17,39 @@ namespace InfiniteRunway.Tests
             this.start = start;
         }
 
-        // A page's GoToPage(LoginIntroPage) opens the sign-in intro; the store stand-in has no purchase,
-        // so the cloud finds no account and the page offers the subscription. Back with
-        // nobody signed in returns to the intro page.
+        // A page's GoToPage(LoginIntroPage) opens the sign-in intro; once its account lookup is over (the
+        // steps wait for it), the page offers the subscription, and Back returns to the intro page.
+        void OnLoginIntroPage(Action<LoginIntroPage> awaitLookup)
+        {
+            var container = WindowContainer.Instance;
+            var intro = Assert.IsType<IntroPage>(container.CurrentPage);
+            typeof(PageBase).GetMethod("GoToPage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(intro, new object[] { ApplicationPage.LoginIntroPage });
+            var page = Assert.IsType<LoginIntroPage>(container.CurrentPage);
+
+            var waitGrid = page.UIManager.FindControl("waitGrid");
+            var otherAccountButton = (Button)page.UIManager.FindControl("alreadyHaveASubButton");
+            awaitLookup(page);
+
+            Assert.False(waitGrid.Visibility);
+            Assert.Equal("I already have an account", otherAccountButton.Text);
+
+            PageNavigationTests.Tap(page.UIManager.FindControl("backButton"));
+            Assert.Same(intro, container.CurrentPage);
+        }
+
+        // The store stand-in has no purchase, so the cloud finds no account and the page offers the subscription.
+        // Back with nobody signed in returns to the intro page.
         [Fact]
         public void TheLoginIntroFindsNoAccountForAnUnpaidDeviceAndOffersTheSubscription()
         {
-            start.AsUIThread(() =>
+            start.AsUIThread(() => OnLoginIntroPage(page =>
             {
-                var container = WindowContainer.Instance;
-                var intro = Assert.IsType<IntroPage>(container.CurrentPage);
-                typeof(PageBase).GetMethod("GoToPage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(intro, new object[] { ApplicationPage.LoginIntroPage });
-                var page = Assert.IsType<LoginIntroPage>(container.CurrentPage);
-
-                var waitGrid = page.UIManager.FindControl("waitGrid");
                 var otherAccountButton = (Button)page.UIManager.FindControl("alreadyHaveASubButton");
                 for (int i = 0; i < 200 && string.IsNullOrEmpty(otherAccountButton.Text); i++)
                 {
                     Thread.Sleep(50);
                 }
-
-                Assert.False(waitGrid.Visibility);
-                Assert.Equal("I already have an account", otherAccountButton.Text);
-
-                PageNavigationTests.Tap(page.UIManager.FindControl("backButton"));
-                Assert.Same(intro, container.CurrentPage);
-            });
+            }));
         }
 
         // With the cloud not answering, the account lookup fails: the page says so in an alert and
@@ -55,21 +63,11 @@ namespace InfiniteRunway.Tests
                 ApplicationSettings.Instance.CloudServer = "http://127.0.0.1:1/";
                 try
                 {
-                    var container = WindowContainer.Instance;
-                    var intro = Assert.IsType<IntroPage>(container.CurrentPage);
-                    typeof(PageBase).GetMethod("GoToPage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(intro, new object[] { ApplicationPage.LoginIntroPage });
-                    var page = Assert.IsType<LoginIntroPage>(container.CurrentPage);
-
-                    var waitGrid = page.UIManager.FindControl("waitGrid");
-                    var otherAccountButton = (Button)page.UIManager.FindControl("alreadyHaveASubButton");
-                    LogbookTests.WaitFor(() => page.UIManager.FindControl("mainActionButton") != null, () => start.Game.RunOneFrame());
-                    PageNavigationTests.Tap(page.UIManager.FindControl("mainActionButton"));
-
-                    Assert.False(waitGrid.Visibility);
-                    Assert.Equal("I already have an account", otherAccountButton.Text);
-
-                    PageNavigationTests.Tap(page.UIManager.FindControl("backButton"));
-                    Assert.Same(intro, container.CurrentPage);
+                    OnLoginIntroPage(page =>
+                    {
+                        LogbookTests.WaitFor(() => page.UIManager.FindControl("mainActionButton") != null, () => start.Game.RunOneFrame());
+                        PageNavigationTests.Tap(page.UIManager.FindControl("mainActionButton"));
+                    });
                 }
                 finally
                 {

@@ -94,7 +94,8 @@ namespace InfiniteRunway.Tests
         }
 
         // The menu's aircraft button opens the aircraft page; the aircraft tapped there is the situation's, and the
-        // menu names it when it shows again.
+        // menu names it when it shows again. A tier button lists its group again: the aircraft tapped stays the
+        // list's selection, though its row moves down when the Pro aircraft of its group are listed.
         [Fact]
         public void TheAircraftTappedOnTheAircraftPageIsTheOneTheMenuNames()
         {
@@ -104,45 +105,12 @@ namespace InfiniteRunway.Tests
                 var situation = InfiniteRunwayCore.Instance.RunSituation;
                 InfiniteRunwayCore.Instance.RunSituation = new Situation();
                 InfiniteRunwayCore.Instance.ResetWeatherAndTimeConditions();
-                var beaver = new AircraftDataModel { Name = "Beaver" };
-                AircraftManager.AircraftDataModels = new List<AircraftDataModel> { new AircraftDataModel { Name = "Cub" }, beaver };
-                var container = WindowContainer.Instance;
-                PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
-                var menu = Assert.IsType<MenuPageBase>(container.CurrentPage);
-
-                PageNavigationTests.Tap(menu.UIManager.FindControl("aircraftButton"));
-                var page = Assert.IsType<AircraftPage>(container.CurrentPage);
-                var list = (GroupedListBox)page.UIManager.FindControl("aircraftsListbox");
-                start.Game.RunOneFrame();
-                list.Update(0);
-                PageNavigationTests.Tap(list, new Vector2(list.Bounds.Center.X, list.Bounds.Top + list.ListItemHeight * 3 / 2));
-                Assert.Same(beaver, InfiniteRunwayCore.Instance.CurrentSituation.AircraftModel);
-
-                PageNavigationTests.Tap(page.UIManager.FindControl("backButton"));
-                Assert.Same(menu, container.CurrentPage);
-                Assert.Equal("Aircraft: Beaver", ((Button)menu.UIManager.FindControl("aircraftButton")).Text);
-                container.GoBack();
-                AircraftManager.AircraftDataModels = catalogue;
-                InfiniteRunwayCore.Instance.RunSituation = situation;
-            });
-        }
-
-        // A tier button lists the tapped aircraft's group again; the aircraft tapped stays the list's selection, though
-        // its row moves down when the Pro aircraft of its group are listed.
-        [Fact]
-        public void TheAircraftTappedStaysSelectedWhenATierButtonListsItsGroup()
-        {
-            start.AsUIThread(() =>
-            {
-                var catalogue = AircraftManager.AircraftDataModels;
-                var situation = InfiniteRunwayCore.Instance.RunSituation;
-                InfiniteRunwayCore.Instance.RunSituation = new Situation();
-                InfiniteRunwayCore.Instance.ResetWeatherAndTimeConditions();
+                var beaver = new AircraftDataModel { Name = "Beaver", GroupName = "Experimental" };
                 AircraftManager.AircraftDataModels = new List<AircraftDataModel>
                 {
                     new AircraftDataModel { Name = "Jet", GroupName = "Experimental", IsProOnly = true },
                     new AircraftDataModel { Name = "Cub", GroupName = "Experimental" },
-                    new AircraftDataModel { Name = "Beaver", GroupName = "Experimental" }
+                    beaver
                 };
                 var container = WindowContainer.Instance;
                 PageNavigationTests.Tap(container.CurrentPage.UIManager.FindControl("soloButton"));
@@ -154,6 +122,7 @@ namespace InfiniteRunway.Tests
                 start.Game.RunOneFrame();
                 list.Update(0);
                 PageNavigationTests.Tap(list, new Vector2(list.Bounds.Center.X, list.Bounds.Top + list.ListItemHeight * 3 / 2));
+                Assert.Same(beaver, InfiniteRunwayCore.Instance.CurrentSituation.AircraftModel);
                 Assert.Equal("Beaver", list.SelectedItem);
 
                 PageNavigationTests.Tap(page.UIManager.FindControl("showProAircraftButton"));
@@ -162,6 +131,7 @@ namespace InfiniteRunway.Tests
 
                 PageNavigationTests.Tap(page.UIManager.FindControl("backButton"));
                 Assert.Same(menu, container.CurrentPage);
+                Assert.Equal("Aircraft: Beaver", ((Button)menu.UIManager.FindControl("aircraftButton")).Text);
                 container.GoBack();
                 AircraftManager.AircraftDataModels = catalogue;
                 InfiniteRunwayCore.Instance.RunSituation = situation;

@@ -111,10 +111,9 @@ namespace InfiniteRunway.Tests
             Assert.Same(settings, container.CurrentPage);
         }
 
-        // The callsign page reads the callsigns on offer from the cloud server when it opens; its
-        // footer's back button returns to the page that opened it.
-        [Fact]
-        public void CallSignPageLoadsTheManifestAndBackReturns()
+        // The callsign page, opened over the settings page, with a stand-in cloud server on a free port offering its
+        // own callsigns, or the manifest given.
+        static void OnCallSignPage(string manifest, Action<WindowContainer, SettingsPage, Alvatec.InfiniteRunway.UI.CallSignSelectionPage> steps)
         {
             using var graphics = new UIGraphics();
             var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
@@ -122,6 +121,8 @@ namespace InfiniteRunway.Tests
             int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             var server = new InfiniteRunway.Server.CloudServer(port);
+            if (manifest != null)
+                server.CallsignManifest = manifest;
             server.Start();
             try
             {
@@ -132,10 +133,7 @@ namespace InfiniteRunway.Tests
 
                 var page = new Alvatec.InfiniteRunway.UI.CallSignSelectionPage();
                 container.Navigate(page);
-                Assert.NotNull(page.database.Data);
-
-                Tap(page.Footer.Control.Children[2]);
-                Assert.Same(settings, container.CurrentPage);
+                steps(container, settings, page);
             }
             finally
             {
@@ -143,38 +141,35 @@ namespace InfiniteRunway.Tests
             }
         }
 
+        // The callsign page reads the callsigns on offer from the cloud server when it opens; its
+        // footer's back button returns to the page that opened it.
+        [Fact]
+        public void CallSignPageLoadsTheManifestAndBackReturns()
+        {
+            OnCallSignPage(null, (container, settings, page) =>
+            {
+                Assert.NotNull(page.database.Data);
+
+                Tap(page.Footer.Control.Children[2]);
+                Assert.Same(settings, container.CurrentPage);
+            });
+        }
+
         // A general aviation code with a suffix start range and no variants comes first in its
         // own order: picking it offers suffixes from its own start range.
         [Fact]
         public void AGeneralAviationCodeWithAStartRangeOffersItsSuffixes()
         {
-            using var graphics = new UIGraphics();
-            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var server = new InfiniteRunway.Server.CloudServer(port);
-            server.CallsignManifest = @"{ ""airline"": [], ""ga"": [ { ""countryName"": ""Germany"", ""format"": ""D-####"", ""prefix"": ""D"", ""validationString"": ""^D-[A-Z]{4}$"" } ],
-                ""data"": [ { ""callsign"": ""D"", ""list"": {}, ""suffixStartRange"": 11, ""global"": true, ""aithrContent"": false } ] }";
-            server.Start();
-            try
+            OnCallSignPage(@"{ ""airline"": [], ""ga"": [ { ""countryName"": ""Germany"", ""format"": ""D-####"", ""prefix"": ""D"", ""validationString"": ""^D-[A-Z]{4}$"" } ],
+                ""data"": [ { ""callsign"": ""D"", ""list"": {}, ""suffixStartRange"": 11, ""global"": true, ""aithrContent"": false } ] }", (container, settings, page) =>
             {
-                ApplicationSettings.Instance = new ApplicationSettings() { CloudServer = server.Address };
-                var container = new WindowContainer(1280, 720, new WindowContainer.PaddingRectangle());
-                container.Pages = new Stack<PageBase>(new PageBase[] { new SettingsPage(0) });
-                var page = new Alvatec.InfiniteRunway.UI.CallSignSelectionPage();
-                container.Navigate(page);
                 object Field(string name) => typeof(Alvatec.InfiniteRunway.UI.CallSignSelectionPage).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
 
                 ((ListBox)Field("gaTelephonyCodesListbox")).SelectedIndex = 0;
 
                 Assert.Equal("D#011", ((TextBlock)Field("gaCallSignTextBlock")).Text);
                 Assert.Equal("011", ((ListBox)Field("gaSuffixListbox")).Items[0].Text);
-            }
-            finally
-            {
-                server.Stop();
-            }
+            });
         }
     }
 }
