@@ -110,7 +110,7 @@ namespace Alvatec.InfiniteRunway
 
 				requests.Add(new AtmosphereDataRequest
 				{
-					Altitude = (int)(10 + i * 1),
+					Altitude = 10 + i * 1,
 					Point = point
 				});
 
@@ -124,7 +124,7 @@ namespace Alvatec.InfiniteRunway
 				{
 					requests.Add(new AtmosphereDataRequest
 					{
-						Altitude = (int)((flOffset + 18000) / 2),
+						Altitude = (int)((flOffset + FL180Limit) / 2),
 						Point = point
 					});
 				}
@@ -133,7 +133,7 @@ namespace Alvatec.InfiniteRunway
 				{
 					requests.Add(new AtmosphereDataRequest
 					{
-						Altitude = (int)((flOffset + 10000) / 2),
+						Altitude = (int)((flOffset + FL100Limit) / 2),
 						Point = point
 					});
 				}

@@ -37,31 +37,31 @@ namespace Alvatec.InfiniteRunway.Core
                 const double _kgPerGallon = 2.7248; // kg per gallon of aviation fuel
                 double consumedDelta = 0;
                 double maxConsumed = ((_remaining * _kgPerGallon) / dt) * 60;
-                NativeUserAircraft nativeUA_2 = NativeUserAircraft.Instance;
-                double fuelFlowDelta = (double)(nativeUA_2.Engines[0].FuelFlow + nativeUA_2.Engines[1].FuelFlow); // kg/s
+                NativeUserAircraft nativeUA = NativeUserAircraft.Instance;
+                double fuelFlowDelta = nativeUA.Engines[0].FuelFlow + nativeUA.Engines[1].FuelFlow; // kg/s
                 double maxDelta = (maxConsumed * 0.001) + ((maxDumpPerMin / 60));
-                double useedFuelDelta = ((fuelFlowDelta * dt) / 2.7248);
+                double usedFuelDelta = ((fuelFlowDelta * dt) / _kgPerGallon);
 
                 if (maxDelta > 0)
                 {
-                    double actualFuelFlow = (double)(fuelFlowDelta * 2.7248) * 60; // kg/min
+                    double actualFuelFlow = fuelFlowDelta * _kgPerGallon * 60; // kg/min
                     SimLogger.Log("[BUGFIX][FUEL 006] Actual fuel flow = {0} | max consumed = {1}  | max dump = {2}", actualFuelFlow, maxConsumed, maxDumpPerMin);
-                    SimLogger.Log("[BUGFIX][FUEL 006] Calculated fuel flow = {0} | dt = {1}  | dumped delta = {2}", (float)(fuelFlowDelta * 2.7248 * 60), dt, ((maxDumpPerMin / 60)) );
+                    SimLogger.Log("[BUGFIX][FUEL 006] Calculated fuel flow = {0} | dt = {1}  | dumped delta = {2}", (float)(fuelFlowDelta * _kgPerGallon * 60), dt, ((maxDumpPerMin / 60)) );
 
                     // Dumping is active
-                    if (useedFuelDelta < maxDelta)
+                    if (usedFuelDelta < maxDelta)
                         consumedDelta = maxDelta;
                     else
                     {
-                        SimLogger.Log("[BUGFIX][FUEL 006] Used fuel {0} exceeds fuel that has to be dumped {1}: {2}", useedFuelDelta, maxDelta, nativeUA_2.Name);
+                        SimLogger.Log("[BUGFIX][FUEL 006] Used fuel {0} exceeds fuel that has to be dumped {1}: {2}", usedFuelDelta, maxDelta, nativeUA.Name);
 
-                        if (useedFuelDelta > (maxDelta * 2f) )
+                        if (usedFuelDelta > (maxDelta * 2f) )
                         {
                             consumedDelta = maxDelta;
                         }
                         else
                         { 
-                            consumedDelta = useedFuelDelta;
+                            consumedDelta = usedFuelDelta;
                             SimLogger.Log("[BUGFIX][FUEL 006] Aircraft applied max fuel consumption to ensure dumping");
                         }
                     }
@@ -69,16 +69,16 @@ namespace Alvatec.InfiniteRunway.Core
                 }
                 else
                 {
-                    double num_20 = (nativeUA_2.Engines[0].FuelFlow + nativeUA_2.Engines[1].FuelFlow) / 2.7248;
+                    double fuelFlow = (nativeUA.Engines[0].FuelFlow + nativeUA.Engines[1].FuelFlow) / _kgPerGallon;
                     if (fuelDumpState != 0)
                     {
-                        num_20 += (double)maxDumpPerMin / 60 / 2.7248;
-                        Consumed += Math.Max(0, Math.Min(_remaining, num_20 * dt));
+                        fuelFlow += (double)maxDumpPerMin / 60 / _kgPerGallon;
+                        Consumed += Math.Max(0, Math.Min(_remaining, fuelFlow * dt));
                     }
                     else
                     {   // Not in fuel dump state
                         if ((Consumed < ConsumptionStartValue))
-                            Consumed += Math.Max(0, Math.Min(_remaining, num_20 * dt));
+                            Consumed += Math.Max(0, Math.Min(_remaining, fuelFlow * dt));
                     }
                 
                     
@@ -87,9 +87,9 @@ namespace Alvatec.InfiniteRunway.Core
                 // Ensure we have enough fuel left
                 if ((float)consumedDelta > (float)_remaining)
                 {
-                    SimLogger.Log("[BUGFIX][FUEL 006] {0} not enough fuel left = {1} > {2}", nativeUA_2.Name, (float)consumedDelta, (float)_remaining);
+                    SimLogger.Log("[BUGFIX][FUEL 006] {0} not enough fuel left = {1} > {2}", nativeUA.Name, (float)consumedDelta, (float)_remaining);
                     Consumed = _capacity + 0.01;
-                    nativeUA_2.TriggerTakeOff();
+                    nativeUA.TriggerTakeOff();
                 }
                 else if ((float)Consumed == (float)_remaining)
                 {
@@ -104,13 +104,13 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     return;
                 }
-                float num = 2.7248f;
-                double num2 = _remaining * (double)num;
+                float kgPerGallon = 2.7248f;
+                double remainingKg = _remaining * kgPerGallon;
                 NativeUserAircraft nativeUA = NativeUserAircraft.Instance;
-                double num4 = (nativeUA.Engines[0].FuelFlow + nativeUA.Engines[1].FuelFlow);
+                double fuelFlow = (nativeUA.Engines[0].FuelFlow + nativeUA.Engines[1].FuelFlow);
                 if (maxDumpPerMin > 0)
                 {
-                    num4 += (double)maxDumpPerMin / 60;
+                    fuelFlow += (double)maxDumpPerMin / 60;
                 }
                
 
@@ -119,21 +119,21 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     Consumed = _capacity;
                 }
-                if (Consumed > 0 && num2 < Consumed)
+                if (Consumed > 0 && remainingKg < Consumed)
                 {
-                    SimLogger.Log("[FUEL-C] {0} not enough fuel left = {1} > {2}", nativeUA.Name, (float)Consumed, (float)num2);
+                    SimLogger.Log("[FUEL-C] {0} not enough fuel left = {1} > {2}", nativeUA.Name, (float)Consumed, (float)remainingKg);
                     Consumed = _capacity + 0.01;
                     nativeUA.TriggerTakeOff();
                     return;
                 }
                 if (maxDumpPerMin > 0)
                 {
-                    SimLogger.Log("[FUEL-C] {0} is dumping  dumped = {6} dt = {1} | maxDumpPerMin = {2} | ff = {3} | computed = {4} | consumed = {5}", name, dt, maxDumpPerMin, num4, (float)(num4 / (double)num), (float)(0 / (double)dt), 0 * dt);
+                    SimLogger.Log("[FUEL-C] {0} is dumping  dumped = {6} dt = {1} | maxDumpPerMin = {2} | ff = {3} | computed = {4} | consumed = {5}", name, dt, maxDumpPerMin, fuelFlow, (float)(fuelFlow / kgPerGallon), (float)(0 / (double)dt), 0 * dt);
                 }
                 else
                 {
                     SimLogger.Log("[FUEL-C] {0} not dumping {1}", name, (float)Consumed);
-                    Consumed += Math.Max(0, Math.Min(_remaining, (num4 / (double)num) * dt));
+                    Consumed += Math.Max(0, Math.Min(_remaining, (fuelFlow / kgPerGallon) * dt));
                 }
 
                 SimLogger.Log("[FUEL-C] Capacity = {0} Remaining = {1} Consumed = {2}", _capacity, _remaining, Consumed);
