@@ -44,13 +44,13 @@ namespace Alvatec.InfiniteRunway {
 				Datum.Wgs84.RhumbDestination(ref threshold, r.Heading, r.DisplacedThreshold,
 					out var start);
 				var identifier = r.Identifier;
-				var end = 0;
-				var start2 = identifier.Length - 1;
+				var firstDigitIndex = 0;
+				var charIndex = identifier.Length - 1;
 				// A trailing character outside VALID_RUNWAY_ID_CHARS is dropped once before the
 				// designator is laid out. Only the last character is checked.
-				if (!Runway.VALID_RUNWAY_ID_CHARS.Contains(identifier[start2])) {
-					identifier = identifier.Remove(start2);
-					start2 = identifier.Length - 1;
+				if (!Runway.VALID_RUNWAY_ID_CHARS.Contains(identifier[charIndex])) {
+					identifier = identifier.Remove(charIndex);
+					charIndex = identifier.Length - 1;
 				}
 
 				// Nothing is painted for an identifier left empty by the trim above.
@@ -58,7 +58,7 @@ namespace Alvatec.InfiniteRunway {
 					continue;
 				}
 
-				var c1 = identifier[start2];
+				var designatorChar = identifier[charIndex];
 
 				/*
 				 * All of the coordinates below are derived from "5.1.3.8 Magnetic Direction
@@ -75,70 +75,70 @@ namespace Alvatec.InfiniteRunway {
 				var designationHalfWidth = 0.5f * designationWidth;
 				// A trailing letter sits alone, centred on the 72.7 m mark past the displaced
 				// threshold and spanning 18 m along the heading. The 24 m offset then pushes the
-				// digits further down the runway, and start2 steps back to the units digit.
-				if (char.IsLetter(c1)) {
-					var width = 6096 / 1000f;
-					Datum.Wgs84.RhumbDestination(ref start, r.Heading, 72.7f - designationHalfWidth, out var p);
-					Datum.Wgs84.RhumbDestination(ref start, r.Heading, 72.7f + designationHalfWidth, out var p2);
-					AddRunwayNumber(p, p2, c1, width);
+				// digits further down the runway, and charIndex steps back to the units digit.
+				if (char.IsLetter(designatorChar)) {
+					var letterWidth = 6096 / 1000f;
+					Datum.Wgs84.RhumbDestination(ref start, r.Heading, 72.7f - designationHalfWidth, out var letterStart);
+					Datum.Wgs84.RhumbDestination(ref start, r.Heading, 72.7f + designationHalfWidth, out var letterEnd);
+					AddRunwayNumber(letterStart, letterEnd, designatorChar, letterWidth);
 					designationOffset += 24f;
-					start2--;
+					charIndex--;
 				}
 
-				var d = 0f;
-				// With two digits, start2 is the units digit. It goes 5.25 m to the right (heading
-				// + 90), and d is negated so the tens digit below lands 5.25 m to the left. With a
-				// single digit, start2 equals end, d stays 0 and the digit is centred.
-				if (start2 != end) {
-					c1 = identifier[start2];
-					var width2 = 6f;
+				var lateralOffset = 0f;
+				// With two digits, charIndex is the units digit. It goes 5.25 m to the right (heading
+				// + 90), and lateralOffset is negated so the tens digit below lands 5.25 m to the left. With a
+				// single digit, charIndex equals firstDigitIndex, lateralOffset stays 0 and the digit is centred.
+				if (charIndex != firstDigitIndex) {
+					designatorChar = identifier[charIndex];
+					var unitsDigitWidth = 6f;
 					// A '1' is drawn narrower (3.6576 m) than other digits (6 m or 6.096 m).
-					if (c1 == '1') {
-						width2 = 3.6576f;
+					if (designatorChar == '1') {
+						unitsDigitWidth = 3.6576f;
 					}
 
-					d = 5.25f;
+					lateralOffset = 5.25f;
 					Datum.Wgs84.RhumbDestination(ref start, r.Heading,
-						72.7f + designationOffset - designationHalfWidth, out var p3);
-					Datum.Wgs84.RhumbDestination(ref p3, r.Heading + 90f, d, out var p4);
+						72.7f + designationOffset - designationHalfWidth, out var unitsCenterLinePoint);
+					Datum.Wgs84.RhumbDestination(ref unitsCenterLinePoint, r.Heading + 90f, lateralOffset, out var unitsStart);
 					Datum.Wgs84.RhumbDestination(ref start, r.Heading, 72.7f + designationOffset + designationHalfWidth,
-						out p3);
-					Datum.Wgs84.RhumbDestination(ref p3, r.Heading + 90f, d, out var p5);
-					AddRunwayNumber(p4, p5, c1, width2);
-					d = -d;
+						out unitsCenterLinePoint);
+					Datum.Wgs84.RhumbDestination(ref unitsCenterLinePoint, r.Heading + 90f, lateralOffset, out var unitsEnd);
+					AddRunwayNumber(unitsStart, unitsEnd, designatorChar, unitsDigitWidth);
+					lateralOffset = -lateralOffset;
 				}
 
-				// Index 0 is always the first digit. It is centred or moved left depending on d
+				// Index 0 is always the first digit. It is centred or moved left depending on lateralOffset
 				// from the block above.
-				c1 = identifier[end];
-				var width3 = 6096 / 1000f;
-				if (c1 == '1') {
-					width3 = 3.6576f;
+				designatorChar = identifier[firstDigitIndex];
+				var firstDigitWidth = 6096 / 1000f;
+				if (designatorChar == '1') {
+					firstDigitWidth = 3.6576f;
 				}
 
 				Datum.Wgs84.RhumbDestination(ref start, r.Heading, 72.7f + designationOffset - designationHalfWidth,
-					out var p6);
-				Datum.Wgs84.RhumbDestination(ref p6, r.Heading + 90f, d, out var p7);
+					out var firstDigitCenterLinePoint);
+				Datum.Wgs84.RhumbDestination(ref firstDigitCenterLinePoint, r.Heading + 90f, lateralOffset, out var firstDigitStart);
 				Datum.Wgs84.RhumbDestination(ref start, r.Heading, 72.7f + designationOffset + designationHalfWidth,
-					out p6);
-				Datum.Wgs84.RhumbDestination(ref p6, r.Heading + 90f, d, out var p8);
-				AddRunwayNumber(p7, p8, c1, width3);
+					out firstDigitCenterLinePoint);
+				Datum.Wgs84.RhumbDestination(ref firstDigitCenterLinePoint, r.Heading + 90f, lateralOffset, out var firstDigitEnd);
+				AddRunwayNumber(firstDigitStart, firstDigitEnd, designatorChar, firstDigitWidth);
 			}
 		}
 
 		private void AddRunwayNumber(Coordinate position1, Coordinate position2, char c, float width) {
 			textRenderer.FetchGlyph(c, runwayDesignationFont, out var glyph);
-			var width2 = runwayDesignationFontTexture.Width;
-			var height = runwayDesignationFontTexture.Height;
+			var textureWidth = runwayDesignationFontTexture.Width;
+			var textureHeight = runwayDesignationFontTexture.Height;
 			var points = new Coordinate[2];
 			points[0] = position1;
 			points[1] = position2;
 			// The origin is the glyph's right/bottom corner and the width and height are negative,
 			// so the glyph is sampled mirrored on both axes, that is turned 180 degrees. It then
 			// reads upright to an aircraft approaching along the heading.
-			var runwayNumberTexCoord = new RectangleF(glyph.Rect.Right / (float)width2,
-				glyph.Rect.Bottom / (float)height, -glyph.Rect.Width / (float)width2, -glyph.Rect.Height / (float)height);
-			var list = new List<PathNode<Coordinate>> {
+			var runwayNumberTexCoord = new RectangleF(glyph.Rect.Right / (float)textureWidth,
+				glyph.Rect.Bottom / (float)textureHeight, -glyph.Rect.Width / (float)textureWidth, -glyph.Rect.Height / (float)textureHeight);
+			var nodes = new List<PathNode<Coordinate>> {
 				new PathNode<Coordinate> {
 					Location = points[0]
 				},
@@ -147,9 +147,9 @@ namespace Alvatec.InfiniteRunway {
 				}
 			};
 			// The glyph name is built from the character, for example "runway_num_7".
-			var item =
-				AddRunwayNumber(list, "runway_num_" + c, runwayNumberTexCoord, width);
-			airportFeatures.Add(item);
+			var featureId =
+				AddRunwayNumber(nodes, "runway_num_" + c, runwayNumberTexCoord, width);
+			airportFeatures.Add(featureId);
 		}
 
 		/*
@@ -158,50 +158,50 @@ namespace Alvatec.InfiniteRunway {
 		 * on the width of the runway.
 		 */
 		private void AddRunwayTouchdownZoneMarkings(RunwayDefinition runway) {
-			// num is the usable length between the two displaced thresholds and picks how many
+			// usableLength is the usable length between the two displaced thresholds and picks how many
 			// touchdown pairs are left out.
-			var num = runway.Length - runway.LowEnd.DisplacedThreshold - runway.HighEnd.DisplacedThreshold;
+			var usableLength = runway.Length - runway.LowEnd.DisplacedThreshold - runway.HighEnd.DisplacedThreshold;
 			var num2 = 9.1f;
-			var num3 = 21.9f;
+			var lateralSpacing = 21.9f;
 			// Runways narrower than 45.7 m scale stripe size and spacing by width / 47.5. For
 			// example, 30 m gives 0.632, so the 21.9 m lateral spacing becomes about 13.8 m.
 			if (runway.Width < 45.7f) {
-				var num4 = runway.Width / 47.5f;
-				num2 *= num4;
-				num3 *= num4;
+				var scale = runway.Width / 47.5f;
+				num2 *= scale;
+				lateralSpacing *= scale;
 			}
 
-			// num5 is the number of touchdown pairs omitted, out of four optional groups. It is 4
+			// omittedPairs is the number of touchdown pairs omitted, out of four optional groups. It is 4
 			// (all omitted) below the shortest band. Length bands differ depending on whether both
 			// ends share a marking type.
-			var num5 = 4;
+			var omittedPairs = 4;
 			if (runway.LowEnd.Markings == runway.HighEnd.Markings) {
-				if (num >= 1521f && num < 1826f) {
-					num5 = 3;
-				} else if (num >= 1826f && num < 2130f) {
-					num5 = 2;
-				} else if (num >= 2130f && num < 2435f) {
-					num5 = 1;
-				} else if (num > 2435f) {
-					num5 = 0;
+				if (usableLength >= 1521f && usableLength < 1826f) {
+					omittedPairs = 3;
+				} else if (usableLength >= 1826f && usableLength < 2130f) {
+					omittedPairs = 2;
+				} else if (usableLength >= 2130f && usableLength < 2435f) {
+					omittedPairs = 1;
+				} else if (usableLength > 2435f) {
+					omittedPairs = 0;
 				}
-			} else if (num >= 1391f && num < 1544f) {
-				num5 = 3;
-			} else if (num >= 1544f && num < 1697f) {
-				num5 = 2;
-			} else if (num >= 1697f && num <= 1848f) {
-				num5 = 1;
-			} else if (num > 1848f) {
-				num5 = 0;
+			} else if (usableLength >= 1391f && usableLength < 1544f) {
+				omittedPairs = 3;
+			} else if (usableLength >= 1544f && usableLength < 1697f) {
+				omittedPairs = 2;
+			} else if (usableLength >= 1697f && usableLength <= 1848f) {
+				omittedPairs = 1;
+			} else if (usableLength > 1848f) {
+				omittedPairs = 0;
 			}
 
 			var lineLength = 22.9f;
-			var num6 = 1.8f;
-			var num7 = 1.5f;
+			var lineWidth = 1.8f;
+			var lineGap = 1.5f;
 			if (runway.Width < 45.7f) {
-				var num8 = runway.Width / 47.5f;
-				num6 *= num8;
-				num7 *= num8;
+				var scale = runway.Width / 47.5f;
+				lineWidth *= scale;
+				lineGap *= scale;
 			}
 
 			// Only precision ends get touchdown zone markings.
@@ -213,51 +213,51 @@ namespace Alvatec.InfiniteRunway {
 
 				// Groups sit at 150 m, then 450 m (skipping the aiming point at 300 m), 600, 750
 				// and 900 m past the displaced threshold. Each later group is added only while
-				// num5 is small enough.
-				var num9 = runwayEndDefinition.DisplacedThreshold + 150f;
+				// omittedPairs is small enough.
+				var distance = runwayEndDefinition.DisplacedThreshold + 150f;
 				for (var j = 0; j < 3; j++) {
 					// Stripe j of a group is offset by half the spacing, half a stripe and j
 					// pitches. Unscaled, that is 10.95 + 0.9 = 11.85 m, then 15.15 and 18.45 m,
 					// mirrored left and right.
-					var num10 = num3 * 0.5f + num6 * 0.5f + j * (num7 + num6);
-					AddRunwayStripe(runway, runwayEndDefinition, num9, num10, lineLength, num6, LineType.WhiteLine);
-					AddRunwayStripe(runway, runwayEndDefinition, num9, -num10, lineLength, num6, LineType.WhiteLine);
+					var stripeOffset = lateralSpacing * 0.5f + lineWidth * 0.5f + j * (lineGap + lineWidth);
+					AddRunwayStripe(runway, runwayEndDefinition, distance, stripeOffset, lineLength, lineWidth, LineType.WhiteLine);
+					AddRunwayStripe(runway, runwayEndDefinition, distance, -stripeOffset, lineLength, lineWidth, LineType.WhiteLine);
 				}
 
-				if (num5 < 4) {
-					num9 += 300f;
+				if (omittedPairs < 4) {
+					distance += 300f;
 					for (var k = 0; k < 2; k++) {
-						var num11 = num3 * 0.5f + num6 * 0.5f + k * (num7 + num6);
-						AddRunwayStripe(runway, runwayEndDefinition, num9, num11, lineLength, num6, LineType.WhiteLine);
-						AddRunwayStripe(runway, runwayEndDefinition, num9, -num11, lineLength, num6, LineType.WhiteLine);
+						var stripeOffset = lateralSpacing * 0.5f + lineWidth * 0.5f + k * (lineGap + lineWidth);
+						AddRunwayStripe(runway, runwayEndDefinition, distance, stripeOffset, lineLength, lineWidth, LineType.WhiteLine);
+						AddRunwayStripe(runway, runwayEndDefinition, distance, -stripeOffset, lineLength, lineWidth, LineType.WhiteLine);
 					}
 				}
 
-				if (num5 < 3) {
-					num9 += 150f;
+				if (omittedPairs < 3) {
+					distance += 150f;
 					for (var l = 0; l < 2; l++) {
-						var num12 = num3 * 0.5f + num6 * 0.5f + l * (num7 + num6);
-						AddRunwayStripe(runway, runwayEndDefinition, num9, num12, lineLength, num6, LineType.WhiteLine);
-						AddRunwayStripe(runway, runwayEndDefinition, num9, -num12, lineLength, num6, LineType.WhiteLine);
+						var stripeOffset = lateralSpacing * 0.5f + lineWidth * 0.5f + l * (lineGap + lineWidth);
+						AddRunwayStripe(runway, runwayEndDefinition, distance, stripeOffset, lineLength, lineWidth, LineType.WhiteLine);
+						AddRunwayStripe(runway, runwayEndDefinition, distance, -stripeOffset, lineLength, lineWidth, LineType.WhiteLine);
 					}
 				}
 
-				if (num5 < 2) {
-					num9 += 150f;
-					var num13 = num3 * 0.5f + num6 * 0.5f;
-					AddRunwayStripe(runway, runwayEndDefinition, num9, num13, lineLength, num6, LineType.WhiteLine);
-					AddRunwayStripe(runway, runwayEndDefinition, num9, -num13, lineLength, num6, LineType.WhiteLine);
+				if (omittedPairs < 2) {
+					distance += 150f;
+					var stripeOffset = lateralSpacing * 0.5f + lineWidth * 0.5f;
+					AddRunwayStripe(runway, runwayEndDefinition, distance, stripeOffset, lineLength, lineWidth, LineType.WhiteLine);
+					AddRunwayStripe(runway, runwayEndDefinition, distance, -stripeOffset, lineLength, lineWidth, LineType.WhiteLine);
 				}
 
-				// num5 of 1 or more stops before the last group at 900 m.
-				if (num5 >= 1) {
+				// omittedPairs of 1 or more stops before the last group at 900 m.
+				if (omittedPairs >= 1) {
 					continue;
 				}
 
-				num9 += 150f;
-				var num14 = num3 * 0.5f + num6 * 0.5f;
-				AddRunwayStripe(runway, runwayEndDefinition, num9, num14, lineLength, num6, LineType.WhiteLine);
-				AddRunwayStripe(runway, runwayEndDefinition, num9, -num14, lineLength, num6, LineType.WhiteLine);
+				distance += 150f;
+				var lastGroupOffset = lateralSpacing * 0.5f + lineWidth * 0.5f;
+				AddRunwayStripe(runway, runwayEndDefinition, distance, lastGroupOffset, lineLength, lineWidth, LineType.WhiteLine);
+				AddRunwayStripe(runway, runwayEndDefinition, distance, -lastGroupOffset, lineLength, lineWidth, LineType.WhiteLine);
 			}
 		}
 
@@ -350,7 +350,7 @@ namespace Alvatec.InfiniteRunway {
 			Geodesy.Destination(Ellipsoid.Default, stripeStart, length, bearing + offset, out var stripeEnd);
 			Geodesy.NormalToLatLon(ref stripeStart, out var startLat, out var startLon);
 			Geodesy.NormalToLatLon(ref stripeEnd, out var endLat, out var endLon);
-			var list = new List<PathNode<Coordinate>> {
+			var nodes = new List<PathNode<Coordinate>> {
 				new PathNode<Coordinate> {
 					Location = new Coordinate(MathHelperD.ToDegrees(startLon), MathHelperD.ToDegrees(startLat))
 				},
@@ -359,9 +359,9 @@ namespace Alvatec.InfiniteRunway {
 				}
 			};
 			// Markings are stored as painted taxiway lines of the given width.
-			var item = AddTaxiwayLine(list, "edge", lineType, TaxiwayLightType.None, Usage.Unknown,
+			var featureId = AddTaxiwayLine(nodes, "edge", lineType, TaxiwayLightType.None, Usage.Unknown,
 				GraphEdgeDirection.None, Category.A, width, true);
-			airportFeatures.Add(item);
+			airportFeatures.Add(featureId);
 		}
 
 		/*
@@ -369,43 +369,43 @@ namespace Alvatec.InfiniteRunway {
 		 * type of marking. The stripes start 6 meters beyond the threshold.
 		 */
 		private void AddRunwayThresholdMarkings(RunwayDefinition runway) {
-			var num = 3f;
+			var barWidth = 3f;
 			// A displaced threshold gets a 3 m bar across the full width. It starts at −width/2
 			// and runs width metres at +90°.
 			if (runway.LowEnd.DisplacedThreshold != 0f) {
 				AddRunwayStripe(runway, runway.LowEnd, runway.LowEnd.DisplacedThreshold, -runway.Width * 0.5f,
-					runway.Width, num, LineType.WhiteLine, 90f);
+					runway.Width, barWidth, LineType.WhiteLine, 90f);
 			}
 
 			if (runway.HighEnd.DisplacedThreshold != 0f) {
 				AddRunwayStripe(runway, runway.HighEnd, runway.HighEnd.DisplacedThreshold, -runway.Width * 0.5f,
-					runway.Width, num, LineType.WhiteLine, 90f);
+					runway.Width, barWidth, LineType.WhiteLine, 90f);
 			}
 
 			// The stripe count grows with width. Below 18 m it is 0 and no threshold stripes are
 			// drawn. 45 m gives 12, that is 6 per side.
-			var num2 = 0;
+			var stripeCount = 0;
 			if ((double)runway.Width >= 18.0) {
-				num2 = 4;
+				stripeCount = 4;
 			}
 
 			if ((double)runway.Width >= 23.0) {
-				num2 = 6;
+				stripeCount = 6;
 			}
 
 			if ((double)runway.Width >= 30.0) {
-				num2 = 8;
+				stripeCount = 8;
 			}
 
 			if ((double)runway.Width >= 45.0) {
-				num2 = 12;
+				stripeCount = 12;
 			}
 
 			if ((double)runway.Width >= 60.0) {
-				num2 = 16;
+				stripeCount = 16;
 			}
 
-			var num3 = 1.75f;
+			var lineWidth = 1.75f;
 			var lineLength = 45.7f;
 			foreach (var runwayEndDefinition in runway.RunwayEnds) {
 				if (runwayEndDefinition.Markings == RunwayMarkingType.Visual ||
@@ -413,14 +413,14 @@ namespace Alvatec.InfiniteRunway {
 					continue;
 				}
 
-				var num4 = runwayEndDefinition.DisplacedThreshold + 6f;
+				var distance = runwayEndDefinition.DisplacedThreshold + 6f;
 				// The first stripe centre is 1.5 × 1.75 = 2.625 m from the centre line and the
 				// pitch is 3.5 m. This leaves a 3.5 m clear gap in the middle.
-				var num5 = num3 * 1.5f;
-				for (var i = 0; i < num2 / 2; i++) {
-					AddRunwayStripe(runway, runwayEndDefinition, num4, num5, lineLength, num3, LineType.WhiteLine);
-					AddRunwayStripe(runway, runwayEndDefinition, num4, -num5, lineLength, num3, LineType.WhiteLine);
-					num5 += num3 * 2f;
+				var offset = lineWidth * 1.5f;
+				for (var i = 0; i < stripeCount / 2; i++) {
+					AddRunwayStripe(runway, runwayEndDefinition, distance, offset, lineLength, lineWidth, LineType.WhiteLine);
+					AddRunwayStripe(runway, runwayEndDefinition, distance, -offset, lineLength, lineWidth, LineType.WhiteLine);
+					offset += lineWidth * 2f;
 				}
 			}
 		}
@@ -552,37 +552,37 @@ namespace Alvatec.InfiniteRunway {
 		}
 
 		public void UpdateTransform(int instanceID) {
-			var num = instanceIDtoPackedModelIDs[instanceID];
+			var packedModelIndex = instanceIDtoPackedModelIDs[instanceID];
 			// −1 in instanceIDtoPackedModelIDs means the instance has no packed model. The editor
 			// is still marked dirty.
-			if (num != -1) {
-				var sceneryManagerModelItem = packedModelsArray[num];
+			if (packedModelIndex != -1) {
+				var sceneryManagerModelItem = packedModelsArray[packedModelIndex];
 				Geodesy.LatLonToTagentFrame(Ellipsoid.Default, MathHelperD.ToRadians(sceneryManagerModelItem.latitude),
 					MathHelperD.ToRadians(sceneryManagerModelItem.longitude), sceneryManagerModelItem.Altitude,
-					MathHelperD.ToRadians(-sceneryManagerModelItem.Orientation), 0.0, 0.0, out var value);
+					MathHelperD.ToRadians(-sceneryManagerModelItem.Orientation), 0.0, 0.0, out var transform);
 				// Scale is applied before the tangent frame, so it acts in model space and does
 				// not scale the world placement.
-				var matrixD = MatrixD.CreateScale(sceneryManagerModelItem.Scale, sceneryManagerModelItem.Scale,
+				var scaleMatrix = MatrixD.CreateScale(sceneryManagerModelItem.Scale, sceneryManagerModelItem.Scale,
 					sceneryManagerModelItem.Scale);
-				MatrixD.Multiply(ref matrixD, ref value, out value);
-				var matrixD2 = value;
-				ref var reference = ref packedModelTransforms[num];
-				reference.M11 = matrixD2.M11;
-				reference.M12 = matrixD2.M12;
-				reference.M13 = matrixD2.M13;
-				reference.M14 = matrixD2.M14;
-				reference.M21 = matrixD2.M21;
-				reference.M22 = matrixD2.M22;
-				reference.M23 = matrixD2.M23;
-				reference.M24 = matrixD2.M24;
-				reference.M31 = matrixD2.M31;
-				reference.M32 = matrixD2.M32;
-				reference.M33 = matrixD2.M33;
-				reference.M34 = matrixD2.M34;
-				reference.M41 = matrixD2.M41;
-				reference.M42 = matrixD2.M42;
-				reference.M43 = matrixD2.M43;
-				reference.M44 = matrixD2.M44;
+				MatrixD.Multiply(ref scaleMatrix, ref transform, out transform);
+				var worldTransform = transform;
+				ref var packedTransform = ref packedModelTransforms[packedModelIndex];
+				packedTransform.M11 = worldTransform.M11;
+				packedTransform.M12 = worldTransform.M12;
+				packedTransform.M13 = worldTransform.M13;
+				packedTransform.M14 = worldTransform.M14;
+				packedTransform.M21 = worldTransform.M21;
+				packedTransform.M22 = worldTransform.M22;
+				packedTransform.M23 = worldTransform.M23;
+				packedTransform.M24 = worldTransform.M24;
+				packedTransform.M31 = worldTransform.M31;
+				packedTransform.M32 = worldTransform.M32;
+				packedTransform.M33 = worldTransform.M33;
+				packedTransform.M34 = worldTransform.M34;
+				packedTransform.M41 = worldTransform.M41;
+				packedTransform.M42 = worldTransform.M42;
+				packedTransform.M43 = worldTransform.M43;
+				packedTransform.M44 = worldTransform.M44;
 			}
 
 			// This runs whether or not a transform was written.
@@ -607,8 +607,8 @@ namespace Alvatec.InfiniteRunway {
 		 */
 
 		public static bool GetString(IDictionary<string, object> properties, string key, out string value) {
-			if (properties.TryGetValue(key, out var value2)) {
-				value = (string)value2;
+			if (properties.TryGetValue(key, out var rawValue)) {
+				value = (string)rawValue;
 				return true;
 			}
 
@@ -619,15 +619,15 @@ namespace Alvatec.InfiniteRunway {
 		public static bool GetFloat(IDictionary<string, object> properties, string key, out float value) {
 			// value is −1 whenever the key is missing or its value does not parse.
 			value = -1;
-			if (properties.TryGetValue(key, out var value2)) {
+			if (properties.TryGetValue(key, out var rawValue)) {
 				// JSON numbers arrive as long or double. Any other value is cast to string before
 				// parsing.
-				if (value2 is long num) {
-					value = num;
-				} else if (value2 is double value3) {
-					value = (float)value3;
+				if (rawValue is long longValue) {
+					value = longValue;
+				} else if (rawValue is double doubleValue) {
+					value = (float)doubleValue;
 				} else {
-					if (float.TryParse((string)value2, NumberStyles.Float | NumberStyles.AllowThousands,
+					if (float.TryParse((string)rawValue, NumberStyles.Float | NumberStyles.AllowThousands,
 						    CultureInfo.InvariantCulture, out value)) {
 						return true;
 					}
@@ -643,14 +643,14 @@ namespace Alvatec.InfiniteRunway {
 
 		public static bool GetInt(IDictionary<string, object> properties, string key, out int value) {
 			value = -1;
-			if (properties.TryGetValue(key, out var value2)) {
-				if (value2 is long) {
-					value = (int)(long)value2;
-				} else if (value2 is double) {
+			if (properties.TryGetValue(key, out var rawValue)) {
+				if (rawValue is long) {
+					value = (int)(long)rawValue;
+				} else if (rawValue is double) {
 					// A double is truncated toward zero, so 2.9 gives 2.
-					value = (int)(double)value2;
+					value = (int)(double)rawValue;
 				} else {
-					if (int.TryParse((string)value2, out value)) {
+					if (int.TryParse((string)rawValue, out value)) {
 						return true;
 					}
 
@@ -681,9 +681,9 @@ namespace Alvatec.InfiniteRunway {
 				};
 			}
 
-			if (GetString(properties, key, out var value) && supportedProperties.TryGetValue(key, out var array)) {
-				for (var i = 0; i < array.Length; i++) {
-					if (string.Compare(value, array[i], ignoreCase: true) == 0) {
+			if (GetString(properties, key, out var value) && supportedProperties.TryGetValue(key, out var supportedValues)) {
+				for (var i = 0; i < supportedValues.Length; i++) {
+					if (string.Compare(value, supportedValues[i], ignoreCase: true) == 0) {
 						return true;
 					}
 				}
@@ -693,8 +693,8 @@ namespace Alvatec.InfiniteRunway {
 		}
 
 		public static bool ContainsProperty(IDictionary<string, object> properties, string key, string value) {
-			if (GetString(properties, key, out var value2) &&
-			    string.Compare(value2, value, ignoreCase: true) == 0) {
+			if (GetString(properties, key, out var propertyValue) &&
+			    string.Compare(propertyValue, value, ignoreCase: true) == 0) {
 				return true;
 			}
 
@@ -750,12 +750,12 @@ namespace Alvatec.InfiniteRunway {
 			foreach (var feature in unknownFeaturesList) {
 				data.Features.Add(feature);
 			}
-			var text = JsonConvert.SerializeObject(data);
+			var json = JsonConvert.SerializeObject(data);
 			// The Database source writes the UTF-8 text to the cache under name and returns
 			// without writing a file or manifest.
 			if (source == AirportFileSource.Database) {
 				using (var stream = new MemoryStream()) {
-					var bytes = System.Text.Encoding.UTF8.GetBytes(text);
+					var bytes = System.Text.Encoding.UTF8.GetBytes(json);
 					stream.Write(bytes, 0, bytes.Length);
 					stream.Seek(0L, SeekOrigin.Begin);
 					cache.Write(name, stream, string.Empty, DateTimeOffset.UtcNow);
@@ -768,16 +768,16 @@ namespace Alvatec.InfiniteRunway {
 				Directory.CreateDirectory(directoryName);
 			}
 
-			File.WriteAllText(name, text);
+			File.WriteAllText(name, json);
 			if (Manifest != null) {
 				// The manifest is saved next to the data file with ".geojson" replaced by ".json",
 				// and its Date is set to local time.
 				var outPath = name.Replace(".geojson", ".json");
 				Manifest.Date = DateTime.Now;
-				var directoryName2 = System.IO.Path.GetDirectoryName(outPath);
-				if (!FileSystem.DirectoryExists(directoryName2)) {
+				var manifestDirectoryName = System.IO.Path.GetDirectoryName(outPath);
+				if (!FileSystem.DirectoryExists(manifestDirectoryName)) {
 					try {
-						FileSystem.CreateDirectory(directoryName2);
+						FileSystem.CreateDirectory(manifestDirectoryName);
 					} catch (Exception) {
 						// ignored
 					}
