@@ -24,28 +24,28 @@ namespace Alvatec.InfiniteRunway.Core
             {
                 return;
             }
-            int num = 0;
+            int slotsFilled = 0;
             AircraftSystems.AircraftVar(delegate
             {
-                foreach (var traffic2 in UserAircraft.Instance.Traffic.Traffic)
+                foreach (var traffic in UserAircraft.Instance.Traffic.Traffic)
                 {
-                    if (num >= 9)
+                    if (slotsFilled >= 9)
                     {
                         break;
                     }
-                    NativeUserAircraft instance2 = NativeUserAircraft.Instance;
-                    int num2 = num + 1;
-                    num = num2;
-                    string name_ = string.Format("VC_TCAS[{0}].{{0}}", num2);
+                    NativeUserAircraft nativeAircraft = NativeUserAircraft.Instance;
+                    int slotNumber = slotsFilled + 1;
+                    slotsFilled = slotNumber;
+                    string name_ = string.Format("VC_TCAS[{0}].{{0}}", slotNumber);
                     Action<string, object> func = delegate(string name, object value)
                     {
-                        instance2.SetVariableValue(string.Format(name_, name), value, true);
+                        nativeAircraft.SetVariableValue(string.Format(name_, name), value, true);
                     };
                     double heading;
                     double pitch;
                     double verticalSpeed;
-                    double num3;
-                    if (!traffic2.TryGetValue("heading", out heading) || !traffic2.TryGetValue("relative-position", out pitch) || !traffic2.TryGetValue("relative-vertical-speed", out verticalSpeed) || !traffic2.TryGetValue("relative-position2", out num3))
+                    double closeTrend;
+                    if (!traffic.TryGetValue("heading", out heading) || !traffic.TryGetValue("relative-position", out pitch) || !traffic.TryGetValue("relative-vertical-speed", out verticalSpeed) || !traffic.TryGetValue("relative-position2", out closeTrend))
                     {
                         func("Active", 0f);
                         func("Hdg", 0f);
@@ -58,26 +58,26 @@ namespace Alvatec.InfiniteRunway.Core
                     {
                         func("Active", 1f);
                         func("Hdg", heading);
-                        func("CloseTrend", num3);
+                        func("CloseTrend", closeTrend);
                         func("Lat", pitch);
                         func("VSI", verticalSpeed);
-                        double num4 = InstrumentUtilities.CalculateTCASRelativeAltitude(this, traffic2);
-                        float value = (float)Math.Floor(InstrumentUtilities.RoundTo(Math.Abs(num4), 100.0) / 100.0) * -400f * Math.Sign(num4);
+                        double relativeAltitude = InstrumentUtilities.CalculateTCASRelativeAltitude(this, traffic);
+                        float value = (float)Math.Floor(InstrumentUtilities.RoundTo(Math.Abs(relativeAltitude), 100.0) / 100.0) * -400f * Math.Sign(relativeAltitude);
                         func("Vert", value);
                     }
                 }
-                while (num < 9)
+                while (slotsFilled < 9)
                 {
-                    NativeUserAircraft instance3 = NativeUserAircraft.Instance;
-                    int num2 = num + 1;
-                    num = num2;
-                    string format = string.Format("VC_TCAS[{0}].{{0}}", num2);
-                    instance3.SetVariableValue(string.Format(format, "Active"), 0f, true);
-                    instance3.SetVariableValue(string.Format(format, "Hdg"), 0f, true);
-                    instance3.SetVariableValue(string.Format(format, "CloseTrend"), 0f, true);
-                    instance3.SetVariableValue(string.Format(format, "Lat"), 0f, true);
-                    instance3.SetVariableValue(string.Format(format, "VSI"), 0f, true);
-                    instance3.SetVariableValue(string.Format(format, "Vert"), 0f, true);
+                    NativeUserAircraft nativeAircraft = NativeUserAircraft.Instance;
+                    int slotNumber = slotsFilled + 1;
+                    slotsFilled = slotNumber;
+                    string format = string.Format("VC_TCAS[{0}].{{0}}", slotNumber);
+                    nativeAircraft.SetVariableValue(string.Format(format, "Active"), 0f, true);
+                    nativeAircraft.SetVariableValue(string.Format(format, "Hdg"), 0f, true);
+                    nativeAircraft.SetVariableValue(string.Format(format, "CloseTrend"), 0f, true);
+                    nativeAircraft.SetVariableValue(string.Format(format, "Lat"), 0f, true);
+                    nativeAircraft.SetVariableValue(string.Format(format, "VSI"), 0f, true);
+                    nativeAircraft.SetVariableValue(string.Format(format, "Vert"), 0f, true);
                 }
             });
         }
