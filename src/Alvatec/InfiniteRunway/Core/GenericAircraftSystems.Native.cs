@@ -108,31 +108,31 @@ namespace Alvatec.InfiniteRunway.Core
             
             float waterCapacityGallons = 10f;
             int index = 0;
-            double num2 = 0.37;
+            double consumptionStart = 0.37;
             WeightPointDefinition[] fuelTanks = configuration.WeightPoints.FuelTanks;
             foreach (WeightPointDefinition weightPointDefinition in fuelTanks)
             {
-                double val = (float)(index + 1) * (double)(weightPointDefinition.Capacity - waterCapacityGallons) / (float)fuelTanks.Length;
+                double tankCapacity = (float)(index + 1) * (double)(weightPointDefinition.Capacity - waterCapacityGallons) / (float)fuelTanks.Length;
                 GenericFuelTank genericFuelTank = new GenericFuelTank();
-                genericFuelTank.Capacity = val;
+                genericFuelTank.Capacity = tankCapacity;
                 genericFuelTank.Remaining = 0;
                 genericFuelTank.Index = index;
                 genericFuelTank.WeightPoint = weightPointDefinition;
                 genericFuelTank.Name = weightPointDefinition.Name ?? string.Format("Tank {0}", index + 1);
 
-                genericFuelTank.ConsumptionStartValue = num2;
+                genericFuelTank.ConsumptionStartValue = consumptionStart;
                 tanks.Add(genericFuelTank);
-                num2 = val;
+                consumptionStart = tankCapacity;
                 index++;
             }
-            GenericFuelTank genericFuelTank2 = new GenericFuelTank();
-            genericFuelTank2.Capacity = tanks.Sum((t) => t.Capacity);
-            genericFuelTank2.Consumed = 0;
-            genericFuelTank2.DisableFuelComsumption = true;
-            genericFuelTank2.Name = "LowFuel";
-            genericFuelTank2.Remaining = genericFuelTank2.Capacity;
-            genericFuelTank2.WeightPoint = null;
-            tanks.Add(genericFuelTank2);
+            GenericFuelTank lowFuelTank = new GenericFuelTank();
+            lowFuelTank.Capacity = tanks.Sum((t) => t.Capacity);
+            lowFuelTank.Consumed = 0;
+            lowFuelTank.DisableFuelComsumption = true;
+            lowFuelTank.Name = "LowFuel";
+            lowFuelTank.Remaining = lowFuelTank.Capacity;
+            lowFuelTank.WeightPoint = null;
+            tanks.Add(lowFuelTank);
             allFuelTanks = tanks.ToArray();
             selectedFuelTanks = new GenericFuelTank[tankWeightPoints.Length];
             for (int j = 0; j < selectedFuelTanks.Length; j++)
@@ -187,13 +187,13 @@ namespace Alvatec.InfiniteRunway.Core
                     genericFuelTank.FuelDumpState = contactPad.FuelDumpState;
                     if (lastWeightUpdateTime > -2)
                     {
-                        float num = dt;
+                        float elapsed = dt;
                         if (genericFuelTank.FuelDumpState != 0)
                         {
-                            double num2 = genericFuelTank.WeightPoint.DumpRate * (double)aircraft.DumpValve * (double)num / 60;
-                            num2 += (double)reverseRestrictions;
-                            genericFuelTank.Consumed += num2;
-                            SimLogger.Log("Dumping {0} kg of fuel from \"{1}\" ({2} kg remaining)", num2, genericFuelTank.Name, genericFuelTank.Remaining);
+                            double dumpedKg = genericFuelTank.WeightPoint.DumpRate * (double)aircraft.DumpValve * (double)elapsed / 60;
+                            dumpedKg += (double)reverseRestrictions;
+                            genericFuelTank.Consumed += dumpedKg;
+                            SimLogger.Log("Dumping {0} kg of fuel from \"{1}\" ({2} kg remaining)", dumpedKg, genericFuelTank.Name, genericFuelTank.Remaining);
                             if (genericFuelTank.Remaining <= 0)
                             {
                                 SimLogger.Log("Fuel tank \"{0}\" is empty, stopping dump", genericFuelTank.Name);
@@ -202,12 +202,12 @@ namespace Alvatec.InfiniteRunway.Core
                         }
                         if (BugFixes.EnableBugFixes && onGround && !hasBeenOnGround && i < 4 && i != 0 && i != 3)
                         {
-                            WeightPointDefinition weightPointDefinition2 = tankWeightPoints[0];
-                            GenericFuelTank genericFuelTank2 = allFuelTanks[0];
-                            if (genericFuelTank2 != null && ((weightPointDefinition2.Position.X < 0 && genericFuelTank.WeightPoint.Position.X > 0) || (weightPointDefinition2.Position.X > 0 && genericFuelTank.WeightPoint.Position.X < 0)))
+                            WeightPointDefinition firstTankWeightPoint = tankWeightPoints[0];
+                            GenericFuelTank firstTank = allFuelTanks[0];
+                            if (firstTank != null && ((firstTankWeightPoint.Position.X < 0 && genericFuelTank.WeightPoint.Position.X > 0) || (firstTankWeightPoint.Position.X > 0 && genericFuelTank.WeightPoint.Position.X < 0)))
                             {
-                                SimLogger.Log("[BUGFIX][FUEL 010] Preventing fuel exchange between opposing wings  {0} - {1}", weightPointDefinition2.Name, genericFuelTank.Name);
-                                genericFuelTank2.FuelDumpState = FuelDumpState.None;
+                                SimLogger.Log("[BUGFIX][FUEL 010] Preventing fuel exchange between opposing wings  {0} - {1}", firstTankWeightPoint.Name, genericFuelTank.Name);
+                                firstTank.FuelDumpState = FuelDumpState.None;
                             }
                         }
                     }
@@ -217,22 +217,22 @@ namespace Alvatec.InfiniteRunway.Core
                         NativeVector3 extendedLandingGearWeight = contactPad.ExtendedLandingGearWeight;
                         NativeVector3 extendedLandingGearGround = contactPad.ExtendedLandingGearGround;
                         NativeVector3[] contactWeights = contactPad.ContactWeights;
-                        double num3 = 0;
+                        double totalGearWeight = 0;
                         for (int j = 0; j < extendedLandingGearWeight.Count; j++)
                         {
-                            num3 += extendedLandingGearWeight[j];
+                            totalGearWeight += extendedLandingGearWeight[j];
                         }
-                        if (num3 > 1)
+                        if (totalGearWeight > 1)
                         {
-                            double num4 = num3 / 5000;
-                            contactWeights[index] = new NativeVector3(0, 0, (float)((double)weightPointDefinition.Weight * num4)) + contactWeights[index];
+                            double gearWeightScale = totalGearWeight / 5000;
+                            contactWeights[index] = new NativeVector3(0, 0, (float)((double)weightPointDefinition.Weight * gearWeightScale)) + contactWeights[index];
                         }
                         contactWeights[index] = new NativeVector3();
                     }
                 }
             }
-            float dt2 = (float)allFuelTanks[0].Consumed;
-            NativeUserAircraft.Instance.SetFuelDumped(dt2);
+            float fuelDumped = (float)allFuelTanks[0].Consumed;
+            NativeUserAircraft.Instance.SetFuelDumped(fuelDumped);
 
 
             lastWeightUpdateTime = dt;
