@@ -300,28 +300,28 @@ namespace Alvatec.InfiniteRunway
 
                 for (int j = 0;j < coordinates.Count; j++)
                 {
-                    var coordinate2 = coordinates[j];
+                    var otherCoordinate = coordinates[j];
 
                     if (j != i)
                     {
-                        double distance = Geodesy.Distance(Ellipsoid.Default, MathHelperD.ToRadians(coordinate.Longitude), MathHelperD.ToRadians(coordinate.Latitude), MathHelperD.ToRadians(coordinate2.Longitude), MathHelperD.ToRadians(coordinate2.Latitude));
+                        double distance = Geodesy.Distance(Ellipsoid.Default, MathHelperD.ToRadians(coordinate.Longitude), MathHelperD.ToRadians(coordinate.Latitude), MathHelperD.ToRadians(otherCoordinate.Longitude), MathHelperD.ToRadians(otherCoordinate.Latitude));
 
                         // Under 0.1 m apart at nearly the same altitude is an overlap; 0.1 m up to
                         // 0.3 m is a proximity warning. Pairs that differ by 0.1 m or more in
                         // altitude are never reported.
                         if (distance < 0.1)
                         {
-                            var obj1 = datamodel.GetObjectInfo(idNumbers[i]);
-                            var obj2 = datamodel.GetObjectInfo(idNumbers[j]);
+                            var thisObject = datamodel.GetObjectInfo(idNumbers[i]);
+                            var otherObject = datamodel.GetObjectInfo(idNumbers[j]);
 
-                            if (Math.Abs(obj1.Altitude - obj2.Altitude) < 0.1)
+                            if (Math.Abs(thisObject.Altitude - otherObject.Altitude) < 0.1)
                             {
                                 items.Add(
                                     new SceneryCheckItem()
                                     {
-                                        IDs = new int[] {obj1.ID,obj2.ID},
+                                        IDs = new int[] {thisObject.ID,otherObject.ID},
                                         ErrorCode = SceneryCheckErrorCodes.ObjectsOverlaping,
-                                        AdditionalInfo = string.Format("{0} ({1}) and {2} ({3}) are {4:0.000}m apart", obj2.Name, obj2.ID, obj1.Name, obj1.ID,distance)
+                                        AdditionalInfo = string.Format("{0} ({1}) and {2} ({3}) are {4:0.000}m apart", otherObject.Name, otherObject.ID, thisObject.Name, thisObject.ID,distance)
                                     }
                                     );
                             }
@@ -329,16 +329,16 @@ namespace Alvatec.InfiniteRunway
                         }
                         else if (distance < 0.3)
                         {
-                            var obj1 = datamodel.GetObjectInfo(idNumbers[i]);
-                            var obj2 = datamodel.GetObjectInfo(idNumbers[j]);
-                            if (Math.Abs(obj1.Altitude - obj2.Altitude) < 0.1)
+                            var thisObject = datamodel.GetObjectInfo(idNumbers[i]);
+                            var otherObject = datamodel.GetObjectInfo(idNumbers[j]);
+                            if (Math.Abs(thisObject.Altitude - otherObject.Altitude) < 0.1)
                             {
                                 items.Add(
                                new SceneryCheckItem()
                                {
-                                   IDs = new int[] { obj1.ID, obj2.ID },
+                                   IDs = new int[] { thisObject.ID, otherObject.ID },
                                    ErrorCode = SceneryCheckErrorCodes.ObjectProximity,
-                                   AdditionalInfo = string.Format("{0} ({1}) and {2} ({3}) are {4:0.000}m apart", obj2.Name, obj2.ID, obj1.Name, obj1.ID, distance)
+                                   AdditionalInfo = string.Format("{0} ({1}) and {2} ({3}) are {4:0.000}m apart", otherObject.Name, otherObject.ID, thisObject.Name, thisObject.ID, distance)
                                }
                                );
                             }
