@@ -1167,23 +1167,23 @@ namespace Alvatec.InfiniteRunway
                     rc.Pop();
                 }
 
-                float num = 560;
-                float num2 = 0;
+                float fullScaleDeviation = 560;
+                float deviationBarOffset = 0;
                 if (state.NavSource == NavSource.GPS)
                 {
-                    num = 560;
+                    fullScaleDeviation = 560;
                     // GPS deviation uses 560 m as full scale, which maps to 60 px, with the sign
                     // inverted. A cross-track value of −280 m moves the bar +30 px. For LOC, 2.5°
                     // is full scale.
-                    num2 = Math.Max(-60, Math.Min(60, (float)(-lateralDeviation / num) * 60));
+                    deviationBarOffset = Math.Max(-60, Math.Min(60, (float)(-lateralDeviation / fullScaleDeviation) * 60));
                 }
                 else
                 {
-                    num = 2.5f;
-                    num2 = Math.Max(-60, Math.Min(60, (float)(MathHelper.ToDegrees(nav1LocalizerAngle) / num) * 60));
+                    fullScaleDeviation = 2.5f;
+                    deviationBarOffset = Math.Max(-60, Math.Min(60, (float)(MathHelper.ToDegrees(nav1LocalizerAngle) / fullScaleDeviation) * 60));
                 }
 
-                rc.PushTranslation(num2, 0.0f);
+                rc.PushTranslation(deviationBarOffset, 0.0f);
                 rc.BeginPath();
                 rc.AddRectangle(-2, -distance + 55, 4, 100);
                 rc.Fill(navColor);
@@ -1660,8 +1660,8 @@ namespace Alvatec.InfiniteRunway
                 var f = (float)Math.Floor(altitudeMSL / 20.0);
                 var floating = altitudeMSL / 20.0f - f;
                 var y = rec2.Center.Y - dimensions.Y * 0.5f;
-                var text = new Rectangle((int)(rec3.X - 0 * dimensions.X), (int)y, rec3.Width, (int)dimensions.Y);
-                RenderReelAltitudeNumber(rc, f * 20, floating, dimensions, text, bounceFunc);
+                var numberBounds = new Rectangle((int)(rec3.X - 0 * dimensions.X), (int)y, rec3.Width, (int)dimensions.Y);
+                RenderReelAltitudeNumber(rc, f * 20, floating, dimensions, numberBounds, bounceFunc);
             }
             rc.Pop();
 
@@ -1689,8 +1689,8 @@ namespace Alvatec.InfiniteRunway
                     bounceFunc = true;
                 }
                 var y = rec2.Center.Y - dimensions.Y * 0.5f;
-                var text = new Rectangle((int)(rec3.X - 1 * dimensions.X), (int)y, 16, (int)dimensions.Y);
-                RenderReelNumber(rc, f, floating, dimensions, text, bounceFunc, fontDejaVuSansCondensedBold12);
+                var numberBounds = new Rectangle((int)(rec3.X - 1 * dimensions.X), (int)y, 16, (int)dimensions.Y);
+                RenderReelNumber(rc, f, floating, dimensions, numberBounds, bounceFunc, fontDejaVuSansCondensedBold12);
             }
             rc.Pop();
 
@@ -1716,8 +1716,8 @@ namespace Alvatec.InfiniteRunway
                 }
 
                 var y = rec2.Center.Y - dimensions.Y * 0.5f;
-                var text = new Rectangle((int)(rec3.X - 2 * dimensions.X), (int)y, 16, (int)dimensions.Y);
-                RenderReelNumber(rc, f, floating, dimensions, text, bounceFunc, fontDejaVuSansCondensedBold14);
+                var numberBounds = new Rectangle((int)(rec3.X - 2 * dimensions.X), (int)y, 16, (int)dimensions.Y);
+                RenderReelNumber(rc, f, floating, dimensions, numberBounds, bounceFunc, fontDejaVuSansCondensedBold14);
             }
             rc.Pop();
 
@@ -1740,8 +1740,8 @@ namespace Alvatec.InfiniteRunway
                 }
 
                 var y = rec2.Center.Y - dimensions.Y * 0.5f;
-                var text = new Rectangle((int)(rec3.X - 3 * dimensions.X), (int)y, 16, (int)dimensions.Y);
-                RenderReelNumber(rc, f, floating, dimensions, text, bounceFunc, fontDejaVuSansCondensedBold14);
+                var numberBounds = new Rectangle((int)(rec3.X - 3 * dimensions.X), (int)y, 16, (int)dimensions.Y);
+                RenderReelNumber(rc, f, floating, dimensions, numberBounds, bounceFunc, fontDejaVuSansCondensedBold14);
             }
             rc.Pop();
         }
@@ -1817,28 +1817,28 @@ namespace Alvatec.InfiniteRunway
 
                 // The bands run red from 20 kt to vs0, green from vs to vno, yellow from vno to
                 // vne, red from vne up to 500, and white on a narrower strip from vs0 to vfe.
-                float a = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, 20);
-                float b = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, vso0);
+                float lowRedBandBottom = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, 20);
+                float lowRedBandTop = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, vso0);
 
 
                 rc.BeginPath();
-                rc.AddRectangle(recAirspeed.Right - 7, b, 7, a - b);
+                rc.AddRectangle(recAirspeed.Right - 7, lowRedBandTop, 7, lowRedBandBottom - lowRedBandTop);
                 rc.Fill(Color.Red);
                 rc.ClosePath();
 
-                float vso2 = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, vso);
-                float x2 = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, vno);
+                float greenBandBottom = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, vso);
+                float greenBandTop = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, vno);
                 rc.BeginPath();
-                rc.AddRectangle(recAirspeed.Right - 7, x2, 7, vso2 - x2);
+                rc.AddRectangle(recAirspeed.Right - 7, greenBandTop, 7, greenBandBottom - greenBandTop);
                 rc.Fill(airspeedGreen);
                 rc.ClosePath();
 
 
                 {
-                    float c = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, vno);
-                    float c2 = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, vne);
+                    float yellowBandBottom = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, vno);
+                    float yellowBandTop = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, vne);
                     rc.BeginPath();
-                    rc.AddRectangle(recAirspeed.Right - 7, c2, 7, c - c2);
+                    rc.AddRectangle(recAirspeed.Right - 7, yellowBandTop, 7, yellowBandBottom - yellowBandTop);
                     rc.Fill(airspeedYellow);
                     rc.ClosePath();
                 }
@@ -1846,17 +1846,17 @@ namespace Alvatec.InfiniteRunway
 
                 {
                     float vneTop = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, vne);
-                    float vne2 = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, 500);
+                    float highRedBandTop = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, 500);
                     rc.BeginPath();
-                    rc.AddRectangle(recAirspeed.Right - 7, vne2, 7, vneTop - vne2);
+                    rc.AddRectangle(recAirspeed.Right - 7, highRedBandTop, 7, vneTop - highRedBandTop);
                     rc.Fill(Color.Red);
                     rc.ClosePath();
                 }
 
-                float vfe2 = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, vfe);
-                float vso02 = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, vso0);
+                float whiteBandTop = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, vfe);
+                float whiteBandBottom = InstrumentUtils.ToControl(rangeMinH, rangeMaxH, ref recAirspeed, vso0);
                 rc.BeginPath();
-                rc.AddRectangle(recAirspeed.Right - 3, vfe2, 3, vso02 - vfe2);
+                rc.AddRectangle(recAirspeed.Right - 3, whiteBandTop, 3, whiteBandBottom - whiteBandTop);
                 rc.Fill(Color.White);
                 rc.ClosePath();
             }
@@ -1925,16 +1925,16 @@ namespace Alvatec.InfiniteRunway
             {
                 var f = (float)Math.Floor(centerH / 1.0);
                 var floating = centerH / 1.0f - f;
-                var text = new Rectangle(recAirspeedReel.X - 0 * (int)dimensions.X, (int)(recAirspeedNumber.Center.Y - dimensions.Y * 0.5f), 16, (int)dimensions.Y);
+                var numberBounds = new Rectangle(recAirspeedReel.X - 0 * (int)dimensions.X, (int)(recAirspeedNumber.Center.Y - dimensions.Y * 0.5f), 16, (int)dimensions.Y);
                 // At or below the 20 kt floor, the ones and tens reels show a dash instead of
                 // digits.
                 if (centerH <= limit)
                 {
-                    rc.DrawString("-", text.X, text.Y, text.Width, text.Height, fontDejaVuSansCondensedBold14, Color.White, TextFormatFlags.CenterVertical | TextFormatFlags.CenterHorizontal);
+                    rc.DrawString("-", numberBounds.X, numberBounds.Y, numberBounds.Width, numberBounds.Height, fontDejaVuSansCondensedBold14, Color.White, TextFormatFlags.CenterVertical | TextFormatFlags.CenterHorizontal);
                 }
                 else
                 {
-                    RenderReelNumber(rc, f, floating, dimensions, text, reelStart, fontDejaVuSansCondensedBold14);
+                    RenderReelNumber(rc, f, floating, dimensions, numberBounds, reelStart, fontDejaVuSansCondensedBold14);
                 }
             }
             rc.Pop();
@@ -1962,14 +1962,14 @@ namespace Alvatec.InfiniteRunway
                     reelStart = true;
                 }
 
-                var text = new Rectangle(recAirspeedReel.X - 1 * (int)dimensions.X, (int)(recAirspeedNumber.Center.Y - dimensions.Y * 0.5f), 16, (int)dimensions.Y);
+                var numberBounds = new Rectangle(recAirspeedReel.X - 1 * (int)dimensions.X, (int)(recAirspeedNumber.Center.Y - dimensions.Y * 0.5f), 16, (int)dimensions.Y);
                 if (centerH <= limit)
                 {
-                    rc.DrawString("-", text.X, text.Y, text.Width, text.Height, fontDejaVuSansCondensedBold14, Color.White, TextFormatFlags.CenterVertical | TextFormatFlags.CenterHorizontal);
+                    rc.DrawString("-", numberBounds.X, numberBounds.Y, numberBounds.Width, numberBounds.Height, fontDejaVuSansCondensedBold14, Color.White, TextFormatFlags.CenterVertical | TextFormatFlags.CenterHorizontal);
                 }
                 else
                 {
-                    RenderReelNumber(rc, f, floating, dimensions, text, reelStart, fontDejaVuSansCondensedBold14);
+                    RenderReelNumber(rc, f, floating, dimensions, numberBounds, reelStart, fontDejaVuSansCondensedBold14);
                 }
             }
             rc.Pop();
@@ -1993,8 +1993,8 @@ namespace Alvatec.InfiniteRunway
                     reelStart = true;
                 }
 
-                var text = new Rectangle(recAirspeedReel.X - 2 * (int)dimensions.X, (int)(recAirspeedNumber.Center.Y - dimensions.Y * 0.5f), 16, (int)dimensions.Y);
-                RenderReelNumber(rc, f, floating, dimensions, text, reelStart, fontDejaVuSansCondensedBold14);
+                var numberBounds = new Rectangle(recAirspeedReel.X - 2 * (int)dimensions.X, (int)(recAirspeedNumber.Center.Y - dimensions.Y * 0.5f), 16, (int)dimensions.Y);
+                RenderReelNumber(rc, f, floating, dimensions, numberBounds, reelStart, fontDejaVuSansCondensedBold14);
             }
             rc.Pop();
 
@@ -2015,8 +2015,8 @@ namespace Alvatec.InfiniteRunway
                     reelStart = true;
                 }
 
-                var text = new Rectangle(recAirspeedReel.X - 3 * (int)dimensions.X, (int)(recAirspeedNumber.Center.Y - dimensions.Y * 0.5f), 16, (int)dimensions.Y);
-                RenderReelNumber(rc, f, floating, dimensions, text, reelStart, fontDejaVuSansCondensedBold14);
+                var numberBounds = new Rectangle(recAirspeedReel.X - 3 * (int)dimensions.X, (int)(recAirspeedNumber.Center.Y - dimensions.Y * 0.5f), 16, (int)dimensions.Y);
+                RenderReelNumber(rc, f, floating, dimensions, numberBounds, reelStart, fontDejaVuSansCondensedBold14);
             }
             rc.Pop();
         }
