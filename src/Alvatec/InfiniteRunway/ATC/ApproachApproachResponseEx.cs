@@ -22,15 +22,15 @@ namespace Alvatec.InfiniteRunway.ATC
 
         public override bool CanShow(ATCFlightStrip strip, MessageBase lastReceivedMessage)
         {
-            var flag = base.CanShow(strip, lastReceivedMessage);
+            var canShow = base.CanShow(strip, lastReceivedMessage);
             // Overwrites the base result, so only the version check below can hide this message.
-            flag = true;
+            canShow = true;
             if (!PacketVersionManager.IsCompatible(GetType(), Receiver.AppVersionF, false))
             {
-                flag = false;
+                canShow = false;
             }
 
-            return flag;
+            return canShow;
         }
 
         public override void UpdateMessageOptions()
@@ -112,8 +112,8 @@ namespace Alvatec.InfiniteRunway.ATC
             var destinationAirport = GetDestinationAirport(ref airportReference);
             if (!string.IsNullOrEmpty(destinationAirport))
             {
-                var list = ATCUtilities.GetRunwayOptions(ATCAviationDataManager.AviationDataManger.GetAirport(destinationAirport), null, ilsOnly);
-                items.AddRange(list);
+                var runwayOptions = ATCUtilities.GetRunwayOptions(ATCAviationDataManager.AviationDataManger.GetAirport(destinationAirport), null, ilsOnly);
+                items.AddRange(runwayOptions);
             }
 
             return items;
@@ -124,24 +124,24 @@ namespace Alvatec.InfiniteRunway.ATC
         // code is not a known airport.
         private string GetDestinationAirport(ref string destinationSource)
         {
-            var empty = string.Empty;
+            var airportCode = string.Empty;
             var flightStrip = ATCFlightStripsManager.GetFlightStrip(Receiver.ID);
             if (flightStrip != null)
             {
                 if (flightStrip.FlightPlan != null && !string.IsNullOrEmpty(flightStrip.FlightPlan.DestinationAirportCode))
                 {
-                    empty = flightStrip.FlightPlan.DestinationAirportCode;
+                    airportCode = flightStrip.FlightPlan.DestinationAirportCode;
                     destinationSource = "Flight Plan";
                 }
 
                 if (flightStrip.State.ContainsKey(EntityState.CurrentAirport))
                 {
-                    empty = flightStrip.State[EntityState.CurrentAirport];
+                    airportCode = flightStrip.State[EntityState.CurrentAirport];
                     destinationSource = "Flight Strip";
                 }
 
                 // Also runs when no code was found, falling back to the nearest airport.
-                if (ATCAviationDataManager.AviationDataManger.GetAirport(empty) == null)
+                if (ATCAviationDataManager.AviationDataManger.GetAirport(airportCode) == null)
                 {
                     // Location is taken from Emitter, while the strip is looked up by Receiver.ID.
                     if (Emitter is ATCEntity atcEntity)
@@ -149,14 +149,14 @@ namespace Alvatec.InfiniteRunway.ATC
                         var nearestAirport = ATCAviationDataManager.AviationDataManger.GetNearestAirport(atcEntity.Location);
                         if (nearestAirport != null)
                         {
-                            empty = nearestAirport.ICAO;
+                            airportCode = nearestAirport.ICAO;
                             destinationSource = "Default";
                         }
                     }
                 }
             }
 
-            return empty;
+            return airportCode;
         }
 
         public override void Sending()
@@ -179,21 +179,21 @@ namespace Alvatec.InfiniteRunway.ATC
 
         public override string ToString(bool synth)
         {
-            var empty = string.Empty;
+            var reply = string.Empty;
             var code = SelectedOptions[0].Code;
             if (code == "unable1")
             {
-                empty = string.Format("{0}, requested airport is outside of coverage area. Proceed on course.", Receiver.ToString(synth));
+                reply = string.Format("{0}, requested airport is outside of coverage area. Proceed on course.", Receiver.ToString(synth));
             }
             else if (code == "unable2")
             {
-                empty = string.Format("{0}, unable to provide services to this airport at the moment. Proceed on course.", Receiver.ToString(synth));
+                reply = string.Format("{0}, unable to provide services to this airport at the moment. Proceed on course.", Receiver.ToString(synth));
             }
             else
             {
                 // Anything that is not ILS or GPS is treated as radar vectors.
-                var flag = code == ATCGuidanceType.ILS.ToString();
-                var flag2 = code == ATCGuidanceType.GPS.ToString();
+                var isIls = code == ATCGuidanceType.ILS.ToString();
+                var isGps = code == ATCGuidanceType.GPS.ToString();
                 var messageOption = SelectedOptions[1];
                 var airport = ATCAviationDataManager.AviationDataManger.GetAirport(ICAO);
                 var icao = ICAO;
@@ -202,21 +202,21 @@ namespace Alvatec.InfiniteRunway.ATC
                     icao = airport.SynthesizedName;
                 }
 
-                if (flag)
+                if (isIls)
                 {
-                    empty = string.Format("{0}, expect vectors for the ILS approach {1} at {2}", Receiver.ToString(synth), messageOption.ToString(synth), icao);
+                    reply = string.Format("{0}, expect vectors for the ILS approach {1} at {2}", Receiver.ToString(synth), messageOption.ToString(synth), icao);
                 }
-                else if (flag2)
+                else if (isGps)
                 {
-                    empty = string.Format("{0}, expect vectors for the GPS approach {1} at {2}", Receiver.ToString(synth), messageOption.ToString(synth), icao);
+                    reply = string.Format("{0}, expect vectors for the GPS approach {1} at {2}", Receiver.ToString(synth), messageOption.ToString(synth), icao);
                 }
                 else
                 {
-                    empty = string.Format("{0}, requested runway is closed, expect vectors for {1} at {2}", Receiver.ToString(synth), messageOption.ToString(synth), icao);
+                    reply = string.Format("{0}, requested runway is closed, expect vectors for {1} at {2}", Receiver.ToString(synth), messageOption.ToString(synth), icao);
                 }
             }
 
-            return empty;
+            return reply;
         }
 
         public override string GetShortcutName()
