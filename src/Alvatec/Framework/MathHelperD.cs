@@ -31,9 +31,9 @@ namespace Alvatec.Framework
         /// </summary>
         public static double CatmullRom(double value1, double value2, double value3, double value4, double amount)
         {
-            double num = amount * amount;
-            double num2 = amount * num;
-            return 0.5 * (2.0 * value2 + (value3 - value1) * amount + (2.0 * value1 - 5.0 * value2 + 4.0 * value3 - value4) * num + (3.0 * value2 - value1 - 3.0 * value3 + value4) * num2);
+            double amountSquared = amount * amount;
+            double amountCubed = amount * amountSquared;
+            return 0.5 * (2.0 * value2 + (value3 - value1) * amount + (2.0 * value1 - 5.0 * value2 + 4.0 * value3 - value4) * amountSquared + (3.0 * value2 - value1 - 3.0 * value3 + value4) * amountCubed);
         }
 
         /// <summary>
@@ -171,14 +171,14 @@ namespace Alvatec.Framework
         /// </summary>
         public static Vector3D Project(Microsoft.Xna.Framework.Graphics.Viewport viewport, Vector3D source, MatrixD projection, MatrixD view, MatrixD world)
         {
-            MatrixD matrix = world * view * projection;
-            Vector3D vector = Vector3D.Transform(source, matrix);
-            double w = source.X * matrix.M14 + source.Y * matrix.M24 + source.Z * matrix.M34 + matrix.M44;
-            vector /= w;
-            vector.X = (vector.X + 1.0) * 0.5 * viewport.Width + viewport.X;
-            vector.Y = (-vector.Y + 1.0) * 0.5 * viewport.Height + viewport.Y;
-            vector.Z = vector.Z * (viewport.MaxDepth - viewport.MinDepth) + viewport.MinDepth;
-            return vector;
+            MatrixD worldViewProjection = world * view * projection;
+            Vector3D projected = Vector3D.Transform(source, worldViewProjection);
+            double w = source.X * worldViewProjection.M14 + source.Y * worldViewProjection.M24 + source.Z * worldViewProjection.M34 + worldViewProjection.M44;
+            projected /= w;
+            projected.X = (projected.X + 1.0) * 0.5 * viewport.Width + viewport.X;
+            projected.Y = (-projected.Y + 1.0) * 0.5 * viewport.Height + viewport.Y;
+            projected.Z = projected.Z * (viewport.MaxDepth - viewport.MinDepth) + viewport.MinDepth;
+            return projected;
         }
 
         /// <summary>
@@ -186,13 +186,13 @@ namespace Alvatec.Framework
         /// </summary>
         public static Vector3D Unproject(Vector3D source, MatrixD projection, MatrixD view, MatrixD world, double x, double y, double width, double height, double minDepth, double maxDepth)
         {
-            MatrixD matrix = MatrixD.Invert(world * view * projection);
+            MatrixD inverseWorldViewProjection = MatrixD.Invert(world * view * projection);
             source.X = (source.X - x) / width * 2.0 - 1.0;
             source.Y = -((source.Y - y) / height * 2.0 - 1.0);
             source.Z = (source.Z - minDepth) / (maxDepth - minDepth);
-            Vector3D vector = Vector3D.Transform(source, matrix);
-            double w = source.X * matrix.M14 + source.Y * matrix.M24 + source.Z * matrix.M34 + matrix.M44;
-            return vector / w;
+            Vector3D unprojected = Vector3D.Transform(source, inverseWorldViewProjection);
+            double w = source.X * inverseWorldViewProjection.M14 + source.Y * inverseWorldViewProjection.M24 + source.Z * inverseWorldViewProjection.M34 + inverseWorldViewProjection.M44;
+            return unprojected / w;
         }
 
         /// <summary>
