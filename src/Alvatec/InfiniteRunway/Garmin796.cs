@@ -948,16 +948,16 @@ namespace Alvatec.InfiniteRunway
 
             for (; i < 3; ++i)
             {
-                double num = unit + i;
+                double digit = unit + i;
                 // Wraps into 0..9. For example, unit 0 at i -1 gives -1, which becomes 9.
-                num %= 10;
-                if (num < 0.0f)
+                digit %= 10;
+                if (digit < 0.0f)
                 {
-                    num = 10.0f + num;
+                    digit = 10.0f + digit;
                 }
 
                 reelNumberStringBuilder.Clear();
-                reelNumberStringBuilder.AppendDecimal((long)num, 0);
+                reelNumberStringBuilder.AppendDecimal((long)digit, 0);
                 rc.DrawString(reelNumberStringBuilder, numberBounds.X, numberBounds.Center.Y - (size.Y * 0.5f) - i * size.Y + (size.Y * floating), numberBounds.Width, size.Y, font, Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
             }
         }
@@ -982,15 +982,15 @@ namespace Alvatec.InfiniteRunway
             float i = -3;
             for (int value = start; value < start + 120; value += 20)
             {
-                int num = value;
+                int lastTwoDigits = value;
 
-                num %= 100;
+                lastTwoDigits %= 100;
 
                 var rect = new Rectangle(numberBounds.X, (int)(numberBounds.Center.Y - (size.Y * 0.5f) - i * size.Y + (size.Y * floating)), numberBounds.Width, (int)(size.Y));
-                if (num >= 0)
+                if (lastTwoDigits >= 0)
                 {
                     stringBuilder.Clear();
-                    stringBuilder.AppendDecimal(num, 2);
+                    stringBuilder.AppendDecimal(lastTwoDigits, 2);
                     rc.DrawString(stringBuilder, rect.X, rect.Y, rect.Width, rect.Height, font11, Color.White, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
                 }
 
