@@ -21,19 +21,19 @@ namespace Alvatec.InfiniteRunway.ATC
 
         public override bool CanShow(ATCFlightStrip strip, MessageBase lastReceivedMessage)
         {
-            var flag = base.CanShow(strip, lastReceivedMessage);
+            var canShow = base.CanShow(strip, lastReceivedMessage);
             // Overrides the base result: shown only when the strip already records both a current
             // airport and runway, and hidden otherwise.
             if (strip != null && strip.State != null && strip.State.ContainsKey(EntityState.CurrentRunway) && strip.State.ContainsKey(EntityState.CurrentAirport))
             {
-                flag = true;
+                canShow = true;
             }
             else
             {
-                flag = false;
+                canShow = false;
             }
 
-            return flag;
+            return canShow;
         }
 
         public override void UpdateMessageOptions()
@@ -127,7 +127,7 @@ namespace Alvatec.InfiniteRunway.ATC
             else
             {
                 // Any code other than ILS is radar vectors, phrased as the runway being closed.
-                var flag = code == ATCGuidanceType.ILS.ToString();
+                var isILS = code == ATCGuidanceType.ILS.ToString();
                 var messageOption = SelectedOptions[1];
                 var airport = ATCAviationDataManager.AviationDataManger.GetAirport(ICAO);
                 var icao = ICAO;
@@ -136,7 +136,7 @@ namespace Alvatec.InfiniteRunway.ATC
                     icao = airport.SynthesizedName;
                 }
 
-                if (flag)
+                if (isILS)
                 {
                     text = string.Format("{0}, expect vectors for the ILS approach {1} at {2}", Receiver.ToString(synth), messageOption.ToString(synth), icao);
                 }
