@@ -21,13 +21,13 @@ namespace Alvatec.InfiniteRunway.ATC
 
         public override bool CanShow(ATCFlightStrip strip, MessageBase lastReceivedMessage)
         {
-            var flag = base.CanShow(strip, lastReceivedMessage);
+            var canShow = base.CanShow(strip, lastReceivedMessage);
             if (!PacketVersionManager.IsCompatible(GetType(), Receiver.AppVersionF, false))
             {
-                flag = false;
+                canShow = false;
             }
 
-            return flag;
+            return canShow;
         }
 
         public override void UpdateMessageOptions()
