@@ -21,15 +21,15 @@ namespace Alvatec.InfiniteRunway.ATC
 
         public override bool CanShow(ATCFlightStrip strip, MessageBase lastReceivedMessage)
         {
-            var flag = base.CanShow(strip, lastReceivedMessage);
+            var canShow = base.CanShow(strip, lastReceivedMessage);
             // Hidden when the receiving controller's app version cannot handle this message type,
             // whatever the base check allowed.
             if (!PacketVersionManager.IsCompatible(GetType(), Receiver.AppVersionF, false))
             {
-                flag = false;
+                canShow = false;
             }
 
-            return flag;
+            return canShow;
         }
 
         public override void UpdateMessageOptions()
