@@ -2391,15 +2391,15 @@ namespace Alvatec.InfiniteRunway
 
 			for (int i = start; i < 3; i++)
 			{
-				var num = unit + i;
+				var digit = unit + i;
 
 				// The remainder can be negative for negative altitudes, so 10 is added to keep the
 				// index between 0 and 9.
-				num %= 10;
-				if (num < 0)
-					num = 10 + num;
+				digit %= 10;
+				if (digit < 0)
+					digit = 10 + digit;
 
-				rc.DrawString(digits[(int)num],
+				rc.DrawString(digits[(int)digit],
 					 numberBounds.X,
 					 numberBounds.Center.Y - size.Y * 0.5f - i * size.Y + size.Y * floating,
 					 numberBounds.Width,
@@ -2414,7 +2414,7 @@ namespace Alvatec.InfiniteRunway
 		private static void RenderReelAltitudeNumber(RenderingContext rc, double unit, float floating, Microsoft.Xna.Framework.Vector2 size, Microsoft.Xna.Framework.Rectangle numberBounds, bool reelStart)
 		{
 			// The label builders are made once and reused every frame. The keys must cover every
-			// value num can take after the remainder: 0, 20, 40, 60 and 80.
+			// value lastTwoDigits can take after the remainder: 0, 20, 40, 60 and 80.
 			if (twentyDigits == null)
 			{
 				twentyDigits = new Dictionary<int, System.Text.StringBuilder>();
@@ -2439,11 +2439,11 @@ namespace Alvatec.InfiniteRunway
 
 			for (int i = start; i < start + 120; i += 20)
 			{
-				int num = i;
+				int lastTwoDigits = i;
 
 				// Only the last two digits are shown. Below zero the C# remainder stays negative,
 				// so those labels get no string and are skipped by the check further down.
-				num %= 100;
+				lastTwoDigits %= 100;
 
 				// Each label sits one text height above the previous one. Adding size.Y * floating
 				// slides the whole column down as the altitude moves towards the next 20 ft step.
@@ -2452,9 +2452,9 @@ namespace Alvatec.InfiniteRunway
 					numberBounds.Width,
 					(int)size.Y);
 
-				if (num >= 0)
+				if (lastTwoDigits >= 0)
 				{
-					rc.DrawString(twentyDigits[num],
+					rc.DrawString(twentyDigits[lastTwoDigits],
 					 drawingBounds.X,
 					 drawingBounds.Y,
 					 drawingBounds.Width,
