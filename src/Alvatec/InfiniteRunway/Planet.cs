@@ -638,8 +638,8 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         private static bool WithinEpsilon(double a, double b)
         {
-            var num = a - b;
-            return (-1.401298E-45f <= num && num <= float.Epsilon);
+            var difference = a - b;
+            return (-1.401298E-45f <= difference && difference <= float.Epsilon);
         }
 
         /// <summary>
@@ -656,13 +656,13 @@ namespace Alvatec.InfiniteRunway
             source.Z = ((source.Z - graphicsDevice.Viewport.MinDepth) / (graphicsDevice.Viewport.MaxDepth - graphicsDevice.Viewport.MinDepth));
 
             Vector3D vector       = Vector3D.Transform(source, matrix);
-            double   num          = (((source.X * matrix.M14) + (source.Y * matrix.M24)) + (source.Z * matrix.M34)) + matrix.M44;
+            double   perspectiveW = (((source.X * matrix.M14) + (source.Y * matrix.M24)) + (source.Z * matrix.M34)) + matrix.M44;
             
-            if (!WithinEpsilon(num, 1.0))
+            if (!WithinEpsilon(perspectiveW, 1.0))
             {
-                vector.X /= num;
-                vector.Y /= num;
-                vector.Z /= num;
+                vector.X /= perspectiveW;
+                vector.Y /= perspectiveW;
+                vector.Z /= perspectiveW;
             }
 
             return vector;
