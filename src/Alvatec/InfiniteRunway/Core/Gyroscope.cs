@@ -42,24 +42,24 @@ namespace Alvatec.InfiniteRunway.Core
             if (targetRPM > 0)
             {
                 float startRate = configuration.StartRate;
-                float num = RPM;
+                float currentRPM = RPM;
                 if (spinDrag > 0)
                 {
-                    if ((double)num >= 55 - 5 && num <= 55 + 5f)
+                    if ((double)currentRPM >= 55 - 5 && currentRPM <= 55 + 5f)
                     {
                         spinDrag = 0.75f;
-                        num = 55f;
+                        currentRPM = 55f;
                     }
                     if (InstrumentFaults.Get(InstrumentFaults.InstrumentFault.GyroSpinning))
                     {
-                        num = (startRate > 0 ? (Math.Min(55 - 5, num + (startRate * dt))) : (Math.Max(0, num + (startRate * dt))));
+                        currentRPM = (startRate > 0 ? (Math.Min(55 - 5, currentRPM + (startRate * dt))) : (Math.Max(0, currentRPM + (startRate * dt))));
                     }
                     else
                     {
-                        num += ((startRate - spinDrag) * dt);
-                        if ((double)num >= 55)
+                        currentRPM += ((startRate - spinDrag) * dt);
+                        if ((double)currentRPM >= 55)
                         {
-                            num = 55f;
+                            currentRPM = 55f;
                         }
                     }
                 }
@@ -67,25 +67,25 @@ namespace Alvatec.InfiniteRunway.Core
                 {
                     if (InstrumentFaults.Get(InstrumentFaults.InstrumentFault.GyroSpinning))
                     {
-                        if ((double)num <= 55 - 5 || (double)num >= 55 + 5)
+                        if ((double)currentRPM <= 55 - 5 || (double)currentRPM >= 55 + 5)
                         {
-                            num += (startRate * dt);
+                            currentRPM += (startRate * dt);
                         }
                     }
                     else
                     {
-                        if ((double)num >= 55 - 5 && (double)num <= 55 + 5)
+                        if ((double)currentRPM >= 55 - 5 && (double)currentRPM <= 55 + 5)
                         {
                             spinDrag = 0.75f;
-                            num = 55;
+                            currentRPM = 55;
                         }
                         else
                         {
-                            num += (startRate * dt);
+                            currentRPM += (startRate * dt);
                         }
                     }
                 }
-                RPM = num;
+                RPM = currentRPM;
             }
             else
             {
