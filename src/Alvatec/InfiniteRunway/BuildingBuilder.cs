@@ -794,7 +794,7 @@ namespace Alvatec.InfiniteRunway
                 if (section.VerticalRepeat)
                 {
 
-                    for (int num = 0; num < nrIterations; ++num)
+                    for (int iteration = 0; iteration < nrIterations; ++iteration)
                     {
                         var sectionStartCeiling = startPos + offsetHeight + direction * distanceYStep;
                         var sectionEndCeiling = endPos + offsetHeight + direction * distanceYStep;
