@@ -1551,11 +1551,11 @@ namespace Alvatec.InfiniteRunway
 
 					// Labels show heading tens. For example, -10 becomes 350 and shows 35, and 0
 					// becomes 360 and shows 36, never 0. Multiples of 30 use the larger font.
-					var num = j < 0 ? 360 + j : j;
-					num %= 360;
-					if (num == 0)
-						num = 360;
-					stringBuilder.AppendDecimal((int)(num / 10), 0);
+					var labelHeading = j < 0 ? 360 + j : j;
+					labelHeading %= 360;
+					if (labelHeading == 0)
+						labelHeading = 360;
+					stringBuilder.AppendDecimal((int)(labelHeading / 10), 0);
 
 					var textSize = rc.MeasureString(font, stringBuilder);
 					var newJ = j - center;
