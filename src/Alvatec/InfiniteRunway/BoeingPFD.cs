@@ -1839,14 +1839,14 @@ namespace Alvatec.InfiniteRunway
 				{
 					var tickW = 18;
 
-					bool text = false;
+					bool drawLabel = false;
 
 					if (Math.Abs(pitchIndicator - pitchDegrees) <= 25f)
 					{
 						if (pitchIndicator % 10 == 0)
 						{
 							tickW = 120;
-							text = true;
+							drawLabel = true;
 						}
 						else if (pitchIndicator % 5 == 0)
 						{
@@ -1859,7 +1859,7 @@ namespace Alvatec.InfiniteRunway
 
 						pitchIterY = -(pitchIndicator * yScale);
 
-						if (text)
+						if (drawLabel)
 						{
 							stringBuilder.Clear();
 							stringBuilder.AppendDecimal((int)Math.Abs(pitchIndicator), 0);
@@ -2117,18 +2117,18 @@ namespace Alvatec.InfiniteRunway
 				}
 
 				int tickSize = subDivision;
-				bool text = false;
+				bool drawLabel = false;
 				// Labels appear every 20 kt. Ticks fall every 10 kt.
 				if (i % 20 == 0)
 				{
-					text = true;
+					drawLabel = true;
 				}
 
 				if (i >= min && i <= max)
 				{
 					float y = InstrumentUtils.ToControl(min, max, ref bounds, i);
 
-					if (text)
+					if (drawLabel)
 					{
 						var textBounds = new Rectangle((int)(bounds.X), (int)y - 10, bounds.Width - (int)(tickSize) - 15, 20);
 
@@ -2529,18 +2529,18 @@ namespace Alvatec.InfiniteRunway
 			for (double i = preMin; i <= maxAlt; i += subDivisionFt)
 			{
 				float tickSize = 10;
-				bool text = false;
+				bool drawLabel = false;
 				// Labels appear every 200. Every 1000 also gets bracketing lines.
 				if (i % 200 == 0)
 				{
-					text = true;
+					drawLabel = true;
 				}
 
 				if (i >= minAlt && i <= maxAlt)
 				{
 					float iY = InstrumentUtils.ToControl(minAlt, maxAlt, ref altimeterRect, i);
 
-					if (text)
+					if (drawLabel)
 					{
 						var textBounds = new Rectangle((int)(altimeterRect.X + tickSize), (int)iY - 10, altimeterRect.Width - 14, 20);
 
@@ -2760,20 +2760,20 @@ namespace Alvatec.InfiniteRunway
 			// stays blank and shows only the next digit as it rolls in from above.
 			for (int i = startX; i < 3; i++)
 			{
-				double num = unit + i;
-				num %= 10;
+				double digit = unit + i;
+				digit %= 10;
 
 				// A negative digit wraps into 0–9. In C#, -1 % 10 is -1, and 10 + (-1) gives 9, so
 				// the digit below 0 reads 9 as on a mechanical drum.
-				if (num < 0)
+				if (digit < 0)
 				{
-					num = 10 + num;
+					digit = 10 + digit;
 				}
 
 				// The vertical position is centre - i rows + floating rows. For example, floating
 				// = 0.5 puts the current digit half a row lower, with the next digit half visible
 				// above it.
-				rc.DrawString(digits[(int)num], numberBounds.X, numberBounds.Center.Y - (size.Y * 0.5f) - (i * size.Y) + (size.Y * (float)floating), numberBounds.Width, size.Y, font, Color.White, TextFormatFlags.CenterHorizontal | TextFormatFlags.CenterVertical);
+				rc.DrawString(digits[(int)digit], numberBounds.X, numberBounds.Center.Y - (size.Y * 0.5f) - (i * size.Y) + (size.Y * (float)floating), numberBounds.Width, size.Y, font, Color.White, TextFormatFlags.CenterHorizontal | TextFormatFlags.CenterVertical);
 			}
 		}
 
