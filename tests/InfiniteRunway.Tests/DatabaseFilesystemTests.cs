@@ -44,6 +44,9 @@ namespace InfiniteRunway.Tests
                     Assert.Equal(1, database.GetIdForName("airports", "egll"));
                     Assert.Equal("LFPG", database.GetNameFromId("airports", 2));
                     Assert.Equal(-1, database.GetIdForName("airports", "KJFK"));
+                    // Counted again on each pooled connection, and once more on the first.
+                    for (int i = 0; i <= DatabaseFilesystem.MAX_CONCURRENCY; i++)
+                        Assert.Equal(3, database.CountAllItems("airports"));
                 }
             }
             finally

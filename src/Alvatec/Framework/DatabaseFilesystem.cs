@@ -93,8 +93,9 @@ namespace Alvatec.Framework {
 		public long CountAllItems(string nameLocTableName) {
 			// Blocks until a read connection is free.
 			DatabaseReadStatements statements = readStatementsQueue.Take();
+			sqlite3_stmt searchNameStmt = null;
 			try {
-				sqlite3_stmt searchNameStmt = statements.StatementForTable(nameLocTableName, 
+				searchNameStmt = statements.StatementForTable(nameLocTableName, 
 					DatabaseReadStatements.CountRows);
 				if(raw.sqlite3_step (searchNameStmt) == raw.SQLITE_ROW) {
 					return raw.sqlite3_column_int64 (searchNameStmt, 0);
@@ -103,7 +104,13 @@ namespace Alvatec.Framework {
 				// which counts 0.
 				return long.MinValue;
 			} finally {
-				readStatementsQueue.Add(statements);
+				try {
+					if(searchNameStmt != null) {
+						CheckResult (raw.sqlite3_reset(searchNameStmt));
+					}
+				} finally {
+					readStatementsQueue.Add(statements);
+				}
 			}
 		}
 
