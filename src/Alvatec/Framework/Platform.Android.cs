@@ -337,7 +337,7 @@ namespace Alvatec.Framework {
 				if (permission) {
 					try {
 						var exifInterface = new ExifInterface(imagePath);
-						// GPS tags are written into the source file itself before it is re-encoded
+						// GPS tags are written into the source file itself before its bytes are copied
 						// into the gallery entry.
 						exifInterface.SetAttribute(ExifInterface.TagGpsLatitude, CoordinateUtils.DecimalToDMS(latitude));
 						exifInterface.SetAttribute(ExifInterface.TagGpsLongitude, CoordinateUtils.DecimalToDMS(longitude));
@@ -350,11 +350,11 @@ namespace Alvatec.Framework {
 						values.Put(MediaStore.IMediaColumns.RelativePath, System.IO.Path.Combine(Android.OS.Environment.DirectoryPictures, albumName));
 						Android.Net.Uri uri = Activity.ContentResolver.Insert(MediaStore.Images.Media.ExternalContentUri, values);
 						var stream = Activity.ContentResolver.OpenOutputStream(uri);
-						Bitmap bmp = await BitmapFactory.DecodeFileAsync(imagePath);
-						// Quality 100 is the highest JPEG setting the compressor takes.
-						var result = await bmp.CompressAsync(Bitmap.CompressFormat.Jpeg, 100, stream);
+						// The file's own bytes are copied, so the EXIF tags written above reach the gallery.
+						using (var source = System.IO.File.OpenRead(imagePath))
+							await source.CopyToAsync(stream);
 						stream.Close();
-						return result;
+						return true;
 					} catch (System.Exception ex) {
 						Analytics.TrackError(ex);
 					}
