@@ -51,5 +51,21 @@ namespace InfiniteRunway.Tests
 
             Assert.Equal(128010, ProtoBuf.Serializer.Deserialize<AirportDefinition>(record).Frequencies[0].IntegerFrequency);
         }
+
+        // An airspace record keeps its outline's drawing steps, each of its own kind.
+        [Fact]
+        public void AnAirspaceRecordsOutlineIsReadAsStored()
+        {
+            var airspace = new Airspace { Name = "Schiphol CTR" };
+            airspace.Commands.Add(new PointCommand { Location = new Coordinate(4.7, 52.3) });
+            airspace.Commands.Add(new CircleCommand { Center = new Coordinate(4.8, 52.3), Radius = 5 });
+            var record = new MemoryStream();
+            ProtoBuf.Serializer.Serialize(record, airspace);
+            record.Position = 0;
+
+            var commands = ProtoBuf.Serializer.Deserialize<Airspace>(record).Commands;
+            Assert.Equal(4.7, Assert.IsType<PointCommand>(commands[0]).Location.Longitude, 6);
+            Assert.Equal(5, Assert.IsType<CircleCommand>(commands[1]).Radius);
+        }
     }
 }

@@ -740,6 +740,10 @@ namespace Alvatec.InfiniteRunway
     /// Base for the drawing steps of an airspace outline, kept in order in Airspace.Commands.
     /// </summary>
     [ProtoContract]
+    [ProtoInclude(1, typeof(PointCommand))]
+    [ProtoInclude(2, typeof(ArcCommand))]
+    [ProtoInclude(3, typeof(ArcCommand2))]
+    [ProtoInclude(4, typeof(CircleCommand))]
     public class AirspaceCommand
     { }
 
