@@ -10,7 +10,8 @@ namespace InfiniteRunway.Tests
     public class ContainerPopupTests
     {
         // The editor's tool popup lists one folder level at a time: a folder's button opens the
-        // folder, which shows its own sub-folders and the controls registered right there.
+        // folder, which shows a back button, its own sub-folders and the controls registered right
+        // there; the back button goes up a level.
         [Fact]
         public void TappingAFolderShowsItsSubFoldersAndControls()
         {
@@ -22,6 +23,8 @@ namespace InfiniteRunway.Tests
             var draw = new Button { Text = "LINE" };
             popup.AddControl(draw, "Tools/Draw");
             popup.AddControl(new Button { Text = "ARC" }, "Tools/Draw/More");
+            // As the editor makes its popups (CreatePopupPage): the root first, then shown.
+            typeof(ContainerPopupControl).GetProperty("RootPath").SetValue(popup, "Tools");
 
             popup.ShowPath("Tools");
             var layout = popup.Children.OfType<FlowLayoutControl>().Single();
@@ -30,7 +33,13 @@ namespace InfiniteRunway.Tests
             PageNavigationTests.Tap(folder);
 
             Assert.Equal("DRAW", popup.HeaderText.ToString());
-            Assert.Equal(new[] { "MORE", "LINE" }, layout.Controls.Select(c => ((Button)c).Text));
+            var back = Assert.IsType<ContainerPopupControl.BackButton>(layout.Controls.First());
+            Assert.Equal(new[] { "MORE", "LINE" }, layout.Controls.Skip(1).Select(c => ((Button)c).Text));
+
+            PageNavigationTests.Tap(back);
+
+            Assert.Equal("TOOLS", popup.HeaderText.ToString());
+            Assert.IsType<ContainerPopupControl.FolderButton>(Assert.Single(layout.Controls));
         }
     }
 }

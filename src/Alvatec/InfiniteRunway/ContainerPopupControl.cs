@@ -223,8 +223,6 @@ namespace Alvatec.InfiniteRunway
         /// </summary>
         public void ShowPath(string path)
         {
-            // currentPath is set before the depths are computed, so both depths below come from
-            // the same string and the back-button condition compares equal values.
             currentPath = path;
             
             this.ClearControls();
@@ -243,8 +241,10 @@ namespace Alvatec.InfiniteRunway
                 HeaderText.Append(path.Substring(xidx + 1).ToUpper());
             }
 
+            // The shown path's depth is compared with the root's, so every folder below the root
+            // gets the back button.
             int clickedPathLength = path.Split('/').Length - 1;
-            int currentPathLength = currentPath.Split('/').Length - 1;
+            int currentPathLength = RootPath.Split('/').Length - 1;
             var seen = new Dictionary<string, bool>();
             foreach (var item in items)
             {
