@@ -24,11 +24,11 @@ namespace Alvatec.InfiniteRunway
                 return;
             }
 
-            var responseContent = await new StreamReader(await response.Content.ReadAsStreamAsync()).ReadToEndAsync();
-            var authURL = new Uri(responseContent.Replace("\"", ""));
-
             try
             {
+                var responseContent = await new StreamReader(await response.Content.ReadAsStreamAsync()).ReadToEndAsync();
+                var authURL = new Uri(responseContent.Replace("\"", ""));
+
                 var result = await AuthProviderLogin.AuthenticateAsync(authURL, new Uri(CallbackScheme));
                 await InfiniteRunwayGame.Instance.AuthManager.AuthenticateWithAuthProvider(AuthProvider.Discourse, result.Get("payload"));
             }

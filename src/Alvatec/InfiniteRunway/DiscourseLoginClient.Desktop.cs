@@ -23,9 +23,9 @@ namespace Alvatec.InfiniteRunway
                 return;
             }
 
-            var authURL = new Uri((await new StreamReader(await response.Content.ReadAsStreamAsync()).ReadToEndAsync()).Replace("\"", ""));
             try
             {
+                var authURL = new Uri((await new StreamReader(await response.Content.ReadAsStreamAsync()).ReadToEndAsync()).Replace("\"", ""));
                 var result = await AuthProviderLogin.AuthenticateAsync(authURL, new Uri(callback));
                 await InfiniteRunwayGame.Instance.AuthManager.AuthenticateWithAuthProvider(AuthProvider.Discourse, result.Get("payload"));
             }
