@@ -59,8 +59,12 @@ namespace Alvatec.InfiniteRunway
             // exceeds 0.1 the step passes the target.
             distance += (targetDistance - distance) * dt * 10;
 
-            Geodesy.LatLonToTagentFrame(Ellipsoid.Default, MathHelperD.ToRadians(UserAircraft.Instance.State.Location.Latitude), MathHelperD.ToRadians(UserAircraft.Instance.State.Location.Longitude), distance, 0, 0, 0, out tangentFrame);
-            SetViewMatrix(tangentFrame.Translation, Vector3D.Zero, tangentFrame.Forward);
+            // With no aircraft the view stays where it was.
+            if (UserAircraft.Instance != null)
+            {
+                Geodesy.LatLonToTagentFrame(Ellipsoid.Default, MathHelperD.ToRadians(UserAircraft.Instance.State.Location.Latitude), MathHelperD.ToRadians(UserAircraft.Instance.State.Location.Longitude), distance, 0, 0, 0, out tangentFrame);
+                SetViewMatrix(tangentFrame.Translation, Vector3D.Zero, tangentFrame.Forward);
+            }
 
             base.Update(dt);
         }
