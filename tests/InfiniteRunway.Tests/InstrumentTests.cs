@@ -36,6 +36,9 @@ namespace InfiniteRunway.Tests
             InstrumentManager.Create("battery", "test/systems/battery/0", new string[0]);
             string name = "test/systems/boeing_transponder_display/0";
             Assert.NotEqual(InstrumentHandle.Invalid, InstrumentManager.Create("boeing_transponder_display", name, new[] { "test/systems/battery/0" }));
+            // The com radio has no power input, so it stays off and dark.
+            string com = "test/systems/trig_ty91/0";
+            InstrumentManager.Create("trig_ty91", com, new string[0]);
             // A model that nothing registered gets no slot: the invalid handle, not another instrument's, and
             // destroying it (as an aircraft does with all of its instruments) leaves the others be.
             InstrumentHandle unknown = InstrumentManager.Create("test_unknown", "test/systems/test_unknown/0", new string[0]);
@@ -66,6 +69,16 @@ namespace InfiniteRunway.Tests
                 }
             }
             Assert.True(text > 50, "text pixels: " + text);
+
+            InstrumentManager.GetInstrumentSize(com, out width, out height);
+            target = new RenderTarget2D(device, width, height);
+            device.SetRenderTarget(target);
+            device.Clear(Color.Black);
+            InstrumentManager.DrawInstrument(com, rc, new Rectangle(0, 0, width, height));
+            device.SetRenderTarget(null);
+            pixels = new Color[width * height];
+            target.GetData(pixels);
+            Assert.All(pixels, c => Assert.Equal(Color.Black, c));
         }
 
         // A text drawn turned (the map's aircraft glyph, turned to its track) is clipped to its box as turned.

@@ -135,11 +135,7 @@ namespace Alvatec.InfiniteRunway
 
 			CheckPowerStatus(ref state);
 
-			// The power check's result is published before the local flag is forced on.
 			StateManager.SetValue(state.IsOnState, state.IsOn);
-
-			// From here on the display always draws, whatever the published power state says.
-			state.IsOn = true;
 
 			if (!state.IsOn)
 			{
