@@ -133,9 +133,6 @@ namespace Alvatec.InfiniteRunway
                 // The source is reassigned and the grid redrawn so the new entry shows up.
                 clientsDataGrid.ItemsSource = servers;
                 clientsDataGrid.Redraw();
-
-                // Once this is set, later broadcasts do nothing while it stays true.
-                serverInfoReceived = true;
             }
         }
 
