@@ -2,6 +2,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace InfiniteRunway.Tests
@@ -59,6 +61,36 @@ namespace InfiniteRunway.Tests
 
                 PageNavigationTests.Tap(page.UIManager.FindControl("backButton"));
                 Assert.Same(below, container.CurrentPage);
+            });
+        }
+
+        // While the page waits on the store, its purchase button (as any button in its loading state) shows its
+        // spinner.
+        [Fact]
+        public void AButtonInItsLoadingStateDrawsItsSpinner()
+        {
+            start.AsUIThread(() =>
+            {
+                var device = start.Game.GraphicsDevice;
+                var button = new Button { Bounds = new Rectangle(0, 0, 64, 64) };
+                Color[] Drawn()
+                {
+                    var target = new RenderTarget2D(device, 64, 64);
+                    device.SetRenderTarget(target);
+                    device.Clear(Color.Black);
+                    start.Game.RenderingContext.Begin();
+                    button.Render(start.Game.RenderingContext);
+                    start.Game.RenderingContext.End();
+                    device.SetRenderTarget(null);
+                    var pixels = new Color[64 * 64];
+                    target.GetData(pixels);
+                    return pixels;
+                }
+                var plain = Drawn();
+
+                button.SetLoadingState();
+
+                Assert.NotEqual(plain, Drawn());
             });
         }
 

@@ -335,6 +335,12 @@ namespace Alvatec.InfiniteRunway
             context.PushTranslation(Bounds.X, Bounds.Y);
             RenderButton(context, ref localBounds);
             context.Pop();
+
+            if (showLoadingSpinner)
+            {
+                loadingSpinner.Bounds = Bounds;
+                loadingSpinner.Render(context);
+            }
 		}
 
 		protected void RenderButton(RenderingContext context, ref Rectangle localBounds)
