@@ -131,9 +131,9 @@ namespace Alvatec.InfiniteRunway.Core
 				}
 			}
 
-			// A reference below every step uses the first step.
+			// A reference below every step uses the last, lowest step.
 			if (parameterDefinition == null)
-				parameterDefinition = advancedParameters.Steps[0].Definition;
+				parameterDefinition = advancedParameters.Steps[advancedParameters.Steps.Length - 1].Definition;
 
 			Parameters = parameterDefinition;
 		}
