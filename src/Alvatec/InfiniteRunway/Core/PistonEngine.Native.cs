@@ -262,8 +262,8 @@ namespace Alvatec.InfiniteRunway.Core
                 var starterRpmLerp = _ignitionState.Equals(IgnitionState.Starting) ? 0.1f : 0.2f;
 
                 // After 20 s of timer, ignition turns On and all sequence clocks restart from
-                // zero.
-                if (timer >= sequenceDuration)
+                // zero, once.
+                if (timer >= sequenceDuration && !_ignitionState.Equals(IgnitionState.On))
                 {
                     _ignitionState = IgnitionState.On;
 
