@@ -26,6 +26,7 @@ namespace InfiniteRunway.Tests
 
         // The live replay's message log: a tap hits the row under the finger (rows one line high at
         // the log's width, stacked from the top) and hands its message to ItemClicked; a drag taps nothing.
+        // Cleared after it scrolled down to its latest row, the log shows its new rows from the top again.
         [Fact]
         public void ATapOnARowOfTheMessageLogGivesItsMessageAndADragNone()
         {
@@ -46,9 +47,21 @@ namespace InfiniteRunway.Tests
                 Touch(log, TouchLocationState.Pressed, 105, 105);
                 Touch(log, TouchLocationState.Moved, 160, 105);
                 Touch(log, TouchLocationState.Released, 160, 160);
+                Assert.Equal(new[] { second }, clicked);
+
+                for (int i = 0; i < 30; i++)
+                    log.AddItem("Tower: traffic " + i, null, Color.White);
+                log.Update(0);
+                log.Clear();
+                object third = "Tower: contact ground";
+                log.AddItem(third, null, Color.White, false);
+                log.RefreshItemBounds();
+                log.Update(0);
+                Touch(log, TouchLocationState.Pressed, 108, 108);
+                Touch(log, TouchLocationState.Released, 108, 108);
                 log.ItemClicked -= handler;
 
-                Assert.Equal(new[] { second }, clicked);
+                Assert.Equal(new[] { second, third }, clicked);
             });
         }
     }

@@ -386,6 +386,7 @@ namespace Alvatec.InfiniteRunway
             stringBuilder.Clear();
             entries.Clear();
             ScrollOffset = 0;
+            scrollOffsetTarget = 0;
             ScrollPosition = 0;
             scrollToBottomRequested = false;
             requestedScrollIndex = -1;
