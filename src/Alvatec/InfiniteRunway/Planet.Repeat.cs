@@ -120,7 +120,7 @@ namespace Alvatec.InfiniteRunway
             this.ellipsoid = ellipsoid;
 
 
-            // tileCache has not been assigned at this point, so TileSource receives null.
+            tileCache = new SqliteTileCache(System.IO.Path.Combine(FileSystem.ContentRoot, "TileCache"), 256 * 1024 * 1024, 4L);
             tileSource = new TileSource(tileCache);
 
 
