@@ -503,8 +503,8 @@ namespace Alvatec.InfiniteRunway
                 if (isEditableInputOpen)
                 {
                     Game.DisableSimpleTextInput(this, textBuilder.ToString());
-                    this.Clear();
                     this.Text = textBuilder.ToString();
+                    this.Clear();
                     isEditableInputOpen = false;
 
                     // Restore Foreground
