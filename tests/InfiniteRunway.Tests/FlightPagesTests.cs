@@ -162,7 +162,8 @@ namespace InfiniteRunway.Tests
             return ((ContainerControl)list.Child).Children.OfType<WeightAndBalanceList.WeightItemControl>().ToArray();
         }
 
-        // The time page (which nothing opens) of the core's situation: its Sunrise box sets the situation to sunrise.
+        // The time page (which nothing opens) of the core's situation: its Sunrise box sets the situation to sunrise,
+        // and its time-of-day slider, tapped in its middle, to noon.
         [Fact]
         public void TheTimePagesSunriseBoxSetsTheCoresSituationToSunrise()
         {
@@ -177,6 +178,8 @@ namespace InfiniteRunway.Tests
                 PageNavigationTests.Tap(FindCheckBox(page.UIManager.Children, "Sunrise"));
                 Assert.Equal(TimePreset.Sunrise, situation.TimePreset);
                 Assert.Equal(6, situation.LocalTime.Hour);
+                PageNavigationTests.Tap(FindSlider(page.UIManager.Children));
+                Assert.Equal(12, situation.LocalTime.Hour);
 
                 WindowContainer.Instance.GoBack();
                 situation.LocalTime = time;
@@ -294,6 +297,11 @@ namespace InfiniteRunway.Tests
                 WindowContainer.Instance.GoBack();
                 situation.CurrentAirport = null;
             });
+        }
+
+        static Slider FindSlider(System.Collections.Generic.IEnumerable<UIControl> controls)
+        {
+            return controls.OfType<Slider>().FirstOrDefault() ?? controls.Select(c => FindSlider(c.Children)).FirstOrDefault(s => s != null);
         }
 
         static CheckBox FindCheckBox(System.Collections.Generic.IEnumerable<UIControl> controls, string text)

@@ -294,6 +294,7 @@ namespace Alvatec.InfiniteRunway
             FullPageGrid.Children.Add(yearTextBlock);
             FullPageGrid.Children.Add(monthTextBlock);
             FullPageGrid.Children.Add(dayTextBlock);
+            FullPageGrid.Children.Add(yearSlider);
             FullPageGrid.Children.Add(yearTextBoxDescription);
             FullPageGrid.Children.Add(dayTextBoxDescription);
             FullPageGrid.Children.Add(hoursTextBoxDescription);
