@@ -46,14 +46,20 @@ namespace InfiniteRunway.Tests
             InstrumentManager.Destroy(unknown);
             InstrumentManager.Update(new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1)), rc);
 
-            InstrumentManager.GetInstrumentSize(name, out int width, out int height);
-            var target = new RenderTarget2D(device, width, height);
-            device.SetRenderTarget(target);
-            device.Clear(Color.Black);
-            InstrumentManager.DrawInstrument(name, rc, new Rectangle(0, 0, width, height));
-            device.SetRenderTarget(null);
-            var pixels = new Color[width * height];
-            target.GetData(pixels);
+            // An instrument drawn on black, the size of its slot.
+            Color[] Drawn(string instrument, out int width, out int height)
+            {
+                InstrumentManager.GetInstrumentSize(instrument, out width, out height);
+                var target = new RenderTarget2D(device, width, height);
+                device.SetRenderTarget(target);
+                device.Clear(Color.Black);
+                InstrumentManager.DrawInstrument(instrument, rc, new Rectangle(0, 0, width, height));
+                device.SetRenderTarget(null);
+                var drawn = new Color[width * height];
+                target.GetData(drawn);
+                return drawn;
+            }
+            var pixels = Drawn(name, out int width, out int height);
 
             // Its face is (41, 28, 37), kept at 5-6-5 bits: (41, 28, 33); the code 1200 is (255, 239, 200).
             Color corner = pixels[(height - 2) * width + width - 2];
@@ -70,15 +76,7 @@ namespace InfiniteRunway.Tests
             }
             Assert.True(text > 50, "text pixels: " + text);
 
-            InstrumentManager.GetInstrumentSize(com, out width, out height);
-            target = new RenderTarget2D(device, width, height);
-            device.SetRenderTarget(target);
-            device.Clear(Color.Black);
-            InstrumentManager.DrawInstrument(com, rc, new Rectangle(0, 0, width, height));
-            device.SetRenderTarget(null);
-            pixels = new Color[width * height];
-            target.GetData(pixels);
-            Assert.All(pixels, c => Assert.Equal(Color.Black, c));
+            Assert.All(Drawn(com, out _, out _), c => Assert.Equal(Color.Black, c));
         }
 
         // A text drawn turned (the map's aircraft glyph, turned to its track) is clipped to its box as turned.

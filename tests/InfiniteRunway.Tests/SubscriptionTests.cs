@@ -64,8 +64,8 @@ namespace InfiniteRunway.Tests
             });
         }
 
-        // While the page waits on the store, its purchase button (as any button in its loading state) shows its
-        // spinner.
+        // A button in its loading state (the account's forum button while its sign-in waits, the subscription's
+        // purchase button while the store answers) shows its spinner.
         [Fact]
         public void AButtonInItsLoadingStateDrawsItsSpinner()
         {

@@ -15,24 +15,7 @@ namespace Alvatec.InfiniteRunway.Weather
         /// Index 0 is null, so metres per second is stored as given; the other entries convert on
         /// SetValue.
         /// </summary>
-        private static Conversion[] cnvDelegates = { null, new Conversion(Ms2Kmh), new Conversion(UnitConvert.M2Ft), new Conversion(Ms2Mph), new Conversion(Ms2Kn) };
-
-        private const double SecondsPerHour = 3600.0;
-
-        private static double Ms2Kmh(double value, int toUnit)
-        {
-            return UnitConvert.M2Km(value, toUnit) * SecondsPerHour;
-        }
-
-        private static double Ms2Mph(double value, int toUnit)
-        {
-            return UnitConvert.M2Ml(value, toUnit) * SecondsPerHour;
-        }
-
-        private static double Ms2Kn(double value, int toUnit)
-        {
-            return UnitConvert.M2Nu(value, toUnit) * SecondsPerHour;
-        }
+        private static Conversion[] cnvDelegates = { null, new Conversion(UnitConvert.Ms2Kmh), new Conversion(UnitConvert.M2Ft), new Conversion(UnitConvert.Ms2Mph), new Conversion(UnitConvert.Ms2Kn) };
 
         public Speed() : base(unitStr, cnvDelegates)
         {

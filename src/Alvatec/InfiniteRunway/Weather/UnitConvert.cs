@@ -9,6 +9,9 @@ namespace Alvatec.InfiniteRunway.Weather
         public static double M2Ft(double val, int toUnit) { return val / 0.3048; }
         public static double M2Ml(double val, int toUnit) { return val / 1609.344; }
         public static double M2Nu(double val, int toUnit) { return val / 1852.0; }
+        public static double Ms2Kmh(double val, int toUnit) { return val * 3.6; }
+        public static double Ms2Mph(double val, int toUnit) { return val * 3600.0 / 1609.344; }
+        public static double Ms2Kn(double val, int toUnit) { return val * 3600.0 / 1852.0; }
         public static double C2F(double val, int toUnit) { return val * 9.0 / 5.0 + 32.0; }
         public static double F2C(double val, int toUnit) { return (val - 32.0) * 5.0 / 9.0; }
         public static double G2L(double val, int toUnit) { return val + System.TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow).TotalSeconds; }
