@@ -39,5 +39,24 @@ namespace InfiniteRunway.Tests
                 Assert.NotSame(page, container.CurrentPage);
             });
         }
+
+        // The message list sends five messages at once and drops the sixth, which counts as well; three seconds on it sends again.
+        [Fact]
+        public void TheMessageListSendsAgainOnceItsSendRateHasDrained()
+        {
+            start.AsUIThread(() =>
+            {
+                var list = new MessageEntriesListBox { World = new RenleLix.Cloud.Multiplayer.Shared.NetworkedATCWorld() };
+                var sent = 0;
+                list.MessageSent += (sender, e) => sent++;
+                for (int i = 0; i < 6; i++)
+                    list.SendMessage(new RogerRequest());
+                Assert.Equal(5, sent);
+                Thread.Sleep(3000);
+                list.SendMessage(new RogerRequest());
+                Assert.Equal(6, sent);
+                list.Dispose();
+            });
+        }
     }
 }

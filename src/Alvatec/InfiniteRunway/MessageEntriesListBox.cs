@@ -137,6 +137,10 @@ namespace Alvatec.InfiniteRunway
 
             //define events
             InitializeEvents();
+
+            messageRateTimer = new Timer(1000);
+            messageRateTimer.Elapsed += messageRateTimer_Elapsed;
+            messageRateTimer.Start();
         }
 
         /// <summary>
@@ -167,6 +171,7 @@ namespace Alvatec.InfiniteRunway
                 world.ConnectionEstablished -= WorldConnectionEstablished;
             }
             CurrentAirport = null;
+            messageRateTimer.Dispose();
             base.Dispose();
         }
 
