@@ -90,6 +90,14 @@ namespace InfiniteRunway.Tests
             Assert.Equal(new[] { typeof(GroundPushbackResponse), typeof(RogerRequest), typeof(WilcoRequest), typeof(UnableRequest), typeof(GroundTaxiResponse) }, menu);
         }
 
+        [Fact]
+        public void PilotMiscMessagesOfferTheirOwnPhrasesBeforeTheCourtesyOnes()
+        {
+            var misc = plane.GetCurrentMessages(ground).OfType<AircraftMiscMessageRequest>().Single();
+
+            Assert.Equal(new[] { "Excellent Service, Thanks!", "Back with you", "Thank you" }, misc.MessageOptions.Take(3).Select(x => x.Label));
+        }
+
         class AviationDataWithApproach : AviationData
         {
             public override ATCFrequencyDefinition[] GetActiveFrequencies(Coordinate coordinate)

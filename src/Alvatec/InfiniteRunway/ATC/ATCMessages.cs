@@ -390,11 +390,11 @@ namespace Alvatec.InfiniteRunway.ATC
         public override void UpdateMessageOptions()
         {
             var misc = new List<MessageOption>();
-            this.MessageOptions.AddRange(misc);
             misc.Add(new MessageOption() { Label = "Excellent Service, Thanks!" });
             // FullString and SynthetizableString give the phrase placed after the callsign. The
             // first option has neither and falls back to its own default text.
             misc.Add(new MessageOption() { Label = "Back with you", FullString = "is back with you", SynthetizableString = "is back with you" });
+            this.MessageOptions.AddRange(misc);
 
             base.UpdateMessageOptions();
         }
