@@ -126,7 +126,9 @@ namespace Alvatec.InfiniteRunway
 		private void DeserializeAndDispatch(NetIncomingMessage msg, MemoryStream stream, int length)
 		{
 			var message = Serializer.Deserialize<PacketBase>(stream, length);
-			OnMessageReceived(new RUDPMessageReceivedEventArgs() { Message = message, DataSize = msg.LengthBytes });
+			var receivedArgs = new RUDPMessageReceivedEventArgs() { Message = message, DataSize = msg.LengthBytes };
+			OnMessageReceived(receivedArgs);
+			MessageReceived(this, receivedArgs);
 
 			stream.Seek(0, SeekOrigin.Begin);
 
