@@ -133,8 +133,8 @@ namespace Alvatec.InfiniteRunway
                 }
                 host.FontScale = 0.75f;
                 // itemYTarget accumulates unscaled heights, so it can be compared with
-                // scrollOffsetTarget. Rows that end at or above the target are skipped, although
-                // itemY still advances past them.
+                // scrollOffsetTarget. Rows that end at or above the target are skipped, and itemY
+                // advances only past the rows drawn.
                 if (itemYTarget + entry.height > scrollOffsetTarget)
                 {
                     var offsetY = itemY;
@@ -204,11 +204,11 @@ namespace Alvatec.InfiniteRunway
                     {
                         Translate(context, 0.0f, -(MeasuredHeight - ((totalDistanceMoved * Zoom))));
                     }
+                    // The on-screen y advances by the zoomed height, while itemYTarget advances by
+                    // the raw height.
+                    itemY += (int)(entry.height * Zoom);
                 }
                 itemYTarget += entry.height;
-                // The on-screen y advances by the zoomed height, while itemYTarget advances by the
-                // raw height.
-                itemY += (int)(entry.height * Zoom);
             }
 
             context.Pop();
