@@ -1,6 +1,11 @@
+using System;
+using System.Collections;
 using System.Linq;
+using System.Reflection;
+using System.Text;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
+using Alvatec.InfiniteRunway.Core;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -115,6 +120,39 @@ namespace InfiniteRunway.Tests
             field.Clicked += (sender, e) => clicked = true;
             PageNavigationTests.Tap(field);
             Assert.True(clicked);
+        }
+
+        [Fact]
+        public void PressingALetterOfAnEditedTextBlockPutsTheCursorBeforeIt()
+        {
+            // As the property grid's fields, left aligned; then centred in the same box.
+            using var graphics = new UIGraphics();
+            if (InputService.Instance == null)
+                new InputService(IntPtr.Zero);
+            var context = RenderingContext.Instance;
+            int font = context.GetFont("Consolas", 16);
+            float h = context.MeasureString(font, "H").X, width = context.MeasureString(font, "HEADING").X;
+            int Pressed(TextFormatFlags alignment, float x)
+            {
+                ImmediateRenderer.ResetTextBlock("heading");
+                TouchLayer.Instance.SetFinger(true, new Vector2(x, 20));
+                ImmediateRenderer.Begin();
+                context.Begin();
+                ImmediateRenderer.TextBlock(new StringBuilder("HEADING"), context, 0, 0, 300, 40, font, Color.White, alignment | TextFormatFlags.VerticalCenter, "heading", true);
+                context.End();
+                // The finger goes up unseen by the block, and the touch is dropped.
+                TouchLayer.Instance.SetFinger(false, new Vector2(x, 20));
+                ImmediateRenderer.Begin();
+                ImmediateRenderer.End();
+                TouchLayer.Instance.SetFinger(false, new Vector2(x, 20));
+                var blocks = (IDictionary)typeof(ImmediateRenderer).GetField("textBlockData", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                var block = blocks["heading"];
+                return (int)block.GetType().GetField("cursorPosition", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(block);
+            }
+
+            // Just inside the E, the second letter.
+            Assert.Equal(1, Pressed(TextFormatFlags.Left, h + 2));
+            Assert.Equal(1, Pressed(TextFormatFlags.HorizontalCenter, (int)((300 - width) / 2) + h + 2));
         }
     }
 }

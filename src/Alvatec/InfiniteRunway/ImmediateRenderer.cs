@@ -593,7 +593,7 @@ namespace Alvatec.InfiniteRunway
                                     {
                                         current.selectionStart = current.cursorPosition;
                                     }
-                                    int index = GetCursorIndex(context, totalSize, font, x, y, width, height, action.Position);
+                                    int index = GetCursorIndex(context, totalSize, font, textFormatFlags, x, y, width, height, action.Position);
                                     current.cursorPosition = index;
                                     current.selectionEnd = index;
                                 }
@@ -602,7 +602,7 @@ namespace Alvatec.InfiniteRunway
                                     current.selectionEnd = -1;
                                     current.selectionStart = -1;
                                     currentStr.Clear();
-                                    int index = GetCursorIndex(context, totalSize, font, x, y, width, height, action.Position);
+                                    int index = GetCursorIndex(context, totalSize, font, textFormatFlags, x, y, width, height, action.Position);
                                     current.cursorPosition = index;
                                 }
                             }
@@ -653,17 +653,16 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// Hit-tests a touch X against each character's span, assuming right-aligned text (the span
-        /// ends at x + width). Returns the nearer edge index, 0 for empty text, or -1 when X misses
-        /// every character.
+        /// Hit-tests a touch X against each character's span, placed as the text is aligned.
+        /// Returns the nearer edge index, 0 for empty text, or -1 when X misses every character.
         /// </summary>
-        private static int GetCursorIndex(RenderingContext context, Vector2 totalSize, int font, int x, int y, int width, int height, Vector2 mousePosition)
+        private static int GetCursorIndex(RenderingContext context, Vector2 totalSize, int font, TextFormatFlags textFormatFlags, int x, int y, int width, int height, Vector2 mousePosition)
         {
             StringBuilder currentStr = new StringBuilder();
             int index = -1;
             List<Tuple<int, int>> cList = new List<Tuple<int, int>>();
            
-            int measurement = (int)x + width;
+            int measurement = GetCursorPosition(context, x, width, font, textFormatFlags, totalSize, currentStr, 0);
 
             if (current.currentText.Length == 0)
             {
@@ -684,8 +683,8 @@ namespace Alvatec.InfiniteRunway
             for (int i = 0; i < cList.Count; i++)
             {
                 Tuple<int, int> item = cList[i];
-                int minX = measurement - (int)totalSize.X + item.Item1;
-                int maxX = measurement - (int)totalSize.X + item.Item2;
+                int minX = measurement + item.Item1;
+                int maxX = measurement + item.Item2;
                 int midPoint = ((minX + maxX) / 2);
                 if (mousePosition.X >= minX && mousePosition.X <= maxX)
                 {
@@ -706,7 +705,7 @@ namespace Alvatec.InfiniteRunway
 
         /// <summary>
         /// Converts a character index to a screen X by measuring the prefix. Right-aligned text is
-        /// offset by the free space to its left.
+        /// offset by the free space to its left, centred text by half of it.
         /// </summary>
         private static int GetCursorPosition(RenderingContext context, float x, float width, int font, TextFormatFlags textFormatFlags, Vector2 totalSize, StringBuilder currentStr, int cursorIndex)
         {
@@ -720,7 +719,11 @@ namespace Alvatec.InfiniteRunway
                 cPos = (int)context.MeasureString(font, currentStr).X;
             }
 
-            if ((textFormatFlags & TextFormatFlags.Right) == TextFormatFlags.Right)
+            if ((textFormatFlags & TextFormatFlags.HorizontalCenter) == TextFormatFlags.HorizontalCenter)
+            {
+                cPos = (int)x + ((int)width - (int)totalSize.X) / 2 + cPos;
+            }
+            else if ((textFormatFlags & TextFormatFlags.Right) == TextFormatFlags.Right)
             {
                 cPos = (int)x + (int)width - (int)totalSize.X + cPos;
             }
