@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Alvatec.Framework;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -99,6 +100,44 @@ namespace InfiniteRunway.Tests
                 Assert.Null(AlphaAt(v, idx, x, 3.6));
                 Assert.Null(AlphaAt(v, idx, x, -3.6));
             }
+        }
+
+        // Debug text hands each draw command of its path renderer (one per glyph atlas, or here one
+        // per clip) to its 3D geometry as a mesh of that command's own vertices and triangles.
+        [Fact]
+        public void DebugTextQueuesEachDrawCommandsOwnTriangles()
+        {
+            var path = new PathRenderer(SamplerState.LinearClamp);
+            path.FillStyleColor = Color.White;
+            path.BeginPath();
+            path.FillRect(0, 0, 10, 10);
+            path.ClipRectangle = new Rectangle(0, 0, 50, 50);
+            path.BeginPath();
+            path.FillRect(20, 0, 10, 10);
+            var debug = new DebugRenderer(null, SamplerState.LinearClamp);
+            debug.SetTransform(MatrixD.Identity);
+            debug.SetViewTransform(MatrixD.Identity, MatrixD.Identity);
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            PathRenderer.Vertex[] vertices = null;
+            int[] indices = null;
+            path.Submit((c, cc, v, vc, i, ic) =>
+            {
+                Assert.Equal(2, cc);
+                vertices = v[..vc];
+                indices = i[..ic];
+                typeof(DebugRenderer).GetMethod("DrawText", flags).Invoke(debug, new object[] { c, cc, v, vc, i, ic });
+            });
+
+            GeometryContext.Vertex[] meshVertices = null;
+            int[] meshIndices = null;
+            var geometry = (GeometryContext)typeof(DebugRenderer).GetField("geometryContext", flags).GetValue(debug);
+            geometry.Flush((c, cc, v, vc, i, ic) =>
+            {
+                meshVertices = v[..vc];
+                meshIndices = i[..ic];
+            });
+            Assert.Equal(Array.ConvertAll(vertices, v => new Vector2(v.X, v.Y)), Array.ConvertAll(meshVertices, v => new Vector2(v.X, v.Y)));
+            Assert.Equal(indices, meshIndices);
         }
     }
 }

@@ -175,8 +175,8 @@ namespace Alvatec.Framework
 
         /// <summary>
         /// Flush target for text. Copies the 2D glyph vertices into GeometryContext vertices on the
-        /// z = 0 plane and queues them as a textured mesh for each draw command, using that
-        /// command's texture.
+        /// z = 0 plane and queues them as a textured mesh for each draw command: that command's
+        /// vertices and indices, with that command's texture.
         /// </summary>
         private void DrawText(PathRenderer.DrawCommand[] drawCommands, int drawCommandCount, PathRenderer.Vertex[] vertices, int vertexCount, int[] indices, int indexCount)
         {
@@ -184,23 +184,24 @@ namespace Alvatec.Framework
             {
                 var cmd = drawCommands[i];
 
-                var textVertices = new GeometryContext.Vertex[vertexCount];
+                var textVertices = new GeometryContext.Vertex[cmd.VertexCount];
 
-                for (int v = 0; v < vertexCount; v++)
+                for (int v = 0; v < cmd.VertexCount; v++)
                 {
-                    textVertices[v].X = vertices[v].X;
-                    textVertices[v].Y = vertices[v].Y;
+                    textVertices[v].X = vertices[cmd.BaseVertex + v].X;
+                    textVertices[v].Y = vertices[cmd.BaseVertex + v].Y;
                     textVertices[v].Z = 0.0f;
-                    textVertices[v].U = vertices[v].U;
-                    textVertices[v].V = vertices[v].V;
-                    textVertices[v].Color = vertices[v].Color;
+                    textVertices[v].U = vertices[cmd.BaseVertex + v].U;
+                    textVertices[v].V = vertices[cmd.BaseVertex + v].V;
+                    textVertices[v].Color = vertices[cmd.BaseVertex + v].Color;
                 }
 
-                var textIndices = new int[indexCount];
+                var textIndices = new int[cmd.IndexCount];
 
-                for (int i2 = 0; i2 < indexCount; i2++)
+                // The command's indices count from the first of all vertices, the mesh's from its own.
+                for (int i2 = 0; i2 < cmd.IndexCount; i2++)
                 {
-                    textIndices[i2] = indices[i2];
+                    textIndices[i2] = indices[cmd.StartIndex + i2] - cmd.BaseVertex;
                 }
 
                 DrawMesh(textVertices, textIndices, cmd.Texture);
