@@ -102,6 +102,24 @@ namespace InfiniteRunway.Tests
             Assert.True(Array.FindAll(pixels, c => c.R > 128).Length > 20);
         }
 
+        // Debug text is queued in the colour it is given.
+        [Fact]
+        public void DebugTextIsQueuedInItsColour()
+        {
+            using var game = new Game();
+            ((IGraphicsDeviceManager)new GraphicsDeviceManager(game)).CreateDevice();
+            var debug = new DebugRenderer(game, SamplerState.LinearClamp);
+            debug.Initialize();
+            debug.SetTransform(MatrixD.Identity);
+            debug.SetViewTransform(MatrixD.Identity, MatrixD.Identity);
+            debug.DrawText(0, 0, 0, new System.Text.StringBuilder("ALT"), Color.Orange);
+            GeometryContext.Vertex[] vertices = null;
+            var geometry = (GeometryContext)typeof(DebugRenderer).GetField("geometryContext", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(debug);
+            geometry.Flush((c, cc, v, vc, i, ic) => vertices = v[..vc]);
+            Assert.NotEmpty(vertices);
+            Assert.All(vertices, v => Assert.Equal(Color.Orange, v.Color));
+        }
+
         // The HUD's airspeed scale (200 x 50, 0 to 60 kt in steps of 10) draws its minor ticks within its height, right
         // of its marks, and writes its edge labels at its own edges, with nothing far below it (its ticks once ran down
         // to twice its height, and its bottom label stood as far down as the scale is wide).

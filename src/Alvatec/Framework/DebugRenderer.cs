@@ -213,6 +213,8 @@ namespace Alvatec.Framework
             geometryContext.Save();
             pathRenderer.Save();
 
+            // The geometry gives its meshes its own colour, so the text's colour is set there.
+            geometryContext.SetColor(color);
             textRenderer.DrawText(pathRenderer, text, debugFont, 0.0f, 0.0f, 0.0f, Vector2.One, color);
 
             // Submit runs the DrawText callback, which queues the glyphs into geometryContext. The
