@@ -41,5 +41,19 @@ namespace InfiniteRunway.Tests
                 Directory.Delete(Path.GetDirectoryName(path), true);
             }
         }
+
+        [Fact]
+        public void InMemorySqliteCacheReadsBackWhatItWrote()
+        {
+            byte[] tile = { 4, 5, 6 };
+            using (var cache = new SqliteTileCache(":memory:", maxConcurrentThreads: 2))
+            {
+                cache.Write("imagery", 0, 3, 1, 2, tile, "e", DateTimeOffset.UnixEpoch);
+
+                var read = new byte[8];
+                Assert.True(cache.Read("imagery", 0, 3, 1, 2, read, out int count, out string etag, out DateTimeOffset expires));
+                Assert.Equal(tile, read[..count]);
+            }
+        }
     }
 }

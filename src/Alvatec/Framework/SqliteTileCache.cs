@@ -51,8 +51,8 @@ namespace Alvatec.Framework
         {
             MaxCacheSizeInBytes = maxCacheSizeInBytes;
 
-            // ":memory:" skips the extension and file checks; each connection opened on it gets
-            // its own separate database.
+            // ":memory:" skips the extension and file checks; it is opened as a named shared-cache
+            // in-memory database, so the read connections see the same database as the writer.
             if (rootPath != ":memory:")
             {
                 // force a .db extension and create directories if needed.
@@ -103,8 +103,12 @@ namespace Alvatec.Framework
 
                 }
             }
+            else
+            {
+                rootPath = $"file:tiles{Guid.NewGuid():N}?mode=memory&cache=shared";
+            }
 
-            CheckResult(raw.sqlite3_open_v2(rootPath, out writeConnection, raw.SQLITE_OPEN_READWRITE | raw.SQLITE_OPEN_CREATE | raw.SQLITE_OPEN_FULLMUTEX, null));
+            CheckResult(raw.sqlite3_open_v2(rootPath, out writeConnection, raw.SQLITE_OPEN_READWRITE | raw.SQLITE_OPEN_CREATE | raw.SQLITE_OPEN_FULLMUTEX | raw.SQLITE_OPEN_URI, null));
             // WAL lets the read connections read while the write connection writes.
             CheckResult(raw.sqlite3_exec(writeConnection, "PRAGMA journal_mode=WAL;"));
             CheckResult(raw.sqlite3_exec(writeConnection, "PRAGMA synchronous=NORMAL;"));
@@ -133,7 +137,7 @@ namespace Alvatec.Framework
             {
                 Console.WriteLine("Opening DB {0}", rootPath);
                 ReadConnection connection;
-                CheckResult(raw.sqlite3_open_v2(rootPath, out connection.DatabaseConnection, raw.SQLITE_OPEN_READONLY | raw.SQLITE_OPEN_FULLMUTEX, null));
+                CheckResult(raw.sqlite3_open_v2(rootPath, out connection.DatabaseConnection, raw.SQLITE_OPEN_READONLY | raw.SQLITE_OPEN_FULLMUTEX | raw.SQLITE_OPEN_URI, null));
                 CheckResult(raw.sqlite3_prepare_v2(connection.DatabaseConnection, "SELECT data, etag, expires FROM tiles WHERE tileset = ? AND face = ? AND level = ? AND x = ? AND y = ?;", out connection.ReadStatement));
                 CheckResult(raw.sqlite3_prepare_v2(connection.DatabaseConnection, "PRAGMA page_count;", out connection.PageCountStatement));
                 CheckResult(raw.sqlite3_prepare_v2(connection.DatabaseConnection, "PRAGMA freelist_count;", out connection.FreeListCountStatement));
