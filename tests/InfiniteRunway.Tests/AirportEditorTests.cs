@@ -250,6 +250,24 @@ namespace InfiniteRunway.Tests
         }
 
         [Fact]
+        public void AKmlLineWithoutAltitudesIsAddedToThePackage()
+        {
+            start.AsUIThread(() =>
+            {
+                string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".kml");
+                System.IO.File.WriteAllText(path, "<kml xmlns=\"http://www.opengis.net/kml/2.2\"><Placemark><LineString><coordinates>" +
+                    "8.5500,47.4600 8.5506,47.4604</coordinates></LineString></Placemark></kml>");
+                var editor = OpenEditor("K" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant());
+                int before = AirportEditorControl.SceneryDataModel.ItemsCount;
+
+                Assert.True(AirportEditorControl.SceneryDataModel.AddKMLFromFile(path, SceneryObjectType.Pavement));
+                Assert.Equal(before + 1, AirportEditorControl.SceneryDataModel.ItemsCount);
+                System.IO.File.Delete(path);
+                editor.Dispose();
+            });
+        }
+
+        [Fact]
         public void DownloadOsmKeepsADecimalBuildingHeightUnderACommaDecimalCulture()
         {
             start.AsUIThread(() =>

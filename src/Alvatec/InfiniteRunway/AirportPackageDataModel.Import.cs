@@ -187,8 +187,8 @@ namespace Alvatec.InfiniteRunway
                     var cleanedString = coordinates.Value;
 
                     // KML coordinate tuples are separated by whitespace, and each tuple is
-                    // "longitude,latitude,altitude"; only tuples with exactly three parts are
-                    // kept, with longitude and latitude swapped into Position order.
+                    // "longitude,latitude[,altitude]"; tuples with two or three parts are kept,
+                    // with longitude and latitude swapped into Position order.
                     var splitted = cleanedString.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 
                     // A Placemark with a single tuple, such as a point, is skipped, so only lines
@@ -200,7 +200,7 @@ namespace Alvatec.InfiniteRunway
                             var withinBrackets = coord;
                             var nums = withinBrackets.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
-                            if (nums.Length == 3)
+                            if (nums.Length == 2 || nums.Length == 3)
                             {
                                 // Invariant culture parsing keeps '.' as the decimal separator
                                 // whatever the device locale.
