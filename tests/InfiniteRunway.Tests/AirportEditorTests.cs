@@ -268,6 +268,31 @@ namespace InfiniteRunway.Tests
         }
 
         [Fact]
+        public void AFacadeSetOnTheAssignmentPanelGoesToTheSelectedBuilding()
+        {
+            start.AsUIThread(() =>
+            {
+                string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".kml");
+                System.IO.File.WriteAllText(path, "<kml xmlns=\"http://www.opengis.net/kml/2.2\"><Placemark><LineString><coordinates>" +
+                    "8.5500,47.4600,0 8.5500,47.4604,0 8.5506,47.4604,0 8.5506,47.4600,0 8.5500,47.4600,0</coordinates></LineString></Placemark></kml>");
+                var editor = OpenEditor("B" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant());
+                var model = AirportEditorControl.SceneryDataModel;
+                Assert.True(model.AddKMLFromFile(path, SceneryObjectType.PolygonBasedBuilding));
+                System.IO.File.Delete(path);
+                int id = model.Objects.Single(o => model.GetObjectInfo(o) is SceneryManagerProceduralBuildingItem);
+                AirportEditorControl.CurrentSelectionInfo = new SelectionInfo { ObjectIDs = new[] { id } };
+                var facade = new BuildingBuilder.FacadesDefinition();
+
+                var panel = new FacadeAssignmentControl();
+                panel.Facade = facade;
+
+                Assert.Same(facade, ((SceneryManagerProceduralBuildingItem)model.GetObjectInfo(id)).FacadeDefinition);
+                AirportEditorControl.CurrentSelectionInfo = null;
+                editor.Dispose();
+            });
+        }
+
+        [Fact]
         public void DownloadOsmKeepsADecimalBuildingHeightUnderACommaDecimalCulture()
         {
             start.AsUIThread(() =>

@@ -182,6 +182,10 @@ namespace Alvatec.InfiniteRunway
             // ItemHeight with the row width.
             facadeItemsListbox.ItemHeight = UIUtils.ScaleForCurrentDPI(120);
             facadeItemsListbox.SelectedIndexChanged += FacadeListBox_SelectedIndexChanged;
+
+            // Not shown: it holds the facade sets so the Facade setter can keep the current one
+            // selected.
+            facadeListbox = new ListBox { ItemsSource = ProceduralBuildingManager.ObjectDefinitions };
         }
 
         private void FacadeListbox_SelectedIndexChanged(object sender, EventArgs e)
