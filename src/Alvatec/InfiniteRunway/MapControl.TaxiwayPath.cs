@@ -178,7 +178,7 @@ namespace Alvatec.InfiniteRunway
 
         void RequestTaxiwayPathUpdate()
         {
-            // Only one background path computation runs at a time. Any request made while one is
+            // Only one path computation is pending at a time. Any request made while one is
             // pending is dropped rather than queued.
             if (taxiPathUpdatePending)
             {
@@ -186,9 +186,9 @@ namespace Alvatec.InfiniteRunway
             }
 
             taxiPathUpdatePending = true;
-            // The path search runs off the UI thread and replaces
-            // taxiwayPathEditor.TaxiwayPathItems from that thread.
-            Task.Factory.StartNew(()=>
+            // The path search runs on the game's thread at the next frame, the thread that draws
+            // and edits taxiwayPathEditor.TaxiwayPathItems and the requested points.
+            Dispatcher.BeginInvoke(()=>
             {
                 UpdateTaxiwayPath();
             });
