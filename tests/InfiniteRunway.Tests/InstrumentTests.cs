@@ -39,6 +39,8 @@ namespace InfiniteRunway.Tests
             // The com radio has no power input, so it stays off and dark.
             string com = "test/systems/trig_ty91/0";
             InstrumentManager.Create("trig_ty91", com, new string[0]);
+            string standby = "test/systems/boeing_engine_standby_indicator/0";
+            InstrumentManager.Create("boeing_engine_standby_indicator", standby, new[] { "test/systems/battery/0" });
             // A model that nothing registered gets no slot: the invalid handle, not another instrument's, and
             // destroying it (as an aircraft does with all of its instruments) leaves the others be.
             InstrumentHandle unknown = InstrumentManager.Create("test_unknown", "test/systems/test_unknown/0", new string[0]);
@@ -77,6 +79,19 @@ namespace InfiniteRunway.Tests
             Assert.True(text > 50, "text pixels: " + text);
 
             Assert.All(Drawn(com, out _, out _), c => Assert.Equal(Color.Black, c));
+
+            // The engine standby indicator writes its two lower limits (850 and 946) in its left column one
+            // above the other: two runs of rows with red in them below its upper limit (110).
+            var limits = Drawn(standby, out width, out height);
+            int runs = 0;
+            bool red = false;
+            for (int y = 110; y < height; y++)
+            {
+                bool wasRed = red;
+                red = Array.Exists(limits[(y * width)..(y * width + 60)], c => c.R > 128 && c.G < 100);
+                runs += red && !wasRed ? 1 : 0;
+            }
+            Assert.Equal(2, runs);
         }
 
         // A text drawn turned (the map's aircraft glyph, turned to its track) is clipped to its box as turned.

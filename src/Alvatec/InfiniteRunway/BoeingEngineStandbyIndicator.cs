@@ -155,10 +155,9 @@ namespace Alvatec.InfiniteRunway
                 rc.DrawString("850", 8, 137, 40, 83, font14, Color.Red, TextFormatFlags.Center | TextFormatFlags.VerticalCenter);
                 rc.DrawString("850", 235, 137, 40, 83, font14, Color.Red, TextFormatFlags.Center | TextFormatFlags.VerticalCenter);
 
-                // Uses the same box as the 850 label above, so this one is told apart only by
-                // right alignment instead of centring.
-                rc.DrawString("946", 8, 137, 40, 83, font14, Color.Red, TextFormatFlags.Right | TextFormatFlags.VerticalCenter);
-                rc.DrawString("946", 235, 137, 40, 83, font14, Color.Red, TextFormatFlags.Right | TextFormatFlags.VerticalCenter);
+                // The higher limit sits at the top of the 850 label's box, above that label.
+                rc.DrawString("946", 8, 137, 40, 83, font14, Color.Red, TextFormatFlags.Right | TextFormatFlags.Top);
+                rc.DrawString("946", 235, 137, 40, 83, font14, Color.Red, TextFormatFlags.Right | TextFormatFlags.Top);
             }
         }
     }
