@@ -83,7 +83,7 @@ namespace Alvatec.InfiniteRunway.Core
 
         public AircraftBase()
         {
-            Andale.DatabaseBrowser.Instance.GaugeFacesChanged += delegate { foreach (var instrument in Instruments) instrument.Handle.TriggerUpdate(); };
+            Andale.DatabaseBrowser.Instance.GaugeFacesChanged += delegate { foreach (var instrument in Instruments) instrument.Handle?.TriggerUpdate(); };
         }
 
         partial void InitializeFromDataModel(AircraftDataModel model, Guid livery, TextureQuality textureQuality, bool isUserAircraft, Guid id)
@@ -181,6 +181,9 @@ namespace Alvatec.InfiniteRunway.Core
         {
             foreach (var instrument in Instruments)
             {
+                if (instrument.Handle == null)
+                    continue;
+
                 HUDController.MasterTransparency.UnregisterTarget(instrument.Handle);
 
                 instrument.Handle.Destroy();
@@ -429,7 +432,7 @@ namespace Alvatec.InfiniteRunway.Core
             {
                 // If we're deferring we don't want to create a bitmap since this will create
                 // something it doesn't make sense to save
-                instrument.Handle.Reload(aircraftModel.Configuration.NumberedInstruments, defer);
+                instrument.Handle?.Reload(aircraftModel.Configuration.NumberedInstruments, defer);
             }
         }
 
