@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;
@@ -36,6 +37,22 @@ namespace InfiniteRunway.Tests
             Assert.False(sky.DayLight);
             Assert.Equal(0.0, sky.DaylightAmbientAttenuation);
             Assert.InRange(sky.LightIntensity, 0.0, 0.1);
+        }
+
+        // Weather forced onto the atmosphere (as the weather page and a flight's first weather do) holds through the
+        // updates after it: 20 kt from 90 blows 10.29 m/s along Z, and the surface temperature stays 15.
+        [Fact]
+        public void ForcedWeatherHoldsThroughTheNextUpdate()
+        {
+            var atmosphere = new Atmosphere();
+            foreach (var (setter, value) in new[] { ("SetWindVelocity", 20f), ("SetWindDirection", 90f) })
+                typeof(Atmosphere).GetMethod(setter, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(atmosphere, new object[] { value, true });
+            atmosphere.SetSurfaceTemperature(15, true);
+
+            atmosphere.Update(0.1f);
+            Assert.Equal(20 * 0.514444444f, atmosphere.Wind.Z, 3);
+            Assert.Equal(0, atmosphere.Wind.X, 3);
+            Assert.Equal(15, atmosphere.SurfaceTemperature);
         }
     }
 }

@@ -187,10 +187,8 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// The live value and the target are both set at once, and t is reset to 0. When immediate
-        /// is false, start is set equal to target, so the next ten seconds of updates keep the
-        /// value where it is. When immediate is true, start keeps its old value, so updates ease
-        /// from that old start toward the new value.
+        /// The live value, the start and the target are all set at once, and t is reset to 0, so
+        /// the next ten seconds of updates keep the value where it is.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetSurfaceTemperature(float value, bool immediate = false)
@@ -198,8 +196,7 @@ namespace Alvatec.InfiniteRunway
             surfaceTemperature = value;
             targetSurfaceTemperature = value;
             timeSurfaceTemperature = 0;
-            if (!immediate)
-                startSurfaceTemperature = value;
+            startSurfaceTemperature = value;
         }
         
         public float SurfaceTemperature
@@ -214,8 +211,7 @@ namespace Alvatec.InfiniteRunway
             DewPoint = value;
             targetDewpoint = value;
             timeDewpoint = 0;
-            if (!immediate)
-                startDewpoint = value;
+            startDewpoint = value;
         }
         
         public float DewPoint
@@ -233,8 +229,7 @@ namespace Alvatec.InfiniteRunway
             currentTemperature = value;
             targetCurrentTemperature = value;
             timeCurrentTemperature = 0;
-            if (!immediate)
-                startCurrentTemperature = value;
+            startCurrentTemperature = value;
         }
         
         public float CurrentTemperature
@@ -244,9 +239,8 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// This reverses the flag of the public setters. With force, the live value changes now and
-        /// start keeps its old value. Without force, only start and target change, and the live
-        /// value moves when UpdateWind next runs.
+        /// With force, the live value changes now, together with start and target. Without force,
+        /// only start and target change, and the live value moves when UpdateWind next runs.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void SetWindDirection(float value, bool force)
@@ -254,7 +248,7 @@ namespace Alvatec.InfiniteRunway
             targetWindDirection = value;
             timeWindDirection = 0;
             if (force)
-                WindDirection = value;
+                WindDirection = startWindDirection = value;
             else
                 startWindDirection = value;
         }
@@ -265,7 +259,7 @@ namespace Alvatec.InfiniteRunway
             targetGustVelocity = value;
             timeGustVelocity = 0;
             if (force)
-                GustSpeed = value;
+                GustSpeed = startGustVelocity = value;
             else
                 startGustVelocity = value;
         }
@@ -276,7 +270,7 @@ namespace Alvatec.InfiniteRunway
             targetTurbulence = value;
             timeTurbulence = 0;
             if (force)
-                turbulenceFactor = value;
+                turbulenceFactor = startTurbulence = value;
             else
                 startTurbulence = value;
         }
@@ -287,7 +281,7 @@ namespace Alvatec.InfiniteRunway
             targetWindVelocity = value;
             timeWindVelocity = 0;
             if (force)
-                WindSpeed = value;
+                WindSpeed = startWindVelocity = value;
             else
                 startWindVelocity = value;
         }
@@ -298,7 +292,7 @@ namespace Alvatec.InfiniteRunway
             targetVisibility = value;
             timeVisibility = 0;
             if (force)
-                Visibility = value;
+                Visibility = startVisibility = value;
             else
                 startVisibility = value;
         }
@@ -309,8 +303,7 @@ namespace Alvatec.InfiniteRunway
             GroundElevationAtDewpointSampling = elevation;
             targetGroundElevationAtDewpointSampling = elevation;
             timeGroundElevationAtDewpointSampling = 0;
-            if (!immediate)
-                startGroundElevationAtDewpointSampling = elevation;
+            startGroundElevationAtDewpointSampling = elevation;
         }
         
         public float GroundElevationAtDewpointSampling
@@ -327,8 +320,7 @@ namespace Alvatec.InfiniteRunway
             HumidityLayerThicknessMSL = value;
             targetHumidityLayerAltitude = value;
             timeHumidityLayerAltitude = 0;
-            if (!immediate)
-                startHumidityLayerAltitude = value;
+            startHumidityLayerAltitude = value;
         }
         
         public float HumidityLayerThicknessMSL
