@@ -191,5 +191,28 @@ namespace InfiniteRunway.Tests
             // The ten sizes cover 424,128 pixels, so at least one round fits in 1,048,576.
             Assert.True(slots.Count >= 10);
         }
+
+        // An airport added after the content load has no runways yet; the once-a-second glide-slope refresh for a
+        // path to it passes over it.
+        [Fact]
+        public void GlideSlopeRefreshPassesOverAnAirportWhoseRunwaysAreNotBuilt()
+        {
+            ApplicationSettings.Instance ??= new ApplicationSettings();
+            new Alvatec.InfiniteRunway.Core.InfiniteRunwayCore(null);
+            var definition = new AirportDefinition { ICAO = "KTST" };
+            var manager = new AirportManager();
+            manager.Initialize();
+            manager.AddAirport(definition);
+            AirportManager.CurrentGlidePath = new GlidePathInfo { Runway = new Runway(new RunwayDefinition(), new Airport(definition)) };
+            try
+            {
+                System.Threading.Thread.Sleep(1100);
+                manager.Update(0.1f);
+            }
+            finally
+            {
+                AirportManager.CurrentGlidePath = null;
+            }
+        }
     }
 }

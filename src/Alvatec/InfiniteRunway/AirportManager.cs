@@ -249,7 +249,7 @@ namespace Alvatec.InfiniteRunway
                         // Matches by airport identifier, then by runway identifier. Every matching
                         // runway receives the mean glide slope.
                         Airport airport = airports.Find((Airport ap) => { return ap.Definition.Identifier == runway.AirportIdentifier; });
-                        if (airport is not null)
+                        if (airport is not null && airport.Runways is not null)
                         {
                             foreach (Runway airportRunway in airport.Runways)
                             {
@@ -353,11 +353,12 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// Uses the context saved by the last render call. Nothing happens before the first render.
+        /// Uses the context saved by the last render call. Nothing happens before the first render,
+        /// nor for an airport whose runways are not built yet.
         /// </summary>
         private void UpdateRunwayWindInfo(Airport airport)
         {
-            if (context is not null)
+            if (context is not null && airport.Runways is not null)
             {
                 WeatherState wind = InfiniteRunwayCore.Instance.CurrentSituation.Weather;
                 // The flag is cleared on the first airport processed, so within one update only
