@@ -71,6 +71,22 @@ namespace InfiniteRunway.Tests
             AssertNear(new Vector3D(0, 0, -50), Vector3D.Transform(aircraft.TransformationD.Translation, camera.View));
         }
 
+        // The formation camera keeps its field of view through an update: the view follows the aircraft and
+        // nothing zooms.
+        [Fact]
+        public void FormationCameraKeepsItsFieldOfViewThroughAnUpdate()
+        {
+            new JoystickPanningArea();
+            FormationCam camera = new FormationCam();
+            camera.Create();
+            camera.TargetAircraft = new AircraftBase { TransformationD = AircraftFrame() };
+            camera.Activate();
+            double fov = camera.Fov;
+
+            camera.Update(0.1);
+            Assert.Equal(fov, camera.Fov);
+        }
+
         // The renderer draws relative to the camera: the aircraft the camera looks at, less the
         // camera's position, lands in the middle of the screen, 30 m in front, through the
         // camera-space view-projection of the shading data.

@@ -744,10 +744,6 @@ namespace Alvatec.InfiniteRunway.Core
 				base.Update(dt);
 
 				this.MaxFov = 120f;
-
-
-				double x = this.manualFovOffset;
-				this.Fov = x;
 			}
 
         public override string ToString()
