@@ -1,13 +1,17 @@
 using System.Collections.Generic;
 using Alvatec.InfiniteRunway.Core;
+using Alvatec.Physics;
+using Microsoft.Xna.Framework;
 using Xunit;
 using NativeUserAircraft = Alvatec.RenleLix.Native.Core.UserAircraft;
+using NativeVector3 = Alvatec.RenleLix.Native.Core.Vector3;
 
 namespace InfiniteRunway.Tests
 {
     /// <summary>
     /// The aircraft's subsystems on the flight model's variables: a battery powering gyros, a fuel
-    /// tank under an engine's flow, the TCAS filling its display slots from the traffic.
+    /// tank under an engine's flow, a tank's weight on its gear leg, the TCAS filling its display
+    /// slots from the traffic.
     /// </summary>
     [Collection("Aircraft")]
     public class NativeSystemsTests
@@ -46,6 +50,30 @@ namespace InfiniteRunway.Tests
             // 3600 kg/h is 1 kg/s, over 2 s at 2.7248 kg a gallon: 0.734 gal.
             Assert.Equal(2 / 2.7248, tank.Consumed, 4);
             Assert.Equal(0.5f, NativeUserAircraft.Instance.GetVariable("Level").Value, 4);
+        }
+
+        // With 5000 kg on the gear, the 500 kg left tank's weight goes onto the left leg, whole.
+        [Fact]
+        public void TankWeightGoesOntoTheGearLegOnItsSide()
+        {
+            UserAircraft aircraft = new UserAircraft();
+            AircraftConfiguration configuration = new AircraftConfiguration
+            {
+                WeightPointDefinitions = new[] { new WeightPointDefinition(new Vector3(-5, 0, 0), Vector3.One, 500, "Left") { WeightPointType = WeightPointType.FuelTank, MaxMass = 1000 } }
+            };
+            GenericAircraftSystems systems = new GenericAircraftSystems(configuration, aircraft) { Engines = new IAircraftEngine[0] };
+            var pad = NativeUserAircraft.Instance.ContactPad;
+            pad.ExtendedLandingGearWeight = new NativeVector3(1000, 2000, 2000);
+            try
+            {
+                systems.Update(0.1f);
+                Assert.Equal(500f, pad.ContactWeights[1].Z);
+            }
+            finally
+            {
+                pad.ExtendedLandingGearWeight = new NativeVector3();
+                pad.ContactWeights[1] = new NativeVector3();
+            }
         }
 
         [Fact]

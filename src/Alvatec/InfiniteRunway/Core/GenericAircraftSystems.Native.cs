@@ -227,7 +227,10 @@ namespace Alvatec.InfiniteRunway.Core
                             double gearWeightScale = totalGearWeight / 5000;
                             contactWeights[index] = new NativeVector3(0, 0, (float)((double)weightPointDefinition.Weight * gearWeightScale)) + contactWeights[index];
                         }
-                        contactWeights[index] = new NativeVector3();
+                        else
+                        {
+                            contactWeights[index] = new NativeVector3();
+                        }
                     }
                 }
             }
