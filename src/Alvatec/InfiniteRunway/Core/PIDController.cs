@@ -41,10 +41,10 @@ namespace Alvatec.InfiniteRunway.Core
 		{
 			var deltaKi = 0f;
 			var deltaValue = Math.Abs(targetValue - LastTargetValue);
-			if (deltaValue > EaseInMaxDelta)
+			if (deltaValue > EaseInMaxDelta && targetValue != 0)
 			{
 				// A large target jump lowers Ki in proportion to the relative jump, e.g. 1000 to
-				// 2000 gives a ratio of 0.5. A target of zero gives infinity or NaN.
+				// 2000 gives a ratio of 0.5. A jump to a target of zero leaves Ki as it is.
 				deltaKi = -ControllerManager.IntegralDecayRate * (deltaValue / targetValue);
 			}
 
