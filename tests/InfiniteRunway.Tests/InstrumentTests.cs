@@ -123,7 +123,7 @@ namespace InfiniteRunway.Tests
         {
             using var game = new Game();
             ((IGraphicsDeviceManager)new GraphicsDeviceManager(game)).CreateDevice();
-            var debug = new DebugRenderer(game, SamplerState.LinearClamp);
+            using var debug = new DebugRenderer(game, SamplerState.LinearClamp);
             debug.Initialize();
             debug.SetTransform(MatrixD.Identity);
             debug.SetViewTransform(MatrixD.Identity, MatrixD.Identity);

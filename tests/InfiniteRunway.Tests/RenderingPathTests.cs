@@ -115,6 +115,8 @@ namespace InfiniteRunway.Tests
             path.BeginPath();
             path.FillRect(20, 0, 10, 10);
             var debug = new DebugRenderer(null, SamplerState.LinearClamp);
+            // It loads no content, so it has none to unload when collected.
+            GC.SuppressFinalize(debug);
             debug.SetTransform(MatrixD.Identity);
             debug.SetViewTransform(MatrixD.Identity, MatrixD.Identity);
             var flags = BindingFlags.NonPublic | BindingFlags.Instance;
