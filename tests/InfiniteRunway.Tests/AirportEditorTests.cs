@@ -249,14 +249,21 @@ namespace InfiniteRunway.Tests
             });
         }
 
+        // A KML file of one placemark's line, in the temp folder.
+        static string WriteKmlLine(string coordinates)
+        {
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".kml");
+            System.IO.File.WriteAllText(path, "<kml xmlns=\"http://www.opengis.net/kml/2.2\"><Placemark><LineString><coordinates>" +
+                coordinates + "</coordinates></LineString></Placemark></kml>");
+            return path;
+        }
+
         [Fact]
         public void AKmlLineWithoutAltitudesIsAddedToThePackage()
         {
             start.AsUIThread(() =>
             {
-                string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".kml");
-                System.IO.File.WriteAllText(path, "<kml xmlns=\"http://www.opengis.net/kml/2.2\"><Placemark><LineString><coordinates>" +
-                    "8.5500,47.4600 8.5506,47.4604</coordinates></LineString></Placemark></kml>");
+                string path = WriteKmlLine("8.5500,47.4600 8.5506,47.4604");
                 var editor = OpenEditor("K" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant());
                 int before = AirportEditorControl.SceneryDataModel.ItemsCount;
 
@@ -272,9 +279,7 @@ namespace InfiniteRunway.Tests
         {
             start.AsUIThread(() =>
             {
-                string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".kml");
-                System.IO.File.WriteAllText(path, "<kml xmlns=\"http://www.opengis.net/kml/2.2\"><Placemark><LineString><coordinates>" +
-                    "8.5500,47.4600,0 8.5500,47.4604,0 8.5506,47.4604,0 8.5506,47.4600,0 8.5500,47.4600,0</coordinates></LineString></Placemark></kml>");
+                string path = WriteKmlLine("8.5500,47.4600,0 8.5500,47.4604,0 8.5506,47.4604,0 8.5506,47.4600,0 8.5500,47.4600,0");
                 var editor = OpenEditor("B" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant());
                 var model = AirportEditorControl.SceneryDataModel;
                 Assert.True(model.AddKMLFromFile(path, SceneryObjectType.PolygonBasedBuilding));

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Alvatec.InfiniteRunway;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
 
@@ -72,25 +71,16 @@ namespace InfiniteRunway.Tests
         {
             start.AsUIThread(() =>
             {
-                var device = start.Game.GraphicsDevice;
                 var log = new MessageLogListBox { Bounds = new Rectangle(0, 0, 300, 100) };
                 for (int i = 0; i < 40; i++)
                     log.AddItem("Tower: traffic " + i, null, Color.White, false);
                 log.RefreshItemBounds();
                 log.ScrollToIndex(20, true);
 
-                var target = new RenderTarget2D(device, 300, 100);
-                device.SetRenderTarget(target);
-                device.Clear(Color.Black);
-                start.Game.RenderingContext.Begin();
-                log.Render(start.Game.RenderingContext);
-                start.Game.RenderingContext.End();
-                device.SetRenderTarget(null);
-                var pixel = new Color[1];
-                // The row's background at its left edge, left of its text.
-                target.GetData(0, new Rectangle(3, 5, 1, 1), pixel, 0, 1);
+                var pixels = start.Drawn(log);
 
-                Assert.Equal(ParsedText.AllColors[17], pixel[0]);
+                // The row's background at its left edge (x 3, y 5), left of its text.
+                Assert.Equal(ParsedText.AllColors[17], pixels[5 * 300 + 3]);
             });
         }
     }

@@ -10,6 +10,7 @@ using Alvatec.InfiniteRunway;
 using Alvatec.InfiniteRunway.Core;
 using InfiniteRunway.Server;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 // The GL tests' games share SDL, which is not to be disposed on one thread while another runs a game.
@@ -88,6 +89,22 @@ namespace InfiniteRunway.Tests
 
         [DllImport("libSDL2-2.0.so.0")]
         static extern int SDL_GL_MakeCurrent(IntPtr window, IntPtr context);
+
+        // The pixels a control draws on black, in a target of its own size.
+        public Color[] Drawn(UIControl control)
+        {
+            var device = Game.GraphicsDevice;
+            var target = new RenderTarget2D(device, control.Bounds.Width, control.Bounds.Height);
+            device.SetRenderTarget(target);
+            device.Clear(Color.Black);
+            Game.RenderingContext.Begin();
+            control.Render(Game.RenderingContext);
+            Game.RenderingContext.End();
+            device.SetRenderTarget(null);
+            var pixels = new Color[target.Width * target.Height];
+            target.GetData(pixels);
+            return pixels;
+        }
 
         // Runs a test's steps as MonoGame's UI thread: xunit may run a test on another thread than the one that
         // started the game, and MonoGame would queue the steps' GPU uploads for a UI thread that no longer pumps.

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Alvatec.Framework;
 using Alvatec.InfiniteRunway;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace InfiniteRunway.Tests
@@ -71,26 +70,12 @@ namespace InfiniteRunway.Tests
         {
             start.AsUIThread(() =>
             {
-                var device = start.Game.GraphicsDevice;
                 var button = new Button { Bounds = new Rectangle(0, 0, 64, 64) };
-                Color[] Drawn()
-                {
-                    var target = new RenderTarget2D(device, 64, 64);
-                    device.SetRenderTarget(target);
-                    device.Clear(Color.Black);
-                    start.Game.RenderingContext.Begin();
-                    button.Render(start.Game.RenderingContext);
-                    start.Game.RenderingContext.End();
-                    device.SetRenderTarget(null);
-                    var pixels = new Color[64 * 64];
-                    target.GetData(pixels);
-                    return pixels;
-                }
-                var plain = Drawn();
+                var plain = start.Drawn(button);
 
                 button.SetLoadingState();
 
-                Assert.NotEqual(plain, Drawn());
+                Assert.NotEqual(plain, start.Drawn(button));
             });
         }
 
