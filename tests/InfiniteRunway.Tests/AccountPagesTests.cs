@@ -158,14 +158,15 @@ namespace InfiniteRunway.Tests
                 Assert.Same(page, container.CurrentPage);
                 Assert.Equal(callsign, auth.Status.User.Callsign);
 
-                string token = auth.Status.RawAccessToken;
+                string refresh = auth.GetRefreshToken();
+                Platform.SecureStorageRemove(auth.RefreshTokenKey);
                 PageNavigationTests.Tap(select);
                 Dispatcher.ExecuteInvokes();
                 PageNavigationTests.Tap(page.UIManager.FindControl("mainActionButton"));
                 Assert.Same(below, container.CurrentPage);
                 Assert.Equal("SMP100", ApplicationSettings.Instance.CallSignForAirline);
                 Assert.Equal("SMP100", auth.Status.User.Callsign);
-                WaitFor(() => auth.Status.RawAccessToken != token);
+                WaitFor(() => auth.GetRefreshToken() == refresh);
 
                 start.Game.AuthManager = new AuthManager();
                 start.Game.AuthManager.InitializeAuthentication().Wait();
