@@ -440,7 +440,7 @@ namespace Alvatec.InfiniteRunway
                         MainFlightPage.CurrentSettings.SaveSettings();
 
 #if IPHONE
-                        NSUrl url = NSUrl.FromString("");
+                        NSUrl url = NSUrl.FromString(files[0].SharedLink);
                         MainRunwayView.Instance.RunOnUIThread(()=> {
                             // Both closing the spinner and completing the share sheet call
                             // SharingFinished.
