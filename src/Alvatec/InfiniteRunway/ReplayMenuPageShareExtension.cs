@@ -199,10 +199,10 @@ namespace Alvatec.InfiniteRunway
             if (path.Contains(kDocumentsOldDirectory))
             {
                 var fileInfo = new FileInfo(path);
-                var foundFiles = new DirectoryInfo(Path.GetDirectoryName(path)).GetFiles().Where(f => f.Name == fileInfo.Name).ToList();
-                // The name is compared against its own directory listing. Fewer than two matches
-                // stops the import with a rename hint.
-                if (foundFiles.Count < 2)
+                var foundFiles = new DirectoryInfo(Path.GetDirectoryName(path)).GetFiles().Where(f => f.Name == fileInfo.Name && (f.Name.Contains(ReplayFileEntry.ENHANCED_FILE_EXTENSION) || f.Name.Contains(ReplayFileEntry.DUPLICATE_FILE_EXTENSION))).ToList();
+                // A file named from the sharing text carries neither the enhanced nor the duplicate
+                // tag, so the listing finds no such file and the import stops with a rename hint.
+                if (foundFiles.Count < 1)
                 {
                     AlertUtil.ShowAlertWithMultipleButtons(
                         "iOS failed to name the file.",
