@@ -291,7 +291,7 @@ namespace Alvatec.InfiniteRunway.Core
             foreach (var handle in stateHandles)
             {
                 handle.Update(0);
-                FlightManager.Instance.DestroyState(handle);
+                handle.SetStateToDefault();
             }
         }
 
