@@ -617,7 +617,7 @@ namespace Alvatec.InfiniteRunway.Core
             var isOnGround = FlightManager.Instance.GetValueD("systems_on_ground") == 1.0;
 
             double vs = FlightManager.Instance.GetValueD("systems_vs");
-            double vs_ft = vs * 196.850393700787;
+            double vs_ft = vs * 3.28083989501312;
             double vsFpm = vs_ft * 60.0;
 
             TerrainEffect terrainEffect = (TerrainEffect)Variables.TerrainEffect;
