@@ -176,9 +176,8 @@ namespace Alvatec.InfiniteRunway.Core
 					else
 						Kd = value.Kd;
 
-					// Only positive deltas restart ease-in; a drop in a gain alone leaves
-					// easeInTime as it is.
-					if (deltaKp > 0 || deltaKi > 0 || deltaKd > 0)
+					// Any pending change, a rise or a drop, restarts ease-in.
+					if (deltaKp != 0 || deltaKi != 0 || deltaKd != 0)
 						easeInTime = 0;
 				}
 
