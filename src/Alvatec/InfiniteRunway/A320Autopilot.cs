@@ -202,8 +202,10 @@ namespace Alvatec.InfiniteRunway
 
             var higherAlt = (int) (autopilotAlt - alt);
             var lowerAlt = (int) (autopilotAlt - minalt);
-            var higherSpd = targetSpeed - (int) alt;
-            var lowerSpd = targetSpeed - (int) minalt;
+            // The panel reads no current speed, so the target has no speed of its own to differ
+            // from: both speed differences are 0 and leave the readout on the target.
+            var higherSpd = 0;
+            var lowerSpd = 0;
             // The suggested vertical speed grows with the altitude gap. For example, a gap of 500
             // gives (5 + 1) × 200 = 1200.
             var targetDiffVS = (int) (((Math.Abs(currentAlt - autopilotAlt)*0.01) + 1.0)*200.0);
@@ -238,8 +240,9 @@ namespace Alvatec.InfiniteRunway
             }
 
 
-            // This mirrors the altitude selection using the speed differences. It also overwrites
-            // alt, which the altitude display below reads.
+            // This mirrors the altitude selection using the speed differences. A branch taken here
+            // would overwrite alt, which the altitude display below reads; with both differences 0
+            // none is taken.
             if (higherSpd > 0 && lowerSpd <= 0 && (higherSpd < lowerSpd * -1))
             {
                 alt = Math.Round(currentAlt / 1000.0) * 1000.0;
