@@ -363,7 +363,7 @@ namespace Alvatec.InfiniteRunway
         public float AirDensitySlugsPerCubicFt
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return airDensity * 0.043746225090596f; }
+            get { return airDensity * 0.00194032f; }
         }
         
         public float RelativeAirDensity
