@@ -78,5 +78,24 @@ namespace InfiniteRunway.Tests
             Assert.Equal(((ListBoxItem)row.DataContext).RelativeObject, after[changed]);
             Assert.DoesNotContain(menu, page.UIManager.Children);
         }
+
+        // Tapping an enum row's button again while its menu is open lists each value once.
+        [Fact]
+        public void TappingAnEnumButtonAgainListsItsValuesOnce()
+        {
+            using var graphics = new UIGraphics();
+            ApplicationSettings.Instance = new ApplicationSettings();
+            var container = new WindowContainer(1280, 720, new WindowContainer.PaddingRectangle());
+            var page = new SettingsPage(0);
+            container.Pages = new Stack<PageBase>(new PageBase[] { page });
+            var button = page.UIManager.Children.SelectMany(Below).OfType<EnumButton>().ElementAt(1);
+
+            PageNavigationTests.Tap(button);
+            var menu = page.UIManager.Children.OfType<ContextMenuEx>().Single();
+            var rows = menu.Elements.Count;
+            PageNavigationTests.Tap(button);
+
+            Assert.Equal(rows, menu.Elements.Count);
+        }
     }
 }

@@ -74,6 +74,8 @@ namespace Alvatec.InfiniteRunway.UI
                 this.Size.Width,
                 ApplicationViewController.FrameSize.Height);
             contextMenu.SelectedItem = null;
+            // The rows of the last opening go; the three header entries stay in front.
+            contextMenu.Elements.RemoveRange(3, contextMenu.Elements.Count - 3);
             // Lazy query; matches are ordered by Index.
             var selValues = from value in values where IsSet(value.value, selected) orderby value.Index ascending select value;
             if (boundEnum.IsDefined(typeof(FlagsAttribute), false))
