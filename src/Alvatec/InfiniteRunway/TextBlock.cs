@@ -975,7 +975,7 @@ namespace Alvatec.InfiniteRunway
                         else
                         {
 
-                            Text += " ";
+                            TextStringBuilder.Append(' ');
                             TextStringBuilder.Append("\0");
                             for (int i = 0; i < TextStringBuilder.Length; i++)
                             {
