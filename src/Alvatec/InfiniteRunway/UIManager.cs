@@ -142,9 +142,9 @@ namespace Alvatec.InfiniteRunway
 
 			while (InputManager.Manager.NextEvent(inputSession, out TouchInput touch))
 			{
-				// Moved events pass even while input is blocked, so a finger already down keeps
-				// being tracked.
-				if (UserInterfaceManager.Manager.AllowInput || touch.State == TouchInputState.Moved)
+				// Only presses are dropped while input is blocked, so a finger already down keeps
+				// being tracked and its release still ends it.
+				if (UserInterfaceManager.Manager.AllowInput || touch.State != TouchInputState.Pressed)
 				{
 					// A touch enters pressedItems once, on its first Pressed or Moved event, and
 					// only then counts as newly active.
