@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Alvatec.InfiniteRunway;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
 
 namespace InfiniteRunway.Tests
@@ -29,6 +30,25 @@ namespace InfiniteRunway.Tests
             var change = Assert.Single(changes);
             Assert.Same(first, change.OldItem);
             Assert.Same(second, change.Item);
+        }
+
+        // In swipe mode a finger that passes the threshold and moves on swipes once, not on each
+        // later move.
+        [Fact]
+        public void ADragPastTheThresholdSwipesOnce()
+        {
+            using var graphics = new UIGraphics();
+            var jog = new JogControl { Bounds = new Rectangle(0, 0, 100, 40), SelectionMethod = SelectionMethod.Swipe };
+            int swipes = 0;
+            jog.SwipeRight += (sender, e) => swipes++;
+            var drag = new DragGesture { PressedPosition = new Point(10, 10) };
+            foreach (int x in new[] { 40, 45, 50 })
+            {
+                drag.MovedPosition = new Point(x, 10);
+                jog.OnFingerMoved(new TouchActionEventArgs(0, TouchLocationState.Moved, new Vector2(x, 10), new Vector2(10, 10)) { Gesture = drag });
+            }
+
+            Assert.Equal(1, swipes);
         }
     }
 }

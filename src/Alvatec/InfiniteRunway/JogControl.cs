@@ -351,6 +351,8 @@ namespace Alvatec.InfiniteRunway
                 }
                 if (offsetX != 0 || offsetY != 0)
                 {
+                    // The next swipe is measured from here, so one drag swipes once.
+                    gesture.PressedPosition = new Point(moveX, moveY);
                     ShowJogFlyout(e);
                     Move(offsetX, offsetY, enableSwipeRollover);
                 }
