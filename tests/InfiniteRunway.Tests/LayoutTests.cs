@@ -154,5 +154,16 @@ namespace InfiniteRunway.Tests
             Assert.Equal(1, Pressed(TextFormatFlags.Left, h + 2));
             Assert.Equal(1, Pressed(TextFormatFlags.HorizontalCenter, (int)((300 - width) / 2) + h + 2));
         }
+
+        [Fact]
+        public void AContextMenuOpensAtTheGivenPointWithTheGivenWidth()
+        {
+            using var graphics = new UIGraphics();
+            var menu = new Alvatec.InfiniteRunway.UI.ContextMenu();
+            menu.Open(new Vector2(40, 60), 200);
+            Assert.Equal(new Point(40, 60), menu.Bounds.Location);
+            Assert.Equal(200, menu.Bounds.Width);
+            menu.Dispose();
+        }
     }
 }

@@ -68,7 +68,8 @@ namespace Alvatec.InfiniteRunway.UI
         {
             this.SelectedIndex = -1;
 
-            this.Width = 300;
+            this.Position = position;
+            this.Width = width;
             this.Visible = true;
 
             this.SelectedIndex = 0;
