@@ -21,6 +21,7 @@ namespace Alvatec.InfiniteRunway {
         public void SetFontSize (int fontSize) {
             this.Initialized = false;
             this.fontSize = fontSize;
+            glyphFont = UIUtils.GetFontForCurrentDpi("RenleLix", fontSize);
         }
 
         public Spinner () {
@@ -33,7 +34,7 @@ namespace Alvatec.InfiniteRunway {
 
 
         public override void Render (Alvatec.Framework.RenderingContext context) {
-            // Nothing is drawn while glyphFont is 0; this class never sets it.
+            // Nothing is drawn while glyphFont is 0, before SetFontSize has made the font.
             if (glyphFont == 0)
                 return;
             var position = new Vector2(X + Width / 2, Y + Height / 2);
