@@ -54,5 +54,30 @@ namespace InfiniteRunway.Tests
                 Directory.Delete(Path.GetDirectoryName(path), true);
             }
         }
+
+        // The names' rows and the items' rows go together: the second name is the second item.
+        [Fact]
+        public void AnItemLookedUpByNameIsTheArrayRowOfThatName()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "db_" + Guid.NewGuid().ToString("N"), "aviation.db");
+            var database = new DatabaseFilesystem();
+            try
+            {
+                using (var factory = new DatabaseFilesystem.DatabaseFactory(path, true))
+                {
+                    factory.AddNameLocationTable("names", new[] { "KSFO", "EGLL" });
+                    factory.AddArray("items", new[] { Alvatec.Framework.Serializer.CreatePBFArray(new Info { Name = "KSFO" }, false), Alvatec.Framework.Serializer.CreatePBFArray(new Info { Name = "EGLL" }, false) });
+                }
+                using (database)
+                {
+                    database.Open(path);
+                    Assert.Equal("EGLL", database.GetItemFromNameAndArray<Info>("names", "items", "EGLL").Name);
+                }
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(path), true);
+            }
+        }
     }
 }

@@ -119,9 +119,9 @@ namespace Alvatec.Framework {
 		}
 
 		public T GetItemFromNameAndArray<T>(string nameLocTableName, string arrayTableName, string itemName) {
-			// A missing name gives -1 from GetIdForName, and ReadArrayItem then opens a blob at
-			// row -1.
-			return ReadArrayItem<T>(arrayTableName, GetIdForName(nameLocTableName, itemName), false);
+			// GetIdForName gives the 0-based id, so the array's rowid is one more; a missing name
+			// gives -1, and ReadArrayItem then finds no blob at row 0.
+			return ReadArrayItem<T>(arrayTableName, GetIdForName(nameLocTableName, itemName) + 1, false);
 		}
 
 		public void GetItemsFromSearch<T>(string nameLocTableName, string arrayTableName, string search, List<T> results, int maxResults = int.MaxValue) {
