@@ -79,5 +79,32 @@ namespace InfiniteRunway.Tests
                 Directory.Delete(Path.GetDirectoryName(path), true);
             }
         }
+
+        // As many searches as read connections (here one) still read their items.
+        [Fact]
+        public void ASearchFinishesWhenEachReadConnectionIsTaken()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "db_" + Guid.NewGuid().ToString("N"), "aviation.db");
+            var database = new DatabaseFilesystem();
+            try
+            {
+                using (var factory = new DatabaseFilesystem.DatabaseFactory(path, true))
+                {
+                    factory.AddNameLocationTable("names", new[] { "EGLL" });
+                    factory.AddArray("items", new[] { Alvatec.Framework.Serializer.CreatePBFArray(new Info { Name = "EGLL" }, false) });
+                }
+                int concurrency = DatabaseFilesystem.MAX_CONCURRENCY;
+                DatabaseFilesystem.MAX_CONCURRENCY = 1;
+                try { database.Open(path); } finally { DatabaseFilesystem.MAX_CONCURRENCY = concurrency; }
+                var results = new System.Collections.Generic.List<Info>();
+                Assert.True(System.Threading.Tasks.Task.Run(() => database.GetItemsFromSearch("names", "items", "GL", results)).Wait(10000));
+                Assert.Equal("EGLL", results[0].Name);
+                database.Dispose();
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(path), true);
+            }
+        }
     }
 }

@@ -128,6 +128,7 @@ namespace Alvatec.Framework {
 			DatabaseReadStatements statements = readStatementsQueue.Take();
 			sqlite3_stmt searchNameStmt = null;
 			int count = 0;
+			List<int> ids = new List<int>();
 			try {
 				// Find matching ID in loc table
 				searchNameStmt = statements.StatementForTable(nameLocTableName, DatabaseReadStatements.SearchNameStatement);
@@ -135,12 +136,12 @@ namespace Alvatec.Framework {
 				// _ in the term also act as wildcards.
 				CheckResult(raw.sqlite3_bind_text(searchNameStmt, 1, "%"+search+"%"));
 
-				// Each match calls ReadArrayItem, which takes a second entry from the queue while
-				// this one is held, so it needs at least two entries.
+				// The matches' ids are gathered first; their items are read once this entry is
+				// back in the queue, as ReadArrayItem takes an entry of its own.
 				while(raw.sqlite3_step (searchNameStmt) == raw.SQLITE_ROW) {
 					int id = raw.sqlite3_column_int (searchNameStmt, 0);
 
-					results.Add(ReadArrayItem<T>(arrayTableName, id, false));
+					ids.Add(id);
 					if(++count >= maxResults) break;
 				}
 			} catch(Exception) {
@@ -155,6 +156,8 @@ namespace Alvatec.Framework {
 					readStatementsQueue.Add(statements);
 				}
 			}
+			foreach(int id in ids)
+				results.Add(ReadArrayItem<T>(arrayTableName, id, false));
 		}
 
 		/// <summary>
