@@ -374,6 +374,7 @@ namespace Alvatec.InfiniteRunway
         private void DownloadNewAviationDB()
         {
             LoadingState = AviationDataManager.DatabaseLoadingState.Pending;
+            tmpFilename = aviationDBFilename + ".download";
             var downloadClient = new WebClient();
             downloadClient.DownloadFileCompleted += DownloadClient_DownloadFileCompleted;
             downloadClient.DownloadProgressChanged += Client_DownloadProgressChanged;
@@ -404,6 +405,8 @@ namespace Alvatec.InfiniteRunway
                 // On failure or cancel an empty URL file is created; the handle returned by
                 // File.Create is not closed here.
                 File.Create(aviationDBURLFilename);
+                // The database read so far stays in use.
+                LoadingState = AviationData != null ? DatabaseLoadingState.Ready : DatabaseLoadingState.LoadFailed;
                 DatabaseErrorMessage(EXTRACTION_ERROR_TITLE, EXTRACTION_ERROR_MESSAGE);
                 return;
             }
@@ -412,8 +415,17 @@ namespace Alvatec.InfiniteRunway
                 // The URL file takes the download's timestamp so it records which database version
                 // was fetched.
                 new FileInfo(aviationDBURLFilename).LastWriteTime = new FileInfo(tmpFilename).LastWriteTime;
+                // The download becomes the database and is read as the one found at start;
+                // parsing it sets LoadingState to Ready.
+                File.Move(tmpFilename, aviationDBFilename, true);
+                var avDBFileStream = new FileStream(aviationDBFilename, FileMode.Open);
+                avDBLength = (int) avDBFileStream.Length;
+                AviationDataFilesystem = new DatabaseFilesystem(avDBFileStream);
+                ParseAviationDB(avDBLength, AviationDataFilesystem);
+                Runnable.RunOnNextUpdate(LoadCoastLines);
             }
             catch {
+                LoadingState = AviationData != null ? DatabaseLoadingState.Ready : DatabaseLoadingState.LoadFailed;
                 DatabaseErrorMessage(EXTRACTION_ERROR_TITLE, EXTRACTION_ERROR_MESSAGE);
                 return;
             }
