@@ -103,7 +103,7 @@ namespace Alvatec.Framework.Audio
 			CheckFmodResult(s_CoreSystem.setOutput(FMOD.OUTPUTTYPE.COREAUDIO));
 			// Set the required speaker mode for best possible default settings
 			CheckFmodResult(s_CoreSystem.setSoftwareChannels(15));
-			CheckFmodResult(s_CoreSystem.init(1, FMOD.INITFLAGS.NORMAL, IntPtr.Zero));
+			CheckFmodResult(s_CoreSystem.init(32, FMOD.INITFLAGS.NORMAL, IntPtr.Zero));
 
 			// Default listener position
 			CheckFmodResult(s_System.set3DNumListeners(1));
