@@ -13,7 +13,6 @@ namespace Alvatec.InfiniteRunway.ATC
     [DataContract]
     [ProtoContract()]
     [ProtoInclude(1550, typeof (ATCMessage))]
-    [ProtoInclude(1560, typeof (ATCMessage))]
     public class MessageBase : PacketBase, ISynthesizable
     {
 
