@@ -187,6 +187,20 @@ namespace InfiniteRunway.Tests
             });
         }
 
+        // The time page of a situation on a February day of 2018, no leap year, labels its year 2018.
+        [Fact]
+        public void TheTimePageLabelsAFebruaryDayOfANonLeapYearWithItsYear()
+        {
+            start.AsUIThread(() =>
+            {
+                var page = new TimePage { Situation = new Situation { LocalTime = new DateTime(2018, 2, 10, 12, 0, 0) } };
+                WindowContainer.Instance.Navigate(page);
+                start.Game.RunOneFrame();
+                Assert.Equal("2018", ((TextBlock)typeof(TimePage).GetField("yearTextBlock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page)).Text);
+                WindowContainer.Instance.GoBack();
+            });
+        }
+
         // Frames of the flight until the condition holds, ten seconds' worth at most.
         void FramesUntil(Func<bool> condition)
         {

@@ -403,9 +403,8 @@ namespace Alvatec.InfiniteRunway
             var month = Situation.Time.ZuluTime.Month;
             var day = Situation.Time.ZuluTime.Day;
             var startYear = 2018 + Situation.Config.CurrentTimeConfig.TimeOffset;
-            // The preselected entry is index 1 when the current month has 28 days in startYear,
-            // and index 0 otherwise.
-            yearContextMenu.Selection = DateTime.DaysInMonth(startYear, month) == 28 ? 1 : 0;
+            // The preselected entry is index 0, startYear itself.
+            yearContextMenu.Selection = 0;
             for (int i = 0; i < yearContextMenu.MenuItems.Count; i++)
             {
                 var item = yearContextMenu.MenuItems[i];
