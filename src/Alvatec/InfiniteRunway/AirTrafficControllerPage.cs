@@ -459,9 +459,9 @@ namespace Alvatec.InfiniteRunway
 	        if (item == null)
 		        return;
 
-	        // Jog items are matched to aircraft by callsign; if none matches, only a log line is
-	        // written.
-	        var port = world.NetworkedAircraft.Find(x => x.Callsign == item.Name);
+	        // Position tunes to the aircraft selected on the job board; with none selected, or for
+	        // the other items, only a log line is written.
+	        var port = atcStatusControl.SelectedItem as NetworkedAircraft;
             if (e.Item.Name == "Position" && port != null) {
                 NavigationPage.TuneToFrequency(port.Frequency);
             }
