@@ -36,6 +36,8 @@ namespace Alvatec.InfiniteRunway
 			{
 				Visibility=true;
 			}
+			currentAngle=glidePath.VerticalAngle;
+			overLimit=currentAngle>maxAngle||currentAngle<-maxAngle;
 
 
 		}
