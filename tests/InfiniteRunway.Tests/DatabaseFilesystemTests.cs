@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Alvatec.Framework;
 using ProtoBuf;
 using Xunit;
@@ -55,19 +56,26 @@ namespace InfiniteRunway.Tests
             }
         }
 
+        // A database of a names table and an items array holding one item named after each name.
+        static string WriteNamedItems(params string[] names)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "db_" + Guid.NewGuid().ToString("N"), "aviation.db");
+            using (var factory = new DatabaseFilesystem.DatabaseFactory(path, true))
+            {
+                factory.AddNameLocationTable("names", names);
+                factory.AddArray("items", names.Select(n => Alvatec.Framework.Serializer.CreatePBFArray(new Info { Name = n }, false)).ToArray());
+            }
+            return path;
+        }
+
         // The names' rows and the items' rows go together: the second name is the second item.
         [Fact]
         public void AnItemLookedUpByNameIsTheArrayRowOfThatName()
         {
-            string path = Path.Combine(Path.GetTempPath(), "db_" + Guid.NewGuid().ToString("N"), "aviation.db");
             var database = new DatabaseFilesystem();
+            string path = WriteNamedItems("KSFO", "EGLL");
             try
             {
-                using (var factory = new DatabaseFilesystem.DatabaseFactory(path, true))
-                {
-                    factory.AddNameLocationTable("names", new[] { "KSFO", "EGLL" });
-                    factory.AddArray("items", new[] { Alvatec.Framework.Serializer.CreatePBFArray(new Info { Name = "KSFO" }, false), Alvatec.Framework.Serializer.CreatePBFArray(new Info { Name = "EGLL" }, false) });
-                }
                 using (database)
                 {
                     database.Open(path);
@@ -84,15 +92,10 @@ namespace InfiniteRunway.Tests
         [Fact]
         public void ASearchFinishesWhenEachReadConnectionIsTaken()
         {
-            string path = Path.Combine(Path.GetTempPath(), "db_" + Guid.NewGuid().ToString("N"), "aviation.db");
             var database = new DatabaseFilesystem();
+            string path = WriteNamedItems("EGLL");
             try
             {
-                using (var factory = new DatabaseFilesystem.DatabaseFactory(path, true))
-                {
-                    factory.AddNameLocationTable("names", new[] { "EGLL" });
-                    factory.AddArray("items", new[] { Alvatec.Framework.Serializer.CreatePBFArray(new Info { Name = "EGLL" }, false) });
-                }
                 int concurrency = DatabaseFilesystem.MAX_CONCURRENCY;
                 DatabaseFilesystem.MAX_CONCURRENCY = 1;
                 try { database.Open(path); } finally { DatabaseFilesystem.MAX_CONCURRENCY = concurrency; }

@@ -26,16 +26,22 @@ namespace InfiniteRunway.Tests
                 .ToDictionary(p => p.Name, p => (bool)p.GetValue(settings));
         }
 
+        // The settings page shown over the settings of a first start, as the game loads them.
+        private static SettingsPage FirstStartSettingsPage()
+        {
+            ApplicationSettings.Instance = new ApplicationSettings();
+            var container = new WindowContainer(1280, 720, new WindowContainer.PaddingRectangle());
+            var page = new SettingsPage(0);
+            container.Pages = new Stack<PageBase>(new PageBase[] { page });
+            return page;
+        }
+
         // The general tab lists the settings as rows; tapping a row's box flips that one setting.
         [Fact]
         public void TappingASettingsBoxFlipsItsSetting()
         {
             using var graphics = new UIGraphics();
-            // The settings of a first start, as the game loads them.
-            ApplicationSettings.Instance = new ApplicationSettings();
-            var container = new WindowContainer(1280, 720, new WindowContainer.PaddingRectangle());
-            var page = new SettingsPage(0);
-            container.Pages = new Stack<PageBase>(new PageBase[] { page });
+            var page = FirstStartSettingsPage();
 
             // The rows are named by their texts, not by the keys of them.
             Assert.DoesNotContain(page.UIManager.Children.SelectMany(Below).OfType<TextBlock>(), t => t.Text != null && t.Text.StartsWith("Settings."));
@@ -61,10 +67,7 @@ namespace InfiniteRunway.Tests
         public void ChoosingAValueInAnEnumMenuWritesItsSetting()
         {
             using var graphics = new UIGraphics();
-            ApplicationSettings.Instance = new ApplicationSettings();
-            var container = new WindowContainer(1280, 720, new WindowContainer.PaddingRectangle());
-            var page = new SettingsPage(0);
-            container.Pages = new Stack<PageBase>(new PageBase[] { page });
+            var page = FirstStartSettingsPage();
 
             // The first row, the language, asks before it changes; the second changes at once.
             PageNavigationTests.Tap(page.UIManager.Children.SelectMany(Below).OfType<EnumButton>().ElementAt(1));
@@ -84,10 +87,7 @@ namespace InfiniteRunway.Tests
         public void TappingAnEnumButtonAgainListsItsValuesOnce()
         {
             using var graphics = new UIGraphics();
-            ApplicationSettings.Instance = new ApplicationSettings();
-            var container = new WindowContainer(1280, 720, new WindowContainer.PaddingRectangle());
-            var page = new SettingsPage(0);
-            container.Pages = new Stack<PageBase>(new PageBase[] { page });
+            var page = FirstStartSettingsPage();
             var button = page.UIManager.Children.SelectMany(Below).OfType<EnumButton>().ElementAt(1);
 
             PageNavigationTests.Tap(button);
