@@ -52,6 +52,19 @@ namespace InfiniteRunway.Tests
             Assert.Equal(0.5f, NativeUserAircraft.Instance.GetVariable("Level").Value, 4);
         }
 
+        [Fact]
+        public void FullFuelTankCountsOnlyTheEnginesFlow()
+        {
+            UserAircraft aircraft = new UserAircraft();
+            GenericAircraftSystems systems = new GenericAircraftSystems(new AircraftConfiguration(), aircraft);
+            systems.Engines = new IAircraftEngine[] { new GenericTurbineEngine(systems, new EngineDefinition()) { FuelFlow = 3600 } };
+            aircraft.Systems = systems;
+            GenericFuelTank tank = new GenericFuelTank { AircraftSystems = systems, Name = "Left", Capacity = 1000, Remaining = 1000 };
+            tank.Update(2f);
+            // A full tank has used nothing yet: only the 0.734 gal of these 2 s.
+            Assert.Equal(2 / 2.7248, tank.Consumed, 4);
+        }
+
         // With 5000 kg on the gear, the 500 kg left tank's weight goes onto the left leg, whole.
         [Fact]
         public void TankWeightGoesOntoTheGearLegOnItsSide()

@@ -117,7 +117,7 @@ namespace Alvatec.InfiniteRunway.Core
                
                 if (name == "LowFuel" || _remaining == _capacity)
                 {
-                    Consumed = _capacity;
+                    Consumed = 0;
                 }
                 if (Consumed > 0 && remainingKg < Consumed)
                 {
