@@ -50,5 +50,21 @@ namespace InfiniteRunway.Tests
 
             Assert.Equal(1, swipes);
         }
+
+        // A finger held past the long-press time on a button-press jog control opens its flyout
+        // once, not again on each later update.
+        [Fact]
+        public void AHeldPressOpensTheFlyoutOnce()
+        {
+            using var graphics = new UIGraphics();
+            var jog = new JogControl { Bounds = new Rectangle(0, 0, 100, 40), SelectionMethod = SelectionMethod.Swipe, EnableLongPress = true, EnableButtonLongPress = true };
+            int shown = 0;
+            jog.PopupShowing += (sender, e) => shown++;
+            jog.OnFingerPressed(new TouchActionEventArgs(0, TouchLocationState.Pressed, new Vector2(50, 20), new Vector2(50, 20)));
+            for (int i = 0; i < 40; i++)
+                jog.Update(0.016f);
+
+            Assert.Equal(1, shown);
+        }
     }
 }

@@ -421,6 +421,7 @@ namespace Alvatec.InfiniteRunway
 
             if (longPressEnabled && Math.Abs(pressedTime) > Theme.Current.TouchInput.LongPressTime)
             {
+                longPressCalled = true;
                 OnLongPress(fingerDownEventArgs);
             }
             if (jogStyle == JogStyle.SingleTapBrowse && Math.Abs(pressedTime) > Theme.Current.TouchInput.BrowseTime)
