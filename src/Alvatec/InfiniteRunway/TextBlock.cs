@@ -595,6 +595,7 @@ namespace Alvatec.InfiniteRunway
             };
 
         private Stopwatch keySw = new Stopwatch();
+        private Key heldKey;
         /// <summary>
         /// The first repeat comes 50 ms after the press, and later repeats every 1000 ms. Both
         /// values are in milliseconds of keySw.
@@ -715,8 +716,8 @@ namespace Alvatec.InfiniteRunway
         }
 
         /// <summary>
-        /// All keys in keyList share one stopwatch. A key that is up resets the repeat delay, even
-        /// while another key is held.
+        /// All keys in keyList share one stopwatch. Only the key that started it resets the repeat
+        /// delay when it is up, so a held key repeats while the other keys stay up.
         /// </summary>
         private void HandleKeyboardInput()
         {
@@ -727,7 +728,7 @@ namespace Alvatec.InfiniteRunway
                    bool isUp = result.IsKeyUp(key);
                    bool isDown = result.IsKeyDown(key);
 
-                   if (isUp)
+                   if (isUp && key == heldKey)
                    {
                        keySw.Stop();
                        msWait = KEY_DELAY;
@@ -737,6 +738,7 @@ namespace Alvatec.InfiniteRunway
                        if (keySw.IsRunning == false)
                        {
                            keySw.Start();
+                           heldKey = key;
                            HandleKey(key);
                        }
 
