@@ -65,6 +65,31 @@ namespace InfiniteRunway.Tests
             });
         }
 
+        // A message that wraps is added at the log's width as tall as its lines, so a tap on its third
+        // line hits it and not a row below it.
+        [Fact]
+        public void ATapOnTheThirdLineOfAWrappedMessageGivesThatMessage()
+        {
+            start.AsUIThread(() =>
+            {
+                var log = new MessageLogListBox { Bounds = new Rectangle(100, 100, 300, 200) };
+                object wrapped = "Tower: N123AB, wind 270 at 15 gusting 25, runway 27 cleared to land, number two behind the heavy Boeing on a three mile final, caution wake turbulence, report the outer marker and keep your speed up";
+                log.AddItem(wrapped, null, Color.White, false);
+                log.AddItem("Tower: traffic 1", null, Color.White, false);
+                log.AddItem("Tower: traffic 2", null, Color.White, false);
+                log.Update(0);
+                var clicked = new List<object>();
+                EventHandler handler = (sender, e) => clicked.Add(sender);
+                log.ItemClicked += handler;
+
+                Touch(log, TouchLocationState.Pressed, 130, 130);
+                Touch(log, TouchLocationState.Released, 130, 130);
+                log.ItemClicked -= handler;
+
+                Assert.Equal(new[] { wrapped }, clicked);
+            });
+        }
+
         // Scrolled down by more than its height, the log draws the rows below the scroll from its top.
         [Fact]
         public void TheMessageLogScrolledPastItsHeightDrawsItsNextRows()

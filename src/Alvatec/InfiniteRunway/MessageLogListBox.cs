@@ -329,14 +329,17 @@ namespace Alvatec.InfiniteRunway
                 time = 0,
                 tag = obj
             });
-            // This second write gives the new row a one-line height (0 + 14, since 19 × 0.75 =
-            // 14.25 truncates to 14) and the caller's time. The real wrapped height only appears
-            // after RefreshItemBounds.
+            // This second write gives the new row the height of its lines wrapped at the current
+            // width, as RefreshItemBounds measures them (at least one line, 19 × 0.75 = 14.25
+            // truncated to 14 a line), and the caller's time.
+            renderingContext.Host.MaxWidth = (int)Width;
+            renderingContext.Host.FontScale = 0.75f;
+            MeasureStringWidth(renderingContext, str, out int lines);
             entries[entries.Count - 1] = new LogEntry()
             {
                 message = entries[entries.Count - 1].message,
                 formatted = entries[entries.Count - 1].formatted,
-                height = entries[entries.Count - 1].height + (int)(entries[entries.Count - 1].formatted ? 19 * 0.75f : 26.0f),
+                height = entries[entries.Count - 1].height + (int)(entries[entries.Count - 1].formatted ? Math.Max(lines, 1) * 19 * 0.75f : 26.0f),
                 index = entries[entries.Count - 1].index,
                 colorIndex = index,
                 tag = entries[entries.Count - 1].tag,
