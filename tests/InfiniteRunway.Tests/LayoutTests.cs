@@ -32,6 +32,15 @@ namespace InfiniteRunway.Tests
         }
 
         [Fact]
+        public void HudLayoutLeavesTheTextOfALabelPlacedByItsElementsEmpty()
+        {
+            // The vertical speed label has no text of its own, only its X, Y, Width and Height elements.
+            using var graphics = new UIGraphics();
+            Canvas hud = XamlLoader.Load("UI/Pages/HudPage.xml");
+            Assert.Equal("", ((TextBlock)hud.FindControl("verticalSpeedLabel")).Text);
+        }
+
+        [Fact]
         public void GridGivesFixedCellsTheirSizeAndStarCellsTheRest()
         {
             // 300 x 200: a 100-pixel column and two star columns of (300 - 100) / 2 = 100; a star

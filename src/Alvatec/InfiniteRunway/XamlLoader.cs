@@ -534,10 +534,11 @@ namespace Alvatec.InfiniteRunway
 
 		/// <summary>
 		/// Brace text that contains "Text=" becomes a binding; any other text is assigned
-		/// literally.
+		/// literally. Only the element's own text counts, not that of its property elements.
 		/// </summary>
 		private static void CreateTextBlock(XElement element, UIControl instance)
 		{
+			element = new XElement(element.Name, element.Nodes().OfType<XText>());
 			if (string.IsNullOrEmpty(element.Value))
 			{
 				return;
