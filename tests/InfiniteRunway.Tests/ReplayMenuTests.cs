@@ -184,6 +184,30 @@ namespace InfiniteRunway.Tests
             }
         }
 
+        // A recording imported is moved into the replay folder under a new name; the index the import writes for it
+        // is there under that name too. The import's alert is closed with its OK.
+        [Fact]
+        public void AnImportedRecordingIsIndexedUnderTheNameItIsMovedTo()
+        {
+            var source = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName, "flight.trk");
+            var content = Guid.NewGuid().ToString();
+            File.WriteAllText(source, content);
+            Directory.CreateDirectory(LiveReplaySystem.ReplayStorageDirectory);
+            start.AsUIThread(() =>
+            {
+                ReplayMenuPage.ImportFile(source, false);
+                string moved = null;
+                var watch = Stopwatch.StartNew();
+                while (moved == null && watch.ElapsedMilliseconds < 20000)
+                {
+                    start.Game.RunOneFrame();
+                    moved = Directory.GetFiles(LiveReplaySystem.ReplayStorageDirectory).FirstOrDefault(f => new FileInfo(f).Length == content.Length && File.ReadAllText(f) == content);
+                }
+                PageNavigationTests.Tap(WindowContainer.Instance.CurrentPage.UIManager.FindControl("actionButton"));
+                Assert.True(File.Exists(Path.ChangeExtension(moved, ReplayFileEntry.MetaDataExtension)));
+            });
+        }
+
         // The HUD's replay button plays the flight so far back in its replay panel: the aircraft goes back to where
         // the flight began and on along its way; the panel's Exit takes the flight on from where it was.
         [Fact]

@@ -511,7 +511,6 @@ namespace Alvatec.InfiniteRunway
                 EntryMetadata metadata = EntryMetadata.CreateFromFile(rplFileLocation);
                 metadata.Source = "import";
 
-                string objectname = Path.GetFileName(rplFileLocation);
                 string outFile = Path.Combine(MainFlightPage.CurrentSettings.ReplayPath, Path.GetFileName(Path.GetTempFileName()));
                 string metadataFile = outFile + ReplayFileEntry.MetaDataExtension;
                 string[] filepaths = { outFile, metadataFile };
@@ -530,12 +529,12 @@ namespace Alvatec.InfiniteRunway
 
                 MainRunwayView.Instance.RunOnUIThread(() => rplFileLocation.EnqueueMove(outFile, MainFlightPage.CurrentSettings.ReplayPath));
 
-                string rplFileName = Path.ChangeExtension(objectname, ReplayFileEntry.FlightRecordingExtension);
+                string rplFileName = Path.ChangeExtension(Path.GetFileName(outFile), ReplayFileEntry.FlightRecordingExtension);
 
                 ReplayFileEntry replayFileEntry = new ReplayFileEntry
                 {
                     FileName = rplFileName,
-                    FullName = rplFileLocation,
+                    FullName = outFile,
                     IsInbox = false
                 };
                 replayFileEntry.ApplyMetadataAndOptional(metadata, true, false);
