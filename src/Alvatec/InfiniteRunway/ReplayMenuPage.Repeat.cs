@@ -128,7 +128,7 @@ namespace Alvatec.InfiniteRunway
                                     }
                                     string filename = Path.GetFileName(filePath);
                                     // Existing entries with the same file name are logged and
-                                    // deleted from disk before the archive is extracted over them.
+                                    // deleted from disk before the checked file is extracted over them.
                                     var filesToRemove = from entry in this.files where entry.CorrectFormat && filename == Path.GetFileName(entry.FilePath) select entry;
                                     foreach (var fileEntry in filesToRemove)
                                     {
@@ -147,14 +147,11 @@ namespace Alvatec.InfiniteRunway
                                         fileEntry.DeleteFromSystem();
                                     }  
 
-                                    // The archive comes from the picker URL and is reopened and
-                                    // extracted once for every checked path, not once per file.
-                                    ZipArchive archive = ZipFile.OpenRead(documetPicker.Url.Path);
+                                    // Only the checked file is extracted, from the picked archive
+                                    // that listed it, replacing an existing file.
+                                    ZipArchive archive = ZipFile.OpenRead(urlsArray.First(picked => GetFilesInZip(picked.Path).Contains(filepath)).Path);
 
-                                    // Calls the overwrite overload defined in
-                                    // ZipArchiveExtensions, which creates the directory and
-                                    // replaces existing files.
-                                    archive.ExtractToDirectory(AlvatecContext.Current.Engine.AlvatecLogDirectory, true);
+                                    System.IO.Compression.ZipFileExtensions.ExtractToFile(archive.GetEntry(filePath), Path.Combine(AlvatecContext.Current.Engine.AlvatecLogDirectory, filename), true);
                                     archive.Dispose();
                                 }
                                 // The "_from_list" marker is removed only on success; if anything
