@@ -64,7 +64,6 @@ namespace Alvatec.InfiniteRunway.ATC
     [ProtoInclude(1200, typeof (AircraftInboundRequest))]
     [ProtoInclude(1300, typeof (AircraftInboundResponse))]
     [ProtoInclude(1400, typeof (AircraftClearToLandResponse))]
-    [ProtoInclude(1500, typeof (AircraftClearToLandResponse))]
     [ProtoInclude(1610, typeof(AircraftContactOtherFrequencyResponse))]
 
     [ProtoInclude(1660, typeof(AircraftCircleForSpacingResponse))]
