@@ -56,6 +56,32 @@ namespace InfiniteRunway.Tests
             }
         }
 
+        // A file added again under its name replaces the one added before.
+        [Fact]
+        public void AFileAddedAgainReadsBackItsNewContent()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "db_" + Guid.NewGuid().ToString("N"), "aviation.db");
+            var database = new DatabaseFilesystem();
+            try
+            {
+                using (var factory = new DatabaseFilesystem.DatabaseFactory(path, true))
+                {
+                    factory.AddFile("plain", new Info { MinLevel = 4 });
+                    factory.AddFile("plain", new Info { MinLevel = 5 });
+                }
+
+                using (database)
+                {
+                    database.Open(path);
+                    Assert.Equal(5, database.ReadFile<Info>("plain").MinLevel);
+                }
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(path), true);
+            }
+        }
+
         // A database of a names table and an items array holding one item named after each name.
         static string WriteNamedItems(params string[] names)
         {

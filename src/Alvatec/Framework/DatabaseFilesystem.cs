@@ -661,10 +661,10 @@ namespace Alvatec.Framework {
 			}
 
 			private void SetupDatabase() {
-				// The files table has no unique key, so INSERT OR REPLACE can store duplicate
-				// names; reads take the first with LIMIT 1.
-				CheckResult(raw.sqlite3_exec(writeConnection, "CREATE TABLE IF NOT EXISTS files (name TEXT, data BLOB);"));
-				CheckResult(raw.sqlite3_exec(writeConnection, "CREATE TABLE IF NOT EXISTS nameLocationTables (tblname TEXT);"));
+				// The names are keys, so INSERT OR REPLACE replaces a file or table entry added again
+				// under the same name.
+				CheckResult(raw.sqlite3_exec(writeConnection, "CREATE TABLE IF NOT EXISTS files (name TEXT PRIMARY KEY, data BLOB);"));
+				CheckResult(raw.sqlite3_exec(writeConnection, "CREATE TABLE IF NOT EXISTS nameLocationTables (tblname TEXT PRIMARY KEY);"));
 			}
 
 			public void Dispose() {
