@@ -50,19 +50,11 @@ namespace InfiniteRunway.Tests
             // 3600 kg/h is 1 kg/s, over 2 s at 2.7248 kg a gallon: 0.734 gal.
             Assert.Equal(2 / 2.7248, tank.Consumed, 4);
             Assert.Equal(0.5f, NativeUserAircraft.Instance.GetVariable("Level").Value, 4);
-        }
 
-        [Fact]
-        public void FullFuelTankCountsOnlyTheEnginesFlow()
-        {
-            UserAircraft aircraft = new UserAircraft();
-            GenericAircraftSystems systems = new GenericAircraftSystems(new AircraftConfiguration(), aircraft);
-            systems.Engines = new IAircraftEngine[] { new GenericTurbineEngine(systems, new EngineDefinition()) { FuelFlow = 3600 } };
-            aircraft.Systems = systems;
-            GenericFuelTank tank = new GenericFuelTank { AircraftSystems = systems, Name = "Left", Capacity = 1000, Remaining = 1000 };
-            tank.Update(2f);
             // A full tank has used nothing yet: only the 0.734 gal of these 2 s.
-            Assert.Equal(2 / 2.7248, tank.Consumed, 4);
+            GenericFuelTank full = new GenericFuelTank { AircraftSystems = systems, Name = "Left", Capacity = 1000, Remaining = 1000 };
+            full.Update(2f);
+            Assert.Equal(2 / 2.7248, full.Consumed, 4);
         }
 
         // With 5000 kg on the gear, the 500 kg left tank's weight goes onto the left leg, whole.

@@ -197,12 +197,7 @@ namespace InfiniteRunway.Tests
             {
                 ReplayMenuPage.ImportFile(source, false);
                 string moved = null;
-                var watch = Stopwatch.StartNew();
-                while (moved == null && watch.ElapsedMilliseconds < 20000)
-                {
-                    start.Game.RunOneFrame();
-                    moved = Directory.GetFiles(LiveReplaySystem.ReplayStorageDirectory).FirstOrDefault(f => new FileInfo(f).Length == content.Length && File.ReadAllText(f) == content);
-                }
+                LogbookTests.WaitFor(() => (moved = Directory.GetFiles(LiveReplaySystem.ReplayStorageDirectory).FirstOrDefault(f => new FileInfo(f).Length == content.Length && File.ReadAllText(f) == content)) != null, () => start.Game.RunOneFrame());
                 PageNavigationTests.Tap(WindowContainer.Instance.CurrentPage.UIManager.FindControl("actionButton"));
                 Assert.True(File.Exists(Path.ChangeExtension(moved, ReplayFileEntry.MetaDataExtension)));
             });
