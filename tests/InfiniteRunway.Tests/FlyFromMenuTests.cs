@@ -86,32 +86,39 @@ namespace InfiniteRunway.Tests
                 PageNavigationTests.Tap(menu.UIManager.FindControl("okButton"));
                 ReplayMenuTests.Unsaved(start, menu);
                 var game = Assert.IsType<GamePage>(container.CurrentPage);
-                UserAircraft aircraft = core.Aircraft;
-                Assert.Equal(183.3, aircraft.State.HeadingTrue, 1);
-                Assert.NotEqual(EngineState.Stopped, aircraft.Systems.Engines.Single().EngineState);
+                try
+                {
+                    UserAircraft aircraft = core.Aircraft;
+                    Assert.Equal(183.3, aircraft.State.HeadingTrue, 1);
+                    Assert.NotEqual(EngineState.Stopped, aircraft.Systems.Engines.Single().EngineState);
 
-                FramesUntil(() => aircraft.EnablePhysics);
-                Press(Keys.PageUp, 20);
-                FramesUntil(() => aircraft.State.GroundSpeed > 25);
-                Assert.True(aircraft.State.IsOnGround);
-                Assert.True(aircraft.State.GroundSpeed > 25);
-                Press(Keys.Down, 7);
-                FramesUntil(() => aircraft.State.AltitudeAGL > 30);
-                Assert.False(aircraft.State.IsOnGround);
-                Assert.True(aircraft.State.VerticalSpeed > 0);
-                Press(Keys.Up, 7);
-                float neutral = aircraft.State.AltitudeAGL;
-                for (int i = 0; i < 5; i++)
-                    FramesUntil(() => aircraft.State.IsOnGround);
-                Assert.False(aircraft.State.IsOnGround);
-                Assert.True(aircraft.State.AltitudeAGL > neutral);
-                Assert.InRange(aircraft.State.Bank, -30, 30);
-                Assert.Null(core.Exception);
-
-                game.EndFlight();
-                game.Update(0.016f);
-                container.GoBack();
-                core.RunSituation = situation;
+                    // The throttle goes up while the ground loads: on a slow machine a frame runs many steps of the
+                    // flight, so twenty presses once it rolls could take it into the air before the check.
+                    Press(Keys.PageUp, 20);
+                    FramesUntil(() => aircraft.EnablePhysics);
+                    FramesUntil(() => aircraft.State.GroundSpeed > 20);
+                    Assert.True(aircraft.State.IsOnGround);
+                    Assert.True(aircraft.State.GroundSpeed > 20);
+                    Press(Keys.Down, 7);
+                    FramesUntil(() => aircraft.State.AltitudeAGL > 30);
+                    Assert.False(aircraft.State.IsOnGround);
+                    Assert.True(aircraft.State.VerticalSpeed > 0);
+                    Press(Keys.Up, 7);
+                    float neutral = aircraft.State.AltitudeAGL;
+                    for (int i = 0; i < 5; i++)
+                        FramesUntil(() => aircraft.State.IsOnGround);
+                    Assert.False(aircraft.State.IsOnGround);
+                    Assert.True(aircraft.State.AltitudeAGL > neutral);
+                    Assert.InRange(aircraft.State.Bank, -30, 30);
+                    Assert.Null(core.Exception);
+                }
+                finally
+                {
+                    game.EndFlight();
+                    game.Update(0.016f);
+                    container.GoBack();
+                    core.RunSituation = situation;
+                }
             });
         }
 
