@@ -30,6 +30,9 @@ namespace InfiniteRunway.Tests
                     // Compressed: a 4-byte length, then one LZ4 block.
                     factory.AddFile("packed", new Info { MinLevel = 7, Name = new string('x', 500) }, true);
                     factory.AddNameLocationTable("airports", new[] { "KSFO", "EGLL", "LFPG" });
+                    // A file added again under its name replaces the one added before.
+                    factory.AddFile("again", new Info { MinLevel = 4 });
+                    factory.AddFile("again", new Info { MinLevel = 5 });
                 }
 
                 using (database)
@@ -41,6 +44,7 @@ namespace InfiniteRunway.Tests
                     Info packed = database.ReadFile<Info>("packed", true);
                     Assert.Equal(7, packed.MinLevel);
                     Assert.Equal(500, packed.Name.Length);
+                    Assert.Equal(5, database.ReadFile<Info>("again").MinLevel);
                     // Ids are 0-based row numbers; names match without case.
                     Assert.Equal(1, database.GetIdForName("airports", "egll"));
                     Assert.Equal("LFPG", database.GetNameFromId("airports", 2));
@@ -48,32 +52,6 @@ namespace InfiniteRunway.Tests
                     // Counted again on each pooled connection, and once more on the first.
                     for (int i = 0; i <= DatabaseFilesystem.MAX_CONCURRENCY; i++)
                         Assert.Equal(3, database.CountAllItems("airports"));
-                }
-            }
-            finally
-            {
-                Directory.Delete(Path.GetDirectoryName(path), true);
-            }
-        }
-
-        // A file added again under its name replaces the one added before.
-        [Fact]
-        public void AFileAddedAgainReadsBackItsNewContent()
-        {
-            string path = Path.Combine(Path.GetTempPath(), "db_" + Guid.NewGuid().ToString("N"), "aviation.db");
-            var database = new DatabaseFilesystem();
-            try
-            {
-                using (var factory = new DatabaseFilesystem.DatabaseFactory(path, true))
-                {
-                    factory.AddFile("plain", new Info { MinLevel = 4 });
-                    factory.AddFile("plain", new Info { MinLevel = 5 });
-                }
-
-                using (database)
-                {
-                    database.Open(path);
-                    Assert.Equal(5, database.ReadFile<Info>("plain").MinLevel);
                 }
             }
             finally
